@@ -1,0 +1,37 @@
+namespace MelvoZa.Website.Core.Model.MobileModels
+{
+    /// <summary>
+    /// 推送消息实体
+    /// </summary>
+    public class TextMsg
+    {
+        /// <summary>
+        /// 推送用户
+        /// </summary>
+        public string ToUsers { get; set; }
+        /// <summary>
+        /// 应用AppId
+        /// </summary>
+        public string AppID { get; set; }
+        /// <summary>
+        /// 消息预览
+        /// </summary>
+        public string Alert { get; set; }
+        /// <summary>
+        /// 标题
+        /// </summary>
+        public string Title { get; set; }
+        /// <summary>
+        /// 消息描述
+        /// </summary>
+        public string Description { get; set; }
+        /// <summary>
+        /// 消息跳转地址
+        /// </summary>
+        public string MsgUrl { get; set; }
+        /// <summary>
+        /// 发送者Token
+        /// </summary>
+        public string Token { get; set; }
+    }
+}

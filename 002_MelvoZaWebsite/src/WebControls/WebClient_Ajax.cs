@@ -1,0 +1,890 @@
+using System;
+using System.Collections.Generic;
+using System.Web;
+using MelvoZa;
+using MelvoZa.Business.Interface;
+using MelvoZa.Document;
+using System.IO;
+using MelvoZa.Common;
+using MelvoZa.AppService;
+using System.Linq;
+using MelvoZa.Dto.Org;
+using static MelvoZa.AppService.OrgServiceFactory;
+using ZKWeb.System.Drawing;
+using MelvoZa.Document.DocView;
+using MelvoZa.Document.DocView.Standard;
+using static MelvoZa.ESProvider.Log.FileLogProvider;
+using MelvoZa.ESProvider.Core;
+using System.Diagnostics;
+using MelvoZa.ESProvider.Log;
+using MelvoZa.PermCtrl.DocPerm;
+using MelvoZa.Website.WebControls;
+using System.Drawing.Imaging;
+using System.Drawing.Drawing2D;
+using System.Net;
+using MelvoZa.Encrypt;
+using MelvoZa.Encrypt.Sealing;
+using MelvoZa.Encrypt.Sign;
+using MelvoZa.Encrypt.Stamp;
+using MelvoZa.Business;
+using System.Net.Http;
+using Newtonsoft.Json;
+using MelvoZa.ESProvider;
+using MelvoZa.Encrypt.Stamp.DH;
+using MelvoZa.Encrypt.Seal.Web;
+using SharpCompress.Archives;
+using System.Reflection.Emit;
+
+namespace MelvoZa.Website.WebControls
+{
+    public partial class WebClient
+    {
+
+        #region 文档管理部分
+
+        /// <summary>
+        /// 获取EDoc2IFile字典对象（文档目录视图）
+        /// </summary>
+        /// <param name="file"></param>
+        /// <param name="fileVer"></param>
+        /// <returns></returns>
+        protected Dictionary<string, object> GetFileDict2(IEDoc2File file, Document.IEDoc2FileVer fileVer, bool isViewFileVer, string token, int nPermission)
+        {
+            if (file == null || file.FileId < 1)
+            {
+                return null;
+            }
+            Dictionary<string, object> fileInfo = new Dictionary<string, object>();
+
+            fileInfo = new Dictionary<string, object>();
+            if (file.FilePath == $"3\\")
+            {
+                WebsiteUtility.Instance.EDoc2FileManagement.getAttachByAttachId(file.FileId, out IEDoc2FileAttach attach);
+                if (attach != null)
+                {
+                    fileInfo["AttachTypeZhcn"] = attach.AttachTypeZhcn;
+                    fileInfo["AttachTypeZhtw"] = attach.AttachTypeZhtw;
+                    fileInfo["AttachTypeEn"] = attach.AttachTypeEn;
+                    fileInfo["AttachTypeJa"] = attach.AttachTypeJa;
+                }
+            }
+            fileInfo["id"] = file.FileId;
+            if (nPermission == 0)
+            {
+                fileInfo["sourcePermission"] = 0;
+                fileInfo["name"] = "没有权限的文件.txt";
+                nPermission = 1;
+                return fileInfo;
+            }
+            fileInfo["name"] = file.FileName;
+            fileInfo["size"] = fileVer?.File_Size;
+            fileInfo["type"] = 2; //文件
+
+            fileInfo["code"] = file.FileCurCode;
+            fileInfo["modifyTime"] = isViewFileVer ? fileVer?.File_CreateTime : file.FileModifyTime;
+            fileInfo["editorId"] = file.FileModifyOperator;
+
+            if (!isViewFileVer)
+            {
+                fileInfo["editorName"] = file.FileModifyOperatorName;
+            }
+            else
+            {
+                BasicInfo org = OrgServiceFactory.UserService.GetBasicInfo(fileVer == null ? 0 : fileVer.File_CreateOperator);
+                if (org != null)
+                {
+                    fileInfo["editorName"] = org.Name;
+                }
+                else
+                {
+                    fileInfo["editorName"] = "";
+                }
+            }
+            fileInfo["createTime"] = file.FileCreateTime;
+            int intcreatorId = file.FileCreateOperator;
+            fileInfo["creatorId"] = intcreatorId;
+            fileInfo["creatorName"] = file.FileCreateOperatorName;
+            fileInfo["currentOperator"] = file.FileCurrentOperatorName;
+            fileInfo["currentOperatorId"] = file.FileCurrentOperatorId;
+            fileInfo["curVerId"] = file.FileCurVerId;
+            fileInfo["lastVerId"] = file.FileLastVerId;
+            fileInfo["curVerNumStr"] = file.FileCurVerNumStr;
+            fileInfo["lastVerNumStr"] = fileVer?.File_VerNum + "." + fileVer?.File_SubVerNum;
+            fileInfo["state"] = file.FileState;
+            fileInfo["remark"] = !isViewFileVer ? file.FileRemark : fileVer?.File_Remark;
+            fileInfo["parentFolderId"] = file.ParentFolderId;
+            fileInfo["path"] = file.FilePath;
+            string pathName;
+            WebsiteUtility.Instance.EDoc2FileManagement.GetFileNamePath(file.FilePath, out pathName);
+            fileInfo["namePath"] = pathName;
+
+            fileInfo["incId"] = file.IncId;
+            fileInfo["checkOutTime"] = file.FileArchiveTime;
+            fileInfo["permission"] =nPermission;
+            fileInfo["fileType"] = file.FileType;
+            fileInfo["isDeleted"] = file.IsDeleted;
+            fileInfo["securityLevelId"] = file.SecurityLevelId;
+            if (file.SecurityLevelId > 0)
+            {
+                WebsiteUtility.Instance.DocumentManagement.GetSecLevelById("", file.SecurityLevelId, out SecLevel secLevel);
+                fileInfo["securityLevelName"] = secLevel.SecLevelName;
+                fileInfo["secLevelDegree"] = secLevel.SecLevelDegree;
+            }
+            else
+            {
+                fileInfo["securityLevelName"] = "";
+                fileInfo["secLevelDegree"] = -1;
+            }
+
+            if (file.FileEffectiveTime != null) fileInfo["effectiveTime"] = (DateTime)file.FileEffectiveTime;
+            else fileInfo["effectiveTime"] = DateTime.MinValue.Date;
+            if (file.FileExpirationTime != null) fileInfo["expirationTime"] = (DateTime)file.FileExpirationTime;
+            else fileInfo["expirationTime"] = DateTime.MinValue.Date;
+            fileInfo["isfavorite"] = WebsiteUtility.Instance.SystemManagement.ExistFavor(GetTokenByCondition(), file.FileId.ToString());
+            fileInfo["FileCipherText"] = file.FileCipherText;
+            fileInfo["isCodeRules"] = false;
+            fileInfo["extName"] = string.IsNullOrEmpty(file.FileExtName) ? file.FileLastVerExtName : file.FileExtName;
+
+            if (!string.IsNullOrEmpty(PageHelper.GetRequestValue("fileId")))
+            {
+                int fileId = Convert.ToInt32(PageHelper.GetRequestValue("fileId"));
+                bool isVierDraft = false;
+                WebsiteUtility.Instance.EDoc2FileManagement.CalculatePermission(WebsiteUtility.CurrentUserToken, fileId, out int calPermission, "");
+                isVierDraft = (calPermission & (int)DocPermMask.DMERMS_DOC_MASK_IS_DRAFT) > 0 ? true : false;
+                fileInfo["isViewDraft"] = isVierDraft;//草稿权限
+
+            }
+
+            bool isViewCompressed = false;
+
+
+            int retParentFolderId = Convert.ToInt32(file.FilePath.Split("\\", StringSplitOptions.RemoveEmptyEntries).FirstOrDefault());
+            WebsiteUtility.Instance.DocumentManagement.GetFolderById(retParentFolderId, out IEDoc2Folder folderInfo);
+            if (folderInfo != null)
+            {                
+                if (!string.IsNullOrWhiteSpace(file.FileRemark) 
+                    && file.FileRemark.StartsWith("_$&compr_essed&$=") 
+                    && retParentFolderId == 6)//文件为压缩包
+                {
+                    WebsiteUtility.Instance.DocumentManagement.GetFolderById(file.ParentFolderId, out IEDoc2Folder folder);
+                    if (folder != null &&
+                        folder.FolderCode.Contains("_$&compr_essed&$=", StringComparison.OrdinalIgnoreCase))//解压文件夹
+                    {                       
+                        var str = folder.FolderName.Split('_');
+                        var srcFileId = Convert.ToInt32(str[0]);
+                        var srcVerId = Convert.ToInt32(str[1]);
+                        WebsiteUtility.Instance.EDoc2FileManagement.CalculatePermission(token, srcFileId, out int srcPerm);
+                        isViewCompressed = true;
+                        nPermission = srcPerm;
+                        fileInfo["compressedFileId"] = srcFileId;
+                        fileInfo["compressedFileVerId"] = srcVerId;
+                    }
+                }
+                string special = PageHelper.GetConfigurationSettingsValue("ErmsSpecialFolderCode", "erms");//获取web.config    
+                fileInfo["isErmsSplitFileName"] = folderInfo.FolderCode.Contains(special, StringComparison.OrdinalIgnoreCase) || isViewCompressed;
+            }
+            fileInfo["isViewCompressed"] = isViewCompressed;
+
+            if (nPermission == 0)
+            {
+                fileInfo["sourcePermission"] = 0;
+                nPermission = 1;
+            }
+            fileInfo["permission"] = nPermission;
+            fileInfo["canExtEdit"] = CheckFileExtension(file.FileId) && !CheckISOFile(file.FileId);
+
+
+            string code = PageHelper.GetFormValue("code", "");//文件发布code
+            if (!string.IsNullOrWhiteSpace(code))
+            {
+                string verifyCode = Guid.NewGuid().ToString("N");
+                if (code.StartsWith("A"))//document
+                {
+                    WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(code, out IEDoc2FilePublish filePublish);
+                    if (filePublish != null && filePublish.PublishAuthType == 2)
+                    {
+                        string md5Pwd = WebsiteUtility.CurrentPublishPwe(code);
+                        if(Cryptography.MD5Encode(filePublish.Publish_Password).ToLower() != md5Pwd)
+                        {
+                            verifyCode = "";
+                        }
+                    }
+                }
+                else
+                {
+                    WebsiteUtility.Instance.DocumentManagement.GetFolderPublisInfoByCode(code, out IEDoc2FolderPublish folderPublish);
+                    if (folderPublish != null && folderPublish.PublishAuthType == 2)
+                    {
+                        string md5Pwd = WebsiteUtility.CurrentPublishPwe(code);
+                        if (Cryptography.MD5Encode(folderPublish.Publish_Password).ToLower() != md5Pwd)
+                        {
+                            verifyCode = "";
+                        }
+                    }
+
+                }
+                if (!string.IsNullOrWhiteSpace(verifyCode))
+                {
+                    //grab_download_permission 允许客户端下载的有效期为30分钟
+                    WebsiteUtility.Instance.SystemManagement.SetCacheObject("File_Download_Verify_Code", verifyCode, code, TimeSpan.FromMinutes(30));
+                    fileInfo["verifyCode"] = verifyCode;
+                }
+
+            }
+            return fileInfo;
+        }
+
+        /// <summary>
+        /// 读取文件权限
+        /// </summary>
+        /// <param name="result"></param>
+        protected void LoadFilePermission(System.Collections.Generic.Dictionary<string, object> result)
+        {
+            int intFileId = -1;
+
+            if (!int.TryParse((string)Context.Request.Form["fId"], out intFileId))
+            {
+                return;
+            }
+
+            int intLoadType = -1;
+
+            if (!int.TryParse((string)Context.Request.Form["loadType"], out intLoadType))
+            {
+                return;
+            }
+
+            if ((intLoadType & (int)EDoc2LoadType.D_LT_DOC_LIST) > 0)
+            {
+                var perms = new List<IDocPermissionEntry>();
+                var hiddenPerms = new List<IDocPermissionEntry>();
+
+
+                WebsiteUtility.Instance.EDoc2FileManagement.GetAllPermissionEntryList(GetTokenByCondition(), intFileId, out perms, out hiddenPerms);
+
+
+
+
+                List<Dictionary<string, object>> filePermList = new List<Dictionary<string, object>>();
+
+                AddFilePermissionEntriesToDictionaryList(perms, filePermList, intLoadType);
+                result["filepermissions"] = filePermList;
+
+                filePermList = new List<Dictionary<string, object>>();
+                AddFilePermissionEntriesToDictionaryList(hiddenPerms, filePermList, (int)EDoc2LoadType.D_LT_HIDDEN_PERMS);
+                result["hiddenPermissions"] = filePermList;
+            }
+        }
+        /// <summary>
+        /// 添加文件权限字典
+        /// </summary>
+        /// <param name="entries"></param>
+        /// <param name="list"></param>
+        private void AddFilePermissionEntriesToDictionaryList(List<IDocPermissionEntry> entries, List<Dictionary<string, object>> list, int LoadType = (int)EDoc2LoadType.D_LT_HIDDEN_PERMS)
+        {
+            if (entries == null)
+            {
+                return;
+            }
+
+            foreach (IDocPermissionEntry entry in entries)
+            {
+                //跳过隐藏角色执行者
+                if (LoadType == (int)EDoc2LoadType.D_LT_DOC_LIST && entry.MemberId == 2 && entry.MemberType == (int)ARG.MemberType.USER)
+                {
+                    continue;
+                }
+
+                var permDict = new Dictionary<string, object>();
+
+                permDict["entryId"] = entry.EntryId;
+                permDict["memberType"] = Convert.ToInt32(entry.MemberType);
+                permDict["memberId"] = Convert.ToInt32(entry.MemberId);
+
+                int intParentId = 0;
+                string strParentName = "";
+                if (entry.MemberType == (int)ARG.MemberType.DEPARTMENT)
+                {
+                    var parentDepartment = OrgServiceFactory.DepartmentService.GetParentDepartmentByIdentityId(entry.MemberId);
+                    if (parentDepartment != null)
+                    {
+                        intParentId = parentDepartment.IdentityId;
+                        strParentName = parentDepartment.Name;
+                    }
+                }
+                else if (entry.MemberType == (int)ARG.MemberType.POSITION)
+                {
+                    var parentPosition = OrgServiceFactory.PositionService.GetParentPositionByIdentityId(entry.MemberId);
+                    if (parentPosition != null)
+                    {
+                        intParentId = parentPosition.IdentityId;
+                        strParentName = parentPosition.Name;
+                    }
+                }
+
+                permDict["parentId"] = Convert.ToInt32(intParentId);
+                permDict["parentName"] = strParentName;
+
+                if (entry.MemberType == (int)ARG.MemberType.USER)
+                {
+                    var userInfo = OrgServiceFactory.UserService.GetBasicInfo(entry.MemberId);
+                    if (userInfo != null)
+                    {
+                        permDict["memberName"] = entry.MemberName + " (" + userInfo.Account + ")";
+                    }
+                    else
+                    {
+                        permDict["memberName"] = entry.MemberName;
+                    }
+                }
+                else
+                {
+                    permDict["memberName"] = entry.MemberName;
+                }
+
+                permDict["perm"] = Convert.ToInt32(entry.Permission);
+                permDict["permFileVers"] = Convert.ToInt32(entry.PermFileVers);
+                permDict["permFileAttachs"] = Convert.ToInt32(entry.PermFileAttachs);
+                permDict["permCateId"] = Convert.ToInt32(entry.PermCateId);
+                permDict["origPerm"] = Convert.ToInt32(entry.OriginalPermission);
+                permDict["origPermFileVers"] = Convert.ToInt32(entry.OriginalPermFileVers);
+                permDict["origPermFileAttachs"] = Convert.ToInt32(entry.OriginalPermFileAttachs);
+                permDict["origPermCateId"] = Convert.ToInt32(entry.OriginalPermCateId);
+                permDict["state"] = (int)entry.State;
+
+                var startTimeTmp = entry.StartTime;
+
+                if (startTimeTmp == DateTime.MinValue.Date || startTimeTmp.Date == DateTime.MaxValue.Date)
+                {
+                    permDict["startTime"] = null;
+                }
+                else
+                {
+                    permDict["startTime"] = startTimeTmp;
+                }
+
+                var origStartTimeTmp = entry.OriginalStartTime;
+
+                if (origStartTimeTmp == DateTime.MinValue.Date
+                    || origStartTimeTmp.Date == DateTime.MaxValue.Date)
+                {
+                    permDict["origStartTime"] = null;
+                }
+                else
+                {
+                    permDict["origStartTime"] = origStartTimeTmp;
+                }
+
+                var expiredTimeTmp = entry.ExpiredTime;
+
+                if (expiredTimeTmp == DateTime.MinValue.Date || expiredTimeTmp.Date == DateTime.MaxValue.Date)
+                {
+                    permDict["expiredTime"] = null;
+                }
+                else
+                {
+                    permDict["expiredTime"] = expiredTimeTmp;
+                }
+
+                var origExpiredTimeTmp = entry.OriginalExpiredTime;
+
+                if (origExpiredTimeTmp == DateTime.MinValue.Date || origExpiredTimeTmp.Date == DateTime.MaxValue.Date)
+                {
+                    permDict["origExpiredTime"] = null;
+                }
+                else
+                {
+                    permDict["origExpiredTime"] = origExpiredTimeTmp;
+                }
+                list.Add(permDict);
+            }
+        }
+
+        /// <summary>
+        /// 读取邮箱文件
+        /// </summary>
+        /// <param name="result"></param>
+        protected void LoadMailFile(System.Collections.Generic.Dictionary<string, object> result)
+        {
+            string mailSendToken = string.Empty;
+            int intResult = (int)ErrorCode.DErr_Inner;
+            string strMailCode = (string)Context.Request.Form["mailCode"];
+            int intFileId;
+            if (!int.TryParse((string)Context.Request.Form["fileId"], out intFileId))
+            {
+                return;
+            }
+            MelvoZa.Mail.SendFileAttachment fileAttachment = null;
+            if (!string.IsNullOrEmpty(strMailCode))
+            {
+                intResult = ImpersonationHelper.ImpersonateMail(strMailCode, intFileId, WebsiteUtility.UserHostAddress, out mailSendToken, out fileAttachment);
+                if (string.IsNullOrEmpty(mailSendToken))
+                {
+                    result["result"] = intResult;
+                    return;
+                }
+            }
+            else
+            {
+                result["result"] = (int)ErrorCode.DErr_InvalidArgs;
+                return;
+            }
+
+            result["fileAttachment"] = fileAttachment;
+            IEDoc2File eFile = null;
+            intResult = WebsiteUtility.Instance.DocumentManagement.GetFileById(mailSendToken, intFileId, out eFile);
+            if (intResult == 0 && eFile != null && eFile.FileId > 0)
+            {
+                result["file"] = GetFileDict(eFile, mailSendToken);
+            }
+
+            result["result"] = intResult;
+
+            if (!string.IsNullOrEmpty(strMailCode))
+            {
+                WebsiteUtility.Instance.OrgnizationManagement.UndoImpersonate(mailSendToken);
+            }
+        }
+
+
+        /// <summary>
+        /// 根据发布码读取文件夹发布信息
+        /// </summary>
+        protected void GetFolderPublishByCode(System.Collections.Generic.Dictionary<string, object> result)
+        {
+            string code = (string)Context.Request.Form["code"];
+
+            if (code == null)
+            {
+                return;
+            }
+            int intResult = WebsiteUtility.Instance.DocumentManagement.GetFolderPublisInfoByCode(code, out MelvoZa.Document.IEDoc2FolderPublish folderPublish);
+            if (intResult == 0)
+            {
+                if (folderPublish != null)
+                {
+                    result["publishCode"] = code;
+                    result["folderId"] = folderPublish.FolderId.ToString();
+                    result["publishEndTime"] = folderPublish.Publish_EndTime;
+                    result["publishName"] = folderPublish.Publish_Name;
+                    result["publishPermisson"] = folderPublish.Publish_Permission;
+                    result["userId"] = folderPublish.UserId;
+                    result["publish_Recursive"] = folderPublish.Publish_Recursive;
+                    result["publish_ResfuseFileIds"] = folderPublish.Publish_RefuseFileIds;
+                    result["publish_RefuseFolderIds"] = folderPublish.Publish_RefuseFolderIds;
+                    result["publishState"] = folderPublish.Publish_State;
+                    result["publishRemark"] = folderPublish.Publish_Remark;
+
+                    int isOverDue = 0;
+                    DateTime dt1 = folderPublish.Publish_EndTime;
+                    if (folderPublish.Publish_EndTime.Date != DateTime.MaxValue.Date)
+                    {
+                        if (folderPublish.Publish_EndTime.Date <= DateTime.Now.Date)
+                        {
+                            isOverDue = 1;
+                        }
+                    }
+                    result["isOverDue"] = isOverDue;
+
+                    string verifyCode = Guid.NewGuid().ToString("N");
+                    //grab_download_permission 允许客户端下载的有效期为30分钟
+                    WebsiteUtility.Instance.SystemManagement.SetCacheObject("File_Download_Verify_Code", verifyCode, (object)code, TimeSpan.FromMinutes(30));
+                    result["verifyCode"] = verifyCode;
+                }
+                else
+                {
+                    this.GetFilePublishByCode(ref result);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 根据发布码读取文件发布信息
+        /// </summary>
+        protected void GetFilePublishByCode(ref System.Collections.Generic.Dictionary<string, object> dic)
+        {
+            string code = (string)Context.Request.Form["code"];
+            if (code == null)
+            {
+                return;
+            }
+            MelvoZa.Document.IEDoc2FilePublish filePublision = null;
+            int intResult = WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(code, out filePublision);
+            if (intResult == 0 && filePublision != null)
+            {
+                dic["publishCode"] = filePublision.Publish_Code;
+                dic["publishEndTime"] = filePublision.Publish_EndTime;
+                dic["publishName"] = filePublision.Publish_Name;
+                dic["publishPermisson"] = filePublision.Publish_Permission;
+                dic["userId"] = filePublision.UserId;
+                dic["publishAuthType"] = filePublision.PublishAuthType;
+                dic["publishState"] = filePublision.Publish_State;
+                dic["publishRemark"] = filePublision.Publish_Remark;
+
+                int isOverDue = 0;
+                DateTime dt1 = filePublision.Publish_EndTime;
+                if (filePublision.Publish_EndTime.Date != DateTime.MaxValue.Date)
+                {
+                    if (filePublision.Publish_EndTime.Date <= DateTime.Now.Date)
+                    {
+                        isOverDue = 1;
+                    }
+                }
+                dic["isOverDue"] = isOverDue;
+
+                string verifyCode = Guid.NewGuid().ToString("N");
+                //grab_download_permission 允许客户端下载的有效期为30分钟
+                WebsiteUtility.Instance.SystemManagement.SetCacheObject("File_Download_Verify_Code", verifyCode, (object)code, TimeSpan.FromMinutes(30));
+                dic["verifyCode"] = verifyCode;
+            }
+        }
+        /// <summary>
+        /// 读取发布文件
+        /// </summary>
+        protected void LoadPublishFile(System.Collections.Generic.Dictionary<string, object> result)
+        {
+            string impersonateToken = string.Empty;
+
+            string strCode = (string)Context.Request.Form["code"];
+            int intResult = (int)ErrorCode.DErr_Inner;
+
+
+            if (!string.IsNullOrEmpty(strCode))
+            {
+                intResult = ImpersonationHelper.ImpersonatePublish(strCode, WebsiteUtility.UserHostAddress, out impersonateToken);
+                if (string.IsNullOrEmpty(impersonateToken))
+                {
+                    result["result"] = intResult;
+
+                    return;
+                }
+
+                WebsiteUtility.Instance.DocumentManagement.GetFilePublishByCode(strCode, out var filePub);
+                if (filePub != null && filePub.PublishAuthType == (int)MelvoZa.Document.PublishFileAuthType.DOC_PUBFILE_AUTHTYPE_VERIRY_CODE)
+                {
+                    string md5Pwd = WebsiteUtility.CurrentPublishPwe(strCode);
+                    if (Cryptography.MD5Encode(filePub.Publish_Password).ToLower() != md5Pwd)
+                    {
+                        result["result"] = (int)MelvoZa.Document.PublishFileErrCode.DOC_PUBFILE_ERR_PWD;
+                        return;
+                    }
+                }
+            }
+            else
+            {
+                result["result"] = (int)ErrorCode.DErr_InvalidArgs;
+
+                return;
+            }
+
+            string strArgsXml = (string)Context.Request.Form["argsXml"];
+            strArgsXml = System.Net.WebUtility.UrlDecode(strArgsXml);
+            if (strArgsXml == null)
+            {
+                strArgsXml = "";
+            }
+
+
+
+            MelvoZa.Document.IEDoc2FilePublish filePublish;
+            MelvoZa.Document.IEDoc2FilePublish oriPub = null;
+            MelvoZa.Document.IDocListInfo docListInfo;
+
+            intResult = WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(impersonateToken, strCode, strArgsXml, out filePublish, out docListInfo);
+            WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(strCode, out oriPub);
+
+            if (docListInfo != null)
+            {
+                string verifyCode = Guid.NewGuid().ToString("N");
+                //grab_download_permission 允许客户端下载的有效期为30分钟
+                WebsiteUtility.Instance.SystemManagement.SetCacheObject("File_Download_Verify_Code", verifyCode, (object)strCode, TimeSpan.FromMinutes(30));
+
+                foreach (Dictionary<string, object> item in docListInfo.FilesInfo)
+                {
+
+                    item["permission"] = -1;
+
+                    item["verifyCode"] = verifyCode;
+                    item["nowDownloadCount"] = MelvoZa.ESProvider.Log.FileLogProvider.GetPublishDownloadOrPreviewCount(Convert.ToInt32(item["id"]), strCode, (int)LogType.FLOG_PUBFILE_DOWNLOAD);
+                    item["nowPreviewCount"] = MelvoZa.ESProvider.Log.FileLogProvider.GetPublishDownloadOrPreviewCount(Convert.ToInt32(item["id"]), strCode, (int)LogType.FLOG_PUBFILE_PREVIEW);
+                    item["isMorePreviewTimes"] = filePublish.Publish_PreviewTimes == -1 ? false : WebsiteUtility.Instance.DocumentManagement.MorePublishPreviewTime(strCode, Convert.ToInt32(item["id"]));
+                }
+
+                result["docListInfo"] = docListInfo;
+            }
+
+            result["result"] = intResult;
+
+            if (!string.IsNullOrEmpty(strCode))
+            {
+                WebsiteUtility.Instance.OrgnizationManagement.UndoImpersonate(impersonateToken);
+            }
+        }
+
+        /// <summary>
+        /// 读取子文件夹和文档列表
+        /// </summary>
+        /// <param name="result"></param>
+        protected void LoadChildren(System.Collections.Generic.Dictionary<string, object> result)
+        {
+
+            string impersonateToken = string.Empty;
+            string strCode = (string)Context.Request.Form["code"];
+            if (!string.IsNullOrEmpty(strCode))
+            {
+                ImpersonationHelper.ImpersonatePublish(strCode, WebsiteUtility.UserHostAddress, out impersonateToken);
+                if (string.IsNullOrEmpty(impersonateToken))
+                {
+                    result["result"] = (int)ErrorCode.DErr_InvalidArgs;
+
+                    return;
+                }
+            }
+            else
+            {
+                impersonateToken = WebsiteUtility.CurrentUserToken;
+            }
+
+
+            string strFolderId = (string)Context.Request.Form["fId"];
+
+            int intFolderId;
+            int intLoadType = -1;
+
+            if (!int.TryParse(strFolderId, out intFolderId))
+            {
+                return;
+            }
+
+            if (!int.TryParse((string)Context.Request.Form["loadType"], out intLoadType))
+            {
+                return;
+            }
+
+            string strFolderType = (string)Context.Request.Form["folderType"];
+            int folderType;
+
+            if (string.IsNullOrEmpty(strFolderType))
+            {
+                folderType = (int)MelvoZa.Document.FolderType.FYPE_COMMON;
+            }
+            else if (!int.TryParse(strFolderType, out folderType))
+            {
+                return;
+            }
+
+            int intSubFolderId;
+            int.TryParse((string)Context.Request.Form["subFolderId"], out intSubFolderId);
+
+            string strPageNum = (string)Context.Request.Form["pageNum"];
+    
+            bool noCalcPerm = PageHelper.GetFormValue("noCalcPerm", false);
+
+            int intPageNum;
+            int.TryParse(strPageNum, out intPageNum);
+            intPageNum = intPageNum < 1 ? 1 : intPageNum;
+            intPageNum = intPageNum < 1 ? 1 : intPageNum;
+
+            string logName = "LoadChildren>>token:" + impersonateToken + ">>fid:" + strFolderId;
+
+            Stopwatch totalWatch = Stopwatch.StartNew();
+            int intResult = (int)ErrorCode.DErr_Ok;
+
+            // 获取指定文件夹信息
+            Document.EDoc2FolderInfo eFolder = null;
+            if ((intLoadType & (int)EDoc2LoadType.D_LT_FOLDER_INFO) > 0)
+            {
+                Stopwatch thisFolderWatch = Stopwatch.StartNew();
+                intResult = WebsiteUtility.Instance.DocumentManagement.GetFolderByIdForLeft(impersonateToken, intFolderId, out eFolder, noCalcPerm);
+                thisFolderWatch.Stop();
+                EDoc2Utility.WriteDocListLog(string.Format("{0}>>left thisFolder:{1}ms", logName, thisFolderWatch.ElapsedMilliseconds));
+                if (intResult != (int)ErrorCode.DErr_Ok || eFolder == null)
+                {
+                    result["result"] = intResult;
+                    return;
+                }
+
+                if ((eFolder.Permission & (int)FilePerm.DPERM_FILE_READ) == (int)FilePerm.DPERM_FILE_READ || eFolder.Permission == (int)FilePerm.DPERM_FILE_UNKNOWN)
+                {
+                    result["thisFolder"] = NewGetFolderDict(eFolder, impersonateToken);
+                }
+                else
+                {
+                    var blankEDoc2Folder = new Document.EDoc2FolderInfo {
+                        Path = "",
+                        Id = intFolderId,
+                        ParentFolderId = eFolder.ParentFolderId
+                    };
+
+                    result["thisFolder"] = NewGetFolderDict(blankEDoc2Folder, impersonateToken);
+                }
+            }
+
+            if ((intLoadType & (int)EDoc2LoadType.D_LT_CHILDREN) > 0)
+            {
+                if(intFolderId != _topTeamFolderId) //非团队空间才读子文件夹
+                {
+                    Stopwatch childrenFolderWatch = Stopwatch.StartNew();
+                    InstanceConfigInfo configInfo = WebsiteUtility.Instance.InstanceConfiguration;
+
+                    int pageSize = configInfo.DirectoryTreePageSize < 10 ? 10 : configInfo.DirectoryTreePageSize;
+
+                    intResult = LoadFolderChildren(result, folderType, impersonateToken, intFolderId, intSubFolderId, intPageNum, pageSize);
+                    childrenFolderWatch.Stop();
+                    EDoc2Utility.WriteDocListLog(string.Format("{0}>>children folder total time:{1}ms", logName, childrenFolderWatch.ElapsedMilliseconds));
+                }
+                else
+                {
+                    intResult = LoadTeamChildren(result, impersonateToken, intFolderId);
+                }
+                if (intResult != (int)ErrorCode.DErr_Ok)
+                {
+                    result["result"] = intResult;
+                    return;
+                }
+            }
+
+            // 加载文件列表
+            if ((intLoadType & (int)EDoc2LoadType.D_LT_DOC_LIST) > 0)
+            {
+                LoadPagedChildren(result);
+            }
+
+            // 获取文件夹权限列表
+            if ((intLoadType & (int)EDoc2LoadType.D_LT_PERMS) > 0)
+            {
+
+                    var perms = new List<IDocPermissionEntry>();
+                    var hiddenPerms = new List<IDocPermissionEntry>();
+
+                    WebsiteUtility.Instance.EDoc2FolderManagement.GetAllPermissionEntryList(impersonateToken,intFolderId,out perms,out hiddenPerms);
+
+                    var permList = new List<Dictionary<string, object>>();
+                    AddFolderPermissionEntriesToDictionaryList(perms, permList, intLoadType);//普通权限
+                    result["permissions"] = permList;
+
+                    permList = new List<Dictionary<string, object>>();
+                    AddFolderPermissionEntriesToDictionaryList(hiddenPerms, permList, (int)EDoc2LoadType.D_LT_HIDDEN_PERMS);
+                    result["hiddenPermissions"] = permList;
+    
+            }
+
+            if (!string.IsNullOrEmpty(strCode))
+            {
+                WebsiteUtility.Instance.OrgnizationManagement.UndoImpersonate(impersonateToken);
+            }
+
+            totalWatch.Stop();
+            EDoc2Utility.WriteDocListLog(string.Format("{0}>>total time:{1}ms", logName, totalWatch.ElapsedMilliseconds));
+        }
+
+        /// <summary>
+        /// 读取个人的子文件和文档信息
+        /// </summary>
+        /// <param name="result"></param>
+        protected void LoadPersonChildren(System.Collections.Generic.Dictionary<string, object> result)
+        {
+            string impersonateToken = string.Empty;
+            string strCode = (string)Context.Request.Form["code"];
+            if (!string.IsNullOrEmpty(strCode))
+            {
+                ImpersonationHelper.ImpersonatePublish(strCode, WebsiteUtility.UserHostAddress, out impersonateToken);
+                if (string.IsNullOrEmpty(impersonateToken))
+                {
+                    result["result"] = (int)ErrorCode.DErr_InvalidArgs;
+
+                    return;
+                }
+            }
+            else
+            {
+                impersonateToken = WebsiteUtility.CurrentUserToken;
+            }
+
+            string strFolderId = (string)Context.Request.Form["fId"];
+
+            int intFolderId;
+            int intSubFolderId;
+
+            if (!int.TryParse(strFolderId, out intFolderId))
+            {
+                return;
+            }
+
+            int.TryParse((string)Context.Request.Form["subFolderId"], out intSubFolderId);
+
+            string strPageNum = (string)Context.Request.Form["pageNum"];
+            int intPageNum;
+
+            if (!int.TryParse(strPageNum, out intPageNum))
+            {
+                return;
+            }
+
+            if (intFolderId == (int)EDoc2SpecialFolderId.PERSONAL_FOLDER_ID) //点击“我的文档”文件夹时改用个人顶层文件夹
+            {
+                WebsiteUtility.Instance.DocumentManagement.GetTopPersonalFolderId(impersonateToken, out intFolderId);
+            }
+            WebsiteUtility.Instance.DocumentManagement.GetFolderById(impersonateToken, intFolderId, out Document.EDoc2FolderInfo pFolder);
+            result["thisFolder"] = NewGetFolderDict(pFolder, impersonateToken);
+
+            WebsiteUtility.Instance.EDoc2Managers.EDoc2DocViewManager.GetEntryDocViewList(intFolderId, out List<MelvoZa.Document.DocView.DocViewInfo> docView);
+
+            var defaultDocView = docView.First(v => v.IsDefault);
+            var defaultView = new StandardDocViewInfo() { ViewType = "standard" };
+            defaultView.ConfigString = defaultDocView.ConfigString;
+
+            var orderName = defaultView.Config.SortInfoName;
+            var orderDesc = defaultView.Config.SortDesc;
+
+
+            InstanceConfigInfo configInfo = WebsiteUtility.Instance.InstanceConfiguration;
+
+            int pageSize = configInfo.DirectoryTreePageSize < 10 ? 10 : configInfo.DirectoryTreePageSize;
+
+            int perm = -1;
+            if (WebsiteUtility.Instance.InstanceConfiguration.EnablePersonalSecStrategy)
+            {
+                WebsiteUtility.Instance.EDoc2FolderManagement.CalculatePermission(impersonateToken, pFolder.Id, out perm);
+            }
+            else
+            {
+                WebsiteUtility.Instance.EDoc2FolderManagement.CalculatePermission(impersonateToken, pFolder.Id, out int folderPerm);
+                if (folderPerm == (int)FilePerm.DPERM_FILE_NONE)
+                {
+                    perm = (int)FilePerm.DPERM_FILE_NONE;
+                }
+            }       
+     
+            int totalCount = 0;
+            List<IEDoc2FolderSimple> folders = null;
+            if (perm != (int)FilePerm.DPERM_FILE_NONE)
+            {
+                WebsiteUtility.Instance.EDoc2Managers.EDoc2FolderManager.GetChildFolderListByPage(intFolderId, intPageNum, pageSize, ref folders, ref totalCount);
+                result["folders"] = folders.Select(x => new { x.FolderId, x.FolderName, x.FolderPath, perm, x.FolderType });
+
+                if ( (intSubFolderId > 0) && (folders.FirstOrDefault(f => f.FolderId == intSubFolderId) == null)
+                    && (WebsiteUtility.Instance.DocumentManagement.GetFolderByIdForLeft(impersonateToken, intSubFolderId, out Document.EDoc2FolderInfo subFolder, true) == (int)ErrorCode.DErr_Ok) && (subFolder != null))
+                {//加载定位文件夹进行打开树展树
+                    result["subFolder"] = new
+                    {
+                        subFolder.Id,
+                        subFolder.Name,
+                        subFolder.Path,
+                        subFolder.Permission,
+                        subFolder.FolderType
+                    };
+                }
+            }
+
+            result["pageSize"] = pageSize;
+            result["totalCount"] = totalCount;
+
+            if (!string.IsNullOrEmpty(strCode))
+            {
+                WebsiteUtility.Instance.OrgnizationManagement.UndoImpersonate(impersonateToken);
+            }
+        }
+        #endregion
+    }
+}
