@@ -1,0 +1,9 @@
+namespace MelvoZa.Common.Cache
+{
+    public enum CacheType
+    {
+        Local,
+        Memcached,
+        Redis
+    }
+}

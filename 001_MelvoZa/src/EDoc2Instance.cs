@@ -1,0 +1,119 @@
+using MelvoZa.Data;
+using MelvoZa.Dto;
+using MelvoZa.Services;
+
+namespace MelvoZa
+{
+    /// <summary>
+    /// The instance the application runs: it creates each management once and hands itself to them.
+    /// </summary>
+    public class EDoc2Instance : IEDoc2Instance
+    {
+        public EDoc2Instance(string name)
+        {
+            Name = name;
+            DataProviderManager = new DataProviderManager();
+            EDoc2Managers = new EDoc2Managers(this);
+            AccessControlModule = Create<AccessControlModule>();
+            ConversionManagement = Create<ConversionManagement>();
+            DocumentManagement = Create<DocumentManagement>();
+            EDoc2FileManagement = Create<EDoc2FileManagement>();
+            EDoc2FolderManagement = Create<EDoc2FolderManagement>();
+            EncryptionManagement = Create<EncryptionManagement>();
+            FDFSManagement = Create<FDFSManagement>();
+            LogManagement = Create<LogManagement>();
+            MessageManagement = Create<MessageManagement>();
+            MetaDataManagement = Create<MetaDataManagement>();
+            OrgnizationManagement = Create<OrgnizationManagement>();
+            RegionManagement = Create<RegionManagement>();
+            RegionStorageManagement = Create<RegionStorageManagement>();
+            RegionSyncManagement = Create<RegionSyncManagement>();
+            RuleStorageManagement = Create<RuleStorageManagement>();
+            ShareManagement = Create<ShareManagement>();
+            SharedStorageProvider = Create<SharedStorageProvider>();
+            StorageManagement = Create<StorageManagement>();
+            SystemManagement = Create<SystemManagement>();
+            TeamManagement = Create<TeamManagement>();
+            WatermarkManagement = Create<WatermarkManagement>();
+        }
+
+        public string Name { get; private set; }
+
+        public DataProviderManager DataProviderManager { get; private set; }
+
+        public EDoc2Managers EDoc2Managers { get; private set; }
+
+        public InstanceConfigInfo InstanceConfiguration
+        {
+            get { throw new System.NotImplementedException(); }
+        }
+
+        public LicenseInfo License
+        {
+            get { throw new System.NotImplementedException(); }
+        }
+
+        public string ProductVersion
+        {
+            get { throw new System.NotImplementedException(); }
+        }
+
+        public int TopPublicFolderId
+        {
+            get { throw new System.NotImplementedException(); }
+        }
+
+        public IAccessControlModule AccessControlModule { get; private set; }
+
+        public IConversionManagement ConversionManagement { get; private set; }
+
+        public IDocumentManagement DocumentManagement { get; private set; }
+
+        public IEDoc2FileManagement EDoc2FileManagement { get; private set; }
+
+        public IEDoc2FolderManagement EDoc2FolderManagement { get; private set; }
+
+        public IEncryptionManagement EncryptionManagement { get; private set; }
+
+        public IFDFSManagement FDFSManagement { get; private set; }
+
+        public ILogManagement LogManagement { get; private set; }
+
+        public IMessageManagement MessageManagement { get; private set; }
+
+        public IMetaDataManagement MetaDataManagement { get; private set; }
+
+        public IOrgnizationManagement OrgnizationManagement { get; private set; }
+
+        public IRegionManagement RegionManagement { get; private set; }
+
+        public IRegionStorageManagement RegionStorageManagement { get; private set; }
+
+        public IRegionSyncManagement RegionSyncManagement { get; private set; }
+
+        public IRuleStorageManagement RuleStorageManagement { get; private set; }
+
+        public IShareManagement ShareManagement { get; private set; }
+
+        public ISharedStorageProvider SharedStorageProvider { get; private set; }
+
+        public IStorageManagement StorageManagement { get; private set; }
+
+        public ISystemManagement SystemManagement { get; private set; }
+
+        public ITeamManagement TeamManagement { get; private set; }
+
+        public IWatermarkManagement WatermarkManagement { get; private set; }
+        public IFileDecryptManagement FileDecryptManagement
+        {
+            get { throw new System.NotImplementedException(); }
+        }
+
+        private T Create<T>() where T : EDoc2ServiceBase, new()
+        {
+            var management = new T();
+            management.Initialize(this);
+            return management;
+        }
+    }
+}

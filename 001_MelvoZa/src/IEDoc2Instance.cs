@@ -1,0 +1,69 @@
+using MelvoZa.Data;
+using MelvoZa.Dto;
+using MelvoZa.Services;
+
+namespace MelvoZa
+{
+    /// <summary>
+    /// One running document instance and the managements it offers.
+    /// </summary>
+    public interface IEDoc2Instance
+    {
+        string Name { get; }
+
+        DataProviderManager DataProviderManager { get; }
+
+        EDoc2Managers EDoc2Managers { get; }
+
+        InstanceConfigInfo InstanceConfiguration { get; }
+
+        LicenseInfo License { get; }
+
+        string ProductVersion { get; }
+
+        int TopPublicFolderId { get; }
+
+        IAccessControlModule AccessControlModule { get; }
+
+        IConversionManagement ConversionManagement { get; }
+
+        IDocumentManagement DocumentManagement { get; }
+
+        IEDoc2FileManagement EDoc2FileManagement { get; }
+
+        IEDoc2FolderManagement EDoc2FolderManagement { get; }
+
+        IEncryptionManagement EncryptionManagement { get; }
+
+        IFDFSManagement FDFSManagement { get; }
+
+        ILogManagement LogManagement { get; }
+
+        IMessageManagement MessageManagement { get; }
+
+        IMetaDataManagement MetaDataManagement { get; }
+
+        IOrgnizationManagement OrgnizationManagement { get; }
+
+        IRegionManagement RegionManagement { get; }
+
+        IRegionStorageManagement RegionStorageManagement { get; }
+
+        IRegionSyncManagement RegionSyncManagement { get; }
+
+        IRuleStorageManagement RuleStorageManagement { get; }
+
+        IShareManagement ShareManagement { get; }
+
+        ISharedStorageProvider SharedStorageProvider { get; }
+
+        IStorageManagement StorageManagement { get; }
+
+        ISystemManagement SystemManagement { get; }
+
+        ITeamManagement TeamManagement { get; }
+
+        IWatermarkManagement WatermarkManagement { get; }
+        IFileDecryptManagement FileDecryptManagement { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa
+{
+    /// <summary>
+    /// The instance's settings as the website reads them.
+    /// </summary>
+    public class InstanceConfigInfo
+    {
+    }
+}

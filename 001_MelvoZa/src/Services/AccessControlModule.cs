@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class AccessControlModule : EDoc2ServiceBase, IAccessControlModule, IBaseManagement
+    {
+    }
+}

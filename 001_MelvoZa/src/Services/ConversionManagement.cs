@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class ConversionManagement : EDoc2ServiceBase, IConversionManagement, IBaseManagement
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class EncryptionManagement : EDoc2ServiceBase, IEncryptionManagement, IBaseManagement
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class FDFSManagement : EDoc2ServiceBase, IFDFSManagement, IBaseManagement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Preview conversion settings and thumbnails.
+    /// </summary>
+    public interface IConversionManagement
+    {
+    }
+}

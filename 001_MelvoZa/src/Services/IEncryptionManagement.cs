@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Encryption engines' keys and encrypted-file heads.
+    /// </summary>
+    public interface IEncryptionManagement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Operation logs.
+    /// </summary>
+    public interface ILogManagement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Messages and their attachments.
+    /// </summary>
+    public interface IMessageManagement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Metadata types, attributes and values.
+    /// </summary>
+    public interface IMetaDataManagement
+    {
+    }
+}

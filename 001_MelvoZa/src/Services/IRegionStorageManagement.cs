@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Storages of each region and their space.
+    /// </summary>
+    public interface IRegionStorageManagement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Synchronisation plans between regions.
+    /// </summary>
+    public interface IRegionSyncManagement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Shares of files and folders.
+    /// </summary>
+    public interface IShareManagement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// The shared storage folder on the local disk.
+    /// </summary>
+    public interface ISharedStorageProvider
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Storage directories and template files.
+    /// </summary>
+    public interface IStorageManagement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// System settings, strategies and navigation.
+    /// </summary>
+    public interface ISystemManagement
+    {
+    }
+}

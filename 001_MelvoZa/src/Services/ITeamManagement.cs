@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Teams and their folders.
+    /// </summary>
+    public interface ITeamManagement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Watermarks of folders.
+    /// </summary>
+    public interface IWatermarkManagement
+    {
+    }
+}

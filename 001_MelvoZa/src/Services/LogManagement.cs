@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class LogManagement : EDoc2ServiceBase, ILogManagement, IBaseManagement
+    {
+    }
+}

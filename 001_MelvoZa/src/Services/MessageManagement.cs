@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class MessageManagement : EDoc2ServiceBase, IMessageManagement, IBaseManagement
+    {
+    }
+}

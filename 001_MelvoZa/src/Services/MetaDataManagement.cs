@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class MetaDataManagement : EDoc2ServiceBase, IMetaDataManagement, IBaseManagement
+    {
+    }
+}

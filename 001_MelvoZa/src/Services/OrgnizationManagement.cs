@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class OrgnizationManagement : EDoc2ServiceBase, IOrgnizationManagement, IBaseManagement
+    {
+    }
+}

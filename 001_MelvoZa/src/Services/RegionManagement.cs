@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class RegionManagement : EDoc2ServiceBase, IRegionManagement, IBaseManagement
+    {
+    }
+}

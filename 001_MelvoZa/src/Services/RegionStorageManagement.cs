@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class RegionStorageManagement : EDoc2ServiceBase, IRegionStorageManagement, IBaseManagement
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class RegionSyncManagement : EDoc2ServiceBase, IRegionSyncManagement, IBaseManagement
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class RuleStorageManagement : EDoc2ServiceBase, IRuleStorageManagement, IBaseManagement
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class ShareManagement : EDoc2ServiceBase, IShareManagement, IBaseManagement
+    {
+    }
+}

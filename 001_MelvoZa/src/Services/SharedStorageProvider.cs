@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class SharedStorageProvider : EDoc2ServiceBase, ISharedStorageProvider, IBaseManagement
+    {
+    }
+}

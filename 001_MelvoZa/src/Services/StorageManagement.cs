@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class StorageManagement : EDoc2ServiceBase, IStorageManagement, IBaseManagement
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class SystemManagement : EDoc2ServiceBase, ISystemManagement, IBaseManagement
+    {
+    }
+}

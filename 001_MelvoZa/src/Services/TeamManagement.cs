@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class TeamManagement : EDoc2ServiceBase, ITeamManagement, IBaseManagement
+    {
+    }
+}

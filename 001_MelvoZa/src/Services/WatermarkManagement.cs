@@ -1,0 +1,6 @@
+namespace MelvoZa.Services
+{
+    public class WatermarkManagement : EDoc2ServiceBase, IWatermarkManagement, IBaseManagement
+    {
+    }
+}
