@@ -1,0 +1,9 @@
+namespace MelvoZa.Api.Services.Organization
+{
+    /// <summary>
+    /// Signing in and the tokens it hands out.
+    /// </summary>
+    public interface IAuthenticationService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Api.Services.Organization
+{
+    /// <summary>
+    /// Groups of users.
+    /// </summary>
+    public interface IGroupService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Api.Services.Organization
+{
+    /// <summary>
+    /// Permissions on organisation objects.
+    /// </summary>
+    public interface IPermissionService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Api.Services.Organization
+{
+    /// <summary>
+    /// Users of the organisation.
+    /// </summary>
+    public interface IUserService
+    {
+    }
+}

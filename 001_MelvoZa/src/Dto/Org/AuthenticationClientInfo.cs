@@ -1,0 +1,9 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// The client a user signs in from.
+    /// </summary>
+    public class AuthenticationClientInfo
+    {
+    }
+}

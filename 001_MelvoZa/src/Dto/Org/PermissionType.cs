@@ -1,0 +1,9 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// Kinds of organisation object a permission is set on.
+    /// </summary>
+    public enum PermissionType
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// What a new user is created with.
+    /// </summary>
+    public class UserCreateInfo
+    {
+    }
+}

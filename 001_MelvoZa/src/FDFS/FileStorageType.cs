@@ -1,0 +1,9 @@
+namespace MelvoZa.FDFS
+{
+    /// <summary>
+    /// Kinds of stored file (original, converted ...).
+    /// </summary>
+    public enum FileStorageType
+    {
+    }
+}

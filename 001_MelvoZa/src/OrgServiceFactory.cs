@@ -1,0 +1,9 @@
+namespace MelvoZa
+{
+    /// <summary>
+    /// The organisation services by name.
+    /// </summary>
+    public static class OrgServiceFactory
+    {
+    }
+}

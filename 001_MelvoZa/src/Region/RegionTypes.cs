@@ -1,0 +1,9 @@
+namespace MelvoZa.Region
+{
+    /// <summary>
+    /// Roles of a region.
+    /// </summary>
+    public enum RegionTypes
+    {
+    }
+}
