@@ -37,6 +37,14 @@ namespace MelvoZa
             get { return log4net.LogManager.GetLogger(MelvoZa.Package.Log.LogManager.RepositoryName, "Persistence"); }
         }
 
+        /// <summary>
+        /// Hands an instance's message to the application's listeners.
+        /// </summary>
+        public void NotifyEDoc2InstanceMessage(MelvoZa.Message.EDoc2InstanceMessageData message)
+        {
+            throw new System.NotImplementedException();
+        }
+
         public int GetEDoc2Instance(string name, out IEDoc2Instance instance)
         {
             instance = instances.GetOrAdd(name, n => new EDoc2Instance(n));

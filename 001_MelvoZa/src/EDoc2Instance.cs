@@ -35,6 +35,7 @@ namespace MelvoZa
             SystemManagement = Create<SystemManagement>();
             TeamManagement = Create<TeamManagement>();
             WatermarkManagement = Create<WatermarkManagement>();
+            MailManagement = Create<MailManagement>();
         }
 
         public string Name { get; private set; }
@@ -45,22 +46,25 @@ namespace MelvoZa
 
         public InstanceConfigInfo InstanceConfiguration
         {
-            get { throw new System.NotImplementedException(); }
+            get { return EDoc2Managers.EDoc2InstanceConfigurationManager.GetInstanceConfiguration(); }
         }
 
+        /// <summary>
+        /// No licence key is made for this installation, so no licence is verified: no module is enabled.
+        /// </summary>
         public LicenseInfo License
         {
-            get { throw new System.NotImplementedException(); }
+            get { return new LicenseInfo { InstanceName = Name, VerifiedOk = false, EnabledModules = string.Empty }; }
         }
 
         public string ProductVersion
         {
-            get { throw new System.NotImplementedException(); }
+            get { return typeof(EDoc2Instance).Assembly.GetName().Version.ToString(); }
         }
 
         public int TopPublicFolderId
         {
-            get { throw new System.NotImplementedException(); }
+            get { return MelvoZa.Services.DocumentManagement.TopPublicFolderId; }
         }
 
         public IAccessControlModule AccessControlModule { get; private set; }
@@ -104,6 +108,8 @@ namespace MelvoZa
         public ITeamManagement TeamManagement { get; private set; }
 
         public IWatermarkManagement WatermarkManagement { get; private set; }
+
+        public IMailManagement MailManagement { get; private set; }
         public IFileDecryptManagement FileDecryptManagement
         {
             get { throw new System.NotImplementedException(); }

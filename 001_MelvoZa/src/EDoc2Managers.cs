@@ -10,6 +10,18 @@ namespace MelvoZa
         public EDoc2Managers(IEDoc2Instance instance)
         {
             this.instance = instance;
+            EDoc2FileVerManager = new EDoc2FileVerManager(instance);
+            SignedInUserManager = new SignedInUserManager(instance);
+            PermCategoryManager = new PermCtrl.DocPerm.PermCategoryManager(instance);
+            EDoc2InstanceConfigurationManager = new EDoc2InstanceConfigurationManager(instance);
         }
+
+        public EDoc2FileVerManager EDoc2FileVerManager { get; private set; }
+
+        public SignedInUserManager SignedInUserManager { get; private set; }
+
+        public PermCtrl.DocPerm.PermCategoryManager PermCategoryManager { get; private set; }
+
+        public EDoc2InstanceConfigurationManager EDoc2InstanceConfigurationManager { get; private set; }
     }
 }

@@ -64,6 +64,8 @@ namespace MelvoZa
         ITeamManagement TeamManagement { get; }
 
         IWatermarkManagement WatermarkManagement { get; }
+
+        IMailManagement MailManagement { get; }
         IFileDecryptManagement FileDecryptManagement { get; }
     }
 }

@@ -1,9 +1,42 @@
+using MelvoZa.Api.Services.Organization;
+using MelvoZa.Core.Services.Organization;
+using MelvoZa.Services;
+
 namespace MelvoZa
 {
     /// <summary>
-    /// The organisation services by name.
+    /// The organisation services by name: those of OrganizationServiceManager.GetInstance().
     /// </summary>
     public static class OrgServiceFactory
     {
+        public static IUserService UserService
+        {
+            get { return OrganizationServiceManager.GetInstance().UserService; }
+        }
+
+        public static IAuthenticationService AuthenticationService
+        {
+            get { return OrganizationServiceManager.GetInstance().AuthenticationService; }
+        }
+
+        public static IGroupService GroupService
+        {
+            get { return OrganizationServiceManager.GetInstance().GroupService; }
+        }
+
+        public static IFunctionService FunctionService
+        {
+            get { return OrganizationServiceManager.GetInstance().FunctionService; }
+        }
+
+        public static IDepartmentService DepartmentService
+        {
+            get { return OrganizationServiceManager.GetInstance().DepartmentService; }
+        }
+
+        public static IPositionService PositionService
+        {
+            get { return OrganizationServiceManager.GetInstance().PositionService; }
+        }
     }
 }

@@ -1,17 +1,15 @@
-using Melvoza.Api;
-using Melvoza.Api.Region;
-using Melvoza.Common;
-using Melvoza.Common.Cache;
-using Melvoza.Package.ElasticSearch.Document;
-using Melvoza.Package.ElasticSearch.NestResult;
-using Melvoza.Package.ElasticSearch.Operation;
-using Melvoza.Package.Log;
-using Melvoza.Region;
-using Melvoza.Region.Dto;
-using Melvoza.RuleEngine;
-using Melvoza.Storage;
-using Melvoza.Website;
-using Melvoza.Website.Download.Downloader;
+using MelvoZa.Api;
+using MelvoZa.Api.Region;
+using MelvoZa.Common;
+using MelvoZa.Common.Cache;
+using MelvoZa.Package.Log;
+using MelvoZa.Region;
+using MelvoZa.Region.Dto;
+using MelvoZa.RuleEngine;
+using MelvoZa.Storage;
+using MelvoZa.Website;
+using MelvoZa.Website.Download.Downloader;
+using MelvoZa.NetCoreApi.Entity;
 using log4net.Config;
 using log4net.Repository;
 using Microsoft.AspNetCore;
@@ -26,7 +24,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 
-namespace Melvoza.WebApiServer
+namespace MelvoZa.WebApiServer
 {
     public class Program
     {
@@ -35,7 +33,7 @@ namespace Melvoza.WebApiServer
         /// </summary>
         public static ILoggerRepository repository { get; set; }
 
-        private static PriroRo2CacheManager appInitCacheManager;
+        private static EDoc2CacheManager appInitCacheManager;
 
         public static void Main(string[] args)
         {
@@ -49,12 +47,12 @@ namespace Melvoza.WebApiServer
             XmlConfigurator.Configure(repository, new FileInfo("log4net.config"));
             bool dbCanConnect = false;
             string clusterKey = $"clusterInit";
-            appInitCacheManager = new PriroRo2CacheManager(new CacheConfig() { CacheName = "appInitCacheManager", Appendonly = true, EnableCSC = false });
+            appInitCacheManager = new EDoc2CacheManager(new CacheConfig() { CacheName = "appInitCacheManager", Appendonly = true, EnableCSC = false });
 
             // 不管是否集群，未初始化前（必定是0），都先进行创建操作。如果升级，则不需要创建操作
-            if (PriroRo2CacheManager.CacheModule.ToLower() == "redis")
+            if (EDoc2CacheManager.CacheModule.ToLower() == "redis")
             {
-                PriroRo2Utility.IsMeInitOrUpdate = false;
+                EDoc2Utility.IsMeInitOrUpdate = false;
                 if (RedisHelper.IsConnected())
                 {
                     // The Redis counter is shared by all nodes: whichever node sees 1 runs
@@ -65,7 +63,7 @@ namespace Melvoza.WebApiServer
                     LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} clusterServerIndex= {clusterServerIndex} ......");
                     if (clusterServerIndex == 1)
                     {
-                        PriroRo2Utility.IsMeInitOrUpdate = true;
+                        EDoc2Utility.IsMeInitOrUpdate = true;
                         appInitCacheManager.Add(clusterKey, false);
                     }
                 }
@@ -75,24 +73,24 @@ namespace Melvoza.WebApiServer
                     // node that has not yet recorded clusterKey takes on setup itself.
                     if (!appInitCacheManager.ContainsKey(clusterKey))
                     {
-                        PriroRo2Utility.IsMeInitOrUpdate = true;
+                        EDoc2Utility.IsMeInitOrUpdate = true;
                         appInitCacheManager.Add(clusterKey, false);
                     }
                 }
-                LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} isMeInit={PriroRo2Utility.IsMeInitOrUpdate} ......");
+                LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} isMeInit={EDoc2Utility.IsMeInitOrUpdate} ......");
 
                 // Nodes that did not win setup have default login switched off; only the
                 // initialising node, or a non-Redis single node, keeps it.
-                if (!PriroRo2Utility.IsMeInitOrUpdate)
+                if (!EDoc2Utility.IsMeInitOrUpdate)
                 {
-                    PriroRo2Utility.IsDefaultLogin = false;
+                    EDoc2Utility.IsDefaultLogin = false;
                 }
             }
             else
             {
                 // Without Redis there is no cluster coordination, so this node always does its own
                 // setup.
-                PriroRo2Utility.IsMeInitOrUpdate = true;
+                EDoc2Utility.IsMeInitOrUpdate = true;
             }
 
             // Retries forever every 10 seconds until PriroRo2Utility.IsConnction returns without
@@ -104,7 +102,7 @@ namespace Melvoza.WebApiServer
                 {
                     LogManager.Info("try connection database server...");
 
-                    PriroRo2Utility.IsConnction();
+                    EDoc2Utility.IsConnction();
                     dbCanConnect = true;
                 }
                 catch (Exception ex)
@@ -117,7 +115,7 @@ namespace Melvoza.WebApiServer
 
             #region 集群下，选择一个服务器来进行初始化配置（如redis等）；单机下，自己初始化。
 
-            PriroRo2Utility.IsInitialing = true;
+            EDoc2Utility.IsInitialing = true;
             string theme = Environment.GetEnvironmentVariable("PRODUCTION");
             try
             {
@@ -126,17 +124,17 @@ namespace Melvoza.WebApiServer
                 // Only the node chosen above prepares the search index; the others still wait for
                 // Redis and the database setup, so all nodes pass this point only once setup is
                 // done.
-                if (PriroRo2Utility.IsMeInitOrUpdate)
+                if (EDoc2Utility.IsMeInitOrUpdate)
                 {
                     InitHelper.InitES();   // 包内部如果没有初始化过的话，自己处理
                 }
 
-                InitHelper.WaitPriroro2DbInit();
+                InitHelper.WaitEdoc2DbInit();
             }
             catch (Exception ex)
             {
                 LogManager.Error("priroro2v5库升级失败！", ex.ToString());
-                PriroRo2Application.PersistenceLog.Error("priroro2v5库升级失败！" + ex.ToString());
+                EDoc2Application.PersistenceLog.Error("priroro2v5库升级失败！" + ex.ToString());
                 // A setup failure ends Main before the host is built, so the server never starts
                 // listening; the finally block still runs first.
                 return;
@@ -144,7 +142,7 @@ namespace Melvoza.WebApiServer
             finally
             {
                 // 确保未初始化过，集群情况下，有一个初始化成功即可。无论是否成功，都删除该key
-                if (PriroRo2CacheManager.CacheModule.ToLower() == "redis")
+                if (EDoc2CacheManager.CacheModule.ToLower() == "redis")
                 {
                     if (RedisHelper.IsConnected())
                     {
@@ -216,7 +214,7 @@ namespace Melvoza.WebApiServer
                 CopyInitFiles();
                 LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} CopyInitFiles over");
 
-                var app = new PriroRo2Application();
+                var app = new EDoc2Application();
                 LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} PriroRo2Application over");
 
                 // 外部访问地址修正
@@ -261,7 +259,7 @@ namespace Melvoza.WebApiServer
                 LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} coreAssembly 2222 ");
 
                 //初始化水印缓存
-                bool delete = Melvoza.Watermark.WaterLocalCache.WaterMarkLocalCache.IsDelete;
+                bool delete = MelvoZa.Watermark.WaterLocalCache.WaterMarkLocalCache.IsDelete;
                 LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} WaterMarkLocalCache 3333 ");
                 RuleEngineApi.InitRuleApi(WebsiteUtility.Instance);
 
@@ -269,7 +267,7 @@ namespace Melvoza.WebApiServer
                 RegionConfig.SetCurrentRegion(RegionTypes.Company);
                 LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} 区域基础设置 4444 ");
 
-                Melvoza.Region.IEDoc2Region region;
+                MelvoZa.Region.IEDoc2Region region;
                 WebsiteUtility.Instance.RegionManagement.GetRegionById(RegionConfig.CurrentRegionId, out region);
                 LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} 区域基础设置 5555 ");
                 // The stored region is rewritten when its storage platform differs from the
@@ -286,7 +284,7 @@ namespace Melvoza.WebApiServer
 
                 // Storage for the region is initialised only on the setup node, so cluster nodes
                 // do not repeat it.
-                if (PriroRo2Utility.IsMeInitOrUpdate)
+                if (EDoc2Utility.IsMeInitOrUpdate)
                 {
                     LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} 区域基础设置 8888 ");
                     //初始化区域的存储信息
@@ -311,7 +309,7 @@ namespace Melvoza.WebApiServer
                 LogManager.Info("Init", $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} 系统用户权限设置 ddd ");
 
                 LogManager.Info("开始初始化模板文件");
-                Melvoza.Website.WebsiteUtility.Instance.StorageManagement.InitTempFile();
+                MelvoZa.Website.WebsiteUtility.Instance.StorageManagement.InitTempFile();
                 LogManager.Info("结束初始化模板文件");
 
                 string init50W = Environment.GetEnvironmentVariable("init50w");

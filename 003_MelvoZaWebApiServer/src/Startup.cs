@@ -1,13 +1,8 @@
 using AutoMapper;
 using Code_Expand;
 using MelvoZa.Api.Encryption;
-using MelvoZa.App.Util.RequestContext;
 using MelvoZa.AppService;
 using MelvoZa.BPM.Activti.ApiClient.Engine;
-using MelvoZa.Cache.Distributed;
-using MelvoZa.Cache.Redis;
-using MelvoZa.Common.Config;
-using MelvoZa.Common.EDatetime.Serializer;
 using MelvoZa.Common.HttpRequest;
 using MelvoZa.Core.SignalrService;
 using MelvoZa.Data;
@@ -15,23 +10,13 @@ using MelvoZa.DynamicService;
 using MelvoZa.DynamicService.Swagger;
 using MelvoZa.ElasticSearch;
 using MelvoZa.Extentions.DataBase;
-using MelvoZa.File.Share;
-using MelvoZa.File.TransferSecureStorage;
-using MelvoZa.Framework;
-using MelvoZa.InBiz.Ecm.Server;
 using MelvoZa.IAppService.Model.Organization;
-using MelvoZa.IAppService.Model.SystemDev;
 using MelvoZa.MagicOnionService;
-using MelvoZa.Organization.Shared;
 using MelvoZa.Package.Log;
 using MelvoZa.UploadTempFileMiddleware;
-using MelvoZa.UploadTempFileMiddleware.Util;
 using MelvoZa.Website;
 using MelvoZa.Website.Core;
-using MelvoZa.Website.Core.Framework;
-using MelvoZa.Website.Util;
 using MelvoZa.WebApiServer.ApiPriv;
-using MelvoZa.WebApiServer.Authorization;
 using MelvoZa.WebApiServer.Common;
 using MelvoZa.WebApiServer.CustomMiddlewares;
 using MelvoZa.WebApiServer.Extensions;
@@ -385,7 +370,7 @@ namespace MelvoZa.WebApiServer
 
             //Bin文件夹下的dll，存储web端使用的文件
             FileExtensionContentTypeProvider fileProvider = new FileExtensionContentTypeProvider();
-            fileProvider.Mappings.Add(".exe", "application/octet-stream");
+            fileProvider.Mappings[".exe"] = "application/octet-stream";
             fileProvider.Mappings.Add(".msu", "application/octet-stream");
             fileProvider.Mappings.Add(".bcmap", "application/octet-stream");
             fileProvider.Mappings.Add(".dmg", "application/octet-stream");

@@ -1,9 +1,80 @@
+using System;
+
 namespace MelvoZa.Document
 {
     /// <summary>
     /// A file of the document store.
     /// </summary>
-    public interface IEDoc2File
+    public class IEDoc2File
     {
+        public int FileId { get; set; }
+
+        public string FileName { get; set; }
+
+        public string FileExtName { get; set; }
+
+        public string FilePath { get; set; }
+
+        public int ParentFolderId { get; set; }
+
+        public int FileState { get; set; }
+
+        public long FileTotalSize { get; set; }
+
+        public int FileCurVerId { get; set; }
+
+        public string FileCurVerNumStr { get; set; }
+
+        public long FileCurSize { get; set; }
+
+        public string FileCurRemark { get; set; }
+
+        public string FileCurCode { get; set; }
+
+        public int FileLastVerId { get; set; }
+
+        public string FileLastVerNumStr { get; set; }
+
+        public long FileLastSize { get; set; }
+
+        public string FileRemark { get; set; }
+
+        public DateTime FileCreateTime { get; set; }
+
+        public int FileCreateOperator { get; set; }
+
+        public string FileCreateOperatorName { get; set; }
+
+        public DateTime FileModifyTime { get; set; }
+
+        public int FileModifyOperator { get; set; }
+
+        public string FileModifyOperatorName { get; set; }
+
+        public int SecurityLevelId { get; set; }
+
+        public string SecurityLevelName { get; set; }
+
+        public int FileType { get; set; }
+
+        public bool IsDeleted { get; set; }
+
+        public DateTime? FileEffectiveTime { get; set; }
+
+        public DateTime? FileExpirationTime { get; set; }
+
+        public int FileCurrentOperatorId { get; set; }
+
+        public string FileCurrentOperatorName { get; set; }
+
+        public int IncId { get; set; }
+
+        public DateTime? FileArchiveTime { get; set; }
+
+        public int FileArchiveOperator { get; set; }
+
+        public string FileCipherText { get; set; }
+
+        public string FileLastVerExtName { get; set; }
     }
 }

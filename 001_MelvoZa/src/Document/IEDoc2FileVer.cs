@@ -1,9 +1,30 @@
+using System;
+
 namespace MelvoZa.Document
 {
     /// <summary>
     /// A version of a file.
     /// </summary>
-    public interface IEDoc2FileVer
+    public class IEDoc2FileVer
     {
+        public int File_VerId { get; set; }
+
+        public int File_Id { get; set; }
+
+        public string File_VerName { get; set; }
+
+        public string File_VerExtName { get; set; }
+
+        public long File_Size { get; set; }
+
+        public int File_VerNum { get; set; }
+
+        public int File_SubVerNum { get; set; }
+
+        public string File_Remark { get; set; }
+
+        public int File_CreateOperator { get; set; }
+
+        public DateTime File_CreateTime { get; set; }
     }
 }

@@ -1,9 +1,58 @@
+using System;
+
 namespace MelvoZa.Document
 {
     /// <summary>
     /// A folder of the document store.
     /// </summary>
-    public interface IEDoc2Folder
+    public class IEDoc2Folder
     {
+        public int FolderId { get; set; }
+
+        public int FolderType { get; set; }
+
+        public string FolderName { get; set; }
+
+        public string FolderPath { get; set; }
+
+        public string FolderCode { get; set; }
+
+        public int FolderState { get; set; }
+
+        public int ParentFolderId { get; set; }
+
+        public long FolderSize { get; set; }
+
+        public long FolderAlertSize { get; set; }
+
+        public long FolderMaxFolderSize { get; set; }
+
+        public long FolderMaxFileSize { get; set; }
+
+        public string FolderForbiddenFileExtensions { get; set; }
+
+        public DateTime FolderCreateTime { get; set; }
+
+        public int FolderCreateOperator { get; set; }
+
+        public string FolderCreateOperatorName { get; set; }
+
+        public DateTime FolderModifyTime { get; set; }
+
+        public int SecurityLevelId { get; set; }
+
+        public int FolderChildFoldersCount { get; set; }
+
+        public int FolderChildFilesCount { get; set; }
+
+        public bool IsDeleted { get; set; }
+
+        public string FolderRemark { get; set; }
+
+        public int FolderModifyOperator { get; set; }
+
+        public string FolderModifyOperatorName { get; set; }
+
+        public int FolderExtensionVerifyType { get; set; }
     }
 }

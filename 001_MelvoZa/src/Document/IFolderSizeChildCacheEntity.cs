@@ -5,5 +5,14 @@ namespace MelvoZa.Document
     /// </summary>
     public interface IFolderSizeChildCacheEntity
     {
+        long FolderSize { get; }
+
+        int ChildFiles { get; }
+
+        int ChildFolders { get; }
+
+        int ChildFolderCurr { get; }
+
+        int ChildFileCurr { get; }
     }
 }

@@ -1,9 +1,36 @@
 namespace MelvoZa.Dto
 {
     /// <summary>
-    /// The licence the installation runs under.
+    /// The licence the installation runs under: what was verified and which modules it enables.
     /// </summary>
     public class LicenseInfo
     {
+        public string InstanceName { get; set; }
+
+        /// <summary>
+        /// The licence was verified.
+        /// </summary>
+        public bool VerifiedOk { get; set; }
+
+        public string ProductSeries { get; set; }
+
+        public int MaxRegionServers { get; set; }
+
+        /// <summary>
+        /// The names of the enabled modules, separated by commas.
+        /// </summary>
+        public string EnabledModules { get; set; }
+
+        /// <summary>
+        /// The module is enabled by a verified licence.
+        /// </summary>
+        public bool IsModuleEnable(string moduleName)
+        {
+            if (!VerifiedOk || string.IsNullOrEmpty(EnabledModules))
+            {
+                return false;
+            }
+            return System.Array.IndexOf(EnabledModules.Split(','), moduleName) > -1;
+        }
     }
 }

@@ -1,9 +1,26 @@
 namespace MelvoZa.FDFS
 {
     /// <summary>
-    /// Where a file version is stored.
+    /// Where a file version is stored in a region.
     /// </summary>
     public class EDoc2FileStorageInfo
     {
+        public int FileVerId { get; set; }
+
+        public int RegionId { get; set; }
+
+        public StoragePlatform StoragePlatform { get; set; }
+
+        public int StorageId { get; set; }
+
+        /// <summary>
+        /// The file's path inside the storage.
+        /// </summary>
+        public string StoragePath { get; set; }
+
+        /// <summary>
+        /// The stored file's size in bytes.
+        /// </summary>
+        public long FileSize { get; set; }
     }
 }

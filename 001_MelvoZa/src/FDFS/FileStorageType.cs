@@ -1,9 +1,14 @@
 namespace MelvoZa.FDFS
 {
     /// <summary>
-    /// Kinds of stored file (original, converted ...).
+    /// Kinds of stored file: the file's own data (also what a download reads) and files made by conversion.
     /// </summary>
     public enum FileStorageType
     {
+        FILE_DATA = 1,
+        Download = 1,
+        ConvertedFileStorage = 2,
+        Normal = 1,
+        NormalConv = 2
     }
 }

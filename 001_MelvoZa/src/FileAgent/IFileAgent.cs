@@ -1,3 +1,6 @@
+using System.IO;
+using System.Threading.Tasks;
+
 namespace MelvoZa.FileAgent
 {
     /// <summary>
@@ -5,5 +8,28 @@ namespace MelvoZa.FileAgent
     /// </summary>
     public interface IFileAgent
     {
+        /// <summary>
+        /// Opens a file of a storage by its path inside the storage; null when it is missing.
+        /// </summary>
+        Task<Stream> OpenReadAsync(int storageId, string storagePath);
+
+        /// <summary>
+        /// Opens the stored file an input names.
+        /// </summary>
+        Task<Stream> OpenReadAsync(FAInput input);
+
+        /// <summary>
+        /// Creates (or replaces) the stored file an input names; disposing the stream ends the write.
+        /// </summary>
+        Task<Stream> OpenWriteAsync(FAInput input);
+
+        Task<bool> ExistsFileAsync(int storageId, string storagePath);
+
+        Task<bool> DeleteFileAsync(int storageId, string storagePath);
+
+        /// <summary>
+        /// Copies the stored file an input names into the given stream.
+        /// </summary>
+        Task<FADownloadResult> DownloadFileAsync(string token, int regionId, FAInput input, Stream outputStream);
     }
 }

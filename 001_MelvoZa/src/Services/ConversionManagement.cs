@@ -1,6 +1,76 @@
+using System;
+using MelvoZa.Conversion;
+using MelvoZa.Document;
+using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Api.Conversion;
+using Newtonsoft.Json;
+
 namespace MelvoZa.Services
 {
     public class ConversionManagement : EDoc2ServiceBase, IConversionManagement, IBaseManagement
     {
+        public int GetConfigItem(string token, string type, out ConverterItem item)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetConfigItem(string type, out ConverterItem item)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileRegionIdByFileVerId(int fileVerId, out int regionId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteFileThumbnailByFileId(int instanceId, int fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int ReAddThumbnailTask(int regionId, int fileId, int fileVerId, string fileExtName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetOnlineEditingFileVer(int operatorId, IEDoc2File file, out IEDoc2FileVer fileVer)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The conversion strategy of setting "ConversionStrategyConfig" (JSON), null when none is stored.
+        /// </summary>
+        public FileConversionStrategy ConversionStrategyConfig()
+        {
+            string json = _instance.SystemManagement.GetInstanceCfgValue("ConversionStrategyConfig", string.Empty);
+            if (string.IsNullOrEmpty(json))
+            {
+                return null;
+            }
+            return JsonConvert.DeserializeObject<FileConversionStrategy>(json);
+        }
+
+        /// <summary>
+        /// The settings of the preview page.
+        /// </summary>
+        public List<PreviewSetting> GetPreviewSetting()
+        {
+            return _instance.DataProviderManager.PreviewSettingDataProvider.Select().Select(s => new PreviewSetting
+            {
+                SettingId = s.SettingId,
+                SettingKey = s.SettingKey,
+                SettingValue = s.SettingValue,
+                SettingType = s.SettingType,
+                IsShow = s.IsShow
+            }).ToList();
+        }
+
+        public int EditPreviewSetting(PreviewSetting setting, string token)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -1,6 +1,524 @@
+using System;
+using System.Collections.Generic;
+using MelvoZa.Document;
+using MelvoZa.FileAgent;
+using System.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data;
+using MelvoZa.Data.DataEntities;
+using NHibernate;
+
 namespace MelvoZa.Services
 {
     public class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
     {
+        public int GetFileConversion(string token, int fileId, int fileVerId, int atFileVerId, int requiredPerm, int browserPlatform, out IEDoc2FileConversion fileConversion)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetFileThumbnailByFileId(int fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileById(int fileId, out IEDoc2File file)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileById(string token, int fileId, out IEDoc2File file)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileVerById(int fileVerId, out IEDoc2FileVer fileVer)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UndoCreateFileVer(string token, int fileVerId, int fileType)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UndoCreateFile(string token, int fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileByName(string token, int folderId, string fileName, out IEDoc2File file)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CreateFileSubVersion(int regionId, string token, int fileId, long length, string fileName, string fileExtName, int operatorId, out FileVerValueInfo fileVerValueInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CreateFileVersion(int regionId, string token, int fileId, long length, string fileName, string fileExtName, int operatorId, out FileVerValueInfo fileVerValueInfo, string strategy = "")
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFileStateNormal(string token, int fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SendDownloadMessage(string token, int fileId, bool isFolderObj, string userHostAddress, string code = "")
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SendPreviewMessage(string token, int fileId, string userHostAddress, string code = "")
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SendPreviewFileVersionMessage(string token, int fileId, string userHostAddress, int fileVerId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SendSecpublishMessage(int fileId, bool isExpiredAt, string expiredAt)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetSecLevelById(string token, int secLevelId, out SecLevel secLevel)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The folder (null when there is none or it is deleted).
+        /// </summary>
+        public int GetFolderById(int folderId, out IEDoc2Folder folder)
+        {
+            folder = ToFolder(GetFolderEntity(folderId));
+            return folder == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
+        }
+
+        public int GetFileByFileVerId(int fileVerId, out IEDoc2File file)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileByFileVerId(string token, int fileVerId, out IEDoc2File file)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UpdateFileVerFileCreateType(string token, int fileVerId, int fileCreateType)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CompleteFileverForStrategyUpdate(string token, int fileId, int fileVerId, long fileLength, EdocFileVerUpdateStrategy strategy, string fileMd5, string headMd5, string fileRemark, DateTime modifyTime)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetAttachRootId(out int attachRootId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetPhysicalFileVer(string token, int fileId, int fileVerId, int requiredPermission, out IEDoc2FileVer fileVer)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize, bool refresh)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The folders directly in the folder, by name, for a signed-in user.
+        /// </summary>
+        public int GetChildFolderList(string token, int folderId, out List<IEDoc2Folder> childFolderList)
+        {
+            childFolderList = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                childFolderList = GetChildFolderEntities(folderId).Select(ToFolder).ToList();
+            }
+            return result;
+        }
+
+        public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileByFileIds(string token, string fileIds, out List<IEDoc2File> fileList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFolderPublisInfoByCode(string code, out IEDoc2FolderPublish publish)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFilePublisInfoByCode(string code, out IEDoc2FilePublish publish)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetPublishFilesByCode(string code, out List<IEDoc2FilePublishDetail> files)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetAttachmentMasterFileId(int fileId, out int masterFileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int ChangePublishFileDownloadTime(string token, string code, string type, int fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CheckPublishFileDownloadTimeBatch(string token, string code, string type, List<int> fileIds, ref List<int> enableDownLoadFileIds)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetPublishFewFileNames(int fileId, ref string fileNames)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int ChangePublishFileDownloadTimeBatch(string token, string code, string type, List<int> fileIds, ref List<int> enableDownLoadFileIds)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The company folder, the top of the public folders.
+        /// </summary>
+        public const int TopPublicFolderId = 1;
+
+        /// <summary>
+        /// The folder that holds the users' personal folders.
+        /// </summary>
+        public const int TopPersonalFolderId = 2;
+
+        /// <summary>
+        /// The folder that holds the folders of decompressed archives.
+        /// </summary>
+        public const int TopCompressedFolderId = 6;
+
+        /// <summary>
+        /// The folder that holds the teams' folders.
+        /// </summary>
+        public const int TopTeamFolderId = 7;
+
+        private static readonly object topFoldersLocker = new object();
+        private static bool topFoldersCreated;
+
+        public int GetFolderById(string token, int folderId, out IEDoc2Folder folder)
+        {
+            folder = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                result = GetFolderById(folderId, out folder);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The folder as the folder views show it, for a signed-in user (null when there is none).
+        /// </summary>
+        public int GetFolderById(string token, int folderId, out EDoc2FolderInfo folder)
+        {
+            folder = null;
+            int result = CheckToken(token);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            DmsFolderDataEntity entity = GetFolderEntity(folderId);
+            if (entity == null)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            DmsFolderDataEntity parent = GetFolderEntity(entity.ParentFolderId);
+            folder = new EDoc2FolderInfo
+            {
+                Id = entity.FolderId,
+                Name = entity.FolderName,
+                Path = entity.FolderPath,
+                Code = entity.FolderCode,
+                FolderType = entity.FolderType,
+                State = entity.FolderState,
+                ParentFolderId = entity.ParentFolderId,
+                ParentFolderName = parent == null ? string.Empty : parent.FolderName,
+                Size = entity.FolderSize,
+                AlertSize = entity.FolderAlertSize,
+                MaxFolderSize = entity.FolderMaxFolderSize,
+                MaxFileSize = entity.FolderMaxFileSize,
+                ForbiddenFileExtensions = entity.FolderForbiddenFileExtensions,
+                CreateTime = entity.FolderCreateTime,
+                CreatorId = entity.FolderCreateOperator,
+                CreatorName = entity.FolderCreateOperatorName,
+                ModifyTime = entity.FolderModifyTime,
+                EditorId = entity.FolderModifyOperator,
+                EditorName = entity.FolderModifyOperatorName,
+                SecurityLevel = entity.SecurityLevelId,
+                ChildFolderCount = entity.FolderChildFoldersCount,
+                ChildFileCount = entity.FolderChildFilesCount,
+                Remark = entity.FolderRemark
+            };
+            return result;
+        }
+
+        /// <summary>
+        /// The folders directly in the company folder.
+        /// </summary>
+        public int GetTopPublicChildFolderList(string token, out List<EDoc2FolderInfoLeft> folderList)
+        {
+            return GetChildFolderList(token, TopPublicFolderId, out folderList);
+        }
+
+        /// <summary>
+        /// The personal folder of the token's user: the folder of the personal folders that the user created
+        /// (0 and a non-zero code when there is none).
+        /// </summary>
+        public int GetTopPersonalFolderId(string token, out int personalFolderId)
+        {
+            personalFolderId = 0;
+            UserInfoOf(token, out int userId, out int result);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            DmsFolderDataEntity folder = _instance.DataProviderManager.DmsFolderDataProvider.SelectFirstOrDefault(f => f.ParentFolderId == TopPersonalFolderId && f.FolderCreateOperator == userId && !f.IsDeleted);
+            if (folder == null)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            personalFolderId = folder.FolderId;
+            return result;
+        }
+
+        /// <summary>
+        /// The folders directly in the token's user's personal folder.
+        /// </summary>
+        public int GetTopPersonalChildFolderList(string token, out List<EDoc2FolderInfoLeft> folderList)
+        {
+            folderList = null;
+            int result = GetTopPersonalFolderId(token, out int personalFolderId);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            return GetChildFolderList(token, personalFolderId, out folderList);
+        }
+
+        /// <summary>
+        /// The folders directly in the folder, by name, as the folder tree lists them, for a signed-in user.
+        /// </summary>
+        public int GetChildFolderList(string token, int folderId, out List<EDoc2FolderInfoLeft> folderList)
+        {
+            folderList = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                folderList = GetChildFolderEntities(folderId).Select(f => new EDoc2FolderInfoLeft
+                {
+                    Id = f.FolderId,
+                    Name = f.FolderName,
+                    Path = f.FolderPath,
+                    FolderType = f.FolderType
+                }).ToList();
+            }
+            return result;
+        }
+
+        public int GetFolderCfgById(string token, int folderId, int cfgKind, ref string cfgValue)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool CheckRepeatedFileNameForbidden(string token, int folderId, bool value, ref int fileNameRepeatDealType)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFolderUploadType(int folderId, bool value, ref UploadType uploadType, ref int parentFolderId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool IsSecurityFolder(string token, int folderId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetShortcut(int fileId, out Dictionary<string, object> shortCut)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFolderChildren(string token, int folderId, int docViewId, string argsXml, out IDocListInfo docList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetEntyDocViewList(string token, int entryType, int entryId, out List<DocView.DocViewInfo> docViewList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool IsCompanyManagementVisible()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The registered file types by extension.
+        /// </summary>
+        public int GetFileTypes(string token, out Dictionary<string, IFileType> fileTypes)
+        {
+            fileTypes = _instance.DataProviderManager.DmsFileTypeDataProvider.Select().ToDictionary(t => t.ExtensionName, t => (IFileType)t);
+            return (int)EDocErrorCode.Success;
+        }
+
+        public int GetIconTypes(string token, out List<IIconType> iconTypes)
+        {
+            iconTypes = _instance.DataProviderManager.DmsIconTypeDataProvider.Select().Cast<IIconType>().ToList();
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// The extensions of the file types that can be previewed.
+        /// </summary>
+        public int GetPreviewExtensions(int browserPlatform, ref string[] extensions)
+        {
+            extensions = _instance.DataProviderManager.DmsFileTypeDataProvider.Query(t => t.CanLocalPreview).Select(t => t.ExtensionName).ToArray();
+            return (int)EDocErrorCode.Success;
+        }
+
+        private DmsFolderDataEntity GetFolderEntity(int folderId)
+        {
+            CreateTopFolders();
+            return _instance.DataProviderManager.DmsFolderDataProvider.SelectFirstOrDefault(f => f.FolderId == folderId && !f.IsDeleted);
+        }
+
+        private IList<DmsFolderDataEntity> GetChildFolderEntities(int folderId)
+        {
+            CreateTopFolders();
+            return _instance.DataProviderManager.DmsFolderDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted).OrderBy(f => f.FolderName).ToList();
+        }
+
+        private static IEDoc2Folder ToFolder(DmsFolderDataEntity entity)
+        {
+            if (entity == null)
+            {
+                return null;
+            }
+            var folder = new IEDoc2Folder();
+            foreach (var property in typeof(IEDoc2Folder).GetProperties())
+            {
+                var source = typeof(DmsFolderDataEntity).GetProperty(property.Name);
+                if (source != null && property.CanWrite)
+                {
+                    property.SetValue(folder, source.GetValue(entity));
+                }
+            }
+            return folder;
+        }
+
+        private int CheckToken(string token)
+        {
+            UserInfoOf(token, out int userId, out int result);
+            return result;
+        }
+
+        private void UserInfoOf(string token, out int userId, out int result)
+        {
+            Dto.Org.UserInfo user;
+            result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
+            userId = user == null ? 0 : user.IdentityId;
+        }
+
+        /// <summary>
+        /// Creates, once, the top folders whose ids the program names: the company folder 1, the personal folders' 2,
+        /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is).
+        /// </summary>
+        private void CreateTopFolders()
+        {
+            if (topFoldersCreated)
+            {
+                return;
+            }
+            lock (topFoldersLocker)
+            {
+                if (topFoldersCreated)
+                {
+                    return;
+                }
+                CreateTopFolder(TopPublicFolderId, "Company", (int)FolderTypeEnum.PublicFolder);
+                CreateTopFolder(TopPersonalFolderId, "Personal", 0);
+                CreateTopFolder(TopCompressedFolderId, "Compressed", 0);
+                CreateTopFolder(TopTeamFolderId, "Team", 0);
+                topFoldersCreated = true;
+            }
+        }
+
+        private void CreateTopFolder(int folderId, string folderName, int folderType)
+        {
+            if (_instance.DataProviderManager.DmsFolderDataProvider.QueryCount(f => f.FolderId == folderId) > 0)
+            {
+                return;
+            }
+            using (ISession session = SessionManager.OpenSession())
+            using (ITransaction transaction = session.BeginTransaction())
+            {
+                session.CreateSQLQuery("insert into DmsFolder (FolderId, FolderType, FolderName, FolderPath, FolderState, ParentFolderId, FolderSize, FolderAlertSize, FolderMaxFolderSize, FolderMaxFileSize, FolderExtensionVerifyType, FolderCreateTime, FolderCreateOperator, FolderModifyTime, FolderModifyOperator, SecurityLevelId, FolderChildFoldersCount, FolderChildFilesCount, IsDeleted) "
+                    + "values (:folderId, :folderType, :folderName, :folderPath, 0, 0, 0, 0, 0, 0, 0, :now, 0, :now, 0, 0, 0, 0, :isDeleted)")
+                    .SetParameter("folderId", folderId)
+                    .SetParameter("folderType", folderType)
+                    .SetParameter("folderName", folderName)
+                    .SetParameter("folderPath", folderId.ToString())
+                    .SetParameter("now", DateTime.Now)
+                    .SetParameter("isDeleted", false)
+                    .ExecuteUpdate();
+                transaction.Commit();
+            }
+        }
+
+        public int SetFolderPermissions(string token, int folderId, List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> entries)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteFileType(string token, string extName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFileType(string token, string extensionName, string iconTypeName, bool isCustomIconType, string remark, string contentType, bool canExtEdit, bool canLocalPreview)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -1,6 +1,59 @@
+using System;
+using System.Collections.Generic;
+using MelvoZa.Document;
+
 namespace MelvoZa.Services
 {
     public class EDoc2FileManagement : EDoc2ServiceBase, IEDoc2FileManagement, IBaseManagement
     {
+        public int CalculatePermission(string token, int fileId, out int currentPerm, string shareCode)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFileState(string token, int fileVerId, int fileState)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFileStateByFileId(string token, int fileId, int fileState)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CheckOutFileVersion(string token, int fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CalculatePermission(string token, int fileId, out int currentPerm)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileNamePath(string filePath, out string namePath)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

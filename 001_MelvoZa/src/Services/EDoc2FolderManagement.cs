@@ -1,6 +1,39 @@
+using System;
+using MelvoZa.Document;
+using System.Collections.Generic;
+using MelvoZa.Common;
+
 namespace MelvoZa.Services
 {
     public class EDoc2FolderManagement : EDoc2ServiceBase, IEDoc2FolderManagement, IBaseManagement
     {
+        public int GetVersionStrategy(string folderPath, out IVersionStrategy versionStrategy)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The names of the folders of a path of folder ids ("1\5\9"), joined by '\'.
+        /// </summary>
+        public int GetFolderNamePath(string folderPath, out string namePath)
+        {
+            var names = new List<string>();
+            foreach (string id in folderPath.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                IEDoc2Folder folder;
+                _instance.DocumentManagement.GetFolderById(Convert.ToInt32(id), out folder);
+                if (folder != null)
+                {
+                    names.Add(folder.FolderName);
+                }
+            }
+            namePath = string.Join("\\", names);
+            return (int)EDocErrorCode.Success;
+        }
+
+        public int CalculatePermission(string token, int folderId, out int permission)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using MelvoZa.PermCtrl;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +8,6 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IAccessControlModule
     {
+        int SetSpecifiedPermissions(string objectType, List<PermissionEntry> permissions);
     }
 }

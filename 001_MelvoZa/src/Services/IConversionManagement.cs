@@ -1,3 +1,8 @@
+using MelvoZa.Conversion;
+using MelvoZa.Document;
+using System.Collections.Generic;
+using MelvoZa.Api.Conversion;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +10,22 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IConversionManagement
     {
+        int GetConfigItem(string token, string type, out ConverterItem item);
+
+        int GetConfigItem(string type, out ConverterItem item);
+
+        int GetFileRegionIdByFileVerId(int fileVerId, out int regionId);
+
+        int DeleteFileThumbnailByFileId(int instanceId, int fileId);
+
+        int ReAddThumbnailTask(int regionId, int fileId, int fileVerId, string fileExtName);
+
+        int GetOnlineEditingFileVer(int operatorId, IEDoc2File file, out IEDoc2FileVer fileVer);
+
+        FileConversionStrategy ConversionStrategyConfig();
+
+        List<PreviewSetting> GetPreviewSetting();
+
+        int EditPreviewSetting(PreviewSetting setting, string token);
     }
 }

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using MelvoZa.Document;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +9,24 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IEDoc2FileManagement
     {
+        int CalculatePermission(string token, int fileId, out int currentPerm, string shareCode);
+
+        int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList);
+
+        int SetFileState(string token, int fileVerId, int fileState);
+
+        int SetFileStateByFileId(string token, int fileId, int fileState);
+
+        int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime);
+
+        int CheckOutFileVersion(string token, int fileId);
+
+        int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy);
+
+        int CalculatePermission(string token, int fileId, out int currentPerm);
+
+        int GetFileNamePath(string filePath, out string namePath);
+
+        int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName);
     }
 }

@@ -1,3 +1,5 @@
+using MelvoZa.Document;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IEDoc2FolderManagement
     {
+        int GetVersionStrategy(string folderPath, out IVersionStrategy versionStrategy);
+
+        int GetFolderNamePath(string folderPath, out string namePath);
+
+        int CalculatePermission(string token, int folderId, out int permission);
     }
 }

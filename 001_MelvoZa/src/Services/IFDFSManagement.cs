@@ -1,3 +1,5 @@
+using MelvoZa.FDFS;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IFDFSManagement
     {
+        int GetFileStorageInfo(int fileVerId, int regionId, out EDoc2FileStorageInfo fileStorageInfo);
+
+        int GetFileStorageInfo(int fileVerId, out System.Collections.Generic.IList<EDoc2FileStorageInfo> fileStorageInfos);
+
+        int GetConversionFileStorageInfo(int fileVerId, int regionId, string convFileName, out EDoc2FileStorageInfo fileStorageInfo);
     }
 }

@@ -1,3 +1,5 @@
+using MelvoZa.Document;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +7,14 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IFileDecryptManagement
     {
+        bool IsEnableDecryption();
+
+        int UpdateDecryptStatus(int fileVerId, string decryptIP, int status, string storagePath, string decError);
+
+        int GetDecryptStatus(int fileVerId);
+
+        FileDecryptInfo GetDecryptFile(int fileVerId);
+
+        bool VerifyFileEncrypted(int fileVerId, int fileId, string fileName);
     }
 }

@@ -5,5 +5,6 @@ namespace MelvoZa.Services
     /// </summary>
     public interface ILogManagement
     {
+        int GetPublishFileDownloadCount(int fileId, string publishCode);
     }
 }

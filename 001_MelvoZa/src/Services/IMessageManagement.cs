@@ -5,5 +5,6 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IMessageManagement
     {
+        bool CheckMsgAttachIsCanPreviewAndDownload(string token, int msgId, int userId, int attachId, int msgType);
     }
 }

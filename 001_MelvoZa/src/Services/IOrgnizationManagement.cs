@@ -1,3 +1,5 @@
+using MelvoZa.Dto.Org;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +7,20 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IOrgnizationManagement
     {
+        bool IsLogin(string token);
+
+        int UndoImpersonate(string token);
+
+        int GetCurrentUserInfo(string token, out UserInfo userInfo, bool fromCache = false);
+
+        BasicInfo GetUserBasicInfo(int userId);
+
+        int ImpersonateByLoginName(string loginName, string ip, string accessToken, out string impersonateToken);
+
+        int Impersonate(int userId, string ip, string accessToken, out string impersonateToken);
+
+        int GetUserPwdStrategy(out PasswordStrategy strategy);
+
+        int GetLoginStrategy(out LoginStrategyInfo strategy);
     }
 }

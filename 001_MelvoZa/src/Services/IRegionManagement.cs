@@ -1,3 +1,5 @@
+using MelvoZa.Region;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +7,8 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IRegionManagement
     {
+        int GetRegionById(int regionId, out IEDoc2Region region);
+
+        int UpdateRegion(string token, IEDoc2Region region);
     }
 }

@@ -1,3 +1,6 @@
+using MelvoZa.FDFS;
+using MelvoZa.Region.Dto;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +8,14 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IRegionStorageManagement
     {
+        int InitStorageByRegionId(int regionId, InitRegionStorageDto initRegionStorageInfo);
+
+        int GetRegionStorageById(int storageId, out EDoc2RegionStorage storage);
+
+        int UpdateStorageSpaceCache(EDoc2RegionStorage storage);
+
+        int UpdateRegionStorageSpaceCache(int regionId);
+
+        void TimedUpdateRegionStorageSpaceCache();
     }
 }

@@ -5,5 +5,6 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IRegionSyncManagement
     {
+        int CreateAndTriggerPassivePlan(string token, int fileVerId, int targetRegionId, int sourceRegionId);
     }
 }

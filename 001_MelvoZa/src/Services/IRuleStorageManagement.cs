@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using MelvoZa.FDFS;
+using MelvoZa.RuleStorageService;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +9,10 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IRuleStorageManagement
     {
+        int GetRegionStorageRuleResult(int regionId, long fileSize, FileStorageType fileStorageType, out RegionStorageRuleResult storageRule);
+
+        int GetDownloadRuleResult(string token, int fileVerId, out RuleStorageResult ruleStorageResult);
+
+        int GetDownloadRuleResult(string token, List<int> fileVerIds, out RuleStorageResult ruleStorageResult);
     }
 }

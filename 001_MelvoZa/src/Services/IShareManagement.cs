@@ -5,5 +5,6 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IShareManagement
     {
+        int HashSharePermission(string token, int shareId, int permission, int fileId, out bool result);
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +8,10 @@ namespace MelvoZa.Services
     /// </summary>
     public interface ISharedStorageProvider
     {
+        bool ExistsLocalFile(string filePath, long? timestamp = null);
+
+        string GetDiskFilePath(string filePath);
+
+        Stream ReadFile(string filePath, long? timestamp, bool saveLocal, Func<Stream, Stream> convert = null);
     }
 }

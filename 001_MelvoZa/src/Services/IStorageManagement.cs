@@ -1,3 +1,5 @@
+using MelvoZa.Storage;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +7,8 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IStorageManagement
     {
+        int GetStorageDirectory(int dirId, out IEDoc2StorageDirectory storageDirectory);
+
+        void InitTempFile();
     }
 }

@@ -1,3 +1,10 @@
+using System.Collections.Generic;
+using MelvoZa.Dto.Org;
+using MelvoZa.UI;
+using System;
+using MelvoZa.Document;
+using MelvoZa.Dto;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +12,84 @@ namespace MelvoZa.Services
     /// </summary>
     public interface ISystemManagement
     {
+        T GetInstanceCfgValue<T>(string cfgName, T defaultValue);
+
+        string GetInstanceCfgImage(string cfgName);
+
+        int GetConfigValue(string token, string cfgName, out string cfgValue);
+
+        int SetConfigValue(string token, string cfgName, string cfgValue, bool refresh = false);
+
+        int GetPasswordStrategy(out PasswordStrategy strategy);
+
+        int SetPasswordStrategy(string userId, PasswordStrategy strategy);
+
+        int GetLoginStrategy(out LoginStrategyInfo strategy);
+
+        int SetLoginStrategy(string userId, LoginStrategyInfo strategy);
+
+        int GetUpdatedVersion(string token, int clientType, int platform, out EDoc2UpdatedVersion version);
+
+        int GetUpdatedVersion(string token, int clientType, out EDoc2UpdatedVersion version);
+
+        int GetAllMainNavigates(string token, out IList<MainNavigateOfList> navigates);
+
+        int AddMainNavigate(string token, MainNavigateInfoOfAdd navigate, out string navId);
+
+        int ChangeMainNavActive(string navId, bool active);
+
+        int SetPermission(string token, string navId, List<MainNavigatePermInfo> permissions, string navType = "main");
+
+        int GetSubNav(int type, string token, ref List<ISubNavigation> subNavigations);
+
+        int EditSubNavActivity(string token, int subNavId, int active);
+
+        object GetCacheObject(string cacheName, string key);
+
+        int GetLanguageList(string token, out List<ILanguageInfo> languages);
+
+        int GetInstanceConfig(out InstanceConfigInfo config);
+
+        int SetInstanceArchiveConfig(string token, string serverName, string dbName, string dbUser, string dbPwd);
+
+        bool ExistFavor(string token, string fileId);
+
+        bool ExistFolderFavor(string token, string folderId);
+
+        int GetTemplateListByCategory(string token, string category, out List<ITemplateInfo> templates);
+
+        int GetCreateOrModifyFileByUserId(string token, int pageNum, int pageSize, int userId, bool isCreate, DateTime startTime, DateTime endTime, out int pageCount, out List<IEDoc2File> files);
+
+        int GetCreateOrModifyFolderByUserId(string token, int pageNum, int pageSize, int userId, bool isCreate, DateTime startTime, DateTime endTime, out int pageCount, out List<IEDoc2Folder> folders);
+
+        int AssignFileCreatorOrModifyOperator(string token, int[] fileIds, int newUserId, int oldUserId, bool isCreate, DateTime startTime, DateTime endTime, bool isFullAssign, bool isAssignAllQueryData);
+
+        int AssignFolderCreatorOrModifyOperator(string token, int[] folderIds, int newUserId, int oldUserId, bool isCreate, DateTime startTime, DateTime endTime, bool isFullAssign, bool isAssignAllQueryData);
+
+        int GetFileListInUserPerm(string token, int pageNum, int pageSize, int userId, out int pageCount, out List<IEDoc2File> files);
+
+        int GetFolderListInUserPerm(string token, int pageNum, int pageSize, int userId, out int pageCount, out List<IEDoc2Folder> folders);
+
+        LicenseInfo GetLicenseInfo();
+
+        int GetAllModuleList(string token, int menuId, out List<IModuleMenu> moduleList, out List<IModuleMenu> typeList);
+
+        int GetModuleList(string token, out List<IModuleMenu> moduleList);
+
+        int GetAllMenuConfigList(string token, out List<IMenuConfig> menuConfigList);
+
+        int UpdateMenuConfig(string token, string isShow, string sortNum, string menuId, string moduleId, string type);
+
+        int DeleteMenu(string token, string moduleId, string typeId, string menuId);
+
+        int DeleteMenuItem(string token, string moduleId, string typeId, string menuId);
+
+        int UpdateCustomModuleOrType(string token, string moduleId, string typeId, string menuId);
+
+        int GetMenuConfigTypeList(string token, string modeleType, ref List<IMenuConfig> menuConfigList);
+
+        int GetMenuConfigTypeList(string token, string modeleType, string type, ref List<IMenuConfig> menuConfigList);
+
+        int GetMenuConfigByParent(string parentIds, string typeName, string moduleType, ref List<IMenuConfig> menuConfigList);
     }
 }

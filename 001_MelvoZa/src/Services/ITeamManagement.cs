@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using MelvoZa.Document;
+using MelvoZa.Team;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +9,18 @@ namespace MelvoZa.Services
     /// </summary>
     public interface ITeamManagement
     {
+        int GetTopTeamFolderId();
+
+        int GetTeamInfoByFolderId(int folderId, out TeamInfo team);
+
+        int GetTeamUserInfoByTeamId(string token, int teamId, out TeamUserInfo teamUser);
+
+        int GetStickOfTeams(string token, out IList<EDoc2StickListInfo> stickList);
+
+        int GetCurrentUserType(string token, ref bool isOutside);
+
+        bool SendValidateCode(string email, string userName, string subject, string validateCode, out string errMsg);
+
+        MelvoZa.Dto.Org.ResultMessage SendSms(string phone, string validateCode);
     }
 }

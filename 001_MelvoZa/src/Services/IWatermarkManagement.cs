@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using MelvoZa.Document;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,5 +8,8 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IWatermarkManagement
     {
+        int GetWatermarkByFolderId(string token, int folderId, out List<EDoc2FolderWatermark> watermarks);
+
+        bool IsExistWatermarkByFolderId(int folderId);
     }
 }

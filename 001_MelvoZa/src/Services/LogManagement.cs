@@ -1,6 +1,12 @@
+using System;
+
 namespace MelvoZa.Services
 {
     public class LogManagement : EDoc2ServiceBase, ILogManagement, IBaseManagement
     {
+        public int GetPublishFileDownloadCount(int fileId, string publishCode)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -1,6 +1,74 @@
+using System;
+using System.IO;
+using MelvoZa.Api.Configuration;
+using MelvoZa.Core.Storage;
+
 namespace MelvoZa.Services
 {
     public class SharedStorageProvider : EDoc2ServiceBase, ISharedStorageProvider, IBaseManagement
     {
+        /// <summary>
+        /// The folder of this node's local copies: the web root (wwwroot of the working folder), which the static
+        /// files are served from.
+        /// </summary>
+        private static string LocalRoot
+        {
+            get { return Path.Combine(Directory.GetCurrentDirectory(), "wwwroot"); }
+        }
+
+        /// <summary>
+        /// The folder of the shared storage: setting "StorageRoot".
+        /// </summary>
+        private static string StorageRoot
+        {
+            get { return Path.GetFullPath(ConfigManager.Get("StorageRoot", "storage")); }
+        }
+
+        /// <summary>
+        /// This node has a local copy of the file (of that timestamp).
+        /// </summary>
+        public bool ExistsLocalFile(string filePath, long? timestamp = null)
+        {
+            return File.Exists(Path.Combine(LocalRoot, SharedStorageHelper.ResolveFilePath(filePath, timestamp)));
+        }
+
+        /// <summary>
+        /// The path of the file's local copy.
+        /// </summary>
+        public string GetDiskFilePath(string filePath)
+        {
+            return Path.Combine(LocalRoot, SharedStorageHelper.ResolveFilePath(filePath, null));
+        }
+
+        /// <summary>
+        /// Reads the file (of that timestamp) from the shared storage, passed through convert when given; with
+        /// saveLocal the result is also kept as this node's local copy. Null when the shared storage has no such file.
+        /// </summary>
+        public Stream ReadFile(string filePath, long? timestamp, bool saveLocal, Func<Stream, Stream> convert = null)
+        {
+            string relativePath = SharedStorageHelper.ResolveFilePath(filePath, timestamp);
+            string storagePath = Path.Combine(StorageRoot, relativePath);
+            if (!File.Exists(storagePath))
+            {
+                return null;
+            }
+            Stream stream = File.OpenRead(storagePath);
+            if (convert != null)
+            {
+                stream = convert(stream);
+            }
+            if (!saveLocal)
+            {
+                return stream;
+            }
+            string localPath = Path.Combine(LocalRoot, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(localPath));
+            using (stream)
+            using (FileStream localFile = File.Create(localPath))
+            {
+                stream.CopyTo(localFile);
+            }
+            return File.OpenRead(localPath);
+        }
     }
 }

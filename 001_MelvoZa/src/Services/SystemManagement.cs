@@ -1,6 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using MelvoZa.Data.DataEntities;
+using MelvoZa.Dto.Org;
+using MelvoZa.UI;
+using Newtonsoft.Json;
+using System.Linq;
+using MelvoZa.Document;
+using MelvoZa.Dto;
+
 namespace MelvoZa.Services
 {
+    /// <summary>
+    /// System settings, strategies and navigation. The settings of the instance are name/value rows of table
+    /// DmsInstanceCfg; the password and login strategies are kept there as JSON (names "passwordStrategy" and
+    /// "loginStrategy").
+    /// </summary>
     public class SystemManagement : EDoc2ServiceBase, ISystemManagement, IBaseManagement
     {
+        private const string PasswordStrategyName = "passwordStrategy";
+        private const string LoginStrategyName = "loginStrategy";
+
+        /// <summary>
+        /// The setting converted to T; defaultValue when it is missing or empty.
+        /// </summary>
+        public T GetInstanceCfgValue<T>(string cfgName, T defaultValue)
+        {
+            DmsInstanceCfgDataEntity entity = _instance.DataProviderManager.DmsInstanceCfgDataProvider.SelectByPrimaryKeys(cfgName);
+            if (entity == null || string.IsNullOrEmpty(entity.CfgValue))
+            {
+                return defaultValue;
+            }
+            return (T)Convert.ChangeType(entity.CfgValue, typeof(T), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The image setting (its address or data URL); empty when it is not set.
+        /// </summary>
+        public string GetInstanceCfgImage(string cfgName)
+        {
+            return GetInstanceCfgValue(cfgName, string.Empty);
+        }
+
+        /// <summary>
+        /// The setting's text (null when missing); returns 0.
+        /// </summary>
+        public int GetConfigValue(string token, string cfgName, out string cfgValue)
+        {
+            cfgValue = GetInstanceCfgValue<string>(cfgName, null);
+            return 0;
+        }
+
+        /// <summary>
+        /// Writes the setting; returns 0. Settings are read from the table on each call, so refresh changes nothing.
+        /// </summary>
+        public int SetConfigValue(string token, string cfgName, string cfgValue, bool refresh = false)
+        {
+            var provider = _instance.DataProviderManager.DmsInstanceCfgDataProvider;
+            DmsInstanceCfgDataEntity entity = provider.SelectByPrimaryKeys(cfgName);
+            if (entity == null)
+            {
+                provider.Insert(new DmsInstanceCfgDataEntity { CfgName = cfgName, CfgValue = cfgValue });
+            }
+            else
+            {
+                entity.CfgValue = cfgValue;
+                provider.Update(entity);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The password strategy; a strategy with no rules when none has been set. Returns 0.
+        /// </summary>
+        public int GetPasswordStrategy(out PasswordStrategy strategy)
+        {
+            string json = GetInstanceCfgValue<string>(PasswordStrategyName, null);
+            strategy = json == null ? new PasswordStrategy() : JsonConvert.DeserializeObject<PasswordStrategy>(json);
+            return 0;
+        }
+
+        public int SetPasswordStrategy(string userId, PasswordStrategy strategy)
+        {
+            return SetConfigValue(null, PasswordStrategyName, JsonConvert.SerializeObject(strategy));
+        }
+
+        /// <summary>
+        /// The login strategy; a strategy with no rules when none has been set. Returns 0.
+        /// </summary>
+        public int GetLoginStrategy(out LoginStrategyInfo strategy)
+        {
+            string json = GetInstanceCfgValue<string>(LoginStrategyName, null);
+            strategy = json == null ? new LoginStrategyInfo() : JsonConvert.DeserializeObject<LoginStrategyInfo>(json);
+            return 0;
+        }
+
+        public int SetLoginStrategy(string userId, LoginStrategyInfo strategy)
+        {
+            return SetConfigValue(null, LoginStrategyName, JsonConvert.SerializeObject(strategy));
+        }
+
+        public int GetUpdatedVersion(string token, int clientType, int platform, out EDoc2UpdatedVersion version)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetUpdatedVersion(string token, int clientType, out EDoc2UpdatedVersion version)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetAllMainNavigates(string token, out IList<MainNavigateOfList> navigates)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int AddMainNavigate(string token, MainNavigateInfoOfAdd navigate, out string navId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int ChangeMainNavActive(string navId, bool active)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetPermission(string token, string navId, List<MainNavigatePermInfo> permissions, string navType = "main")
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetSubNav(int type, string token, ref List<ISubNavigation> subNavigations)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int EditSubNavActivity(string token, int subNavId, int active)
+        {
+            throw new NotImplementedException();
+        }
+
+        public object GetCacheObject(string cacheName, string key)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The languages the installation offers.
+        /// </summary>
+        public int GetLanguageList(string token, out List<ILanguageInfo> languages)
+        {
+            languages = _instance.DataProviderManager.DmsLanguageDataProvider.Select().Cast<ILanguageInfo>().ToList();
+            return 0;
+        }
+
+        public int GetInstanceConfig(out InstanceConfigInfo config)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetInstanceArchiveConfig(string token, string serverName, string dbName, string dbUser, string dbPwd)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool ExistFavor(string token, string fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool ExistFolderFavor(string token, string folderId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTemplateListByCategory(string token, string category, out List<ITemplateInfo> templates)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetCreateOrModifyFileByUserId(string token, int pageNum, int pageSize, int userId, bool isCreate, DateTime startTime, DateTime endTime, out int pageCount, out List<IEDoc2File> files)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetCreateOrModifyFolderByUserId(string token, int pageNum, int pageSize, int userId, bool isCreate, DateTime startTime, DateTime endTime, out int pageCount, out List<IEDoc2Folder> folders)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int AssignFileCreatorOrModifyOperator(string token, int[] fileIds, int newUserId, int oldUserId, bool isCreate, DateTime startTime, DateTime endTime, bool isFullAssign, bool isAssignAllQueryData)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int AssignFolderCreatorOrModifyOperator(string token, int[] folderIds, int newUserId, int oldUserId, bool isCreate, DateTime startTime, DateTime endTime, bool isFullAssign, bool isAssignAllQueryData)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileListInUserPerm(string token, int pageNum, int pageSize, int userId, out int pageCount, out List<IEDoc2File> files)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFolderListInUserPerm(string token, int pageNum, int pageSize, int userId, out int pageCount, out List<IEDoc2Folder> folders)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The instance's licence.
+        /// </summary>
+        public LicenseInfo GetLicenseInfo()
+        {
+            return _instance.License;
+        }
+
+        public int GetAllModuleList(string token, int menuId, out List<IModuleMenu> moduleList, out List<IModuleMenu> typeList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetModuleList(string token, out List<IModuleMenu> moduleList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetAllMenuConfigList(string token, out List<IMenuConfig> menuConfigList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UpdateMenuConfig(string token, string isShow, string sortNum, string menuId, string moduleId, string type)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteMenu(string token, string moduleId, string typeId, string menuId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteMenuItem(string token, string moduleId, string typeId, string menuId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UpdateCustomModuleOrType(string token, string moduleId, string typeId, string menuId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetMenuConfigTypeList(string token, string modeleType, ref List<IMenuConfig> menuConfigList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetMenuConfigTypeList(string token, string modeleType, string type, ref List<IMenuConfig> menuConfigList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetMenuConfigByParent(string parentIds, string typeName, string moduleType, ref List<IMenuConfig> menuConfigList)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

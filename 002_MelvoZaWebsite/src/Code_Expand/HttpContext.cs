@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Http;
+
 namespace Code_Expand
 {
     /// <summary>
@@ -5,5 +7,22 @@ namespace Code_Expand
     /// </summary>
     public static class HttpContext
     {
+        private static IHttpContextAccessor _accessor;
+
+        /// <summary>
+        /// The context of the request this code runs in (null outside a request).
+        /// </summary>
+        public static Microsoft.AspNetCore.Http.HttpContext Current
+        {
+            get { return _accessor == null ? null : _accessor.HttpContext; }
+        }
+
+        /// <summary>
+        /// Keeps the accessor that Current reads (set by UseStaticHttpContext).
+        /// </summary>
+        internal static void Configure(IHttpContextAccessor accessor)
+        {
+            _accessor = accessor;
+        }
     }
 }

@@ -1,16 +1,11 @@
 using MelvoZa.Api.Region;
 using MelvoZa.Document;
-using MelvoZa.File;
 using MelvoZa.FileAgent;
 using MelvoZa.RuleStorageService;
 using MelvoZa.Package.Log;
-using MelvoZa.Package.Security;
-using MelvoZa.Portal;
 using MelvoZa.Region;
 using MelvoZa.Storage;
 using MelvoZa.Package;
-using MelvoZa.Package.Cache;
-using MelvoZa.Util;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
@@ -27,8 +22,6 @@ using System.DrawingCore.Imaging;
 using System.Configuration;
 using MelvoZa.FDFS;
 using System.Collections.Generic;
-using MelvoZa.Cache;
-using MelvoZa.FileMgr;
 
 namespace MelvoZa.Website.Core
 {

@@ -12,6 +12,14 @@ namespace MelvoZa.Website.WebControls
         }
 
 
+        /// <summary>
+        /// The token the call runs under: the one the request carries (WebsiteUtility.CurrentUserToken).
+        /// </summary>
+        protected string GetTokenByCondition()
+        {
+            return WebsiteUtility.CurrentUserToken;
+        }
+
         /// <summary>获取当前请求地址</summary>
         /// <returns></returns>
         public string GetRawUrl()

@@ -3,27 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using MelvoZa.Api;
 using MelvoZa.Api.Conversion;
-using MelvoZa.ICore;
 using MelvoZa.Dto;
 using MelvoZa.Document;
-using MelvoZa.IAppService;
 using MelvoZa;
-using MelvoZa.Store;
 using MelvoZa.AppService;
-using MelvoZa.ICore.BoLib;
-using MelvoZa.ICore.DataCenter;
-using MelvoZa.ICore.Fts;
-using MelvoZa.ICore.Rdc;
-using MelvoZa.ICore.Sec;
-using MelvoZa.ICore.Sys;
-using MelvoZa.ICore.Webm;
-using MelvoZa.FileAgent.Storage.Core;
 using MelvoZa.FileAgent;
-using MelvoZa.ICore.Roll;
-using MelvoZa.Security.Core.JWT;
-using MelvoZa.Website.Helper;
-using MelvoZa.License;
-using MelvoZa.Metadata;
 using MelvoZa.Data.DataEntities;
 namespace MelvoZa.Website.WebControls
 {

@@ -1,7 +1,6 @@
 using MelvoZa;
 using MelvoZa.Document;
 using MelvoZa.MailTemplate;
-using MelvoZa.User;
 using MelvoZa.Website;
 using MelvoZa.Website.WebControls;
 using Newtonsoft.Json;
@@ -9,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using MelvoZa.Api.Conversion;
+using MelvoZa.Region;
 namespace MelvoZa.Website.WebControls
 {
     /// <summary>

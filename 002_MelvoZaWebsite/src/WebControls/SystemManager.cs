@@ -5,25 +5,15 @@ using System.Web;
 using System.Linq;
 
 using MelvoZa;
-using MelvoZa.DataAccess;
-using MelvoZa.DataAccess.Query;
 using MelvoZa.Data;
-using MelvoZa.Data.Downgrade32;
-using MelvoZa.Common.App;
-using Tang;
-using MelvoZa.HaHa;
 
-using HanziLibrary;
-using Jalravo.Portal.Platform.Data;
-using Jalravo.Portal.Platform.App;
-using Jalravo.Portal.Platform.Core.License;
+using MelvoZa.Dto;
 
 using ICSharpCode.SharpZipLib.Zip;
 
 
 namespace MelvoZa.Website.WebControls
 {
-    using Jalravo.Portal.Platform.Utils;
     /// <summary>
     /// 功能:系统管理类
     /// </summary>

@@ -3,20 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using MelvoZa.AppService.Core;
-using MelvoZa.AppService.Core.SmartForm;
-using MelvoZa.AppService.Document.Management.Modles;
-using MelvoZa.AppService.Document.Management.Result;
 using MelvoZa.Dto.Org;
 using MelvoZa.Document;
-using MelvoZa.File;
 using MelvoZa.FileAgent;
-using MelvoZa.Hr.Dto;
-using MelvoZa.ICore;
-using MelvoZa.IO;
-using MelvoZa.OrgCache;
 using MelvoZa.Team;
-using MelvoZa.Team.Entities;
-using MelvoZa.Website.Hubs;
 
 namespace MelvoZa.Website.WebControls
 {

@@ -1,9 +1,9 @@
 using Jalravo;
-using Melvoza.Dto.Org;
+using MelvoZa.Dto.Org;
 using System.Collections.Generic;
 using System.Xml;
 
-namespace Melvoza.WebApiServer.Common
+namespace MelvoZa.WebApiServer.Common
 {
     /// <summary>
     /// 字符串资源Provider

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Diagnostics;
 using System.Text.Json.Serialization;
 using System.ComponentModel;
-using MelvoZa.Website.Controllers;
 using MelvoZa.Website;
 using MelvoZa.Swagger.Extensions;
 using MelvoZa.Dto;

@@ -6,7 +6,6 @@ using MelvoZa.Dto.Org;
 using MelvoZa.LogAnalysis;
 using MelvoZa.Website;
 using MelvoZa.Website.Models;
-using MelvoZa.Website.Properties;
 using MelvoZa.WebApiServer.Common;
 using MelvoZa.WebApiServer.Const;
 using MelvoZa.WebApiServer.Models;
@@ -20,7 +19,6 @@ using System.Net;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
-using MelvoZa.Website.SecurityDisplay;
 using MelvoZa.Team;
 
 namespace MelvoZa.WebApiServer.Controllers
@@ -244,7 +242,7 @@ namespace MelvoZa.WebApiServer.Controllers
             string token = MelvoZa.Website.WebsiteUtility.CurrentUserToken;
             if (!string.IsNullOrEmpty(publishCode))
             {
-                ImpersonationHelper.ImpersonatePublish(publishCode, WebsiteUtility.UserHostAddress, ref token);
+                ImpersonationHelper.ImpersonatePublish(publishCode, WebsiteUtility.UserHostAddress, out token);
                 if (string.IsNullOrEmpty(token))
                 {
                     result["result"] = (int)ErrorCodeEnum.ConditionCheckFailed;
@@ -288,7 +286,7 @@ namespace MelvoZa.WebApiServer.Controllers
                                 if (namePaths.Length == 2 || namePaths.Length == 3)
                                 {
                                     TeamInfo team = null;
-                                    errorCode = WebsiteUtility.Instance.TeamManagement.GetTeamInfoByFolderId(Convert.ToInt32(namePaths[1]), ref team);
+                                    errorCode = WebsiteUtility.Instance.TeamManagement.GetTeamInfoByFolderId(Convert.ToInt32(namePaths[1]), out team);
                                     if (errorCode == (int)ErrorCodeEnum.OK && team is not null && team.TeamStatus == 1)
                                     {
                                         TeamUserInfo tuser;
@@ -471,7 +469,7 @@ namespace MelvoZa.WebApiServer.Controllers
                 {
                     if (ss.Length == 2 || ss.Length == 3)
                     {
-                        MelvoZa.Website.WebsiteUtility.Instance.TeamManagement.GetTeamInfoByFolderId(Convert.ToInt32(ss[1]), ref team);
+                        MelvoZa.Website.WebsiteUtility.Instance.TeamManagement.GetTeamInfoByFolderId(Convert.ToInt32(ss[1]), out team);
                     }
                 }
                 if (folder.Path.StartsWith(_topTeamFolderId.ToString()) && ss.Length == 2 && team is not null && team.TeamStatus == 1)
@@ -570,7 +568,7 @@ namespace MelvoZa.WebApiServer.Controllers
                 {
                     if (ss.Length == 2 || ss.Length == 3)
                     {
-                        MelvoZa.Website.WebsiteUtility.Instance.TeamManagement.GetTeamInfoByFolderId(Convert.ToInt32(ss[1]), ref team);
+                        MelvoZa.Website.WebsiteUtility.Instance.TeamManagement.GetTeamInfoByFolderId(Convert.ToInt32(ss[1]), out team);
                     }
                 }
                 if (folder.FolderPath.StartsWith(_topTeamFolderId.ToString()) && ss.Length == 2 && team is not null && team.TeamStatus == 1)
@@ -687,7 +685,7 @@ namespace MelvoZa.WebApiServer.Controllers
             if (folder.FolderPath.StartsWith(_topTeamFolderId.ToString()))
             {
                 MelvoZa.Document.IFolderSizeChildCacheEntity folderObj = null;
-                int er = WebsiteUtility.Instance.DocumentManagement.GetFolderSizeChildCount(folder.FolderId, ref folderObj, false);
+                int er = WebsiteUtility.Instance.DocumentManagement.GetFolderSizeChildCount(folder.FolderId, out folderObj, false);
                 dict["folderSize"] = folderObj.FolderSize;
                 dict["childFolders"] = folderObj.ChildFolders;
                 dict["childFiles"] = folderObj.ChildFiles;

@@ -66,7 +66,7 @@ namespace MelvoZa.WebApiServer.Models
         {
             switch (status)
             {
-                case UserStatus.Locked:
+                case UserStatus.Lock:
                     return WebUtilities.CurrentUserSR.GetString("user_status_lock");
                 case UserStatus.Logoff:
                     return WebUtilities.CurrentUserSR.GetString("user_status_logoff");

@@ -8,16 +8,14 @@ using System.Text.Json.Serialization;
 using MelvoZa.Api.Conversion;
 using MelvoZa.Common;
 using MelvoZa.Common.Cache;
-using MelvoZa.Common.Converters;
 using MelvoZa.Dto.Org;
 using MelvoZa.Package.Log;
 using MelvoZa.PermCtrl;
 using MelvoZa.PermCtrl.DocPerm;
 using MelvoZa.UI;
 using MelvoZa.Website;
-using MelvoZa.WebApiServer.Common.WebUtilities;
+using static MelvoZa.WebApiServer.Common.WebUtilities;
 using MelvoZa.WebApiServer.Models;
-using MelvoZa.WebApiServer.Modules.SystemApiServices.Models;
 
 namespace MelvoZa.WebApiServer.ProductInit
 {

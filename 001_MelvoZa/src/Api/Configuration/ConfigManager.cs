@@ -6,7 +6,8 @@ namespace MelvoZa.Api.Configuration
 {
     /// <summary>
     /// The program's settings: an environment variable of the key's name wins, then appsettings.json
-    /// in the working folder (keys as written there, such as "MelvoZa.UploadUrl" or "ConnectionStrings:MelvoZa").
+    /// in the working folder (keys as written there, such as "MelvoZa.UploadUrl" or "ConnectionStrings:MelvoZa"),
+    /// which environment variables override in the usual form (ConnectionStrings__MelvoZa).
     /// </summary>
     public static class ConfigManager
     {
@@ -21,6 +22,7 @@ namespace MelvoZa.Api.Configuration
                     configuration = new ConfigurationBuilder()
                         .SetBasePath(Directory.GetCurrentDirectory())
                         .AddJsonFile("appsettings.json", optional: true)
+                        .AddEnvironmentVariables()
                         .Build();
                 }
                 return configuration;

@@ -132,6 +132,14 @@ namespace MelvoZa.Common.Cache
             }
         }
 
+        /// <summary>
+        /// The same as ClearAll.
+        /// </summary>
+        public void Clear()
+        {
+            ClearAll();
+        }
+
         public void ClearAll()
         {
             local.Clear();

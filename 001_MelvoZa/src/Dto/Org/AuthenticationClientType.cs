@@ -1,9 +1,12 @@
 namespace MelvoZa.Dto.Org
 {
     /// <summary>
-    /// Kinds of client a user signs in from.
+    /// The kind of client a sign-in comes from.
     /// </summary>
     public enum AuthenticationClientType
     {
+        Web = 0,
+        Server = 1,
+        Other = 2
     }
 }

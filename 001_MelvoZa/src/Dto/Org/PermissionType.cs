@@ -1,9 +1,10 @@
 namespace MelvoZa.Dto.Org
 {
     /// <summary>
-    /// Kinds of organisation object a permission is set on.
+    /// The kind of object an organisation permission is set on.
     /// </summary>
     public enum PermissionType
     {
+        DepartmentOrganization = 1
     }
 }

@@ -1,9 +1,60 @@
+using System;
+
 namespace MelvoZa.Dto.Org
 {
     /// <summary>
     /// A user of the organisation.
     /// </summary>
-    public class UserInfo
+    public class UserInfo : BasicInfo
     {
+        public virtual string ThirdPartId { get; set; }
+
+        /// <summary>
+        /// The stored password: the upper-case hex MD5 of the password.
+        /// </summary>
+        public virtual string Password { get; set; }
+
+        public virtual Gender Gender { get; set; }
+
+        public virtual DateTime? Birthday { get; set; }
+
+        public virtual string Telephone { get; set; }
+
+        public virtual string Mobile { get; set; }
+
+        public virtual string Fax { get; set; }
+
+        public virtual DateTime? ExpirationDate { get; set; }
+
+        public virtual DateTime? EnableTime { get; set; }
+
+        public virtual DateTime PasswordLastChangeTime { get; set; }
+
+        public virtual int PasswordWrongCount { get; set; }
+
+        public virtual bool Signed { get; set; }
+
+        /// <summary>
+        /// The user's language ("zh-cn", "en", ...); empty when the user has not chosen one.
+        /// </summary>
+        public virtual string Lang { get; set; }
+
+        public virtual bool EnablePersonFolder { get; set; }
+
+        public virtual long MaxFolderSzie { get; set; }
+
+        public virtual int SecLevel { get; set; }
+
+        public virtual string MainDepartmentId { get; set; }
+
+        public virtual int MainDepartmentIdentityId { get; set; }
+
+        public virtual string MainDepartmentName { get; set; }
+
+        public virtual string MainPositionId { get; set; }
+
+        public virtual int MainPositionIdentityId { get; set; }
+
+        public virtual string MainPositionName { get; set; }
     }
 }

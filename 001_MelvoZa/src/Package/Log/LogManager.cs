@@ -50,9 +50,14 @@ namespace MelvoZa.Package.Log
             Logger.Error(message);
         }
 
-        public static void Error(string title, string message, Exception exception = null)
+        /// <summary>
+        /// The detail is an exception, or a text that is logged after the message.
+        /// </summary>
+        public static void Error(string title, string message, object detail = null)
         {
-            Logger.Error(title + " " + message, exception);
+            Exception exception = detail as Exception;
+            string text = exception == null && detail != null ? title + " " + message + " " + detail : title + " " + message;
+            Logger.Error(text, exception);
         }
     }
 }

@@ -1,20 +1,11 @@
-using CsQuery.ExtensionMethods.Internal;
 using MelvoZa.Api.Region;
 using MelvoZa.Common.Cache;
-using MelvoZa.Core.Application.Entity;
 using MelvoZa.Document;
-using MelvoZa.Env;
-using MelvoZa.Fusion.Search;
 using MelvoZa.Package.Log;
-using MelvoZa.Watermark.Service;
-using MelvoZa.Watermark.Service.Util;
-using MelvoZa.Website.Models.Member;
-using MelvoZa.Website.Models.Shared;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Primitives;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SharpCompress.Common;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -476,6 +467,8 @@ namespace MelvoZa.Website.Core.Preview
         {
             get; set;
         }
+
+        public string Format { get; set; }
 
         /// <summary>
         /// 获取当前的请求，是否有需要判断的权限，如消息附件需要验证下载权限时

@@ -1,17 +1,14 @@
 using MelvoZa.Common;
 using MelvoZa.Common.Cache;
 using MelvoZa.Common.Cache.CacheDependency;
-using MelvoZa.Core;
 using MelvoZa.Downloader;
 using MelvoZa.Downloader.Model;
 using MelvoZa.Encryption;
 using MelvoZa.FDFS;
 using MelvoZa.FileAgent;
-using MelvoZa.Package.Cache;
 using MelvoZa.Package.Log;
 using MelvoZa.RuleStorageService;
 using MelvoZa.Website.Core.Preview;
-using MelvoZa.Website.Download.Message;
 using MelvoZa.Website.Download.Writer;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;

@@ -1,11 +1,7 @@
-using Code;
 using MelvoZa.Common;
 using MelvoZa.Document;
 using MelvoZa.Downloader.Model;
-using MelvoZa.Documentation.DataStructure;
 using MelvoZa.FDFS;
-using MelvoZa.FileAgent.MuteFile;
-using MelvoZa.Form.DataStructure;
 using MelvoZa.Package.Log;
 using MelvoZa.Region;
 using MelvoZa.RuleStorageService;
@@ -15,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using ZKWeb.Plugin.VirtualCloudDisk.Platforms;
 using HttpContext = Code_Expand.HttpContext;
 
 namespace MelvoZa.Website.Download.Downloader
@@ -422,7 +417,7 @@ namespace MelvoZa.Website.Download.Downloader
                     t1 = DateTime.Now;
                     Console.WriteLine("GetRule-GetDownloadRuleResult进：" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
                     RuleStorageResult ruleStorageResult = null;
-                    num = WebsiteUtility.Instance.RuleStorageManagement.GetDownloadRuleResult(this.Token, verIds, ref ruleStorageResult);
+                    num = WebsiteUtility.Instance.RuleStorageManagement.GetDownloadRuleResult(this.Token, verIds, out ruleStorageResult);
                     Console.WriteLine($"GetRule-GetDownloadRuleResult出：{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") }，耗时:{(DateTime.Now - t1).TotalMilliseconds}");
                     if (ruleStorageResult.RuleStorageCode != RuleStorageCode.Success)
                     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Melvoza.WebApiServer.Common.Attrs
+namespace MelvoZa.WebApiServer.Common.Attrs
 {
     /// <summary>
     /// Excel导出属性特性

@@ -1,9 +1,15 @@
+using System.Collections.Generic;
+using MelvoZa.Dto.Org;
+
 namespace MelvoZa.Api.Services.Organization
 {
     /// <summary>
-    /// Permissions on organisation objects.
+    /// Permissions of members on organisation objects.
     /// </summary>
     public interface IPermissionService
     {
+        void ClearPermission(string operatorId, PermissionType objectType, string objectId);
+
+        void SetPermission(string operatorId, PermissionType objectType, List<PermissionInfo> permissions);
     }
 }

@@ -12,6 +12,14 @@ namespace MelvoZa.Common.Cache.CacheDependency
             ExpirationTime = expirationTime;
         }
 
+        /// <summary>
+        /// The entry expires the given time after it is added.
+        /// </summary>
+        public ExpirationCacheDependency(TimeSpan expirationSpan)
+            : this(DateTime.Now.Add(expirationSpan))
+        {
+        }
+
         public DateTime ExpirationTime { get; private set; }
     }
 }

@@ -1,8 +1,8 @@
-using Melvoza.Dto.Org;
+using MelvoZa.Dto.Org;
 using System;
 using System.Xml.Serialization;
 
-namespace Melvoza.WebApiServer.Areas.Api.Models
+namespace MelvoZa.WebApiServer.Areas.Api.Models
 {
     [XmlRoot("UserInfo")]
     public class UserApiModel

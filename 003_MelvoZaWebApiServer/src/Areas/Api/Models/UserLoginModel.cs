@@ -1,4 +1,4 @@
-namespace Melvoza.WebApiServer.Areas.Api.Models
+namespace MelvoZa.WebApiServer.Areas.Api.Models
 {
     /// <summary>
     /// Posted by the login form; every field is optional at this level and checking is left to the

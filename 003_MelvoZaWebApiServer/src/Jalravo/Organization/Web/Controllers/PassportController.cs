@@ -63,7 +63,7 @@ namespace Jalravo.Organization.Web.Controllers
         /// <returns></returns>
         public ActionResult ClientDownload()
         {
-            LicenseInfo licenseInfo = WebUtilities.LicenseInfo;
+            MelvoZa.Dto.LicenseInfo licenseInfo = WebUtilities.LicenseInfo;
             if (licenseInfo.EnabledModules.IndexOf("CloudAttachment") > -1)
             {
                 ViewBag.isLicOutlook = true;
@@ -398,7 +398,7 @@ namespace Jalravo.Organization.Web.Controllers
                     data.Code = ((int)ResultCode.AccountLocked).ToString();
                     return data;
                 }
-                if (user.Status == UserStatus.Revoke)
+                if (user.Status == UserStatus.Logoff)
                 {
                     data.Code = ((int)ResultCode.AccountInvalid).ToString();
                     return data;

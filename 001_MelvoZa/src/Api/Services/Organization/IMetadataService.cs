@@ -1,0 +1,12 @@
+using MelvoZa.Dto.Org;
+
+namespace MelvoZa.Api.Services.Organization
+{
+    /// <summary>
+    /// Extra named values kept on organisation objects.
+    /// </summary>
+    public interface IMetadataService
+    {
+        void SetMetadata(string operatorId, string objectId, MetadataType metadataType, string name, MetadataObject metadata);
+    }
+}

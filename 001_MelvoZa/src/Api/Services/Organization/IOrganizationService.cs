@@ -1,0 +1,9 @@
+namespace MelvoZa.Api.Services.Organization
+{
+    /// <summary>
+    /// The organisation tree of departments and positions.
+    /// </summary>
+    public interface IOrganizationService
+    {
+    }
+}

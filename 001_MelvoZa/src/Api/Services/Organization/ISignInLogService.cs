@@ -1,0 +1,9 @@
+namespace MelvoZa.Api.Services.Organization
+{
+    /// <summary>
+    /// The sign-in log.
+    /// </summary>
+    public interface ISignInLogService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Conversion
+{
+    /// <summary>
+    /// The conversion settings of one kind of preview.
+    /// </summary>
+    public class ConverterItem
+    {
+    }
+}

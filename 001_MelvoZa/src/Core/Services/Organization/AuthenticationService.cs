@@ -1,0 +1,106 @@
+using System;
+using MelvoZa.Api.Services.Organization;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
+using MelvoZa.Dto.Org;
+using MelvoZa.Dto.Org.Exceptions;
+using MelvoZa.Services;
+
+namespace MelvoZa.Core.Services.Organization
+{
+    /// <summary>
+    /// Signs users in. Each sign-in gets a new token, kept with the user and the client in table SignedInUserModel.
+    /// </summary>
+    public class AuthenticationService : EDoc2ServiceBase, IAuthenticationService, IBaseService
+    {
+        private OrganizationServiceManager OrgServiceMgr;
+
+        public AuthenticationService(OrganizationServiceManager orgServiceMgr)
+        {
+            OrgServiceMgr = orgServiceMgr;
+            Initialize(orgServiceMgr.Instance);
+        }
+
+        /// <summary>
+        /// Signs the account in and returns its token. A sign-in that gives a password or a DomainIp (a sign-in
+        /// form) must give the account's password; server code signing in on behalf of an account gives neither.
+        /// Throws AccountNotFoundException, AccountLockedException, AccountLogoffException or PasswordWrongException.
+        /// A wrong password counts against the account, which is locked when the password strategy's
+        /// AllowTryTimes is reached.
+        /// </summary>
+        public string SignIn(AuthenticationInfo authenticationInfo, AuthenticationClientInfo clientInfo)
+        {
+            UserModel user = string.IsNullOrEmpty(authenticationInfo.Account) ? null : OrgServiceMgr.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.Account == authenticationInfo.Account);
+            if (user == null)
+            {
+                throw new AccountNotFoundException();
+            }
+            if (user.Status == (int)UserStatus.Lock)
+            {
+                throw new AccountLockedException();
+            }
+            if (user.Status == (int)UserStatus.Logoff)
+            {
+                throw new AccountLogoffException();
+            }
+            if (authenticationInfo.Password != null || authenticationInfo.DomainIp != null)
+            {
+                if (!UserService.IsPasswordRight(user, authenticationInfo.Password))
+                {
+                    PasswordStrategy strategy;
+                    Instance.SystemManagement.GetPasswordStrategy(out strategy);
+                    user.PasswordWrongCount++;
+                    if (strategy.AllowTryTimes > 0 && user.PasswordWrongCount >= strategy.AllowTryTimes)
+                    {
+                        user.Status = (int)UserStatus.Lock;
+                    }
+                    OrgServiceMgr.DataProviderManager.UserDataProvider.Update(user);
+                    throw new PasswordWrongException();
+                }
+                if (user.PasswordWrongCount > 0)
+                {
+                    user.PasswordWrongCount = 0;
+                    OrgServiceMgr.DataProviderManager.UserDataProvider.Update(user);
+                }
+            }
+            var signedInUser = new SignedInUserModel
+            {
+                Token = Guid.NewGuid().ToString("N"),
+                UserId = user.ID,
+                UserIdentityId = user.IdentityId,
+                ClientType = clientInfo == null ? 0 : (int)clientInfo.ClientType,
+                ClientId = clientInfo?.ID,
+                ClientIP = clientInfo?.IP,
+                SignInTime = DateTime.Now
+            };
+            OrgServiceMgr.DataProviderManager.SignedInUserDataProvider.Insert(signedInUser);
+            return signedInUser.Token;
+        }
+
+        public UserInfo GetAuthenticatedUser(string token)
+        {
+            if (string.IsNullOrEmpty(token))
+            {
+                return null;
+            }
+            SignedInUserModel signedInUser = OrgServiceMgr.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(token);
+            if (signedInUser == null)
+            {
+                return null;
+            }
+            return OrgServiceMgr.UserService.GetUserById(signedInUser.UserId);
+        }
+
+        public bool TryAuthenticateToken(string token)
+        {
+            return GetAuthenticatedUser(token) != null;
+        }
+
+        public bool IsLogin(string token, out int result)
+        {
+            bool isLogin = TryAuthenticateToken(token);
+            result = isLogin ? (int)EDocErrorCode.Success : (int)EDocErrorCode.Unsuccessful;
+            return isLogin;
+        }
+    }
+}

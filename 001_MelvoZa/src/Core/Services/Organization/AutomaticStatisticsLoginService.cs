@@ -1,0 +1,19 @@
+using MelvoZa.Api.Services.Organization;
+using MelvoZa.Services;
+
+namespace MelvoZa.Core.Services.Organization
+{
+    /// <summary>
+    /// The counts of automatic sign-ins.
+    /// </summary>
+    public class AutomaticStatisticsLoginService : EDoc2ServiceBase, IAutomaticStatisticsLoginService, IBaseService
+    {
+        private OrganizationServiceManager OrgServiceMgr;
+
+        public AutomaticStatisticsLoginService(OrganizationServiceManager orgServiceMgr)
+        {
+            OrgServiceMgr = orgServiceMgr;
+            Initialize(orgServiceMgr.Instance);
+        }
+    }
+}

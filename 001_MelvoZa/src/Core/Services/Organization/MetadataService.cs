@@ -1,0 +1,26 @@
+using System;
+using MelvoZa.Api.Services.Organization;
+using MelvoZa.Dto.Org;
+using MelvoZa.Services;
+
+namespace MelvoZa.Core.Services.Organization
+{
+    /// <summary>
+    /// Extra named values kept on organisation objects.
+    /// </summary>
+    public class MetadataService : EDoc2ServiceBase, IMetadataService, IBaseService
+    {
+        private OrganizationServiceManager OrgServiceMgr;
+
+        public MetadataService(OrganizationServiceManager orgServiceMgr)
+        {
+            OrgServiceMgr = orgServiceMgr;
+            Initialize(orgServiceMgr.Instance);
+        }
+
+        public void SetMetadata(string operatorId, string objectId, MetadataType metadataType, string name, MetadataObject metadata)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace MelvoZa.Document
+{
+    /// <summary>
+    /// How a finished upload updates the file's versions.
+    /// </summary>
+    public enum EdocFileVerUpdateStrategy
+    {
+        NotSelectUpdateStrategy = 0,
+        OverlayLatestVersion = 1,
+        MajorUpgrade = 2,
+        MinorUpgrade = 3,
+        PublishMajorVersion = 4
+    }
+}

@@ -1,0 +1,13 @@
+namespace MelvoZa.Document
+{
+    /// <summary>
+    /// A publication of a folder.
+    /// </summary>
+    public class IEDoc2FolderPublish
+    {
+        /// <summary>
+        /// How often its files may be downloaded; -1 for no limit.
+        /// </summary>
+        public int Publish_DownLoadTime { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace MelvoZa.Document
+{
+    /// <summary>
+    /// A security level of documents.
+    /// </summary>
+    public class SecLevel
+    {
+        public string SecLevelName { get; set; }
+
+        public int SecLevelDegree { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// A client package offered for download, with its picture.
+    /// </summary>
+    public class EDoc2UpdatedVersion
+    {
+        public byte[] Image { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// The kind of object metadata is kept on.
+    /// </summary>
+    public enum MetadataType
+    {
+        User = 0
+    }
+}

@@ -1,0 +1,15 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// One metadata value.
+    /// </summary>
+    public class MetadataValue
+    {
+        public MetadataValue(object value)
+        {
+            Value = value;
+        }
+
+        public object Value { get; private set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// What a new position is made from.
+    /// </summary>
+    public class PositionCreateInfo
+    {
+        public string ParentId { get; set; }
+
+        public string Name { get; set; }
+    }
+}

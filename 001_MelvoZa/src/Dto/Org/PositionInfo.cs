@@ -1,0 +1,15 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// A position of the organisation.
+    /// </summary>
+    public class PositionInfo : OrgBasicInfo
+    {
+        /// <summary>
+        /// The parent position's id; empty for the top position.
+        /// </summary>
+        public virtual string ParentId { get; set; }
+
+        public virtual string DepartmentId { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+using MelvoZa.FDFS;
+using MelvoZa.RuleStorageService;
+
+namespace MelvoZa.FileAgent
+{
+    /// <summary>
+    /// Names a stored file: the file version, the kind of file, the storage the rule chose and the file name.
+    /// </summary>
+    public class FAInput
+    {
+        public FAInput(int fileVerId, FileStorageType fileStorageType, RuleStorageResult ruleStorageResult, string fileName)
+        {
+            FileVerId = fileVerId;
+            FileStorageType = fileStorageType;
+            RuleStorageResult = ruleStorageResult;
+            FileName = fileName;
+        }
+
+        public int FileVerId { get; set; }
+
+        public FileStorageType FileStorageType { get; set; }
+
+        public RuleStorageResult RuleStorageResult { get; set; }
+
+        public string FileName { get; set; }
+    }
+}

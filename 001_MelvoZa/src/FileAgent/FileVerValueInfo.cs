@@ -1,0 +1,9 @@
+namespace MelvoZa.FileAgent
+{
+    /// <summary>
+    /// The new version made for an upload.
+    /// </summary>
+    public class FileVerValueInfo
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa
+{
+    /// <summary>
+    /// A mail or message template.
+    /// </summary>
+    public class ITemplateInfo
+    {
+    }
+}

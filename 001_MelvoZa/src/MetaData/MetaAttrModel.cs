@@ -1,0 +1,14 @@
+namespace MelvoZa.MetaData
+{
+    /// <summary>
+    /// An attribute of a metadata record and its value.
+    /// </summary>
+    public class MetaAttrModel
+    {
+        public string AttrId { get; set; }
+
+        public string AttrValue { get; set; }
+
+        public MetaControlModel ControlModel { get; set; }
+    }
+}

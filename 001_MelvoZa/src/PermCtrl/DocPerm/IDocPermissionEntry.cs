@@ -1,0 +1,14 @@
+namespace MelvoZa.PermCtrl.DocPerm
+{
+    /// <summary>
+    /// A permission of a member on a folder or file.
+    /// </summary>
+    public interface IDocPermissionEntry
+    {
+        int MemberId { get; }
+
+        int MemberType { get; }
+
+        int PermCateId { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace MelvoZa.RuleStorageService
+{
+    /// <summary>
+    /// Outcome of a storage rule. A document error (also told as Remote) carries its own code.
+    /// </summary>
+    public enum RuleStorageCode
+    {
+        Success = 0,
+        DmsError = 1,
+        Remote = 1
+    }
+}

@@ -1,0 +1,41 @@
+using MelvoZa.Data.DataEntities;
+
+namespace MelvoZa
+{
+    /// <summary>
+    /// The tokens of signed-in users (table SignedInUserModel).
+    /// </summary>
+    public class SignedInUserManager
+    {
+        private readonly IEDoc2Instance instance;
+
+        public SignedInUserManager(IEDoc2Instance instance)
+        {
+            this.instance = instance;
+        }
+
+        /// <summary>
+        /// The number (IdentityId) of the user the token stands for; 0 when no signed-in user has the token.
+        /// </summary>
+        public int GetSignedInUserId(string token)
+        {
+            if (string.IsNullOrEmpty(token))
+            {
+                return 0;
+            }
+            SignedInUserModel signedInUser = instance.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(token);
+            return signedInUser == null ? 0 : signedInUser.UserIdentityId;
+        }
+
+        /// <summary>
+        /// Ends the token's sign-in.
+        /// </summary>
+        public void Remove(string token)
+        {
+            if (!string.IsNullOrEmpty(token))
+            {
+                instance.DataProviderManager.SignedInUserDataProvider.DeleteByPrimaryKeys(token);
+            }
+        }
+    }
+}

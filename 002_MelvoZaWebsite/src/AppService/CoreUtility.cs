@@ -1,0 +1,19 @@
+using System;
+using System.Text;
+
+namespace MelvoZa.AppService
+{
+    /// <summary>
+    /// Small helpers of the application services.
+    /// </summary>
+    public static class CoreUtility
+    {
+        /// <summary>
+        /// Decodes a Base64 text of UTF-8 bytes.
+        /// </summary>
+        public static string Base64Decode(string value)
+        {
+            return Encoding.UTF8.GetString(Convert.FromBase64String(value));
+        }
+    }
+}

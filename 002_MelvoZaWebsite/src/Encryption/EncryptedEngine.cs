@@ -1,0 +1,11 @@
+namespace MelvoZa.Encryption
+{
+    /// <summary>
+    /// The encryption engine downloads go through. No engine is installed on this server, so EncryptInfo is
+    /// null and downloads are written as they are stored.
+    /// </summary>
+    public class EncryptedEngine
+    {
+        public EncryptInfo EncryptInfo { get; private set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Form.Core.Service
+{
+    /// <summary>
+    /// The data service of the form templates' resource files.
+    /// </summary>
+    public interface IFileResourcesDetailService
+    {
+    }
+}

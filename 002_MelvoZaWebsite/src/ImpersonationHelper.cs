@@ -1,0 +1,36 @@
+using System;
+using MelvoZa.Document;
+
+namespace MelvoZa.Website
+{
+    /// <summary>
+    /// Acts as the owner of a publication or share for visitors who come with its code.
+    /// </summary>
+    public static class ImpersonationHelper
+    {
+        /// <summary>
+        /// A token of the user who published under the code (empty when no publication has it).
+        /// </summary>
+        public static int ImpersonatePublish(string code, string ip, out string token)
+        {
+            token = string.Empty;
+            IEDoc2FilePublish publish;
+            int result = WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(code, out publish);
+            if (publish == null)
+            {
+                return result;
+            }
+            return WebsiteUtility.Instance.OrgnizationManagement.Impersonate(publish.UserId, ip, MelvoZa.Common.ImpersonateHelper.GetAccessToken(), out token);
+        }
+
+        public static int ImpersonateShare(string code, string ip, out string token)
+        {
+            throw new NotImplementedException();
+        }
+
+        public static int UndoImpersonate(string token)
+        {
+            return WebsiteUtility.Instance.OrgnizationManagement.UndoImpersonate(token);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+namespace MelvoZa.Dto.Common
+{
+    /// <summary>
+    /// The result codes of the password-finding calls.
+    /// </summary>
+    public enum ResultCode
+    {
+        Success = 0,
+        Default = 1,
+        AccountEmpty = 2,
+        AccountNotExist = 3,
+        AccountLocked = 4,
+        AccountInvalid = 5,
+        AccountNotEmail = 6,
+        NoData = 7,
+        Repeat = 8,
+        KeyEmpty = 9,
+        KeyError = 10,
+        SendEmailError = 11,
+        CodeNoMatch = 12
+    }
+}

@@ -1,0 +1,23 @@
+#!/usr/bin/env bash
+# Starts MelvoZa with its database and stand-ins: MariaDB (database "melvoza", user "melvoza"), the search
+# stand-in (127.0.0.1:9200), the database-init stand-in (127.0.0.1:8785), then the server on ports 80 and 5002.
+# Settings: 003_MelvoZaWebApiServer/appsettings.json (environment variables override, e.g. ConnectionStrings__MelvoZa).
+set -euo pipefail
+cd "$(dirname "$0")"
+ROOT=$(pwd)
+DATA=${MELVOZA_DATA:-$ROOT/.run}
+mkdir -p "$DATA"
+
+service mariadb start >/dev/null
+mysql -e "CREATE DATABASE IF NOT EXISTS melvoza CHARACTER SET utf8mb4;
+  CREATE USER IF NOT EXISTS 'melvoza'@'127.0.0.1' IDENTIFIED BY 'melvoza';
+  CREATE USER IF NOT EXISTS 'melvoza'@'localhost' IDENTIFIED BY 'melvoza';
+  GRANT ALL ON melvoza.* TO 'melvoza'@'127.0.0.1'; GRANT ALL ON melvoza.* TO 'melvoza'@'localhost';"
+
+dotnet build MelvoZa.sln -c Release -v q -nologo
+DataPath="$DATA/search" nohup dotnet stubs/Elasticsearch/bin/Release/net10.0/ElasticsearchStandin.dll --urls http://127.0.0.1:9200 > "$DATA/search.log" 2>&1 &
+nohup dotnet stubs/DatabaseInit/bin/Release/net10.0/DatabaseInitStandin.dll --urls http://127.0.0.1:8785 > "$DATA/dbinit.log" 2>&1 &
+trap 'kill $(jobs -p) 2>/dev/null' EXIT
+
+cd 003_MelvoZaWebApiServer/bin/Release/net10.0
+StorageRoot=${StorageRoot:-$DATA/storage} dotnet MelvoZa.WebApiServer.dll

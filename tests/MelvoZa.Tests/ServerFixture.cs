@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using MySqlConnector;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// Starts the server as its README does (Program.Main in the built 003 folder) on an emptied database
+    /// "melvoza_test", with the search and database-init stand-ins, and stops them after the tests.
+    /// </summary>
+    public class ServerFixture : IAsyncLifetime
+    {
+        public const string BaseUrl = "http://127.0.0.1:80";
+        public const string AdminAccount = "admin";
+        public const string AdminPassword = "MelvoZa@2026";
+        private const string TestDatabase = "melvoza_test";
+        private readonly List<Process> processes = new List<Process>();
+        private readonly StringBuilder serverOutput = new StringBuilder();
+
+        public HttpClient Client { get; private set; }
+
+        public string Root { get; private set; }
+
+        public string ServerFolder { get; private set; }
+
+        public string ConnectionString
+        {
+            get { return $"Server=127.0.0.1;Port=3306;Database={TestDatabase};User ID=melvoza;Password=melvoza;"; }
+        }
+
+        public string ServerOutput
+        {
+            get { lock (serverOutput) { return serverOutput.ToString(); } }
+        }
+
+        public async Task InitializeAsync()
+        {
+            Root = FindRoot();
+            string configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name;
+            ServerFolder = Path.Combine(Root, "003_MelvoZaWebApiServer", "bin", configuration, "net10.0");
+            string work = Path.Combine(Path.GetTempPath(), "melvoza-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(work);
+
+            using (var connection = new MySqlConnection($"Server=127.0.0.1;Port=3306;User ID=melvoza;Password=melvoza;"))
+            {
+                await connection.OpenAsync();
+                var command = connection.CreateCommand();
+                command.CommandText = $"DROP DATABASE IF EXISTS {TestDatabase}; CREATE DATABASE {TestDatabase} CHARACTER SET utf8mb4;";
+                await command.ExecuteNonQueryAsync();
+            }
+
+            Start("dotnet", Path.Combine(Root, "stubs", "Elasticsearch", "bin", configuration, "net10.0", "ElasticsearchStandin.dll") + " --urls http://127.0.0.1:19200",
+                work, new Dictionary<string, string> { { "DataPath", Path.Combine(work, "search") } }, null);
+            Start("dotnet", Path.Combine(Root, "stubs", "DatabaseInit", "bin", configuration, "net10.0", "DatabaseInitStandin.dll") + " --urls http://127.0.0.1:18785",
+                work, new Dictionary<string, string>(), null);
+            Start("dotnet", Path.Combine(ServerFolder, "MelvoZa.WebApiServer.dll"), ServerFolder, new Dictionary<string, string>
+            {
+                { "ConnectionStrings__MelvoZa", ConnectionString },
+                { "ElasticSearch__SearchUrl", "http://127.0.0.1:19200" },
+                { "PolicyApiUrl", "http://127.0.0.1:18785/notify" },
+                { "StorageRoot", Path.Combine(work, "storage") },
+            }, serverOutput);
+
+            Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(60) };
+            DateTime deadline = DateTime.Now.AddMinutes(4);
+            while (true)
+            {
+                try
+                {
+                    await Client.GetAsync("/");
+                    return;
+                }
+                catch (HttpRequestException) when (DateTime.Now < deadline && !processes[2].HasExited)
+                {
+                    await Task.Delay(1000);
+                }
+                catch (Exception ex)
+                {
+                    throw new InvalidOperationException("The server did not start:\n" + ServerOutput, ex);
+                }
+            }
+        }
+
+        public Task DisposeAsync()
+        {
+            foreach (Process process in processes)
+            {
+                try
+                {
+                    if (!process.HasExited)
+                    {
+                        process.Kill(true);
+                        process.WaitForExit(10000);
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                }
+            }
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Signs in through the dispatcher and returns the token it hands out.
+        /// </summary>
+        public async Task<string> SignInAsync(string account, string password)
+        {
+            HttpResponseMessage response = await Client.PostAsync("/WebCore/Login", new FormUrlEncodedContent(new Dictionary<string, string> { { "account", account }, { "password", password } }));
+            return System.Text.Json.JsonSerializer.Deserialize<string>(await response.Content.ReadAsStringAsync());
+        }
+
+        private void Start(string file, string arguments, string folder, Dictionary<string, string> environment, StringBuilder output)
+        {
+            var info = new ProcessStartInfo(file, arguments)
+            {
+                WorkingDirectory = folder,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                RedirectStandardInput = true,
+            };
+            foreach (var pair in environment)
+            {
+                info.Environment[pair.Key] = pair.Value;
+            }
+            var process = Process.Start(info);
+            DataReceivedEventHandler collect = (sender, e) =>
+            {
+                if (output != null && e.Data != null)
+                {
+                    lock (output)
+                    {
+                        output.AppendLine(e.Data);
+                    }
+                }
+            };
+            process.OutputDataReceived += collect;
+            process.ErrorDataReceived += collect;
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            process.StandardInput.Close();
+            processes.Add(process);
+        }
+
+        private static string FindRoot()
+        {
+            var folder = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(folder.FullName, "MelvoZa.sln")))
+            {
+                folder = folder.Parent;
+            }
+            return folder.FullName;
+        }
+    }
+
+    [CollectionDefinition("server")]
+    public class ServerCollection : ICollectionFixture<ServerFixture>
+    {
+    }
+}
