@@ -65,6 +65,8 @@ namespace MelvoZa.Data
                 db.Dialect<MySQL57Dialect>();
                 db.Driver<MySqlConnectorDriver>();
             });
+            // The tables are looked up in the connection's database only, not in others the user can see.
+            configuration.SetProperty(NHibernate.Cfg.Environment.DefaultSchema, new MySqlConnector.MySqlConnectionStringBuilder(ConnectionString).Database);
 
             var mapper = new ConventionModelMapper();
             mapper.IsEntity((type, declared) => type.Namespace == EntityNamespace);
