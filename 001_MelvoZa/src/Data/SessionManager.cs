@@ -90,6 +90,7 @@ namespace MelvoZa.Data
                     if (length != null && length.MaximumLength > 4000)
                     {
                         map.Type(NHibernateUtil.StringClob);
+                        map.Length(length.MaximumLength);
                     }
                     else
                     {
