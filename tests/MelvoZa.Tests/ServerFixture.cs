@@ -44,7 +44,7 @@ namespace MelvoZa.Tests
         public async Task InitializeAsync()
         {
             Root = FindRoot();
-            string configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name;
+            string configuration = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
             ServerFolder = Path.Combine(Root, "003_MelvoZaWebApiServer", "bin", configuration, "net10.0");
             string work = Path.Combine(Path.GetTempPath(), "melvoza-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(work);

@@ -419,13 +419,11 @@ namespace MelvoZa.Services
 
         private DmsFolderDataEntity GetFolderEntity(int folderId)
         {
-            CreateTopFolders();
             return _instance.DataProviderManager.DmsFolderDataProvider.SelectFirstOrDefault(f => f.FolderId == folderId && !f.IsDeleted);
         }
 
         private IList<DmsFolderDataEntity> GetChildFolderEntities(int folderId)
         {
-            CreateTopFolders();
             return _instance.DataProviderManager.DmsFolderDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted).OrderBy(f => f.FolderName).ToList();
         }
 
@@ -458,6 +456,15 @@ namespace MelvoZa.Services
             Dto.Org.UserInfo user;
             result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
             userId = user == null ? 0 : user.IdentityId;
+        }
+
+        /// <summary>
+        /// The instance creates its managements when the program starts: the top folders are made then.
+        /// </summary>
+        public override void Initialize(IEDoc2Instance instance)
+        {
+            base.Initialize(instance);
+            CreateTopFolders();
         }
 
         /// <summary>
