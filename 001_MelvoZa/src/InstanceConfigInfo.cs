@@ -64,6 +64,8 @@ namespace MelvoZa
 
         public string DefaultRedirectUrl { get; set; } = "/index.html";
 
+        public string SystemInitStatus { get; set; }
+
         public string MessageServerAddress { get; set; }
 
         public int DirectoryTreePageSize { get; set; }

@@ -14,6 +14,8 @@ namespace MelvoZa.Dto
 
         public string ProductSeries { get; set; }
 
+        public string ProductType { get; set; }
+
         public int MaxRegionServers { get; set; }
 
         /// <summary>

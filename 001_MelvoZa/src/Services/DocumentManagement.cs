@@ -527,5 +527,25 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public void BackgroundOperationLogAddorDelete(string token, string type, string remark, string operation)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void BackgroundOperationLogUpdate(string token, string type, object oldValue, object newValue, string remark)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int ZipFileOrFolder(string token, string strJson, FexAgentInfo fexAgentInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int FexAgentFileSave(string path)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -123,5 +123,13 @@ namespace MelvoZa.Services
         int DeleteFileType(string token, string extName);
 
         int SetFileType(string token, string extensionName, string iconTypeName, bool isCustomIconType, string remark, string contentType, bool canExtEdit, bool canLocalPreview);
+
+        void BackgroundOperationLogAddorDelete(string token, string type, string remark, string operation);
+
+        void BackgroundOperationLogUpdate(string token, string type, object oldValue, object newValue, string remark);
+
+        int ZipFileOrFolder(string token, string strJson, FexAgentInfo fexAgentInfo);
+
+        int FexAgentFileSave(string path);
     }
 }

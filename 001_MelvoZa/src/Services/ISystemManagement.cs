@@ -4,6 +4,7 @@ using MelvoZa.UI;
 using System;
 using MelvoZa.Document;
 using MelvoZa.Dto;
+using MelvoZa.TaskPlan;
 
 namespace MelvoZa.Services
 {
@@ -91,5 +92,45 @@ namespace MelvoZa.Services
         int GetMenuConfigTypeList(string token, string modeleType, string type, ref List<IMenuConfig> menuConfigList);
 
         int GetMenuConfigByParent(string parentIds, string typeName, string moduleType, ref List<IMenuConfig> menuConfigList);
+
+        int AddMenuConfig(string token, string command, string icon, string textzhcn, string textzhtw, string texten, string textjp, string type, string perm, string moduleType, int parentId, int isSystem, string menuId, int isShow, int sortNum);
+
+        int GetTaskList(string token, string taskNameLike, ref List<IEDoc2Task> tasks);
+
+        int DeleteLog(DateTime date, int logType);
+
+        int GetPlanByName(string token, string planName, ref IEDoc2Plan plan);
+
+        int GetTashInfo(string token, string planName, ref List<IEDoc2Task> tasks);
+
+        int CreatePlan(string token, DateTime execTime, string planName, int planPeriods, int planSpace, string planConfig, DateTime startDate, DateTime endDate, out int planId);
+
+        int CreateTask(string token, int planId, string taskName, string taskInfo, string taskAssembly);
+
+        int ChangePlan(string token, int planId, DateTime execTime, string planName, int planPeriods, int planSpace, string planConfig, DateTime startDate, DateTime endDate);
+
+        int ChangeTask(string token, int taskId, int planId, string taskName, string taskInfo, string taskAssembly);
+
+        int UndoPlan(string token, string planName);
+
+        int UndoTask(string token, int planId);
+
+        int HandArchiveLoginLog(string token, DateTime date, ref string error);
+
+        int VerifyDbConn(string token, string server, string dataBase, string userId, string pwd, ref bool canConn);
+
+        int GetTemplate(string token, string category, out List<ITemplateInfo> templates);
+
+        int CreateTemplate(string token, string category, string name, string lang, string content);
+
+        int ChangeTemplate(string token, string category, string name, string lang, string content, string newName = null);
+
+        int DeleteTemplate(string token, string category, string name, string lang);
+
+        int GetAllNav(string token, out List<IQuickNavigation> navigations);
+
+        int EditNavActivity(string token, int id);
+
+        int EditNavShow(string token, int id);
     }
 }

@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using System.Linq;
 using MelvoZa.Document;
 using MelvoZa.Dto;
+using MelvoZa.TaskPlan;
 
 namespace MelvoZa.Services
 {
@@ -263,6 +264,106 @@ namespace MelvoZa.Services
         }
 
         public int GetMenuConfigByParent(string parentIds, string typeName, string moduleType, ref List<IMenuConfig> menuConfigList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int AddMenuConfig(string token, string command, string icon, string textzhcn, string textzhtw, string texten, string textjp, string type, string perm, string moduleType, int parentId, int isSystem, string menuId, int isShow, int sortNum)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTaskList(string token, string taskNameLike, ref List<IEDoc2Task> tasks)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteLog(DateTime date, int logType)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetPlanByName(string token, string planName, ref IEDoc2Plan plan)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTashInfo(string token, string planName, ref List<IEDoc2Task> tasks)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CreatePlan(string token, DateTime execTime, string planName, int planPeriods, int planSpace, string planConfig, DateTime startDate, DateTime endDate, out int planId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CreateTask(string token, int planId, string taskName, string taskInfo, string taskAssembly)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int ChangePlan(string token, int planId, DateTime execTime, string planName, int planPeriods, int planSpace, string planConfig, DateTime startDate, DateTime endDate)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int ChangeTask(string token, int taskId, int planId, string taskName, string taskInfo, string taskAssembly)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UndoPlan(string token, string planName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UndoTask(string token, int planId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int HandArchiveLoginLog(string token, DateTime date, ref string error)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int VerifyDbConn(string token, string server, string dataBase, string userId, string pwd, ref bool canConn)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTemplate(string token, string category, out List<ITemplateInfo> templates)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int CreateTemplate(string token, string category, string name, string lang, string content)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int ChangeTemplate(string token, string category, string name, string lang, string content, string newName = null)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteTemplate(string token, string category, string name, string lang)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetAllNav(string token, out List<IQuickNavigation> navigations)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int EditNavActivity(string token, int id)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int EditNavShow(string token, int id)
         {
             throw new NotImplementedException();
         }

@@ -1,7 +1,5 @@
 using MelvoZa.Common.Cache;
 using MelvoZa.Dto;
-using MelvoZa.ICore;
-using MelvoZa.Package.Json;
 using MelvoZa.TaskPlan;
 using MelvoZa.UI;
 using System;

@@ -1,45 +1,15 @@
 using ICSharpCode.SharpZipLib.Zip;
-using KlvForPublic.HelpLibrary;
-using Jalravo.DataAeolus.DbSpecial.Data;
-using Jalravo.Nosql.BusinessWork;
-using Jalravo.Nosql.Log;
-using Jalravo.Nosql.MasterInformation;
-using Jalravo.Portal.Platform.Core.Models;
-using Jalravo.Portal.Platform.Core.Services;
-using Jalravo.Portal.Platform.Core.Services.Models;
 using Microsoft.AspNetCore.Http;
-using ModelCommon.ValueObject;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 
-using MelvoZa.ICore.TokenExpand;
-using MelvoZa.ISecretService.Models;
-using MelvoZa.Interface.Data;
 using MelvoZa.Common;
-using MelvoZa.Core.Common;
 using MelvoZa.Core.SignalrService;
-using MelvoZa.DataPortCommon;
-using MelvoZa.Core.LogServer;
-using MelvoZa.Proxy;
-using Jalravo.Portal.Platform.Common.Utilities;
-using MelvoZa.Data.Entity;
-using MelvoZa.Data.Dao;
-using MelvoZa.ICore;
 using Newtonsoft.Json.Linq;
-using MelvoZa.Core.Db;
-using UtilityCopy;
-using MelvoZa.Util;
 using MelvoZa.Common.Cache;
-using MelvoZa.DAO;
-using MelvoZa.Interfaces.Services;
 using MelvoZa.Form.Core;
-using MelvoZa.ISecretService.Client;
-using Jalravo.ORM.Common;
-using MelvoZa.Config;
-using Jalravo.Portal.Platform.Common.JwtSecurity;
-using MelvoZa.Core.AppService;
 
 namespace MelvoZa.Website.WebControls
 {

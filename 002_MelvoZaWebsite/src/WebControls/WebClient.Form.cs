@@ -1,48 +1,23 @@
 using MelvoZa.Data;
 using MelvoZa.Dto.Org;
-using Jalravo.Library.Utilities.Net;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using MelvoZa.Portal.Api;
-using MelvoZa.Dto.Mail;
-using MelvoZa.Document.DocInfo;
-using MelvoZa.Package.Cache;
 using MelvoZa.Package.Log;
-using MelvoZa.Api.Document;
 using MelvoZa.Common.Cache;
-using MelvoZa.Api.FlowXml;
-using MelvoZa.Collections.Cache;
 using MelvoZa.Document;
 using MelvoZa.Website.Core.Model;
-using MelvoZa.Security.Core;
-using MelvoZa.Data.MongoDataProviders;
-using MelvoZa.Api.MetaData;
 using Word2vec;
 using Word2vec.Tools;
 using System.Data.Common;
 using System.Collections.Concurrent;
-using MelvoZa.Document.Datans;
-using MelvoZa.WorkFlow;
 using MelvoZa.FileAgent;
-using MelvoZa.Collections;
-using Jalravo.Library.Utilities;
-using MelvoZa.Document.DocView;
-using MelvoZa.Dto.Document;
-using MelvoZa.Security;
-using MelvoZa.Api.Root;
-using EDoc2Response = MelvoZa.Dto.EDoc2Response;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using MelvoZa.Core.Cache;
 using MelvoZa.Form.Data;
-using MelvoZa.ICore.Data;
-using MelvoZa.Core.Data;
 using System.IO.Compression;
 using MelvoZa.Form;
-using MelvoZa.ICore;
-using MelvoZa.Api.Form;
 
 namespace MelvoZa.Website.WebControls
 {
