@@ -1,7 +1,7 @@
 using System;
 using System.IO;
-using MelvoZa.Api.Configuration;
 using MelvoZa.Core.Storage;
+using MelvoZa.Region;
 
 namespace MelvoZa.Services
 {
@@ -17,11 +17,11 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The folder of the shared storage: setting "StorageRoot".
+        /// The folder of the shared storage: "shared" under the storage root, the file agent's storage 0.
         /// </summary>
         private static string StorageRoot
         {
-            get { return Path.GetFullPath(ConfigManager.Get("StorageRoot", "storage")); }
+            get { return Path.Combine(RegionConfig.GetLocalRootPath(), "shared"); }
         }
 
         /// <summary>
