@@ -44,6 +44,16 @@ namespace MelvoZa.Tests
             Assert.Equal(7, result.GetProperty("result").GetInt32());
         }
 
+        [Fact]
+        public async Task ValueCarryingAScriptIsRefusedBeforeAnyHandlerRuns()
+        {
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "module", "WebClient" }, { "fun", "GetGlobalInfoForPublish" }, { "name", "<script>alert(1)</script>" } });
+
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", form);
+
+            Assert.Equal(System.Net.HttpStatusCode.BadRequest, response.StatusCode);
+        }
+
         private async Task<JsonElement> PostAsync(string path, Dictionary<string, string> values)
         {
             HttpResponseMessage response = await server.Client.PostAsync(path, new FormUrlEncodedContent(values));

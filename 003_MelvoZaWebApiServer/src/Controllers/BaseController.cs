@@ -1,5 +1,5 @@
 using System;
-using System.Text.RegularExpressions;
+using MelvoZa.AppService.Xss;
 using MelvoZa.Common.Cache;
 using MelvoZa.Dto.Common;
 using MelvoZa.WebApiServer.Models;
@@ -18,8 +18,6 @@ namespace MelvoZa.WebApiServer.Controllers
         /// Values kept for one browser (cookie "sessionCacheId") for half an hour.
         /// </summary>
         private static readonly EDoc2CacheManager sessionCache = new EDoc2CacheManager(new CacheConfig { CacheName = "sessionCache", ExpiredSeconds = 1800 });
-
-        private static readonly Regex ScriptPattern = new Regex(@"<\s*script\b", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         /// <summary>
         /// The separator of the folder and file paths (paths of ids, such as "1\5\9").
@@ -75,24 +73,7 @@ namespace MelvoZa.WebApiServer.Controllers
         /// </summary>
         protected string FilterRequest()
         {
-            foreach (var item in Request.Query)
-            {
-                if (ScriptPattern.IsMatch(item.Value.ToString()))
-                {
-                    return item.Key;
-                }
-            }
-            if (Request.HasFormContentType)
-            {
-                foreach (var item in Request.Form)
-                {
-                    if (ScriptPattern.IsMatch(item.Value.ToString()))
-                    {
-                        return item.Key;
-                    }
-                }
-            }
-            return string.Empty;
+            return FieldXssFilterAttribute.FindScriptValue(Request);
         }
     }
 }

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using System;
@@ -15,13 +16,23 @@ namespace MelvoZa.AppService.Xss
 
         public override void OnActionExecuting(ActionExecutingContext context)
         {
-            var request = context.HttpContext.Request;
+            string key = FindScriptValue(context.HttpContext.Request);
+            if (!string.IsNullOrEmpty(key))
+            {
+                context.Result = new BadRequestObjectResult("illegal value: " + key);
+            }
+        }
+
+        /// <summary>
+        /// The name of the first query or form value that carries a script tag; empty when there is none.
+        /// </summary>
+        public static string FindScriptValue(HttpRequest request)
+        {
             foreach (var item in request.Query)
             {
                 if (XssPattern.IsMatch(item.Value.ToString()))
                 {
-                    context.Result = new BadRequestObjectResult("illegal value: " + item.Key);
-                    return;
+                    return item.Key;
                 }
             }
             if (request.HasFormContentType)
@@ -30,11 +41,11 @@ namespace MelvoZa.AppService.Xss
                 {
                     if (XssPattern.IsMatch(item.Value.ToString()))
                     {
-                        context.Result = new BadRequestObjectResult("illegal value: " + item.Key);
-                        return;
+                        return item.Key;
                     }
                 }
             }
+            return string.Empty;
         }
     }
 }
