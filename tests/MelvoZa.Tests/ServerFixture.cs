@@ -21,7 +21,7 @@ namespace MelvoZa.Tests
         public const string BaseUrl = "http://127.0.0.1:80";
         public const string AdminAccount = "admin";
         public const string AdminPassword = "MelvoZa@2026";
-        private const string TestDatabase = "melvoza_test";
+        private static readonly string TestDatabase = Environment.GetEnvironmentVariable("MELVOZA_TEST_DATABASE") ?? "melvoza_test";
         private readonly List<Process> processes = new List<Process>();
         private readonly StringBuilder serverOutput = new StringBuilder();
 
