@@ -107,6 +107,8 @@ namespace MelvoZa
 
         public ITeamManagement TeamManagement { get; private set; }
 
+        public PermCtrl.PermModule PermModule { get; } = new PermCtrl.PermModule();
+
         public IWatermarkManagement WatermarkManagement { get; private set; }
 
         public IMailManagement MailManagement { get; private set; }

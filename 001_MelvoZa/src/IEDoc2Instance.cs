@@ -65,6 +65,8 @@ namespace MelvoZa
 
         IWatermarkManagement WatermarkManagement { get; }
 
+        PermCtrl.PermModule PermModule { get; }
+
         IMailManagement MailManagement { get; }
         IFileDecryptManagement FileDecryptManagement { get; }
     }

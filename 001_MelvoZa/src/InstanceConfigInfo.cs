@@ -8,6 +8,11 @@ namespace MelvoZa
     {
         public string TimeZone { get; set; }
 
+        /// <summary>
+        /// The password a user made by an administrator starts with; none takes the password strategy's default.
+        /// </summary>
+        public string DefaultUserPassword { get; set; }
+
         public string Language { get; set; }
 
         public string DateFormat { get; set; }

@@ -38,5 +38,10 @@ namespace MelvoZa
         {
             get { return OrganizationServiceManager.GetInstance().PositionService; }
         }
+
+        public static IOrganizationService OrganizationService
+        {
+            get { return OrganizationServiceManager.GetInstance().OrganizationService; }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MelvoZa.Dto.Org;
 
 namespace MelvoZa.Services
@@ -12,9 +13,35 @@ namespace MelvoZa.Services
         /// </summary>
         DepartmentInfo GetTopDepartment();
 
+        DepartmentInfo GetDepartmentById(string departmentId);
+
+        DepartmentInfo GetDepartmentByIdentityId(int identityId);
+
+        DepartmentInfo GetDepartmentByCode(string code);
+
+        /// <summary>
+        /// The departments right below the parent, in their order.
+        /// </summary>
+        List<DepartmentInfo> GetChildDepartments(string parentId);
+
+        /// <summary>
+        /// The ids of the department and of all the departments below it.
+        /// </summary>
+        List<string> GetDepartmentIdsWithChildren(string departmentId);
+
+        List<DepartmentInfo> SearchByName(string name);
+
         /// <summary>
         /// Makes a department and its manager position.
         /// </summary>
         DepartmentInfo Create(string operatorId, DepartmentCreateInfo info);
+
+        DepartmentInfo Create(string operatorId, string parentId, DepartmentCreateInfo info);
+
+        void ChangeInfo(string departmentId, string name, string code, string remark, int sort);
+
+        void Move(string departmentId, string newParentId);
+
+        void Delete(string departmentId);
     }
 }

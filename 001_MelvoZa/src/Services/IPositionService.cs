@@ -1,9 +1,10 @@
+using System.Collections.Generic;
 using MelvoZa.Dto.Org;
 
 namespace MelvoZa.Services
 {
     /// <summary>
-    /// The positions of the organisation.
+    /// The positions of the organisation and the users who hold them.
     /// </summary>
     public interface IPositionService
     {
@@ -11,5 +12,41 @@ namespace MelvoZa.Services
         /// The position with no parent.
         /// </summary>
         PositionInfo GetTopPosition();
+
+        PositionInfo GetPositionById(string positionId);
+
+        PositionInfo GetPositionByIdentityId(int identityId);
+
+        /// <summary>
+        /// The positions right below the parent, in their order.
+        /// </summary>
+        List<PositionInfo> GetChildPositions(string parentId);
+
+        List<PositionInfo> SearchByName(string name);
+
+        /// <summary>
+        /// Makes a position below the position info.ParentId names, in that position's department.
+        /// </summary>
+        PositionInfo Create(string operatorId, PositionCreateInfo info);
+
+        void ChangeInfo(string positionId, string name, string code, string remark, int level);
+
+        void Move(string positionId, string newParentId);
+
+        void Delete(string positionId);
+
+        /// <summary>
+        /// The positions the user holds: its main position and the others.
+        /// </summary>
+        List<PositionInfo> GetPositionsOfUser(string userId);
+
+        /// <summary>
+        /// The ids of the users who hold the position.
+        /// </summary>
+        List<string> GetUserIdsInPosition(string positionId);
+
+        void AddUsersToPosition(string positionId, IEnumerable<string> userIds);
+
+        void RemoveUserFromPosition(string positionId, string userId);
     }
 }

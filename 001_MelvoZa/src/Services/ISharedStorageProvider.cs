@@ -6,7 +6,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// The shared storage folder on the local disk.
     /// </summary>
-    public interface ISharedStorageProvider
+    public partial interface ISharedStorageProvider
     {
         bool ExistsLocalFile(string filePath, long? timestamp = null);
 

@@ -7,7 +7,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Teams and their folders.
     /// </summary>
-    public interface ITeamManagement
+    public partial interface ITeamManagement
     {
         int GetTopTeamFolderId();
 

@@ -5,7 +5,7 @@ using MelvoZa.Region;
 
 namespace MelvoZa.Services
 {
-    public class SharedStorageProvider : EDoc2ServiceBase, ISharedStorageProvider, IBaseManagement
+    public partial class SharedStorageProvider : EDoc2ServiceBase, ISharedStorageProvider, IBaseManagement
     {
         /// <summary>
         /// The folder of this node's local copies: the web root (wwwroot of the working folder), which the static

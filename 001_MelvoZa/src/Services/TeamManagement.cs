@@ -7,7 +7,7 @@ using MelvoZa.Team;
 
 namespace MelvoZa.Services
 {
-    public class TeamManagement : EDoc2ServiceBase, ITeamManagement, IBaseManagement
+    public partial class TeamManagement : EDoc2ServiceBase, ITeamManagement, IBaseManagement
     {
         /// <summary>
         /// The folder that holds the teams' folders.

@@ -9,6 +9,14 @@ namespace MelvoZa.AppService
     public static class CoreUtility
     {
         /// <summary>
+        /// The "default" document instance (WebsiteUtility.Instance).
+        /// </summary>
+        public static IEDoc2Instance Instance
+        {
+            get { return Website.WebsiteUtility.Instance; }
+        }
+
+        /// <summary>
         /// Decodes a Base64 text of UTF-8 bytes.
         /// </summary>
         public static string Base64Decode(string value)

@@ -2,7 +2,6 @@ using MelvoZa.Package.Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MelvoZa.ICore;
 using MelvoZa.Dto.Org;
 using MelvoZa.Document;
 using CsQuery.ExtensionMethods;

@@ -3,7 +3,6 @@ using MelvoZa.Dto;
 
 
 using MelvoZa.Dto.Org;
-using MelvoZa.ICore;
 using System;
 using System.Collections;
 using System.Collections.Generic;

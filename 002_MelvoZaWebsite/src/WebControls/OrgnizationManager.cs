@@ -3,21 +3,10 @@ namespace MelvoZa.Website.WebControls
     using MelvoZa;
     using MelvoZa.AppService;
     using MelvoZa.AppService.Core;
-    using MelvoZa.AppService.CSM;
-    using MelvoZa.AppService.InstanceProcess.Service;
-    using MelvoZa.BPM;
     using MelvoZa.Common;
     using MelvoZa.Core;
-    using MelvoZa.Dto.Archives;
     using MelvoZa.Dto.Org;
-    using MelvoZa.ICore.Interface;
-    using MelvoZa.Package.Cache;
-    using MelvoZa.Security;
-    using MelvoZa.SMS;
-    using MelvoZa.Source.Arch;
-    using MelvoZa.Source.Org;
     using MelvoZa.Watermark;
-    using Jalravo.Portal.Platform.Core;
     using Microsoft.AspNetCore.Http;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
@@ -183,10 +172,10 @@ namespace MelvoZa.Website.WebControls
         {
             Dictionary<string, dynamic> currentUser = new Dictionary<string, dynamic>();
             string currentToken = WebsiteUtility.CurrentUserToken;
-            int currentUserId = MelvoZa.Security.OrgServiceFactory.UserService.GetCurrentUserIdentityId(currentToken);
+            int currentUserId = OrgServiceFactory.UserService.GetCurrentUserIdentityId(currentToken);
             if (currentUserId > 0)
             {
-                var userInfo = MelvoZa.Security.OrgServiceFactory.UserService.GetUserByIdentityId(currentUserId, true);
+                var userInfo = OrgServiceFactory.UserService.GetUserByIdentityId(currentUserId, true);
                 currentUser = UserUtils.GetUserExtDic(userInfo, currentToken);
                 currentUser["token"] = currentToken;
                 var isGaValidata = false;
@@ -219,7 +208,7 @@ namespace MelvoZa.Website.WebControls
 
         protected void GetCurrentUserQrCode(Dictionary<string, object> result)
         {
-            var userInfo = MelvoZa.Security.OrgServiceFactory.UserService.GetUserByAccount(WebsiteUtility.CurrentUserInfo.Account);
+            var userInfo = OrgServiceFactory.UserService.GetUserByAccount(WebsiteUtility.CurrentUserInfo.Account);
             if (userInfo == null)
             {
                 result["result"] = 4;
@@ -274,7 +263,7 @@ namespace MelvoZa.Website.WebControls
 
         protected void ValidateUserTwoFactorPIN(Dictionary<string, object> result)
         {
-            var userInfo = MelvoZa.Security.OrgServiceFactory.UserService.GetUserByAccount(WebsiteUtility.CurrentUserInfo.Account);
+            var userInfo = OrgServiceFactory.UserService.GetUserByAccount(WebsiteUtility.CurrentUserInfo.Account);
             if (userInfo == null)
             {
                 result["result"] = 4;
@@ -306,7 +295,7 @@ namespace MelvoZa.Website.WebControls
 
         protected void ResetUserSecretKey(Dictionary<string, object> result)
         {
-            var userInfo = MelvoZa.Security.OrgServiceFactory.UserService.GetUserByAccount(WebsiteUtility.CurrentUserInfo.Account);
+            var userInfo = OrgServiceFactory.UserService.GetUserByAccount(WebsiteUtility.CurrentUserInfo.Account);
             if (userInfo == null)
             {
                 result["result"] = 4;

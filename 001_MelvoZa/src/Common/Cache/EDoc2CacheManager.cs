@@ -44,6 +44,14 @@ namespace MelvoZa.Common.Cache
         /// <summary>
         /// "local" or "redis".
         /// </summary>
+        /// <summary>
+        /// The time as seconds since 1970-01-01 UTC, the stamp the cache keeps of a user's changes.
+        /// </summary>
+        public static long? GetUserChangeTimestamp(DateTime time)
+        {
+            return new DateTimeOffset(time).ToUnixTimeSeconds();
+        }
+
         public static string CacheModule
         {
             get { return ConfigManager.Get("CacheModule", "local"); }

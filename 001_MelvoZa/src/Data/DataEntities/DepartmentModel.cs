@@ -15,6 +15,15 @@ namespace MelvoZa.Data.DataEntities
 
         public string Name { get; set; }
 
+        public string Code { get; set; }
+
+        public string Remark { get; set; }
+
+        /// <summary>
+        /// The place among the departments of the same parent (lower first).
+        /// </summary>
+        public int Sort { get; set; }
+
         /// <summary>
         /// The parent department's id; empty for the top department.
         /// </summary>

@@ -21,6 +21,11 @@ namespace MelvoZa.Data.DataEntities
 
         public int GroupType { get; set; }
 
+        /// <summary>
+        /// The id of the group this group is a member of; empty for a top group.
+        /// </summary>
+        public string ParentId { get; set; }
+
         public string CreatorId { get; set; }
 
         public DateTime CreateTime { get; set; }

@@ -15,6 +15,17 @@ namespace MelvoZa.Data.DataEntities
 
         public string Name { get; set; }
 
+        public string Code { get; set; }
+
+        public string Remark { get; set; }
+
+        public int Level { get; set; }
+
+        /// <summary>
+        /// The place among the positions of the same parent (lower first).
+        /// </summary>
+        public int Sort { get; set; }
+
         /// <summary>
         /// The parent position's id; empty for the top position.
         /// </summary>

@@ -60,6 +60,17 @@ namespace MelvoZa.Data.DataEntities
 
         public string Remark { get; set; }
 
+        /// <summary>
+        /// The place among the users of a list (lower first).
+        /// </summary>
+        public int Sort { get; set; }
+
+        public string SecretKey { get; set; }
+
+        public bool GAStatus { get; set; }
+
+        public int TopPersonalFolderId { get; set; }
+
         public string CreatorId { get; set; }
 
         public DateTime CreateTime { get; set; }

@@ -7,6 +7,10 @@ namespace MelvoZa.Dto.Org
     {
         public string Name { get; set; }
 
+        public string Code { get; set; }
+
+        public string Remark { get; set; }
+
         public PositionCreateInfo ManagerPositionInfo { get; set; }
     }
 }

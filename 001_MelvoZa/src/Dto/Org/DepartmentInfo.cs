@@ -14,5 +14,13 @@ namespace MelvoZa.Dto.Org
         /// The id of the department's manager position.
         /// </summary>
         public virtual string ManagerPositionId { get; set; }
+
+        public virtual int ManagerPositionIdentityId { get; set; }
+
+        public virtual int ParentIdentityId { get; set; }
+
+        public virtual string ParentName { get; set; }
+
+        public virtual int Sort { get; set; }
     }
 }

@@ -5,6 +5,11 @@ namespace MelvoZa.Dto.Org
     /// </summary>
     public enum EnableValidateTwoFactorEnum
     {
-        None = 0
+        None = 0,
+
+        /// <summary>
+        /// A time-based one-time password of an authenticator app, from the user's secret key.
+        /// </summary>
+        GoogleAuthenticator = 1
     }
 }

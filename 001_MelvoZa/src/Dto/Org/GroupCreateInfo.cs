@@ -12,5 +12,10 @@ namespace MelvoZa.Dto.Org
         public string Remark { get; set; }
 
         public GroupType GroupType { get; set; }
+
+        /// <summary>
+        /// The id of the group the new group is a member of; empty for a top group.
+        /// </summary>
+        public string ParentId { get; set; }
     }
 }

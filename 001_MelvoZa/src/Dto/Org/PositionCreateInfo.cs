@@ -8,5 +8,11 @@ namespace MelvoZa.Dto.Org
         public string ParentId { get; set; }
 
         public string Name { get; set; }
+
+        public string Code { get; set; }
+
+        public string Remark { get; set; }
+
+        public int Level { get; set; }
     }
 }

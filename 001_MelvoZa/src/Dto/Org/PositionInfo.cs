@@ -11,5 +11,15 @@ namespace MelvoZa.Dto.Org
         public virtual string ParentId { get; set; }
 
         public virtual string DepartmentId { get; set; }
+
+        public virtual int DepartmentIdentityId { get; set; }
+
+        public virtual int ParentIdentityId { get; set; }
+
+        public virtual string ParentName { get; set; }
+
+        public virtual int LevelId { get; set; }
+
+        public virtual int Sort { get; set; }
     }
 }

@@ -23,6 +23,8 @@ namespace MelvoZa.Dto.Org
 
         public Gender Gender { get; set; }
 
+        public DateTime? Birthday { get; set; }
+
         public string Telephone { get; set; }
 
         public string Mobile { get; set; }

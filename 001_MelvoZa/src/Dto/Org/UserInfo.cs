@@ -56,5 +56,22 @@ namespace MelvoZa.Dto.Org
         public virtual int MainPositionIdentityId { get; set; }
 
         public virtual string MainPositionName { get; set; }
+
+        public virtual int Sort { get; set; }
+
+        /// <summary>
+        /// The key the user's authenticator app makes its one-time passwords from.
+        /// </summary>
+        public virtual string SecretKey { get; set; }
+
+        /// <summary>
+        /// Whether the user has set up its authenticator app.
+        /// </summary>
+        public virtual bool GAStatus { get; set; }
+
+        /// <summary>
+        /// The id of the user's personal top folder; 0 while it has none.
+        /// </summary>
+        public virtual int TopPersonalFolderId { get; set; }
     }
 }

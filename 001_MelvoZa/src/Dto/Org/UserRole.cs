@@ -6,6 +6,16 @@ namespace MelvoZa.Dto.Org
     public enum UserRole
     {
         User = 0,
-        SystemAdministrator = 1
+        SystemAdministrator = 1,
+
+        /// <summary>
+        /// A user from outside the organisation.
+        /// </summary>
+        Outsider = 2,
+
+        /// <summary>
+        /// A user of the organisation with no administrator role.
+        /// </summary>
+        BasicUser = User
     }
 }

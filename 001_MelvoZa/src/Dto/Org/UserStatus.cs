@@ -7,6 +7,17 @@ namespace MelvoZa.Dto.Org
     {
         Normal = 0,
         Lock = 1,
-        Logoff = 2
+        Logoff = 2,
+        PasswordExpired = 3,
+
+        /// <summary>
+        /// A user that may sign in: one in the Normal state.
+        /// </summary>
+        Enabled = Normal,
+
+        /// <summary>
+        /// A user an administrator disabled is locked: it may not sign in until it is enabled again.
+        /// </summary>
+        Disabled = Lock
     }
 }

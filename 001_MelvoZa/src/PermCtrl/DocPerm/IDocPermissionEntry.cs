@@ -9,6 +9,12 @@ namespace MelvoZa.PermCtrl.DocPerm
 
         int MemberType { get; }
 
-        int PermCateId { get; }
+        int PermCateId { get; set; }
+
+        int PermFileVers { get; set; }
+
+        int PermFileAttachs { get; set; }
+
+        int PermType { get; set; }
     }
 }

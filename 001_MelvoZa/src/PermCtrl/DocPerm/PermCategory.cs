@@ -11,5 +11,13 @@ namespace MelvoZa.PermCtrl.DocPerm
         /// The permission bits of the set.
         /// </summary>
         public int Perm { get; set; }
+
+        public int PermFolders { get; set; }
+
+        public int PermFiles { get; set; }
+
+        public int PermFileVers { get; set; }
+
+        public int PermFileAttachs { get; set; }
     }
 }

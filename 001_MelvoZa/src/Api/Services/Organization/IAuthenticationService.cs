@@ -5,7 +5,7 @@ namespace MelvoZa.Api.Services.Organization
     /// <summary>
     /// Sign-in and the tokens it gives.
     /// </summary>
-    public interface IAuthenticationService
+    public partial interface IAuthenticationService
     {
         /// <summary>
         /// Signs the account in and returns its new token.

@@ -6,7 +6,7 @@ namespace MelvoZa.Api.Services.Organization
     /// <summary>
     /// The functions of the administration and the members' rights on them.
     /// </summary>
-    public interface IFunctionService
+    public partial interface IFunctionService
     {
         /// <summary>
         /// Whether the user, one of its groups, positions or departments, or everyone, is authorized on the function.

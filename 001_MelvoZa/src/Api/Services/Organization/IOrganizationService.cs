@@ -3,7 +3,7 @@ namespace MelvoZa.Api.Services.Organization
     /// <summary>
     /// The organisation tree of departments and positions.
     /// </summary>
-    public interface IOrganizationService
+    public partial interface IOrganizationService
     {
     }
 }

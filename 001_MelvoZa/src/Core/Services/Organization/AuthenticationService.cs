@@ -11,7 +11,7 @@ namespace MelvoZa.Core.Services.Organization
     /// <summary>
     /// Signs users in. Each sign-in gets a new token, kept with the user and the client in table SignedInUserModel.
     /// </summary>
-    public class AuthenticationService : EDoc2ServiceBase, IAuthenticationService, IBaseService
+    public partial class AuthenticationService : EDoc2ServiceBase, IAuthenticationService, IBaseService
     {
         private OrganizationServiceManager OrgServiceMgr;
 

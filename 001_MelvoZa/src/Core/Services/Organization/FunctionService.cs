@@ -11,7 +11,7 @@ namespace MelvoZa.Core.Services.Organization
     /// <summary>
     /// The members' rights on the functions of the administration (table MemberFunctionModel).
     /// </summary>
-    public class FunctionService : EDoc2ServiceBase, IFunctionService, IBaseService
+    public partial class FunctionService : EDoc2ServiceBase, IFunctionService, IBaseService
     {
         private OrganizationServiceManager OrgServiceMgr;
 

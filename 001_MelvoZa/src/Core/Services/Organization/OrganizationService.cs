@@ -6,7 +6,7 @@ namespace MelvoZa.Core.Services.Organization
     /// <summary>
     /// The organisation tree of departments and positions.
     /// </summary>
-    public class OrganizationService : EDoc2ServiceBase, IOrganizationService, IBaseService
+    public partial class OrganizationService : EDoc2ServiceBase, IOrganizationService, IBaseService
     {
         private OrganizationServiceManager OrgServiceMgr;
 

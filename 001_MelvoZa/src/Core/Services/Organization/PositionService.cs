@@ -1,12 +1,17 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Dto.Org;
+using MelvoZa.Dto.Org.Exceptions;
 using MelvoZa.Services;
 
 namespace MelvoZa.Core.Services.Organization
 {
     /// <summary>
-    /// The positions of the organisation (table PositionModel).
+    /// The positions of the organisation (table PositionModel) and the users who hold them (a user's main
+    /// position, and table UserPositionModel). A position that still has positions below it or users in it
+    /// can't be deleted.
     /// </summary>
     public class PositionService : EDoc2ServiceBase, IPositionService, IBaseService
     {
@@ -23,6 +28,33 @@ namespace MelvoZa.Core.Services.Organization
             return Map(OrgServiceMgr.DataProviderManager.PositionDataProvider.SelectFirstOrDefault(p => p.ParentId == null || p.ParentId == ""));
         }
 
+        public PositionInfo GetPositionById(string positionId)
+        {
+            return Map(OrgServiceMgr.DataProviderManager.PositionDataProvider.SelectFirstOrDefault(p => p.ID == positionId));
+        }
+
+        public PositionInfo GetPositionByIdentityId(int identityId)
+        {
+            return Map(OrgServiceMgr.DataProviderManager.PositionDataProvider.SelectByPrimaryKeys(identityId));
+        }
+
+        public List<PositionInfo> GetChildPositions(string parentId)
+        {
+            return OrgServiceMgr.DataProviderManager.PositionDataProvider.Query(p => p.ParentId == parentId)
+                .OrderBy(p => p.Sort).ThenBy(p => p.IdentityId).Select(Map).ToList();
+        }
+
+        public List<PositionInfo> SearchByName(string name)
+        {
+            return OrgServiceMgr.DataProviderManager.PositionDataProvider.Query(p => p.Name.Contains(name)).Select(Map).ToList();
+        }
+
+        public PositionInfo Create(string operatorId, PositionCreateInfo info)
+        {
+            PositionModel parent = GetModel(info.ParentId);
+            return CreatePosition(Guid.NewGuid().ToString("N"), parent.DepartmentId, operatorId, info);
+        }
+
         /// <summary>
         /// Writes the position with the given id in the given department.
         /// </summary>
@@ -32,6 +64,9 @@ namespace MelvoZa.Core.Services.Organization
             {
                 ID = positionId,
                 Name = info.Name,
+                Code = info.Code,
+                Remark = info.Remark,
+                Level = info.Level,
                 ParentId = info.ParentId,
                 DepartmentId = departmentId,
                 CreatorId = operatorId,
@@ -41,22 +76,142 @@ namespace MelvoZa.Core.Services.Organization
             return Map(model);
         }
 
-        private static PositionInfo Map(PositionModel model)
+        public void ChangeInfo(string positionId, string name, string code, string remark, int level)
+        {
+            PositionModel model = GetModel(positionId);
+            model.Name = name;
+            model.Code = code;
+            model.Remark = remark;
+            model.Level = level;
+            OrgServiceMgr.DataProviderManager.PositionDataProvider.Update(model);
+        }
+
+        /// <summary>
+        /// Puts the position under another one; not under itself or a position below it, and the top position
+        /// stays where it is.
+        /// </summary>
+        public void Move(string positionId, string newParentId)
+        {
+            PositionModel model = GetModel(positionId);
+            GetModel(newParentId);
+            List<PositionModel> all = OrgServiceMgr.DataProviderManager.PositionDataProvider.Select().ToList();
+            var below = new List<string> { positionId };
+            for (int i = 0; i < below.Count; i++)
+            {
+                below.AddRange(all.Where(p => p.ParentId == below[i]).Select(p => p.ID));
+            }
+            if (string.IsNullOrEmpty(model.ParentId) || below.Contains(newParentId))
+            {
+                throw new OrganizationException("ex_positionMoveInvalid", "The position can't be moved there.");
+            }
+            model.ParentId = newParentId;
+            OrgServiceMgr.DataProviderManager.PositionDataProvider.Update(model);
+        }
+
+        public void Delete(string positionId)
+        {
+            PositionModel model = GetModel(positionId);
+            if (string.IsNullOrEmpty(model.ParentId)
+                || OrgServiceMgr.DataProviderManager.PositionDataProvider.QueryCount(p => p.ParentId == positionId) > 0
+                || GetUserIdsInPosition(positionId).Count > 0)
+            {
+                throw new OrganizationException("ex_positionNotEmpty", "The position still has positions or users.");
+            }
+            OrgServiceMgr.DataProviderManager.PositionDataProvider.Delete(model);
+        }
+
+        public List<PositionInfo> GetPositionsOfUser(string userId)
+        {
+            UserInfo user = OrgServiceMgr.UserService.GetUserById(userId);
+            if (user == null)
+            {
+                throw new AccountNotFoundException();
+            }
+            List<string> positionIds = ((UserService)OrgServiceMgr.UserService).GetPositionIds(user);
+            return OrgServiceMgr.DataProviderManager.PositionDataProvider.Query(p => positionIds.Contains(p.ID)).Select(Map).ToList();
+        }
+
+        public List<string> GetUserIdsInPosition(string positionId)
+        {
+            var providers = OrgServiceMgr.DataProviderManager;
+            List<string> userIds = providers.UserPositionDataProvider.Query(p => p.PositionId == positionId).Select(p => p.UserId).ToList();
+            userIds.AddRange(providers.UserDataProvider.Query(u => u.MainPositionId == positionId).Select(u => u.ID));
+            List<string> logoffIds = providers.UserDataProvider.Query(u => userIds.Contains(u.ID) && u.Status == (int)UserStatus.Logoff).Select(u => u.ID).ToList();
+            return userIds.Distinct().Except(logoffIds).ToList();
+        }
+
+        public void AddUsersToPosition(string positionId, IEnumerable<string> userIds)
+        {
+            GetModel(positionId);
+            foreach (string userId in userIds)
+            {
+                if (OrgServiceMgr.DataProviderManager.UserPositionDataProvider.QueryCount(p => p.PositionId == positionId && p.UserId == userId) == 0)
+                {
+                    OrgServiceMgr.DataProviderManager.UserPositionDataProvider.Insert(new UserPositionModel { UserId = userId, PositionId = positionId });
+                }
+            }
+        }
+
+        /// <summary>
+        /// Takes the position from the user; when it is the user's main position, the user is left without one.
+        /// </summary>
+        public void RemoveUserFromPosition(string positionId, string userId)
+        {
+            var providers = OrgServiceMgr.DataProviderManager;
+            foreach (UserPositionModel userPosition in providers.UserPositionDataProvider.Query(p => p.PositionId == positionId && p.UserId == userId))
+            {
+                providers.UserPositionDataProvider.Delete(userPosition);
+            }
+            UserModel user = providers.UserDataProvider.SelectFirstOrDefault(u => u.ID == userId && u.MainPositionId == positionId);
+            if (user != null)
+            {
+                user.MainPositionId = null;
+                providers.UserDataProvider.Update(user);
+            }
+        }
+
+        private PositionModel GetModel(string positionId)
+        {
+            PositionModel model = OrgServiceMgr.DataProviderManager.PositionDataProvider.SelectFirstOrDefault(p => p.ID == positionId);
+            if (model == null)
+            {
+                throw new OrganizationException("ex_positionNotFound", "The position does not exist.");
+            }
+            return model;
+        }
+
+        private PositionInfo Map(PositionModel model)
         {
             if (model == null)
             {
                 return null;
             }
-            return new PositionInfo
+            var info = new PositionInfo
             {
                 ID = model.ID,
                 IdentityId = model.IdentityId,
                 Name = model.Name,
+                Code = model.Code,
+                Remark = model.Remark,
+                LevelId = model.Level,
+                Sort = model.Sort,
                 ParentId = model.ParentId,
                 DepartmentId = model.DepartmentId,
                 CreatorId = model.CreatorId,
                 CreateTime = model.CreateTime
             };
+            if (!string.IsNullOrEmpty(model.ParentId))
+            {
+                PositionModel parent = OrgServiceMgr.DataProviderManager.PositionDataProvider.SelectFirstOrDefault(p => p.ID == model.ParentId);
+                if (parent != null)
+                {
+                    info.ParentIdentityId = parent.IdentityId;
+                    info.ParentName = parent.Name;
+                }
+            }
+            DepartmentInfo department = OrgServiceMgr.DepartmentService.GetDepartmentById(model.DepartmentId);
+            info.DepartmentIdentityId = department == null ? 0 : department.IdentityId;
+            return info;
         }
     }
 }

@@ -76,6 +76,10 @@ namespace MelvoZa.Core.Services.Organization
 
         public UserInfo Create(string operatorId, UserCreateInfo info)
         {
+            if (string.IsNullOrWhiteSpace(info.Account) || string.IsNullOrWhiteSpace(info.Name))
+            {
+                throw new OrganizationException("ex_accountEmpty", "The account and the name may not be empty.");
+            }
             if (OrgServiceMgr.DataProviderManager.UserDataProvider.QueryCount(u => u.Account == info.Account) > 0)
             {
                 throw new OrganizationException("ex_accountRepeat", "The account already exists.");
@@ -106,6 +110,7 @@ namespace MelvoZa.Core.Services.Organization
                 Status = (int)UserStatus.Normal,
                 Role = (int)role,
                 Gender = (int)info.Gender,
+                Birthday = info.Birthday,
                 Telephone = info.Telephone,
                 Mobile = info.Mobile,
                 Fax = info.Fax,
@@ -222,13 +227,299 @@ namespace MelvoZa.Core.Services.Organization
             return model;
         }
 
+        public UserInfo GetUserByIdentityId(int identityId, bool fromCache)
+        {
+            return GetUserByIdentityId(identityId);
+        }
+
+        public UserBasicInfo GetUserBasicInfoById(string userId)
+        {
+            return MapAs<UserBasicInfo>(OrgServiceMgr.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.ID == userId));
+        }
+
+        public UserBasicInfo GetUserBasicInfoByIdentityId(int identityId)
+        {
+            return MapAs<UserBasicInfo>(OrgServiceMgr.DataProviderManager.UserDataProvider.SelectByPrimaryKeys(identityId));
+        }
+
+        public BasicInfo GetBasicInfo(int identityId)
+        {
+            return GetUserByIdentityId(identityId);
+        }
+
+        public bool IsUserExisted(int identityId)
+        {
+            return OrgServiceMgr.DataProviderManager.UserDataProvider.QueryCount(u => u.IdentityId == identityId) > 0;
+        }
+
+        /// <summary>
+        /// The number of the user the token stands for; 0 when no user has signed in with it.
+        /// </summary>
+        public int GetCurrentUserIdentityId(string token)
+        {
+            UserInfo user = OrgServiceMgr.AuthenticationService.GetAuthenticatedUser(token);
+            return user == null ? 0 : user.IdentityId;
+        }
+
+        /// <summary>
+        /// Writes what the administrator changed of the user; the main department follows the main position
+        /// when none is given.
+        /// </summary>
+        public void ChangeInfo(string operatorId, UserChangeInfo info)
+        {
+            UserModel model = GetModelById(info.ID);
+            if (string.IsNullOrWhiteSpace(info.Name))
+            {
+                throw new OrganizationException("ex_accountEmpty", "The account and the name may not be empty.");
+            }
+            string mainDepartmentId = info.MainDid;
+            if (string.IsNullOrEmpty(mainDepartmentId) && !string.IsNullOrEmpty(info.MainPositionId))
+            {
+                PositionInfo position = OrgServiceMgr.PositionService.GetPositionById(info.MainPositionId);
+                mainDepartmentId = position == null ? model.MainDepartmentId : position.DepartmentId;
+            }
+            model.Name = info.Name;
+            model.Code = info.Code;
+            model.Email = info.Email;
+            model.Gender = (int)info.Gender;
+            model.Birthday = info.Birthday;
+            model.Telephone = info.Telephone;
+            model.Mobile = info.Mobile;
+            model.Fax = info.Fax;
+            model.ExpirationDate = info.ExpirationDate;
+            model.EnableTime = info.EnableTime;
+            model.Remark = info.Remark;
+            model.EnablePersonFolder = info.EnablePersonFolder;
+            model.MaxFolderSzie = info.MaxFolderSzie;
+            model.MainDepartmentId = mainDepartmentId;
+            model.MainPositionId = info.MainPositionId;
+            model.Sort = info.Sort;
+            OrgServiceMgr.DataProviderManager.UserDataProvider.Update(model);
+        }
+
+        /// <summary>
+        /// Keeps the user's authenticator key and whether the user has set up its app.
+        /// </summary>
+        public void ChangeSecretKeyAndGaStatus(UserInfo user, bool gaStatus, string secretKey)
+        {
+            UserModel model = GetModelById(user.ID);
+            model.GAStatus = gaStatus;
+            model.SecretKey = secretKey;
+            OrgServiceMgr.DataProviderManager.UserDataProvider.Update(model);
+        }
+
+        /// <summary>
+        /// Locks the users (they can't sign in).
+        /// </summary>
+        public void Lock(string operatorId, List<string> userIds)
+        {
+            SetStatus(userIds, UserStatus.Lock);
+        }
+
+        /// <summary>
+        /// Unlocks the users and forgets their wrong passwords.
+        /// </summary>
+        public void Unlock(string operatorId, List<string> userIds)
+        {
+            SetStatus(userIds, UserStatus.Normal);
+        }
+
+        /// <summary>
+        /// Closes the accounts: they can't sign in and leave the lists; their records stay.
+        /// </summary>
+        public void Logoffs(string operatorId, List<string> userIds)
+        {
+            SetStatus(userIds, UserStatus.Logoff);
+        }
+
+        /// <summary>
+        /// Sets the users' passwords back to the password strategy's default password.
+        /// </summary>
+        public void ResetPassword(string operatorId, List<string> userIds)
+        {
+            PasswordStrategy strategy;
+            Instance.SystemManagement.GetPasswordStrategy(out strategy);
+            foreach (UserModel model in userIds.Select(GetModelByAnyId))
+            {
+                model.Password = string.IsNullOrEmpty(strategy.DefaultPassword) ? null : HashPassword(strategy.DefaultPassword);
+                model.PasswordLastChangeTime = DateTime.Now;
+                model.PasswordWrongCount = 0;
+                OrgServiceMgr.DataProviderManager.UserDataProvider.Update(model);
+            }
+        }
+
+        /// <summary>
+        /// The users whose main department is the department (or, recursive, one below it).
+        /// </summary>
+        public IList<UserInfo> GetUsersInDepartment(string departmentId, bool recursive)
+        {
+            return GetUserInfos(new OrgQueryInfo { OrgId = departmentId, OrgType = OrganizationType.Department, IsChild = recursive }, 1, int.MaxValue).Info;
+        }
+
+        /// <summary>
+        /// The users whose name or account starts with (IsStartWith) or holds the search text, skipping start
+        /// and taking count of them.
+        /// </summary>
+        public IList<UserInfo> SearchByName(OrgQueryInfo queryInfo, int start, int count)
+        {
+            return FindUsers(queryInfo).Skip(start).Take(count).Select(Map).ToList();
+        }
+
+        /// <summary>
+        /// One page (from 1) of the users that the query finds, by their order and name.
+        /// </summary>
+        public PageResult<IList<UserInfo>> GetUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize)
+        {
+            return Page(FindUsers(queryInfo), pageIndex, pageSize);
+        }
+
+        /// <summary>
+        /// One page (from 1) of the users found by their departments, groups, positions, account and name.
+        /// </summary>
+        public PageResult<IList<UserInfo>> GetUserInfos(OrgWhereInfo whereInfo, int pageIndex, int pageSize)
+        {
+            var providers = OrgServiceMgr.DataProviderManager;
+            IEnumerable<UserModel> users = FindUsers(new OrgQueryInfo { HideAdmin = whereInfo.HideAdmin, IsStartWith = whereInfo.IsStartWith, SearchContent = whereInfo.SearchContent });
+            if (whereInfo.DeptIds != null && whereInfo.DeptIds.Length > 0)
+            {
+                List<string> ids = providers.DepartmentDataProvider.Query(d => whereInfo.DeptIds.Contains(d.IdentityId)).Select(d => d.ID).ToList();
+                if (whereInfo.IsChild)
+                {
+                    ids = ids.SelectMany(OrgServiceMgr.DepartmentService.GetDepartmentIdsWithChildren).ToList();
+                }
+                users = users.Where(u => ids.Contains(u.MainDepartmentId));
+            }
+            if (whereInfo.GroupIds != null && whereInfo.GroupIds.Length > 0)
+            {
+                List<string> groupIds = providers.GroupDataProvider.Query(g => whereInfo.GroupIds.Contains(g.IdentityId)).Select(g => g.ID).ToList();
+                List<string> ids = providers.GroupMemberDataProvider.Query(m => groupIds.Contains(m.GroupId)).Select(m => m.UserId).ToList();
+                users = users.Where(u => ids.Contains(u.ID));
+            }
+            if (whereInfo.PositionIds != null && whereInfo.PositionIds.Length > 0)
+            {
+                List<string> ids = providers.PositionDataProvider.Query(p => whereInfo.PositionIds.Contains(p.IdentityId)).Select(p => p.ID).ToList()
+                    .SelectMany(OrgServiceMgr.PositionService.GetUserIdsInPosition).ToList();
+                users = users.Where(u => ids.Contains(u.ID));
+            }
+            if (!string.IsNullOrEmpty(whereInfo.Account))
+            {
+                users = users.Where(u => Matches(u.Account, whereInfo.Account, whereInfo.IsStartWith));
+            }
+            if (!string.IsNullOrEmpty(whereInfo.RealName))
+            {
+                users = users.Where(u => Matches(u.Name, whereInfo.RealName, whereInfo.IsStartWith));
+            }
+            if (!string.IsNullOrEmpty(whereInfo.OrderBy))
+            {
+                System.Reflection.PropertyInfo property = typeof(UserModel).GetProperty(whereInfo.OrderBy, System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+                if (property != null)
+                {
+                    users = whereInfo.Descending ? users.OrderByDescending(property.GetValue) : users.OrderBy(property.GetValue);
+                }
+            }
+            return Page(users, pageIndex, pageSize);
+        }
+
+        private PageResult<IList<UserInfo>> Page(IEnumerable<UserModel> users, int pageIndex, int pageSize)
+        {
+            List<UserModel> all = users.ToList();
+            pageSize = pageSize > 0 ? pageSize : 10;
+            pageIndex = pageIndex > 0 ? pageIndex : 1;
+            return new PageResult<IList<UserInfo>>
+            {
+                Info = all.Skip((int)Math.Min(int.MaxValue, (long)(pageIndex - 1) * pageSize)).Take(pageSize).Select(Map).ToList(),
+                Total = all.Count,
+                PageSize = pageSize,
+                PageCount = (int)((all.Count + (long)pageSize - 1) / pageSize)
+            };
+        }
+
+        /// <summary>
+        /// The users the query finds, ordered by their order and name; closed accounts only when their state is
+        /// asked for.
+        /// </summary>
+        private IEnumerable<UserModel> FindUsers(OrgQueryInfo queryInfo)
+        {
+            IEnumerable<UserModel> users = OrgServiceMgr.DataProviderManager.UserDataProvider.Select();
+            users = queryInfo.Status.HasValue ? users.Where(u => u.Status == (int)queryInfo.Status.Value) : users.Where(u => u.Status != (int)UserStatus.Logoff);
+            if (queryInfo.HideAdmin)
+            {
+                users = users.Where(u => u.Role != (int)UserRole.SystemAdministrator && u.ID != OrganizationInitializer.SystemUserId);
+            }
+            if (!string.IsNullOrEmpty(queryInfo.SearchContent))
+            {
+                users = users.Where(u => Matches(u.Name, queryInfo.SearchContent, queryInfo.IsStartWith) || Matches(u.Account, queryInfo.SearchContent, queryInfo.IsStartWith));
+            }
+            if (!string.IsNullOrEmpty(queryInfo.OrgId))
+            {
+                List<string> ids;
+                switch (queryInfo.OrgType)
+                {
+                    case OrganizationType.Department:
+                        ids = queryInfo.IsChild ? OrgServiceMgr.DepartmentService.GetDepartmentIdsWithChildren(queryInfo.OrgId) : new List<string> { queryInfo.OrgId };
+                        users = users.Where(u => ids.Contains(u.MainDepartmentId));
+                        break;
+                    case OrganizationType.Position:
+                        ids = OrgServiceMgr.PositionService.GetUserIdsInPosition(queryInfo.OrgId);
+                        users = users.Where(u => ids.Contains(u.ID));
+                        break;
+                    case OrganizationType.Group:
+                        ids = OrgServiceMgr.GroupService.GetUserIdsInGroup(queryInfo.OrgId);
+                        users = users.Where(u => ids.Contains(u.ID));
+                        break;
+                    default:
+                        users = users.Where(u => u.ID == queryInfo.OrgId);
+                        break;
+                }
+            }
+            return users.OrderBy(u => u.Sort).ThenBy(u => u.Name);
+        }
+
+        private static bool Matches(string value, string text, bool startWith)
+        {
+            return value != null && (startWith ? value.StartsWith(text, StringComparison.OrdinalIgnoreCase) : value.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
+        private void SetStatus(List<string> userIds, UserStatus status)
+        {
+            foreach (UserModel model in userIds.Select(GetModelByAnyId))
+            {
+                model.Status = (int)status;
+                model.PasswordWrongCount = 0;
+                OrgServiceMgr.DataProviderManager.UserDataProvider.Update(model);
+            }
+        }
+
+        /// <summary>
+        /// The user with the id, or with the number when the text is one.
+        /// </summary>
+        private UserModel GetModelByAnyId(string userId)
+        {
+            int identityId;
+            UserModel model = OrgServiceMgr.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.ID == userId);
+            if (model == null && int.TryParse(userId, out identityId))
+            {
+                model = OrgServiceMgr.DataProviderManager.UserDataProvider.SelectByPrimaryKeys(identityId);
+            }
+            if (model == null)
+            {
+                throw new AccountNotFoundException();
+            }
+            return model;
+        }
+
         private UserInfo Map(UserModel model)
+        {
+            return MapAs<UserInfo>(model);
+        }
+
+        private T MapAs<T>(UserModel model) where T : UserInfo, new()
         {
             if (model == null)
             {
                 return null;
             }
-            var user = new UserInfo
+            var user = new T
             {
                 ID = model.ID,
                 IdentityId = model.IdentityId,
@@ -254,6 +545,10 @@ namespace MelvoZa.Core.Services.Organization
                 MainDepartmentId = model.MainDepartmentId,
                 MainPositionId = model.MainPositionId,
                 Remark = model.Remark,
+                Sort = model.Sort,
+                SecretKey = model.SecretKey,
+                GAStatus = model.GAStatus,
+                TopPersonalFolderId = model.TopPersonalFolderId,
                 CreatorId = model.CreatorId,
                 CreateTime = model.CreateTime
             };

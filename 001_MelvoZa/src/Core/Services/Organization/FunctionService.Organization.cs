@@ -1,0 +1,13 @@
+using System;
+using MelvoZa.Dto.Org;
+
+namespace MelvoZa.Core.Services.Organization
+{
+    public partial class FunctionService
+    {
+        public void DeleteMember(string operatorId, string memberId, MemberType memberType)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

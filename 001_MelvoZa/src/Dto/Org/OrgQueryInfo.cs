@@ -1,0 +1,32 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// A search of users: by the text their name or account holds or starts with, within one department,
+    /// position or group (and, with IsChild, the departments or positions below it), in one state.
+    /// </summary>
+    public class OrgQueryInfo
+    {
+        public string SearchContent { get; set; }
+
+        public bool IsStartWith { get; set; }
+
+        public bool IsChild { get; set; }
+
+        /// <summary>
+        /// Leaves out the administrators and the system user.
+        /// </summary>
+        public bool HideAdmin { get; set; }
+
+        /// <summary>
+        /// The state the users are in; null for any state.
+        /// </summary>
+        public UserStatus? Status { get; set; }
+
+        /// <summary>
+        /// The id of the department, position or group (OrgType) the users are in; empty for all users.
+        /// </summary>
+        public string OrgId { get; set; }
+
+        public OrganizationType OrgType { get; set; }
+    }
+}

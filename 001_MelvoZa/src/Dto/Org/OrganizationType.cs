@@ -1,0 +1,13 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// The kind of an organisation object; the numbers are those of MemberType.
+    /// </summary>
+    public enum OrganizationType
+    {
+        User = 1,
+        Department = 2,
+        Position = 4,
+        Group = 8
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// A user as the lists of users of other services carry it.
+    /// </summary>
+    public class UserBasicInfo : UserInfo
+    {
+    }
+}

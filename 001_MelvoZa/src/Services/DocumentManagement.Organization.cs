@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using MelvoZa.PermCtrl.DocPerm;
+using MelvoZa.Team;
+
+namespace MelvoZa.Services
+{
+    public partial class DocumentManagement
+    {
+        public int GetUserObjPermByUserId(int userId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileAndFolderPermissionCount(int userId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int RemovePermissionsByUserId(string token, int userId, int newUserId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetPermCategoryList(string token, int categoryType, string language, out List<PermCategory> permCategories)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int Delete(string token, int[] folderIds, int[] fileIds, bool recursive, bool purge, bool ignoreLock, string remark)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int MoveIgnorePerm(string token, int operatorId, string operatorName, int[] folderIds, int[] fileIds, int targetFolderId, bool recursive, bool keepPermission)
+        {
+            throw new NotImplementedException();
+        }
+
+        public IDocPermissionEntry Init_DocPermissionEntry(int entryId, int memberType, int memberId, string memberName, int perm, int permFolders, int permFiles, DateTime startTime, DateTime endTime)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFolderPermissions(string token, int folderId, List<IDocPermissionEntry> entries, List<IDocPermissionEntry> changedEntries, List<IDocPermissionEntry> removedEntries, bool inherit)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamChildrenById(int userId, int teamType, string sortField, bool sortDesc, int pageSize, int pageNum, out int totalCount, out List<TeamInfo> teams)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetActualFolderPath(string folderPath)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UndoCreateInVerByfile(string token, int fileId)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

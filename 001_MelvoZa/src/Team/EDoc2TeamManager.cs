@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using MelvoZa.Data.DataEntities;
+
+namespace MelvoZa.Team
+{
+    /// <summary>
+    /// The teams a user owns.
+    /// </summary>
+    public class EDoc2TeamManager
+    {
+        private readonly IEDoc2Instance instance;
+
+        public EDoc2TeamManager(IEDoc2Instance instance)
+        {
+            this.instance = instance;
+        }
+
+        public void GetTeamCountByOwnerId(int userId, ref int count)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void GetTeamListByOwnerId(int userId, out List<DmsTeamDataEntity> teams)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using MySqlConnector;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// B1-B5: departments, users, positions, groups and signed-in users through the OrgnizationManager,
+    /// AutoCompleteManager and ActionUserManager handlers of WebCore.
+    /// </summary>
+    [Collection("server")]
+    public class OrganizationTests
+    {
+        private const int TopDepartmentId = 1;
+        private const int TopPositionId = 1;
+        private readonly ServerFixture server;
+
+        public OrganizationTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task DepartmentsAreMadeMovedAndReadAsATree()
+        {
+            int sales = await CreateDepartmentAsync(TopDepartmentId, "Sales");
+            int europe = await CreateDepartmentAsync(TopDepartmentId, "Europe");
+
+            JsonElement moved = await CallAsync("ChangeParentDepartment", ("departmentId", sales.ToString()), ("newParentDepartmentId", europe.ToString()));
+            JsonElement children = await CallAsync("LoadDepartmentChildren", ("deptId", europe.ToString()), ("loadType", "8"));
+
+            Assert.Equal(0, moved.GetProperty("result").GetInt32());
+            JsonElement child = Assert.Single(children.GetProperty("departments").EnumerateArray());
+            Assert.Equal(sales, child.GetProperty("id").GetInt32());
+            Assert.Equal("Europe", child.GetProperty("parentName").GetString());
+        }
+
+        [Fact]
+        public async Task DepartmentChangesThatBreakTheRulesAreRefused()
+        {
+            string code = Unique("D");
+            int parent = await CreateDepartmentAsync(TopDepartmentId, "Parent", code);
+            int child = await CreateDepartmentAsync(parent, "Child");
+
+            JsonElement sameCode = await CallAsync("InsertDepartment", ("ParentDeptId", "1"), ("name", "Other"), ("code", code), ("level", "0"));
+            JsonElement emptyName = await CallAsync("InsertDepartment", ("ParentDeptId", "1"), ("name", ""), ("level", "0"));
+            JsonElement underOwnChild = await CallAsync("ChangeParentDepartment", ("departmentId", parent.ToString()), ("newParentDepartmentId", child.ToString()));
+            JsonElement notEmpty = await CallAsync("DeleteDepartment", ("deptId", parent.ToString()));
+            JsonElement empty = await CallAsync("DeleteDepartment", ("deptId", child.ToString()));
+            JsonElement unknown = await CallAsync("DeleteDepartment", ("deptId", "999999"));
+
+            Assert.Equal(1, sameCode.GetProperty("result").GetInt32());
+            Assert.Equal(1, emptyName.GetProperty("result").GetInt32());
+            Assert.Equal(1, underOwnChild.GetProperty("result").GetInt32());
+            Assert.Equal(1, notEmpty.GetProperty("result").GetInt32());
+            Assert.Equal(0, empty.GetProperty("result").GetInt32());
+            Assert.Equal(301, unknown.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task UserMadeByTheAdministratorSignsInUntilDisabled()
+        {
+            using (var connection = new MySqlConnection(server.ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = connection.CreateCommand();
+                command.CommandText = "REPLACE INTO DmsInstanceCfg (CfgName, CfgValue) VALUES ('passwordStrategy', @strategy)";
+                command.Parameters.AddWithValue("@strategy", "{\"DefaultPassword\":\"Start@2026\"}");
+                await command.ExecuteNonQueryAsync();
+            }
+            string account = Unique("u");
+            int user = await CreateUserAsync(account);
+
+            string token = await server.SignInAsync(account, "Start@2026");
+            JsonElement disabled = await CallAsync("ChangeUserStateByUserId", ("userId", user.ToString()), ("userState", "2"));
+            string refused = await server.SignInAsync(account, "Start@2026");
+            JsonElement enabled = await CallAsync("ChangeUserStateByUserId", ("userId", user.ToString()), ("userState", "1"));
+
+            Assert.Matches("^[0-9a-f]{32}$", token);
+            Assert.Equal(0, disabled.GetProperty("result").GetInt32());
+            Assert.DoesNotMatch("^[0-9a-f]{32}$", refused);
+            Assert.Equal(0, enabled.GetProperty("result").GetInt32());
+            Assert.Matches("^[0-9a-f]{32}$", await server.SignInAsync(account, "Start@2026"));
+        }
+
+        [Fact]
+        public async Task UsersAreRefusedWithATakenOrEmptyAccountAndFoundBySearch()
+        {
+            string account = Unique("s");
+            int user = await CreateUserAsync(account);
+
+            JsonElement taken = await CallAsync("InsertUser", ("departmentId", "1"), ("loginName", account), ("userRealName", "Again"), ("folderMaxSize", "0"));
+            JsonElement empty = await CallAsync("InsertUser", ("departmentId", "1"), ("loginName", ""), ("userRealName", "Nobody"), ("folderMaxSize", "0"));
+            JsonElement found = await CallAsync("SearchUserListPaged", ("searchContent", account), ("pageNum", "1"), ("pageSize", "10"));
+            JsonElement suggested = await CallAsync("GetUsers", "AutoCompleteManager", ("key", account));
+            JsonElement deleted = await CallAsync("DeleteUser", ("userIds", user.ToString()));
+            JsonElement gone = await CallAsync("SearchUserListPaged", ("searchContent", account), ("pageNum", "1"), ("pageSize", "10"));
+
+            Assert.Equal(1, taken.GetProperty("result").GetInt32());
+            Assert.Equal(1, empty.GetProperty("result").GetInt32());
+            Assert.Equal(user, Assert.Single(found.GetProperty("userlist").EnumerateArray()).GetProperty("id").GetInt32());
+            Assert.Equal(user + ",1", Assert.Single(suggested.GetProperty("autoCompleteList").EnumerateArray()).GetProperty("value").GetString());
+            Assert.Equal(0, deleted.GetProperty("result").GetInt32());
+            Assert.Equal(0, gone.GetProperty("totalCount").GetInt32());
+        }
+
+        [Fact]
+        public async Task PositionHoldsTheUsersPutInIt()
+        {
+            JsonElement created = await CallAsync("InsertPosition", ("parentPositionId", TopPositionId.ToString()), ("name", "Clerk"), ("remark", "front desk"));
+            int position = created.GetProperty("position").GetProperty("id").GetInt32();
+            int user = await CreateUserAsync(Unique("p"));
+
+            JsonElement added = await CallAsync("AddUserToPosition", ("positionId", position.ToString()), ("userIds", user.ToString()));
+            JsonElement listed = await CallAsync("GetPagedUsersInPosition", ("positionId", position.ToString()), ("pageNum", "1"));
+            JsonElement notEmpty = await CallAsync("DeletePosition", ("positionId", position.ToString()));
+
+            Assert.Equal(0, added.GetProperty("result").GetInt32());
+            Assert.Equal(user, Assert.Single(listed.GetProperty("users").EnumerateArray()).GetProperty("id").GetInt32());
+            Assert.Equal(1, notEmpty.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task GroupMembersAreAddedListedAndRemoved()
+        {
+            JsonElement created = await CallAsync("InsertUserGroup", ("parentUserGroupId", "0"), ("name", "Editors"), ("remark", "b4"));
+            int group = created.GetProperty("userGroup").GetProperty("id").GetInt32();
+            int first = await CreateUserAsync(Unique("g"));
+            int second = await CreateUserAsync(Unique("g"));
+
+            JsonElement added = await CallAsync("AddUserToUserGroup", ("userGroupId", group.ToString()), ("userIds", first + "," + second), ("childGroups", ""));
+            JsonElement removed = await CallAsync("RemoveUserFromUserGroup", ("userGroupId", group.ToString()), ("userIds", first.ToString()), ("childGroups", ""));
+            JsonElement listed = await CallAsync("GetPagedUsersInUserGroup", ("userGroupId", group.ToString()), ("pageNum", "1"));
+
+            Assert.Equal(2, added.GetProperty("users").GetArrayLength());
+            Assert.Equal(0, removed.GetProperty("result").GetInt32());
+            Assert.Equal(second, Assert.Single(listed.GetProperty("users").EnumerateArray()).GetProperty("id").GetInt32());
+        }
+
+        [Fact]
+        public async Task SystemGroupCantBeChangedAndAGroupNotMovedIntoItsChild()
+        {
+            JsonElement parent = await CallAsync("InsertUserGroup", ("parentUserGroupId", "0"), ("name", "Outer"), ("remark", ""));
+            int outer = parent.GetProperty("userGroup").GetProperty("id").GetInt32();
+            JsonElement child = await CallAsync("InsertUserGroup", ("parentUserGroupId", outer.ToString()), ("name", "Inner"), ("remark", ""));
+            int inner = child.GetProperty("userGroup").GetProperty("id").GetInt32();
+
+            JsonElement system = await CallAsync("DeleteUserGroup", ("userGroupId", "1"));
+            JsonElement loop = await CallAsync("UpdateParentForUserGroup", ("UserGroupId", outer.ToString()), ("oldParentUserGroupId", "0"), ("newParentUserGroupId", inner.ToString()));
+            JsonElement emptyName = await CallAsync("InsertUserGroup", ("parentUserGroupId", "0"), ("name", ""), ("remark", ""));
+
+            Assert.Equal(1, system.GetProperty("result").GetInt32());
+            Assert.Equal(1, loop.GetProperty("result").GetInt32());
+            Assert.Equal(1, emptyName.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task OnlineUsersShowTheSignIn()
+        {
+            await AdminTokenAsync();
+
+            JsonElement online = await CallAsync("GetOnlineUsers", "ActionUserManager");
+
+            Assert.Contains(online.GetProperty("onlineUsers").EnumerateArray(), u => u.GetProperty("NameAccount").GetString() == "admin(admin)");
+        }
+
+        private async Task<int> CreateDepartmentAsync(int parent, string name, string code = null)
+        {
+            JsonElement result = await CallAsync("InsertDepartment", ("ParentDeptId", parent.ToString()), ("name", name), ("code", code ?? Unique("D")), ("remark", ""), ("level", "0"));
+            return result.GetProperty("department").GetProperty("id").GetInt32();
+        }
+
+        private async Task<int> CreateUserAsync(string account)
+        {
+            JsonElement result = await CallAsync("InsertUser", ("departmentId", TopDepartmentId.ToString()), ("loginName", account), ("userRealName", account), ("folderMaxSize", "0"));
+            return result.GetProperty("user").GetProperty("id").GetInt32();
+        }
+
+        private Task<JsonElement> CallAsync(string fun, params (string Name, string Value)[] values)
+        {
+            return CallAsync(fun, "OrgnizationManager", values);
+        }
+
+        private async Task<JsonElement> CallAsync(string fun, string module, params (string Name, string Value)[] values)
+        {
+            var form = new Dictionary<string, string> { { "module", module }, { "fun", fun }, { "token", await AdminTokenAsync() } };
+            foreach (var value in values)
+            {
+                form[value.Name] = value.Value;
+            }
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(form));
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
+        private static string adminToken;
+
+        private async Task<string> AdminTokenAsync()
+        {
+            return adminToken ??= await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+        }
+
+        private static string Unique(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
+        }
+    }
+}
