@@ -169,6 +169,50 @@ namespace MelvoZa.Tests
             Assert.Contains(online.GetProperty("onlineUsers").EnumerateArray(), u => u.GetProperty("NameAccount").GetString() == "admin(admin)");
         }
 
+        [Fact]
+        public async Task ReadApiGivesTheChildDepartmentsAndPositions()
+        {
+            int department = await CreateDepartmentAsync(TopDepartmentId, "Read");
+            int child = await CreateDepartmentAsync(department, "ReadChild");
+            JsonElement created = await CallAsync("InsertPosition", ("parentPositionId", TopPositionId.ToString()), ("name", "Reader"), ("remark", ""));
+            int position = created.GetProperty("position").GetProperty("id").GetInt32();
+            string token = await AdminTokenAsync();
+
+            JsonElement departments = await GetAsync($"/Api/DeptRead/GetChildDepartmentListByIdentityId?token={token}&deptId={department}");
+            JsonElement positions = await GetAsync($"/Api/PositionRead/GetChildPositionListByIdentityId?token={token}&positionId={TopPositionId}");
+
+            JsonElement found = Assert.Single(departments.EnumerateArray());
+            Assert.Equal(child, found.GetProperty("IdentityId").GetInt32());
+            Assert.Equal("Read", found.GetProperty("ParentName").GetString());
+            Assert.Contains(positions.EnumerateArray(), p => p.GetProperty("IdentityId").GetInt32() == position);
+        }
+
+        [Fact]
+        public async Task OrgShareSearchFindsTheMembersMadeByName()
+        {
+            string name = Unique("Share");
+            int department = await CreateDepartmentAsync(TopDepartmentId, name);
+            int user = await CreateUserAsync(name.ToLowerInvariant());
+            var form = new Dictionary<string, string>
+            {
+                { "token", await AdminTokenAsync() }, { "whereInfo.SearchContent", name.ToLowerInvariant() },
+                { "whereInfo.AllowUser", "true" }, { "whereInfo.AllowDept", "true" }, { "whereInfo.AllowGroup", "true" }
+            };
+
+            HttpResponseMessage response = await server.Client.PostAsync("/Api/OrgShare/Search?topNum=10", new FormUrlEncodedContent(form));
+            JsonElement result = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+
+            Assert.Equal(2, result.GetProperty("MemberList").GetArrayLength());
+            Assert.Equal(user, Assert.Single(result.GetProperty("UserList").EnumerateArray()).GetProperty("IdentityId").GetInt32());
+            Assert.Equal(name, Assert.Single(result.GetProperty("DeptList").EnumerateArray()).GetProperty("DeptName").GetString());
+        }
+
+        private async Task<JsonElement> GetAsync(string path)
+        {
+            HttpResponseMessage response = await server.Client.GetAsync(path);
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
         private async Task<int> CreateDepartmentAsync(int parent, string name, string code = null)
         {
             JsonElement result = await CallAsync("InsertDepartment", ("ParentDeptId", parent.ToString()), ("name", name), ("code", code ?? Unique("D")), ("remark", ""), ("level", "0"));

@@ -13,6 +13,8 @@ namespace MelvoZa.Services
         /// </summary>
         DepartmentInfo GetTopDepartment();
 
+        DepartmentInfo GetTopDepartment(string token);
+
         DepartmentInfo GetDepartmentById(string departmentId);
 
         DepartmentInfo GetDepartmentByIdentityId(int identityId);
@@ -23,6 +25,8 @@ namespace MelvoZa.Services
         /// The departments right below the parent, in their order.
         /// </summary>
         List<DepartmentInfo> GetChildDepartments(string parentId);
+
+        List<DepartmentInfo> GetChildDepartments(string parentId, string token);
 
         /// <summary>
         /// The ids of the department and of all the departments below it.

@@ -22,6 +22,8 @@ namespace MelvoZa.Services
         /// </summary>
         List<PositionInfo> GetChildPositions(string parentId);
 
+        List<PositionInfo> GetChildPositions(string parentId, string token);
+
         List<PositionInfo> SearchByName(string name);
 
         /// <summary>

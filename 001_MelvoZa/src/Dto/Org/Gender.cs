@@ -7,6 +7,11 @@ namespace MelvoZa.Dto.Org
     {
         None = 0,
         Male = 1,
-        Female = 2
+        Female = 2,
+
+        /// <summary>
+        /// No gender given.
+        /// </summary>
+        Unspecified = None
     }
 }

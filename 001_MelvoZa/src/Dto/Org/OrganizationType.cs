@@ -8,6 +8,13 @@ namespace MelvoZa.Dto.Org
         User = 1,
         Department = 2,
         Position = 4,
-        Group = 8
+        Group = 8,
+
+        /// <summary>
+        /// A department's manager position (its principal position).
+        /// </summary>
+        PrincipalPosition = 16,
+
+        PrimaryPosition = PrincipalPosition
     }
 }

@@ -21,5 +21,10 @@ namespace MelvoZa.Dto.Org
         public virtual int LevelId { get; set; }
 
         public virtual int Sort { get; set; }
+
+        /// <summary>
+        /// PrincipalPosition for a department's manager position, else Position.
+        /// </summary>
+        public virtual OrganizationType PositionType { get; set; }
     }
 }

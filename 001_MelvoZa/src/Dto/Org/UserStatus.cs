@@ -11,6 +11,21 @@ namespace MelvoZa.Dto.Org
         PasswordExpired = 3,
 
         /// <summary>
+        /// A user that registered and waits for an administrator to check it.
+        /// </summary>
+        WaitingForCheck = 4,
+
+        /// <summary>
+        /// An activated user is one in the Normal state.
+        /// </summary>
+        Activated = Normal,
+
+        /// <summary>
+        /// A user that is not activated (or no longer) is locked.
+        /// </summary>
+        Inactivated = Lock,
+
+        /// <summary>
         /// A user that may sign in: one in the Normal state.
         /// </summary>
         Enabled = Normal,

@@ -11,6 +11,8 @@ namespace MelvoZa.Api.Services.Organization
     {
         bool SignInNotToken(AuthenticationInfo authenticationInfo, AuthenticationClientInfo clientInfo);
 
+        UserInfo AuthenticateToken(string token);
+
         void SignOut(string token);
 
         DateTime GetExpiredTime(string token, ref int forceLogoffMinutes);

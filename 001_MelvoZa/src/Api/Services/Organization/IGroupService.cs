@@ -29,6 +29,8 @@ namespace MelvoZa.Api.Services.Organization
         /// </summary>
         List<GroupInfo> GetChildGroups(string groupId);
 
+        IList<GroupInfo> GetAllPersonalGroups(string token);
+
         GroupInfo Create(string operatorId, GroupCreateInfo info);
 
         void ChangeInfo(string groupId, string name, string remark);

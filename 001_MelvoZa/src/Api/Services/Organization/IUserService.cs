@@ -59,6 +59,8 @@ namespace MelvoZa.Api.Services.Organization
 
         IList<UserInfo> SearchByName(OrgQueryInfo queryInfo, int start, int count);
 
+        PageResult<IList<UserInfo>> GetUserInfos(string searchContent);
+
         PageResult<IList<UserInfo>> GetUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize);
 
         PageResult<IList<UserInfo>> GetUserInfos(OrgWhereInfo whereInfo, int pageIndex, int pageSize);

@@ -28,6 +28,14 @@ namespace MelvoZa.Core.Services.Organization
         }
 
         /// <summary>
+        /// The user the token stands for; throws InvalidTokenException when the token is not signed in.
+        /// </summary>
+        public UserInfo AuthenticateToken(string token)
+        {
+            return GetAuthenticatedUser(token) ?? throw new InvalidTokenException();
+        }
+
+        /// <summary>
         /// Ends the sign-in of the token.
         /// </summary>
         public void SignOut(string token)

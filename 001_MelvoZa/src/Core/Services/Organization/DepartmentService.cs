@@ -27,6 +27,15 @@ namespace MelvoZa.Core.Services.Organization
             return Map(OrgServiceMgr.DataProviderManager.DepartmentDataProvider.SelectFirstOrDefault(d => d.ParentId == null || d.ParentId == ""));
         }
 
+        /// <summary>
+        /// The top department, for a signed-in token.
+        /// </summary>
+        public DepartmentInfo GetTopDepartment(string token)
+        {
+            OrgServiceMgr.AuthenticationService.AuthenticateToken(token);
+            return GetTopDepartment();
+        }
+
         public DepartmentInfo GetDepartmentById(string departmentId)
         {
             return Map(OrgServiceMgr.DataProviderManager.DepartmentDataProvider.SelectFirstOrDefault(d => d.ID == departmentId));
@@ -50,6 +59,15 @@ namespace MelvoZa.Core.Services.Organization
         {
             return OrgServiceMgr.DataProviderManager.DepartmentDataProvider.Query(d => d.ParentId == parentId)
                 .OrderBy(d => d.Sort).ThenBy(d => d.IdentityId).Select(Map).ToList();
+        }
+
+        /// <summary>
+        /// The departments right below the parent, for a signed-in token.
+        /// </summary>
+        public List<DepartmentInfo> GetChildDepartments(string parentId, string token)
+        {
+            OrgServiceMgr.AuthenticationService.AuthenticateToken(token);
+            return GetChildDepartments(parentId);
         }
 
         /// <summary>

@@ -48,6 +48,15 @@ namespace MelvoZa.Core.Services.Organization
             return OrgServiceMgr.DataProviderManager.GroupDataProvider.Query(g => g.Name.Contains(name)).Select(Map).ToList();
         }
 
+        /// <summary>
+        /// The groups the token's user made.
+        /// </summary>
+        public IList<GroupInfo> GetAllPersonalGroups(string token)
+        {
+            string userId = OrgServiceMgr.AuthenticationService.AuthenticateToken(token).ID;
+            return OrgServiceMgr.DataProviderManager.GroupDataProvider.Query(g => g.CreatorId == userId).OrderBy(g => g.Name).Select(Map).ToList();
+        }
+
         public List<GroupInfo> GetChildGroups(string groupId)
         {
             return OrgServiceMgr.DataProviderManager.GroupDataProvider.Query(g => g.ParentId == groupId).OrderBy(g => g.Name).Select(Map).ToList();

@@ -44,6 +44,15 @@ namespace MelvoZa.Core.Services.Organization
                 .OrderBy(p => p.Sort).ThenBy(p => p.IdentityId).Select(Map).ToList();
         }
 
+        /// <summary>
+        /// The positions right below the parent, for a signed-in token.
+        /// </summary>
+        public List<PositionInfo> GetChildPositions(string parentId, string token)
+        {
+            OrgServiceMgr.AuthenticationService.AuthenticateToken(token);
+            return GetChildPositions(parentId);
+        }
+
         public List<PositionInfo> SearchByName(string name)
         {
             return OrgServiceMgr.DataProviderManager.PositionDataProvider.Query(p => p.Name.Contains(name)).Select(Map).ToList();
@@ -211,6 +220,7 @@ namespace MelvoZa.Core.Services.Organization
             }
             DepartmentInfo department = OrgServiceMgr.DepartmentService.GetDepartmentById(model.DepartmentId);
             info.DepartmentIdentityId = department == null ? 0 : department.IdentityId;
+            info.PositionType = department != null && department.ManagerPositionId == model.ID ? OrganizationType.PrincipalPosition : OrganizationType.Position;
             return info;
         }
     }

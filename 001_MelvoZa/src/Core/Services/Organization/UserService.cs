@@ -374,6 +374,14 @@ namespace MelvoZa.Core.Services.Organization
         }
 
         /// <summary>
+        /// All the users whose name or account holds the text, as one page.
+        /// </summary>
+        public PageResult<IList<UserInfo>> GetUserInfos(string searchContent)
+        {
+            return GetUserInfos(new OrgQueryInfo { SearchContent = searchContent }, 1, int.MaxValue);
+        }
+
+        /// <summary>
         /// One page (from 1) of the users found by their departments, groups, positions, account and name.
         /// </summary>
         public PageResult<IList<UserInfo>> GetUserInfos(OrgWhereInfo whereInfo, int pageIndex, int pageSize)

@@ -5,16 +5,12 @@ using System.Linq;
 using log4net;
 using Microsoft.AspNetCore.Mvc;
 using MelvoZa.Core;
-using MelvoZa.Core.UnityObject;
 using MelvoZa.WebApiServer.Common;
 using MelvoZa.WebApiServer.Models;
 using MelvoZa.Dto;
 using MelvoZa.Dto.Org;
 using MelvoZa.Dto.Org.Exceptions;
-using MelvoZa.Dto.Wcm;
-using MelvoZa.Dto.Wcm.Exceptions;
 using MelvoZa.Website.Core;
-using MelvoZa.Website.Core.Controls.Wcm;
 using MelvoZa.Website.WebControls;
 using Formatting = Newtonsoft.Json.Formatting;
 using JsonConvert = Newtonsoft.Json.JsonConvert;
@@ -22,7 +18,6 @@ using JsonSerializerSettings = Newtonsoft.Json.JsonSerializerSettings;
 using StringEscapeHandling = Newtonsoft.Json.StringEscapeHandling;
 using NPOI;
 using NPOI.HSSF.UserModel;
-using NPOI.POIFS.POIFSFileSystem;
 
 namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
 {

@@ -10,8 +10,8 @@ using MelvoZa.Dto.Org.Exceptions;
 using MelvoZa.WebApiServer.Common;
 using MelvoZa.WebApiServer.Models;
 using Microsoft.AspNetCore.Mvc;
-using Npoi.Core.HSSF.UserModel;
-using Npoi.Core.SS.UserModel;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json;
@@ -1859,14 +1859,14 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                 //set file name
                 string name = "UserInfo.xls";
 
-                Npoi.Core.HSSF.UserModel.HSSFWorkbook hssfworkbook = null;
-                Npoi.Core.HSSF.UserModel.HSSFSheet sheet;
+                NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = null;
+                NPOI.HSSF.UserModel.HSSFSheet sheet;
                 using (System.IO.FileStream file = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
-                    hssfworkbook = new Npoi.Core.HSSF.UserModel.HSSFWorkbook(file);
+                    hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(file);
                 }
 
-                sheet = hssfworkbook.GetSheetAt(0) as Npoi.Core.HSSF.UserModel.HSSFSheet;
+                sheet = hssfworkbook.GetSheetAt(0) as NPOI.HSSF.UserModel.HSSFSheet;
                 var row0 = sheet.GetRow(0);
                 var count = row0.LastCellNum;
 
@@ -2050,13 +2050,13 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
             }
         }
 
-        private void RemoveCells(ref Npoi.Core.HSSF.UserModel.HSSFSheet sheet, ref Npoi.Core.SS.UserModel.IRow headRow, string cellName)
+        private void RemoveCells(ref NPOI.HSSF.UserModel.HSSFSheet sheet, ref NPOI.SS.UserModel.IRow headRow, string cellName)
         {
             short count = headRow.LastCellNum;
 
             for (short i = 0; i < count; i++)
             {
-                var cell = headRow.GetCell(i, Npoi.Core.SS.UserModel.MissingCellPolicy.RETURN_BLANK_AS_NULL);
+                var cell = headRow.GetCell(i, NPOI.SS.UserModel.MissingCellPolicy.RETURN_BLANK_AS_NULL);
                 if (cell != null && cellName.Equals(cell.StringCellValue))
                 {
                     sheet.SetColumnHidden(i, true);

@@ -3,27 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
-using MelvoZa.Dto.Core;
-using MelvoZa.WebApiServer.Areas.Admin.Models;
 using MelvoZa.WebApiServer.Common;
 using MelvoZa.WebApiServer.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using MelvoZa.WebApiServer.Common.WorkflowHelper;
-using MelvoZa.Log;
 using MelvoZa.Dto.Org;
 using MelvoZa.Dto.Org.Exceptions;
 using MelvoZa.Website;
 using MelvoZa.Website.Core;
 using Newtonsoft.Json.Linq;
-using MelvoZa.Resource;
-using MelvoZa.Dto.Workflow;
 using AutoMapper;
-using MelvoZa.Dto.Document;
-using MelvoZa.WebApiServer.Common.ExportHelper;
 using Microsoft.AspNetCore.Http;
 using MelvoZa.Website.Core.Model;
-using MelvoZa.WebApiServer.AOP;
 using MelvoZa.Core.Services.Organization;
 
 namespace MelvoZa.WebApiServer.Areas.Admin.Controllers

@@ -1,6 +1,6 @@
-using Melvoza.Dto.Org;
+using MelvoZa.Dto.Org;
 
-namespace Melvoza.WebApiServer.Areas.Api.Models
+namespace MelvoZa.WebApiServer.Areas.Api.Models
 {
     public class ContactSelectModel : MemberWebApiModel
     {

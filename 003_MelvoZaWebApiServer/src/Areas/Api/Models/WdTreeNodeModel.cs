@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Melvoza.WebApiServer.Areas.Api.Models
+namespace MelvoZa.WebApiServer.Areas.Api.Models
 {
     /// <summary>
     /// Lower-case property names are kept so the serialized JSON matches the field names the tree

@@ -4,12 +4,11 @@ using System.Linq;
 using MelvoZa.Dto.Org;
 using MelvoZa.WebApiServer.Models;
 using MelvoZa.WebApiServer.Common;
-using MelvoZa.Cache.Proxy;
 using Microsoft.AspNetCore.Mvc;
 using System.Web;
 using MelvoZa.Common;
+using Areas = MelvoZa.WebApiServer.Areas;
 using MelvoZa.WebApiServer.Areas.Api.Models.Organization;
-using MelvoZa.Authentication;
 
 namespace ElsaTec.Controllers.Organization
 {

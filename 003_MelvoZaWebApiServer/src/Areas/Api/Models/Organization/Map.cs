@@ -1,8 +1,8 @@
-using Melvoza.Dto.Org;
+using MelvoZa.Dto.Org;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Melvoza.WebApiServer.Areas.Api.Models.Organization
+namespace MelvoZa.WebApiServer.Areas.Api.Models.Organization
 {
     /// <summary>
     /// 将SOAP的结果类型转换为REST的结果类型

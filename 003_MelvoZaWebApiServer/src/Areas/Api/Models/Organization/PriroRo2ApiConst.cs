@@ -1,4 +1,4 @@
-namespace Melvoza.WebApiServer.Areas.Api.Models.Organization
+namespace MelvoZa.WebApiServer.Areas.Api.Models.Organization
 {
     /// <summary>
     /// 组织结构常量

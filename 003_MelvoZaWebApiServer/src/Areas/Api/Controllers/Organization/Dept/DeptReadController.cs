@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using MelvoZa.WebApiServer.Areas.Api.Models.Organization;
 using MelvoZa.WebApiServer.Common;
 using MelvoZa.Dto.Org;
-using MelvoZa.Dto.Org.Query;
 
 namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Organization.Dept
 {

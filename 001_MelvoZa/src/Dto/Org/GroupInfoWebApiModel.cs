@@ -1,0 +1,16 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// A group as the REST API gives it.
+    /// </summary>
+    public class GroupInfoWebApiModel : MemberInfoWebApiModel
+    {
+        public bool IsSystem { get; set; }
+
+        public string ParentId { get; set; }
+
+        public string Remark { get; set; }
+
+        public int GroupType { get; set; }
+    }
+}

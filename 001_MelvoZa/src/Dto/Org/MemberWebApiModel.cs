@@ -1,0 +1,35 @@
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// A member (by id, name and kind) as the member pickers of the administration take and give it.
+    /// </summary>
+    public class MemberWebApiModel
+    {
+        public MemberWebApiModel()
+        {
+        }
+
+        public MemberWebApiModel(UserInfo user)
+        {
+            id = user.ID;
+            name = user.Name;
+            memberType = MemberType.User;
+        }
+
+        /// <summary>
+        /// A contact is taken as a user.
+        /// </summary>
+        public MemberWebApiModel(ContactInfo contact)
+        {
+            id = contact.ID;
+            name = contact.Name;
+            memberType = MemberType.User;
+        }
+
+        public string id { get; set; }
+
+        public string name { get; set; }
+
+        public MemberType memberType { get; set; }
+    }
+}
