@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using MelvoZa.Data;
+using MelvoZa.Document;
 using MySqlConnector;
 
 namespace MelvoZa
@@ -42,6 +43,32 @@ namespace MelvoZa
         public static string GetIndexSchemaFilePath()
         {
             return Path.Combine(AppContext.BaseDirectory, "IndexSchema");
+        }
+
+        /// <summary>
+        /// The folder of the temp copies that an editor saves for file versions: wwwroot/external/edit, with one
+        /// sub-folder per editor other than the local opening.
+        /// </summary>
+        public static string GetTempFileRootPath(EDoc2EditType editType)
+        {
+            string root = Path.Combine(AppContext.BaseDirectory, "wwwroot", "external", "edit");
+            return editType == EDoc2EditType.OpenLocal ? root : Path.Combine(root, editType.ToString());
+        }
+
+        /// <summary>
+        /// The name of a version's temp copy: "{fileVerId}-temp{extension}".
+        /// </summary>
+        public static string BuildTempFileName(int fileVerId, string extName)
+        {
+            return fileVerId + "-temp" + extName;
+        }
+
+        /// <summary>
+        /// The name of a further temp copy of a version, stamped with the time it is saved.
+        /// </summary>
+        public static string BuildTempFileNameIncludeTimeStamp(int fileVerId, string extName)
+        {
+            return fileVerId + "-temp" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + extName;
         }
     }
 }

@@ -11,6 +11,8 @@ namespace MelvoZa.Data
 
         public DataProviderBase<DataEntities.DmsFileVerDataEntity> DmsFileVerDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileVerDataEntity>();
 
+        public DataProviderBase<DataEntities.DmsFileDataEntity> DmsFileDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileDataEntity>();
+
         public DataProviderBase<DataEntities.UserModel> UserDataProvider { get; } = new DataProviderBase<DataEntities.UserModel>();
 
         public DataProviderBase<DataEntities.DepartmentModel> DepartmentDataProvider { get; } = new DataProviderBase<DataEntities.DepartmentModel>();

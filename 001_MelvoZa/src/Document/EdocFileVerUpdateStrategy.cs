@@ -6,7 +6,9 @@ namespace MelvoZa.Document
     public enum EdocFileVerUpdateStrategy
     {
         NotSelectUpdateStrategy = 0,
+        None = 0,
         OverlayLatestVersion = 1,
+        OverlayCurrentVersion = 1,
         MajorUpgrade = 2,
         MinorUpgrade = 3,
         PublishMajorVersion = 4

@@ -76,5 +76,7 @@ namespace MelvoZa.Document
         public string FileCipherText { get; set; }
 
         public string FileLastVerExtName { get; set; }
+
+        public string FileLastVerName { get; set; }
     }
 }

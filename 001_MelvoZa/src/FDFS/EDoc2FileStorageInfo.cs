@@ -22,5 +22,9 @@ namespace MelvoZa.FDFS
         /// The stored file's size in bytes.
         /// </summary>
         public long FileSize { get; set; }
+
+        public FileStorageType FileStorageType { get; set; }
+
+        public string FileName { get; set; }
     }
 }

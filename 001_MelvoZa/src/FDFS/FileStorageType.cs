@@ -9,6 +9,7 @@ namespace MelvoZa.FDFS
         Download = 1,
         ConvertedFileStorage = 2,
         Normal = 1,
+        NormalFile = 1,
         NormalConv = 2
     }
 }

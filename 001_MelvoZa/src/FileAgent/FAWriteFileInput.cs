@@ -16,6 +16,16 @@ namespace MelvoZa.FileAgent
             FileSize = fileSize;
         }
 
+        public FAWriteFileInput(int fileVerId, FileStorageType fileStorageType, RuleStorageResult ruleStorageResult, string fileMd5, string headMd5, long fileSize)
+            : this(fileVerId, fileStorageType, ruleStorageResult, null, fileMd5, headMd5, fileSize)
+        {
+        }
+
+        /// <summary>
+        /// The file whose version is written.
+        /// </summary>
+        public int FileId { get; set; }
+
         public string FileMd5 { get; set; }
 
         public string HeadMd5 { get; set; }

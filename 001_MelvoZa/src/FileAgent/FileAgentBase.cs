@@ -82,6 +82,15 @@ namespace MelvoZa.FileAgent
             return new FADownloadResult { IsSuccess = true, Reason = string.Empty, EDoc2ErrorCode = 0 };
         }
 
+        public async Task<FADownloadResult> WriteFileAsync(string token, int regionId, FAInput input, Stream inputStream)
+        {
+            using (Stream stream = await OpenWriteAsync(input))
+            {
+                await inputStream.CopyToAsync(stream);
+            }
+            return new FADownloadResult { IsSuccess = true, Reason = string.Empty, EDoc2ErrorCode = 0 };
+        }
+
         /// <summary>
         /// The path of a file inside a storage, on this disk.
         /// </summary>

@@ -5,5 +5,12 @@ namespace MelvoZa.FileAgent
     /// </summary>
     public class FileVerValueInfo
     {
+        public int FileId { get; set; }
+
+        public int FileVerId { get; set; }
+
+        public string FileName { get; set; }
+
+        public long FileSize { get; set; }
     }
 }

@@ -28,6 +28,11 @@ namespace MelvoZa.FileAgent
         Task<bool> DeleteFileAsync(int storageId, string storagePath);
 
         /// <summary>
+        /// Copies the stream into the stored file an input names.
+        /// </summary>
+        Task<FADownloadResult> WriteFileAsync(string token, int regionId, FAInput input, Stream inputStream);
+
+        /// <summary>
         /// Copies the stored file an input names into the given stream.
         /// </summary>
         Task<FADownloadResult> DownloadFileAsync(string token, int regionId, FAInput input, Stream outputStream);

@@ -10,7 +10,7 @@ using NHibernate;
 
 namespace MelvoZa.Services
 {
-    public class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
+    public partial class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
     {
         public int GetFileConversion(string token, int fileId, int fileVerId, int atFileVerId, int requiredPerm, int browserPlatform, out IEDoc2FileConversion fileConversion)
         {
@@ -22,47 +22,12 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetFileById(int fileId, out IEDoc2File file)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFileById(string token, int fileId, out IEDoc2File file)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFileVerById(int fileVerId, out IEDoc2FileVer fileVer)
-        {
-            throw new NotImplementedException();
-        }
-
         public int UndoCreateFileVer(string token, int fileVerId, int fileType)
         {
             throw new NotImplementedException();
         }
 
-        public int UndoCreateFile(string token, int fileId)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetFileByName(string token, int folderId, string fileName, out IEDoc2File file)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CreateFileSubVersion(int regionId, string token, int fileId, long length, string fileName, string fileExtName, int operatorId, out FileVerValueInfo fileVerValueInfo)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CreateFileVersion(int regionId, string token, int fileId, long length, string fileName, string fileExtName, int operatorId, out FileVerValueInfo fileVerValueInfo, string strategy = "")
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SetFileStateNormal(string token, int fileId)
         {
             throw new NotImplementedException();
         }
@@ -106,22 +71,7 @@ namespace MelvoZa.Services
             return folder == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
         }
 
-        public int GetFileByFileVerId(int fileVerId, out IEDoc2File file)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFileByFileVerId(string token, int fileVerId, out IEDoc2File file)
-        {
-            throw new NotImplementedException();
-        }
-
         public int UpdateFileVerFileCreateType(string token, int fileVerId, int fileCreateType)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CompleteFileverForStrategyUpdate(string token, int fileId, int fileVerId, long fileLength, EdocFileVerUpdateStrategy strategy, string fileMd5, string headMd5, string fileRemark, DateTime modifyTime)
         {
             throw new NotImplementedException();
         }

@@ -50,6 +50,15 @@ namespace MelvoZa.Services
             return FindStoredFile(fileVerId, regionId, FileAgentBase.GetStoragePath(FileStorageType.ConvertedFileStorage, fileVerId, convFileName), out fileStorageInfo);
         }
 
+        /// <summary>
+        /// Places a version about to be written in its storage: the path the file agent writes it to there.
+        /// </summary>
+        public int CreateFileStorageAndEntityInfo(ref EDoc2FileStorageInfo fileStorageInfo)
+        {
+            fileStorageInfo.StoragePath = FileAgentBase.GetStoragePath(fileStorageInfo.FileStorageType, fileStorageInfo.FileVerId, fileStorageInfo.FileName);
+            return (int)EDocErrorCode.Success;
+        }
+
         private int FindStoredFile(int fileVerId, int regionId, string storagePath, out EDoc2FileStorageInfo fileStorageInfo)
         {
             RegionStorageDataEntity storage = _instance.DataProviderManager.RegionStorageDataProvider

@@ -32,6 +32,8 @@ namespace MelvoZa.Services
 
         int SetFileStateNormal(string token, int fileId);
 
+        int CreateFile(int regionId, string token, int folderId, string fileName, string fileRemark, string fileCode, string fileExtName, string contentType, int securityLevelId, long fileSize, bool isSecurity, DateTime? effectiveTime, DateTime? expirationTime, out IEDoc2File file, string cipherText = null);
+
         int SendDownloadMessage(string token, int fileId, bool isFolderObj, string userHostAddress, string code = "");
 
         int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress);
@@ -55,6 +57,8 @@ namespace MelvoZa.Services
         int UpdateFileVerFileCreateType(string token, int fileVerId, int fileCreateType);
 
         int CompleteFileverForStrategyUpdate(string token, int fileId, int fileVerId, long fileLength, EdocFileVerUpdateStrategy strategy, string fileMd5, string headMd5, string fileRemark, DateTime modifyTime);
+
+        int CompleteFileverForStrategyUpdate(string token, int fileId, int fileVerId, long fileLength, EdocFileVerUpdateStrategy strategy, string remark = null, DateTime? verTime = null);
 
         int GetAttachRootId(out int attachRootId);
 

@@ -21,6 +21,8 @@ namespace MelvoZa.Services
 
         int CheckOutFileVersion(string token, int fileId);
 
+        int AdminUndoCheckedOutFileVersion(string token, int fileId);
+
         int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy);
 
         int CalculatePermission(string token, int fileId, out int currentPerm);

@@ -11,6 +11,8 @@ namespace MelvoZa.Services
 
         int GetFileStorageInfo(int fileVerId, out System.Collections.Generic.IList<EDoc2FileStorageInfo> fileStorageInfos);
 
+        int CreateFileStorageAndEntityInfo(ref EDoc2FileStorageInfo fileStorageInfo);
+
         int GetConversionFileStorageInfo(int fileVerId, int regionId, string convFileName, out EDoc2FileStorageInfo fileStorageInfo);
     }
 }

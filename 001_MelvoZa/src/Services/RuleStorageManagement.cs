@@ -40,6 +40,14 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// Where an uploaded file (or new version) is written: like a download, this region and its storage.
+        /// </summary>
+        public int GetUploadRuleResult(string token, int folderId, int fileId, long fileSize, bool isUpdate, int masterFileId, out RuleStorageResult ruleStorageResult)
+        {
+            return GetDownloadRuleResult(token, new List<int>(), out ruleStorageResult);
+        }
+
+        /// <summary>
         /// Where the file versions are read from: this region and its storage.
         /// </summary>
         public int GetDownloadRuleResult(string token, List<int> fileVerIds, out RuleStorageResult ruleStorageResult)

@@ -659,24 +659,24 @@ namespace MelvoZa.Website.Core
                 return EDoc2WebCode.WebNeedProxy;
             }
             //完成文件版本的更新  
-            Api.Document.EdocFileVerUpdateStrategy edocFileVerUpdateStrategy;
+            EdocFileVerUpdateStrategy edocFileVerUpdateStrategy;
             // Unknown strategy strings map to None rather than failing.
             switch (strategy)
             {
                 case "publishMajorVersion":
-                    edocFileVerUpdateStrategy = Api.Document.EdocFileVerUpdateStrategy.PublishMajorVersion;
+                    edocFileVerUpdateStrategy = EdocFileVerUpdateStrategy.PublishMajorVersion;
                     break;
                 case "overlayLatestVersion":
-                    edocFileVerUpdateStrategy = Api.Document.EdocFileVerUpdateStrategy.OverlayCurrentVersion;
+                    edocFileVerUpdateStrategy = EdocFileVerUpdateStrategy.OverlayCurrentVersion;
                     break;
                 case "minorUpgrade":
-                    edocFileVerUpdateStrategy = Api.Document.EdocFileVerUpdateStrategy.MinorUpgrade;
+                    edocFileVerUpdateStrategy = EdocFileVerUpdateStrategy.MinorUpgrade;
                     break;
                 case "majorUpgrade":
-                    edocFileVerUpdateStrategy = Api.Document.EdocFileVerUpdateStrategy.MajorUpgrade;
+                    edocFileVerUpdateStrategy = EdocFileVerUpdateStrategy.MajorUpgrade;
                     break;
                 default:
-                    edocFileVerUpdateStrategy = Api.Document.EdocFileVerUpdateStrategy.None;
+                    edocFileVerUpdateStrategy = EdocFileVerUpdateStrategy.None;
                     break;
             }
 

@@ -1,7 +1,5 @@
 using MelvoZa.Encryption;
 using MelvoZa.FileAgent;
-using MelvoZa.FileAgent.Common;
-using MelvoZa.Log;
 using MelvoZa.Package.Log;
 using MelvoZa.Region;
 using MelvoZa.Website;

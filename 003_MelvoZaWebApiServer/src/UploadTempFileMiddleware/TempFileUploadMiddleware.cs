@@ -1,5 +1,11 @@
 using MelvoZa.Api.Configuration;
+using MelvoZa.Common;
+using MelvoZa.Document;
+using MelvoZa.FileAgent;
 using MelvoZa.Package.Log;
+using MelvoZa.RuleStorageService;
+using MelvoZa.Website;
+using MelvoZa.Website.Core;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using System;
@@ -12,6 +18,11 @@ namespace MelvoZa.UploadTempFileMiddleware
     /// <summary>
     /// Takes a POST to ".../upload/tempfile" and keeps each uploaded file (or the raw body) as a temp file under
     /// {StorageRoot}/tempfiles, named by a new id; answers {"result":0,"files":[{"id","fileName","size"}]}.
+    /// A file comes in parts: a part that names the "id" of a temp file is added to its end. The part that names
+    /// a "folderId" (or a "fileId") ends the upload: the whole temp file becomes a new file of that folder (or a
+    /// new version of that file, by "strategy": majorUpgrade, minorUpgrade or overlayLatestVersion), its content
+    /// written to the storage by the file agent; the answer then also tells "fileId" and "fileVerId", and its
+    /// result is the document code of a refusal (such as 611 for an extension the folder forbids).
     /// </summary>
     public class TempFileUploadMiddleware
     {
@@ -32,25 +43,42 @@ namespace MelvoZa.UploadTempFileMiddleware
 
         public async Task Invoke(HttpContext context)
         {
-            var files = new List<object>();
+            var files = new List<Dictionary<string, object>>();
+            int result = 0;
             try
             {
                 Directory.CreateDirectory(TempFileDirectory);
-                if (context.Request.HasFormContentType)
+                IFormCollection form = context.Request.HasFormContentType ? await context.Request.ReadFormAsync() : null;
+                string id = Value(context, form, "id");
+                if (form != null)
                 {
-                    var form = await context.Request.ReadFormAsync();
                     foreach (var formFile in form.Files)
                     {
                         using (var stream = formFile.OpenReadStream())
                         {
-                            files.Add(await SaveAsync(stream, Path.GetFileName(formFile.FileName)));
+                            files.Add(await SaveAsync(stream, id, Path.GetFileName(formFile.FileName)));
                         }
                     }
                 }
                 else
                 {
-                    string fileName = context.Request.Query["fileName"];
-                    files.Add(await SaveAsync(context.Request.Body, string.IsNullOrEmpty(fileName) ? "" : Path.GetFileName(fileName)));
+                    string fileName = Value(context, form, "fileName");
+                    files.Add(await SaveAsync(context.Request.Body, id, string.IsNullOrEmpty(fileName) ? "" : Path.GetFileName(fileName)));
+                }
+                int.TryParse(Value(context, form, "folderId"), out int folderId);
+                int.TryParse(Value(context, form, "fileId"), out int fileId);
+                if (folderId > 0 || fileId > 0)
+                {
+                    foreach (var file in files)
+                    {
+                        result = fileId > 0
+                            ? CreateFileVersion(file, fileId, Value(context, form, "strategy"), Value(context, form, "remark"))
+                            : CreateFile(file, folderId, Value(context, form, "remark"));
+                        if (result != EDoc2WebCode.OK)
+                        {
+                            break;
+                        }
+                    }
                 }
             }
             catch (Exception ex)
@@ -61,19 +89,117 @@ namespace MelvoZa.UploadTempFileMiddleware
                 await context.Response.WriteAsync(JsonConvert.SerializeObject(new { result = 1, message = ex.Message }));
                 return;
             }
+            files.ForEach(file => file.Remove("path"));
             context.Response.ContentType = "application/json";
-            await context.Response.WriteAsync(JsonConvert.SerializeObject(new { result = 0, files }));
+            await context.Response.WriteAsync(JsonConvert.SerializeObject(new { result, files }));
         }
 
-        private static async Task<object> SaveAsync(Stream stream, string fileName)
+        private static string Value(HttpContext context, IFormCollection form, string name)
         {
-            string id = Guid.NewGuid().ToString("N");
-            string path = Path.Combine(TempFileDirectory, id + Path.GetExtension(fileName));
-            using (var output = new FileStream(path, FileMode.CreateNew, FileAccess.Write))
+            string value = context.Request.Query[name];
+            if (string.IsNullOrEmpty(value) && form != null)
+            {
+                value = form[name];
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Keeps a part: a new temp file, or the end of the temp file that the id names (its name is kept).
+        /// </summary>
+        private static async Task<Dictionary<string, object>> SaveAsync(Stream stream, string id, string fileName)
+        {
+            string path = null;
+            if (!string.IsNullOrEmpty(id))
+            {
+                string[] found = Directory.GetFiles(TempFileDirectory, Path.GetFileName(id) + ".*");
+                path = found.Length > 0 ? found[0] : Path.Combine(TempFileDirectory, Path.GetFileName(id));
+                if (!File.Exists(path))
+                {
+                    throw new FileNotFoundException("No temp file " + id);
+                }
+                fileName = File.ReadAllText(path + ".name");
+            }
+            else
+            {
+                id = Guid.NewGuid().ToString("N");
+                path = Path.Combine(TempFileDirectory, id + Path.GetExtension(fileName));
+                File.WriteAllText(path + ".name", fileName);
+            }
+            using (var output = new FileStream(path, FileMode.Append, FileAccess.Write))
             {
                 await stream.CopyToAsync(output);
             }
-            return new { id, fileName, size = new FileInfo(path).Length };
+            return new Dictionary<string, object> { { "id", id }, { "fileName", fileName }, { "size", new FileInfo(path).Length }, { "path", path } };
+        }
+
+        /// <summary>
+        /// A new file of the folder from a whole temp file; the file is undone when its content can't be written.
+        /// </summary>
+        private static int CreateFile(Dictionary<string, object> temp, int folderId, string remark)
+        {
+            string token = WebsiteUtility.CurrentUserToken;
+            string fileName = (string)temp["fileName"];
+            long size = (long)temp["size"];
+            WebsiteUtility.Instance.RuleStorageManagement.GetUploadRuleResult(token, folderId, 0, size, false, 0, out RuleStorageResult rule);
+            int result = WebsiteUtility.Instance.DocumentManagement.CreateFile(rule.RegionId, token, folderId, fileName, remark, null,
+                Path.GetExtension(fileName), null, 0, size, false, null, null, out IEDoc2File file);
+            if (result != EDoc2WebCode.OK)
+            {
+                return result;
+            }
+            try
+            {
+                TempFileUtils.UpdateFileBlockByTempFile(token, file.FileId, file.FileLastVerId, (string)temp["path"], rule, out Stream stream);
+                result = WebsiteUtility.Instance.DocumentManagement.SetFileStateNormal(token, file.FileId);
+            }
+            catch (Exception)
+            {
+                WebsiteUtility.Instance.DocumentManagement.UndoCreateFile(token, file.FileId);
+                throw;
+            }
+            Finish(temp, file.FileId, file.FileLastVerId);
+            return result;
+        }
+
+        /// <summary>
+        /// A new version of the file from a whole temp file.
+        /// </summary>
+        private static int CreateFileVersion(Dictionary<string, object> temp, int fileId, string strategy, string remark)
+        {
+            string token = WebsiteUtility.CurrentUserToken;
+            long size = (long)temp["size"];
+            int result = WebsiteUtility.Instance.DocumentManagement.GetFileById(token, fileId, out IEDoc2File file);
+            if (result != EDoc2WebCode.OK)
+            {
+                return result;
+            }
+            string fileName = string.IsNullOrEmpty((string)temp["fileName"]) ? file.FileName : (string)temp["fileName"];
+            WebsiteUtility.Instance.RuleStorageManagement.GetUploadRuleResult(token, file.ParentFolderId, fileId, size, true, 0, out RuleStorageResult rule);
+            FileVerValueInfo fileVer;
+            result = strategy == "minorUpgrade"
+                ? WebsiteUtility.Instance.DocumentManagement.CreateFileSubVersion(rule.RegionId, token, fileId, size, fileName, Path.GetExtension(fileName), 0, out fileVer)
+                : WebsiteUtility.Instance.DocumentManagement.CreateFileVersion(rule.RegionId, token, fileId, size, fileName, Path.GetExtension(fileName), 0, out fileVer, strategy);
+            if (result != EDoc2WebCode.OK)
+            {
+                return result;
+            }
+            TempFileUtils.UpdateFileBlockByTempFile(token, fileId, fileVer.FileVerId, (string)temp["path"], rule, out Stream stream);
+            result = TempFileUtils.EndUpdateFileByTempFile(token, file.FileCurVerId, fileVer.FileVerId, fileId, size, remark, strategy, EDoc2EditType.Word);
+            Finish(temp, fileId, fileVer.FileVerId);
+            return result;
+        }
+
+        /// <summary>
+        /// The temp file of a finished upload is removed; the answer tells what it became.
+        /// </summary>
+        private static void Finish(Dictionary<string, object> temp, int fileId, int fileVerId)
+        {
+            string path = (string)temp["path"];
+            File.Delete(path);
+            File.Delete(path + ".name");
+            temp["fileId"] = fileId;
+            temp["fileVerId"] = fileVerId;
         }
     }
 }

@@ -68,7 +68,7 @@ namespace MelvoZa.Website.Core.Model.VDriveModels.Version
         /// </summary>
         /// <param name="versionStrategy">  </param>
         /// <returns></returns>
-        private static FileVersionStrategy ConvertFrom(VersionStrategy versionStrategy)
+        private static FileVersionStrategy ConvertFrom(IVersionStrategy versionStrategy)
         {
             return new FileVersionStrategy
             {
