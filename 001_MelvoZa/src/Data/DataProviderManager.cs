@@ -27,6 +27,10 @@ namespace MelvoZa.Data
 
         public DataProviderBase<DataEntities.MemberFunctionModel> MemberFunctionDataProvider { get; } = new DataProviderBase<DataEntities.MemberFunctionModel>();
 
+        public DataProviderBase<DataEntities.FunctionModel> FunctionDataProvider { get; } = new DataProviderBase<DataEntities.FunctionModel>();
+
+        public DataProviderBase<DataEntities.OrgPermissionModel> OrgPermissionDataProvider { get; } = new DataProviderBase<DataEntities.OrgPermissionModel>();
+
         public DataProviderBase<DataEntities.DmsInstanceCfgDataEntity> DmsInstanceCfgDataProvider { get; } = new DataProviderBase<DataEntities.DmsInstanceCfgDataEntity>();
 
         public DataProviderBase<DataEntities.DmsFolderDataEntity> DmsFolderDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderDataEntity>();

@@ -3,16 +3,10 @@ namespace MelvoZa.Dto.Org
     /// <summary>
     /// A function (a page or command of the administration) that members are given rights on.
     /// </summary>
-    public class FunctionInfo
+    public class FunctionInfo : FunctionCreateInfo
     {
-        public string ID { get; set; }
+        public string Remark { get; set; }
 
-        public string Name { get; set; }
-
-        public string ParentId { get; set; }
-
-        public string Url { get; set; }
-
-        public string IconClass { get; set; }
+        public int Sort { get; set; }
     }
 }

@@ -6,6 +6,8 @@ namespace MelvoZa.Dto.Org
     public enum FunctionPermission
     {
         None = 0,
-        Authorized = 1
+        Authorized = 1,
+        Basic = 2,
+        Use = 4
     }
 }

@@ -5,6 +5,10 @@ namespace MelvoZa.Dto.Org
     /// </summary>
     public class MemberFunctionInfo
     {
+        public string FunctionId { get; set; }
+
+        public string MemberName { get; set; }
+
         public string MemberId { get; set; }
 
         public MemberType MemberType { get; set; }

@@ -9,6 +9,7 @@ namespace MelvoZa.Dto.Org
         Department = 2,
         Position = 4,
         Group = 8,
-        Everyone = 16
+        Everyone = 16,
+        Role = 32
     }
 }

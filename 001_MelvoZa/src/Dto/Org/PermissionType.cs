@@ -5,6 +5,8 @@ namespace MelvoZa.Dto.Org
     /// </summary>
     public enum PermissionType
     {
-        DepartmentOrganization = 1
+        DepartmentOrganization = 1,
+        Department = 2,
+        DepartmentView = 3
     }
 }

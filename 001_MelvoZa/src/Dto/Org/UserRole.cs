@@ -6,6 +6,7 @@ namespace MelvoZa.Dto.Org
     public enum UserRole
     {
         User = 0,
-        SystemAdministrator = 1
+        SystemAdministrator = 1,
+        Leaders = 2
     }
 }

@@ -11,5 +11,10 @@ namespace MelvoZa.Api.Services.Organization
         void ClearPermission(string operatorId, PermissionType objectType, string objectId);
 
         void SetPermission(string operatorId, PermissionType objectType, List<PermissionInfo> permissions);
+
+        /// <summary>
+        /// The permissions of the kind given on the department, with the members' names.
+        /// </summary>
+        List<PermissionInfo> GetDepartmentPermissionInfos(string departmentId, PermissionType objectType);
     }
 }

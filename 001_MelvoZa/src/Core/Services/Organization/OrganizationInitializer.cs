@@ -9,7 +9,7 @@ namespace MelvoZa.Core.Services.Organization
     /// Makes the organisation the code assumes, each part only if it is missing: the top department and top
     /// position, the "system" user, the administrator (account and password from settings "Admin:Account" and
     /// "Admin:Password", role SystemAdministrator), the system administrators' group with the administrator in it,
-    /// and the Everyone group. On an empty database the system user gets number 1 and the administrator number 2.
+    /// the Everyone group, and the functions of the administration. On an empty database the system user gets number 1 and the administrator number 2.
     /// </summary>
     public static class OrganizationInitializer
     {
@@ -82,6 +82,7 @@ namespace MelvoZa.Core.Services.Organization
             {
                 groupService.CreateGroup(Guid.NewGuid().ToString("N"), SystemUserId, new GroupCreateInfo { Code = "Everyone", Name = "Everyone", Remark = "Every user" });
             }
+            ((FunctionService)manager.FunctionService).InitializeFunctions();
         }
     }
 }

@@ -1,6 +1,6 @@
 using MelvoZa.Dto.Org;
 using MelvoZa.Dto.Org.Exceptions;
-using MelvoZa.WebApiServer.Common.WebUtilities;
+using MelvoZa.WebApiServer.Common;
 using MelvoZa.WebApiServer.Models;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
@@ -35,6 +35,8 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                         permissionInfoList.Add(Map(item, PermissionType.Department));
                     else if (objectType == "DepartmentView")
                         permissionInfoList.Add(Map(item, PermissionType.DepartmentView));
+                    else
+                        permissionInfoList.Add(Map(item, PermissionType.DepartmentOrganization));
                 }
 
                 if (objectType == "Department")

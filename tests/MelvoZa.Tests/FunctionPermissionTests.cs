@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using MySqlConnector;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// C1 and C2: the members' rights on the functions of the administration, and the administrator rights set on
+    /// the organisation, as the pages that check them admit and refuse.
+    /// </summary>
+    [Collection("server")]
+    public class FunctionPermissionTests
+    {
+        private const string Password = "Pass@1234";
+        private const string PasswordStrategyPage = "/Admin/Setup/Index";
+        private readonly ServerFixture server;
+
+        public FunctionPermissionTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task FunctionGrantedToAGroupIsHeldByItsMembersOnly()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string groupId = await CreateGroupAsync("c1group");
+            string member = await CreateUserAsync("c1member", groupId);
+            string other = await CreateUserAsync("c1other", null);
+
+            await PostAsync("/Admin/Function/Permissions", admin, ("functionId", "3003"), ("permsJson", "[{\"memberId\":\"" + groupId + "\",\"memberType\":8,\"permValue\":1}]"));
+
+            Assert.Equal(HttpStatusCode.OK, (await GetAsync(PasswordStrategyPage, member)).StatusCode);
+            Assert.Equal(HttpStatusCode.Found, (await GetAsync(PasswordStrategyPage, other)).StatusCode);
+            JsonElement holders = await GetJsonAsync("/Admin/Function/Permissions?functionId=3003", admin);
+            Assert.Equal("c1group", holders.GetProperty("items")[0].GetProperty("memberName").GetString());
+
+            await PostAsync("/Admin/Function/DeleteMember", admin, ("memberId", groupId), ("memberType", "Group"));
+
+            Assert.Equal(HttpStatusCode.Found, (await GetAsync(PasswordStrategyPage, member)).StatusCode);
+        }
+
+        [Fact]
+        public async Task AddedMembersHoldNothingUntilGivenARightAndEveryoneReachesAll()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string user = await CreateUserAsync("c1added", null);
+            string userId = await UserIdAsync("c1added");
+
+            await PostAsync("/Admin/Function/AddMember", admin, ("json", "[{\"id\":\"" + userId + "\",\"memberType\":1}]"));
+
+            JsonElement members = await GetJsonAsync("/Admin/Function/Memebers", admin);
+            Assert.Contains(members.GetProperty("items").EnumerateArray(), m => m.GetProperty("id").GetString() == userId);
+            JsonElement functions = await GetJsonAsync("/Admin/Function/MemberFunctions?memberId=" + userId + "&memberType=User", admin);
+            Assert.All(functions.GetProperty("items").EnumerateArray(), f => Assert.Equal(0, f.GetProperty("permValue").GetInt32()));
+            Assert.Equal(HttpStatusCode.Found, (await GetAsync("/Admin/Setup/LoginStrategy", user)).StatusCode);
+
+            await PostAsync("/Admin/Function/Permissions", admin, ("functionId", "3004"), ("permsJson", "[{\"memberId\":\"everyone\",\"memberType\":16,\"permValue\":1}]"));
+
+            Assert.Equal(HttpStatusCode.OK, (await GetAsync("/Admin/Setup/LoginStrategy", user)).StatusCode);
+        }
+
+        [Fact]
+        public async Task CustomNavigationIsSavedUnderAKnownParentAndOnlyItIsDeleted()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            JsonElement unknownParent = await PostAsync("/Admin/Function/SaveFunction", admin, ("json", "{\"name\":\"Lost\",\"parentId\":\"no-such-function\"}"));
+            JsonElement saved = await PostAsync("/Admin/Function/SaveFunction", admin, ("json", "{\"id\":\"c1nav\",\"name\":\"Reports\",\"parentId\":\"func_code_custom\",\"functionUrl\":\"/reports\"}"));
+
+            Assert.Equal(1, unknownParent.GetProperty("result").GetInt32());
+            Assert.Equal(0, saved.GetProperty("result").GetInt32());
+            JsonElement navigation = await GetJsonAsync("/Admin/Function/GetNagationInfo", admin);
+            Assert.Equal("/reports", navigation.EnumerateArray().Single(f => f.GetProperty("ID").GetString() == "c1nav").GetProperty("Url").GetString());
+
+            JsonElement notCustom = await PostAsync("/Admin/Function/DeleteCustomFunction", admin, ("functionId", "3001"));
+            JsonElement deleted = await PostAsync("/Admin/Function/DeleteCustomFunction", admin, ("functionId", "c1nav"));
+
+            Assert.Equal(1, notCustom.GetProperty("result").GetInt32());
+            Assert.Equal(0, deleted.GetProperty("result").GetInt32());
+            Assert.Empty((await GetJsonAsync("/Admin/Function/GetNagationInfo", admin)).EnumerateArray().Where(f => f.GetProperty("ID").GetString() == "c1nav"));
+        }
+
+        [Fact]
+        public async Task AdministratorRightsAreSetAndReadOnTheOrganisation()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await CreateUserAsync("c2manager", null);
+            await CreateUserAsync("c2viewer", null);
+            string manager = await UserIdAsync("c2manager");
+            string viewer = await UserIdAsync("c2viewer");
+            string members = "[{\"memberId\":\"" + manager + "\",\"memberType\":1,\"value\":7},{\"memberId\":\"" + viewer + "\",\"memberType\":1,\"value\":1}]";
+
+            await PostAsync("/Admin/Permission/Set", admin, ("json", members), ("departmentId", "c2department"), ("objectType", "Department"));
+            await PostAsync("/Admin/Permission/Set", admin, ("json", members), ("departmentId", "c2department"), ("objectType", "Organization"));
+
+            JsonElement read = await GetJsonAsync("/Admin/Permission/Get?departmentId=c2department&objectType=Department", admin);
+            Assert.Equal(7, read.EnumerateArray().Single(p => p.GetProperty("memberId").GetString() == manager).GetProperty("value").GetInt32());
+            Assert.Equal("c2viewer", read.EnumerateArray().Single(p => p.GetProperty("memberId").GetString() == viewer).GetProperty("memberName").GetString());
+            Assert.Empty((await GetJsonAsync("/Admin/Permission/Get?departmentId=c2department&objectType=DepartmentView", admin)).EnumerateArray());
+            JsonElement organisationManagers = await GetJsonAsync("/Admin/Function/Permissions?functionId=3001", admin);
+            Assert.Equal(new[] { manager }, organisationManagers.GetProperty("items").EnumerateArray().Select(m => m.GetProperty("memberId").GetString()));
+        }
+
+        private async Task<string> CreateGroupAsync(string name)
+        {
+            string groupId = Guid.NewGuid().ToString("N");
+            await ExecuteAsync("INSERT INTO GroupModel (ID, Code, Name, GroupType, CreatorId, CreateTime) VALUES (@p0, @p1, @p1, 0, 'system', NOW())", groupId, name);
+            return groupId;
+        }
+
+        /// <summary>
+        /// Writes a user with the password "Pass@1234" (in the given group, if any) and signs it in.
+        /// </summary>
+        private async Task<string> CreateUserAsync(string account, string groupId)
+        {
+            string userId = Guid.NewGuid().ToString("N");
+            await ExecuteAsync("INSERT INTO UserModel (ID, Account, Name, Password, Status, Role, Gender, PasswordWrongCount, EnablePersonFolder, MaxFolderSzie, PasswordLastChangeTime, CreateTime) "
+                + "VALUES (@p0, @p1, @p1, UPPER(MD5(@p2)), 0, 0, 0, 0, 0, 0, NOW(), NOW())", userId, account, Password);
+            if (groupId != null)
+            {
+                await ExecuteAsync("INSERT INTO GroupMemberModel (GroupId, UserId) VALUES (@p0, @p1)", groupId, userId);
+            }
+            return await server.SignInAsync(account, Password);
+        }
+
+        private async Task<string> UserIdAsync(string account)
+        {
+            using (var connection = new MySqlConnection(server.ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = new MySqlCommand("SELECT ID FROM UserModel WHERE Account = @p0", connection);
+                command.Parameters.AddWithValue("@p0", account);
+                return (string)await command.ExecuteScalarAsync();
+            }
+        }
+
+        private async Task ExecuteAsync(string sql, params object[] values)
+        {
+            using (var connection = new MySqlConnection(server.ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = new MySqlCommand(sql, connection);
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                await command.ExecuteNonQueryAsync();
+            }
+        }
+
+        private async Task<HttpResponseMessage> GetAsync(string path, string token)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, path);
+            request.Headers.Add("Cookie", "token=" + token);
+            return await server.Client.SendAsync(request);
+        }
+
+        private async Task<JsonElement> GetJsonAsync(string path, string token)
+        {
+            return JsonDocument.Parse(await (await GetAsync(path, token)).Content.ReadAsStringAsync()).RootElement;
+        }
+
+        private async Task<JsonElement> PostAsync(string path, string token, params (string Name, string Value)[] form)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, path)
+            {
+                Content = new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Name, f.Value))),
+            };
+            request.Headers.Add("Cookie", "token=" + token);
+            HttpResponseMessage response = await server.Client.SendAsync(request);
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+    }
+}
