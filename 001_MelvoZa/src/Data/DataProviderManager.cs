@@ -3,7 +3,7 @@ namespace MelvoZa.Data
     /// <summary>
     /// The data providers of the document instance, one per entity.
     /// </summary>
-    public class DataProviderManager
+    public partial class DataProviderManager
     {
         public DataProviderBase<DataEntities.RegionDataEntity> RegionDataProvider { get; } = new DataProviderBase<DataEntities.RegionDataEntity>();
 
@@ -26,10 +26,6 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.SignedInUserModel> SignedInUserDataProvider { get; } = new DataProviderBase<DataEntities.SignedInUserModel>();
 
         public DataProviderBase<DataEntities.MemberFunctionModel> MemberFunctionDataProvider { get; } = new DataProviderBase<DataEntities.MemberFunctionModel>();
-
-        public DataProviderBase<DataEntities.FunctionModel> FunctionDataProvider { get; } = new DataProviderBase<DataEntities.FunctionModel>();
-
-        public DataProviderBase<DataEntities.OrgPermissionModel> OrgPermissionDataProvider { get; } = new DataProviderBase<DataEntities.OrgPermissionModel>();
 
         public DataProviderBase<DataEntities.DmsInstanceCfgDataEntity> DmsInstanceCfgDataProvider { get; } = new DataProviderBase<DataEntities.DmsInstanceCfgDataEntity>();
 

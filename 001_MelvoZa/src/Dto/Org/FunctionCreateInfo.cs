@@ -22,6 +22,8 @@ namespace MelvoZa.Dto.Org
 
         public string Command { get; set; }
 
+        public string Remark { get; set; }
+
         public string func_name_cn { get; set; }
 
         public string func_name_tw { get; set; }

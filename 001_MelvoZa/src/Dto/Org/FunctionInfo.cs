@@ -5,8 +5,6 @@ namespace MelvoZa.Dto.Org
     /// </summary>
     public class FunctionInfo : FunctionCreateInfo
     {
-        public string Remark { get; set; }
-
         public int Sort { get; set; }
     }
 }

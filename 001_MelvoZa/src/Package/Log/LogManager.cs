@@ -10,7 +10,7 @@ namespace MelvoZa.Package.Log
     {
         public const string RepositoryName = "log4net.org";
 
-        private static ILog Logger
+        private static log4net.ILog Logger
         {
             get
             {

@@ -139,6 +139,7 @@ namespace MelvoZa.Core.Services.Organization
             model.IconClass = info.IconClass;
             model.Target = info.Target;
             model.Command = info.Command;
+            model.Remark = info.Remark;
             model.func_name_cn = info.func_name_cn;
             model.func_name_tw = info.func_name_tw;
             model.func_name_ja = info.func_name_ja;
@@ -153,9 +154,17 @@ namespace MelvoZa.Core.Services.Organization
 
         public bool DeleteCustomNavigation(string operatorId, string functionId)
         {
+            return GetFunctionInfoById(functionId)?.ParentId == CustomFunctionCode && DeleteFunction(operatorId, functionId);
+        }
+
+        /// <summary>
+        /// Deletes the function and the rights on it; false when there is no such function.
+        /// </summary>
+        internal bool DeleteFunction(string operatorId, string functionId)
+        {
             var provider = OrgServiceMgr.DataProviderManager.FunctionDataProvider;
             FunctionModel model = provider.SelectByPrimaryKeys(functionId);
-            if (model == null || model.ParentId != CustomFunctionCode)
+            if (model == null)
             {
                 return false;
             }
@@ -213,6 +222,15 @@ namespace MelvoZa.Core.Services.Organization
         {
             int type = (int)memberType;
             Delete(m => m.MemberId == memberId && m.MemberType == type);
+        }
+
+        /// <summary>
+        /// Gives the member the right on the function, in place of the one it had.
+        /// </summary>
+        internal void SetMemberFunction(string functionId, MemberFunctionInfo member)
+        {
+            DeleteMember(null, functionId, member.MemberId, member.MemberType);
+            Insert(functionId, member);
         }
 
         /// <summary>
