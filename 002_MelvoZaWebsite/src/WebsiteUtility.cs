@@ -66,6 +66,15 @@ namespace MelvoZa.Website
         }
 
         /// <summary>
+        /// The address of a file of the shared storage's "external" folder, which the share-storage middleware serves:
+        /// CombinePath("icon-backstrage-nav", "a.png") is "/external/icon-backstrage-nav/a.png".
+        /// </summary>
+        public static string CombinePath(params string[] paths)
+        {
+            return "/external/" + string.Join("/", paths);
+        }
+
+        /// <summary>
         /// The product edition the program runs as (environment variable PRODUCTION, such as "indrive").
         /// </summary>
         public static string versionType

@@ -5,5 +5,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.FunctionModel> FunctionDataProvider { get; } = new DataProviderBase<DataEntities.FunctionModel>();
 
         public DataProviderBase<DataEntities.OrgPermissionModel> OrgPermissionDataProvider { get; } = new DataProviderBase<DataEntities.OrgPermissionModel>();
+
+        public DataProviderBase<DataEntities.DmsNavIconTypeDataEntity> DmsNavIconTypeDataProvider { get; } = new DataProviderBase<DataEntities.DmsNavIconTypeDataEntity>();
     }
 }

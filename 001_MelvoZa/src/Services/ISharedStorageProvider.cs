@@ -13,5 +13,9 @@ namespace MelvoZa.Services
         string GetDiskFilePath(string filePath);
 
         Stream ReadFile(string filePath, long? timestamp, bool saveLocal, Func<Stream, Stream> convert = null);
+
+        void CreateFile(string filePath, Stream stream);
+
+        void DeleteFile(string filePath);
     }
 }

@@ -70,5 +70,28 @@ namespace MelvoZa.Services
             }
             return File.OpenRead(localPath);
         }
+
+        /// <summary>
+        /// Writes the stream as the file of the shared storage, in place of the one there.
+        /// </summary>
+        public void CreateFile(string filePath, Stream stream)
+        {
+            string storagePath = Path.Combine(StorageRoot, SharedStorageHelper.ResolveFilePath(filePath, null));
+            Directory.CreateDirectory(Path.GetDirectoryName(storagePath));
+            using (FileStream file = File.Create(storagePath))
+            {
+                stream.CopyTo(file);
+            }
+        }
+
+        /// <summary>
+        /// Deletes the file from the shared storage and this node's local copy.
+        /// </summary>
+        public void DeleteFile(string filePath)
+        {
+            string relativePath = SharedStorageHelper.ResolveFilePath(filePath, null);
+            File.Delete(Path.Combine(StorageRoot, relativePath));
+            File.Delete(Path.Combine(LocalRoot, relativePath));
+        }
     }
 }
