@@ -54,10 +54,5 @@ namespace MelvoZa.Services
         /// The groups, as the roles that rights can be given to.
         /// </summary>
         int GetPermRoleList(string token, out List<EDoc2PermRole> roles);
-
-        /// <summary>
-        /// 1 when the token's user may use the function (a system administrator always may), else 0.
-        /// </summary>
-        int GetUserFuncPerm(string token, int funcId, out int perm);
     }
 }

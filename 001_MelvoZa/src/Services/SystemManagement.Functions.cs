@@ -161,13 +161,6 @@ namespace MelvoZa.Services
             return 0;
         }
 
-        public int GetUserFuncPerm(string token, int funcId, out int perm)
-        {
-            UserModel user = _instance.DataProviderManager.UserDataProvider.SelectByPrimaryKeys(_instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(token));
-            perm = user != null && (user.Role == (int)UserRole.SystemAdministrator || Functions.HasPermission(user.ID, funcId.ToString())) ? 1 : 0;
-            return 0;
-        }
-
         private int SetMemberFunction(int funcId, MemberType memberType, int memberNumber, int permData)
         {
             string memberId = MemberKey(memberType, memberNumber);

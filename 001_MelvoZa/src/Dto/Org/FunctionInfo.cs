@@ -5,6 +5,10 @@ namespace MelvoZa.Dto.Org
     /// </summary>
     public class FunctionInfo : FunctionCreateInfo
     {
+        public string operation { get; set; }
+
+        public string ParentName { get; set; }
+
         public int Sort { get; set; }
     }
 }

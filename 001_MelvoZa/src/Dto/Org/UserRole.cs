@@ -7,6 +7,20 @@ namespace MelvoZa.Dto.Org
     {
         User = 0,
         SystemAdministrator = 1,
-        Leaders = 2
+
+        /// <summary>
+        /// A user from outside the organisation.
+        /// </summary>
+        Outsider = 2,
+
+        /// <summary>
+        /// A user of the organisation with no administrator role.
+        /// </summary>
+        BasicUser = User,
+
+        /// <summary>
+        /// A team leader, who alone sees and gives the team function.
+        /// </summary>
+        Leaders = 3
     }
 }

@@ -6,7 +6,7 @@ namespace MelvoZa.Api.Services.Organization
     /// <summary>
     /// The functions of the administration and the members' rights on them.
     /// </summary>
-    public interface IFunctionService
+    public partial interface IFunctionService
     {
         /// <summary>
         /// Whether the user, one of its groups, positions or departments, or everyone, is authorized on the function.
@@ -77,10 +77,5 @@ namespace MelvoZa.Api.Services.Organization
         /// Takes the member off the function.
         /// </summary>
         void DeleteMember(string operatorId, string functionId, string memberId, MemberType memberType);
-
-        /// <summary>
-        /// Takes the member off every function.
-        /// </summary>
-        void DeleteMember(string operatorId, string memberId, MemberType memberType);
     }
 }

@@ -12,7 +12,7 @@ namespace MelvoZa.Core.Services.Organization
     /// The functions of the administration (table FunctionModel: categories have no parent, the custom navigation
     /// is the category "func_code_custom") and the members' rights on them (table MemberFunctionModel).
     /// </summary>
-    public class FunctionService : EDoc2ServiceBase, IFunctionService, IBaseService
+    public partial class FunctionService : EDoc2ServiceBase, IFunctionService, IBaseService
     {
         /// <summary>
         /// The category of the custom navigation.
@@ -216,12 +216,6 @@ namespace MelvoZa.Core.Services.Organization
         {
             int type = (int)memberType;
             Delete(m => m.FunctionId == functionId && m.MemberId == memberId && m.MemberType == type);
-        }
-
-        public void DeleteMember(string operatorId, string memberId, MemberType memberType)
-        {
-            int type = (int)memberType;
-            Delete(m => m.MemberId == memberId && m.MemberType == type);
         }
 
         /// <summary>
