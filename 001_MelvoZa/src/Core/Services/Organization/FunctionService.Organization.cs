@@ -7,7 +7,8 @@ namespace MelvoZa.Core.Services.Organization
     {
         public void DeleteMember(string operatorId, string memberId, MemberType memberType)
         {
-            throw new NotImplementedException();
+            int type = (int)memberType;
+            Delete(m => m.MemberId == memberId && m.MemberType == type);
         }
     }
 }
