@@ -7,7 +7,7 @@ namespace MelvoZa
     /// <summary>
     /// The instance the application runs: it creates each management once and hands itself to them.
     /// </summary>
-    public class EDoc2Instance : IEDoc2Instance
+    public partial class EDoc2Instance : IEDoc2Instance
     {
         public EDoc2Instance(string name)
         {

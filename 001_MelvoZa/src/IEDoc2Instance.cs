@@ -7,7 +7,7 @@ namespace MelvoZa
     /// <summary>
     /// One running document instance and the managements it offers.
     /// </summary>
-    public interface IEDoc2Instance
+    public partial interface IEDoc2Instance
     {
         string Name { get; }
 

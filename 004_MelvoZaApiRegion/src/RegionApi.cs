@@ -11,6 +11,8 @@ using MelvoZa.Dto.Org;
 using MelvoZa.FDFS;
 using MelvoZa.FileAgent;
 using MelvoZa.Message;
+using MelvoZa.Form.Core.Api;
+using MelvoZa.Form.Core.Api.Model;
 using MelvoZa.MetaData;
 using MelvoZa.NetCoreApi.Entity;
 using MelvoZa.Package.Log;

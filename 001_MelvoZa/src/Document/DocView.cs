@@ -10,6 +10,12 @@ namespace MelvoZa.Document
         /// </summary>
         public class DocViewInfo
         {
+            /// <summary>
+            /// 0 for the default view, else the kind of object (a folder) whose view it is.
+            /// </summary>
+            public int EntryType { get; set; }
+
+            public int EntryId { get; set; }
         }
     }
 }

@@ -10,7 +10,7 @@ using NHibernate;
 
 namespace MelvoZa.Services
 {
-    public class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
+    public partial class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
     {
         public int GetFileConversion(string token, int fileId, int fileVerId, int atFileVerId, int requiredPerm, int browserPlatform, out IEDoc2FileConversion fileConversion)
         {

@@ -4,7 +4,7 @@ using MelvoZa.Document;
 
 namespace MelvoZa.Services
 {
-    public class EDoc2FileManagement : EDoc2ServiceBase, IEDoc2FileManagement, IBaseManagement
+    public partial class EDoc2FileManagement : EDoc2ServiceBase, IEDoc2FileManagement, IBaseManagement
     {
         public int CalculatePermission(string token, int fileId, out int currentPerm, string shareCode)
         {

@@ -5,7 +5,7 @@ using MelvoZa.Common;
 
 namespace MelvoZa.Services
 {
-    public class EDoc2FolderManagement : EDoc2ServiceBase, IEDoc2FolderManagement, IBaseManagement
+    public partial class EDoc2FolderManagement : EDoc2ServiceBase, IEDoc2FolderManagement, IBaseManagement
     {
         public int GetVersionStrategy(string folderPath, out IVersionStrategy versionStrategy)
         {

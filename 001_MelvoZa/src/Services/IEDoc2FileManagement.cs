@@ -7,7 +7,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// File operations: versions, state, permission.
     /// </summary>
-    public interface IEDoc2FileManagement
+    public partial interface IEDoc2FileManagement
     {
         int CalculatePermission(string token, int fileId, out int currentPerm, string shareCode);
 

@@ -5,7 +5,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Folder operations: paths, permission, version strategy.
     /// </summary>
-    public interface IEDoc2FolderManagement
+    public partial interface IEDoc2FolderManagement
     {
         int GetVersionStrategy(string folderPath, out IVersionStrategy versionStrategy);
 

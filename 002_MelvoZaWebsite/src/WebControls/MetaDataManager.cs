@@ -7,14 +7,12 @@ using System.Text;
 using System.Xml;
 using MelvoZa;
 using MelvoZa.Document;
-using MelvoZa.Document.DocView;
+using static MelvoZa.Document.DocView;
 using MelvoZa.Dto.Org;
 using MelvoZa.Form.Core.Api;
 using MelvoZa.Form.Core.Api.Model;
 using MelvoZa.MetaData;
 using MelvoZa.MetaOptionValue;
-using MelvoZa.Utility;
-using MelvoZa.Website.Workflow;
 using Newtonsoft.Json;
 
 namespace MelvoZa.Website.WebControls
@@ -1272,7 +1270,7 @@ namespace MelvoZa.Website.WebControls
 					dictionary["id"] = iedoc2MetaObjType.TypeId;
 					if (iedoc2MetaObjType.ObjType == 3)
 					{
-						WebsiteUtility.Instance.DocumentManagement.GetFileVerById(WebsiteUtility.CurrentUserToken, iedoc2MetaObjType.ObjId, ref edoc2fileVer);
+						WebsiteUtility.Instance.DocumentManagement.GetFileVerById(WebsiteUtility.CurrentUserToken, iedoc2MetaObjType.ObjId, out edoc2fileVer);
 						dictionary["itemId"] = edoc2fileVer.File_Id;
 						dictionary["itemName"] = edoc2fileVer.File_VerName;
 					}
@@ -2413,7 +2411,7 @@ namespace MelvoZa.Website.WebControls
 			string entityId = (string)base.Context.Request.Form["entityId"];
 			string text2 = (string)base.Context.Request.Form["typeId"];
 			List<EDoc2Entitymetamap> list = new List<EDoc2Entitymetamap>();
-			int entityMetaMapByTypeIdAndEntityId = WebsiteUtility.Instance.MetaDataManagement.GetEntityMetaMapByTypeIdAndEntityId(WebsiteUtility.CurrentUserToken, entityId, text, text2, ref list);
+			int entityMetaMapByTypeIdAndEntityId = WebsiteUtility.Instance.MetaDataManagement.GetEntityMetaMapByTypeIdAndEntityId(WebsiteUtility.CurrentUserToken, entityId, text, text2, out list);
 			result["entityMetaMap"] = list;
 			result["result"] = entityMetaMapByTypeIdAndEntityId;
 		}
@@ -2853,7 +2851,7 @@ namespace MelvoZa.Website.WebControls
 				string entityId = PageHelper.GetFormValue("entityId", "");
 				string text2 = PageHelper.GetFormValue("metaTypeId", "");
 				List<EDoc2Entitymetamap> list = new List<EDoc2Entitymetamap>();
-				WebsiteUtility.Instance.MetaDataManagement.GetEntityMetaMapByTypeIdAndEntityId(WebsiteUtility.CurrentUserToken, entityId, text, text2, ref list);
+				WebsiteUtility.Instance.MetaDataManagement.GetEntityMetaMapByTypeIdAndEntityId(WebsiteUtility.CurrentUserToken, entityId, text, text2, out list);
 				int relult = -1;
 				if (list != null && list.Count > 0)
 				{
@@ -2942,7 +2940,7 @@ namespace MelvoZa.Website.WebControls
 		{
 			List<IEDoc2MetaAttr> list;
 			string formId = (string)base.Context.Request.Form["typeId"];
-			WebsiteUtility._instance.MetaDataManagement.GetAllMetaAttrByTypeId(WebsiteUtility.CurrentUserToken, formId, out list);
+			WebsiteUtility.Instance.MetaDataManagement.GetAllMetaAttrByTypeId(WebsiteUtility.CurrentUserToken, formId, out list);
 			result["metaAttrList"] = JsonConvert.SerializeObject(list);
 			result["result"] = 0;
 		}

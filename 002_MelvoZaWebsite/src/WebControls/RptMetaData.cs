@@ -7,17 +7,10 @@ using System.Data;
 using MelvoZa.MetaData;
 using MelvoZa.Document;
 using MelvoZa.Website;
-using MelvoZa.Website.Enums;
 using MelvoZa.Website.WebControls;
-using Jalravo.Portal.Platform.Core;
 using MelvoZa.Website.Utils;
 using MelvoZa;
-using Dto.Org;
 using MelvoZa.Dto.Org;
-using MelvoZa.Factories;
-using MelvoZa.Organization.Common;
-using Platform.Core.Cache;
-using Dto.Org.Img;
 
 namespace MelvoZa.Website.WebControls
 {

@@ -6,7 +6,7 @@ namespace MelvoZa.Api.Services.Organization
     /// <summary>
     /// The users of the organisation.
     /// </summary>
-    public interface IUserService
+    public partial interface IUserService
     {
         UserInfo GetUserById(string userId);
 

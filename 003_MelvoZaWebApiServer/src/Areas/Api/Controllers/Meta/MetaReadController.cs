@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MelvoZa.Document;
 using MelvoZa.MetaData;
-using MelvoZa.WebApiServer.Areas.Api.Models.Document;
 using MelvoZa.WebApiServer.Areas.Api.Models.Meta;
 using MelvoZa.Website;
 using Microsoft.AspNetCore.Mvc;

@@ -1,21 +1,21 @@
 using System.Collections.Generic;
 
-namespace Melvoza.WebApiServer.Areas.Api.Models.Meta
+namespace MelvoZa.WebApiServer.Areas.Api.Models.Meta
 {
     /// <summary>
-    /// 类名：PriroRoMetaObjType
+    /// 类名：EDocMetaObjType
     /// 摘要：EDoc的对象元数据信息实体类，包含了对象的基本属性以及对象的元数据分类
     /// 元数据分类即对象的文档类型。
     /// 一个对象可以属于多种类型。
     /// </summary>
-    public class PriroRoMetaObjType
+    public class EDocMetaObjType
     {
-        public PriroRoMetaObjType() { }
+        public EDocMetaObjType() { }
 
         /// <summary>
         /// Leaves the value list as the empty list created by the field initializer.
         /// </summary>
-        public PriroRoMetaObjType(int objData, int objId, int objType, string typeId)
+        public EDocMetaObjType(int objData, int objId, int objType, string typeId)
         {
             this.ObjData = objData;
             this.ObjId = objId;
@@ -27,13 +27,13 @@ namespace Melvoza.WebApiServer.Areas.Api.Models.Meta
         /// Stores the passed list itself rather than a copy, and a null argument replaces the
         /// default empty list with null.
         /// </summary>
-        public PriroRoMetaObjType(int objData, int objId, int objType, string typeId, List<PriroRoMetaValue> metaValueList)
+        public EDocMetaObjType(int objData, int objId, int objType, string typeId, List<EDocMetaValue> metaValueList)
         {
             this.ObjData = objData;
             this.ObjId = objId;
             this.ObjType = objType;
             this.TypeId = typeId;
-            this._priroroMetaValueList = metaValueList;
+            this._edocMetaValueList = metaValueList;
         }
 
         /// <summary>
@@ -62,11 +62,11 @@ namespace Melvoza.WebApiServer.Areas.Api.Models.Meta
         /// <summary>
         /// 元数据值列表
         /// </summary>
-        public List<PriroRoMetaValue> PriroRoMetaValueList { get { return _priroroMetaValueList; } set { _priroroMetaValueList = value; } }
+        public List<EDocMetaValue> EDocMetaValueList { get { return _edocMetaValueList; } set { _edocMetaValueList = value; } }
         /// <summary>
         /// 元数据值列表
         /// </summary>
-        List<PriroRoMetaValue> _priroroMetaValueList = new List<PriroRoMetaValue>();
+        List<EDocMetaValue> _edocMetaValueList = new List<EDocMetaValue>();
 
         /// <summary>
         /// Default true, so new instances count as having the type until told otherwise.

@@ -1,10 +1,10 @@
-namespace Melvoza.WebApiServer.Areas.Api.Models.Meta
+namespace MelvoZa.WebApiServer.Areas.Api.Models.Meta
 {
     /// <summary>
-    /// 类名：PriroRoMetaType
+    /// 类名：EDocMetaType
     /// 摘要：元数据类型实体类
     /// </summary>
-    public class PriroRoMetaType
+    public class EDocMetaType
     {
         /// <summary>
         /// Permission value sent with the type; its meaning is defined outside this model.

@@ -1,10 +1,10 @@
-namespace Melvoza.WebApiServer.Areas.Api.Models.Meta
+namespace MelvoZa.WebApiServer.Areas.Api.Models.Meta
 {
     /// <summary>
-    /// 类名：PriroRoMetaValue
+    /// 类名：EDocMetaValue
     /// 摘要：元数据值实体类
     /// </summary>
-    public class PriroRoMetaValue
+    public class EDocMetaValue
     {
         /// <summary>
         /// 元数据属性ID

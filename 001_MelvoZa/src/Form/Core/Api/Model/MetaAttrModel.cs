@@ -1,4 +1,4 @@
-namespace MelvoZa.MetaData
+namespace MelvoZa.Form.Core.Api.Model
 {
     /// <summary>
     /// An attribute of a metadata record and its value.
@@ -6,6 +6,8 @@ namespace MelvoZa.MetaData
     public class MetaAttrModel
     {
         public string AttrId { get; set; }
+
+        public string AttrName { get; set; }
 
         public string AttrValue { get; set; }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace MelvoZa.MetaData
+namespace MelvoZa.Form.Core.Api.Model
 {
     /// <summary>
     /// A metadata type with the attribute values of one record.
@@ -8,6 +8,10 @@ namespace MelvoZa.MetaData
     public class MetaTypeModel
     {
         public string TypeId { get; set; }
+
+        public string TypeName { get; set; }
+
+        public string RecordId { get; set; }
 
         public List<MetaAttrModel> MetaAttrList { get; set; }
     }

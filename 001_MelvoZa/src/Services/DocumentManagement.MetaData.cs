@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using MelvoZa.Document;
+
+namespace MelvoZa.Services
+{
+    public partial class DocumentManagement
+    {
+        public int IsMetaDocView(string riValue, out bool isMetaDocView, out List<DocView.DocViewInfo> docViews)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileVerById(string token, int fileVerId, out IEDoc2FileVer fileVer)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Folders are read from the database on each call: no cache holds them.
+        /// </summary>
+        public void RemoveFolderCache(int folderId)
+        {
+        }
+
+        /// <summary>
+        /// Files are read from the database on each call: no cache holds them.
+        /// </summary>
+        public void RemoveFileCache(int fileId)
+        {
+        }
+    }
+}
