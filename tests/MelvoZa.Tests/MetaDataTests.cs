@@ -9,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// G1 and G2: metadata types and attributes, values set on a folder, and the metadata read API.
+    /// G1 and G2: metadata types and attributes, the values a file holds, and the metadata read API.
     /// </summary>
     [Collection("server")]
     public class MetaDataTests
@@ -26,16 +26,16 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task TypeWithTwoAttributesKeepsTheValuesSetOnAFolder()
+        public async Task FileKeepsTheValuesOfATypeWithTwoAttributes()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             (string typeId, int partyId, int amountId) = await CreateContractTypeAsync(token);
+            int fileId = await UploadAsync(token);
 
-            JsonElement saved = await CallAsync(token, "UpdateEntityMetaMapEx", ("entityId", CompanyFolderId.ToString()), ("entityType", "1"), ("metaStrategy", "0"), ("formId", typeId),
-                ("dataset", "{\"" + partyId + "\":\"ACME\",\"" + amountId + "\":\"12.5\"}"));
+            JsonElement saved = await SetValuesAsync(token, fileId, typeId, "{\"" + partyId + "\":\"ACME\",\"" + amountId + "\":\"12.5\"}");
             Assert.Equal(0, saved.GetProperty("result").GetInt32());
 
-            Dictionary<string, string> values = await ValuesAsync(token, typeId);
+            Dictionary<string, string> values = await ValuesAsync(token, fileId, typeId);
             Assert.Equal("ACME", values["Party"]);
             Assert.Equal("12.5", values["Amount"]);
         }
@@ -45,13 +45,13 @@ namespace MelvoZa.Tests
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             (string typeId, int partyId, int amountId) = await CreateContractTypeAsync(token);
+            int fileId = await UploadAsync(token);
 
             foreach (string dataset in new[] { "{\"" + partyId + "\":\"ACME\",\"" + amountId + "\":\"abc\"}", "{\"" + amountId + "\":\"3\"}", "{\"999999\":\"x\"}" })
             {
-                JsonElement refused = await CallAsync(token, "UpdateEntityMetaMapEx", ("entityId", CompanyFolderId.ToString()), ("entityType", "1"), ("metaStrategy", "0"), ("formId", typeId), ("dataset", dataset));
-                Assert.Equal(-2, refused.GetProperty("result").GetInt32());
+                Assert.Equal(-2, (await SetValuesAsync(token, fileId, typeId, dataset)).GetProperty("result").GetInt32());
             }
-            Assert.Empty(await ValuesAsync(token, typeId));
+            Assert.Empty(await ValuesAsync(token, fileId, typeId));
         }
 
         [Fact]
@@ -71,18 +71,39 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task ReadApiReturnsTheTypesBoundToAFolder()
+        public async Task DerivedTypeShowsItsBaseAttributesAndKeepsItsBaseFromDeletion()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            (string typeId, _, _) = await CreateContractTypeAsync(token);
+            (string baseId, _, _) = await CreateContractTypeAsync(token);
+            string derivedId = (await CallAsync(token, "CreateMetaType", ("typeBaseId", baseId), ("typeName", "Sales " + Guid.NewGuid().ToString("N")), ("typeRemark", ""), ("metaRange", "128"), ("typeCode", ""))).GetProperty("typeId").GetString();
+            await CreateAttrAsync(token, derivedId, "Region", TextAttr);
+
+            JsonElement attrs = await CallAsync(token, "LoadAllAttrConfigByType", ("metaTypeId", derivedId));
+            Assert.Equal(new[] { "Region", "Party", "Amount" }, attrs.GetProperty("metaAttrs").EnumerateArray().Select(a => a.GetProperty("name").GetString()));
+            Assert.Equal(1, (await CallAsync(token, "DeleteMetaType", ("typeId", baseId))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await CallAsync(token, "DeleteMetaType", ("typeId", derivedId))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await CallAsync(token, "DeleteMetaType", ("typeId", baseId))).GetProperty("result").GetInt32());
+            Assert.False((await CallAsync(token, "IsExistsMetaType", ("typeId", baseId))).GetProperty("isExist").GetBoolean());
+        }
+
+        [Fact]
+        public async Task ReadApiReturnsTheTypesAndValuesOfAFileAndAFolder()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (string typeId, int partyId, int amountId) = await CreateContractTypeAsync(token);
+            int fileId = await UploadAsync(token);
+            await SetValuesAsync(token, fileId, typeId, "{\"" + partyId + "\":\"ACME\",\"" + amountId + "\":\"12.5\"}");
+
+            JsonElement file = await GetAsync("/MetaRead/GetEDocMetaObjTypeInfo?token=" + token + "&objId=" + fileId + "&objType=2&metaRange=128");
+            JsonElement fileType = file.GetProperty("MetaObjTypes").EnumerateArray().Single();
+            Assert.Equal(typeId, fileType.GetProperty("TypeId").GetString());
+            Assert.Equal(new[] { "ACME", "12.5" }, fileType.GetProperty("EDocMetaValueList").EnumerateArray().Select(v => v.GetProperty("AttrValue").GetString()));
+            Assert.Equal(1, (await GetAsync("/MetaRead/GetMetadataCount?token=" + token + "&objId=" + fileId + "&objType=2")).GetInt32());
+
             JsonElement added = await GetAsync("/MetaRead/AddMetaData?token=" + token + "&objId=" + CompanyFolderId + "&objType=1&metaRange=128&typeIds=" + typeId);
             Assert.Equal("0", added.GetProperty("result").GetString());
-
-            JsonElement info = await GetAsync("/MetaRead/GetEDocMetaObjTypeInfo?token=" + token + "&objId=" + CompanyFolderId + "&objType=1&metaRange=128");
-            JsonElement bound = info.GetProperty("MetaObjTypes").EnumerateArray().Single(t => t.GetProperty("TypeId").GetString() == typeId);
-            Assert.StartsWith("Contract", bound.GetProperty("ObjName").GetString());
-            Assert.Contains(info.GetProperty("MetaValues").EnumerateArray(), t => t.GetProperty("TypeId").GetString() == typeId);
-            Assert.True((await GetAsync("/MetaRead/GetMetadataCount?token=" + token + "&objId=" + CompanyFolderId + "&objType=1")).GetInt32() >= 1);
+            JsonElement folder = await GetAsync("/MetaRead/GetEDocMetaObjTypeInfo?token=" + token + "&objId=" + CompanyFolderId + "&objType=1&metaRange=128");
+            Assert.Contains(folder.GetProperty("MetaObjTypes").EnumerateArray(), t => t.GetProperty("TypeId").GetString() == typeId && t.GetProperty("ObjName").GetString().StartsWith("Contract"));
             Assert.Equal(-1, (await GetAsync("/MetaRead/GetMetadataCount?token=" + token + "&objId=999999&objType=1")).GetInt32());
         }
 
@@ -107,12 +128,17 @@ namespace MelvoZa.Tests
                 ("attrDefaultValue", ""), ("attrConfig", ""), ("attrRemark", ""), ("attrAccess", "0"), ("parentAttr", "0"), ("attrCode", ""));
         }
 
-        /// <summary>
-        /// The folder's values of the type, by attribute name (none when the folder holds no record of it).
-        /// </summary>
-        private async Task<Dictionary<string, string>> ValuesAsync(string token, string typeId)
+        private Task<JsonElement> SetValuesAsync(string token, int fileId, string typeId, string dataset)
         {
-            JsonElement list = await CallAsync(token, "GetFileMetaDataList", ("fileId", CompanyFolderId.ToString()), ("fileType", "1"), ("token", token));
+            return CallAsync(token, "UpdateEntityMetaMapEx", ("entityId", fileId.ToString()), ("entityType", "2"), ("metaStrategy", "0"), ("formId", typeId), ("dataset", dataset));
+        }
+
+        /// <summary>
+        /// The file's values of the type, by attribute name (none when the file holds no record of it).
+        /// </summary>
+        private async Task<Dictionary<string, string>> ValuesAsync(string token, int fileId, string typeId)
+        {
+            JsonElement list = await CallAsync(token, "GetFileMetaDataList", ("fileId", fileId.ToString()), ("fileType", "2"));
             return list.GetProperty("metaData").EnumerateArray().Where(t => t.GetProperty("TypeId").GetString() == typeId)
                 .SelectMany(t => t.GetProperty("MetaAttrList").EnumerateArray())
                 .ToDictionary(a => a.GetProperty("AttrName").GetString(), a => a.GetProperty("AttrValue").GetString());
@@ -127,6 +153,16 @@ namespace MelvoZa.Tests
             }
             HttpResponseMessage response = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(form));
             return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
+        /// <summary>
+        /// Uploads a new text file to the company folder and returns its id.
+        /// </summary>
+        private async Task<int> UploadAsync(string token)
+        {
+            var content = new MultipartFormDataContent { { new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("contract")), "file", Guid.NewGuid().ToString("N") + ".txt" } };
+            HttpResponseMessage response = await server.Client.PostAsync("/upload/tempfile?token=" + token + "&folderId=" + CompanyFolderId, content);
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.GetProperty("files")[0].GetProperty("fileId").GetInt32();
         }
 
         private async Task<JsonElement> GetAsync(string path)

@@ -11,9 +11,14 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The version, for a signed-in user.
+        /// </summary>
         public int GetFileVerById(string token, int fileVerId, out IEDoc2FileVer fileVer)
         {
-            throw new NotImplementedException();
+            fileVer = null;
+            int result = CheckToken(token);
+            return result == (int)Common.EDocErrorCode.Success ? GetFileVerById(fileVerId, out fileVer) : result;
         }
 
         /// <summary>
