@@ -5,10 +5,6 @@ namespace MelvoZa.Api.Services.Organization
 {
     public partial interface IUserService
     {
-        int GetCurrentUserIdentityId(string token);
-
-        BasicInfo GetBasicInfo(int identityId);
-
         Dictionary<int, BasicInfo> GetBasicInfos(List<int> identityIds);
     }
 }

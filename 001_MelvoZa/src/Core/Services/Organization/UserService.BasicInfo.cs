@@ -10,20 +10,6 @@ namespace MelvoZa.Core.Services.Organization
     public partial class UserService
     {
         /// <summary>
-        /// The number of the token's user; 0 when the token belongs to nobody.
-        /// </summary>
-        public int GetCurrentUserIdentityId(string token)
-        {
-            UserInfo user = OrgServiceMgr.AuthenticationService.GetAuthenticatedUser(token);
-            return user == null ? 0 : user.IdentityId;
-        }
-
-        public BasicInfo GetBasicInfo(int identityId)
-        {
-            return GetUserByIdentityId(identityId);
-        }
-
-        /// <summary>
         /// The users of the numbers that exist, by number.
         /// </summary>
         public Dictionary<int, BasicInfo> GetBasicInfos(List<int> identityIds)
