@@ -3,13 +3,15 @@ namespace MelvoZa.Data
     /// <summary>
     /// The data providers of the document instance, one per entity.
     /// </summary>
-    public class DataProviderManager
+    public partial class DataProviderManager
     {
         public DataProviderBase<DataEntities.RegionDataEntity> RegionDataProvider { get; } = new DataProviderBase<DataEntities.RegionDataEntity>();
 
         public DataProviderBase<DataEntities.RegionStorageDataEntity> RegionStorageDataProvider { get; } = new DataProviderBase<DataEntities.RegionStorageDataEntity>();
 
         public DataProviderBase<DataEntities.DmsFileVerDataEntity> DmsFileVerDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileVerDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFileDataEntity> DmsFileDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileDataEntity>();
 
         public DataProviderBase<DataEntities.UserModel> UserDataProvider { get; } = new DataProviderBase<DataEntities.UserModel>();
 

@@ -16,6 +16,11 @@ namespace MelvoZa.Dto.Org
         /// <summary>
         /// A user of the organisation with no administrator role.
         /// </summary>
-        BasicUser = User
+        BasicUser = User,
+
+        /// <summary>
+        /// A team leader, who alone sees and gives the team function.
+        /// </summary>
+        Leaders = 3
     }
 }

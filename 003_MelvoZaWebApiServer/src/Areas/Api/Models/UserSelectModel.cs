@@ -1,4 +1,5 @@
 using MelvoZa.Dto.Org;
+using MelvoZa.WebApiServer.Models;
 
 namespace MelvoZa.WebApiServer.Areas.Api.Models
 {

@@ -1,7 +1,9 @@
-namespace MelvoZa.Dto.Org
+using MelvoZa.Dto.Org;
+
+namespace MelvoZa.WebApiServer.Models
 {
     /// <summary>
-    /// A member (by id, name and kind) as the member pickers of the administration take and give it.
+    /// A member (user, department, position, group) of the function permission table and the member pickers.
     /// </summary>
     public class MemberWebApiModel
     {
@@ -27,9 +29,7 @@ namespace MelvoZa.Dto.Org
         }
 
         public string id { get; set; }
-
         public string name { get; set; }
-
         public MemberType memberType { get; set; }
     }
 }
