@@ -207,6 +207,27 @@ namespace MelvoZa.Tests
             Assert.Equal(name, Assert.Single(result.GetProperty("DeptList").EnumerateArray()).GetProperty("DeptName").GetString());
         }
 
+        [Fact]
+        public async Task UserPictureIsKeptAndIntegratedApplicationSignsInAsItsUser()
+        {
+            string account = Unique("i");
+            int user = await CreateUserAsync(account);
+            JsonElement found = await CallAsync("LoadUser", ("userId", user.ToString()));
+            string token = "0034" + Guid.NewGuid().ToString("N");
+
+            JsonElement uploaded = await CallAsync("UploadUserIcon", ("UserId", user.ToString()), ("Extension", ".png"), ("UserFaceData", "iVBORw0KGgo="));
+            JsonElement picture = await CallAsync("GetUserIcon", ("userId", user.ToString()));
+            JsonElement saved = await CallAsync("SaveInteg", ("integtoken", token), ("appid", "crm"), ("appname", "CRM"), ("userid", found.GetProperty("user").GetProperty("guid").GetString()));
+            JsonElement unknownUser = await CallAsync("SaveInteg", ("integtoken", token + "x"), ("appid", "bad"), ("userid", "nobody"));
+            JsonElement asApplication = await CallAsync("GetUserInfoByToken", ("token", token));
+
+            Assert.Equal(0, uploaded.GetProperty("result").GetInt32());
+            Assert.Equal("iVBORw0KGgo=", picture.GetProperty("UserFaceData").GetString());
+            Assert.Equal(0, saved.GetProperty("result").GetInt32());
+            Assert.Equal(1, unknownUser.GetProperty("result").GetInt32());
+            Assert.Equal(account, asApplication.GetProperty("userInfo").GetProperty("account").GetString());
+        }
+
         private async Task<JsonElement> GetAsync(string path)
         {
             HttpResponseMessage response = await server.Client.GetAsync(path);

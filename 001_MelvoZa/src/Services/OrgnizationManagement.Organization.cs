@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Core.Services.Organization;
+using MelvoZa.Data.DataEntities;
 using MelvoZa.Dto.Org;
 using MelvoZa.Dto.Org.Exceptions;
 
@@ -65,9 +66,31 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// The users' permissions on the department in the organisation (PermissionType.DepartmentOrganization).
+        /// </summary>
         public int GetDeptUserPermission(int departmentId, out List<IEDoc2DepartmentPermission> permissions)
         {
-            throw new NotImplementedException();
+            permissions = null;
+            DepartmentInfo department = Org.DepartmentService.GetDepartmentByIdentityId(departmentId);
+            if (department == null)
+            {
+                return DepartmentNotFound;
+            }
+            permissions = Org.PermissionService.GetDepartmentPermissionInfos(department.ID, PermissionType.DepartmentOrganization)
+                .Where(p => p.MemberType == MemberType.User)
+                .Select(p => new { User = Org.UserService.GetUserById(p.MemberId), p.Value })
+                .Where(p => p.User != null)
+                .Select(p => (IEDoc2DepartmentPermission)new DepartmentPermission { UserId = p.User.IdentityId, Permission = (int)p.Value })
+                .ToList();
+            return (int)EDocErrorCode.Success;
+        }
+
+        private class DepartmentPermission : IEDoc2DepartmentPermission
+        {
+            public int UserId { get; set; }
+
+            public int Permission { get; set; }
         }
 
         public int GetChildDepartments(int departmentId, string token, out List<DepartmentInfo> departments)
@@ -270,9 +293,19 @@ namespace MelvoZa.Services
             return GetUsersOf(OrganizationType.Position, positionId, pageNum, UserPageSize, out pageSize, out totalCount, out users, hideAdmin);
         }
 
+        /// <summary>
+        /// The users' permissions on the position as they are kept; positions keep none (PermissionType has no
+        /// kind for them), so an empty list for a position that exists.
+        /// </summary>
         public int GetPosUserPermission(int positionId, out List<IEDoc2PositionPermission> permissions)
         {
-            throw new NotImplementedException();
+            permissions = null;
+            if (Org.PositionService.GetPositionByIdentityId(positionId) == null)
+            {
+                return PositionNotFound;
+            }
+            permissions = new List<IEDoc2PositionPermission>();
+            return (int)EDocErrorCode.Success;
         }
 
         public int GetPositionsOfUser(string token, int userId, out List<PositionInfo> positions)
@@ -331,14 +364,40 @@ namespace MelvoZa.Services
             return Org.AuthenticationService.SignIn(new AuthenticationInfo { Account = user.Account }, new AuthenticationClientInfo { ClientType = AuthenticationClientType.Server });
         }
 
+        /// <summary>
+        /// The user's picture and its extension; null when the user has none.
+        /// </summary>
         public byte[] GetUserFace(string token, int userId, out string extension)
         {
-            throw new NotImplementedException();
+            extension = null;
+            UserInfo user = Org.UserService.GetUserByIdentityId(userId);
+            UserFaceModel face = user == null ? null : _instance.DataProviderManager.UserFaceDataProvider.SelectByPrimaryKeys(user.ID);
+            if (face == null)
+            {
+                return null;
+            }
+            extension = face.Extension;
+            return Convert.FromBase64String(face.Data);
         }
 
         public int ChangeUserFace(string token, int userId, byte[] image, string extension)
         {
-            throw new NotImplementedException();
+            return Change(token, user =>
+            {
+                string id = GetUser(userId).ID;
+                var provider = _instance.DataProviderManager.UserFaceDataProvider;
+                UserFaceModel face = provider.SelectByPrimaryKeys(id);
+                if (face == null)
+                {
+                    provider.Insert(new UserFaceModel { UserId = id, Data = Convert.ToBase64String(image), Extension = extension });
+                }
+                else
+                {
+                    face.Data = Convert.ToBase64String(image);
+                    face.Extension = extension;
+                    provider.Update(face);
+                }
+            });
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Data.DataEntities;
 using MelvoZa.Dto.Org;
 using MelvoZa.Dto.Org.Exceptions;
 
@@ -43,39 +45,110 @@ namespace MelvoZa.Core.Services.Organization
             Instance.EDoc2Managers.SignedInUserManager.Remove(token);
         }
 
+        /// <summary>
+        /// When the token's sign-in ends: its sign-in time and the login strategy's session duration (minutes,
+        /// given back in forceLogoffMinutes); DateTime.MinValue when it doesn't end or the token is not signed in.
+        /// </summary>
         public DateTime GetExpiredTime(string token, ref int forceLogoffMinutes)
         {
-            throw new NotImplementedException();
+            SignedInUserModel session = string.IsNullOrEmpty(token) ? null : OrgServiceMgr.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(token);
+            int duration = GetSessionDuration();
+            if (session == null || duration <= 0)
+            {
+                return DateTime.MinValue;
+            }
+            forceLogoffMinutes = duration;
+            return session.SignInTime.AddMinutes(duration);
         }
 
+        /// <summary>
+        /// Whether the token is signed in; when sessions end after a time, the token's time starts again now.
+        /// </summary>
         public bool ResetToken(string token, ref int forceLogoffMinutes)
         {
-            throw new NotImplementedException();
+            SignedInUserModel session = string.IsNullOrEmpty(token) ? null : OrgServiceMgr.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(token);
+            if (session == null)
+            {
+                return false;
+            }
+            int duration = GetSessionDuration();
+            if (duration > 0)
+            {
+                session.SignInTime = DateTime.Now;
+                OrgServiceMgr.DataProviderManager.SignedInUserDataProvider.Update(session);
+                forceLogoffMinutes = duration;
+            }
+            return true;
+        }
+
+        private int GetSessionDuration()
+        {
+            LoginStrategyInfo strategy;
+            Instance.SystemManagement.GetLoginStrategy(out strategy);
+            return strategy.SessionDuration;
         }
 
         public void CreateMulticontrol(MulticontrolInfo info)
         {
-            throw new NotImplementedException();
+            var model = new MulticontrolModel { CreateTime = DateTime.Now };
+            CopyMulticontrol(info, model);
+            OrgServiceMgr.DataProviderManager.MulticontrolDataProvider.Insert(model);
         }
 
         public void DeleteMulticontrol(int id)
         {
-            throw new NotImplementedException();
+            OrgServiceMgr.DataProviderManager.MulticontrolDataProvider.DeleteByPrimaryKeys(id);
         }
 
         public MulticontrolInfo SelectMulticontrolById(int id)
         {
-            throw new NotImplementedException();
+            return MapMulticontrol(OrgServiceMgr.DataProviderManager.MulticontrolDataProvider.SelectByPrimaryKeys(id));
         }
 
         public void UpdateMulticontrol(MulticontrolInfo info)
         {
-            throw new NotImplementedException();
+            MulticontrolModel model = OrgServiceMgr.DataProviderManager.MulticontrolDataProvider.SelectByPrimaryKeys(info.ID);
+            CopyMulticontrol(info, model);
+            OrgServiceMgr.DataProviderManager.MulticontrolDataProvider.Update(model);
         }
 
+        /// <summary>
+        /// One page (from 1) of the controls of the kind of client whose member's name holds the title.
+        /// </summary>
         public IList<MulticontrolInfo> SelectMulticontrol(AuthenticationClientType clientType, string title, int pageNum, int pageSize, out int totalCount)
         {
-            throw new NotImplementedException();
+            int type = (int)clientType;
+            List<MulticontrolModel> found = OrgServiceMgr.DataProviderManager.MulticontrolDataProvider.Query(m => m.ClientType == type)
+                .Where(m => string.IsNullOrEmpty(title) || (m.MemberName ?? string.Empty).Contains(title)).OrderBy(m => m.ID).ToList();
+            totalCount = found.Count;
+            return found.Skip(Math.Max(pageNum - 1, 0) * pageSize).Take(pageSize).Select(MapMulticontrol).ToList();
+        }
+
+        private static void CopyMulticontrol(MulticontrolInfo info, MulticontrolModel model)
+        {
+            model.IsOpen = info.IsOpen;
+            model.ClientType = (int)info.ClientType;
+            model.MemberId = info.MemberId;
+            model.MemberType = info.MemberType;
+            model.MemberName = info.MemberName;
+        }
+
+        private static MulticontrolInfo MapMulticontrol(MulticontrolModel model)
+        {
+            if (model == null)
+            {
+                return null;
+            }
+            return new MulticontrolInfo
+            {
+                ID = model.ID,
+                IsOpen = model.IsOpen,
+                ClientType = (AuthenticationClientType)model.ClientType,
+                MemberId = model.MemberId,
+                MemberType = model.MemberType,
+                MemberName = model.MemberName,
+                CreateTime = model.CreateTime
+            };
         }
 
         public int TestIntegrateAuth(string account, string password, string template, string ip, out string wrongCount)
@@ -88,29 +161,96 @@ namespace MelvoZa.Core.Services.Organization
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Keeps the application and signs its token in as its user.
+        /// </summary>
         public void CreateAppintegration(AppintegrationInfo info)
         {
-            throw new NotImplementedException();
+            var model = new AppintegrationModel { ID = Guid.NewGuid().ToString("N"), CreateTime = DateTime.Now, Creator = info.Creator };
+            CopyAppintegration(info, model);
+            SignInAppintegration(model);
+            OrgServiceMgr.DataProviderManager.AppintegrationDataProvider.Insert(model);
         }
 
         public AppintegrationInfo GetAppintegrationInfoById(string id)
         {
-            throw new NotImplementedException();
+            return MapAppintegration(OrgServiceMgr.DataProviderManager.AppintegrationDataProvider.SelectByPrimaryKeys(id));
         }
 
         public void UpdateAppintegration(AppintegrationInfo info)
         {
-            throw new NotImplementedException();
+            AppintegrationModel model = OrgServiceMgr.DataProviderManager.AppintegrationDataProvider.SelectByPrimaryKeys(info.ID);
+            CopyAppintegration(info, model);
+            SignInAppintegration(model);
+            OrgServiceMgr.DataProviderManager.AppintegrationDataProvider.Update(model);
         }
 
         public IList<AppintegrationInfo> GetAppintegrationInfos()
         {
-            throw new NotImplementedException();
+            return OrgServiceMgr.DataProviderManager.AppintegrationDataProvider.Select().OrderBy(a => a.CreateTime).Select(MapAppintegration).ToList();
         }
 
         public void DeleteAppintegration(string id, string token)
         {
-            throw new NotImplementedException();
+            OrgServiceMgr.DataProviderManager.AppintegrationDataProvider.DeleteByPrimaryKeys(id);
+        }
+
+        /// <summary>
+        /// Signs the application's token in as its user, when it is not signed in yet.
+        /// </summary>
+        private void SignInAppintegration(AppintegrationModel model)
+        {
+            UserInfo user = OrgServiceMgr.UserService.GetUserById(model.UserId);
+            if (user == null)
+            {
+                throw new AccountNotFoundException();
+            }
+            if (OrgServiceMgr.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(model.Token) == null)
+            {
+                OrgServiceMgr.DataProviderManager.SignedInUserDataProvider.Insert(new SignedInUserModel
+                {
+                    Token = model.Token,
+                    UserId = user.ID,
+                    UserIdentityId = user.IdentityId,
+                    ClientType = (int)AuthenticationClientType.Server,
+                    ClientIP = model.AppIp,
+                    SignInTime = DateTime.Now
+                });
+            }
+        }
+
+        private static void CopyAppintegration(AppintegrationInfo info, AppintegrationModel model)
+        {
+            model.Appid = info.Appid;
+            model.AppName = info.AppName;
+            model.AppIp = info.AppIp;
+            model.Account = info.Account;
+            model.UserId = info.UserId;
+            model.Token = info.Token;
+            model.EnableWeb = info.EnableWeb;
+            model.Remark = info.Remark;
+        }
+
+        private static AppintegrationInfo MapAppintegration(AppintegrationModel model)
+        {
+            if (model == null)
+            {
+                return null;
+            }
+            return new AppintegrationInfo
+            {
+                ID = model.ID,
+                Appid = model.Appid,
+                AppName = model.AppName,
+                AppIp = model.AppIp,
+                Account = model.Account,
+                UserId = model.UserId,
+                Token = model.Token,
+                EnableWeb = model.EnableWeb,
+                Remark = model.Remark,
+                Creator = model.Creator,
+                CreateTime = model.CreateTime
+            };
         }
 
         public IList<LogDumpInfo> GetLogDumpInfos(LogDumpSearchInfo searchInfo, ref int totalCount)
