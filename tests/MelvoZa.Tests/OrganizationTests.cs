@@ -228,6 +228,36 @@ namespace MelvoZa.Tests
             Assert.Equal(account, asApplication.GetProperty("userInfo").GetProperty("account").GetString());
         }
 
+        [Fact]
+        public async Task GroupAdministrationMakesAGroupAndChangesItsMembers()
+        {
+            string account = Unique("a");
+            int user = await CreateUserAsync(account);
+            string userId = (await CallAsync("LoadUser", ("userId", user.ToString()))).GetProperty("user").GetProperty("guid").GetString();
+            string code = Unique("G");
+
+            JsonElement created = await AdminPostAsync("/Admin/Group/CreateGroup", ("jsonGroupInfo", "{\"name\":\"Auditors\",\"code\":\"" + code + "\"}"));
+            string group = created.GetProperty("data").GetProperty("id").GetString();
+            JsonElement sameCode = await AdminPostAsync("/Admin/Group/CreateGroup", ("jsonGroupInfo", "{\"name\":\"Other\",\"code\":\"" + code + "\"}"));
+            string member = "[{\"groupId\":\"" + group + "\",\"id\":\"" + userId + "\",\"memberType\":1}]";
+            await AdminPostAsync("/Admin/Group/AddMembers", ("jsonMembersInfo", member));
+            JsonElement listed = await AdminPostAsync("/Admin/Group/SearchUserInGroupPage", ("groupId", group), ("organizationType", "1"), ("order", "asc"), ("page", "1"), ("rows", "10"));
+            JsonElement system = await AdminPostAsync("/Admin/Group/DeleteGroup", ("groupId", "551d47e8c4e344b3a1afbb3cf6019e98"));
+
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.Equal(1, sameCode.GetProperty("result").GetInt32());
+            Assert.Equal(account, Assert.Single(listed.GetProperty("rows").EnumerateArray()).GetProperty("account").GetString());
+            Assert.Equal(1, system.GetProperty("result").GetInt32());
+        }
+
+        private async Task<JsonElement> AdminPostAsync(string path, params (string Name, string Value)[] values)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(values.ToDictionary(v => v.Name, v => v.Value)) };
+            request.Headers.Add("Cookie", "token=" + await AdminTokenAsync());
+            HttpResponseMessage response = await server.Client.SendAsync(request);
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
         private async Task<JsonElement> GetAsync(string path)
         {
             HttpResponseMessage response = await server.Client.GetAsync(path);

@@ -12,6 +12,14 @@ namespace MelvoZa.Data.DataEntities
 
         public string GroupId { get; set; }
 
+        /// <summary>
+        /// The id of the member: a user, or the department or position MemberType names.
+        /// </summary>
         public string UserId { get; set; }
+
+        /// <summary>
+        /// The kind of member (MemberType); 0 is taken as a user.
+        /// </summary>
+        public int MemberType { get; set; }
     }
 }

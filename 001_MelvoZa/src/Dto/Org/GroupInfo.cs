@@ -16,5 +16,7 @@ namespace MelvoZa.Dto.Org
         /// Whether the program made the group (system administrators, Everyone): it can't be changed or deleted.
         /// </summary>
         public virtual bool IsSystem { get; set; }
+
+        public virtual string CreatorName { get; set; }
     }
 }

@@ -6,6 +6,11 @@ namespace MelvoZa.Dto.Org
     public enum GroupType
     {
         Normal = 0,
-        SecurityAdministratorGroup = 1
+        SecurityAdministratorGroup = 1,
+        Class = 2,
+        Function = 3,
+        RoleArea = 4,
+        WcmArea = 5,
+        Wcm_Manager = 6
     }
 }

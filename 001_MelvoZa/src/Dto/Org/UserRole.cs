@@ -14,6 +14,11 @@ namespace MelvoZa.Dto.Org
         Outsider = 2,
 
         /// <summary>
+        /// The administrator of the content-management groups.
+        /// </summary>
+        JalvetoAdmin = 3,
+
+        /// <summary>
         /// A user of the organisation with no administrator role.
         /// </summary>
         BasicUser = User,

@@ -53,5 +53,17 @@ namespace MelvoZa.Api.Services.Organization
         /// The ids of the users in the group (not those of its child groups).
         /// </summary>
         List<string> GetUserIdsInGroup(string groupId);
+
+        void ChangeGroupInfo(string operatorId, GroupChangeInfo info);
+
+        void DeleteGroupById(string operatorId, string groupId);
+
+        void AddMemberToGroup(string operatorId, List<GroupMemberInfo> members);
+
+        void RemoveMemberFromGroup(string operatorId, List<GroupMemberInfo> members);
+
+        IList<GroupMemberInfo> SearchGroupMember(GroupMemberSearchInfo searchInfo);
+
+        PageResult<IList<GroupMemberInfo>> GetGroupMembersOfUserAndContact(string token, string groupId, string name, bool descending, int pageSize, int pageNum);
     }
 }

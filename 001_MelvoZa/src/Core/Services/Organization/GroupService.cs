@@ -149,23 +149,147 @@ namespace MelvoZa.Core.Services.Organization
 
         public void AddUserToGroup(string operatorId, string groupId, string userId)
         {
-            if (OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.QueryCount(m => m.GroupId == groupId && m.UserId == userId) == 0)
-            {
-                OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Insert(new GroupMemberModel { GroupId = groupId, UserId = userId });
-            }
+            AddMember(groupId, userId, MemberType.User);
         }
 
         public void RemoveUserFromGroup(string groupId, string userId)
         {
-            foreach (GroupMemberModel member in OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Query(m => m.GroupId == groupId && m.UserId == userId))
-            {
-                OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Delete(member);
-            }
+            RemoveMember(groupId, userId, MemberType.User);
         }
 
         public List<string> GetUserIdsInGroup(string groupId)
         {
-            return OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Query(m => m.GroupId == groupId).Select(m => m.UserId).ToList();
+            return OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Query(m => m.GroupId == groupId).Where(m => m.MemberType <= (int)MemberType.User).Select(m => m.UserId).ToList();
+        }
+
+        /// <summary>
+        /// Changes the group's name, code and remark; the code may not be another group's.
+        /// </summary>
+        public void ChangeGroupInfo(string operatorId, GroupChangeInfo info)
+        {
+            GroupInfo other = string.IsNullOrEmpty(info.Code) ? null : GetGroupByCode(info.Code);
+            if (other != null && other.ID != info.ID)
+            {
+                throw new OrganizationException("ex_codeRepeat", "The code is already used.");
+            }
+            ChangeInfo(info.ID, info.Name, info.Remark);
+            GroupModel model = GetModel(info.ID);
+            model.Code = info.Code;
+            OrgServiceMgr.DataProviderManager.GroupDataProvider.Update(model);
+        }
+
+        public void DeleteGroupById(string operatorId, string groupId)
+        {
+            Delete(groupId);
+        }
+
+        /// <summary>
+        /// Puts the users, departments and positions into their groups, and the groups under them as child groups.
+        /// </summary>
+        public void AddMemberToGroup(string operatorId, List<GroupMemberInfo> members)
+        {
+            foreach (GroupMemberInfo member in members)
+            {
+                GetChangeableModel(member.GroupId);
+                if (member.MemberType == MemberType.Group)
+                {
+                    Move(member.MemberId, member.GroupId);
+                }
+                else
+                {
+                    AddMember(member.GroupId, member.MemberId, member.MemberType);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Takes the members out of their groups; a child group becomes a top group.
+        /// </summary>
+        public void RemoveMemberFromGroup(string operatorId, List<GroupMemberInfo> members)
+        {
+            foreach (GroupMemberInfo member in members)
+            {
+                if (member.MemberType == MemberType.Group)
+                {
+                    if (GetModel(member.MemberId).ParentId == member.GroupId)
+                    {
+                        Move(member.MemberId, null);
+                    }
+                }
+                else
+                {
+                    RemoveMember(member.GroupId, member.MemberId, member.MemberType);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The members of the group of one kind (0 for all) whose name holds the text.
+        /// </summary>
+        public IList<GroupMemberInfo> SearchGroupMember(GroupMemberSearchInfo searchInfo)
+        {
+            return GetMembers(searchInfo.GroupId)
+                .Where(m => searchInfo.MemberType == 0 || (int)m.MemberType == searchInfo.MemberType)
+                .Where(m => string.IsNullOrEmpty(searchInfo.MemberName) || (m.MemberName ?? string.Empty).Contains(searchInfo.MemberName))
+                .ToList();
+        }
+
+        /// <summary>
+        /// One page (from 1) of the users of the group (contacts are kept in no group) whose name holds the text.
+        /// </summary>
+        public PageResult<IList<GroupMemberInfo>> GetGroupMembersOfUserAndContact(string token, string groupId, string name, bool descending, int pageSize, int pageNum)
+        {
+            OrgServiceMgr.AuthenticationService.AuthenticateToken(token);
+            IList<GroupMemberInfo> users = SearchGroupMember(new GroupMemberSearchInfo { GroupId = groupId, MemberType = (int)MemberType.User, MemberName = name });
+            List<GroupMemberInfo> ordered = (descending ? users.OrderByDescending(m => m.MemberName) : users.OrderBy(m => m.MemberName)).ToList();
+            return new PageResult<IList<GroupMemberInfo>>
+            {
+                Info = ordered.Skip(Math.Max(pageNum - 1, 0) * pageSize).Take(pageSize).ToList(),
+                Total = ordered.Count,
+                PageSize = pageSize,
+                PageCount = pageSize > 0 ? (ordered.Count + pageSize - 1) / pageSize : 0
+            };
+        }
+
+        /// <summary>
+        /// The users, departments and positions in the group, and its child groups.
+        /// </summary>
+        private List<GroupMemberInfo> GetMembers(string groupId)
+        {
+            var members = new List<GroupMemberInfo>();
+            foreach (GroupMemberModel row in OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Query(m => m.GroupId == groupId))
+            {
+                var member = new GroupMemberInfo { GroupId = groupId, MemberId = row.UserId, MemberType = row.MemberType == 0 ? MemberType.User : (MemberType)row.MemberType };
+                if (member.MemberType == MemberType.User)
+                {
+                    UserInfo user = OrgServiceMgr.UserService.GetUserById(row.UserId);
+                    member.MemberName = user?.Name;
+                    member.MemberAccount = user?.Account;
+                }
+                else
+                {
+                    member.MemberName = member.MemberType == MemberType.Department ? OrgServiceMgr.DepartmentService.GetDepartmentById(row.UserId)?.Name : OrgServiceMgr.PositionService.GetPositionById(row.UserId)?.Name;
+                }
+                members.Add(member);
+            }
+            members.AddRange(GetChildGroups(groupId).Select(g => new GroupMemberInfo { GroupId = groupId, MemberId = g.ID, MemberType = MemberType.Group, MemberName = g.Name }));
+            return members;
+        }
+
+        private void AddMember(string groupId, string memberId, MemberType memberType)
+        {
+            if (OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.QueryCount(m => m.GroupId == groupId && m.UserId == memberId) == 0)
+            {
+                OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Insert(new GroupMemberModel { GroupId = groupId, UserId = memberId, MemberType = (int)memberType });
+            }
+        }
+
+        private void RemoveMember(string groupId, string memberId, MemberType memberType)
+        {
+            foreach (GroupMemberModel member in OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Query(m => m.GroupId == groupId && m.UserId == memberId))
+            {
+                OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Delete(member);
+            }
         }
 
         private GroupModel GetModel(string groupId)
@@ -188,12 +312,13 @@ namespace MelvoZa.Core.Services.Organization
             return model;
         }
 
-        internal static GroupInfo Map(GroupModel model)
+        internal GroupInfo Map(GroupModel model)
         {
             if (model == null)
             {
                 return null;
             }
+            UserModel creator = OrgServiceMgr.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.ID == model.CreatorId);
             return new GroupInfo
             {
                 ID = model.ID,
@@ -204,6 +329,7 @@ namespace MelvoZa.Core.Services.Organization
                 GroupType = (GroupType)model.GroupType,
                 ParentId = model.ParentId,
                 IsSystem = model.CreatorId == OrganizationInitializer.SystemUserId,
+                CreatorName = creator == null ? null : creator.Name,
                 CreatorId = model.CreatorId,
                 CreateTime = model.CreateTime
             };

@@ -137,12 +137,12 @@ namespace MelvoZa.Core.Services.Organization
 
         public IList<GroupInfo> GetGroupList(string userId)
         {
-            List<string> groupIds = OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Query(m => m.UserId == userId).Select(m => m.GroupId).ToList();
+            List<string> groupIds = OrgServiceMgr.DataProviderManager.GroupMemberDataProvider.Query(m => m.UserId == userId).Where(m => m.MemberType <= (int)MemberType.User).Select(m => m.GroupId).ToList();
             if (groupIds.Count == 0)
             {
                 return new List<GroupInfo>();
             }
-            return OrgServiceMgr.DataProviderManager.GroupDataProvider.Query(g => groupIds.Contains(g.ID)).Select(GroupService.Map).ToList();
+            return OrgServiceMgr.DataProviderManager.GroupDataProvider.Query(g => groupIds.Contains(g.ID)).Select(((GroupService)OrgServiceMgr.GroupService).Map).ToList();
         }
 
         /// <summary>
