@@ -19,6 +19,7 @@ namespace MelvoZa.Tests
     {
         private const string Password = "Pass@1234";
         private const string PasswordStrategyPage = "/Admin/Setup/Index";
+        private const string RedPng64x48 = "iVBORw0KGgoAAAANSUhEUgAAAEAAAAAwCAIAAAAuKetIAAAAXElEQVR4nO3PAQkAQBCEwO1f+j6GyAsGGHebOl7QgDxe0IA8XtCAPF7QgDxe0IA8XtCAPF7QgDxe0IA8XtCAPF7QgDxe0IA8XtCAPF7QgDxe0IA8XtCAPF7w+8ADpcH0po8sVC8AAAAASUVORK5CYII=";
         private readonly ServerFixture server;
 
         public FunctionPermissionTests(ServerFixture server)
@@ -108,6 +109,32 @@ namespace MelvoZa.Tests
             Assert.Equal(new[] { manager }, organisationManagers.GetProperty("items").EnumerateArray().Select(m => m.GetProperty("memberId").GetString()));
         }
 
+        [Fact]
+        public async Task NavigationIconIsUploadedSmallServedAndDeleted()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            var upload = new MultipartFormDataContent
+            {
+                { new StringContent("FunctionManager"), "module" },
+                { new StringContent("SaveBase64Img"), "fun" },
+                { new StringContent(admin), "token" },
+                { new StringContent("external/icon-backstrage-nav/custom"), "savePath" },
+                { new ByteArrayContent(Convert.FromBase64String(RedPng64x48)), "file", "icon.png" },
+            };
+
+            JsonElement saved = JsonDocument.Parse(await (await server.Client.PostAsync("/WebCore", upload)).Content.ReadAsStringAsync()).RootElement;
+
+            Assert.Equal(0, saved.GetProperty("result").GetInt32());
+            string icon = (await WebCoreAsync("FunctionManager", "GetNavIconList", admin)).GetProperty("navIconList")[0].GetProperty("Icon").GetString();
+            Assert.StartsWith("/external/icon-backstrage-nav/custom/", icon);
+            byte[] served = await server.Client.GetByteArrayAsync(icon);
+            Assert.Equal(32, served[19]);
+
+            await WebCoreAsync("FunctionManager", "DeleteNavIcon", admin, ("fileName", icon.Substring(icon.LastIndexOf('/') + 1)), ("deletePath", "external/icon-backstrage-nav/custom"));
+
+            Assert.Empty((await WebCoreAsync("FunctionManager", "GetNavIconList", admin)).GetProperty("navIconList").EnumerateArray());
+        }
+
         private async Task<string> CreateGroupAsync(string name)
         {
             string groupId = Guid.NewGuid().ToString("N");
@@ -153,6 +180,17 @@ namespace MelvoZa.Tests
                 }
                 await command.ExecuteNonQueryAsync();
             }
+        }
+
+        private async Task<JsonElement> WebCoreAsync(string module, string fun, string token, params (string Name, string Value)[] form)
+        {
+            var values = new Dictionary<string, string> { { "module", module }, { "fun", fun }, { "token", token } };
+            foreach (var (name, value) in form)
+            {
+                values[name] = value;
+            }
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(values));
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
         }
 
         private async Task<HttpResponseMessage> GetAsync(string path, string token)
