@@ -92,8 +92,8 @@ namespace MelvoZa.Tests
         public async Task AdministratorRightsAreSetAndReadOnTheOrganisation()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            await CreateUserAsync("c2manager", null);
-            await CreateUserAsync("c2viewer", null);
+            string managerToken = await CreateUserAsync("c2manager", null);
+            string viewerToken = await CreateUserAsync("c2viewer", null);
             string manager = await UserIdAsync("c2manager");
             string viewer = await UserIdAsync("c2viewer");
             string members = "[{\"memberId\":\"" + manager + "\",\"memberType\":1,\"value\":7},{\"memberId\":\"" + viewer + "\",\"memberType\":1,\"value\":1}]";
@@ -105,8 +105,8 @@ namespace MelvoZa.Tests
             Assert.Equal(7, read.EnumerateArray().Single(p => p.GetProperty("memberId").GetString() == manager).GetProperty("value").GetInt32());
             Assert.Equal("c2viewer", read.EnumerateArray().Single(p => p.GetProperty("memberId").GetString() == viewer).GetProperty("memberName").GetString());
             Assert.Empty((await GetJsonAsync("/Admin/Permission/Get?departmentId=c2department&objectType=DepartmentView", admin)).EnumerateArray());
-            JsonElement organisationManagers = await GetJsonAsync("/Admin/Function/Permissions?functionId=3001", admin);
-            Assert.Equal(new[] { manager }, organisationManagers.GetProperty("items").EnumerateArray().Select(m => m.GetProperty("memberId").GetString()));
+            Assert.True((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", managerToken, ("functionId", "3001"))).GetProperty("isperm").GetBoolean());
+            Assert.False((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", viewerToken, ("functionId", "3001"))).GetProperty("isperm").GetBoolean());
         }
 
         [Fact]
