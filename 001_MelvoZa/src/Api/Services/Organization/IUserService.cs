@@ -6,7 +6,7 @@ namespace MelvoZa.Api.Services.Organization
     /// <summary>
     /// The users of the organisation. Where a list of user ids is taken, an id may also be the user's number.
     /// </summary>
-    public interface IUserService
+    public partial interface IUserService
     {
         UserInfo GetUserById(string userId);
 
