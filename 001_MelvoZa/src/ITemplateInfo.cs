@@ -5,5 +5,12 @@ namespace MelvoZa
     /// </summary>
     public class ITemplateInfo
     {
+        public string Category { get; set; }
+
+        public string Name { get; set; }
+
+        public string LanguageCode { get; set; }
+
+        public string Content { get; set; }
     }
 }

@@ -88,11 +88,11 @@ namespace MelvoZa
 
         public string LoginADDomainName { get; set; }
 
-        public int WokflowType { get; set; }
+        public string WokflowType { get; set; }
 
         public string WfUltDomainName { get; set; }
 
-        public bool WfShowSameIncident { get; set; }
+        public string WfShowSameIncident { get; set; }
 
         public string DefaultTab { get; set; }
 
@@ -106,7 +106,7 @@ namespace MelvoZa
 
         public string EnabledPrinterModels { get; set; }
 
-        public bool EnabledPrintScreen { get; set; }
+        public string EnabledPrintScreen { get; set; }
 
         public bool GrayFileCanNotPreview { get; set; }
 
@@ -150,9 +150,11 @@ namespace MelvoZa
 
         public string SearchTrsHostName { get; set; }
 
-        public int SearchTrsHostPort { get; set; }
+        public string SearchTrsHostPort { get; set; }
 
         public string SearchTrsUserName { get; set; }
+
+        public string SearchTrsUserPassword { get; set; }
 
         public bool ProhibitEmailFileAttachment { get; set; }
 
@@ -198,7 +200,7 @@ namespace MelvoZa
 
         public string ICSApiAddress { get; set; }
 
-        public bool WorkflowGroupingManagement { get; set; }
+        public string WorkflowGroupingManagement { get; set; }
 
         public bool InternetProtocollimit { get; set; }
 
@@ -291,6 +293,8 @@ namespace MelvoZa
         public bool IsRevitPlugIn { get; set; }
 
         public bool IsIncrement { get; set; }
+
+        public int FileModifyTimeFrom { get; set; }
 
         public string IncrementStr { get; set; }
 

@@ -10,7 +10,7 @@ using NHibernate;
 
 namespace MelvoZa.Services
 {
-    public class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
+    public partial class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
     {
         public int GetFileConversion(string token, int fileId, int fileVerId, int atFileVerId, int requiredPerm, int browserPlatform, out IEDoc2FileConversion fileConversion)
         {
@@ -524,16 +524,6 @@ namespace MelvoZa.Services
         }
 
         public int SetFileType(string token, string extensionName, string iconTypeName, bool isCustomIconType, string remark, string contentType, bool canExtEdit, bool canLocalPreview)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void BackgroundOperationLogAddorDelete(string token, string type, string remark, string operation)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void BackgroundOperationLogUpdate(string token, string type, object oldValue, object newValue, string remark)
         {
             throw new NotImplementedException();
         }

@@ -22,5 +22,7 @@ namespace MelvoZa.Services
         int GetUserPwdStrategy(out PasswordStrategy strategy);
 
         int GetLoginStrategy(out LoginStrategyInfo strategy);
+
+        int SetLoginStrategy(string userId, LoginStrategyInfo strategy);
     }
 }

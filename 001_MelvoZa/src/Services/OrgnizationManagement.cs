@@ -89,5 +89,10 @@ namespace MelvoZa.Services
         {
             return _instance.SystemManagement.GetLoginStrategy(out strategy);
         }
+
+        public int SetLoginStrategy(string userId, LoginStrategyInfo strategy)
+        {
+            return _instance.SystemManagement.SetLoginStrategy(userId, strategy);
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace MelvoZa.Services
     /// DmsInstanceCfg; the password and login strategies are kept there as JSON (names "passwordStrategy" and
     /// "loginStrategy").
     /// </summary>
-    public class SystemManagement : EDoc2ServiceBase, ISystemManagement, IBaseManagement
+    public partial class SystemManagement : EDoc2ServiceBase, ISystemManagement, IBaseManagement
     {
         private const string PasswordStrategyName = "passwordStrategy";
         private const string LoginStrategyName = "loginStrategy";
@@ -155,11 +155,6 @@ namespace MelvoZa.Services
             return 0;
         }
 
-        public int GetInstanceConfig(out InstanceConfigInfo config)
-        {
-            throw new NotImplementedException();
-        }
-
         public int SetInstanceArchiveConfig(string token, string serverName, string dbName, string dbUser, string dbPwd)
         {
             throw new NotImplementedException();
@@ -171,11 +166,6 @@ namespace MelvoZa.Services
         }
 
         public bool ExistFolderFavor(string token, string folderId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetTemplateListByCategory(string token, string category, out List<ITemplateInfo> templates)
         {
             throw new NotImplementedException();
         }
@@ -329,26 +319,6 @@ namespace MelvoZa.Services
         }
 
         public int VerifyDbConn(string token, string server, string dataBase, string userId, string pwd, ref bool canConn)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetTemplate(string token, string category, out List<ITemplateInfo> templates)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CreateTemplate(string token, string category, string name, string lang, string content)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int ChangeTemplate(string token, string category, string name, string lang, string content, string newName = null)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int DeleteTemplate(string token, string category, string name, string lang)
         {
             throw new NotImplementedException();
         }

@@ -7,42 +7,19 @@ using Microsoft.Extensions.Primitives;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
-using Jalravo.Util;
-using Jalravo.Log;
-using Jalravo.Portal.Platform.Core;
 using Microsoft.AspNetCore.Http.Features;
 using MelvoZa.Api;
 using MelvoZa.Api.Region;
-using MelvoZa.Api.Templates;
 using MelvoZa.Api.Conversion;
-using MelvoZa.Api.Verification;
+using MelvoZa.AppService;
 using MelvoZa.AppService.Core;
-using MelvoZa.AppService.Core.Service;
-using MelvoZa.Business;
-using MelvoZa.Cache;
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
-using MelvoZa.Dto.Org.NotRealPersons;
-using MelvoZa.Extend;
 using MelvoZa.FileAgent;
-using MelvoZa.ICore;
-using MelvoZa.IO;
-using MelvoZa.Interactive.EmailAgent;
-using MelvoZa.Notes;
-using MelvoZa.Organizaion.Core;
-using MelvoZa.Permission;
-using MelvoZa.Processing;
-using MelvoZa.Tools;
-using MelvoZa.Workflow;
 using MelvoZa.Website;
-using MelvoZa.Websocket;
-using MelvoZa2.Caches;
-using MelvoZa.RemindCenter.Core;
-using MelvoZa.Api.Task;
+using MelvoZa.Region;
 using MelvoZa.Form;
-using MelvoZa.TagPrinter;
 using Microsoft.AspNetCore.Http;
-using MelvoZa.BPM.Activti.ApiClient;
 
 namespace MelvoZa.Website.WebControls
 {
@@ -61,7 +38,7 @@ namespace MelvoZa.Website.WebControls
             if (string.IsNullOrEmpty(gCode))
             {
                 IEDoc2FilePublish publish;
-                WebsiteUtility.Instance.DocumentManagement.GetFilePublishByCode(gCode, out publish);
+                WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(gCode, out publish);
                 if (publish == null)
                 {
                     result["result"] = 5;

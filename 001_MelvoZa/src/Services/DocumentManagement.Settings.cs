@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using MelvoZa.Data.DataEntities;
+using Newtonsoft.Json;
+using Log = MelvoZa.Package.Log.LogManager;
+
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// What the system settings change in the documents (the default sizes of team and personal folders), and the
+    /// log of the administrators' operations.
+    /// </summary>
+    public partial class DocumentManagement
+    {
+        /// <summary>
+        /// Gives the new default maximum size to the team folders that still have the default stored so far (or none):
+        /// a size set on a folder of its own stays.
+        /// </summary>
+        public int UpdateTeamFolderMaxSizeExceptSet(string token, long maxSize)
+        {
+            return UpdateChildFolderMaxSize(TopTeamFolderId, _instance.InstanceConfiguration.TeamContentLibDefaultSize, maxSize);
+        }
+
+        /// <summary>
+        /// Gives the new default maximum size to the personal folders that still have the default stored so far (or
+        /// none): a size set on a folder of its own stays.
+        /// </summary>
+        public int UpdatePersonFolderMaxSizeExceptSet(string token, long maxSize)
+        {
+            return UpdateChildFolderMaxSize(TopPersonalFolderId, _instance.InstanceConfiguration.TopPersonalMaxFolderSize, maxSize);
+        }
+
+        private int UpdateChildFolderMaxSize(int parentFolderId, long oldDefault, long maxSize)
+        {
+            var provider = _instance.DataProviderManager.DmsFolderDataProvider;
+            foreach (DmsFolderDataEntity folder in provider.Query(f => f.ParentFolderId == parentFolderId && !f.IsDeleted && (f.FolderMaxFolderSize == oldDefault || f.FolderMaxFolderSize == 0)))
+            {
+                folder.FolderMaxFolderSize = maxSize;
+                provider.Update(folder);
+            }
+            return 0;
+        }
+
+        public void BackgroundOperationLogAddorDelete(string token, string type, string remark, string operation)
+        {
+            Log.Info("BackgroundOperation", string.Join(" | ", OperatorOf(token), type, operation, remark));
+        }
+
+        public void BackgroundOperationLogUpdate(string token, string type, object oldValue, object newValue, string remark)
+        {
+            Log.Info("BackgroundOperation", string.Join(" | ", OperatorOf(token), type, "Update", remark, JsonConvert.SerializeObject(oldValue), JsonConvert.SerializeObject(newValue)));
+        }
+
+        public void BackgroundOperationLogUpdate<T>(string token, string type, T oldValue, T newValue, string remark)
+        {
+            BackgroundOperationLogUpdate(token, type, (object)oldValue, (object)newValue, remark);
+        }
+
+        private string OperatorOf(string token)
+        {
+            Dto.Org.UserInfo user;
+            _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
+            return user == null ? string.Empty : user.Account;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelvoZa.Services
+{
+    public partial interface ISystemManagement
+    {
+        int SetInstanceConfig(string token, InstanceConfigInfo config);
+
+        int SetUpdateConfigValue(string token, string cfgName, string cfgValue, bool refresh = false);
+    }
+}

@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// M1: the system settings that SystemManager saves and reads back.
+    /// </summary>
+    [Collection("server")]
+    public class SystemSettingsTests
+    {
+        private readonly ServerFixture server;
+
+        public SystemSettingsTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task SmtpSettingsAreSavedAndReadBack()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            JsonElement saved = await WebCore.PostAsync(server, token, InstanceSettings("100"));
+            JsonElement config = (await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetInstanceConfig")).GetProperty("config");
+
+            Assert.Equal(0, saved.GetProperty("result").GetInt32());
+            Assert.Equal("smtp.example.org", config.GetProperty("smtpServer").GetString());
+            Assert.Equal(2525, config.GetProperty("smtpPort").GetInt32());
+            Assert.Equal("mailer", config.GetProperty("smtpUserName").GetString());
+            Assert.Equal("******", config.GetProperty("smtpPassword").GetString());
+        }
+
+        [Fact]
+        public async Task BatchDownloadLimitThatIsNoNumberIsRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            JsonElement saved = await WebCore.PostAsync(server, token, InstanceSettings("many"));
+
+            Assert.Equal(7, saved.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task TemplatesAreCreatedChangedAndRefusedTwice()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            JsonElement created = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "CreateSysTemplate", "category", "CommonTitle", "name", "Greeting", "lang", "en", "content", "Hello");
+            JsonElement again = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "CreateSysTemplate", "category", "CommonTitle", "name", "Greeting", "lang", "en", "content", "Hi");
+            await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "ChangeSysTemplate", "category", "CommonTitle", "name", "Greeting", "lang", "en", "content", "Good day");
+            JsonElement info = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetSystemManageInfo");
+
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.Equal(1, again.GetProperty("result").GetInt32());
+            JsonElement title = info.GetProperty("mailTitle").EnumerateArray().Single(t => t.GetProperty("Name").GetString() == "Greeting");
+            Assert.Equal("Good day", title.GetProperty("Content").GetString());
+        }
+
+        private static string[] InstanceSettings(string batchDownLoadMaxFileSize)
+        {
+            return new[]
+            {
+                "module", "SystemManager", "fun", "SetInstanceConfig", "defaultPublishDay", "7", "enableFolderMetaData", "false",
+                "publishExternalAddress", "http://127.0.0.1/", "loginPageUrl", "", "defaultRedirectUrl", "/index.html",
+                "messageServerAddress", "", "defaultTab", "", "grayFileCanNotPreview", "false", "isEnableFilePower", "false",
+                "ICSApiAddress", "", "chunked", "true", "chunkSize", "5", "downloadChunkSize", "5", "TopPersonalMaxFolderSize", "1",
+                "TeamContentLibDefaultSize", "2", "fileTagsLimit", "10", "language", "en", "directoryTreePageSize", "100",
+                "ocrType", "0", "sendMailServerType", "0", "smtpEmail", "mailer@example.org", "smtpPassword", "secret",
+                "smtpUserName", "mailer", "smtpServer", "smtp.example.org", "smtpPort", "2525", "smtpUseSSL", "false",
+                "smtpUseAuthentication", "true", "searchNoPermItem", "false", "searchNoRemarkInfo", "false",
+                "openTheThirdPartyProcess", "false", "searchTrsUserPassword", "", "batchDownLoadMaxFileSize", batchDownLoadMaxFileSize,
+                "batchDownLoadMaxFileCount", "100", "MemberOptionMode", "0",
+            };
+        }
+    }
+
+    /// <summary>
+    /// Calls of the WebCore dispatcher with a signed-in user's token.
+    /// </summary>
+    internal static class WebCore
+    {
+        public static async Task<JsonElement> PostAsync(ServerFixture server, string token, params string[] namesAndValues)
+        {
+            var values = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("token", token) };
+            for (int i = 0; i < namesAndValues.Length; i += 2)
+            {
+                values.Add(new KeyValuePair<string, string>(namesAndValues[i], namesAndValues[i + 1]));
+            }
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(values));
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+    }
+}
