@@ -54,7 +54,7 @@ namespace MelvoZa
         /// </summary>
         public LicenseInfo License
         {
-            get { return new LicenseInfo { InstanceName = Name, VerifiedOk = false, EnabledModules = string.Empty }; }
+            get { return new LicenseInfo { InstanceName = Name, VerifiedOk = false, ProductSeries = string.Empty, ProductType = string.Empty, EnabledModules = string.Empty }; }
         }
 
         public string ProductVersion

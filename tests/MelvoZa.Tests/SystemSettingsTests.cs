@@ -61,6 +61,41 @@ namespace MelvoZa.Tests
             Assert.Equal("Good day", title.GetProperty("Content").GetString());
         }
 
+        [Fact]
+        public async Task MenuEntryPlacedInAModuleIsInTheMenuTreeUntilItIsTakenOut()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "AddMenuconfig", "menuid", "", "command", "../app/reports", "icon", "chart",
+                "textzhcn", "报表", "textzhtw", "報表", "texten", "Reports", "textjp", "R", "type", "'report'", "perm", "read", "moduleType", "report", "parentId", "0", "isSystem", "0");
+            JsonElement all = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetAllMenuconfigInfo", "language", "en");
+            string menuId = all.GetProperty("allList").EnumerateArray().Single(m => m.GetProperty("Command").GetString() == "../app/reports").GetProperty("Id").GetInt32().ToString();
+
+            await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "UpdateMenuConfig", "isshow", "1", "sortnum", "2", "menuid", menuId, "moduleid", "report", "type", "report");
+            JsonElement shown = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetMenuConfigJsonData", "language", "en", "update", "1");
+            JsonElement deleted = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "DeleteMenu", "moduleid", "report", "typeid", "report", "menuid", menuId);
+            JsonElement hidden = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetMenuConfigJsonData", "language", "en", "update", "1");
+
+            Assert.Contains(shown.GetProperty("menuData").EnumerateArray(), m => m.GetProperty("text").GetString() == "Reports");
+            Assert.Equal(0, deleted.GetProperty("result").GetInt32());
+            Assert.DoesNotContain(hidden.GetProperty("menuData").EnumerateArray(), m => m.GetProperty("text").GetString() == "Reports");
+        }
+
+        [Fact]
+        public async Task ArchivePlanIsCreatedAndAnUnknownPlanIsNotFound()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "CreateArchiveTaskPlan", "planName", "LoginLogArchive", "planPeriods", "1", "planDay", "1",
+                "planTime", "2", "planConfig", "", "planMonth", "1", "planSpace", "1", "startDate", "", "endDate", "", "taskName", "archive", "taskInfo", "login",
+                "taskAssembly", "MelvoZa.Archive", "planExecTime", "");
+            JsonElement found = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetArchiveTaskPlanByName", "planName", "LoginLogArchive");
+            JsonElement missing = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetArchiveTaskPlanByName", "planName", "NoSuchPlan");
+
+            Assert.Equal(2, found.GetProperty("plan").GetProperty("planTime").GetInt32());
+            Assert.Equal("archive", found.GetProperty("plan").GetProperty("taskName").GetString());
+            Assert.Equal(1, missing.GetProperty("result").GetInt32());
+        }
+
         private static string[] InstanceSettings(string batchDownLoadMaxFileSize)
         {
             return new[]

@@ -3,5 +3,15 @@ namespace MelvoZa.Data
     public partial class DataProviderManager
     {
         public DataProviderBase<DataEntities.DmsTemplateDataEntity> DmsTemplateDataProvider { get; } = new DataProviderBase<DataEntities.DmsTemplateDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsMenuConfigDataEntity> DmsMenuConfigDataProvider { get; } = new DataProviderBase<DataEntities.DmsMenuConfigDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsModuleMenuDataEntity> DmsModuleMenuDataProvider { get; } = new DataProviderBase<DataEntities.DmsModuleMenuDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsQuickNavigationDataEntity> DmsQuickNavigationDataProvider { get; } = new DataProviderBase<DataEntities.DmsQuickNavigationDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsPlanDataEntity> DmsPlanDataProvider { get; } = new DataProviderBase<DataEntities.DmsPlanDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsTaskDataEntity> DmsTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsTaskDataEntity>();
     }
 }

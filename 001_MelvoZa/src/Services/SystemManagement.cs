@@ -155,10 +155,6 @@ namespace MelvoZa.Services
             return 0;
         }
 
-        public int SetInstanceArchiveConfig(string token, string serverName, string dbName, string dbUser, string dbPwd)
-        {
-            throw new NotImplementedException();
-        }
 
         public bool ExistFavor(string token, string fileId)
         {
@@ -208,134 +204,38 @@ namespace MelvoZa.Services
             return _instance.License;
         }
 
-        public int GetAllModuleList(string token, int menuId, out List<IModuleMenu> moduleList, out List<IModuleMenu> typeList)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int GetModuleList(string token, out List<IModuleMenu> moduleList)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int GetAllMenuConfigList(string token, out List<IMenuConfig> menuConfigList)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int UpdateMenuConfig(string token, string isShow, string sortNum, string menuId, string moduleId, string type)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int DeleteMenu(string token, string moduleId, string typeId, string menuId)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int DeleteMenuItem(string token, string moduleId, string typeId, string menuId)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int UpdateCustomModuleOrType(string token, string moduleId, string typeId, string menuId)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int GetMenuConfigTypeList(string token, string modeleType, ref List<IMenuConfig> menuConfigList)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int GetMenuConfigTypeList(string token, string modeleType, string type, ref List<IMenuConfig> menuConfigList)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int GetMenuConfigByParent(string parentIds, string typeName, string moduleType, ref List<IMenuConfig> menuConfigList)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int AddMenuConfig(string token, string command, string icon, string textzhcn, string textzhtw, string texten, string textjp, string type, string perm, string moduleType, int parentId, int isSystem, string menuId, int isShow, int sortNum)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int GetTaskList(string token, string taskNameLike, ref List<IEDoc2Task> tasks)
-        {
-            throw new NotImplementedException();
-        }
 
         public int DeleteLog(DateTime date, int logType)
         {
             throw new NotImplementedException();
         }
 
-        public int GetPlanByName(string token, string planName, ref IEDoc2Plan plan)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int GetTashInfo(string token, string planName, ref List<IEDoc2Task> tasks)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int CreatePlan(string token, DateTime execTime, string planName, int planPeriods, int planSpace, string planConfig, DateTime startDate, DateTime endDate, out int planId)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int CreateTask(string token, int planId, string taskName, string taskInfo, string taskAssembly)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int ChangePlan(string token, int planId, DateTime execTime, string planName, int planPeriods, int planSpace, string planConfig, DateTime startDate, DateTime endDate)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int ChangeTask(string token, int taskId, int planId, string taskName, string taskInfo, string taskAssembly)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int UndoPlan(string token, string planName)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int UndoTask(string token, int planId)
-        {
-            throw new NotImplementedException();
-        }
 
         public int HandArchiveLoginLog(string token, DateTime date, ref string error)
         {
             throw new NotImplementedException();
         }
 
-        public int VerifyDbConn(string token, string server, string dataBase, string userId, string pwd, ref bool canConn)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int GetAllNav(string token, out List<IQuickNavigation> navigations)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int EditNavActivity(string token, int id)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int EditNavShow(string token, int id)
-        {
-            throw new NotImplementedException();
-        }
     }
 }
