@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts MelvoZa with its database and stand-ins: MariaDB (database "melvoza", user "melvoza"), the search
-# stand-in (127.0.0.1:9200), the database-init stand-in (127.0.0.1:8785), then the server on ports 80 and 5002.
+# stand-in (127.0.0.1:9200), the database-init stand-in (127.0.0.1:8785), the licence-server stand-in (127.0.0.1:8790), then the server on ports 80 and 5002.
 # Settings: 003_MelvoZaWebApiServer/appsettings.json (environment variables override, e.g. ConnectionStrings__MelvoZa).
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -17,6 +17,7 @@ mysql -e "CREATE DATABASE IF NOT EXISTS melvoza CHARACTER SET utf8mb4;
 dotnet build MelvoZa.sln -c Release -v q -nologo
 DataPath="$DATA/search" nohup dotnet stubs/Elasticsearch/bin/Release/net10.0/ElasticsearchStandin.dll --urls http://127.0.0.1:9200 > "$DATA/search.log" 2>&1 &
 nohup dotnet stubs/DatabaseInit/bin/Release/net10.0/DatabaseInitStandin.dll --urls http://127.0.0.1:8785 > "$DATA/dbinit.log" 2>&1 &
+nohup dotnet stubs/LicenseServer/bin/Release/net10.0/LicenseServerStandin.dll --urls http://127.0.0.1:8790 > "$DATA/license.log" 2>&1 &
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 
 cd 003_MelvoZaWebApiServer/bin/Release/net10.0

@@ -15,7 +15,7 @@ namespace MelvoZa.Website
     /// <summary>
     /// What the website layer shares: the instance, the current request's user and token, settings.
     /// </summary>
-    public static class WebsiteUtility
+    public static partial class WebsiteUtility
     {
         /// <summary>
         /// The MD5 of the text as 32 lower-case hex digits (keys of the download zips).

@@ -19,6 +19,16 @@ namespace MelvoZa.Dto
         public int MaxRegionServers { get; set; }
 
         /// <summary>
+        /// The number of storage servers the licence allows.
+        /// </summary>
+        public int MaxStorageServers { get; set; }
+
+        /// <summary>
+        /// The code of this machine that an activation request names.
+        /// </summary>
+        public string MachineCode { get; set; }
+
+        /// <summary>
         /// The names of the enabled modules, separated by commas.
         /// </summary>
         public string EnabledModules { get; set; }

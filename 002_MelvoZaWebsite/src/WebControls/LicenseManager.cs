@@ -2,31 +2,14 @@ using System;
 using System.Collections.Generic;
 using MelvoZa.Common;
 using System.Web;
-using Jalravo.Util;
-using Jalravo.Web.FormInvoke.UI;
-using MelvoZa.Dto.System;
+using MelvoZa.Dto;
 using MelvoZa.Dto.Org;
-using MelvoZa.Dto.AppService;
-using MelvoZa.Dto.User;
 using MelvoZa.Data;
 using MelvoZa.Core;
-using MelvoZa.Dto.Meta;
 using MelvoZa.Watermark;
-using MelvoZa.Exception;
-using Jalravo.Logging;
 using System.Configuration;
-using Jalravo.Util.Serialization;
-using Jalravo.Util.Serialization.Json;
-using MelvoZa.Dto.Document;
-using MelvoZa.BPM.Activti.ApiClient.Dto.Response;
-using MelvoZa.BPM.Activti.ApiClient;
-using MelvoZa.BPM.Activti.ApiClient.Dto.DataMapping;
-using MelvoZa.BPM.Activti.ApiClient.Dto.Request;
-using MelvoZa.Dto.Fed.Document;
-using MelvoZa.Http;
 using MelvoZa.AppService;
 using Newtonsoft.Json;
-using MelvoZa.Dto.Org.Migration;
 
 namespace MelvoZa.Website.WebControls
 {
