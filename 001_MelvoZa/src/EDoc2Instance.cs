@@ -36,6 +36,8 @@ namespace MelvoZa
             TeamManagement = Create<TeamManagement>();
             WatermarkManagement = Create<WatermarkManagement>();
             MailManagement = Create<MailManagement>();
+            CronTaskManagement = Create<CronTaskManagement>();
+            SchedulerManagement = Create<SchedulerManagement>();
         }
 
         public string Name { get; private set; }
@@ -110,6 +112,10 @@ namespace MelvoZa
         public IWatermarkManagement WatermarkManagement { get; private set; }
 
         public IMailManagement MailManagement { get; private set; }
+        public ICronTaskManagement CronTaskManagement { get; private set; }
+
+        public ISchedulerManagement SchedulerManagement { get; private set; }
+
         public IFileDecryptManagement FileDecryptManagement
         {
             get { throw new System.NotImplementedException(); }

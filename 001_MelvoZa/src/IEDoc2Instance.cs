@@ -67,5 +67,9 @@ namespace MelvoZa
 
         IMailManagement MailManagement { get; }
         IFileDecryptManagement FileDecryptManagement { get; }
+
+        ICronTaskManagement CronTaskManagement { get; }
+
+        ISchedulerManagement SchedulerManagement { get; }
     }
 }

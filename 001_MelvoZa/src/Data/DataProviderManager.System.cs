@@ -13,5 +13,9 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsPlanDataEntity> DmsPlanDataProvider { get; } = new DataProviderBase<DataEntities.DmsPlanDataEntity>();
 
         public DataProviderBase<DataEntities.DmsTaskDataEntity> DmsTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsTaskDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsCronPlanDataEntity> DmsCronPlanDataProvider { get; } = new DataProviderBase<DataEntities.DmsCronPlanDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsCronTaskDataEntity> DmsCronTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsCronTaskDataEntity>();
     }
 }

@@ -1,6 +1,5 @@
 using MelvoZa.CronTask;
 using MelvoZa.Data;
-using MelvoZa.Mailing;
 using MelvoZa.Package.Log;
 using Newtonsoft.Json;
 using Quartz;

@@ -1,22 +1,9 @@
-using KlvForPublic.HelpLibrary;
 using System;
 using System.Collections.Generic;
 using System.Transactions;
-using UtilityCopy;
-using MelvoZa.Core.Common;
-using MelvoZa.Interface.Data;
-using MelvoZa.Alert;
-using MelvoZa.BPM.Engine.Client;
-using MelvoZa.DataPortCommon.Models;
 using MelvoZa.Common;
-using MelvoZa.ISecretService;
-using Jalravo.Nosql.BusinessWork;
 using MelvoZa.Core.SignalrService;
 using MelvoZa.Api;
-using MelvoZa.Api.Parameters.Folder;
-using MelvoZa.Api.Parameters.Resource;
-using Jalravo.Nosql.Entities;
-using Jalravo.Nosql.Log;
 using Microsoft.AspNetCore.Http;
 
 namespace MelvoZa.Website.WebControls
