@@ -110,6 +110,48 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task NumberedFunctionGrantedToAGroupThroughTheHandlersIsHeldByItsMembersOnly()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string groupId = await CreateGroupAsync("c1numbered");
+            string member = await CreateUserAsync("c1nmember", groupId);
+            string other = await CreateUserAsync("c1nother", null);
+            string group = (await ScalarAsync("SELECT IdentityId FROM GroupModel WHERE ID = @p0", groupId)).ToString();
+
+            JsonElement created = await WebCoreAsync("FuncPerm", "CreateFuncPerm", admin, ("funcPermData", "2100|Storage reports|Reports of the storage"));
+            JsonElement again = await WebCoreAsync("FuncPerm", "CreateFuncPerm", admin, ("funcPermData", "2100|Again|"));
+            await WebCoreAsync("FuncPerm", "SaveMemberFuncPerm", admin, ("memberId", group), ("memberType", "8"), ("state", "1"), ("funcPerms", "2100,1$"));
+
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.Equal(1, again.GetProperty("result").GetInt32());
+            Assert.Equal("c1numbered", (await WebCoreAsync("FuncPerm", "LoadMembers", admin, ("strFuncId", "2100"))).GetProperty("Members")[0].GetProperty("memberName").GetString());
+            Assert.True((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", member, ("functionId", "2100"))).GetProperty("isperm").GetBoolean());
+            Assert.False((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", other, ("functionId", "2100"))).GetProperty("isperm").GetBoolean());
+
+            await WebCoreAsync("FuncPerm", "DeleteMembers", admin, ("funcIds", "\n2100"), ("permTypes", "\n8"), ("userOrGroupIds", "\n" + group));
+
+            Assert.False((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", member, ("functionId", "2100"))).GetProperty("isperm").GetBoolean());
+        }
+
+        [Fact]
+        public async Task UnlicensedFunctionsAreHiddenAndBadIdsRefused()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await WebCoreAsync("FuncPerm", "CreateFuncPerm", admin, ("funcPermData", "1003|Metadata|Licensed with the metadata module"));
+
+            JsonElement functions = await WebCoreAsync("FuncPerm", "GetAllFunctions", admin);
+            JsonElement noId = await WebCoreAsync("FuncPerm", "LoadGroupPerm", admin, ("strFuncId", ""));
+            JsonElement badId = await WebCoreAsync("FuncPerm", "DeleteFuncPerm", admin, ("strgFuncId", "\nabc"));
+            JsonElement unknownId = await WebCoreAsync("FuncPerm", "DeleteFuncPerm", admin, ("strgFuncId", "\n9999"));
+
+            Assert.Contains(functions.GetProperty("functions").EnumerateArray(), f => f.GetProperty("FuncId").GetInt32() == 3001);
+            Assert.DoesNotContain(functions.GetProperty("functions").EnumerateArray(), f => f.GetProperty("FuncId").GetInt32() == 1003);
+            Assert.Equal(2, noId.GetProperty("result").GetInt32());
+            Assert.Equal(1, badId.GetProperty("result").GetInt32());
+            Assert.Equal(1, unknownId.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
         public async Task NavigationIconIsUploadedSmallServedAndDeleted()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -159,12 +201,17 @@ namespace MelvoZa.Tests
 
         private async Task<string> UserIdAsync(string account)
         {
+            return (string)await ScalarAsync("SELECT ID FROM UserModel WHERE Account = @p0", account);
+        }
+
+        private async Task<object> ScalarAsync(string sql, string value)
+        {
             using (var connection = new MySqlConnection(server.ConnectionString))
             {
                 await connection.OpenAsync();
-                var command = new MySqlCommand("SELECT ID FROM UserModel WHERE Account = @p0", connection);
-                command.Parameters.AddWithValue("@p0", account);
-                return (string)await command.ExecuteScalarAsync();
+                var command = new MySqlCommand(sql, connection);
+                command.Parameters.AddWithValue("@p0", value);
+                return await command.ExecuteScalarAsync();
             }
         }
 
