@@ -101,7 +101,7 @@ namespace MelvoZa.Tests
             return new[]
             {
                 "module", "SystemManager", "fun", "SetInstanceConfig", "defaultPublishDay", "7", "enableFolderMetaData", "false",
-                "publishExternalAddress", "http://127.0.0.1/", "loginPageUrl", "", "defaultRedirectUrl", "/index.html",
+                "publishExternalAddress", "http://127.0.0.1/", "loginPageUrl", "/api/auth/login", "defaultRedirectUrl", "/index.html",
                 "messageServerAddress", "", "defaultTab", "", "grayFileCanNotPreview", "false", "isEnableFilePower", "false",
                 "ICSApiAddress", "", "chunked", "true", "chunkSize", "5", "downloadChunkSize", "5", "TopPersonalMaxFolderSize", "1",
                 "TeamContentLibDefaultSize", "2", "fileTagsLimit", "10", "language", "en", "directoryTreePageSize", "100",
