@@ -65,6 +65,9 @@ namespace MelvoZa.Tests
             await PostAsync("/Admin/Function/Permissions", admin, ("functionId", "3004"), ("permsJson", "[{\"memberId\":\"everyone\",\"memberType\":16,\"permValue\":1}]"));
 
             Assert.Equal(HttpStatusCode.OK, (await GetAsync("/Admin/Setup/LoginStrategy", user)).StatusCode);
+            string everyoneGroup = (await ScalarAsync("SELECT IdentityId FROM GroupModel WHERE Code = @p0", "Everyone")).ToString();
+            await WebCoreAsync("FuncPerm", "SaveMemberFuncPerm", admin, ("memberId", everyoneGroup), ("memberType", "8"), ("state", "1"), ("funcPerms", "3006,1$"));
+            Assert.True((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", user, ("functionId", "3006"))).GetProperty("isperm").GetBoolean());
         }
 
         [Fact]

@@ -9,7 +9,8 @@ namespace MelvoZa.Api.Services.Organization
     public partial interface IFunctionService
     {
         /// <summary>
-        /// Whether the user, one of its groups, positions or departments, or everyone, is authorized on the function.
+        /// Whether the user, one of its groups (every user is in the Everyone group), positions or departments, or everyone,
+        /// is authorized on the function.
         /// </summary>
         bool HasPermission(string userId, string functionCode);
 

@@ -73,6 +73,7 @@ namespace MelvoZa.Core.Services.Organization
             }
             var memberIds = new List<string> { user.ID };
             memberIds.AddRange(OrgServiceMgr.UserService.GetGroupList(user.ID).Select(g => g.ID));
+            memberIds.AddRange(OrgServiceMgr.DataProviderManager.GroupDataProvider.Query(g => g.Code == "Everyone").Select(g => g.ID));
             memberIds.AddRange(((UserService)OrgServiceMgr.UserService).GetPositionIds(user));
             if (!string.IsNullOrEmpty(user.MainDepartmentId))
             {
