@@ -156,9 +156,14 @@ namespace MelvoZa.Core.Services.Organization
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The directory servers that users are synchronised from and sign in through (the login strategy's).
+        /// </summary>
         public IList<ADServerInfo> GetSyncConfigInfos()
         {
-            throw new NotImplementedException();
+            LoginStrategyInfo strategy;
+            Instance.SystemManagement.GetLoginStrategy(out strategy);
+            return strategy.ADServers ?? new List<ADServerInfo>();
         }
 
         /// <summary>
@@ -253,29 +258,58 @@ namespace MelvoZa.Core.Services.Organization
             };
         }
 
+        /// <summary>
+        /// One page (from 1) of the log dumps of the user (all users when none is given), of the client type
+        /// (-1 for all) and made in the time range (when both ends are given), newest first.
+        /// </summary>
         public IList<LogDumpInfo> GetLogDumpInfos(LogDumpSearchInfo searchInfo, ref int totalCount)
         {
-            throw new NotImplementedException();
+            List<LogDumpModel> found = OrgServiceMgr.DataProviderManager.LogDumpDataProvider.Select()
+                .Where(d => string.IsNullOrEmpty(searchInfo.UserId) || d.UserId == searchInfo.UserId)
+                .Where(d => searchInfo.ClientTypeId == -1 || d.ClientType == searchInfo.ClientTypeId)
+                .Where(d => !searchInfo.LastStartTime.HasValue || !searchInfo.LastEndTime.HasValue || (d.LogDumpCreateTime >= searchInfo.LastStartTime && d.LogDumpCreateTime <= searchInfo.LastEndTime))
+                .OrderByDescending(d => d.LogDumpCreateTime).ToList();
+            totalCount = found.Count;
+            return found.Skip(Math.Max(searchInfo.pageNum - 1, 0) * searchInfo.pageSize).Take(searchInfo.pageSize).Select(MapLogDump).ToList();
         }
 
         public LogDumpInfo GetLogDump(string id)
         {
-            throw new NotImplementedException();
+            return MapLogDump(OrgServiceMgr.DataProviderManager.LogDumpDataProvider.SelectByPrimaryKeys(id));
         }
 
         public List<LogDumpInfo> GetLogDumpList()
         {
-            throw new NotImplementedException();
+            return OrgServiceMgr.DataProviderManager.LogDumpDataProvider.Select().Select(MapLogDump).ToList();
         }
 
         public void DeleteLogDump(string id)
         {
-            throw new NotImplementedException();
+            OrgServiceMgr.DataProviderManager.LogDumpDataProvider.DeleteByPrimaryKeys(id);
         }
 
         public void DeleteLogDumpAll()
         {
-            throw new NotImplementedException();
+            OrgServiceMgr.DataProviderManager.LogDumpDataProvider.UpdateBYHQL("delete from LogDumpModel", null);
+        }
+
+        private LogDumpInfo MapLogDump(LogDumpModel model)
+        {
+            if (model == null)
+            {
+                return null;
+            }
+            UserInfo user = OrgServiceMgr.UserService.GetUserById(model.UserId);
+            return new LogDumpInfo
+            {
+                LogDumpId = model.LogDumpId,
+                UserName = user?.Name,
+                UserAccount = user?.Account,
+                LogDumpCreateTime = model.LogDumpCreateTime,
+                LogDumType = model.LogDumType,
+                FileName = model.FileName,
+                FilePath = model.FilePath
+            };
         }
     }
 }
