@@ -9,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// G1 and G2: metadata types and attributes, the values a file holds, and the metadata read API.
+    /// G1 to G3: metadata types and attributes, the values a file holds, the metadata read API and the report.
     /// </summary>
     [Collection("server")]
     public class MetaDataTests
@@ -107,6 +107,23 @@ namespace MelvoZa.Tests
             Assert.Equal(-1, (await GetAsync("/MetaRead/GetMetadataCount?token=" + token + "&objId=999999&objType=1")).GetInt32());
         }
 
+        [Fact]
+        public async Task ReportCountsTheFilesOfEachType()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (string typeId, int partyId, _) = await CreateContractTypeAsync(token);
+            int fileId = await UploadAsync(token);
+            await SetValuesAsync(token, fileId, typeId, "{\"" + partyId + "\":\"ACME\"}");
+
+            JsonElement report = await CallAsync(token, "GetFldMetaTypesAndValues", "RptMetaData");
+            JsonElement count = report.GetProperty("MataDataTimeFplder").EnumerateArray().Single(t => t.GetProperty("MetaType").GetString() == typeId);
+            Assert.Equal(1, count.GetProperty("FileNum").GetInt32());
+            Assert.Equal(0, count.GetProperty("FolderNum").GetInt32());
+            JsonElement row = report.GetProperty("Matadataallinfo").EnumerateArray().Single(r => r.GetProperty("metaType").GetString() == typeId);
+            Assert.Equal(fileId, row.GetProperty("folderId").GetInt32());
+            Assert.False(row.GetProperty("IsFolder").GetBoolean());
+        }
+
         private async Task<(string, int, int)> CreateContractTypeAsync(string token)
         {
             JsonElement type = await CreateTypeAsync(token, "Contract " + Guid.NewGuid().ToString("N"));
@@ -144,9 +161,14 @@ namespace MelvoZa.Tests
                 .ToDictionary(a => a.GetProperty("AttrName").GetString(), a => a.GetProperty("AttrValue").GetString());
         }
 
-        private async Task<JsonElement> CallAsync(string token, string fun, params (string, string)[] values)
+        private Task<JsonElement> CallAsync(string token, string fun, params (string, string)[] values)
         {
-            var form = new Dictionary<string, string> { { "module", "MetaDataManager" }, { "fun", fun }, { "token", token } };
+            return CallAsync(token, fun, "MetaDataManager", values);
+        }
+
+        private async Task<JsonElement> CallAsync(string token, string fun, string module, params (string, string)[] values)
+        {
+            var form = new Dictionary<string, string> { { "module", module }, { "fun", fun }, { "token", token } };
             foreach (var (key, value) in values)
             {
                 form[key] = value;

@@ -105,9 +105,18 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// The files of the folder by name, for a signed-in user.
+        /// </summary>
         public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
         {
-            throw new NotImplementedException();
+            childFileList = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                childFileList = _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted).OrderBy(f => f.FileName).Select(ToFile).ToList();
+            }
+            return result;
         }
 
         public int GetFileByFileIds(string token, string fileIds, out List<IEDoc2File> fileList)

@@ -72,14 +72,22 @@ namespace MelvoZa.Services
             return _instance.EDoc2MetaDataManagement.SetMetaObjTypes(FileVersionObjType, lastVerId, metaObjTypes);
         }
 
+        /// <summary>
+        /// The version strategy of the folder (of a file's parent folder).
+        /// </summary>
         public IVersionStrategy GetVersionStrategy(int folderId)
         {
-            throw new NotImplementedException();
+            _instance.DocumentManagement.GetFolderById(folderId, out IEDoc2Folder folder);
+            _instance.EDoc2FolderManagement.GetVersionStrategy(folder?.FolderPath ?? folderId.ToString(), out IVersionStrategy versionStrategy);
+            return versionStrategy;
         }
 
+        /// <summary>
+        /// Checks the file in now.
+        /// </summary>
         public int CheckInFileVersion(string token, string remark, int fileId)
         {
-            throw new NotImplementedException();
+            return CheckInFileVersion(token, remark, fileId, DateTime.Now);
         }
     }
 }
