@@ -124,6 +124,23 @@ namespace MelvoZa.Tests
             Assert.False(row.GetProperty("IsFolder").GetBoolean());
         }
 
+        [Fact]
+        public async Task WarnForcastIsAddedDisabledAndDeletedButNeedsAName()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "Downloads " + Guid.NewGuid().ToString("N");
+
+            Assert.Equal(1, (await CallAsync(token, "AddWarnForcast", "WarnForcastManager", ("entity", "{\"Name\":\"\"}"))).GetProperty("result").GetProperty("result").GetInt32());
+            string id = (await CallAsync(token, "AddWarnForcast", "WarnForcastManager", ("entity", "{\"Name\":\"" + name + "\"}"))).GetProperty("result").GetProperty("message").GetString();
+            await CallAsync(token, "WarnDisable", "WarnForcastManager", ("Id", id), ("Enable", "false"));
+            JsonElement rows = (await CallAsync(token, "GetList", "WarnForcastManager", ("page", "1"), ("rows", "1000"))).GetProperty("result").GetProperty("rows");
+            Assert.False(rows.EnumerateArray().Single(r => r.GetProperty("Id").GetString() == id).GetProperty("Enable").GetBoolean());
+
+            await CallAsync(token, "DeleteWarnForcast", "WarnForcastManager", ("Id", id));
+            rows = (await CallAsync(token, "GetList", "WarnForcastManager", ("page", "1"), ("rows", "1000"))).GetProperty("result").GetProperty("rows");
+            Assert.DoesNotContain(rows.EnumerateArray(), r => r.GetProperty("Id").GetString() == id);
+        }
+
         private async Task<(string, int, int)> CreateContractTypeAsync(string token)
         {
             JsonElement type = await CreateTypeAsync(token, "Contract " + Guid.NewGuid().ToString("N"));
