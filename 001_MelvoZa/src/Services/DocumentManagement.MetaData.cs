@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using MelvoZa.Document;
 
@@ -6,9 +5,16 @@ namespace MelvoZa.Services
 {
     public partial class DocumentManagement
     {
+        /// <summary>
+        /// Whether a list view shows the metadata type or attribute (riValue "meta:{typeId}" or
+        /// "meta:{typeId}\{attrId}"), and those views. The folders show the standard list views only, which show no
+        /// metadata: nothing in the program defines other views.
+        /// </summary>
         public int IsMetaDocView(string riValue, out bool isMetaDocView, out List<DocView.DocViewInfo> docViews)
         {
-            throw new NotImplementedException();
+            docViews = new List<DocView.DocViewInfo>();
+            isMetaDocView = false;
+            return (int)Common.EDocErrorCode.Success;
         }
 
         /// <summary>
