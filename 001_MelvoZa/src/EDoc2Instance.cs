@@ -29,6 +29,7 @@ namespace MelvoZa
             RegionStorageManagement = Create<RegionStorageManagement>();
             RegionSyncManagement = Create<RegionSyncManagement>();
             RuleStorageManagement = Create<RuleStorageManagement>();
+            RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
             SharedStorageProvider = Create<SharedStorageProvider>();
             StorageManagement = Create<StorageManagement>();
@@ -96,6 +97,8 @@ namespace MelvoZa
         public IRegionSyncManagement RegionSyncManagement { get; private set; }
 
         public IRuleStorageManagement RuleStorageManagement { get; private set; }
+
+        public IRuleManagement RuleManagement { get; private set; }
 
         public IShareManagement ShareManagement { get; private set; }
 

@@ -14,6 +14,7 @@ namespace MelvoZa
             SignedInUserManager = new SignedInUserManager(instance);
             PermCategoryManager = new PermCtrl.DocPerm.PermCategoryManager(instance);
             EDoc2InstanceConfigurationManager = new EDoc2InstanceConfigurationManager(instance);
+            EDoc2FileEntityInfoManager = new EDoc2FileEntityInfoManager(instance);
         }
 
         public EDoc2FileVerManager EDoc2FileVerManager { get; private set; }
@@ -23,5 +24,7 @@ namespace MelvoZa
         public PermCtrl.DocPerm.PermCategoryManager PermCategoryManager { get; private set; }
 
         public EDoc2InstanceConfigurationManager EDoc2InstanceConfigurationManager { get; private set; }
+
+        public EDoc2FileEntityInfoManager EDoc2FileEntityInfoManager { get; private set; }
     }
 }

@@ -53,6 +53,8 @@ namespace MelvoZa
 
         IRuleStorageManagement RuleStorageManagement { get; }
 
+        IRuleManagement RuleManagement { get; }
+
         IShareManagement ShareManagement { get; }
 
         ISharedStorageProvider SharedStorageProvider { get; }

@@ -3,7 +3,7 @@ namespace MelvoZa.Data
     /// <summary>
     /// The data providers of the document instance, one per entity.
     /// </summary>
-    public class DataProviderManager
+    public partial class DataProviderManager
     {
         public DataProviderBase<DataEntities.RegionDataEntity> RegionDataProvider { get; } = new DataProviderBase<DataEntities.RegionDataEntity>();
 

@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using MelvoZa.FDFS.Storage;
+using MelvoZa.Platform;
+
 namespace MelvoZa.FDFS
 {
     /// <summary>
@@ -20,5 +25,26 @@ namespace MelvoZa.FDFS
         public long UsedSpace { get; set; }
 
         public long FreeSpace { get; set; }
+
+        /// <summary>
+        /// The free space less the reserved space.
+        /// </summary>
+        public long AvailableSpace { get; set; }
+
+        public FileStorageType FileStorageType { get; set; }
+
+        public int StorageType { get; set; }
+
+        public RegionStorageStatus StorageStatus { get; set; }
+
+        public long ReservedSpace { get; set; }
+
+        public StorageReservedUnit ReservedUnit { get; set; }
+
+        public List<EDoc2RegionStorageConfig> StorageConfigList { get; set; }
+
+        public DateTime CreateTime { get; set; }
+
+        public DateTime? UpdateTime { get; set; }
     }
 }

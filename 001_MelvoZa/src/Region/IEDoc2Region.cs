@@ -20,6 +20,18 @@ namespace MelvoZa.Region
 
         public string RegionServer { get; set; }
 
+        public int RegionPort { get; set; }
+
+        /// <summary>
+        /// The code a branch region registers with.
+        /// </summary>
+        public string RegisterCode { get; set; }
+
+        /// <summary>
+        /// The region's address inside the local network.
+        /// </summary>
+        public string IntranetAddress { get; set; }
+
         public StoragePlatform StoragePlatform { get; set; }
 
         /// <summary>

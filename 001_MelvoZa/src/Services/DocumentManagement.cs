@@ -10,7 +10,7 @@ using NHibernate;
 
 namespace MelvoZa.Services
 {
-    public class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
+    public partial class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
     {
         public int GetFileConversion(string token, int fileId, int fileVerId, int atFileVerId, int requiredPerm, int browserPlatform, out IEDoc2FileConversion fileConversion)
         {
@@ -346,11 +346,6 @@ namespace MelvoZa.Services
                 }).ToList();
             }
             return result;
-        }
-
-        public int GetFolderCfgById(string token, int folderId, int cfgKind, ref string cfgValue)
-        {
-            throw new NotImplementedException();
         }
 
         public bool CheckRepeatedFileNameForbidden(string token, int folderId, bool value, ref int fileNameRepeatDealType)

@@ -7,7 +7,7 @@ using MelvoZa.FileAgent;
 
 namespace MelvoZa.Services
 {
-    public class FDFSManagement : EDoc2ServiceBase, IFDFSManagement, IBaseManagement
+    public partial class FDFSManagement : EDoc2ServiceBase, IFDFSManagement, IBaseManagement
     {
         /// <summary>
         /// Where the version's data is stored in the region: the storage of the region that holds it.

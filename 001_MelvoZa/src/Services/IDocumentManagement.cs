@@ -98,6 +98,10 @@ namespace MelvoZa.Services
 
         int GetFolderCfgById(string token, int folderId, int cfgKind, ref string cfgValue);
 
+        int SetFolderCfg(string token, int folderId, int cfgKind, string cfgValue);
+
+        int DeleteFoderCfgById(string token, int folderId, int cfgKind);
+
         bool CheckRepeatedFileNameForbidden(string token, int folderId, bool value, ref int fileNameRepeatDealType);
 
         int GetFolderUploadType(int folderId, bool value, ref UploadType uploadType, ref int parentFolderId);

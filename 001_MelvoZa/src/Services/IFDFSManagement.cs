@@ -5,7 +5,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Where each file version is stored.
     /// </summary>
-    public interface IFDFSManagement
+    public partial interface IFDFSManagement
     {
         int GetFileStorageInfo(int fileVerId, int regionId, out EDoc2FileStorageInfo fileStorageInfo);
 

@@ -5,7 +5,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Users as the document core sees them: tokens, impersonation, strategies.
     /// </summary>
-    public interface IOrgnizationManagement
+    public partial interface IOrgnizationManagement
     {
         bool IsLogin(string token);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MelvoZa.Region;
 
 namespace MelvoZa.Services
@@ -10,5 +11,7 @@ namespace MelvoZa.Services
         int GetRegionById(int regionId, out IEDoc2Region region);
 
         int UpdateRegion(string token, IEDoc2Region region);
+
+        int GetAllRegions(string token, out List<IEDoc2Region> regions);
     }
 }

@@ -6,7 +6,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Storages of each region and their space.
     /// </summary>
-    public interface IRegionStorageManagement
+    public partial interface IRegionStorageManagement
     {
         int InitStorageByRegionId(int regionId, InitRegionStorageDto initRegionStorageInfo);
 

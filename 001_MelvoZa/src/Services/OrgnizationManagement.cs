@@ -8,7 +8,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Users as the document core sees them: the organisation services behind tokens, impersonation and strategies.
     /// </summary>
-    public class OrgnizationManagement : EDoc2ServiceBase, IOrgnizationManagement, IBaseManagement
+    public partial class OrgnizationManagement : EDoc2ServiceBase, IOrgnizationManagement, IBaseManagement
     {
         public bool IsLogin(string token)
         {

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.FDFS;
@@ -18,16 +20,7 @@ namespace MelvoZa.Services
                 region = null;
                 return (int)EDocErrorCode.Unsuccessful;
             }
-            region = new IEDoc2Region
-            {
-                RegionId = entity.RegionId,
-                RegionName = entity.RegionName,
-                RegionType = (RegionTypes)entity.RegionType,
-                TSAP = entity.TSAP,
-                RegionServer = entity.RegionServer,
-                StoragePlatform = (StoragePlatform)entity.StoragePlatform,
-                PassiveRun = entity.PassiveRun
-            };
+            region = ToRegion(entity);
             return (int)EDocErrorCode.Success;
         }
 
@@ -48,8 +41,37 @@ namespace MelvoZa.Services
             entity.RegionServer = region.RegionServer;
             entity.StoragePlatform = (int)region.StoragePlatform;
             entity.PassiveRun = region.PassiveRun;
+            entity.RegionPort = region.RegionPort;
+            entity.RegisterCode = region.RegisterCode;
+            entity.IntranetAddress = region.IntranetAddress;
             regionDataProvider.Update(entity);
             return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// Every region, in the order of their ids.
+        /// </summary>
+        public int GetAllRegions(string token, out List<IEDoc2Region> regions)
+        {
+            regions = _instance.DataProviderManager.RegionDataProvider.Select().OrderBy(r => r.RegionId).Select(ToRegion).ToList();
+            return (int)EDocErrorCode.Success;
+        }
+
+        private static IEDoc2Region ToRegion(RegionDataEntity entity)
+        {
+            return new IEDoc2Region
+            {
+                RegionId = entity.RegionId,
+                RegionName = entity.RegionName,
+                RegionType = (RegionTypes)entity.RegionType,
+                TSAP = entity.TSAP,
+                RegionServer = entity.RegionServer,
+                RegionPort = entity.RegionPort,
+                RegisterCode = entity.RegisterCode,
+                IntranetAddress = entity.IntranetAddress,
+                StoragePlatform = (StoragePlatform)entity.StoragePlatform,
+                PassiveRun = entity.PassiveRun
+            };
         }
     }
 }

@@ -6,12 +6,15 @@ using MelvoZa.Common;
 using MelvoZa.Common.Cache;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.FDFS;
+using MelvoZa.FDFS.Storage;
+using MelvoZa.Platform;
+using Newtonsoft.Json;
 using MelvoZa.Package.Log;
 using MelvoZa.Region.Dto;
 
 namespace MelvoZa.Services
 {
-    public class RegionStorageManagement : EDoc2ServiceBase, IRegionStorageManagement, IBaseManagement
+    public partial class RegionStorageManagement : EDoc2ServiceBase, IRegionStorageManagement, IBaseManagement
     {
         /// <summary>
         /// The last measured space of each storage, by storage id.
@@ -123,7 +126,7 @@ namespace MelvoZa.Services
 
         private static EDoc2RegionStorage ToRegionStorage(RegionStorageDataEntity entity)
         {
-            return new EDoc2RegionStorage
+            var storage = new EDoc2RegionStorage
             {
                 StorageId = entity.StorageId,
                 RegionId = entity.RegionId,
@@ -132,8 +135,18 @@ namespace MelvoZa.Services
                 StoragePath = entity.StoragePath,
                 TotalSpace = entity.TotalSpace,
                 UsedSpace = entity.UsedSpace,
-                FreeSpace = entity.FreeSpace
+                FreeSpace = entity.FreeSpace,
+                FileStorageType = (FileStorageType)entity.FileStorageType,
+                StorageType = entity.StorageType,
+                StorageStatus = (RegionStorageStatus)entity.StorageStatus,
+                ReservedSpace = entity.ReservedSpace,
+                ReservedUnit = (StorageReservedUnit)entity.ReservedUnit,
+                StorageConfigList = JsonConvert.DeserializeObject<List<EDoc2RegionStorageConfig>>(entity.StorageConfig ?? "[]"),
+                CreateTime = entity.CreateTime,
+                UpdateTime = entity.UpdateTime
             };
+            storage.AvailableSpace = Math.Max(0, storage.FreeSpace - (storage.ReservedSpace << (10 * (int)storage.ReservedUnit)));
+            return storage;
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.Collections.Concurrent;
+using MelvoZa.Common.Cache;
+using MelvoZa.Services;
 
 namespace MelvoZa.RuleEngine
 {
@@ -22,6 +24,22 @@ namespace MelvoZa.RuleEngine
         public static void InitRuleApi(IEDoc2Instance instance)
         {
             ruleApis[instance.Name] = new RuleEngineApi(instance);
+        }
+
+        /// <summary>
+        /// The instance's rule engine.
+        /// </summary>
+        public static RuleEngineApi GetRuleApi(IEDoc2Instance instance)
+        {
+            return ruleApis.GetOrAdd(instance.Name, name => new RuleEngineApi(instance));
+        }
+
+        /// <summary>
+        /// Drops the engine's content of the rule, so that its next evaluation reads its conditions again.
+        /// </summary>
+        public void RemoveRuleContent(int ruleId)
+        {
+            new EDoc2CacheManager(RuleManagement.RuleContentCacheName).Remove(ruleId.ToString());
         }
     }
 }

@@ -1,5 +1,4 @@
 using MelvoZa.FDFS;
-using MelvoZa.Page;
 using MelvoZa.Rule;
 using MelvoZa.RuleEngine;
 using MelvoZa.Rule.Parser.Expression;

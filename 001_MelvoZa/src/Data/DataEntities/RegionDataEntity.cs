@@ -18,6 +18,12 @@ namespace MelvoZa.Data.DataEntities
 
         public string RegionServer { get; set; }
 
+        public int RegionPort { get; set; }
+
+        public string RegisterCode { get; set; }
+
+        public string IntranetAddress { get; set; }
+
         public int StoragePlatform { get; set; }
 
         public bool PassiveRun { get; set; }

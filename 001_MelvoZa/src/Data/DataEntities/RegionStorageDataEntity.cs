@@ -26,5 +26,26 @@ namespace MelvoZa.Data.DataEntities
         public long FreeSpace { get; set; }
 
         public DateTime CreateTime { get; set; }
+
+        public DateTime? UpdateTime { get; set; }
+
+        public int FileStorageType { get; set; }
+
+        public int StorageType { get; set; }
+
+        /// <summary>
+        /// As in MelvoZa.Platform.RegionStorageStatus.
+        /// </summary>
+        public int StorageStatus { get; set; }
+
+        public long ReservedSpace { get; set; }
+
+        public int ReservedUnit { get; set; }
+
+        /// <summary>
+        /// The storage's settings as JSON.
+        /// </summary>
+        [StringLength(4000)]
+        public string StorageConfig { get; set; }
     }
 }

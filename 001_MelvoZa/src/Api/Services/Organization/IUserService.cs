@@ -12,6 +12,8 @@ namespace MelvoZa.Api.Services.Organization
 
         UserInfo GetUserByIdentityId(int identityId);
 
+        BasicInfo GetBasicInfo(int identityId);
+
         UserInfo GetUserByAccount(string account);
 
         UserInfo GetUserByEmail(string email);

@@ -56,7 +56,7 @@ namespace MelvoZa.Core.Services.Organization
             return Map(model);
         }
 
-        private static DepartmentInfo Map(DepartmentModel model)
+        internal static DepartmentInfo Map(DepartmentModel model)
         {
             if (model == null)
             {

@@ -41,7 +41,7 @@ namespace MelvoZa.Core.Services.Organization
             return Map(model);
         }
 
-        private static PositionInfo Map(PositionModel model)
+        internal static PositionInfo Map(PositionModel model)
         {
             if (model == null)
             {

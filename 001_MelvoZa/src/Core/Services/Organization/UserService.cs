@@ -59,6 +59,11 @@ namespace MelvoZa.Core.Services.Organization
             return Map(OrgServiceMgr.DataProviderManager.UserDataProvider.SelectByPrimaryKeys(identityId));
         }
 
+        public BasicInfo GetBasicInfo(int identityId)
+        {
+            return GetUserByIdentityId(identityId);
+        }
+
         public UserInfo GetUserByAccount(string account)
         {
             return Map(OrgServiceMgr.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.Account == account));
