@@ -106,6 +106,14 @@ namespace MelvoZa
 
         public IStorageManagement StorageManagement { get; private set; }
 
+        /// <summary>
+        /// The directories of the storage servers, which the storage management keeps.
+        /// </summary>
+        public IEDoc2StorageServerManagement EDoc2StorageServerManagement
+        {
+            get { return (IEDoc2StorageServerManagement)StorageManagement; }
+        }
+
         public ISystemManagement SystemManagement { get; private set; }
 
         public ITeamManagement TeamManagement { get; private set; }

@@ -61,6 +61,8 @@ namespace MelvoZa
 
         IStorageManagement StorageManagement { get; }
 
+        IEDoc2StorageServerManagement EDoc2StorageServerManagement { get; }
+
         ISystemManagement SystemManagement { get; }
 
         ITeamManagement TeamManagement { get; }

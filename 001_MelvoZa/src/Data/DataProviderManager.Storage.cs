@@ -1,7 +1,7 @@
 namespace MelvoZa.Data
 {
     /// <summary>
-    /// The data providers of rules, storage rules and folder settings.
+    /// The data providers of storage servers, areas and directories, rules, storage rules and folder settings.
     /// </summary>
     public partial class DataProviderManager
     {
@@ -14,6 +14,12 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsRuleConditionDataEntity> RuleConditionDataProvider { get; } = new DataProviderBase<DataEntities.DmsRuleConditionDataEntity>();
 
         public DataProviderBase<DataEntities.DmsFolderCfgDataEntity> FolderCfgDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderCfgDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsStorageServerDataEntity> StorageServerDataProvider { get; } = new DataProviderBase<DataEntities.DmsStorageServerDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsStorageAreaDataEntity> StorageAreaDataProvider { get; } = new DataProviderBase<DataEntities.DmsStorageAreaDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsStorageDirDataEntity> StorageDirDataProvider { get; } = new DataProviderBase<DataEntities.DmsStorageDirDataEntity>();
 
         public DataProviderBase<DataEntities.DmsStorageRuleDataEntity> StorageRuleDataProvider { get; } = new DataProviderBase<DataEntities.DmsStorageRuleDataEntity>();
     }

@@ -5,10 +5,8 @@ namespace MelvoZa.Services
     /// <summary>
     /// Storage directories and template files.
     /// </summary>
-    public interface IStorageManagement
+    public partial interface IStorageManagement
     {
-        int GetStorageDirectory(int dirId, out IEDoc2StorageDirectory storageDirectory);
-
         void InitTempFile();
     }
 }

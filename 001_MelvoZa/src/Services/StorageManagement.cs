@@ -5,13 +5,8 @@ using MelvoZa.Storage;
 
 namespace MelvoZa.Services
 {
-    public class StorageManagement : EDoc2ServiceBase, IStorageManagement, IBaseManagement
+    public partial class StorageManagement : EDoc2ServiceBase, IStorageManagement, IEDoc2StorageServerManagement, IBaseManagement
     {
-        public int GetStorageDirectory(int dirId, out IEDoc2StorageDirectory storageDirectory)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// Makes the instance's folder of file templates, where the website looks for each template's file
         /// ("~/FileTemplates/&lt;instance name&gt;" under the program's folder).

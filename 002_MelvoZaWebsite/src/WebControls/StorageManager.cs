@@ -12,10 +12,8 @@ using MelvoZa.FDFS.Utils;
 using MelvoZa.FileAgent;
 using MelvoZa.Package.Log;
 using MelvoZa.Region;
-using MelvoZa.Security.TokenService;
 using MelvoZa.Service;
 using MelvoZa.Storage;
-using MelvoZa.Utils;
 
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Primitives;
