@@ -16,6 +16,5 @@ namespace MelvoZa.Services
         int GetUploadRuleResult(string token, int folderId, int fileId, long fileSize, bool isUpdate, int masterFileId, out RuleStorageResult ruleStorageResult);
 
         int GetDownloadRuleResult(string token, List<int> fileVerIds, out RuleStorageResult ruleStorageResult);
-
     }
 }
