@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// K1: storages of the region and the storage rules that pick one for an upload.
+    /// </summary>
+    [Collection("server")]
+    public class StorageTests
+    {
+        private readonly ServerFixture server;
+
+        public StorageTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task FileUploadedUnderAnAppliedFolderRuleLandsInTheRuleStorage()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string secondPath = Path.Combine(Path.GetTempPath(), "melvoza-storage-" + Guid.NewGuid().ToString("N"));
+            JsonElement created = await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "1"), ("storagePath", secondPath), ("storageName", "Second"), ("storagePlatform", "1"));
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            string storageId = created.GetProperty("storageId").GetInt32().ToString();
+            string ruleId = (await WebCoreAsync(token, "RegionStorageManager", "GetStorageRuleByStorageId", ("storageId", storageId))).GetProperty("rule").GetProperty("RuleId").GetInt32().ToString();
+            await WebCoreAsync(token, "RuleManagements", "CreateRuleConditionGroup", ("RuleId", ruleId), ("GroupId", "0"), ("GroupName", "folder"), ("andIsOr", "0"));
+            string groupId = (await WebCoreAsync(token, "RuleManagements", "GetRuleConditionGroupByRuleId", ("ruleId", ruleId))).GetProperty("result")[0].GetProperty("GroupId").GetInt32().ToString();
+            string condition = "{\"GroupId\":" + groupId + ",\"InputObject\":\"FolderInput\",\"CompareAttr\":\"FolderId\",\"CompareValue\":\"1\",\"MemberType\":0,\"RuleCondintionComparator\":0}";
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "CreateRuleCondition", ("ruleData", condition))).GetProperty("result").GetInt32());
+
+            int beforeApply = await UploadAsync(token, "1", "before.txt");
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "ApplyRule", ("ruleId", ruleId), ("storageRuleType", "4"))).GetProperty("result").GetInt32());
+            int afterApply = await UploadAsync(token, "1", "after.txt");
+
+            Assert.False(File.Exists(Path.Combine(secondPath, "files", beforeApply.ToString())));
+            Assert.Equal("after.txt", File.ReadAllText(Path.Combine(secondPath, "files", afterApply.ToString())));
+            JsonElement storages = (await WebCoreAsync(token, "RegionStorageManager", "GetRegionStorageByRegionId", ("regionId", "1"))).GetProperty("RegionStorageList");
+            Assert.Equal(1, storages.EnumerateArray().Single(s => s.GetProperty("StorageId").GetInt32().ToString() == storageId).GetProperty("FileTotalCount").GetInt32());
+        }
+
+        [Fact]
+        public async Task StorageWithoutPathOrRegionAndRuleWithoutTypeOrIdAreRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            Assert.Equal(908, (await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "1"), ("storagePath", ""), ("storagePlatform", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(3001, (await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "999"), ("storagePath", "/tmp/x"), ("storagePlatform", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(4106, (await WebCoreAsync(token, "RuleManagements", "ApplyRule", ("ruleId", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(4207, (await WebCoreAsync(token, "RuleManagements", "ApplyRule", ("storageRuleType", "4"))).GetProperty("result").GetInt32());
+        }
+
+        private async Task<int> UploadAsync(string token, string folderId, string fileName)
+        {
+            var content = new MultipartFormDataContent
+            {
+                { new StringContent(token), "token" },
+                { new StringContent(folderId), "folderId" },
+                { new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(fileName)), "file", fileName }
+            };
+            HttpResponseMessage response = await server.Client.PostAsync("/upload/tempfile", content);
+            JsonElement result = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+            Assert.Equal(0, result.GetProperty("result").GetInt32());
+            return result.GetProperty("files")[0].GetProperty("fileVerId").GetInt32();
+        }
+
+        private async Task<JsonElement> WebCoreAsync(string token, string module, string fun, params (string Name, string Value)[] values)
+        {
+            var form = new Dictionary<string, string> { { "module", module }, { "fun", fun }, { "token", token } };
+            foreach (var value in values)
+            {
+                form[value.Name] = value.Value;
+            }
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(form));
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+    }
+}
