@@ -28,6 +28,8 @@ namespace MelvoZa
             RegionManagement = Create<RegionManagement>();
             RegionStorageManagement = Create<RegionStorageManagement>();
             RegionSyncManagement = Create<RegionSyncManagement>();
+            RegionIpSegmentManagement = Create<RegionIpSegmentManagement>();
+            RegionSyncConfigManagement = Create<RegionSyncConfigManagement>();
             RuleStorageManagement = Create<RuleStorageManagement>();
             RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
@@ -95,6 +97,10 @@ namespace MelvoZa
         public IRegionStorageManagement RegionStorageManagement { get; private set; }
 
         public IRegionSyncManagement RegionSyncManagement { get; private set; }
+
+        public IRegionIpSegmentManagement RegionIpSegmentManagement { get; private set; }
+
+        public IRegionSyncConfigManagement RegionSyncConfigManagement { get; private set; }
 
         public IRuleStorageManagement RuleStorageManagement { get; private set; }
 

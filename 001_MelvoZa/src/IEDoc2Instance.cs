@@ -51,6 +51,10 @@ namespace MelvoZa
 
         IRegionSyncManagement RegionSyncManagement { get; }
 
+        IRegionIpSegmentManagement RegionIpSegmentManagement { get; }
+
+        IRegionSyncConfigManagement RegionSyncConfigManagement { get; }
+
         IRuleStorageManagement RuleStorageManagement { get; }
 
         IRuleManagement RuleManagement { get; }

@@ -10,7 +10,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// K1: storages of the region and the storage rules that pick one for an upload.
+    /// K1: storages of the region and the storage rules that pick one for an upload; K2: regions, their client
+    /// address segments and synchronisation settings.
     /// </summary>
     [Collection("server")]
     public class StorageTests
@@ -55,6 +56,42 @@ namespace MelvoZa.Tests
             Assert.Equal(3001, (await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "999"), ("storagePath", "/tmp/x"), ("storagePlatform", "1"))).GetProperty("result").GetInt32());
             Assert.Equal(4106, (await WebCoreAsync(token, "RuleManagements", "ApplyRule", ("ruleId", "1"))).GetProperty("result").GetInt32());
             Assert.Equal(4207, (await WebCoreAsync(token, "RuleManagements", "ApplyRule", ("storageRuleType", "4"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task ClientAddressSegmentsOfARegionAreKeptAndMalformedOnesRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            JsonElement created = await WebCoreAsync(token, "RegionIpSegmentManager", "CreateRegionIpSegment", ("regionId", "1"), ("ipSegment", "127.0.0.0/8"));
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            JsonElement segments = (await WebCoreAsync(token, "RegionIpSegmentManager", "GetRegionIpSegmentByRegionId", ("regionId", "1"))).GetProperty("regionIpSegmentList");
+            Assert.Contains(segments.EnumerateArray(), s => s.GetProperty("IPSegment").GetString() == "127.0.0.0/8");
+            Assert.Equal(7, (await WebCoreAsync(token, "RegionIpSegmentManager", "CreateRegionIpSegment", ("regionId", "1"), ("ipSegment", "10.0.0.9-10.0.0.1"))).GetProperty("result").GetInt32());
+            Assert.Equal(3001, (await WebCoreAsync(token, "RegionIpSegmentManager", "CreateRegionIpSegment", ("regionId", "999"), ("ipSegment", "10.0.0.1"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task BranchRegionNeedsTheRegisterCodeAndALicenceAndTheMainRegionStays()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string code = (await WebCoreAsync(token, "RegionManager", "UpdateRegisterCode")).GetProperty("registerCode").GetString();
+
+            Assert.Equal(3005, (await WebCoreAsync(token, "RegionManager", "InitRegionServerInfo", ("registerCode", "wrong"), ("regionName", "Branch"), ("regionServer", "http://127.0.0.1:8080"))).GetProperty("result").GetInt32());
+            Assert.Equal(3003, (await WebCoreAsync(token, "RegionManager", "InitRegionServerInfo", ("registerCode", code), ("regionName", "Branch"), ("regionServer", "http://127.0.0.1:8080"))).GetProperty("result").GetInt32());
+            Assert.Equal(3002, (await WebCoreAsync(token, "RegionManager", "DeleteRegionById", ("regionId", "1"))).GetProperty("result").GetInt32());
+            Assert.Single((await WebCoreAsync(token, "RegionManager", "GetAllRegions")).GetProperty("regions").EnumerateArray());
+        }
+
+        [Fact]
+        public async Task SyncPlanSettingsAreSavedReadAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            Assert.Equal(0, (await WebCoreAsync(token, "RegionSyncConfigManager", "Save", ("planId", "5"), ("byteSize", "1024"), ("threadCount", "3"), ("beginDate", "2026-01-01T00:00"))).GetProperty("result").GetInt32());
+            Assert.Equal(3, (await WebCoreAsync(token, "RegionSyncConfigManager", "GetThreadCount", ("planId", "5"))).GetProperty("data").GetInt32());
+            Assert.Equal(0, (await WebCoreAsync(token, "RegionSyncConfigManager", "Delete", ("planId", "5"))).GetProperty("result").GetInt32());
+            Assert.Equal(-1, (await WebCoreAsync(token, "RegionSyncConfigManager", "GetByteSize", ("planId", "5"))).GetProperty("result").GetInt32());
         }
 
         private async Task<int> UploadAsync(string token, string folderId, string fileName)

@@ -1,7 +1,7 @@
 namespace MelvoZa.Data
 {
     /// <summary>
-    /// The data providers of storage servers, areas and directories, rules, storage rules and folder settings.
+    /// The data providers of region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
     /// </summary>
     public partial class DataProviderManager
     {
@@ -14,6 +14,12 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsRuleConditionDataEntity> RuleConditionDataProvider { get; } = new DataProviderBase<DataEntities.DmsRuleConditionDataEntity>();
 
         public DataProviderBase<DataEntities.DmsFolderCfgDataEntity> FolderCfgDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderCfgDataEntity>();
+
+        public DataProviderBase<DataEntities.RegionIpSegmentDataEntity> RegionIpSegmentDataProvider { get; } = new DataProviderBase<DataEntities.RegionIpSegmentDataEntity>();
+
+        public DataProviderBase<DataEntities.RegionSyncConfigDataEntity> RegionSyncConfigDataProvider { get; } = new DataProviderBase<DataEntities.RegionSyncConfigDataEntity>();
+
+        public DataProviderBase<DataEntities.ConverterRegionPreviewUrlDataEntity> ConverterRegionPreviewUrlDataProvider { get; } = new DataProviderBase<DataEntities.ConverterRegionPreviewUrlDataEntity>();
 
         public DataProviderBase<DataEntities.DmsStorageServerDataEntity> StorageServerDataProvider { get; } = new DataProviderBase<DataEntities.DmsStorageServerDataEntity>();
 

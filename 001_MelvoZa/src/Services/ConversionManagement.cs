@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 
 namespace MelvoZa.Services
 {
-    public class ConversionManagement : EDoc2ServiceBase, IConversionManagement, IBaseManagement
+    public partial class ConversionManagement : EDoc2ServiceBase, IConversionManagement, IBaseManagement
     {
         public int GetConfigItem(string token, string type, out ConverterItem item)
         {

@@ -8,7 +8,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Preview conversion settings and thumbnails.
     /// </summary>
-    public interface IConversionManagement
+    public partial interface IConversionManagement
     {
         int GetConfigItem(string token, string type, out ConverterItem item);
 

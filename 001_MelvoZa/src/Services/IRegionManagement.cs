@@ -13,5 +13,11 @@ namespace MelvoZa.Services
         int UpdateRegion(string token, IEDoc2Region region);
 
         int GetAllRegions(string token, out List<IEDoc2Region> regions);
+
+        int CreateRegion(IEDoc2Region region, ref int regionId);
+
+        int DeleteRegion(string token, int regionId);
+
+        int GetBranchRegionCount();
     }
 }

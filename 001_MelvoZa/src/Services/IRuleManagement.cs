@@ -60,6 +60,12 @@ namespace MelvoZa.Services
         int GetInputClassInfos(out List<InputClassInfo> inputClassInfos);
 
         /// <summary>
+        /// The upload rule of the region and its place in the upload rules; 4207, with the number of upload
+        /// rules as the place, when the region has none.
+        /// </summary>
+        int GetUploadRuleByRegionId(int regionId, out EDoc2Rule rule, out int ruleSort);
+
+        /// <summary>
         /// Whether the rule applies to the input objects, from the rule's conditions as they were when the rule
         /// was last applied.
         /// </summary>

@@ -11,7 +11,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// System settings, strategies and navigation.
     /// </summary>
-    public interface ISystemManagement
+    public partial interface ISystemManagement
     {
         T GetInstanceCfgValue<T>(string cfgName, T defaultValue);
 

@@ -57,6 +57,45 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// Adds the region (a branch that registered) and answers its id.
+        /// </summary>
+        public int CreateRegion(IEDoc2Region region, ref int regionId)
+        {
+            var entity = new RegionDataEntity();
+            _instance.DataProviderManager.RegionDataProvider.Insert(entity);
+            region.RegionId = entity.RegionId;
+            regionId = entity.RegionId;
+            return UpdateRegion(null, region);
+        }
+
+        /// <summary>
+        /// Deletes the region with its storages and address segments.
+        /// </summary>
+        public int DeleteRegion(string token, int regionId)
+        {
+            var data = _instance.DataProviderManager;
+            if (data.RegionDataProvider.DeleteByPrimaryKeys(regionId) == 0)
+            {
+                return (int)EDoc2ErrorCode.NoRegion;
+            }
+            foreach (RegionStorageDataEntity storage in data.RegionStorageDataProvider.Query(s => s.RegionId == regionId))
+            {
+                _instance.RegionStorageManagement.DeleteRegionStorage(token, storage.StorageId);
+            }
+            foreach (RegionIpSegmentDataEntity segment in data.RegionIpSegmentDataProvider.Query(s => s.RegionId == regionId))
+            {
+                data.RegionIpSegmentDataProvider.Delete(segment);
+            }
+            return (int)EDocErrorCode.Success;
+        }
+
+        public int GetBranchRegionCount()
+        {
+            int branch = (int)RegionTypes.Branch;
+            return _instance.DataProviderManager.RegionDataProvider.QueryCount(r => r.RegionType == branch);
+        }
+
         private static IEDoc2Region ToRegion(RegionDataEntity entity)
         {
             return new IEDoc2Region

@@ -37,15 +37,19 @@ namespace MelvoZa.Services
             var storageDataProvider = _instance.DataProviderManager.RegionStorageDataProvider;
             if (storageDataProvider.QueryCount(s => s.RegionId == regionId) == 0)
             {
-                storageDataProvider.Insert(new RegionStorageDataEntity
+                foreach (string storagePath in initRegionStorageInfo.StoragePaths ?? new List<string> { initRegionStorageInfo.StoragePath })
                 {
-                    RegionId = regionId,
-                    StorageName = initRegionStorageInfo.StorageName,
-                    StoragePlatform = (int)initRegionStorageInfo.StoragePlatform,
-                    StoragePath = initRegionStorageInfo.StoragePath,
-                    CreateTime = DateTime.Now
-                });
-                LogManager.Info("InitStorageByRegionId", $"regionId={regionId}, storage={initRegionStorageInfo.StoragePath}");
+                    storageDataProvider.Insert(new RegionStorageDataEntity
+                    {
+                        RegionId = regionId,
+                        StorageName = initRegionStorageInfo.StorageName ?? Path.GetFileName(storagePath),
+                        StoragePlatform = (int)initRegionStorageInfo.StoragePlatform,
+                        StoragePath = storagePath,
+                        StorageConfig = initRegionStorageInfo.StorageConfig,
+                        CreateTime = DateTime.Now
+                    });
+                    LogManager.Info("InitStorageByRegionId", $"regionId={regionId}, storage={storagePath}");
+                }
             }
             foreach (RegionStorageDataEntity entity in storageDataProvider.Query(s => s.RegionId == regionId))
             {

@@ -4,6 +4,7 @@ using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Common.Cache;
 using MelvoZa.Data.DataEntities;
+using MelvoZa.FDFS;
 using MelvoZa.Rule;
 using MelvoZa.Rule.Parser.Expression;
 using MelvoZa.Rule.Parser.Expression.Evaluator;
@@ -19,6 +20,11 @@ namespace MelvoZa.Services
         /// applying a rule drops its entry.
         /// </summary>
         public const string RuleContentCacheName = "ruleContentCache";
+
+        /// <summary>
+        /// Code of a region without an upload rule.
+        /// </summary>
+        private const int UploadRuleNotFound = 4207;
 
         private static readonly EDoc2CacheManager ruleContentCache = new EDoc2CacheManager(RuleContentCacheName);
 
@@ -260,6 +266,16 @@ namespace MelvoZa.Services
         {
             inputClassInfos = RuleEvaluator.InputClasses.Select(t => new InputClassInfo(t)).ToList();
             return (int)EDocErrorCode.Success;
+        }
+
+        public int GetUploadRuleByRegionId(int regionId, out EDoc2Rule rule, out int ruleSort)
+        {
+            IList<EDoc2StorageRule> uploadRules;
+            _instance.FDFSManagement.GetStorageRuleByStorageRuleType(StorageRuleType.UPLOAD, out uploadRules);
+            EDoc2StorageRule uploadRule = uploadRules.FirstOrDefault(r => r.Rule != null && r.Rule.RuleType == EDoc2RuleType.HighLight && r.Rule.RuleValue == regionId.ToString());
+            rule = uploadRule?.Rule;
+            ruleSort = uploadRule?.RuleSort ?? uploadRules.Count;
+            return uploadRule == null ? UploadRuleNotFound : (int)EDocErrorCode.Success;
         }
 
         public bool EvaluateRule(int ruleId, params object[] inputObjects)

@@ -47,7 +47,7 @@ namespace MelvoZa.Services
         /// </summary>
         public int GetDownloadRuleResult(string token, List<int> fileVerIds, out RuleStorageResult ruleStorageResult)
         {
-            IEDoc2Region region = RegionConfig.CurrentRegion;
+            IEDoc2Region region = GetClientRegion(token);
             RegionStorageRuleResult storageRule;
             int nResult = GetRegionStorageRuleResult(region.RegionId, 0, FileStorageType.FILE_DATA, out storageRule);
             EDoc2FileStorageInfo storedFile;
@@ -67,7 +67,7 @@ namespace MelvoZa.Services
         /// </summary>
         public int GetUploadRuleResult(string token, int folderId, int fileId, long fileSize, bool isUpdate, int masterFileId, out RuleStorageResult ruleStorageResult)
         {
-            IEDoc2Region region = RegionConfig.CurrentRegion;
+            IEDoc2Region region = GetClientRegion(token);
             RegionStorageRuleResult storageRule;
             int nResult = GetRegionStorageRuleResult(region.RegionId, fileSize, FileStorageType.FILE_DATA, out storageRule);
             object[] inputs = GetRuleInputs(token, folderId, fileSize, isUpdate);
@@ -93,6 +93,22 @@ namespace MelvoZa.Services
             }
             ruleStorageResult = ToRuleStorageResult(region, storageRule, nResult);
             return nResult;
+        }
+
+        /// <summary>
+        /// The region of the client the token was signed in from: the region one of whose address segments holds
+        /// the client's address, else this server's region.
+        /// </summary>
+        private IEDoc2Region GetClientRegion(string token)
+        {
+            SignedInUserModel signedIn = string.IsNullOrEmpty(token) ? null : _instance.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(token);
+            int regionId = signedIn == null ? 0 : _instance.RegionIpSegmentManagement.GetRegionIdByIp(signedIn.ClientIP);
+            IEDoc2Region region;
+            if (regionId == 0 || _instance.RegionManagement.GetRegionById(regionId, out region) != (int)EDocErrorCode.Success)
+            {
+                return RegionConfig.CurrentRegion;
+            }
+            return region;
         }
 
         /// <summary>

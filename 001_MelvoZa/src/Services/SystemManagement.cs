@@ -17,7 +17,7 @@ namespace MelvoZa.Services
     /// DmsInstanceCfg; the password and login strategies are kept there as JSON (names "passwordStrategy" and
     /// "loginStrategy").
     /// </summary>
-    public class SystemManagement : EDoc2ServiceBase, ISystemManagement, IBaseManagement
+    public partial class SystemManagement : EDoc2ServiceBase, ISystemManagement, IBaseManagement
     {
         private const string PasswordStrategyName = "passwordStrategy";
         private const string LoginStrategyName = "loginStrategy";

@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using MelvoZa.Package.Log;
 using MelvoZa.Common.HttpRequest;
 using MelvoZa.Region;
+using MelvoZa.FDFS;
 
 namespace MelvoZa.Website.WebControls
 {
@@ -427,7 +428,7 @@ namespace MelvoZa.Website.WebControls
             #region 初始化分支的存储，直接用分中心的存储服务器配置信息直接修改
             string storageConfig = PageHelper.GetFormValue("storageConfig");
             string storagePathList = PageHelper.GetFormValue("storagePathList");
-            Storage.InitRegionStorageDto InitRegionStorageDto = new Storage.InitRegionStorageDto()
+            MelvoZa.Region.Dto.InitRegionStorageDto InitRegionStorageDto = new MelvoZa.Region.Dto.InitRegionStorageDto()
             {
                 StoragePlatform = storagePlatform,
                 StorageConfig = storageConfig,

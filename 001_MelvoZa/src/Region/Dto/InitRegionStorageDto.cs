@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MelvoZa.FDFS;
 
 namespace MelvoZa.Region.Dto
@@ -17,5 +18,15 @@ namespace MelvoZa.Region.Dto
         public string StoragePath { get; set; }
 
         public bool Mount { get; set; }
+
+        /// <summary>
+        /// The storage's settings as JSON.
+        /// </summary>
+        public string StorageConfig { get; set; }
+
+        /// <summary>
+        /// The root folders of the storages a branch region starts with (one storage each), instead of StoragePath.
+        /// </summary>
+        public List<string> StoragePaths { get; set; }
     }
 }
