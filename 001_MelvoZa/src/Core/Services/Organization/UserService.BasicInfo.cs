@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Dto.Org;
+
+namespace MelvoZa.Core.Services.Organization
+{
+    /// <summary>
+    /// Users by number (IdentityId).
+    /// </summary>
+    public partial class UserService
+    {
+        /// <summary>
+        /// The users of the numbers that exist, by number.
+        /// </summary>
+        public Dictionary<int, BasicInfo> GetBasicInfos(List<int> identityIds)
+        {
+            return identityIds.Distinct().Select(GetBasicInfo).Where(u => u != null).ToDictionary(u => u.IdentityId, u => u);
+        }
+    }
+}
