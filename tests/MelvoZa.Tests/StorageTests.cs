@@ -11,7 +11,7 @@ namespace MelvoZa.Tests
 {
     /// <summary>
     /// K1: storages of the region and the storage rules that pick one for an upload; K2: regions, their client
-    /// address segments and synchronisation settings.
+    /// address segments and synchronisation settings; K4: client packages.
     /// </summary>
     [Collection("server")]
     public class StorageTests
@@ -92,6 +92,27 @@ namespace MelvoZa.Tests
             Assert.Equal(3, (await WebCoreAsync(token, "RegionSyncConfigManager", "GetThreadCount", ("planId", "5"))).GetProperty("data").GetInt32());
             Assert.Equal(0, (await WebCoreAsync(token, "RegionSyncConfigManager", "Delete", ("planId", "5"))).GetProperty("result").GetInt32());
             Assert.Equal(-1, (await WebCoreAsync(token, "RegionSyncConfigManager", "GetByteSize", ("planId", "5"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task ClientPackagePlacedInTheClientFolderDownloadsAndNoPathLeavesIt()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string package = Path.Combine(server.ServerFolder, "wwwroot", "client", "VBoxMac.dmg");
+            File.WriteAllText(package, "mac package");
+            try
+            {
+                HttpResponseMessage download = await server.Client.GetAsync("/Client/Download?type=3&token=" + token);
+                Assert.Equal("mac package", await download.Content.ReadAsStringAsync());
+                Assert.Equal("mac package", await server.Client.GetStringAsync("/Client/DownloadPack?fileName=VBoxMac.dmg"));
+                Assert.Equal("{\"Result\":1}", await server.Client.GetStringAsync("/Client/DownloadPack?fileName=../appsettings.json"));
+                JsonElement newVersion = JsonDocument.Parse(await server.Client.GetStringAsync("/Client/GetNewVersion?type=3&version=1.0.0.0&token=" + token)).RootElement;
+                Assert.Equal(404, newVersion.GetProperty("Result").GetInt32());
+            }
+            finally
+            {
+                File.Delete(package);
+            }
         }
 
         private async Task<int> UploadAsync(string token, string folderId, string fileName)

@@ -1,7 +1,7 @@
 namespace MelvoZa.Data
 {
     /// <summary>
-    /// The data providers of region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
+    /// The data providers of client packages, their upgrading strategies and installation reports, region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
     /// </summary>
     public partial class DataProviderManager
     {
@@ -14,6 +14,12 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsRuleConditionDataEntity> RuleConditionDataProvider { get; } = new DataProviderBase<DataEntities.DmsRuleConditionDataEntity>();
 
         public DataProviderBase<DataEntities.DmsFolderCfgDataEntity> FolderCfgDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderCfgDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUpdatedVersionDataEntity> UpdatedVersionDataProvider { get; } = new DataProviderBase<DataEntities.DmsUpdatedVersionDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUpgradingStrategyDataEntity> UpgradingStrategyDataProvider { get; } = new DataProviderBase<DataEntities.DmsUpgradingStrategyDataEntity>();
+
+        public DataProviderBase<DataEntities.Dms_installationLogDataEntity> Dms_installationLogDataProvider { get; } = new DataProviderBase<DataEntities.Dms_installationLogDataEntity>();
 
         public DataProviderBase<DataEntities.RegionIpSegmentDataEntity> RegionIpSegmentDataProvider { get; } = new DataProviderBase<DataEntities.RegionIpSegmentDataEntity>();
 

@@ -16,6 +16,8 @@ namespace MelvoZa.Services
 
         void CreateFile(string filePath, Stream stream);
 
+        void CreateFile(string filePath, Stream stream, long? timestamp, bool saveLocal, bool overwrite);
+
         void DeleteFile(string filePath);
     }
 }

@@ -29,10 +29,6 @@ namespace MelvoZa.Services
 
         int SetLoginStrategy(string userId, LoginStrategyInfo strategy);
 
-        int GetUpdatedVersion(string token, int clientType, int platform, out EDoc2UpdatedVersion version);
-
-        int GetUpdatedVersion(string token, int clientType, out EDoc2UpdatedVersion version);
-
         int GetAllMainNavigates(string token, out IList<MainNavigateOfList> navigates);
 
         int AddMainNavigate(string token, MainNavigateInfoOfAdd navigate, out string navId);

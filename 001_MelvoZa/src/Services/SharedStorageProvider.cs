@@ -85,6 +85,31 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// Writes the stream as the file (of that timestamp) of the shared storage, unless one is there and
+        /// overwrite is false; with saveLocal it is also kept as this node's local copy.
+        /// </summary>
+        public void CreateFile(string filePath, Stream stream, long? timestamp, bool saveLocal, bool overwrite)
+        {
+            string relativePath = SharedStorageHelper.ResolveFilePath(filePath, timestamp);
+            string storagePath = Path.Combine(StorageRoot, relativePath);
+            if (!overwrite && File.Exists(storagePath))
+            {
+                return;
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(storagePath));
+            using (FileStream file = File.Create(storagePath))
+            {
+                stream.CopyTo(file);
+            }
+            if (saveLocal)
+            {
+                string localPath = Path.Combine(LocalRoot, relativePath);
+                Directory.CreateDirectory(Path.GetDirectoryName(localPath));
+                File.Copy(storagePath, localPath, true);
+            }
+        }
+
+        /// <summary>
         /// Deletes the file from the shared storage and this node's local copy.
         /// </summary>
         public void DeleteFile(string filePath)

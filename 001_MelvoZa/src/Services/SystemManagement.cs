@@ -101,16 +101,6 @@ namespace MelvoZa.Services
             return SetConfigValue(null, LoginStrategyName, JsonConvert.SerializeObject(strategy));
         }
 
-        public int GetUpdatedVersion(string token, int clientType, int platform, out EDoc2UpdatedVersion version)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetUpdatedVersion(string token, int clientType, out EDoc2UpdatedVersion version)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetAllMainNavigates(string token, out IList<MainNavigateOfList> navigates)
         {
             throw new NotImplementedException();

@@ -1,10 +1,7 @@
-using MelvoZa.Api.Document;
 using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
-using MelvoZa.DataProvider;
 using MelvoZa.Dto.Org;
 using MelvoZa.IAppService.Model;
-using MelvoZa.WebApiServer.Helpers;
 using log4net;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -23,11 +20,12 @@ using MelvoZa.Website;
 using MelvoZa.Core;
 using MelvoZa.Website.Core.Utils;
 using Microsoft.AspNetCore.Http.Extensions;
-using MelvoZa.Website.ComponentControls;
 using Microsoft.AspNetCore.Http.Features;
 
 namespace MelvoZa.WebApiServer.Controllers
 {
+    using Utils = MelvoZa.Website.Core.Utils;
+
     public class ClientController : BaseController
     {
         /// <summary>

@@ -1,0 +1,30 @@
+using System;
+
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// Which clients of a kind are offered a version: StrategyContent is JSON naming an address range ("IP":
+    /// "first-last") or users and departments ("userIds", "detpIds", comma-separated numbers).
+    /// </summary>
+    public class EDoc2UpgradingStrategy
+    {
+        public string Strategyid { get; set; }
+
+        public int DistributionType { get; set; }
+
+        /// <summary>
+        /// The kind of client (as in ProudctType).
+        /// </summary>
+        public int StrategyType { get; set; }
+
+        public string Version { get; set; }
+
+        public string StrategyContent { get; set; }
+
+        public DateTime ReleaseTime { get; set; }
+
+        public string Remarks { get; set; }
+
+        public int Level { get; set; }
+    }
+}
