@@ -30,6 +30,7 @@ namespace MelvoZa
             RegionSyncManagement = Create<RegionSyncManagement>();
             RegionIpSegmentManagement = Create<RegionIpSegmentManagement>();
             RegionSyncConfigManagement = Create<RegionSyncConfigManagement>();
+            ClientSyncManagement = Create<ClientSyncManagement>();
             RuleStorageManagement = Create<RuleStorageManagement>();
             RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
@@ -101,6 +102,8 @@ namespace MelvoZa
         public IRegionIpSegmentManagement RegionIpSegmentManagement { get; private set; }
 
         public IRegionSyncConfigManagement RegionSyncConfigManagement { get; private set; }
+
+        public IClientSyncManagement ClientSyncManagement { get; private set; }
 
         public IRuleStorageManagement RuleStorageManagement { get; private set; }
 

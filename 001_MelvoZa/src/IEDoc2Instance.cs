@@ -55,6 +55,8 @@ namespace MelvoZa
 
         IRegionSyncConfigManagement RegionSyncConfigManagement { get; }
 
+        IClientSyncManagement ClientSyncManagement { get; }
+
         IRuleStorageManagement RuleStorageManagement { get; }
 
         IRuleManagement RuleManagement { get; }

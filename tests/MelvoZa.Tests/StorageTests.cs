@@ -11,7 +11,7 @@ namespace MelvoZa.Tests
 {
     /// <summary>
     /// K1: storages of the region and the storage rules that pick one for an upload; K2: regions, their client
-    /// address segments and synchronisation settings; K4: client packages.
+    /// address segments and synchronisation settings; K3: sync client strategies; K4: client packages.
     /// </summary>
     [Collection("server")]
     public class StorageTests
@@ -113,6 +113,23 @@ namespace MelvoZa.Tests
             {
                 File.Delete(package);
             }
+        }
+
+        [Fact]
+        public async Task SyncClientStrategyIsKeptListedWithItsFolderAndMembersAndRefusedWithoutNameOrFolder()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            Assert.Equal(0, (await WebCoreAsync(token, "ClientSyncManager", "AddClientSyncStrategy", ("name", "Docs"), ("serverFolderId", "1"), ("includeMembers", "1|1;"), ("clientName", "pc1"), ("recursive", "true"))).GetProperty("result").GetInt32());
+            JsonElement strategy = (await WebCoreAsync(token, "ClientSyncManager", "GetAllSyncServerStrategy")).GetProperty("clientSync").EnumerateArray().Single(s => s.GetProperty("name").GetString() == "Docs");
+            Assert.Equal("Company", strategy.GetProperty("serverFolderName").GetString());
+            Assert.Equal("system", strategy.GetProperty("includeMembers")[0].GetProperty("memberName").GetString());
+            Assert.True(strategy.GetProperty("recursive").GetBoolean());
+            Assert.Equal(7, (await WebCoreAsync(token, "ClientSyncManager", "AddClientSyncStrategy", ("name", ""), ("serverFolderId", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(7, (await WebCoreAsync(token, "ClientSyncManager", "AddClientSyncStrategy", ("name", "Bad"), ("serverFolderId", "999999"))).GetProperty("result").GetInt32());
+            string id = strategy.GetProperty("id").GetInt32().ToString();
+            Assert.Equal(0, (await WebCoreAsync(token, "ClientSyncManager", "DeleteClientSyncStrategy", ("id", id))).GetProperty("result").GetInt32());
+            Assert.Equal(1, (await WebCoreAsync(token, "ClientSyncManager", "DeleteClientSyncStrategy", ("id", id))).GetProperty("result").GetInt32());
         }
 
         private async Task<int> UploadAsync(string token, string folderId, string fileName)

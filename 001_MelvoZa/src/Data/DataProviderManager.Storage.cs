@@ -1,7 +1,7 @@
 namespace MelvoZa.Data
 {
     /// <summary>
-    /// The data providers of client packages, their upgrading strategies and installation reports, region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
+    /// The data providers of sync client strategies and computers, client packages, their upgrading strategies and installation reports, region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
     /// </summary>
     public partial class DataProviderManager
     {
@@ -14,6 +14,10 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsRuleConditionDataEntity> RuleConditionDataProvider { get; } = new DataProviderBase<DataEntities.DmsRuleConditionDataEntity>();
 
         public DataProviderBase<DataEntities.DmsFolderCfgDataEntity> FolderCfgDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderCfgDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsClientSyncStrategyDataEntity> ClientSyncStrategyDataProvider { get; } = new DataProviderBase<DataEntities.DmsClientSyncStrategyDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUserClientDataEntity> UserClientDataProvider { get; } = new DataProviderBase<DataEntities.DmsUserClientDataEntity>();
 
         public DataProviderBase<DataEntities.DmsUpdatedVersionDataEntity> UpdatedVersionDataProvider { get; } = new DataProviderBase<DataEntities.DmsUpdatedVersionDataEntity>();
 

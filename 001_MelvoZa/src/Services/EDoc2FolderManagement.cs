@@ -15,6 +15,14 @@ namespace MelvoZa.Services
         /// <summary>
         /// The names of the folders of a path of folder ids ("1\5\9"), joined by '\'.
         /// </summary>
+        /// <summary>
+        /// The folder's path of names (as GetFolderNamePath).
+        /// </summary>
+        public int GetRelativePath(string folderPath, out string relativePath)
+        {
+            return GetFolderNamePath(folderPath, out relativePath);
+        }
+
         public int GetFolderNamePath(string folderPath, out string namePath)
         {
             var names = new List<string>();

@@ -11,6 +11,8 @@ namespace MelvoZa.Services
 
         int GetFolderNamePath(string folderPath, out string namePath);
 
+        int GetRelativePath(string folderPath, out string relativePath);
+
         int CalculatePermission(string token, int folderId, out int permission);
     }
 }

@@ -239,14 +239,14 @@ namespace MelvoZa.Website.WebControls
                 // memberName key.
                 switch (nType)
                 {
-                    case (int)EDoc2MemberType.User:              // user
+                    case (int)Dto.Org.MemberType.User:              // user
                         MelvoZa.Dto.Org.BasicInfo user = OrgServiceFactory.UserService.GetBasicInfo(iidntityId);
                         if (user != null)
                         {
                             member["memberName"] = user.Name;
                         }
                         break;
-                    case (int)EDoc2MemberType.Department:          // department
+                    case (int)Dto.Org.MemberType.Department:          // department
                         MelvoZa.Dto.Org.DepartmentInfo department;
                         int departmentRes = WebsiteUtility.Instance.OrgnizationManagement.GetDepartmentByIdentityId(iidntityId, out department);
                         if (departmentRes == EDoc2WebsiteErrorCode.PASS && department != null)
@@ -254,7 +254,7 @@ namespace MelvoZa.Website.WebControls
                             member["memberName"] = department.Name;
                         }
                         break;
-                    case (int)EDoc2MemberType.Position:              // position
+                    case (int)Dto.Org.MemberType.Position:              // position
                         MelvoZa.Dto.Org.PositionInfo position;
                         int positionRes = WebsiteUtility.Instance.OrgnizationManagement.GetPositionByIdentityId(iidntityId, out position);
                         if (positionRes == EDoc2WebsiteErrorCode.PASS && position != null)
@@ -262,7 +262,7 @@ namespace MelvoZa.Website.WebControls
                             member["memberName"] = position.Name;
                         }
                         break;
-                    case (int)EDoc2MemberType.Group: // group
+                    case (int)Dto.Org.MemberType.Group: // group
                         MelvoZa.Dto.Org.GroupInfo group = OrgServiceFactory.GroupService.GetGroupByIdentityId(iidntityId);
                         if (group != null)
                         {
