@@ -19,6 +19,7 @@ namespace MelvoZa.Tests
     {
         private const string Password = "Pass@1234";
         private const string PasswordStrategyPage = "/Admin/Setup/Index";
+        private const string RedPng64x48 = "iVBORw0KGgoAAAANSUhEUgAAAEAAAAAwCAIAAAAuKetIAAAAXElEQVR4nO3PAQkAQBCEwO1f+j6GyAsGGHebOl7QgDxe0IA8XtCAPF7QgDxe0IA8XtCAPF7QgDxe0IA8XtCAPF7QgDxe0IA8XtCAPF7QgDxe0IA8XtCAPF7w+8ADpcH0po8sVC8AAAAASUVORK5CYII=";
         private readonly ServerFixture server;
 
         public FunctionPermissionTests(ServerFixture server)
@@ -64,6 +65,9 @@ namespace MelvoZa.Tests
             await PostAsync("/Admin/Function/Permissions", admin, ("functionId", "3004"), ("permsJson", "[{\"memberId\":\"everyone\",\"memberType\":16,\"permValue\":1}]"));
 
             Assert.Equal(HttpStatusCode.OK, (await GetAsync("/Admin/Setup/LoginStrategy", user)).StatusCode);
+            string everyoneGroup = (await ScalarAsync("SELECT IdentityId FROM GroupModel WHERE Code = @p0", "Everyone")).ToString();
+            await WebCoreAsync("FuncPerm", "SaveMemberFuncPerm", admin, ("memberId", everyoneGroup), ("memberType", "8"), ("state", "1"), ("funcPerms", "3006,1$"));
+            Assert.True((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", user, ("functionId", "3006"))).GetProperty("isperm").GetBoolean());
         }
 
         [Fact]
@@ -91,8 +95,8 @@ namespace MelvoZa.Tests
         public async Task AdministratorRightsAreSetAndReadOnTheOrganisation()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            await CreateUserAsync("c2manager", null);
-            await CreateUserAsync("c2viewer", null);
+            string managerToken = await CreateUserAsync("c2manager", null);
+            string viewerToken = await CreateUserAsync("c2viewer", null);
             string manager = await UserIdAsync("c2manager");
             string viewer = await UserIdAsync("c2viewer");
             string members = "[{\"memberId\":\"" + manager + "\",\"memberType\":1,\"value\":7},{\"memberId\":\"" + viewer + "\",\"memberType\":1,\"value\":1}]";
@@ -104,8 +108,76 @@ namespace MelvoZa.Tests
             Assert.Equal(7, read.EnumerateArray().Single(p => p.GetProperty("memberId").GetString() == manager).GetProperty("value").GetInt32());
             Assert.Equal("c2viewer", read.EnumerateArray().Single(p => p.GetProperty("memberId").GetString() == viewer).GetProperty("memberName").GetString());
             Assert.Empty((await GetJsonAsync("/Admin/Permission/Get?departmentId=c2department&objectType=DepartmentView", admin)).EnumerateArray());
-            JsonElement organisationManagers = await GetJsonAsync("/Admin/Function/Permissions?functionId=3001", admin);
-            Assert.Equal(new[] { manager }, organisationManagers.GetProperty("items").EnumerateArray().Select(m => m.GetProperty("memberId").GetString()));
+            Assert.True((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", managerToken, ("functionId", "3001"))).GetProperty("isperm").GetBoolean());
+            Assert.False((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", viewerToken, ("functionId", "3001"))).GetProperty("isperm").GetBoolean());
+        }
+
+        [Fact]
+        public async Task NumberedFunctionGrantedToAGroupThroughTheHandlersIsHeldByItsMembersOnly()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string groupId = await CreateGroupAsync("c1numbered");
+            string member = await CreateUserAsync("c1nmember", groupId);
+            string other = await CreateUserAsync("c1nother", null);
+            string group = (await ScalarAsync("SELECT IdentityId FROM GroupModel WHERE ID = @p0", groupId)).ToString();
+
+            JsonElement created = await WebCoreAsync("FuncPerm", "CreateFuncPerm", admin, ("funcPermData", "2100|Storage reports|Reports of the storage"));
+            JsonElement again = await WebCoreAsync("FuncPerm", "CreateFuncPerm", admin, ("funcPermData", "2100|Again|"));
+            await WebCoreAsync("FuncPerm", "SaveMemberFuncPerm", admin, ("memberId", group), ("memberType", "8"), ("state", "1"), ("funcPerms", "2100,1$"));
+
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.Equal(1, again.GetProperty("result").GetInt32());
+            Assert.Equal("c1numbered", (await WebCoreAsync("FuncPerm", "LoadMembers", admin, ("strFuncId", "2100"))).GetProperty("Members")[0].GetProperty("memberName").GetString());
+            Assert.True((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", member, ("functionId", "2100"))).GetProperty("isperm").GetBoolean());
+            Assert.False((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", other, ("functionId", "2100"))).GetProperty("isperm").GetBoolean());
+
+            await WebCoreAsync("FuncPerm", "DeleteMembers", admin, ("funcIds", "\n2100"), ("permTypes", "\n8"), ("userOrGroupIds", "\n" + group));
+
+            Assert.False((await WebCoreAsync("OrgnizationManager", "GetUserFuncPerm", member, ("functionId", "2100"))).GetProperty("isperm").GetBoolean());
+        }
+
+        [Fact]
+        public async Task UnlicensedFunctionsAreHiddenAndBadIdsRefused()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await WebCoreAsync("FuncPerm", "CreateFuncPerm", admin, ("funcPermData", "1003|Metadata|Licensed with the metadata module"));
+
+            JsonElement functions = await WebCoreAsync("FuncPerm", "GetAllFunctions", admin);
+            JsonElement noId = await WebCoreAsync("FuncPerm", "LoadGroupPerm", admin, ("strFuncId", ""));
+            JsonElement badId = await WebCoreAsync("FuncPerm", "DeleteFuncPerm", admin, ("strgFuncId", "\nabc"));
+            JsonElement unknownId = await WebCoreAsync("FuncPerm", "DeleteFuncPerm", admin, ("strgFuncId", "\n9999"));
+
+            Assert.Contains(functions.GetProperty("functions").EnumerateArray(), f => f.GetProperty("FuncId").GetInt32() == 3001);
+            Assert.DoesNotContain(functions.GetProperty("functions").EnumerateArray(), f => f.GetProperty("FuncId").GetInt32() == 1003);
+            Assert.Equal(2, noId.GetProperty("result").GetInt32());
+            Assert.Equal(1, badId.GetProperty("result").GetInt32());
+            Assert.Equal(1, unknownId.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task NavigationIconIsUploadedSmallServedAndDeleted()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            var upload = new MultipartFormDataContent
+            {
+                { new StringContent("FunctionManager"), "module" },
+                { new StringContent("SaveBase64Img"), "fun" },
+                { new StringContent(admin), "token" },
+                { new StringContent("external/icon-backstrage-nav/custom"), "savePath" },
+                { new ByteArrayContent(Convert.FromBase64String(RedPng64x48)), "file", "icon.png" },
+            };
+
+            JsonElement saved = JsonDocument.Parse(await (await server.Client.PostAsync("/WebCore", upload)).Content.ReadAsStringAsync()).RootElement;
+
+            Assert.Equal(0, saved.GetProperty("result").GetInt32());
+            string icon = (await WebCoreAsync("FunctionManager", "GetNavIconList", admin)).GetProperty("navIconList")[0].GetProperty("Icon").GetString();
+            Assert.StartsWith("/external/icon-backstrage-nav/custom/", icon);
+            byte[] served = await server.Client.GetByteArrayAsync(icon);
+            Assert.Equal(32, served[19]);
+
+            await WebCoreAsync("FunctionManager", "DeleteNavIcon", admin, ("fileName", icon.Substring(icon.LastIndexOf('/') + 1)), ("deletePath", "external/icon-backstrage-nav/custom"));
+
+            Assert.Empty((await WebCoreAsync("FunctionManager", "GetNavIconList", admin)).GetProperty("navIconList").EnumerateArray());
         }
 
         private async Task<string> CreateGroupAsync(string name)
@@ -132,12 +204,17 @@ namespace MelvoZa.Tests
 
         private async Task<string> UserIdAsync(string account)
         {
+            return (string)await ScalarAsync("SELECT ID FROM UserModel WHERE Account = @p0", account);
+        }
+
+        private async Task<object> ScalarAsync(string sql, string value)
+        {
             using (var connection = new MySqlConnection(server.ConnectionString))
             {
                 await connection.OpenAsync();
-                var command = new MySqlCommand("SELECT ID FROM UserModel WHERE Account = @p0", connection);
-                command.Parameters.AddWithValue("@p0", account);
-                return (string)await command.ExecuteScalarAsync();
+                var command = new MySqlCommand(sql, connection);
+                command.Parameters.AddWithValue("@p0", value);
+                return await command.ExecuteScalarAsync();
             }
         }
 
@@ -153,6 +230,17 @@ namespace MelvoZa.Tests
                 }
                 await command.ExecuteNonQueryAsync();
             }
+        }
+
+        private async Task<JsonElement> WebCoreAsync(string module, string fun, string token, params (string Name, string Value)[] form)
+        {
+            var values = new Dictionary<string, string> { { "module", module }, { "fun", fun }, { "token", token } };
+            foreach (var (name, value) in form)
+            {
+                values[name] = value;
+            }
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(values));
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
         }
 
         private async Task<HttpResponseMessage> GetAsync(string path, string token)
