@@ -121,5 +121,15 @@ namespace MelvoZa
             management.Initialize(this);
             return management;
         }
+
+        public IAccessControlModule PermModule
+        {
+            get { return AccessControlModule; }
+        }
+
+        public int TeamRootFolderId
+        {
+            get { return Services.DocumentManagement.TopTeamFolderId; }
+        }
     }
 }

@@ -43,5 +43,13 @@ namespace MelvoZa
         {
             return Path.Combine(AppContext.BaseDirectory, "IndexSchema");
         }
+
+        /// <summary>
+        /// Writes a timing line of the document lists to the debug log.
+        /// </summary>
+        public static void WriteDocListLog(string message)
+        {
+            Package.Log.LogManager.Debug("DocList", message);
+        }
     }
 }

@@ -67,5 +67,15 @@ namespace MelvoZa
 
         IMailManagement MailManagement { get; }
         IFileDecryptManagement FileDecryptManagement { get; }
+
+        /// <summary>
+        /// The permission module (the access control module).
+        /// </summary>
+        IAccessControlModule PermModule { get; }
+
+        /// <summary>
+        /// The folder that holds the teams' folders.
+        /// </summary>
+        int TeamRootFolderId { get; }
     }
 }

@@ -25,7 +25,7 @@ namespace MelvoZa.Website
             return MelvoZa.Common.Cryptography.MD5Encode(text);
         }
 
-        private static IEDoc2Instance _instance;
+        internal static IEDoc2Instance _instance;
 
         /// <summary>
         /// The "default" document instance.
@@ -103,7 +103,11 @@ namespace MelvoZa.Website
         {
             get
             {
-                string token = RequestToken;
+                string token = Code_Expand.HttpContext.Current.Items["token"] as string;
+                if (string.IsNullOrEmpty(token))
+                {
+                    token = RequestToken;
+                }
                 if (string.IsNullOrEmpty(token))
                 {
                     token = CurrentUserCookieToken;
@@ -113,6 +117,10 @@ namespace MelvoZa.Website
                     token = Request.Headers["token"];
                 }
                 return token ?? string.Empty;
+            }
+            set
+            {
+                Code_Expand.HttpContext.Current.Items["token"] = value;
             }
         }
 
@@ -270,6 +278,22 @@ namespace MelvoZa.Website
         public static string GetPersonalSpaceName()
         {
             return Instance.SystemManagement.GetInstanceCfgValue("docFuncPersonal_" + CurUserLanguage, string.Empty);
+        }
+
+        /// <summary>
+        /// The name of the team space in the request's language (setting "docFuncTeam_" + language).
+        /// </summary>
+        public static string GetTeamSpaceName()
+        {
+            return Instance.SystemManagement.GetInstanceCfgValue("docFuncTeam_" + CurUserLanguage, string.Empty);
+        }
+
+        /// <summary>
+        /// The password the visitor gave for the publication of the code.
+        /// </summary>
+        public static string CurrentPublishPwe(string code)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

@@ -38,5 +38,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsLanguageDataEntity> DmsLanguageDataProvider { get; } = new DataProviderBase<DataEntities.DmsLanguageDataEntity>();
 
         public DataProviderBase<DataEntities.PreviewSettingDataEntity> PreviewSettingDataProvider { get; } = new DataProviderBase<DataEntities.PreviewSettingDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsShortcutDataEntity> DmsShortcutDataProvider { get; } = new DataProviderBase<DataEntities.DmsShortcutDataEntity>();
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using System.Reflection;
 using MelvoZa.Api.Configuration;
@@ -15,7 +16,7 @@ namespace MelvoZa.Data
     /// <summary>
     /// Opens the NHibernate sessions of the data layer. Every class of namespace MelvoZa.Data.DataEntities is an
     /// entity mapped by convention (table = class name less "DataEntity"; id = the property marked [Key], generated
-    /// by the database when it is a number); the schema is created or brought up to date on the first use.
+    /// by the database when it is a number, unless marked DatabaseGenerated(None)); the schema is created or brought up to date on the first use.
     /// </summary>
     public static class SessionManager
     {
@@ -78,7 +79,7 @@ namespace MelvoZa.Data
                 map.Table(type.Name.EndsWith("DataEntity") ? type.Name.Substring(0, type.Name.Length - "DataEntity".Length) : type.Name);
                 map.Lazy(false);
                 PropertyInfo key = type.GetProperties().First(p => p.GetCustomAttribute<KeyAttribute>() != null);
-                bool generated = key.PropertyType == typeof(int) || key.PropertyType == typeof(long);
+                bool generated = (key.PropertyType == typeof(int) || key.PropertyType == typeof(long)) && key.GetCustomAttribute<DatabaseGeneratedAttribute>()?.DatabaseGeneratedOption != DatabaseGeneratedOption.None;
                 map.Id(key, id => id.Generator(generated ? Generators.Native : Generators.Assigned));
             };
             mapper.BeforeMapProperty += (inspector, member, map) =>

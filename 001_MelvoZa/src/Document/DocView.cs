@@ -10,6 +10,15 @@ namespace MelvoZa.Document
         /// </summary>
         public class DocViewInfo
         {
+            public string ViewName { get; set; }
+
+            public int EntryId { get; set; }
+
+            public int EntryType { get; set; }
+
+            public string ConfigString { get; set; }
+
+            public bool IsDefault { get; set; }
         }
     }
 }

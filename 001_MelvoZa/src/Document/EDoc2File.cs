@@ -9,5 +9,15 @@ namespace MelvoZa.Document
         {
             ShortCut = 32
         }
+
+        /// <summary>
+        /// The states of a file that stop moving or deleting it (checked out, drawing in progress).
+        /// </summary>
+        public enum FileStatus
+        {
+            Normal = 0,
+            StatusCheckout = 2,
+            StatusDwg = 4
+        }
     }
 }

@@ -10,5 +10,23 @@ namespace MelvoZa.Document
         public List<Dictionary<string, object>> FoldersInfo { get; set; }
 
         public List<Dictionary<string, object>> FilesInfo { get; set; }
+
+        /// <summary>
+        /// The list columns.
+        /// </summary>
+        public List<DocInfo.DocInfoItem> InfoItems { get; set; }
+
+        /// <summary>
+        /// The paging of the list: docViewId, pageNum, pageSize, totalCount.
+        /// </summary>
+        public Dictionary<string, object> Settings { get; set; }
+
+        public bool EnabledOutSend { get; set; }
+
+        public bool IsArchive { get; set; }
+
+        public bool MustOnline { get; set; }
+
+        public bool SecurityEnable { get; set; }
     }
 }

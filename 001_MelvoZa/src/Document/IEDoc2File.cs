@@ -76,5 +76,9 @@ namespace MelvoZa.Document
         public string FileCipherText { get; set; }
 
         public string FileLastVerExtName { get; set; }
+
+        public DateTime? FileDeleteTime { get; set; }
+
+        public string FileDeleteOperatorName { get; set; }
     }
 }

@@ -54,5 +54,9 @@ namespace MelvoZa.Document
         public string FolderModifyOperatorName { get; set; }
 
         public int FolderExtensionVerifyType { get; set; }
+
+        public DateTime? FolderDeleteTime { get; set; }
+
+        public string FolderDeleteOperatorName { get; set; }
     }
 }

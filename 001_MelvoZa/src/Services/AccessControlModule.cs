@@ -10,5 +10,10 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public IDocPermCalculator DocPermCalculator
+        {
+            get { throw new NotImplementedException(); }
+        }
     }
 }

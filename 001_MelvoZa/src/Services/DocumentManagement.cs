@@ -10,7 +10,7 @@ using NHibernate;
 
 namespace MelvoZa.Services
 {
-    public class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
+    public partial class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
     {
         public int GetFileConversion(string token, int fileId, int fileVerId, int atFileVerId, int requiredPerm, int browserPlatform, out IEDoc2FileConversion fileConversion)
         {
@@ -374,11 +374,6 @@ namespace MelvoZa.Services
         }
 
         public int GetShortcut(int fileId, out Dictionary<string, object> shortCut)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFolderChildren(string token, int folderId, int docViewId, string argsXml, out IDocListInfo docList)
         {
             throw new NotImplementedException();
         }

@@ -55,5 +55,10 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

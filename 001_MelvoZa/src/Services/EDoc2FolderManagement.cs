@@ -35,5 +35,19 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        /// <summary>
+        /// The metadata types bound to the folder. No metadata type is bound to folders yet (metadata binding is
+        /// not part of the folders), so the list stays as given.
+        /// </summary>
+        public int GetFolderMetaTypesAndValues(int folderId, int objType, ref List<MelvoZa.MetaData.IEDoc2MetaObjType> metaObjTypes, bool withValues, ref bool updateFolderStrategy)
+        {
+            return _instance.DocumentManagement.GetFolderById(folderId, out IEDoc2Folder folder);
+        }
+
+        public int UpdateFolderOfflinePermission(string token, int folderId, int offlineState)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -9,5 +9,7 @@ namespace MelvoZa.Services
     public interface IAccessControlModule
     {
         int SetSpecifiedPermissions(string objectType, List<PermissionEntry> permissions);
+
+        IDocPermCalculator DocPermCalculator { get; }
     }
 }

@@ -16,5 +16,7 @@ namespace MelvoZa.Services
         /// Makes a department and its manager position.
         /// </summary>
         DepartmentInfo Create(string operatorId, DepartmentCreateInfo info);
+
+        DepartmentInfo GetParentDepartmentByIdentityId(int identityId);
     }
 }

@@ -8,7 +8,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Folders, files and their versions as the website reads them.
     /// </summary>
-    public interface IDocumentManagement
+    public partial interface IDocumentManagement
     {
         int GetFileConversion(string token, int fileId, int fileVerId, int atFileVerId, int requiredPerm, int browserPlatform, out IEDoc2FileConversion fileConversion);
 

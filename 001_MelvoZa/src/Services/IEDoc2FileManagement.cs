@@ -28,5 +28,7 @@ namespace MelvoZa.Services
         int GetFileNamePath(string filePath, out string namePath);
 
         int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName);
+
+        int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions);
     }
 }

@@ -6,5 +6,7 @@ namespace MelvoZa.Services
     public interface ILogManagement
     {
         int GetPublishFileDownloadCount(int fileId, string publishCode);
+
+        int GetFilePublishPreviewCount(int fileId, string publishCode);
     }
 }

@@ -22,5 +22,7 @@ namespace MelvoZa.Services
         int GetUserPwdStrategy(out PasswordStrategy strategy);
 
         int GetLoginStrategy(out LoginStrategyInfo strategy);
+
+        string GetMemberName(int memberType, int memberId, bool withPath);
     }
 }

@@ -11,5 +11,7 @@ namespace MelvoZa.Services
         /// The position with no parent.
         /// </summary>
         PositionInfo GetTopPosition();
+
+        PositionInfo GetParentPositionByIdentityId(int identityId);
     }
 }

@@ -13,5 +13,9 @@ namespace MelvoZa.Services
         string GetDiskFilePath(string filePath);
 
         Stream ReadFile(string filePath, long? timestamp, bool saveLocal, Func<Stream, Stream> convert = null);
+
+        bool Exists(string filePath, long? timestamp);
+
+        void CreateFile(string filePath, byte[] content, long? timestamp, bool saveLocal);
     }
 }

@@ -132,5 +132,7 @@ namespace MelvoZa.Services
         int EditNavActivity(string token, int id);
 
         int EditNavShow(string token, int id);
+
+        void SetCacheObject(string cacheName, string key, object value, TimeSpan expiration);
     }
 }

@@ -22,5 +22,15 @@ namespace MelvoZa.Services
         bool SendValidateCode(string email, string userName, string subject, string validateCode, out string errMsg);
 
         MelvoZa.Dto.Org.ResultMessage SendSms(string phone, string validateCode);
+
+        int CreateTeam(string token, int folderId, byte[] teamIcon, string teamName, string teamRemark, out TeamInfo team);
+
+        int GetTeamCountByOwnerId(int ownerId, out int count);
+
+        int GetTeamChildrenByUserId(string token, string sortName, bool sortDesc, int pageSize, int pageNum, out int total, out List<TeamInfo> teamList);
+
+        int GetTeamUserInfo(string token, int userId, int teamId, out TeamUserInfo teamUser);
+
+        int GetTeamUserInfo(string token, int teamId, out TeamUserInfo teamUser);
     }
 }

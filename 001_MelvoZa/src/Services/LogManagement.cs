@@ -8,5 +8,10 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public int GetFilePublishPreviewCount(int fileId, string publishCode)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -31,6 +31,11 @@ namespace MelvoZa.Services
         public int GetCurrentUserInfo(string token, out UserInfo userInfo, bool fromCache = false)
         {
             userInfo = OrganizationServiceManager.GetInstance().AuthenticationService.GetAuthenticatedUser(token);
+            if (userInfo != null)
+            {
+                _instance.DocumentManagement.GetTopPersonalFolderId(userInfo, out int personalFolderId);
+                userInfo.TopPersonalFolderId = personalFolderId;
+            }
             return userInfo != null ? (int)EDocErrorCode.Success : (int)EDocErrorCode.Unsuccessful;
         }
 
@@ -88,6 +93,11 @@ namespace MelvoZa.Services
         public int GetLoginStrategy(out LoginStrategyInfo strategy)
         {
             return _instance.SystemManagement.GetLoginStrategy(out strategy);
+        }
+
+        public string GetMemberName(int memberType, int memberId, bool withPath)
+        {
+            throw new System.NotImplementedException();
         }
     }
 }

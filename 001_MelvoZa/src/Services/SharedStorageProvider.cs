@@ -70,5 +70,15 @@ namespace MelvoZa.Services
             }
             return File.OpenRead(localPath);
         }
+
+        public bool Exists(string filePath, long? timestamp)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void CreateFile(string filePath, byte[] content, long? timestamp, bool saveLocal)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -367,5 +367,10 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public void SetCacheObject(string cacheName, string key, object value, TimeSpan expiration)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

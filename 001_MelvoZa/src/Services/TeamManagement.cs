@@ -76,5 +76,30 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public int CreateTeam(string token, int folderId, byte[] teamIcon, string teamName, string teamRemark, out TeamInfo team)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamCountByOwnerId(int ownerId, out int count)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamChildrenByUserId(string token, string sortName, bool sortDesc, int pageSize, int pageNum, out int total, out List<TeamInfo> teamList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamUserInfo(string token, int userId, int teamId, out TeamUserInfo teamUser)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamUserInfo(string token, int teamId, out TeamUserInfo teamUser)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

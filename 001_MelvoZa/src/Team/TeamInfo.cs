@@ -24,5 +24,17 @@ namespace MelvoZa.Team
         public DateTime TeamModifyTime { get; set; }
 
         public DateTime? TeamIconModifyTime { get; set; }
+
+        public int FolderId { get; set; }
+
+        public int Permission { get; set; }
+
+        public int TeamCreateOPerator { get; set; }
+
+        public string TeamCreateOPeratorName { get; set; }
+
+        public byte[] TeamIcon { get; set; }
+
+        public bool isStick { get; set; }
     }
 }

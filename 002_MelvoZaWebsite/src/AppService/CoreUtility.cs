@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using MelvoZa;
 
 namespace MelvoZa.AppService
 {
@@ -8,6 +9,14 @@ namespace MelvoZa.AppService
     /// </summary>
     public static class CoreUtility
     {
+        /// <summary>
+        /// The document instance.
+        /// </summary>
+        public static IEDoc2Instance Instance
+        {
+            get { return Website.WebsiteUtility.Instance; }
+        }
+
         /// <summary>
         /// Decodes a Base64 text of UTF-8 bytes.
         /// </summary>

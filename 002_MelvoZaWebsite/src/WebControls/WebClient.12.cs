@@ -17,31 +17,6 @@ namespace MelvoZa.Website.WebControls
 {
     public partial class WebClient : RichClientControl
     {
-        private bool UpdateFoldeStart(string token, int ParentFolderId, int folderId)
-        {
-            IEDoc2Folder folder;
-            WebsiteUtility.Instance.DocumentManagement.GetFolderById(ParentFolderId, out folder);
-            if (folder == null || !folder.FolderPath.StartsWith("1"))
-            {
-                return false;
-            }
-
-            List<IEDoc2MetaObjType> metaObjTypes = new List<IEDoc2MetaObjType>();
-            bool updateFoldeStart = false;
-            if (WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderMetaTypesAndValues(ParentFolderId, 4, ref metaObjTypes, false, ref updateFoldeStart) == 0)
-            {
-                foreach (IEDoc2MetaObjType type in metaObjTypes)
-                {
-                    if ((type.ObjData & 8) == 8)
-                    {
-                        updateFoldeStart = true;
-                        break;
-                    }
-                }
-            }
-            return updateFoldeStart;
-        }
-
         private void FilesMetadataMaintenance(Dictionary<string, object> result)
         {
             string fileIds = Convert.ToString(Context.Request.Form["fileIds"]);

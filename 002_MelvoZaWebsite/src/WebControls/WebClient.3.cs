@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using MelvoZa.Common;
-using MelvoZa.Document.DocInfo;
-using MelvoZa.Document.DocView;
 using MelvoZa.PermCtrl;
 using MelvoZa.Document;
+using static MelvoZa.Document.DocView;
 using MelvoZa.Dto.Org;
 using MelvoZa.PermCtrl.DocPerm;
 using System.Net;
@@ -748,6 +747,15 @@ namespace MelvoZa.Website.WebControls
         }
 
 
+        #region 外发
+        private IDocPermCalculator docPermCalculator
+        {
+            get
+            {
+                return (WebsiteUtility.Instance != null) ? WebsiteUtility.Instance.PermModule.DocPermCalculator : null;
+            }
+        }
+        #endregion
     }
 
 }

@@ -1,26 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MelvoZa.Collaboration;
-using MelvoZa.Collaboration.Webmail;
 using MelvoZa.Dto.Org;
 using MelvoZa.PermCtrl.DocPerm;
-using MelvoZa.Website.WebControls.JsonWebControls;
-using MelvoZa.Website.Utility;
 using MelvoZa.Package.Log;
-using MelvoZa.Package.Timer;
-using MelvoZa.PermCtrl.Auth;
-using MelvoZa.Statistics;
-using MelvoZa.Statistics.ViewDoc;
 using MelvoZa.Watermark;
 using MelvoZa.Document;
+using MelvoZa.MetaData;
 using MelvoZa.Team;
 using JWT;
 using JWT.Serializers;
-using Jalravo.Portal.Platform.Core;
 using Microsoft.AspNetCore.Http;
-using MelvoZa.Office;
-using MelvoZa.Office.Visio;
 using MelvoZa.Dto;
 
 namespace MelvoZa.Website.WebControls
@@ -785,7 +775,7 @@ namespace MelvoZa.Website.WebControls
 
         protected void GetFolderOfflinePermission(Dictionary<string, object> result)
         {
-            int langId = WebsiteUtility.CurUserLanguage;
+            string langId = WebsiteUtility.CurUserLanguage;
             int folderId = 0;
             // A missing folderId gives Convert.ToInt32 an empty value. Text that is not a number
             // throws.
@@ -964,6 +954,31 @@ namespace MelvoZa.Website.WebControls
                 fpei["perm"] = entry.PermData;
                 list.Add(fpei);
             }
+        }
+
+        private bool UpdateFoldeStart(string token, int ParentFolderId, int folderId)
+        {
+            IEDoc2Folder folder;
+            WebsiteUtility.Instance.DocumentManagement.GetFolderById(ParentFolderId, out folder);
+            if (folder == null || !folder.FolderPath.StartsWith("1"))
+            {
+                return false;
+            }
+
+            List<IEDoc2MetaObjType> metaObjTypes = new List<IEDoc2MetaObjType>();
+            bool updateFoldeStart = false;
+            if (WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderMetaTypesAndValues(ParentFolderId, 4, ref metaObjTypes, false, ref updateFoldeStart) == 0)
+            {
+                foreach (IEDoc2MetaObjType type in metaObjTypes)
+                {
+                    if ((type.ObjData & 8) == 8)
+                    {
+                        updateFoldeStart = true;
+                        break;
+                    }
+                }
+            }
+            return updateFoldeStart;
         }
     }
 }

@@ -4,20 +4,15 @@ using MelvoZa.Common;
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
 using MelvoZa.Package.Log;
-using MelvoZa.Website.WebControls.Caching;
-using MelvoZa.Website.WebControls.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Web;
-using ShareAccessType = MelvoZa.Document.ShareAccessType;
 using MelvoZa.Data.DataEntities;
-using SharpCompress.Common;
 using MelvoZa.Website.Utils;
 using MelvoZa.Team;
-using MelvoZa.Managers.Storage;
 
 #endregion
 

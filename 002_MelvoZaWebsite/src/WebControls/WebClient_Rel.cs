@@ -193,15 +193,6 @@ namespace MelvoZa.Website.WebControls
         }
         #endregion
 
-        #region 外发
-        private IDocPermCalculator docPermCalculator
-        {
-            get
-            {
-                return (WebsiteUtility.Instance != null) ? WebsiteUtility.Instance.PermModule.DocPermCalculator : null;
-            }
-        }
-        #endregion
 
         #region 文件相关文件
         /// <summary>

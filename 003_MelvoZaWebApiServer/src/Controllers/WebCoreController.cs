@@ -196,6 +196,7 @@ namespace MelvoZa.WebApiServer.Controllers
             }
             try
             {
+                result["result"] = (int)ErrorCodeEnum.OK;
                 // 如果是读取当前文件夹，则正常
                 if ((loadType & (int)DocMask.Me) > 0)
                 {

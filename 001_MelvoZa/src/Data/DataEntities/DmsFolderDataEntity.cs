@@ -56,5 +56,11 @@ namespace MelvoZa.Data.DataEntities
         public int FolderChildFilesCount { get; set; }
 
         public bool IsDeleted { get; set; }
+
+        public DateTime? FolderDeleteTime { get; set; }
+
+        public int? FolderDeleteOperator { get; set; }
+
+        public string FolderDeleteOperatorName { get; set; }
     }
 }

@@ -56,5 +56,10 @@ namespace MelvoZa.Dto.Org
         public virtual int MainPositionIdentityId { get; set; }
 
         public virtual string MainPositionName { get; set; }
+
+        /// <summary>
+        /// The user's personal folder (0 when the user has none).
+        /// </summary>
+        public virtual int TopPersonalFolderId { get; set; }
     }
 }

@@ -10,5 +10,11 @@ namespace MelvoZa.PermCtrl.DocPerm
         public int MemberType { get; set; }
 
         public int PermCateId { get; set; }
+
+        public int PermFileVers { get; set; }
+
+        public int PermFileAttachs { get; set; }
+
+        public int PermType { get; set; }
     }
 }

@@ -35,5 +35,7 @@ namespace MelvoZa.Api.Services.Organization
         void ChangePasswordByEmail(string email, string password);
 
         void ChangePasswordForFex(string userId, string newPassword, string oldPassword);
+
+        BasicInfo GetBasicInfo(int identityId);
     }
 }

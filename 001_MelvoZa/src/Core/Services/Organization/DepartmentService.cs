@@ -73,5 +73,10 @@ namespace MelvoZa.Core.Services.Organization
                 CreateTime = model.CreateTime
             };
         }
+
+        public DepartmentInfo GetParentDepartmentByIdentityId(int identityId)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

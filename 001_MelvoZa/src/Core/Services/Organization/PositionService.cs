@@ -58,5 +58,10 @@ namespace MelvoZa.Core.Services.Organization
                 CreateTime = model.CreateTime
             };
         }
+
+        public PositionInfo GetParentPositionByIdentityId(int identityId)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

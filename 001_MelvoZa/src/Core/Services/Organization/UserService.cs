@@ -277,5 +277,13 @@ namespace MelvoZa.Core.Services.Organization
             }
             return user;
         }
+
+        /// <summary>
+        /// The user with the number identityId (null when there is none).
+        /// </summary>
+        public BasicInfo GetBasicInfo(int identityId)
+        {
+            return GetUserByIdentityId(identityId);
+        }
     }
 }

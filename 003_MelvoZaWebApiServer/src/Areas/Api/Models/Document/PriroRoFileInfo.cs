@@ -1,4 +1,4 @@
-using Melvoza.Dto;
+using MelvoZa.Dto;
 
 namespace Melvoza.WebApiServer.Areas.Api.Models.Document
 {

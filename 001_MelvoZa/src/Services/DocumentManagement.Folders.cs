@@ -1,0 +1,462 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
+using MelvoZa.Document;
+using MelvoZa.Dto.Org;
+using MelvoZa.PermCtrl.DocPerm;
+using MelvoZa.Team;
+
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// Folders: the lists of a folder's children, and creating, renaming, moving, copying and deleting folders.
+    /// A folder's path is the chain of folder ids from its top folder, joined by '\'.
+    /// </summary>
+    public partial class DocumentManagement
+    {
+        private const char PathSeparator = '\\';
+
+        private static readonly char[] InvalidNameChars = { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
+
+        private static readonly int[] TopFolderIds = { TopPublicFolderId, TopPersonalFolderId, TopCompressedFolderId, TopTeamFolderId };
+
+        /// <summary>
+        /// The personal folder of the user, made under the personal folders' top folder the first time it is asked for.
+        /// </summary>
+        public int GetTopPersonalFolderId(UserInfo user, out int personalFolderId)
+        {
+            personalFolderId = 0;
+            if (user == null)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            DmsFolderDataEntity folder = _instance.DataProviderManager.DmsFolderDataProvider.SelectFirstOrDefault(f => f.ParentFolderId == TopPersonalFolderId && f.FolderCreateOperator == user.IdentityId && !f.IsDeleted);
+            personalFolderId = folder == null ? InsertFolder(GetFolderEntity(TopPersonalFolderId), user.Account, string.Empty, string.Empty, user.IdentityId, user.Name).FolderId : folder.FolderId;
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// One page of the folder's children (its folders first, then its files) as the lists show them; without a
+        /// page size (in the arguments or the instance's DocListPageSize) the page holds them all.
+        /// argsXml: &lt;GetListArgs&gt;&lt;PageNum/&gt;&lt;PageSize/&gt;&lt;SortInfoName/&gt;&lt;SortDesc/&gt;&lt;/GetListArgs&gt;.
+        /// </summary>
+        public int GetFolderChildren(string token, int folderId, int docViewId, string argsXml, out IDocListInfo docList)
+        {
+            docList = null;
+            int result = CheckToken(token);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            if (GetFolderEntity(folderId) == null)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            XElement args = string.IsNullOrWhiteSpace(argsXml) ? new XElement("GetListArgs") : XElement.Parse(argsXml);
+            int pageNum = Math.Max(1, ArgOf(args, "PageNum", 1));
+            int pageSize = ArgOf(args, "PageSize", _instance.InstanceConfiguration.DocListPageSize);
+            string sortName = ((string)args.Element("SortInfoName") ?? "basic:name").Split(':').Last();
+            bool sortDesc = string.Equals((string)args.Element("SortDesc"), "true", StringComparison.OrdinalIgnoreCase);
+
+            List<Dictionary<string, object>> folders = SortChildren(GetChildFolderEntities(folderId).Select(ToFolderDict), sortName, sortDesc);
+            List<Dictionary<string, object>> files = SortChildren(ChildFileDicts(folderId), sortName, sortDesc);
+            if (pageSize < 1)
+            {
+                pageSize = Math.Max(1, folders.Count + files.Count);
+            }
+            int skip = (pageNum - 1) * pageSize;
+            docList = new IDocListInfo
+            {
+                FoldersInfo = folders.Skip(skip).Take(pageSize).ToList(),
+                InfoItems = ListColumns(),
+                Settings = new Dictionary<string, object>
+                {
+                    { "docViewId", docViewId },
+                    { "pageNum", pageNum },
+                    { "pageSize", pageSize },
+                    { "totalCount", folders.Count + files.Count }
+                }
+            };
+            docList.FilesInfo = files.Skip(Math.Max(0, skip - folders.Count)).Take(pageSize - docList.FoldersInfo.Count).ToList();
+            return result;
+        }
+
+        /// <summary>
+        /// The folder, its columns and one page of its children.
+        /// </summary>
+        public int GetFolderChildren(string token, int folderId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out IDocListInfo docList, bool noCalcPerm)
+        {
+            thisFolder = null;
+            docList = null;
+            int result = GetFolderById(token, folderId, out folder);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                thisFolder = ToFolderDict(GetFolderEntity(folderId));
+                result = GetFolderChildren(token, folderId, 0, argsXml, out docList);
+            }
+            return result;
+        }
+
+        public int GetPersonFolderChildren(string token, int folderId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out IDocListInfo docList)
+        {
+            return GetFolderChildren(token, folderId, argsXml, out folder, out thisFolder, out docList, false);
+        }
+
+        /// <summary>
+        /// Creates a folder in the parent folder. An empty name, a name with \ / : * ? " &lt; &gt; |, or a missing
+        /// parent are refused; a name that a folder of the parent already has (in any case) answers DuplicatedObject.
+        /// </summary>
+        public int CreateFolder(string token, int parentFolderId, string folderName, string folderCode, long maxFolderSize, long alertSize, long maxFileSize, string folderRemark, string forbiddenFileExtensions, int securityLevelId, out IEDoc2Folder folder, string userDefined = "")
+        {
+            folder = null;
+            UserInfo user;
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            DmsFolderDataEntity parent = GetFolderEntity(parentFolderId);
+            result = CheckNewName(parent, folderName, 0);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            DmsFolderDataEntity entity = InsertFolder(parent, folderName.Trim(), folderCode, folderRemark, user.IdentityId, user.Name, entity =>
+            {
+                entity.FolderMaxFolderSize = maxFolderSize;
+                entity.FolderAlertSize = alertSize;
+                entity.FolderMaxFileSize = maxFileSize;
+                entity.FolderForbiddenFileExtensions = forbiddenFileExtensions;
+                entity.SecurityLevelId = securityLevelId;
+            });
+            folder = ToFolder(entity);
+            return result;
+        }
+
+        /// <summary>
+        /// Renames the folder; the top folders keep their names. Refuses as CreateFolder does.
+        /// </summary>
+        public int RenameFolder(string token, int folderId, string newName)
+        {
+            UserInfo user;
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null || TopFolderIds.Contains(folderId))
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            result = CheckNewName(GetFolderEntity(folder.ParentFolderId), newName, folderId);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                folder.FolderName = newName.Trim();
+                Touch(folder, user);
+                _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Moves the folders (with all they hold) and the files into the target folder. A folder can't go into
+        /// itself or one of its subfolders (InvalidTargetFolder), nor beside a folder of its name (DuplicatedObject).
+        /// The move is done when the call returns; taskId names it.
+        /// </summary>
+        public int MoveAsync(string token, int[] folderIds, int[] fileIds, int targetFolderId, bool ignorePermission, out string taskId)
+        {
+            taskId = Guid.NewGuid().ToString("N");
+            UserInfo user;
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            return MoveFolders(folderIds, fileIds, targetFolderId, user.IdentityId, user.Name);
+        }
+
+        public int MoveIgnorePermAsync(string token, int operatorId, string operatorName, int[] folderIds, int[] fileIds, int targetFolderId, bool keepPermission, out string taskId)
+        {
+            taskId = Guid.NewGuid().ToString("N");
+            int result = CheckToken(token);
+            return result == (int)EDocErrorCode.Success ? MoveFolders(folderIds, fileIds, targetFolderId, operatorId, operatorName) : result;
+        }
+
+        /// <summary>
+        /// Copies the folders (with their subfolders) and the files into the target folder; refuses as MoveAsync.
+        /// </summary>
+        public int CopyAsync(string token, int[] folderIds, int[] fileIds, int targetFolderId, bool copyMetadata, bool copyPermission, bool copyCustomEvents, int shareId, out string taskId)
+        {
+            taskId = Guid.NewGuid().ToString("N");
+            UserInfo user;
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            DmsFolderDataEntity target = GetFolderEntity(targetFolderId);
+            List<DmsFolderDataEntity> folders = (folderIds ?? new int[0]).Select(GetFolderEntity).ToList();
+            result = CheckTarget(target, folders);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            foreach (DmsFolderDataEntity folder in folders)
+            {
+                CopyFolder(folder, target, user);
+            }
+            return CopyFiles(fileIds, target, user);
+        }
+
+        /// <summary>
+        /// Deletes the folders and files: into the recycle bin (marked deleted, with the time and who did it), or
+        /// for good with all they hold. The top folders are not deleted.
+        /// </summary>
+        public int DeleteAsync(string token, int[] folderIds, int[] fileIds, bool toRecycleBin, out string taskId)
+        {
+            taskId = Guid.NewGuid().ToString("N");
+            UserInfo user;
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            List<DmsFolderDataEntity> folders = (folderIds ?? new int[0]).Select(GetFolderEntity).ToList();
+            if (folders.Any(f => f == null || TopFolderIds.Contains(f.FolderId)))
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            foreach (DmsFolderDataEntity folder in folders)
+            {
+                if (toRecycleBin)
+                {
+                    folder.IsDeleted = true;
+                    folder.FolderDeleteTime = DateTime.Now;
+                    folder.FolderDeleteOperator = user.IdentityId;
+                    folder.FolderDeleteOperatorName = user.Name;
+                    _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+                }
+                else
+                {
+                    foreach (DmsFolderDataEntity inside in FolderTree(folder))
+                    {
+                        _instance.DataProviderManager.DmsFolderDataProvider.Delete(inside);
+                    }
+                }
+            }
+            foreach (int fileId in fileIds ?? new int[0])
+            {
+                result = DeleteFile(token, fileId, toRecycleBin, string.Empty, string.Empty);
+                if (result != (int)EDocErrorCode.Success)
+                {
+                    return result;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The folders directly in the folder, newest first, that the user created; for the user's own token.
+        /// </summary>
+        public int GetChildFolderListByUserId(string token, int folderId, int userId, out List<IEDoc2Folder> folders)
+        {
+            folders = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                folders = GetChildFolderEntities(folderId).Where(f => f.FolderCreateOperator == userId).Select(ToFolder).ToList();
+            }
+            return result;
+        }
+
+        private int MoveFolders(int[] folderIds, int[] fileIds, int targetFolderId, int operatorId, string operatorName)
+        {
+            DmsFolderDataEntity target = GetFolderEntity(targetFolderId);
+            List<DmsFolderDataEntity> folders = (folderIds ?? new int[0]).Select(GetFolderEntity).ToList();
+            int result = CheckTarget(target, folders);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            foreach (DmsFolderDataEntity folder in folders.Where(f => f.ParentFolderId != target.FolderId))
+            {
+                string oldPath = folder.FolderPath;
+                string newPath = target.FolderPath + PathSeparator + folder.FolderId;
+                foreach (DmsFolderDataEntity inside in FolderTree(folder))
+                {
+                    inside.FolderPath = newPath + inside.FolderPath.Substring(oldPath.Length);
+                    _instance.DataProviderManager.DmsFolderDataProvider.Update(inside);
+                }
+                folder.ParentFolderId = target.FolderId;
+                folder.FolderModifyTime = DateTime.Now;
+                folder.FolderModifyOperator = operatorId;
+                folder.FolderModifyOperatorName = operatorName;
+                _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+            }
+            return MoveFiles(fileIds, target, operatorId, operatorName);
+        }
+
+        /// <summary>
+        /// Success when the target exists and is neither one of the folders nor inside one, and holds no folder of
+        /// the name of one of them.
+        /// </summary>
+        private int CheckTarget(DmsFolderDataEntity target, List<DmsFolderDataEntity> folders)
+        {
+            if (folders.Any(f => f == null) || target == null)
+            {
+                return (int)EDocErrorCode.InvalidTargetFolder;
+            }
+            foreach (DmsFolderDataEntity folder in folders)
+            {
+                if (target.FolderPath == folder.FolderPath || target.FolderPath.StartsWith(folder.FolderPath + PathSeparator))
+                {
+                    return (int)EDocErrorCode.InvalidTargetFolder;
+                }
+                if (folder.ParentFolderId != target.FolderId && SiblingNamed(target.FolderId, folder.FolderName, folder.FolderId) != null)
+                {
+                    return (int)EDocErrorCode.DuplicatedObject;
+                }
+            }
+            return (int)EDocErrorCode.Success;
+        }
+
+        private void CopyFolder(DmsFolderDataEntity folder, DmsFolderDataEntity target, UserInfo user)
+        {
+            DmsFolderDataEntity copy = InsertFolder(target, folder.FolderName, folder.FolderCode, folder.FolderRemark, user.IdentityId, user.Name, entity =>
+            {
+                entity.FolderMaxFolderSize = folder.FolderMaxFolderSize;
+                entity.FolderAlertSize = folder.FolderAlertSize;
+                entity.FolderMaxFileSize = folder.FolderMaxFileSize;
+                entity.FolderForbiddenFileExtensions = folder.FolderForbiddenFileExtensions;
+                entity.FolderExtensionVerifyType = folder.FolderExtensionVerifyType;
+                entity.SecurityLevelId = folder.SecurityLevelId;
+            });
+            foreach (DmsFolderDataEntity child in GetChildFolderEntities(folder.FolderId))
+            {
+                CopyFolder(child, copy, user);
+            }
+            CopyFiles(ChildFileDicts(folder.FolderId).Select(f => Convert.ToInt32(f["id"])).ToArray(), copy, user);
+        }
+
+        /// <summary>
+        /// The folder and every folder under it, deleted ones included.
+        /// </summary>
+        private IList<DmsFolderDataEntity> FolderTree(DmsFolderDataEntity folder)
+        {
+            string inside = folder.FolderPath + PathSeparator;
+            List<DmsFolderDataEntity> tree = _instance.DataProviderManager.DmsFolderDataProvider.Query(f => f.FolderPath.StartsWith(inside)).ToList();
+            tree.Add(folder);
+            return tree;
+        }
+
+        private int CheckNewName(DmsFolderDataEntity parent, string name, int folderId)
+        {
+            if (parent == null)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            if (string.IsNullOrWhiteSpace(name) || name.IndexOfAny(InvalidNameChars) >= 0)
+            {
+                return (int)EDocErrorCode.InvalidArgument;
+            }
+            return SiblingNamed(parent.FolderId, name.Trim(), folderId) == null ? (int)EDocErrorCode.Success : (int)EDocErrorCode.DuplicatedObject;
+        }
+
+        private DmsFolderDataEntity SiblingNamed(int parentFolderId, string name, int exceptFolderId)
+        {
+            return GetChildFolderEntities(parentFolderId).FirstOrDefault(f => f.FolderId != exceptFolderId && string.Equals(f.FolderName, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private DmsFolderDataEntity InsertFolder(DmsFolderDataEntity parent, string name, string code, string remark, int operatorId, string operatorName, Action<DmsFolderDataEntity> settings = null)
+        {
+            DateTime now = DateTime.Now;
+            var entity = new DmsFolderDataEntity
+            {
+                FolderType = parent.FolderType,
+                FolderName = name,
+                FolderCode = code,
+                FolderRemark = remark,
+                ParentFolderId = parent.FolderId,
+                FolderPath = parent.FolderPath,
+                FolderCreateTime = now,
+                FolderCreateOperator = operatorId,
+                FolderCreateOperatorName = operatorName,
+                FolderModifyTime = now,
+                FolderModifyOperator = operatorId,
+                FolderModifyOperatorName = operatorName
+            };
+            settings?.Invoke(entity);
+            _instance.DataProviderManager.DmsFolderDataProvider.Insert(entity);
+            entity.FolderPath = parent.FolderPath + PathSeparator + entity.FolderId;
+            _instance.DataProviderManager.DmsFolderDataProvider.Update(entity);
+            return entity;
+        }
+
+        private static void Touch(DmsFolderDataEntity folder, UserInfo user)
+        {
+            folder.FolderModifyTime = DateTime.Now;
+            folder.FolderModifyOperator = user.IdentityId;
+            folder.FolderModifyOperatorName = user.Name;
+        }
+
+        private static int ArgOf(XElement args, string name, int defaultValue)
+        {
+            int value;
+            return int.TryParse((string)args.Element(name), out value) ? value : defaultValue;
+        }
+
+        private static List<Dictionary<string, object>> SortChildren(IEnumerable<Dictionary<string, object>> children, string sortName, bool sortDesc)
+        {
+            Func<Dictionary<string, object>, object> key = d => d.TryGetValue(sortName, out object value) && value != null ? value : d["name"];
+            return (sortDesc ? children.OrderByDescending(key) : children.OrderBy(key)).ToList();
+        }
+
+        /// <summary>
+        /// The columns of the document lists.
+        /// </summary>
+        private static List<DocInfo.DocInfoItem> ListColumns()
+        {
+            return new[] { "name", "size", "editorName", "modifyTime", "curVerNumStr" }
+                .Select(name => new DocInfo.DocInfoItem { DataType = "basic", Name = "basic:" + name, Title = name, Width = name == "name" ? 300 : 120 })
+                .ToList();
+        }
+
+        /// <summary>
+        /// A folder's columns as the folder lists show them.
+        /// </summary>
+        private static Dictionary<string, object> ToFolderDict(DmsFolderDataEntity folder)
+        {
+            return new Dictionary<string, object>
+            {
+                { "type", folder.FolderType == 1 ? 1 : 4 },
+                { "id", folder.FolderId },
+                { "name", folder.FolderName },
+                { "code", folder.FolderCode },
+                { "path", folder.FolderPath },
+                { "parentFolderId", folder.ParentFolderId },
+                { "folderType", folder.FolderType },
+                { "state", folder.FolderState },
+                { "size", folder.FolderSize },
+                { "alertSize", folder.FolderAlertSize },
+                { "maxFolderSize", folder.FolderMaxFolderSize },
+                { "maxFileSize", folder.FolderMaxFileSize },
+                { "forbiddenFileExtensions", folder.FolderForbiddenFileExtensions },
+                { "securityLevel", folder.SecurityLevelId },
+                { "childFolderCount", folder.FolderChildFoldersCount },
+                { "childFileCount", folder.FolderChildFilesCount },
+                { "createTime", folder.FolderCreateTime },
+                { "creatorId", folder.FolderCreateOperator },
+                { "creatorName", folder.FolderCreateOperatorName },
+                { "modifyTime", folder.FolderModifyTime },
+                { "editorId", folder.FolderModifyOperator },
+                { "editorName", folder.FolderModifyOperatorName },
+                { "remark", folder.FolderRemark },
+                { "isDeleted", folder.IsDeleted }
+            };
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelvoZa.Website.WebControls
+{
+    /// <summary>
+    /// The permission bits of a user on a file.
+    /// </summary>
+    public enum AccessPermissionType
+    {
+        ModifyMetadataPerm = 8
+    }
+}
