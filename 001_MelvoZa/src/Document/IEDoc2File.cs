@@ -80,5 +80,7 @@ namespace MelvoZa.Document
         public DateTime? FileDeleteTime { get; set; }
 
         public string FileDeleteOperatorName { get; set; }
+
+        public string FileLastVerName { get; set; }
     }
 }
