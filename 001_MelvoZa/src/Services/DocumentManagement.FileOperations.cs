@@ -1,55 +1,317 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
+using MelvoZa.FDFS;
+using MelvoZa.FileAgent;
+using MelvoZa.RuleStorageService;
 
 namespace MelvoZa.Services
 {
     /// <summary>
-    /// The operations on existing files: their columns in the lists, rename, move, copy, delete.
+    /// The operations on existing files: their columns in the lists, rename, move, copy, delete. A file's path is
+    /// its folder's path.
     /// </summary>
     public partial class DocumentManagement
     {
         /// <summary>
-        /// The files directly in the folder, as the lists show them.
+        /// The files (uploads not yet finished left out) directly in the folder, as the lists show them.
         /// </summary>
         private List<Dictionary<string, object>> ChildFileDicts(int folderId)
         {
-            return new List<Dictionary<string, object>>();
+            return _instance.DataProviderManager.DmsFileDataProvider
+                .Query(f => f.ParentFolderId == folderId && !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading)
+                .Select(ToFileDict)
+                .ToList();
+        }
+
+        /// <summary>
+        /// The files that ids ("3,5,8") name and that exist; empty for no ids.
+        /// </summary>
+        public int GetFileByFileIds(string token, string fileIds, out List<IEDoc2File> fileList)
+        {
+            fileList = new List<IEDoc2File>();
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success && !string.IsNullOrEmpty(fileIds))
+            {
+                fileList = fileIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                    .Select(id => ToFile(GetFileEntity(Convert.ToInt32(id))))
+                    .Where(f => f != null)
+                    .ToList();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Renames the file, and sets its remark. The name is refused as an upload's is: empty, with
+        /// '\ / : * ? " &lt; &gt; |', or that of another file of its folder.
+        /// </summary>
+        public int RenameFile(string token, int fileId, string newName, string newRemark)
+        {
+            UserInfo user;
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return EDoc2WebCode.DS_TokenInvalid;
+            }
+            DmsFileDataEntity file = GetFileEntity(fileId);
+            if (file == null)
+            {
+                return EDoc2WebCode.DS_FileNotFound;
+            }
+            if (string.IsNullOrWhiteSpace(newName) || newName.IndexOfAny(InvalidNameChars) >= 0)
+            {
+                return EDoc2WebCode.DS_FileNameFormatError;
+            }
+            if (FileNamed(file.ParentFolderId, newName.Trim(), fileId) != null)
+            {
+                return EDoc2WebCode.DS_FileNameIsAlreadyExistsInThisFolder;
+            }
+            file.FileName = newName.Trim();
+            file.FileExtName = Path.GetExtension(file.FileName);
+            file.FileRemark = newRemark;
+            file.FileModifyTime = DateTime.Now;
+            file.FileModifyOperator = user.IdentityId;
+            _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// Whether a file of the name is in the folder (or, recursive, in a folder under it): 0 and the file, or 0
+        /// and null when there is none.
+        /// </summary>
+        public int ExistsFile(string token, int folderId, string fileName, bool recursive, out IEDoc2File file)
+        {
+            file = null;
+            int result = CheckToken(token);
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (result != (int)EDocErrorCode.Success || folder == null)
+            {
+                return result == (int)EDocErrorCode.Success ? EDoc2WebCode.DS_FolderNotFound : result;
+            }
+            string inside = folder.FolderPath + PathSeparator;
+            file = ToFile(_instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FileName == fileName && !f.IsDeleted
+                && (f.ParentFolderId == folderId || (recursive && f.FilePath.StartsWith(inside)))).FirstOrDefault());
+            return result;
+        }
+
+        /// <summary>
+        /// Deletes the file: into the recycle bin (marked deleted, with the time and who did it), or for good with
+        /// its versions and their content. Its folder's count and size go down.
+        /// </summary>
+        public int DeleteFile(string token, int fileId, bool toRecycleBin, string reason, string remark)
+        {
+            UserInfo user;
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return EDoc2WebCode.DS_TokenInvalid;
+            }
+            DmsFileDataEntity file = GetFileEntity(fileId);
+            if (file == null)
+            {
+                return EDoc2WebCode.DS_FileNotFound;
+            }
+            if (toRecycleBin)
+            {
+                file.IsDeleted = true;
+                file.FileDeleteTime = DateTime.Now;
+                file.FileDeleteOperator = user.IdentityId;
+                file.FileDeleteOperatorName = user.Name;
+                _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+            }
+            else
+            {
+                foreach (DmsFileVerDataEntity fileVer in _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId))
+                {
+                    DeleteFileVerWithContent(fileVer);
+                }
+                _instance.DataProviderManager.DmsFileDataProvider.Delete(file);
+            }
+            AddToFolder(file.ParentFolderId, -1, -file.FileCurSize);
+            return result;
         }
 
         private int MoveFiles(int[] fileIds, DmsFolderDataEntity target, int operatorId, string operatorName)
         {
-            if (fileIds == null || fileIds.Length == 0)
+            List<DmsFileDataEntity> files = (fileIds ?? new int[0]).Select(GetFileEntity).ToList();
+            int result = CheckFileTarget(files, target);
+            if (result != (int)EDocErrorCode.Success)
             {
-                return (int)Common.EDocErrorCode.Success;
+                return result;
             }
-            throw new NotImplementedException();
+            foreach (DmsFileDataEntity file in files.Where(f => f.ParentFolderId != target.FolderId))
+            {
+                AddToFolder(file.ParentFolderId, -1, -file.FileCurSize);
+                file.ParentFolderId = target.FolderId;
+                file.FilePath = target.FolderPath;
+                file.FileModifyTime = DateTime.Now;
+                file.FileModifyOperator = operatorId;
+                _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+                AddToFolder(target.FolderId, 1, file.FileCurSize);
+            }
+            return result;
         }
 
+        /// <summary>
+        /// Copies the files into the target folder: each copy is a new file whose first version holds the content
+        /// of the file's current version.
+        /// </summary>
         private int CopyFiles(int[] fileIds, DmsFolderDataEntity target, UserInfo user)
         {
-            if (fileIds == null || fileIds.Length == 0)
+            List<DmsFileDataEntity> files = (fileIds ?? new int[0]).Select(GetFileEntity).ToList();
+            int result = CheckFileTarget(files.Where(f => f == null || f.ParentFolderId != target.FolderId).ToList(), target);
+            if (result != (int)EDocErrorCode.Success)
             {
-                return (int)Common.EDocErrorCode.Success;
+                return result;
             }
-            throw new NotImplementedException();
+            foreach (DmsFileDataEntity file in files)
+            {
+                DateTime now = DateTime.Now;
+                var copy = new DmsFileDataEntity
+                {
+                    FileName = FileNamed(target.FolderId, file.FileName, 0) == null ? file.FileName : CopyName(target.FolderId, file.FileName),
+                    FileExtName = file.FileExtName,
+                    FilePath = target.FolderPath,
+                    ParentFolderId = target.FolderId,
+                    FileState = (int)EDoc2FileStatus.Normal,
+                    FileCurSize = file.FileCurSize,
+                    FileRemark = file.FileRemark,
+                    FileCreateTime = now,
+                    FileCreateOperator = user.IdentityId,
+                    FileModifyTime = now,
+                    FileModifyOperator = user.IdentityId,
+                    SecurityLevelId = file.SecurityLevelId,
+                    FileType = file.FileType
+                };
+                copy.FileId = (int)_instance.DataProviderManager.DmsFileDataProvider.Insert(copy);
+                DmsFileVerDataEntity source = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(file.FileCurVerId);
+                if (source != null)
+                {
+                    int fileVerId = InsertFileVer(source.RegionId, copy.FileId, copy.FileName, source.FileVerExtName, source.FileVerSize, 1, 0, user.IdentityId);
+                    CopyContent(source.FileVerId, fileVerId);
+                    DmsFileVerDataEntity fileVer = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+                    fileVer.FileVerState = (int)EDoc2FileStatus.Normal;
+                    _instance.DataProviderManager.DmsFileVerDataProvider.Update(fileVer);
+                    copy.FileCurVerId = copy.FileLastVerId = fileVerId;
+                    _instance.DataProviderManager.DmsFileDataProvider.Update(copy);
+                }
+                AddToFolder(target.FolderId, 1, copy.FileCurSize);
+            }
+            return result;
         }
 
-        public int DeleteFile(string token, int fileId, bool toRecycleBin, string reason, string remark)
+        /// <summary>
+        /// Writes the stored content of a version into the same storage for another version.
+        /// </summary>
+        private void CopyContent(int fileVerId, int targetFileVerId)
         {
-            throw new NotImplementedException();
+            _instance.FDFSManagement.GetFileStorageInfo(fileVerId, out IList<EDoc2FileStorageInfo> storages);
+            EDoc2FileStorageInfo storage = storages.FirstOrDefault();
+            if (storage == null)
+            {
+                return;
+            }
+            IFileAgent fileAgent = FileAgentBase.Create(FA.FAInstance, _instance);
+            var target = new FAInput(targetFileVerId, FileStorageType.FILE_DATA, new RuleStorageResult { RegionId = storage.RegionId, StorageId = storage.StorageId }, null);
+            using (Stream input = fileAgent.OpenReadAsync(storage.StorageId, storage.StoragePath).Result)
+            using (Stream output = fileAgent.OpenWriteAsync(target).Result)
+            {
+                input.CopyTo(output);
+            }
         }
 
-        public int RenameFile(string token, int fileId, string newName, string newRemark)
+        /// <summary>
+        /// Success when every file exists and the target exists and holds no file of the name of one of them.
+        /// </summary>
+        private int CheckFileTarget(List<DmsFileDataEntity> files, DmsFolderDataEntity target)
         {
-            throw new NotImplementedException();
+            if (files.Any(f => f == null))
+            {
+                return EDoc2WebCode.DS_FileNotFound;
+            }
+            if (target == null)
+            {
+                return (int)EDocErrorCode.InvalidTargetFolder;
+            }
+            return files.Any(f => f.ParentFolderId != target.FolderId && FileNamed(target.FolderId, f.FileName, f.FileId) != null)
+                ? EDoc2WebCode.DS_FileNameIsAlreadyExistsInThisFolder
+                : (int)EDocErrorCode.Success;
         }
 
-        public int ExistsFile(string token, int folderId, string fileName, bool recursive, out IEDoc2File file)
+        private DmsFileDataEntity FileNamed(int folderId, string fileName, int exceptFileId)
         {
-            throw new NotImplementedException();
+            return _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted && f.FileId != exceptFileId)
+                .FirstOrDefault(f => string.Equals(f.FileName, fileName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// The name of a copy of a file into its own folder: "name (2).ext", the first number that is free.
+        /// </summary>
+        private string CopyName(int folderId, string fileName)
+        {
+            string name = Path.GetFileNameWithoutExtension(fileName);
+            string extension = Path.GetExtension(fileName);
+            int number = 2;
+            while (FileNamed(folderId, $"{name} ({number}){extension}", 0) != null)
+            {
+                number++;
+            }
+            return $"{name} ({number}){extension}";
+        }
+
+        /// <summary>
+        /// A file's columns as the document lists show them.
+        /// </summary>
+        private Dictionary<string, object> ToFileDict(DmsFileDataEntity entity)
+        {
+            IEDoc2File file = ToFile(entity);
+            var dict = new Dictionary<string, object>
+            {
+                { "id", file.FileId },
+                { "name", file.FileName },
+                { "path", file.FilePath },
+                { "parentFolderId", file.ParentFolderId },
+                { "fileType", file.FileType },
+                { "state", file.FileState },
+                { "size", file.FileCurSize },
+                { "curSize", file.FileCurSize },
+                { "curVerId", file.FileCurVerId },
+                { "curVerNumStr", file.FileCurVerNumStr },
+                { "lastVerId", file.FileLastVerId },
+                { "lastVerNumStr", file.FileLastVerNumStr },
+                { "remark", file.FileRemark },
+                { "securityLevel", file.SecurityLevelId },
+                { "createTime", file.FileCreateTime },
+                { "creatorId", file.FileCreateOperator },
+                { "modifyTime", file.FileModifyTime },
+                { "editorId", file.FileModifyOperator },
+                { "currentOperatorId", entity.FileCurrentOperatorId }
+            };
+            if (file.FileType == (int)EDoc2File.FileTypeEnum.ShortCut)
+            {
+                GetShortcut(file.FileId, out Dictionary<string, object> shortcut);
+                dict["shortcut"] = shortcut["shortcut"];
+            }
+            return dict;
+        }
+
+        /// <summary>
+        /// The shortcut that the file (of type 32) stands for: {"shortcut": {entryId, entryType}}, empty entries when
+        /// it has none.
+        /// </summary>
+        public int GetShortcut(int fileId, out Dictionary<string, object> shortCut)
+        {
+            DmsShortcutDataEntity entity = _instance.DataProviderManager.DmsShortcutDataProvider.SelectByPrimaryKeys(fileId);
+            shortCut = new Dictionary<string, object>
+            {
+                { "shortcut", entity == null ? new Dictionary<string, object>() : new Dictionary<string, object> { { "entryId", entity.ScObjId }, { "entryType", entity.ScObjType } } }
+            };
+            return entity == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
         }
 
         public int GetFileUserPermission(string token, int fileId, out int permission)

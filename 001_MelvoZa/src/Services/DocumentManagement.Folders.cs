@@ -200,7 +200,7 @@ namespace MelvoZa.Services
             }
             DmsFolderDataEntity target = GetFolderEntity(targetFolderId);
             List<DmsFolderDataEntity> folders = (folderIds ?? new int[0]).Select(GetFolderEntity).ToList();
-            result = CheckTarget(target, folders);
+            result = CheckTarget(target, folders, true);
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
@@ -244,6 +244,14 @@ namespace MelvoZa.Services
                 {
                     foreach (DmsFolderDataEntity inside in FolderTree(folder))
                     {
+                        foreach (DmsFileDataEntity file in _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.ParentFolderId == inside.FolderId))
+                        {
+                            foreach (DmsFileVerDataEntity fileVer in _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == file.FileId))
+                            {
+                                DeleteFileVerWithContent(fileVer);
+                            }
+                            _instance.DataProviderManager.DmsFileDataProvider.Delete(file);
+                        }
                         _instance.DataProviderManager.DmsFolderDataProvider.Delete(inside);
                     }
                 }
@@ -291,6 +299,11 @@ namespace MelvoZa.Services
                     inside.FolderPath = newPath + inside.FolderPath.Substring(oldPath.Length);
                     _instance.DataProviderManager.DmsFolderDataProvider.Update(inside);
                 }
+                foreach (DmsFileDataEntity file in _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FilePath == oldPath || f.FilePath.StartsWith(oldPath + PathSeparator)))
+                {
+                    file.FilePath = newPath + file.FilePath.Substring(oldPath.Length);
+                    _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+                }
                 folder.ParentFolderId = target.FolderId;
                 folder.FolderModifyTime = DateTime.Now;
                 folder.FolderModifyOperator = operatorId;
@@ -301,10 +314,10 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Success when the target exists and is neither one of the folders nor inside one, and holds no folder of
-        /// the name of one of them.
+        /// Success when the target exists and is neither one of the folders nor inside one, and holds no other
+        /// folder of the name of one of them (for a copy, not even the folder itself).
         /// </summary>
-        private int CheckTarget(DmsFolderDataEntity target, List<DmsFolderDataEntity> folders)
+        private int CheckTarget(DmsFolderDataEntity target, List<DmsFolderDataEntity> folders, bool copying = false)
         {
             if (folders.Any(f => f == null) || target == null)
             {
@@ -316,7 +329,7 @@ namespace MelvoZa.Services
                 {
                     return (int)EDocErrorCode.InvalidTargetFolder;
                 }
-                if (folder.ParentFolderId != target.FolderId && SiblingNamed(target.FolderId, folder.FolderName, folder.FolderId) != null)
+                if ((copying || folder.ParentFolderId != target.FolderId) && SiblingNamed(target.FolderId, folder.FolderName, folder.FolderId) != null)
                 {
                     return (int)EDocErrorCode.DuplicatedObject;
                 }

@@ -110,11 +110,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetFileByFileIds(string token, string fileIds, out List<IEDoc2File> fileList)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetFolderPublisInfoByCode(string code, out IEDoc2FolderPublish publish)
         {
             throw new NotImplementedException();
@@ -319,11 +314,6 @@ namespace MelvoZa.Services
         }
 
         public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetShortcut(int fileId, out Dictionary<string, object> shortCut)
         {
             throw new NotImplementedException();
         }

@@ -43,5 +43,16 @@ namespace MelvoZa.Data.DataEntities
         public int FileType { get; set; }
 
         public bool IsDeleted { get; set; }
+
+        public DateTime? FileDeleteTime { get; set; }
+
+        public int? FileDeleteOperator { get; set; }
+
+        public string FileDeleteOperatorName { get; set; }
+
+        /// <summary>
+        /// The user who holds the file locked (0 when it is not).
+        /// </summary>
+        public int? FileCurrentOperatorId { get; set; }
     }
 }
