@@ -280,6 +280,22 @@ namespace MelvoZa.Website
             return Uri.EscapeDataString(fileName);
         }
 
+        /// <summary>
+        /// Whether the text is a GUID.
+        /// </summary>
+        public static bool IsGuidByParse(string text)
+        {
+            return Guid.TryParse(text, out Guid guid);
+        }
+
+        /// <summary>
+        /// The block a file of this length is pushed to a client in: the whole file, at most 100 KB.
+        /// </summary>
+        public static int GetPushBlockLength(long fileLength)
+        {
+            return (int)Math.Max(1, Math.Min(fileLength, 102400));
+        }
+
         private static string RequestToken
         {
             get

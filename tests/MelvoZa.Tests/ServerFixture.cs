@@ -117,6 +117,17 @@ namespace MelvoZa.Tests
             return System.Text.Json.JsonSerializer.Deserialize<string>(await response.Content.ReadAsStringAsync());
         }
 
+        /// <summary>
+        /// Uploads a new file into a folder through the temp-file upload, in one part; answers its JSON.
+        /// </summary>
+        public async Task<System.Text.Json.JsonElement> UploadAsync(string token, int folderId, string fileName, byte[] content)
+        {
+            var body = new ByteArrayContent(content);
+            body.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
+            HttpResponseMessage response = await Client.PostAsync($"/upload/tempfile?token={token}&folderId={folderId}&fileName={Uri.EscapeDataString(fileName)}", body);
+            return System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
         private void Start(string file, string arguments, string folder, Dictionary<string, string> environment, StringBuilder output)
         {
             var info = new ProcessStartInfo(file, arguments)

@@ -20,6 +20,10 @@ namespace MelvoZa.Region
 
         public string RegionServer { get; set; }
 
+        public int RegionPort { get; set; }
+
+        public string IntranetAddress { get; set; }
+
         public StoragePlatform StoragePlatform { get; set; }
 
         /// <summary>

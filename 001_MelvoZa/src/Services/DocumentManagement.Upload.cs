@@ -176,6 +176,15 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// The top folder of the attachments.
+        /// </summary>
+        public int GetAttachRootId(out int attachRootId)
+        {
+            attachRootId = TopAttachmentFolderId;
+            return (int)EDocErrorCode.Success;
+        }
+
         public int GetFileById(int fileId, out IEDoc2File file)
         {
             file = ToFile(GetFileEntity(fileId));

@@ -76,16 +76,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetAttachRootId(out int attachRootId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetPhysicalFileVer(string token, int fileId, int fileVerId, int requiredPermission, out IEDoc2FileVer fileVer)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize, bool refresh)
         {
             throw new NotImplementedException();
@@ -106,11 +96,6 @@ namespace MelvoZa.Services
         }
 
         public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFileByFileIds(string token, string fileIds, out List<IEDoc2File> fileList)
         {
             throw new NotImplementedException();
         }
@@ -164,6 +149,11 @@ namespace MelvoZa.Services
         /// The folder that holds the users' personal folders.
         /// </summary>
         public const int TopPersonalFolderId = 2;
+
+        /// <summary>
+        /// The folder that holds the files attached to other files and to messages.
+        /// </summary>
+        public const int TopAttachmentFolderId = 3;
 
         /// <summary>
         /// The folder that holds the folders of decompressed archives.
@@ -418,7 +408,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Creates, once, the top folders whose ids the program names: the company folder 1, the personal folders' 2,
+        /// Creates, once, the top folders whose ids the program names: the company folder 1, the personal folders' 2, the attachments' 3,
         /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is).
         /// </summary>
         private void CreateTopFolders()
@@ -435,6 +425,7 @@ namespace MelvoZa.Services
                 }
                 CreateTopFolder(TopPublicFolderId, "Company", (int)FolderTypeEnum.PublicFolder);
                 CreateTopFolder(TopPersonalFolderId, "Personal", 0);
+                CreateTopFolder(TopAttachmentFolderId, "Attachment", 0);
                 CreateTopFolder(TopCompressedFolderId, "Compressed", 0);
                 CreateTopFolder(TopTeamFolderId, "Team", 0);
                 topFoldersCreated = true;

@@ -14,9 +14,14 @@ namespace MelvoZa.Services
             throw new System.NotImplementedException();
         }
 
+        /// <summary>
+        /// Whether a download of the file must be encrypted: never, as no encryption engine is installed on this
+        /// server (see EncryptedEngine).
+        /// </summary>
         public int GetCurrentEncryptHeadSizeByFileInfo(int fileVerId, int fileId, string fileName, out bool isNeedEncryped, bool checkEncrypt)
         {
-            throw new NotImplementedException();
+            isNeedEncryped = false;
+            return 0;
         }
     }
 }

@@ -15,6 +15,8 @@ namespace MelvoZa.Services
     {
         T GetInstanceCfgValue<T>(string cfgName, T defaultValue);
 
+        string GetRegisterInfo();
+
         string GetInstanceCfgImage(string cfgName);
 
         int GetConfigValue(string token, string cfgName, out string cfgValue);

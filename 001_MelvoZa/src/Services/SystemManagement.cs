@@ -367,5 +367,10 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public string GetRegisterInfo()
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -6,14 +6,19 @@ namespace MelvoZa.Services
 {
     public class WatermarkManagement : EDoc2ServiceBase, IWatermarkManagement, IBaseManagement
     {
+        /// <summary>
+        /// The watermarks set on the folder. Nothing in this build sets a folder watermark yet (its settings
+        /// come with the watermark handlers), so the list is empty.
+        /// </summary>
         public int GetWatermarkByFolderId(string token, int folderId, out List<EDoc2FolderWatermark> watermarks)
         {
-            throw new NotImplementedException();
+            watermarks = new List<EDoc2FolderWatermark>();
+            return 0;
         }
 
         public bool IsExistWatermarkByFolderId(int folderId)
         {
-            throw new NotImplementedException();
+            return GetWatermarkByFolderId(null, folderId, out List<EDoc2FolderWatermark> watermarks) == 0 && watermarks.Count > 0;
         }
     }
 }

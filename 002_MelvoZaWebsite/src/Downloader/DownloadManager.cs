@@ -1,5 +1,7 @@
 using System;
 using System.Text;
+using System.Threading.Tasks;
+using MelvoZa.Common.Cache;
 using MelvoZa.Common.Cache.CacheDependency;
 using MelvoZa.Downloader.Model;
 using MelvoZa.Website.Download.Downloader;
@@ -13,6 +15,51 @@ namespace MelvoZa.Downloader
     public class DownloadManager
     {
         public static DownloadManager Downloader { get; } = new DownloadManager();
+
+        /// <summary>
+        /// Downloads what the request's check result ("regionHash") names, to the response: one file as it is,
+        /// several as a zip in the temp folder.
+        /// </summary>
+        public Task<int> Download()
+        {
+            return CreateDownloader().Download();
+        }
+
+        /// <summary>
+        /// Downloads as a task whose zip progress GetZipStatus tells; async builds the zip in the background.
+        /// </summary>
+        public Task<int> Download(string taskId, bool async)
+        {
+            DownloaderBase downloader = CreateDownloader();
+            downloader.ZipGuid = taskId;
+            downloader.Async = async;
+            return downloader.Download();
+        }
+
+        /// <summary>
+        /// The zip progress of a download task; null when there is no such task.
+        /// </summary>
+        public ZipStatus GetZipStatus(string taskId)
+        {
+            return new EDoc2CacheManager("zipCache", true)[taskId] as ZipStatus;
+        }
+
+        /// <summary>
+        /// The downloader of the request, chosen as its check is: a publish code, a share code, or a plain
+        /// download.
+        /// </summary>
+        internal static DownloaderBase CreateDownloader()
+        {
+            if (!string.IsNullOrEmpty(Website.PageHelper.GetFormValue("code", string.Empty)))
+            {
+                return new PublishDownloader();
+            }
+            if (!string.IsNullOrEmpty(Website.PageHelper.GetQueryStringValue("shareCode", string.Empty)))
+            {
+                return new ShareDownloader();
+            }
+            return new GeneralDownloader();
+        }
 
         /// <summary>
         /// The check result a download hash names: the hash is the cache key, followed for a single file by

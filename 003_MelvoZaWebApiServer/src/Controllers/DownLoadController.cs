@@ -1,4 +1,7 @@
+using MelvoZa.Document;
+using MelvoZa.Downloader;
 using MelvoZa.Encryption;
+using MelvoZa.FDFS;
 using MelvoZa.FileAgent;
 using MelvoZa.Package.Log;
 using MelvoZa.Region;
@@ -100,8 +103,9 @@ namespace MelvoZa.WebApiServer.Controllers
                     return new EmptyResult();
                 }
 
-                DateTime date = DateTime.ParseExact(strParames[0],
-                "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                // The zips are named "{time}_{random hex}.zip", the time to the second or to the millisecond.
+                DateTime date = DateTime.ParseExact(strParames[0].Split('_')[0],
+                new[] { "yyyyMMddHHmmss", "yyyyMMddHHmmssfff" }, CultureInfo.CurrentCulture, DateTimeStyles.None);
                 
             }
             catch (Exception)
@@ -298,7 +302,7 @@ namespace MelvoZa.WebApiServer.Controllers
             }
 
             string downloadTempPath = string.Empty;
-            int nResult = TempFileUtils.GetTempFilePathByVerId(token, editType, verId, ref downloadTempPath, out bool isTrueVerId);
+            int nResult = TempFileUtils.GetTempFilePathByVerId(token, editType, verId, out downloadTempPath, out bool isTrueVerId);
             string fileName = Path.GetFileName(downloadTempPath);
 
             byte[] buffer = new byte[102400];
@@ -518,7 +522,7 @@ namespace MelvoZa.WebApiServer.Controllers
             }
             else
             {
-                WebsiteUtility.Instance.RegionManagement.GetRegionById(regionId, ref iEDoc2Region);
+                WebsiteUtility.Instance.RegionManagement.GetRegionById(regionId, out iEDoc2Region);
                 if (iEDoc2Region != null && iEDoc2Region.RegionType == RegionTypes.SecondaryRegion)
                 {
                     primaryUrl = System.Environment.GetEnvironmentVariable("PRIMARYURL");

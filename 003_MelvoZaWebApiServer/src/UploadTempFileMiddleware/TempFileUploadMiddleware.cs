@@ -17,7 +17,7 @@ namespace MelvoZa.UploadTempFileMiddleware
 {
     /// <summary>
     /// Takes a POST to ".../upload/tempfile" and keeps each uploaded file (or the raw body) as a temp file under
-    /// {StorageRoot}/tempfiles, named by a new id; answers {"result":0,"files":[{"id","fileName","size"}]}.
+    /// {StorageRoot}/tempfiles, named by a new id (its file name beside it in "{id}.name"); answers {"result":0,"files":[{"id","fileName","size"}]}.
     /// A file comes in parts: a part that names the "id" of a temp file is added to its end. The part that names
     /// a "folderId" (or a "fileId") ends the upload: the whole temp file becomes a new file of that folder (or a
     /// new version of that file, by "strategy": majorUpgrade, minorUpgrade or overlayLatestVersion), its content
@@ -109,11 +109,10 @@ namespace MelvoZa.UploadTempFileMiddleware
         /// </summary>
         private static async Task<Dictionary<string, object>> SaveAsync(Stream stream, string id, string fileName)
         {
-            string path = null;
+            string path;
             if (!string.IsNullOrEmpty(id))
             {
-                string[] found = Directory.GetFiles(TempFileDirectory, Path.GetFileName(id) + ".*");
-                path = found.Length > 0 ? found[0] : Path.Combine(TempFileDirectory, Path.GetFileName(id));
+                path = Path.Combine(TempFileDirectory, Path.GetFileName(id));
                 if (!File.Exists(path))
                 {
                     throw new FileNotFoundException("No temp file " + id);
@@ -123,7 +122,7 @@ namespace MelvoZa.UploadTempFileMiddleware
             else
             {
                 id = Guid.NewGuid().ToString("N");
-                path = Path.Combine(TempFileDirectory, id + Path.GetExtension(fileName));
+                path = Path.Combine(TempFileDirectory, id);
                 File.WriteAllText(path + ".name", fileName);
             }
             using (var output = new FileStream(path, FileMode.Append, FileAccess.Write))

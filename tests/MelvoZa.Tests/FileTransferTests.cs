@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using MySqlConnector;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// E1: a file uploaded through the temp-file upload becomes a file of its folder under the folder's rules;
+    /// E2: the download sends one file as it is stored, several as one zip.
+    /// </summary>
+    [Collection("server")]
+    public class FileTransferTests
+    {
+        private readonly ServerFixture server;
+
+        public FileTransferTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task FileUploadedInTwoPartsIsReadBackByteForByte()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            byte[] first = Enumerable.Range(0, 70000).Select(i => (byte)(i * 7)).ToArray();
+            byte[] second = Encoding.UTF8.GetBytes("and the end");
+
+            JsonElement part = await PostPartAsync($"token={token}&fileName=parts.bin", first);
+            string id = part.GetProperty("files")[0].GetProperty("id").GetString();
+            JsonElement done = await PostPartAsync($"token={token}&id={id}&folderId=1", second);
+
+            Assert.Equal(0, done.GetProperty("result").GetInt32());
+            int fileId = done.GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            Assert.Equal(first.Concat(second).ToArray(), await DownloadAsync(token, $"fileIds={fileId}"));
+        }
+
+        [Fact]
+        public async Task FolderRulesRefuseAForbiddenExtensionAndATakenName()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await ExecuteAsync("update DmsFolder set FolderForbiddenFileExtensions = 'exe;bat', FolderMaxFileSize = 100 where FolderId = 3");
+
+            JsonElement forbidden = await server.UploadAsync(token, 3, "setup.EXE", new byte[] { 1 });
+            JsonElement tooLarge = await server.UploadAsync(token, 3, "large.txt", new byte[101]);
+            JsonElement allowed = await server.UploadAsync(token, 3, "notes.txt", new byte[] { 1 });
+            JsonElement taken = await server.UploadAsync(token, 3, "notes.txt", new byte[] { 2 });
+            JsonElement noFolder = await server.UploadAsync(token, 99999, "notes.txt", new byte[] { 2 });
+
+            Assert.Equal(611, forbidden.GetProperty("result").GetInt32());
+            Assert.Equal(619, tooLarge.GetProperty("result").GetInt32());
+            Assert.Equal(0, allowed.GetProperty("result").GetInt32());
+            Assert.Equal(610, taken.GetProperty("result").GetInt32());
+            Assert.Equal(801, noFolder.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task TwoFilesDownloadAsOneZipWithBothEntries()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string stamp = Guid.NewGuid().ToString("N");
+            int first = (await server.UploadAsync(token, 1, $"a{stamp}.txt", Encoding.UTF8.GetBytes("first"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            int second = (await server.UploadAsync(token, 1, $"b{stamp}.txt", Encoding.UTF8.GetBytes("second"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            string hash = await CheckAsync(token, $"fileIds={first},{second}");
+            JsonElement task = JsonDocument.Parse(await PostFormAsync($"/DownLoad?regionHash={Uri.EscapeDataString(hash)}&token={token}", "async", "true")).RootElement;
+            string taskId = task.GetProperty("pTaskId").GetString();
+            JsonElement progress = default;
+            for (int i = 0; i < 30; i++)
+            {
+                progress = JsonDocument.Parse(await PostFormAsync($"/DownLoad/GetZipProgress?token={token}", "pTaskId", taskId)).RootElement;
+                if (progress.GetProperty("status").GetString() == "Complete")
+                {
+                    break;
+                }
+                await Task.Delay(500);
+            }
+            byte[] zip = await server.Client.GetByteArrayAsync($"/DownLoad/GetFile?fileName={progress.GetProperty("zipName").GetString()}");
+
+            using (var archive = new ZipArchive(new MemoryStream(zip)))
+            {
+                Assert.Equal("first", new StreamReader(archive.GetEntry($"a{stamp}.txt").Open()).ReadToEnd());
+                Assert.Equal("second", new StreamReader(archive.GetEntry($"b{stamp}.txt").Open()).ReadToEnd());
+            }
+        }
+
+        [Fact]
+        public async Task DownloadCheckOfAMissingFileAnswers701()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            JsonElement check = JsonDocument.Parse(await PostFormAsync($"/DownLoad/DownLoadCheck?token={token}&file_id=99999", "x", "")).RootElement;
+
+            Assert.Equal(701, check.GetProperty("nResult").GetInt32());
+        }
+
+        /// <summary>
+        /// The download check, then the download of what it allows.
+        /// </summary>
+        internal async Task<byte[]> DownloadAsync(string token, string query)
+        {
+            string hash = await CheckAsync(token, query);
+            return await server.Client.GetByteArrayAsync($"/DownLoad?regionHash={Uri.EscapeDataString(hash)}&token={token}");
+        }
+
+        private async Task<string> CheckAsync(string token, string query)
+        {
+            string[] pair = query.Split('=');
+            JsonElement check = JsonDocument.Parse(await PostFormAsync($"/DownLoad/DownLoadCheck?token={token}", pair[0], pair[1])).RootElement;
+            Assert.Equal(0, check.GetProperty("nResult").GetInt32());
+            return check.GetProperty("RegionHash").GetString();
+        }
+
+        private async Task<string> PostFormAsync(string path, string name, string value)
+        {
+            HttpResponseMessage response = await server.Client.PostAsync(path, new FormUrlEncodedContent(new Dictionary<string, string> { { name, value } }));
+            return await response.Content.ReadAsStringAsync();
+        }
+
+        private async Task<JsonElement> PostPartAsync(string query, byte[] content)
+        {
+            var body = new ByteArrayContent(content);
+            body.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
+            HttpResponseMessage response = await server.Client.PostAsync("/upload/tempfile?" + query, body);
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
+        private async Task ExecuteAsync(string sql)
+        {
+            using (var connection = new MySqlConnection(server.ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = connection.CreateCommand();
+                command.CommandText = sql;
+                await command.ExecuteNonQueryAsync();
+            }
+        }
+    }
+}
