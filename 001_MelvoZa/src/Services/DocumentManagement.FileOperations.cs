@@ -30,23 +30,6 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The files that ids ("3,5,8") name and that exist; empty for no ids.
-        /// </summary>
-        public int GetFileByFileIds(string token, string fileIds, out List<IEDoc2File> fileList)
-        {
-            fileList = new List<IEDoc2File>();
-            int result = CheckToken(token);
-            if (result == (int)EDocErrorCode.Success && !string.IsNullOrEmpty(fileIds))
-            {
-                fileList = fileIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
-                    .Select(id => ToFile(GetFileEntity(Convert.ToInt32(id))))
-                    .Where(f => f != null)
-                    .ToList();
-            }
-            return result;
-        }
-
-        /// <summary>
         /// Renames the file, and sets its remark. The name is refused as an upload's is: empty, with
         /// '\ / : * ? " &lt; &gt; |', or that of another file of its folder.
         /// </summary>

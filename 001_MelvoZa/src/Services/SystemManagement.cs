@@ -372,5 +372,10 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public string GetRegisterInfo()
+        {
+            throw new NotImplementedException();
+        }
     }
 }
