@@ -7,7 +7,8 @@ using MelvoZa.Team;
 namespace MelvoZa.Services
 {
     /// <summary>
-    /// Root folders, folder sizes and the other folder settings.
+    /// The other calls of the folder handlers: root folders, folder sizes and settings, team folders, and the
+    /// permissions and offline permissions of folders and files.
     /// </summary>
     public partial class DocumentManagement
     {
@@ -47,6 +48,61 @@ namespace MelvoZa.Services
         }
 
         public int FileVersionContentTypeCheck(string extension)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetDissolvedTeamFolderChildren(string token, int folderId, int docViewId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out List<DocView.DocViewInfo> docViewInfos, out IDocListInfo docList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamChildren(string token, int folderId, string sortName, bool sortDesc, int pageSize, int pageNum, out int total, out List<TeamInfo> teamList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetNewTeamChildren(string token, int folderId, string sortName, bool sortDesc, int pageSize, int pageNum, out int total, out List<TeamInfo> teamList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamUserCount(string token, int teamId, out int writeCount, out int readCount)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamFolderMaxSizeDefault(string token, ref long maxSize)
+        {
+            throw new NotImplementedException();
+        }
+
+        public DocPermissionEntry Init_DocPermissionEntry(int entryId, int memberType, int memberId, string memberName, int permission, int startPermMask, int endPermMask, DateTime startTime, DateTime expiredTime)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFolderPermissions(string token, int folderId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFilePermissions(string token, int fileId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetOfflineAllPerms(string token, string objectType, int objectId, out List<IEDoc2OfflinePerm> perms)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetOfflinePerms(string token, string objectType, List<IEDoc2OfflinePerm> addPerms, List<IEDoc2OfflinePerm> deletePerms, List<IEDoc2OfflinePerm> updatePerms)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFolderOfflinePerm(string token, int folderId, out bool offlineEnable)
         {
             throw new NotImplementedException();
         }

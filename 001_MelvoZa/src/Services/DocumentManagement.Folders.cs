@@ -329,7 +329,7 @@ namespace MelvoZa.Services
                 {
                     return (int)EDocErrorCode.InvalidTargetFolder;
                 }
-                if ((copying || folder.ParentFolderId != target.FolderId) && SiblingNamed(target.FolderId, folder.FolderName, folder.FolderId) != null)
+                if ((copying || folder.ParentFolderId != target.FolderId) && SiblingNamed(target.FolderId, folder.FolderName, copying ? 0 : folder.FolderId) != null)
                 {
                     return (int)EDocErrorCode.DuplicatedObject;
                 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MelvoZa.Document;
-using MelvoZa.PermCtrl.DocPerm;
-using MelvoZa.Team;
 
 namespace MelvoZa.Services
 {

@@ -459,9 +459,15 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Writes an operation of the back office (what kind of object, the operation, its remark and who did it)
+        /// to the operation log.
+        /// </summary>
         public void BackgroundOperationLogAddorDelete(string token, string type, string remark, string operation)
         {
-            throw new NotImplementedException();
+            Dto.Org.UserInfo user;
+            _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
+            Package.Log.LogManager.Info("BackgroundOperation", $"{operation} {type} by {user?.Account}: {remark}");
         }
 
         public void BackgroundOperationLogUpdate(string token, string type, object oldValue, object newValue, string remark)

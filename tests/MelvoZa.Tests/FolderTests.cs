@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// D1: a folder's children, paged; D2: creating, renaming, moving, copying and deleting folders, with the names
+    /// and targets the code refuses; D3: the same operations on files.
+    /// </summary>
+    [Collection("server")]
+    public class FolderTests
+    {
+        private readonly ServerFixture server;
+
+        public FolderTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task TreeUnderTheCompanyFolderListsANewFolderPageByPage()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int first = await CreateFolderAsync(token, 1, "D1 first " + Guid.NewGuid().ToString("N"));
+            int second = await CreateFolderAsync(token, 1, "D1 second " + Guid.NewGuid().ToString("N"));
+
+            HttpResponseMessage tree = await server.Client.PostAsync("/WebCore/LoadChildren", Form(("token", token), ("fId", "1"), ("loadType", "3"), ("folderType", "2")));
+            JsonElement treeResult = JsonDocument.Parse(await tree.Content.ReadAsStringAsync()).RootElement;
+            Assert.Equal(0, treeResult.GetProperty("result").GetInt32());
+            Assert.Contains(treeResult.GetProperty("folders").EnumerateArray(), f => f.GetProperty("Id").GetInt32() == first);
+
+            var ids = new List<int>();
+            for (int page = 1; page <= 2; page++)
+            {
+                JsonElement list = await ChildrenAsync(token, 1, $"<GetListArgs><PageNum>{page}</PageNum><PageSize>1</PageSize><SortInfoName>basic:id</SortInfoName><SortDesc>true</SortDesc></GetListArgs>");
+                JsonElement folders = list.GetProperty("docListInfo").GetProperty("FoldersInfo");
+                Assert.Equal(1, folders.GetArrayLength());
+                ids.Add(folders[0].GetProperty("id").GetInt32());
+            }
+            Assert.Equal(new[] { second, first }, ids);
+        }
+
+        [Fact]
+        public async Task FoldersAreCreatedRenamedMovedCopiedAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string suffix = Guid.NewGuid().ToString("N");
+            int outer = await CreateFolderAsync(token, 1, "Outer " + suffix);
+            int inner = await CreateFolderAsync(token, 1, "Inner " + suffix);
+
+            Assert.Equal(0, await ResultAsync(token, "RenameFolder", ("folderId", inner.ToString()), ("newName", "Renamed " + suffix)));
+            Assert.Equal(0, await ResultAsync(token, "MoveFolderFiles", ("folders", inner.ToString()), ("destFolderId", outer.ToString())));
+            Assert.Equal(0, await ResultAsync(token, "CopyFolderFiles", ("folders", inner.ToString()), ("destFolderId", "1")));
+            Assert.Equal(0, await ResultAsync(token, "DeleteFolderFiles", ("folders", inner.ToString())));
+
+            Assert.Empty((await ChildrenAsync(token, outer, "")).GetProperty("docListInfo").GetProperty("FoldersInfo").EnumerateArray());
+            Assert.Contains((await ChildrenAsync(token, 1, "")).GetProperty("docListInfo").GetProperty("FoldersInfo").EnumerateArray(),
+                f => f.GetProperty("name").GetString() == "Renamed " + suffix);
+            Assert.Equal(1, await ResultAsync(token, "GetFolderChildren", ("fid", inner.ToString())));
+        }
+
+        [Fact]
+        public async Task EmptyOrTakenNamesAndMovesIntoItselfAreRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "Taken " + Guid.NewGuid().ToString("N");
+            int parent = await CreateFolderAsync(token, 1, name);
+            int child = await CreateFolderAsync(token, parent, "Child");
+
+            Assert.Equal(2, await ResultAsync(token, "CreateFolder", ("parentFolderId", "1"), ("name", " ")));
+            Assert.Equal(806, await ResultAsync(token, "CreateFolder", ("parentFolderId", "1"), ("name", name.ToUpper())));
+            int other = await CreateFolderAsync(token, parent, "Other");
+            Assert.Equal(806, await ResultAsync(token, "RenameFolder", ("folderId", other.ToString()), ("newName", "CHILD")));
+            Assert.Equal(2009, await ResultAsync(token, "MoveFolderFiles", ("folders", parent.ToString()), ("destFolderId", child.ToString())));
+            Assert.Equal(2009, await ResultAsync(token, "MoveFolderFiles", ("folders", parent.ToString()), ("destFolderId", "99999")));
+            Assert.Equal(806, await ResultAsync(token, "CopyFolderFiles", ("folders", parent.ToString()), ("destFolderId", "1")));
+            Assert.Equal(1, await ResultAsync(token, "DeleteFolderFiles", ("folders", "1")));
+        }
+
+        [Fact]
+        public async Task FilesAreRenamedMovedCopiedAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string suffix = Guid.NewGuid().ToString("N");
+            int source = await CreateFolderAsync(token, 1, "Files " + suffix);
+            int target = await CreateFolderAsync(token, 1, "Target " + suffix);
+            int first = (await server.UploadAsync(token, source, "first.txt", new byte[] { 1, 2, 3 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            int second = (await server.UploadAsync(token, source, "second.txt", new byte[] { 4 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            Assert.Equal(610, await ResultAsync(token, "RenameFile", ("fileId", first.ToString()), ("newName", "SECOND.txt")));
+            Assert.Equal(0, await ResultAsync(token, "RenameFile", ("fileId", first.ToString()), ("newName", "renamed.txt")));
+            Assert.Equal(0, await ResultAsync(token, "MoveFolderFiles", ("files", first.ToString()), ("destFolderId", target.ToString())));
+            Assert.Equal(0, await ResultAsync(token, "CopyFolderFiles", ("files", first.ToString()), ("destFolderId", source.ToString())));
+            Assert.Equal(0, await ResultAsync(token, "DeleteFolderFiles", ("files", second.ToString())));
+
+            Assert.Equal(new[] { "renamed.txt" }, await FileNamesAsync(token, target));
+            Assert.Equal(new[] { "renamed.txt" }, await FileNamesAsync(token, source));
+        }
+
+        private async Task<string[]> FileNamesAsync(string token, int folderId)
+        {
+            JsonElement list = await ChildrenAsync(token, folderId, "");
+            return list.GetProperty("docListInfo").GetProperty("FilesInfo").EnumerateArray().Select(f => f.GetProperty("name").GetString()).ToArray();
+        }
+
+        private async Task<int> CreateFolderAsync(string token, int parentFolderId, string name)
+        {
+            JsonElement created = await WebClientAsync(token, "CreateFolder", ("parentFolderId", parentFolderId.ToString()), ("name", name));
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            return created.GetProperty("folder").GetProperty("id").GetInt32();
+        }
+
+        private Task<JsonElement> ChildrenAsync(string token, int folderId, string argsXml)
+        {
+            return WebClientAsync(token, "GetFolderChildren", ("fid", folderId.ToString()), ("argsXml", argsXml));
+        }
+
+        private async Task<int> ResultAsync(string token, string fun, params (string, string)[] values)
+        {
+            return (await WebClientAsync(token, fun, values)).GetProperty("result").GetInt32();
+        }
+
+        private async Task<JsonElement> WebClientAsync(string token, string fun, params (string, string)[] values)
+        {
+            var form = Form(values.Concat(new[] { ("module", "WebClient"), ("fun", fun), ("token", token) }).ToArray());
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", form);
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
+        private static FormUrlEncodedContent Form(params (string Key, string Value)[] values)
+        {
+            return new FormUrlEncodedContent(values.Select(v => new KeyValuePair<string, string>(v.Key, v.Value)));
+        }
+    }
+}
