@@ -7,7 +7,7 @@ namespace MelvoZa
     /// <summary>
     /// The instance the application runs: it creates each management once and hands itself to them.
     /// </summary>
-    public class EDoc2Instance : IEDoc2Instance
+    public partial class EDoc2Instance : IEDoc2Instance
     {
         public EDoc2Instance(string name)
         {
@@ -36,6 +36,8 @@ namespace MelvoZa
             TeamManagement = Create<TeamManagement>();
             WatermarkManagement = Create<WatermarkManagement>();
             MailManagement = Create<MailManagement>();
+            CronTaskManagement = Create<CronTaskManagement>();
+            SchedulerManagement = Create<SchedulerManagement>();
         }
 
         public string Name { get; private set; }
@@ -54,7 +56,7 @@ namespace MelvoZa
         /// </summary>
         public LicenseInfo License
         {
-            get { return new LicenseInfo { InstanceName = Name, VerifiedOk = false, EnabledModules = string.Empty }; }
+            get { return new LicenseInfo { InstanceName = Name, VerifiedOk = false, ProductSeries = string.Empty, ProductType = string.Empty, EnabledModules = string.Empty }; }
         }
 
         public string ProductVersion
@@ -107,9 +109,15 @@ namespace MelvoZa
 
         public ITeamManagement TeamManagement { get; private set; }
 
+        public PermCtrl.PermModule PermModule { get; } = new PermCtrl.PermModule();
+
         public IWatermarkManagement WatermarkManagement { get; private set; }
 
         public IMailManagement MailManagement { get; private set; }
+        public ICronTaskManagement CronTaskManagement { get; private set; }
+
+        public ISchedulerManagement SchedulerManagement { get; private set; }
+
         public IFileDecryptManagement FileDecryptManagement
         {
             get { throw new System.NotImplementedException(); }
@@ -120,11 +128,6 @@ namespace MelvoZa
             var management = new T();
             management.Initialize(this);
             return management;
-        }
-
-        public IAccessControlModule PermModule
-        {
-            get { return AccessControlModule; }
         }
 
         public int TeamRootFolderId

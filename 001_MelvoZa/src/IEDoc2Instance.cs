@@ -7,7 +7,7 @@ namespace MelvoZa
     /// <summary>
     /// One running document instance and the managements it offers.
     /// </summary>
-    public interface IEDoc2Instance
+    public partial interface IEDoc2Instance
     {
         string Name { get; }
 
@@ -65,17 +65,18 @@ namespace MelvoZa
 
         IWatermarkManagement WatermarkManagement { get; }
 
+        PermCtrl.PermModule PermModule { get; }
+
         IMailManagement MailManagement { get; }
         IFileDecryptManagement FileDecryptManagement { get; }
-
-        /// <summary>
-        /// The permission module (the access control module).
-        /// </summary>
-        IAccessControlModule PermModule { get; }
 
         /// <summary>
         /// The folder that holds the teams' folders.
         /// </summary>
         int TeamRootFolderId { get; }
+
+        ICronTaskManagement CronTaskManagement { get; }
+
+        ISchedulerManagement SchedulerManagement { get; }
     }
 }

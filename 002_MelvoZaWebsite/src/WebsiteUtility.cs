@@ -15,7 +15,7 @@ namespace MelvoZa.Website
     /// <summary>
     /// What the website layer shares: the instance, the current request's user and token, settings.
     /// </summary>
-    public static class WebsiteUtility
+    public static partial class WebsiteUtility
     {
         /// <summary>
         /// The MD5 of the text as 32 lower-case hex digits (keys of the download zips).
@@ -63,6 +63,15 @@ namespace MelvoZa.Website
         public static string WebRootPath
         {
             get { return AppEnvironment.WebRootPath; }
+        }
+
+        /// <summary>
+        /// The address of a file of the shared storage's "external" folder, which the share-storage middleware serves:
+        /// CombinePath("icon-backstrage-nav", "a.png") is "/external/icon-backstrage-nav/a.png".
+        /// </summary>
+        public static string CombinePath(params string[] paths)
+        {
+            return "/external/" + string.Join("/", paths);
         }
 
         /// <summary>

@@ -10,11 +10,14 @@ namespace MelvoZa.Document
         /// </summary>
         public class DocViewInfo
         {
-            public string ViewName { get; set; }
+            /// <summary>
+            /// 0 for the default view, else the kind of object (a folder) whose view it is.
+            /// </summary>
+            public int EntryType { get; set; }
 
             public int EntryId { get; set; }
 
-            public int EntryType { get; set; }
+            public string ViewName { get; set; }
 
             public string ConfigString { get; set; }
 

@@ -21,5 +21,7 @@ namespace MelvoZa.Document
         public bool AutoDelOldVers { get; set; }
 
         public int OverlayStrategy { get; set; }
+
+        public bool AutoPubNewFile { get; set; }
     }
 }

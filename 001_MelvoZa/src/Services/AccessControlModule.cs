@@ -10,10 +10,5 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
-
-        public IDocPermCalculator DocPermCalculator
-        {
-            get { throw new NotImplementedException(); }
-        }
     }
 }

@@ -77,16 +77,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public DocPermissionEntry Init_DocPermissionEntry(int entryId, int memberType, int memberId, string memberName, int permission, int startPermMask, int endPermMask, DateTime startTime, DateTime expiredTime)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SetFolderPermissions(string token, int folderId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)
-        {
-            throw new NotImplementedException();
-        }
-
         public int SetFilePermissions(string token, int fileId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)
         {
             throw new NotImplementedException();

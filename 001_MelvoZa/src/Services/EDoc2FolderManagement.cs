@@ -5,7 +5,7 @@ using MelvoZa.Common;
 
 namespace MelvoZa.Services
 {
-    public class EDoc2FolderManagement : EDoc2ServiceBase, IEDoc2FolderManagement, IBaseManagement
+    public partial class EDoc2FolderManagement : EDoc2ServiceBase, IEDoc2FolderManagement, IBaseManagement
     {
         public int GetVersionStrategy(string folderPath, out IVersionStrategy versionStrategy)
         {
@@ -34,15 +34,6 @@ namespace MelvoZa.Services
         public int CalculatePermission(string token, int folderId, out int permission)
         {
             throw new NotImplementedException();
-        }
-
-        /// <summary>
-        /// The metadata types bound to the folder. No metadata type is bound to folders yet (metadata binding is
-        /// not part of the folders), so the list stays as given.
-        /// </summary>
-        public int GetFolderMetaTypesAndValues(int folderId, int objType, ref List<MelvoZa.MetaData.IEDoc2MetaObjType> metaObjTypes, bool withValues, ref bool updateFolderStrategy)
-        {
-            return _instance.DocumentManagement.GetFolderById(folderId, out IEDoc2Folder folder);
         }
 
         public int UpdateFolderOfflinePermission(string token, int folderId, int offlineState)

@@ -9,7 +9,5 @@ namespace MelvoZa.Services
     public interface IAccessControlModule
     {
         int SetSpecifiedPermissions(string objectType, List<PermissionEntry> permissions);
-
-        IDocPermCalculator DocPermCalculator { get; }
     }
 }

@@ -70,10 +70,6 @@ namespace MelvoZa.Services
 
         int FileVersionContentTypeCheck(string extension);
 
-        DocPermissionEntry Init_DocPermissionEntry(int entryId, int memberType, int memberId, string memberName, int permission, int startPermMask, int endPermMask, DateTime startTime, DateTime expiredTime);
-
-        int SetFolderPermissions(string token, int folderId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive);
-
         int SetFilePermissions(string token, int fileId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive);
 
         int GetOfflineAllPerms(string token, string objectType, int objectId, out List<IEDoc2OfflinePerm> perms);

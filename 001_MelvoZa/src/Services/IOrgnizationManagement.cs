@@ -5,7 +5,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Users as the document core sees them: tokens, impersonation, strategies.
     /// </summary>
-    public interface IOrgnizationManagement
+    public partial interface IOrgnizationManagement
     {
         bool IsLogin(string token);
 
@@ -23,6 +23,6 @@ namespace MelvoZa.Services
 
         int GetLoginStrategy(out LoginStrategyInfo strategy);
 
-        string GetMemberName(int memberType, int memberId, bool withPath);
+        int SetLoginStrategy(string userId, LoginStrategyInfo strategy);
     }
 }

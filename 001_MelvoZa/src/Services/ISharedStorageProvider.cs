@@ -6,7 +6,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// The shared storage folder on the local disk.
     /// </summary>
-    public interface ISharedStorageProvider
+    public partial interface ISharedStorageProvider
     {
         bool ExistsLocalFile(string filePath, long? timestamp = null);
 
@@ -17,5 +17,9 @@ namespace MelvoZa.Services
         bool Exists(string filePath, long? timestamp);
 
         void CreateFile(string filePath, byte[] content, long? timestamp, bool saveLocal);
+
+        void CreateFile(string filePath, Stream stream);
+
+        void DeleteFile(string filePath);
     }
 }

@@ -8,7 +8,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Users as the document core sees them: the organisation services behind tokens, impersonation and strategies.
     /// </summary>
-    public class OrgnizationManagement : EDoc2ServiceBase, IOrgnizationManagement, IBaseManagement
+    public partial class OrgnizationManagement : EDoc2ServiceBase, IOrgnizationManagement, IBaseManagement
     {
         public bool IsLogin(string token)
         {
@@ -95,9 +95,9 @@ namespace MelvoZa.Services
             return _instance.SystemManagement.GetLoginStrategy(out strategy);
         }
 
-        public string GetMemberName(int memberType, int memberId, bool withPath)
+        public int SetLoginStrategy(string userId, LoginStrategyInfo strategy)
         {
-            throw new System.NotImplementedException();
+            return _instance.SystemManagement.SetLoginStrategy(userId, strategy);
         }
     }
 }

@@ -5,7 +5,7 @@ using MelvoZa.Region;
 
 namespace MelvoZa.Services
 {
-    public class SharedStorageProvider : EDoc2ServiceBase, ISharedStorageProvider, IBaseManagement
+    public partial class SharedStorageProvider : EDoc2ServiceBase, ISharedStorageProvider, IBaseManagement
     {
         /// <summary>
         /// The folder of this node's local copies: the web root (wwwroot of the working folder), which the static
@@ -71,14 +71,49 @@ namespace MelvoZa.Services
             return File.OpenRead(localPath);
         }
 
+        /// <summary>
+        /// Whether the shared storage holds the file (of that time stamp).
+        /// </summary>
         public bool Exists(string filePath, long? timestamp)
         {
-            throw new NotImplementedException();
+            return File.Exists(Path.Combine(StorageRoot, SharedStorageHelper.ResolveFilePath(filePath, timestamp)));
         }
 
+        /// <summary>
+        /// Writes the bytes as the file (of that time stamp) of the shared storage, and of this node's copies too
+        /// when saveLocal.
+        /// </summary>
         public void CreateFile(string filePath, byte[] content, long? timestamp, bool saveLocal)
         {
-            throw new NotImplementedException();
+            string relativePath = SharedStorageHelper.ResolveFilePath(filePath, timestamp);
+            foreach (string root in saveLocal ? new[] { StorageRoot, LocalRoot } : new[] { StorageRoot })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, relativePath)));
+                File.WriteAllBytes(Path.Combine(root, relativePath), content);
+            }
+        }
+
+        /// <summary>
+        /// Writes the stream as the file of the shared storage, in place of the one there.
+        /// </summary>
+        public void CreateFile(string filePath, Stream stream)
+        {
+            string storagePath = Path.Combine(StorageRoot, SharedStorageHelper.ResolveFilePath(filePath, null));
+            Directory.CreateDirectory(Path.GetDirectoryName(storagePath));
+            using (FileStream file = File.Create(storagePath))
+            {
+                stream.CopyTo(file);
+            }
+        }
+
+        /// <summary>
+        /// Deletes the file from the shared storage and this node's local copy.
+        /// </summary>
+        public void DeleteFile(string filePath)
+        {
+            string relativePath = SharedStorageHelper.ResolveFilePath(filePath, null);
+            File.Delete(Path.Combine(StorageRoot, relativePath));
+            File.Delete(Path.Combine(LocalRoot, relativePath));
         }
     }
 }

@@ -10,7 +10,7 @@ namespace MelvoZa.AppService
     public static class CoreUtility
     {
         /// <summary>
-        /// The document instance.
+        /// The "default" document instance (WebsiteUtility.Instance).
         /// </summary>
         public static IEDoc2Instance Instance
         {
