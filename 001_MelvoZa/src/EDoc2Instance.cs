@@ -149,5 +149,10 @@ namespace MelvoZa
             management.Initialize(this);
             return management;
         }
+
+        public int TeamRootFolderId
+        {
+            get { return Services.DocumentManagement.TopTeamFolderId; }
+        }
     }
 }

@@ -77,6 +77,10 @@ namespace MelvoZa.Document
 
         public string FileLastVerExtName { get; set; }
 
+        public DateTime? FileDeleteTime { get; set; }
+
+        public string FileDeleteOperatorName { get; set; }
+
         public string FileLastVerName { get; set; }
     }
 }

@@ -14,5 +14,7 @@ namespace MelvoZa.Services
         int GetRelativePath(string folderPath, out string relativePath);
 
         int CalculatePermission(string token, int folderId, out int permission);
+
+        int UpdateFolderOfflinePermission(string token, int folderId, int offlineState);
     }
 }

@@ -72,6 +72,28 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// Whether the shared storage holds the file (of that time stamp).
+        /// </summary>
+        public bool Exists(string filePath, long? timestamp)
+        {
+            return File.Exists(Path.Combine(StorageRoot, SharedStorageHelper.ResolveFilePath(filePath, timestamp)));
+        }
+
+        /// <summary>
+        /// Writes the bytes as the file (of that time stamp) of the shared storage, and of this node's copies too
+        /// when saveLocal.
+        /// </summary>
+        public void CreateFile(string filePath, byte[] content, long? timestamp, bool saveLocal)
+        {
+            string relativePath = SharedStorageHelper.ResolveFilePath(filePath, timestamp);
+            foreach (string root in saveLocal ? new[] { StorageRoot, LocalRoot } : new[] { StorageRoot })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, relativePath)));
+                File.WriteAllBytes(Path.Combine(root, relativePath), content);
+            }
+        }
+
+        /// <summary>
         /// Writes the stream as the file of the shared storage, in place of the one there.
         /// </summary>
         public void CreateFile(string filePath, Stream stream)

@@ -242,11 +242,6 @@ namespace MelvoZa.Core.Services.Organization
             return MapAs<UserBasicInfo>(OrgServiceMgr.DataProviderManager.UserDataProvider.SelectByPrimaryKeys(identityId));
         }
 
-        public BasicInfo GetBasicInfo(int identityId)
-        {
-            return GetUserByIdentityId(identityId);
-        }
-
         public bool IsUserExisted(int identityId)
         {
             return OrgServiceMgr.DataProviderManager.UserDataProvider.QueryCount(u => u.IdentityId == identityId) > 0;
@@ -571,6 +566,14 @@ namespace MelvoZa.Core.Services.Organization
                 }
             }
             return user;
+        }
+
+        /// <summary>
+        /// The user with the number identityId (null when there is none).
+        /// </summary>
+        public BasicInfo GetBasicInfo(int identityId)
+        {
+            return GetUserByIdentityId(identityId);
         }
     }
 }
