@@ -46,6 +46,14 @@ namespace MelvoZa
         }
 
         /// <summary>
+        /// Writes a timing line of the document lists to the debug log.
+        /// </summary>
+        public static void WriteDocListLog(string message)
+        {
+            Package.Log.LogManager.Debug("DocList", message);
+        }
+
+        /// <summary>
         /// The folder of the temp copies that an editor saves for file versions: wwwroot/external/edit, with one
         /// sub-folder per editor other than the local opening.
         /// </summary>

@@ -51,13 +51,23 @@ namespace MelvoZa
 
         IRegionSyncManagement RegionSyncManagement { get; }
 
+        IRegionIpSegmentManagement RegionIpSegmentManagement { get; }
+
+        IRegionSyncConfigManagement RegionSyncConfigManagement { get; }
+
+        IClientSyncManagement ClientSyncManagement { get; }
+
         IRuleStorageManagement RuleStorageManagement { get; }
+
+        IRuleManagement RuleManagement { get; }
 
         IShareManagement ShareManagement { get; }
 
         ISharedStorageProvider SharedStorageProvider { get; }
 
         IStorageManagement StorageManagement { get; }
+
+        IEDoc2StorageServerManagement EDoc2StorageServerManagement { get; }
 
         ISystemManagement SystemManagement { get; }
 
@@ -69,6 +79,11 @@ namespace MelvoZa
 
         IMailManagement MailManagement { get; }
         IFileDecryptManagement FileDecryptManagement { get; }
+
+        /// <summary>
+        /// The folder that holds the teams' folders.
+        /// </summary>
+        int TeamRootFolderId { get; }
 
         ICronTaskManagement CronTaskManagement { get; }
 

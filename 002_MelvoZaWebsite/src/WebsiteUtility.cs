@@ -25,7 +25,7 @@ namespace MelvoZa.Website
             return MelvoZa.Common.Cryptography.MD5Encode(text);
         }
 
-        private static IEDoc2Instance _instance;
+        internal static IEDoc2Instance _instance;
 
         /// <summary>
         /// The "default" document instance.
@@ -112,7 +112,11 @@ namespace MelvoZa.Website
         {
             get
             {
-                string token = RequestToken;
+                string token = Code_Expand.HttpContext.Current.Items["token"] as string;
+                if (string.IsNullOrEmpty(token))
+                {
+                    token = RequestToken;
+                }
                 if (string.IsNullOrEmpty(token))
                 {
                     token = CurrentUserCookieToken;
@@ -122,6 +126,10 @@ namespace MelvoZa.Website
                     token = Request.Headers["token"];
                 }
                 return token ?? string.Empty;
+            }
+            set
+            {
+                Code_Expand.HttpContext.Current.Items["token"] = value;
             }
         }
 
@@ -282,11 +290,43 @@ namespace MelvoZa.Website
         }
 
         /// <summary>
+        /// The name of the team space in the request's language (setting "docFuncTeam_" + language).
+        /// </summary>
+        public static string GetTeamSpaceName()
+        {
+            return Instance.SystemManagement.GetInstanceCfgValue("docFuncTeam_" + CurUserLanguage, string.Empty);
+        }
+
+        /// <summary>
+        /// The password the visitor gave for the publication of the code.
+        /// </summary>
+        public static string CurrentPublishPwe(string code)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
         /// A file name as the Content-Disposition header takes it.
         /// </summary>
         public static string GetDownloadFileName(string fileName)
         {
             return Uri.EscapeDataString(fileName);
+        }
+
+        /// <summary>
+        /// Whether the text is a GUID.
+        /// </summary>
+        public static bool IsGuidByParse(string text)
+        {
+            return Guid.TryParse(text, out Guid guid);
+        }
+
+        /// <summary>
+        /// The block a file of this length is pushed to a client in: the whole file, at most 100 KB.
+        /// </summary>
+        public static int GetPushBlockLength(long fileLength)
+        {
+            return (int)Math.Max(1, Math.Min(fileLength, 102400));
         }
 
         private static string RequestToken

@@ -16,6 +16,12 @@ namespace MelvoZa.Document
             public int EntryType { get; set; }
 
             public int EntryId { get; set; }
+
+            public string ViewName { get; set; }
+
+            public string ConfigString { get; set; }
+
+            public bool IsDefault { get; set; }
         }
     }
 }

@@ -16,5 +16,13 @@ namespace MelvoZa.PermCtrl
         {
             throw new NotImplementedException();
         }
+
+        /// <summary>
+        /// Works out the users' permissions on folders and files.
+        /// </summary>
+        public IDocPermCalculator DocPermCalculator
+        {
+            get { throw new NotImplementedException(); }
+        }
     }
 }

@@ -6,12 +6,15 @@ using MelvoZa.Common;
 using MelvoZa.Common.Cache;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.FDFS;
+using MelvoZa.FDFS.Storage;
+using MelvoZa.Platform;
+using Newtonsoft.Json;
 using MelvoZa.Package.Log;
 using MelvoZa.Region.Dto;
 
 namespace MelvoZa.Services
 {
-    public class RegionStorageManagement : EDoc2ServiceBase, IRegionStorageManagement, IBaseManagement
+    public partial class RegionStorageManagement : EDoc2ServiceBase, IRegionStorageManagement, IBaseManagement
     {
         /// <summary>
         /// The last measured space of each storage, by storage id.
@@ -34,15 +37,19 @@ namespace MelvoZa.Services
             var storageDataProvider = _instance.DataProviderManager.RegionStorageDataProvider;
             if (storageDataProvider.QueryCount(s => s.RegionId == regionId) == 0)
             {
-                storageDataProvider.Insert(new RegionStorageDataEntity
+                foreach (string storagePath in initRegionStorageInfo.StoragePaths ?? new List<string> { initRegionStorageInfo.StoragePath })
                 {
-                    RegionId = regionId,
-                    StorageName = initRegionStorageInfo.StorageName,
-                    StoragePlatform = (int)initRegionStorageInfo.StoragePlatform,
-                    StoragePath = initRegionStorageInfo.StoragePath,
-                    CreateTime = DateTime.Now
-                });
-                LogManager.Info("InitStorageByRegionId", $"regionId={regionId}, storage={initRegionStorageInfo.StoragePath}");
+                    storageDataProvider.Insert(new RegionStorageDataEntity
+                    {
+                        RegionId = regionId,
+                        StorageName = initRegionStorageInfo.StorageName ?? Path.GetFileName(storagePath),
+                        StoragePlatform = (int)initRegionStorageInfo.StoragePlatform,
+                        StoragePath = storagePath,
+                        StorageConfig = initRegionStorageInfo.StorageConfig,
+                        CreateTime = DateTime.Now
+                    });
+                    LogManager.Info("InitStorageByRegionId", $"regionId={regionId}, storage={storagePath}");
+                }
             }
             foreach (RegionStorageDataEntity entity in storageDataProvider.Query(s => s.RegionId == regionId))
             {
@@ -123,7 +130,7 @@ namespace MelvoZa.Services
 
         private static EDoc2RegionStorage ToRegionStorage(RegionStorageDataEntity entity)
         {
-            return new EDoc2RegionStorage
+            var storage = new EDoc2RegionStorage
             {
                 StorageId = entity.StorageId,
                 RegionId = entity.RegionId,
@@ -132,8 +139,18 @@ namespace MelvoZa.Services
                 StoragePath = entity.StoragePath,
                 TotalSpace = entity.TotalSpace,
                 UsedSpace = entity.UsedSpace,
-                FreeSpace = entity.FreeSpace
+                FreeSpace = entity.FreeSpace,
+                FileStorageType = (FileStorageType)entity.FileStorageType,
+                StorageType = entity.StorageType,
+                StorageStatus = (RegionStorageStatus)entity.StorageStatus,
+                ReservedSpace = entity.ReservedSpace,
+                ReservedUnit = (StorageReservedUnit)entity.ReservedUnit,
+                StorageConfigList = JsonConvert.DeserializeObject<List<EDoc2RegionStorageConfig>>(entity.StorageConfig ?? "[]"),
+                CreateTime = entity.CreateTime,
+                UpdateTime = entity.UpdateTime
             };
+            storage.AvailableSpace = Math.Max(0, storage.FreeSpace - (storage.ReservedSpace << (10 * (int)storage.ReservedUnit)));
+            return storage;
         }
     }
 }

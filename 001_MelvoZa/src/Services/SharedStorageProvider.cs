@@ -72,6 +72,28 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// Whether the shared storage holds the file (of that time stamp).
+        /// </summary>
+        public bool Exists(string filePath, long? timestamp)
+        {
+            return File.Exists(Path.Combine(StorageRoot, SharedStorageHelper.ResolveFilePath(filePath, timestamp)));
+        }
+
+        /// <summary>
+        /// Writes the bytes as the file (of that time stamp) of the shared storage, and of this node's copies too
+        /// when saveLocal.
+        /// </summary>
+        public void CreateFile(string filePath, byte[] content, long? timestamp, bool saveLocal)
+        {
+            string relativePath = SharedStorageHelper.ResolveFilePath(filePath, timestamp);
+            foreach (string root in saveLocal ? new[] { StorageRoot, LocalRoot } : new[] { StorageRoot })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, relativePath)));
+                File.WriteAllBytes(Path.Combine(root, relativePath), content);
+            }
+        }
+
+        /// <summary>
         /// Writes the stream as the file of the shared storage, in place of the one there.
         /// </summary>
         public void CreateFile(string filePath, Stream stream)
@@ -81,6 +103,31 @@ namespace MelvoZa.Services
             using (FileStream file = File.Create(storagePath))
             {
                 stream.CopyTo(file);
+            }
+        }
+
+        /// <summary>
+        /// Writes the stream as the file (of that timestamp) of the shared storage, unless one is there and
+        /// overwrite is false; with saveLocal it is also kept as this node's local copy.
+        /// </summary>
+        public void CreateFile(string filePath, Stream stream, long? timestamp, bool saveLocal, bool overwrite)
+        {
+            string relativePath = SharedStorageHelper.ResolveFilePath(filePath, timestamp);
+            string storagePath = Path.Combine(StorageRoot, relativePath);
+            if (!overwrite && File.Exists(storagePath))
+            {
+                return;
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(storagePath));
+            using (FileStream file = File.Create(storagePath))
+            {
+                stream.CopyTo(file);
+            }
+            if (saveLocal)
+            {
+                string localPath = Path.Combine(LocalRoot, relativePath);
+                Directory.CreateDirectory(Path.GetDirectoryName(localPath));
+                File.Copy(storagePath, localPath, true);
             }
         }
 

@@ -240,5 +240,10 @@ namespace MelvoZa.Core.Services.Organization
             }
             return info;
         }
+
+        public DepartmentInfo GetParentDepartmentByIdentityId(int identityId)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -223,5 +223,10 @@ namespace MelvoZa.Core.Services.Organization
             info.PositionType = department != null && department.ManagerPositionId == model.ID ? OrganizationType.PrincipalPosition : OrganizationType.Position;
             return info;
         }
+
+        public PositionInfo GetParentPositionByIdentityId(int identityId)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -1,0 +1,42 @@
+namespace MelvoZa.Data
+{
+    /// <summary>
+    /// The data providers of sync client strategies and computers, client packages, their upgrading strategies and installation reports, region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
+    /// </summary>
+    public partial class DataProviderManager
+    {
+        public DataProviderBase<DataEntities.DmsRuleCatalogDataEntity> RuleCatalogDataProvider { get; } = new DataProviderBase<DataEntities.DmsRuleCatalogDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsRuleDataEntity> RuleDataProvider { get; } = new DataProviderBase<DataEntities.DmsRuleDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsRuleConditionGroupDataEntity> RuleConditionGroupDataProvider { get; } = new DataProviderBase<DataEntities.DmsRuleConditionGroupDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsRuleConditionDataEntity> RuleConditionDataProvider { get; } = new DataProviderBase<DataEntities.DmsRuleConditionDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFolderCfgDataEntity> FolderCfgDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderCfgDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsClientSyncStrategyDataEntity> ClientSyncStrategyDataProvider { get; } = new DataProviderBase<DataEntities.DmsClientSyncStrategyDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUserClientDataEntity> UserClientDataProvider { get; } = new DataProviderBase<DataEntities.DmsUserClientDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUpdatedVersionDataEntity> UpdatedVersionDataProvider { get; } = new DataProviderBase<DataEntities.DmsUpdatedVersionDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUpgradingStrategyDataEntity> UpgradingStrategyDataProvider { get; } = new DataProviderBase<DataEntities.DmsUpgradingStrategyDataEntity>();
+
+        public DataProviderBase<DataEntities.Dms_installationLogDataEntity> Dms_installationLogDataProvider { get; } = new DataProviderBase<DataEntities.Dms_installationLogDataEntity>();
+
+        public DataProviderBase<DataEntities.RegionIpSegmentDataEntity> RegionIpSegmentDataProvider { get; } = new DataProviderBase<DataEntities.RegionIpSegmentDataEntity>();
+
+        public DataProviderBase<DataEntities.RegionSyncConfigDataEntity> RegionSyncConfigDataProvider { get; } = new DataProviderBase<DataEntities.RegionSyncConfigDataEntity>();
+
+        public DataProviderBase<DataEntities.ConverterRegionPreviewUrlDataEntity> ConverterRegionPreviewUrlDataProvider { get; } = new DataProviderBase<DataEntities.ConverterRegionPreviewUrlDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsStorageServerDataEntity> StorageServerDataProvider { get; } = new DataProviderBase<DataEntities.DmsStorageServerDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsStorageAreaDataEntity> StorageAreaDataProvider { get; } = new DataProviderBase<DataEntities.DmsStorageAreaDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsStorageDirDataEntity> StorageDirDataProvider { get; } = new DataProviderBase<DataEntities.DmsStorageDirDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsStorageRuleDataEntity> StorageRuleDataProvider { get; } = new DataProviderBase<DataEntities.DmsStorageRuleDataEntity>();
+    }
+}
