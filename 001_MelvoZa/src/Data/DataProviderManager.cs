@@ -38,5 +38,11 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsLanguageDataEntity> DmsLanguageDataProvider { get; } = new DataProviderBase<DataEntities.DmsLanguageDataEntity>();
 
         public DataProviderBase<DataEntities.PreviewSettingDataEntity> PreviewSettingDataProvider { get; } = new DataProviderBase<DataEntities.PreviewSettingDataEntity>();
+
+        public DataProviderBase<DataEntities.LogLoginDataEntity> LogLoginDataProvider { get; } = new DataProviderBase<DataEntities.LogLoginDataEntity>();
+
+        public DataProviderBase<DataEntities.LogOperationDataEntity> LogOperationDataProvider { get; } = new DataProviderBase<DataEntities.LogOperationDataEntity>();
+
+        public DataProviderBase<DataEntities.LogManagerOptDescDataEntity> LogManagerOptDescDataProvider { get; } = new DataProviderBase<DataEntities.LogManagerOptDescDataEntity>();
     }
 }

@@ -528,14 +528,20 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Writes an administration operation ("Add" or "Delete") in the module type to the administration log.
+        /// </summary>
         public void BackgroundOperationLogAddorDelete(string token, string type, string remark, string operation)
         {
-            throw new NotImplementedException();
+            _instance.LogManagement.InsertManagerOptLog(token, type, operation, remark);
         }
 
+        /// <summary>
+        /// Writes a change in the module type to the administration log, with the values before and after it.
+        /// </summary>
         public void BackgroundOperationLogUpdate(string token, string type, object oldValue, object newValue, string remark)
         {
-            throw new NotImplementedException();
+            _instance.LogManagement.InsertManagerOptLog(token, type, "Update", remark + " " + Newtonsoft.Json.JsonConvert.SerializeObject(oldValue) + " -> " + Newtonsoft.Json.JsonConvert.SerializeObject(newValue));
         }
 
         public int ZipFileOrFolder(string token, string strJson, FexAgentInfo fexAgentInfo)

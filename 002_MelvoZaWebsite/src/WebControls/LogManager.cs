@@ -6,7 +6,7 @@ using MelvoZa.Website.Core.Utils;
 
 namespace MelvoZa.Website.WebControls
 {
-    public class LogManager:RichClientControl
+    public partial class LogManager:RichClientControl
     {
         /// <summary>
         /// Returns one page of all login records, without filtering, with each account mapped to

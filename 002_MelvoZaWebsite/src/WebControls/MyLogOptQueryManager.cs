@@ -1,8 +1,4 @@
 using MelvoZa.Log;
-using Jalravo.Portal.Platform.Core;
-using Jalravo.Portal.Platform.Core.Data;
-using Jalravo.Portal.Platform.Core.Utility;
-using Jalravo.Portal.Platform.Core.Web.Controls;
 using System;
 using System.Collections.Generic;
 

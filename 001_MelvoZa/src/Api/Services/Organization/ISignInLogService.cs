@@ -1,3 +1,5 @@
+using MelvoZa.Dto.Org;
+
 namespace MelvoZa.Api.Services.Organization
 {
     /// <summary>
@@ -5,5 +7,6 @@ namespace MelvoZa.Api.Services.Organization
     /// </summary>
     public interface ISignInLogService
     {
+        int Delete(SignInLogSearchInfo searchInfo);
     }
 }

@@ -4,12 +4,14 @@ using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Dto.Org;
 using MelvoZa.Dto.Org.Exceptions;
+using MelvoZa.Log;
 using MelvoZa.Services;
 
 namespace MelvoZa.Core.Services.Organization
 {
     /// <summary>
     /// Signs users in. Each sign-in gets a new token, kept with the user and the client in table SignedInUserModel.
+    /// A sign-in with a password is written to the sign-in log, and when it succeeds to the user's operation log.
     /// </summary>
     public class AuthenticationService : EDoc2ServiceBase, IAuthenticationService, IBaseService
     {
@@ -55,6 +57,7 @@ namespace MelvoZa.Core.Services.Organization
                         user.Status = (int)UserStatus.Lock;
                     }
                     OrgServiceMgr.DataProviderManager.UserDataProvider.Update(user);
+                    Instance.LogManagement.InsertLogLogin(user.Account, clientInfo?.IP, clientInfo == null ? 0 : (int)clientInfo.ClientType, LogLoginResult.PasswordWrong);
                     throw new PasswordWrongException();
                 }
                 if (user.PasswordWrongCount > 0)
@@ -74,6 +77,11 @@ namespace MelvoZa.Core.Services.Organization
                 SignInTime = DateTime.Now
             };
             OrgServiceMgr.DataProviderManager.SignedInUserDataProvider.Insert(signedInUser);
+            if (authenticationInfo.Password != null || authenticationInfo.DomainIp != null)
+            {
+                Instance.LogManagement.InsertLogLogin(user.Account, signedInUser.ClientIP, signedInUser.ClientType, LogLoginResult.Success);
+                Instance.LogManagement.InsertLogOperation(signedInUser.Token, LogOperationType.Login, 0, user.Account, 0, null, null);
+            }
             return signedInUser.Token;
         }
 

@@ -1,4 +1,6 @@
+using System.Collections;
 using MelvoZa.Api.Services.Organization;
+using MelvoZa.Dto.Org;
 using MelvoZa.Services;
 
 namespace MelvoZa.Core.Services.Organization
@@ -14,6 +16,19 @@ namespace MelvoZa.Core.Services.Organization
         {
             OrgServiceMgr = orgServiceMgr;
             Initialize(orgServiceMgr.Instance);
+        }
+
+        /// <summary>
+        /// Deletes the sign-ins up to searchInfo.SignInEndDate (all when it is null); returns how many.
+        /// </summary>
+        public int Delete(SignInLogSearchInfo searchInfo)
+        {
+            if (searchInfo.SignInEndDate == null)
+            {
+                return OrgServiceMgr.DataProviderManager.LogLoginDataProvider.UpdateBYHQL("delete from LogLoginDataEntity", null);
+            }
+            return OrgServiceMgr.DataProviderManager.LogLoginDataProvider.UpdateBYHQL("delete from LogLoginDataEntity where LoginTime <= :endDate",
+                new Hashtable { { "endDate", searchInfo.SignInEndDate.Value } });
         }
     }
 }
