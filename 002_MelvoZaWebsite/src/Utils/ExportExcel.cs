@@ -1,5 +1,3 @@
-using MelvoZa.ICore;
-using MelvoZa.Infrastructure;
 using MelvoZa.Utils;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
