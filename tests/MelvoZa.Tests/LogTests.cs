@@ -21,19 +21,25 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task MyOperationLogListsMySignInAndFiltersByType()
+        public async Task MyOperationLogListsMySignInAndUploadAndFiltersByType()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await server.UploadAsync(token, 1, "logtest.txt", new byte[10]);
 
-            JsonElement all = await WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", ""));
-            JsonElement deletes = await WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", "316"));
+            JsonElement all = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", ""));
+            JsonElement uploads = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", "302"), ("sourceName", "logtest"));
 
             Assert.Equal(0, all.GetProperty("result").GetInt32());
-            JsonElement newest = all.GetProperty("logOpteration")[0];
-            Assert.Equal(314, newest.GetProperty("OptType").GetInt32());
-            Assert.Equal(ServerFixture.AdminAccount, newest.GetProperty("OptSourceName").GetString());
+            JsonElement upload = all.GetProperty("logOpteration")[0];
+            JsonElement signIn = all.GetProperty("logOpteration")[1];
+            Assert.Equal(302, upload.GetProperty("OptType").GetInt32());
+            Assert.Equal(fileId, upload.GetProperty("OptSourceId").GetInt32());
+            Assert.Equal("logtest.txt", upload.GetProperty("OptSourceName").GetString());
+            Assert.Equal(314, signIn.GetProperty("OptType").GetInt32());
+            Assert.Equal(ServerFixture.AdminAccount, signIn.GetProperty("OptSourceName").GetString());
             Assert.True(all.GetProperty("logOpteration").EnumerateArray().All(l => l.GetProperty("UserRealName").GetString() == "admin"));
-            Assert.Equal(0, deletes.GetProperty("totalCount").GetInt32());
+            Assert.Equal(1, uploads.GetProperty("totalCount").GetInt32());
+            Assert.Equal(302, uploads.GetProperty("logOpteration")[0].GetProperty("OptType").GetInt32());
         }
 
         [Fact]
@@ -43,9 +49,9 @@ namespace MelvoZa.Tests
             await server.SignInAsync(ServerFixture.AdminAccount, "not-the-password");
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
 
-            JsonElement page = await WebCoreAsync("LogManager", "LoadLogLoginNameList", token, ("pageNum", "1"), ("pageSize", "1"));
-            JsonElement failed = await WebCoreAsync("LogManager", "LogLoginQuery", token, ("pageNum", "1"), ("pageSize", "100"), ("str", "adm;;;1"));
-            JsonElement badQuery = await WebCoreAsync("LogManager", "LogLoginQuery", token, ("pageNum", "1"), ("pageSize", "100"), ("str", "adm"));
+            JsonElement page = await server.WebCoreAsync("LogManager", "LoadLogLoginNameList", token, ("pageNum", "1"), ("pageSize", "1"));
+            JsonElement failed = await server.WebCoreAsync("LogManager", "LogLoginQuery", token, ("pageNum", "1"), ("pageSize", "100"), ("str", "adm;;;1"));
+            JsonElement badQuery = await server.WebCoreAsync("LogManager", "LogLoginQuery", token, ("pageNum", "1"), ("pageSize", "100"), ("str", "adm"));
 
             Assert.Equal(0, page.GetProperty("list")[0].GetProperty("loginResult").GetInt32());
             Assert.True(page.GetProperty("searchTotalCount").GetInt32() >= 2);
@@ -55,20 +61,9 @@ namespace MelvoZa.Tests
             Assert.Equal(1, badQuery.GetProperty("Exception").GetInt32());
 
             await server.Client.PostAsync("/Admin/Log/Delete?token=" + token, new FormUrlEncodedContent(new Dictionary<string, string> { { "json", "{\"logType\":[1],\"endDate\":\"2000-01-01\"}" } }));
-            Assert.Equal(page.GetProperty("searchTotalCount").GetInt32(), (await WebCoreAsync("LogManager", "LoadLogLoginNameList", token, ("pageNum", "1"), ("pageSize", "1"))).GetProperty("searchTotalCount").GetInt32());
+            Assert.Equal(page.GetProperty("searchTotalCount").GetInt32(), (await server.WebCoreAsync("LogManager", "LoadLogLoginNameList", token, ("pageNum", "1"), ("pageSize", "1"))).GetProperty("searchTotalCount").GetInt32());
             await server.Client.PostAsync("/Admin/Log/Delete?token=" + token, new FormUrlEncodedContent(new Dictionary<string, string> { { "json", "{\"logType\":[1]}" } }));
-            Assert.Equal(0, (await WebCoreAsync("LogManager", "LoadLogLoginNameList", token, ("pageNum", "1"), ("pageSize", "1"))).GetProperty("searchTotalCount").GetInt32());
-        }
-
-        private async Task<JsonElement> WebCoreAsync(string module, string fun, string token, params (string Name, string Value)[] fields)
-        {
-            var form = new Dictionary<string, string> { { "module", module }, { "fun", fun }, { "token", token } };
-            foreach (var field in fields)
-            {
-                form[field.Name] = field.Value;
-            }
-            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(form));
-            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+            Assert.Equal(0, (await server.WebCoreAsync("LogManager", "LoadLogLoginNameList", token, ("pageNum", "1"), ("pageSize", "1"))).GetProperty("searchTotalCount").GetInt32());
         }
     }
 }

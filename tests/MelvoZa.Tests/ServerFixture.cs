@@ -16,7 +16,7 @@ namespace MelvoZa.Tests
     /// Starts the server as its README does (Program.Main in the built 003 folder) on an emptied database
     /// "melvoza_test", with the search and database-init stand-ins, and stops them after the tests.
     /// </summary>
-    public class ServerFixture : IAsyncLifetime
+    public partial class ServerFixture : IAsyncLifetime
     {
         public const string BaseUrl = "http://127.0.0.1:80";
         public const string AdminAccount = "admin";

@@ -134,7 +134,8 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Ends the upload of a new file: it and its last version become normal, and the folder counts it.
+        /// Ends the upload of a new file: it and its last version become normal, the folder counts it, and the
+        /// upload is written to the operation log.
         /// </summary>
         public int SetFileStateNormal(string token, int fileId)
         {
@@ -154,6 +155,7 @@ namespace MelvoZa.Services
             if (wasUploading)
             {
                 AddToFolder(file.ParentFolderId, 1, fileVer.FileVerSize);
+                _instance.LogManagement.InsertLogOperation(token, MelvoZa.Log.LogOperationType.FileUpload, file.FileId, file.FileName, file.ParentFolderId, GetFolderEntity(file.ParentFolderId)?.FolderName, null);
             }
             return (int)EDocErrorCode.Success;
         }

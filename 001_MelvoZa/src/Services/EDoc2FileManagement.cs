@@ -51,9 +51,12 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The names of the folders on a file's path (the path of its folder), as GetFolderNamePath gives them.
+        /// </summary>
         public int GetFileNamePath(string filePath, out string namePath)
         {
-            throw new NotImplementedException();
+            return _instance.EDoc2FolderManagement.GetFolderNamePath(filePath, out namePath);
         }
 
         public int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName)

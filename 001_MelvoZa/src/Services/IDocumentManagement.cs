@@ -135,5 +135,7 @@ namespace MelvoZa.Services
         int ZipFileOrFolder(string token, string strJson, FexAgentInfo fexAgentInfo);
 
         int FexAgentFileSave(string path);
+
+        int GetAllRptFileSizeSort(string token, int pageNum, int pageSize, string searchXml, ref int totalCount, ref List<IEDoc2File> files);
     }
 }

@@ -12,6 +12,8 @@ namespace MelvoZa.Api.Services.Organization
 
         UserInfo GetUserByIdentityId(int identityId);
 
+        System.Collections.Concurrent.ConcurrentDictionary<int, BasicInfo> GetBasicInfos(List<int> identityIds);
+
         UserInfo GetUserByAccount(string account);
 
         UserInfo GetUserByEmail(string email);

@@ -16,7 +16,7 @@ namespace MelvoZa.Core.Services.Organization
     /// The users of the organisation, kept in table UserModel. A password is stored as the upper-case hex MD5
     /// of the password; wherever a password is given, the password itself or its hex MD5 may be given.
     /// </summary>
-    public class UserService : EDoc2ServiceBase, IUserService, IBaseService
+    public partial class UserService : EDoc2ServiceBase, IUserService, IBaseService
     {
         private static readonly Regex md5Pattern = new Regex("^[0-9a-fA-F]{32}$");
 

@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
+using MelvoZa.Document;
+
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// The file reports.
+    /// </summary>
+    public partial class DocumentManagement
+    {
+        /// <summary>
+        /// One page of the files (normal, not deleted) that the search condition (the XML of a search: its
+        /// SearchString and SearchSort) selects, largest first unless the sort ends with "asc". The search string
+        /// holds "+Field:(value)" clauses, or " and Field>=value" clauses for a database search: a file name matches
+        /// a part of it; a size (FileVerSize, filesize) lies in a range "[a TO b]" whose empty bound is open.
+        /// </summary>
+        public int GetAllRptFileSizeSort(string token, int pageNum, int pageSize, string searchXml, ref int totalCount, ref List<IEDoc2File> files)
+        {
+            int result = CheckToken(token);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            XElement condition = XDocument.Parse(searchXml).Root.Element("SearchCondition");
+            string search = (string)condition.Element("SearchString") ?? string.Empty;
+            string sort = (string)condition.Element("SearchSort") ?? string.Empty;
+            IEnumerable<DmsFileDataEntity> selected = _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState == (int)EDoc2FileStatus.Normal);
+            foreach (Match clause in Regex.Matches(search, @"[+]?(\w+):\((.*?)\)(?=\s*[+]?\w+:\(|\s*$)"))
+            {
+                selected = selected.Where(FileFilter(clause.Groups[1].Value, "=", clause.Groups[2].Value.Trim()));
+            }
+            foreach (Match clause in Regex.Matches(search, @"\band\s+(\w+)\s*(>=|<=|=)\s*(\S+)", RegexOptions.IgnoreCase))
+            {
+                selected = selected.Where(FileFilter(clause.Groups[1].Value, clause.Groups[2].Value, clause.Groups[3].Value));
+            }
+            List<DmsFileDataEntity> ordered = sort.TrimEnd().EndsWith(" asc", StringComparison.OrdinalIgnoreCase)
+                ? selected.OrderBy(f => f.FileCurSize).ToList()
+                : selected.OrderByDescending(f => f.FileCurSize).ToList();
+            totalCount = ordered.Count;
+            files = ordered.Skip((Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize).Select(ToFile).ToList();
+            return (int)EDocErrorCode.Success;
+        }
+
+        private static Func<DmsFileDataEntity, bool> FileFilter(string field, string comparison, string value)
+        {
+            if (field.Equals("FileName", StringComparison.OrdinalIgnoreCase))
+            {
+                return f => f.FileName.IndexOf(value.Trim('"'), StringComparison.OrdinalIgnoreCase) >= 0;
+            }
+            if (!field.Equals("FileVerSize", StringComparison.OrdinalIgnoreCase) && !field.Equals("filesize", StringComparison.OrdinalIgnoreCase))
+            {
+                return f => true;
+            }
+            Match range = Regex.Match(value, @"^\[\s*(\S*)\s+TO\s+(\S*)\s*\]$");
+            long low = long.MinValue, high = long.MaxValue;
+            if (range.Success)
+            {
+                long.TryParse(range.Groups[1].Value, out low);
+                if (!long.TryParse(range.Groups[2].Value, out high))
+                {
+                    high = long.MaxValue;
+                }
+            }
+            else if (comparison == ">=" || comparison == "=")
+            {
+                low = long.Parse(value);
+            }
+            if (!range.Success && (comparison == "<=" || comparison == "="))
+            {
+                high = long.Parse(value);
+            }
+            return f => f.FileCurSize >= low && f.FileCurSize <= high;
+        }
+    }
+}
