@@ -43,5 +43,20 @@ namespace MelvoZa.Tests
             Assert.Equal(1, report.GetProperty("result").GetInt32());
             Assert.Equal(0, report.GetProperty("fileList").GetArrayLength());
         }
+
+        [Fact]
+        public async Task NewFilesChartCountsTodaysUploadsOfTheFolder()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await server.UploadAsync(token, 1, "rptchart.txt", new byte[50]);
+
+            JsonElement days = await server.WebCoreAsync("RptSpaceUsedRate", "NewFileSizeInFolderChart", token, ("folderId", "1"), ("tNew", "1"), ("type", "1"));
+            JsonElement unknownFolder = await server.WebCoreAsync("RptSpaceUsedRate", "NewFileSizeInFolderChart", token, ("folderId", "999999"), ("tNew", "1"), ("type", "1"));
+
+            JsonElement today = days.GetProperty("fileListChart").EnumerateArray().Last();
+            Assert.Contains(fileId, today.GetProperty("NewFileList").EnumerateArray().Select(f => f.GetProperty("fileId").GetInt32()));
+            Assert.Equal(today.GetProperty("NewFileListCount").GetInt32().ToString(), today.GetProperty("NewFilePercent").GetString());
+            Assert.Equal(0, unknownFolder.GetProperty("fileListChart").GetArrayLength());
+        }
     }
 }

@@ -47,6 +47,61 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// How many files of the folder and the folders below it were made by the time.
+        /// </summary>
+        public int GetFilesCountByTime(int folderId, DateTime time)
+        {
+            return FilesBelow(folderId).Count(f => f.FileCreateTime <= time);
+        }
+
+        /// <summary>
+        /// How many files of the folder and the folders below it were made from start to end.
+        /// </summary>
+        public int GetFilesNewCount(int folderId, DateTime start, DateTime end)
+        {
+            return FilesBelow(folderId).Count(f => f.FileCreateTime >= start && f.FileCreateTime <= end);
+        }
+
+        /// <summary>
+        /// The files of the folder and the folders below it made from start to end, oldest first.
+        /// </summary>
+        public int GetFilesNewList(int folderId, DateTime start, DateTime end, out List<IEDoc2File> files)
+        {
+            files = FilesBelow(folderId).Where(f => f.FileCreateTime >= start && f.FileCreateTime <= end).OrderBy(f => f.FileCreateTime).Select(ToFile).ToList();
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// The size of the files of the folder and the folders below it made by the time.
+        /// </summary>
+        public int GetFileTotalSizeByTime(int folderId, DateTime time)
+        {
+            return (int)FilesBelow(folderId).Where(f => f.FileCreateTime <= time).Sum(f => f.FileCurSize);
+        }
+
+        /// <summary>
+        /// The size of the files of the folder and the folders below it made from start to end.
+        /// </summary>
+        public int GetFileTotalSizeNew(int folderId, DateTime start, DateTime end)
+        {
+            return (int)FilesBelow(folderId).Where(f => f.FileCreateTime >= start && f.FileCreateTime <= end).Sum(f => f.FileCurSize);
+        }
+
+        /// <summary>
+        /// The files (normal, not deleted) of the folder and the folders below it; none when there is no such folder.
+        /// </summary>
+        private List<DmsFileDataEntity> FilesBelow(int folderId)
+        {
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return new List<DmsFileDataEntity>();
+            }
+            string path = folder.FolderPath, below = folder.FolderPath + "\\";
+            return _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState == (int)EDoc2FileStatus.Normal && (f.FilePath == path || f.FilePath.StartsWith(below))).ToList();
+        }
+
         private static Func<DmsFileDataEntity, bool> FileFilter(string field, string comparison, string value)
         {
             if (field.Equals("FileName", StringComparison.OrdinalIgnoreCase))

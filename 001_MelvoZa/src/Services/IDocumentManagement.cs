@@ -137,5 +137,15 @@ namespace MelvoZa.Services
         int FexAgentFileSave(string path);
 
         int GetAllRptFileSizeSort(string token, int pageNum, int pageSize, string searchXml, ref int totalCount, ref List<IEDoc2File> files);
+
+        int GetFilesCountByTime(int folderId, DateTime time);
+
+        int GetFilesNewCount(int folderId, DateTime start, DateTime end);
+
+        int GetFilesNewList(int folderId, DateTime start, DateTime end, out List<IEDoc2File> files);
+
+        int GetFileTotalSizeByTime(int folderId, DateTime time);
+
+        int GetFileTotalSizeNew(int folderId, DateTime start, DateTime end);
     }
 }
