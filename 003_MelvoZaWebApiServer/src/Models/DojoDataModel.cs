@@ -1,18 +1,13 @@
-using System.Collections;
-
 namespace MelvoZa.WebApiServer.Models
 {
     /// <summary>
-    /// A list in the form of a dojo data store: the item field that identifies an item, the one that labels it,
-    /// and the items.
+    /// Items in the form of a Dojo data store: the field that identifies an item, the field that labels it, the items.
     /// </summary>
     public class DojoDataModel
     {
-        public DojoDataModel(IEnumerable items) : this("id", "name", items)
-        {
-        }
+        public DojoDataModel(object items) : this("id", "name", items) { }
 
-        public DojoDataModel(string identifier, string label, IEnumerable items)
+        public DojoDataModel(string identifier, string label, object items)
         {
             this.identifier = identifier;
             this.label = label;
@@ -20,9 +15,7 @@ namespace MelvoZa.WebApiServer.Models
         }
 
         public string identifier { get; set; }
-
         public string label { get; set; }
-
-        public IEnumerable items { get; set; }
+        public object items { get; set; }
     }
 }

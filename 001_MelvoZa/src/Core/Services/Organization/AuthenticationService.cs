@@ -13,7 +13,7 @@ namespace MelvoZa.Core.Services.Organization
     /// Signs users in. Each sign-in gets a new token, kept with the user and the client in table SignedInUserModel.
     /// A sign-in with a password is written to the sign-in log, and when it succeeds to the user's operation log.
     /// </summary>
-    public class AuthenticationService : EDoc2ServiceBase, IAuthenticationService, IBaseService
+    public partial class AuthenticationService : EDoc2ServiceBase, IAuthenticationService, IBaseService
     {
         private OrganizationServiceManager OrgServiceMgr;
 
