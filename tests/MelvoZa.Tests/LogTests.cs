@@ -24,7 +24,7 @@ namespace MelvoZa.Tests
         public async Task MyOperationLogListsMySignInAndUploadAndFiltersByType()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await server.UploadAsync(token, 1, "logtest.txt", new byte[10]);
+            int fileId = await server.UploadAsync(token, "folderId=1", "logtest.txt", new byte[10]);
 
             JsonElement all = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", ""));
             JsonElement uploads = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", "302"), ("sourceName", "logtest"));

@@ -22,8 +22,8 @@ namespace MelvoZa.Tests
         public async Task SizeReportListsFilesLargestFirstWithTheirSizes()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            await server.UploadAsync(token, 1, "rptsize-small.txt", new byte[1200]);
-            await server.UploadAsync(token, 1, "rptsize-large.txt", new byte[3000]);
+            await server.UploadAsync(token, "folderId=1", "rptsize-small.txt", new byte[1200]);
+            await server.UploadAsync(token, "folderId=1", "rptsize-large.txt", new byte[3000]);
 
             JsonElement report = await server.WebCoreAsync("RptFileSizeSortManager", "GetAllRptFileSizeSort", token, ("pageNum", "1"), ("pageSize", "10"), ("miniSize", "0"), ("maxSize", "maxValue"), ("fileName", "rptsize"));
             JsonElement large = await server.WebCoreAsync("RptFileSizeSortManager", "GetAllRptFileSizeSort", token, ("pageNum", "1"), ("pageSize", "10"), ("miniSize", "2000"), ("maxSize", "maxValue"), ("fileName", "rptsize"));
@@ -48,7 +48,7 @@ namespace MelvoZa.Tests
         public async Task NewFilesChartCountsTodaysUploadsOfTheFolder()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await server.UploadAsync(token, 1, "rptchart.txt", new byte[50]);
+            int fileId = await server.UploadAsync(token, "folderId=1", "rptchart.txt", new byte[50]);
 
             JsonElement days = await server.WebCoreAsync("RptSpaceUsedRate", "NewFileSizeInFolderChart", token, ("folderId", "1"), ("tNew", "1"), ("type", "1"));
             JsonElement unknownFolder = await server.WebCoreAsync("RptSpaceUsedRate", "NewFileSizeInFolderChart", token, ("folderId", "999999"), ("tNew", "1"), ("type", "1"));
@@ -57,6 +57,25 @@ namespace MelvoZa.Tests
             Assert.Contains(fileId, today.GetProperty("NewFileList").EnumerateArray().Select(f => f.GetProperty("fileId").GetInt32()));
             Assert.Equal(today.GetProperty("NewFileListCount").GetInt32().ToString(), today.GetProperty("NewFilePercent").GetString());
             Assert.Equal(0, unknownFolder.GetProperty("fileListChart").GetArrayLength());
+        }
+
+        [Fact]
+        public async Task UpdateReportCountsTheNewVersionsOfAFile()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await server.UploadAsync(token, "folderId=1", "rptupdate.txt", new byte[20]);
+            await server.UploadAsync(token, $"fileId={fileId}&strategy=majorUpgrade", "rptupdate.txt", new byte[30]);
+            await server.UploadAsync(token, $"fileId={fileId}&strategy=minorUpgrade", "rptupdate.txt", new byte[40]);
+
+            JsonElement report = await server.WebCoreAsync("RptFileUpdate", "GetAllRptFileOperationCount", token, ("folderId", "1"), ("recursive", "1"), ("searchString", "rptupdate"));
+            JsonElement noFolder = await server.WebCoreAsync("RptFileUpdate", "GetAllRptFileOperationCount", token, ("folderId", "999999"), ("recursive", "1"));
+
+            JsonElement row = Assert.Single(report.GetProperty("resultModel").EnumerateArray());
+            Assert.Equal(2, row.GetProperty("UpdateCount").GetInt32());
+            Assert.EndsWith("\\rptupdate.txt", row.GetProperty("FileName").GetString());
+            Assert.Equal("admin", row.GetProperty("ResentModifPerson").GetString());
+            Assert.Equal(0, noFolder.GetProperty("totalCount").GetInt32());
+            Assert.True(noFolder.TryGetProperty("IsCountZeroMessage", out _));
         }
     }
 }

@@ -22,12 +22,13 @@ namespace MelvoZa.Tests
         }
 
         /// <summary>
-        /// Uploads the content as a new file of the folder through the temp-file upload; returns the new file's id.
+        /// Uploads the content through the temp-file upload to the target ("folderId=1" for a new file of that folder,
+        /// "fileId=..&amp;strategy=.." for a new version); returns the file's id.
         /// </summary>
-        public async Task<int> UploadAsync(string token, int folderId, string fileName, byte[] content)
+        public async Task<int> UploadAsync(string token, string target, string fileName, byte[] content)
         {
             var form = new MultipartFormDataContent { { new ByteArrayContent(content), "file", fileName } };
-            HttpResponseMessage response = await Client.PostAsync($"/upload/tempfile?token={token}&folderId={folderId}", form);
+            HttpResponseMessage response = await Client.PostAsync($"/upload/tempfile?token={token}&{target}", form);
             return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.GetProperty("files")[0].GetProperty("fileId").GetInt32();
         }
     }

@@ -48,6 +48,56 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// One page of the update counts of the files whose ids filesStr lists (comma-separated) and whose name has
+        /// searchString in it: their versions made from start to end, each after the first being an update, and
+        /// their sizes; sorted by the count's property that sortField names (by file id when it names none).
+        /// </summary>
+        public int GetAllRptFileOperationCount(string token, string sortField, bool sortDesc, int pageNum, int pageSize, string searchString, int folderId, DateTime start, DateTime end, string filesStr, ref int totalCount, ref List<IEDoc2FileOptCount> counts)
+        {
+            int result = CheckToken(token);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            List<int> fileIds = (filesStr ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
+            var files = _instance.DataProviderManager.DmsFileDataProvider.Query(f => fileIds.Contains(f.FileId)).Where(f => string.IsNullOrEmpty(searchString) || f.FileName.IndexOf(searchString, StringComparison.OrdinalIgnoreCase) >= 0);
+            var versions = _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => fileIds.Contains(v.FileId) && v.FileVerState == (int)EDoc2FileStatus.Normal && v.FileVerCreateTime >= start && v.FileVerCreateTime <= end).ToLookup(v => v.FileId);
+            List<IEDoc2FileOptCount> all = files.Select(f => new IEDoc2FileOptCount
+            {
+                FileId = f.FileId,
+                FileName = f.FileName,
+                VerCount = versions[f.FileId].Count(),
+                UpdateCount = Math.Max(versions[f.FileId].Count() - 1, 0),
+                CurSize = f.FileCurSize,
+                TotalSize = versions[f.FileId].Sum(v => v.FileVerSize)
+            }).ToList();
+            var property = typeof(IEDoc2FileOptCount).GetProperty(sortField ?? string.Empty, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase)
+                ?? typeof(IEDoc2FileOptCount).GetProperty(nameof(IEDoc2FileOptCount.FileId));
+            all = (sortDesc ? all.OrderByDescending(c => property.GetValue(c)) : all.OrderBy(c => property.GetValue(c))).ToList();
+            totalCount = all.Count;
+            counts = all.Skip((Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize).ToList();
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// At most maxCount files (normal, not deleted) of the folder, and with recursive also of the folders below
+        /// it, sorted by the property of the file that sortField names (by file id when empty).
+        /// </summary>
+        public int GetChildFileList(string token, int folderId, int maxCount, string sortField, bool sortDesc, bool recursive, out List<IEDoc2File> childFileList)
+        {
+            childFileList = null;
+            int result = CheckToken(token);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            List<IEDoc2File> files = FilesBelow(folderId).Where(f => recursive || f.ParentFolderId == folderId).Select(ToFile).ToList();
+            var property = typeof(IEDoc2File).GetProperty(string.IsNullOrEmpty(sortField) ? nameof(IEDoc2File.FileId) : sortField);
+            childFileList = (sortDesc ? files.OrderByDescending(f => property.GetValue(f)) : files.OrderBy(f => property.GetValue(f))).Take(maxCount).ToList();
+            return result;
+        }
+
+        /// <summary>
         /// How many files of the folder and the folders below it were made by the time.
         /// </summary>
         public int GetFilesCountByTime(int folderId, DateTime time)

@@ -328,8 +328,10 @@ namespace MelvoZa.Services
                 FileRemark = entity.FileRemark,
                 FileCreateTime = entity.FileCreateTime,
                 FileCreateOperator = entity.FileCreateOperator,
+                FileCreateOperatorName = _instance.OrgnizationManagement.GetUserBasicInfo(entity.FileCreateOperator)?.Name,
                 FileModifyTime = entity.FileModifyTime,
                 FileModifyOperator = entity.FileModifyOperator,
+                FileModifyOperatorName = _instance.OrgnizationManagement.GetUserBasicInfo(entity.FileModifyOperator)?.Name,
                 SecurityLevelId = entity.SecurityLevelId,
                 FileType = entity.FileType,
                 IsDeleted = entity.IsDeleted

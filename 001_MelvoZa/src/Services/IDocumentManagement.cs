@@ -147,5 +147,9 @@ namespace MelvoZa.Services
         int GetFileTotalSizeByTime(int folderId, DateTime time);
 
         int GetFileTotalSizeNew(int folderId, DateTime start, DateTime end);
+
+        int GetAllRptFileOperationCount(string token, string sortField, bool sortDesc, int pageNum, int pageSize, string searchString, int folderId, DateTime start, DateTime end, string filesStr, ref int totalCount, ref List<IEDoc2FileOptCount> counts);
+
+        int GetChildFileList(string token, int folderId, int maxCount, string sortField, bool sortDesc, bool recursive, out List<IEDoc2File> childFileList);
     }
 }

@@ -34,6 +34,14 @@ namespace MelvoZa.Website
             return GetStringValue(GetFormValue(Request, name), defaultValue);
         }
 
+        /// <summary>
+        /// The value of GetFormValue(name), else defaultValue (which may be null).
+        /// </summary>
+        public static object GetFormValue(string name, object defaultValue)
+        {
+            return GetFormValue(Request, name) ?? defaultValue;
+        }
+
         public static T GetFormValue<T>(HttpRequest request, string name, T defaultValue)
         {
             return GetStringValue(GetFormValue(request, name), defaultValue);

@@ -6,8 +6,6 @@ namespace MelvoZa.Website.WebControls
     using System.Text;
 
     using MelvoZa.Document;
-    using MelvoZa.Security;
-    using MelvoZa.Organization;
     using System.Web;
     using MelvoZa.Website;
 

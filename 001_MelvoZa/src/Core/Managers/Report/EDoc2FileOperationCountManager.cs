@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Data.DataEntities;
+using MelvoZa.Document;
+
+namespace MelvoZa.Core.Managers.Report
+{
+    /// <summary>
+    /// Chooses the files that the file operation reports count.
+    /// </summary>
+    public class EDoc2FileOperationCountManager
+    {
+        private readonly IEDoc2Instance instance;
+
+        public EDoc2FileOperationCountManager(IEDoc2Instance instance)
+        {
+            this.instance = instance;
+        }
+
+        /// <summary>
+        /// The ids, comma-separated, of the files (normal, not deleted) in the folder, and with recursive 1 also in the
+        /// folders below it; empty when there is no such folder.
+        /// </summary>
+        public void GetFilesByFolderId(int folderId, int recursive, ref string filesStr)
+        {
+            DmsFolderDataEntity folder = instance.DataProviderManager.DmsFolderDataProvider.SelectByPrimaryKeys(folderId);
+            if (folder == null)
+            {
+                filesStr = string.Empty;
+                return;
+            }
+            string below = folder.FolderPath + "\\";
+            IList<DmsFileDataEntity> files = instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState == (int)EDoc2FileStatus.Normal
+                && (f.ParentFolderId == folderId || (recursive == 1 && f.FilePath.StartsWith(below))));
+            filesStr = string.Join(",", files.Select(f => f.FileId));
+        }
+    }
+}
