@@ -36,6 +36,8 @@ namespace MelvoZa
             TeamManagement = Create<TeamManagement>();
             WatermarkManagement = Create<WatermarkManagement>();
             MailManagement = Create<MailManagement>();
+            CronTaskManagement = Create<CronTaskManagement>();
+            SchedulerManagement = Create<SchedulerManagement>();
         }
 
         public string Name { get; private set; }
@@ -54,7 +56,7 @@ namespace MelvoZa
         /// </summary>
         public LicenseInfo License
         {
-            get { return new LicenseInfo { InstanceName = Name, VerifiedOk = false, EnabledModules = string.Empty }; }
+            get { return new LicenseInfo { InstanceName = Name, VerifiedOk = false, ProductSeries = string.Empty, ProductType = string.Empty, EnabledModules = string.Empty }; }
         }
 
         public string ProductVersion
@@ -112,6 +114,10 @@ namespace MelvoZa
         public IWatermarkManagement WatermarkManagement { get; private set; }
 
         public IMailManagement MailManagement { get; private set; }
+        public ICronTaskManagement CronTaskManagement { get; private set; }
+
+        public ISchedulerManagement SchedulerManagement { get; private set; }
+
         public IFileDecryptManagement FileDecryptManagement
         {
             get { throw new System.NotImplementedException(); }

@@ -93,11 +93,11 @@ namespace MelvoZa
 
         public string LoginADDomainName { get; set; }
 
-        public int WokflowType { get; set; }
+        public string WokflowType { get; set; }
 
         public string WfUltDomainName { get; set; }
 
-        public bool WfShowSameIncident { get; set; }
+        public string WfShowSameIncident { get; set; }
 
         public string DefaultTab { get; set; }
 
@@ -111,7 +111,7 @@ namespace MelvoZa
 
         public string EnabledPrinterModels { get; set; }
 
-        public bool EnabledPrintScreen { get; set; }
+        public string EnabledPrintScreen { get; set; }
 
         public bool GrayFileCanNotPreview { get; set; }
 
@@ -155,9 +155,11 @@ namespace MelvoZa
 
         public string SearchTrsHostName { get; set; }
 
-        public int SearchTrsHostPort { get; set; }
+        public string SearchTrsHostPort { get; set; }
 
         public string SearchTrsUserName { get; set; }
+
+        public string SearchTrsUserPassword { get; set; }
 
         public bool ProhibitEmailFileAttachment { get; set; }
 
@@ -203,7 +205,7 @@ namespace MelvoZa
 
         public string ICSApiAddress { get; set; }
 
-        public bool WorkflowGroupingManagement { get; set; }
+        public string WorkflowGroupingManagement { get; set; }
 
         public bool InternetProtocollimit { get; set; }
 
@@ -296,6 +298,8 @@ namespace MelvoZa
         public bool IsRevitPlugIn { get; set; }
 
         public bool IsIncrement { get; set; }
+
+        public int FileModifyTimeFrom { get; set; }
 
         public string IncrementStr { get; set; }
 

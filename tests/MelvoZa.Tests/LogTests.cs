@@ -65,5 +65,21 @@ namespace MelvoZa.Tests
             await server.Client.PostAsync("/Admin/Log/Delete?token=" + token, new FormUrlEncodedContent(new Dictionary<string, string> { { "json", "{\"logType\":[1]}" } }));
             Assert.Equal(0, (await server.WebCoreAsync("LogManager", "LoadLogLoginNameList", token, ("pageNum", "1"), ("pageSize", "1"))).GetProperty("searchTotalCount").GetInt32());
         }
+
+        [Fact]
+        public async Task AdministrationLogListsANavigationChangeByModuleAndName()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await server.WebCoreAsync("SystemManager", "editNavActivity", token, ("id", "999999"));
+
+            JsonElement logs = await server.WebCoreAsync("LogManager", "GetManagerOptLogs", token, ("moduleName", "UIConfiguration"), ("pageNum", "1"), ("pageSize", "10"));
+            JsonElement byOther = await server.WebCoreAsync("LogManager", "GetManagerOptLogs", token, ("moduleName", "UIConfiguration"), ("User_RealName", "nobody"));
+
+            JsonElement newest = logs.GetProperty("logs")[0];
+            Assert.Equal("Add", newest.GetProperty("Opt_Type").GetString());
+            Assert.Equal("admin", newest.GetProperty("User_RealName").GetString());
+            Assert.StartsWith("默认:(ID为：0,名称为:NotConfig)", newest.GetProperty("Opt_Desc").GetString());
+            Assert.Equal(0, byOther.GetProperty("searchTotalCount").GetInt32());
+        }
     }
 }
