@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
+using MySqlConnector;
 using Xunit;
 
 namespace MelvoZa.Tests
@@ -80,6 +81,30 @@ namespace MelvoZa.Tests
             Assert.Equal("admin", newest.GetProperty("User_RealName").GetString());
             Assert.StartsWith("默认:(ID为：0,名称为:NotConfig)", newest.GetProperty("Opt_Desc").GetString());
             Assert.Equal(0, byOther.GetProperty("searchTotalCount").GetInt32());
+        }
+
+        [Fact]
+        public async Task AuditFilesListsTheFilesHeldInAnAuditUntilReleased()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await server.UploadAsync(token, "folderId=1", "audited.txt", new byte[5]);
+            using (var connection = new MySqlConnection(server.ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = connection.CreateCommand();
+                command.CommandText = "UPDATE DmsFile SET FileCurrentOperatorId = 2, FileCurrentOperatorName = 'admin' WHERE FileId = @fileId";
+                command.Parameters.AddWithValue("@fileId", fileId);
+                await command.ExecuteNonQueryAsync();
+            }
+
+            JsonElement held = await server.WebCoreAsync("AdminAllAuditFilesManager", "GetAllAuditFileList", token, ("pageNum", "1"), ("pageSize", "100"));
+            await server.WebCoreAsync("AdminAllAuditFilesManager", "ChangeAuditFile", token, ("fileIds", fileId.ToString()));
+            JsonElement released = await server.WebCoreAsync("AdminAllAuditFilesManager", "GetAllAuditFileList", token, ("pageNum", "1"), ("pageSize", "100"));
+
+            JsonElement file = held.GetProperty("files").EnumerateArray().Single(f => f.GetProperty("id").GetInt32() == fileId);
+            Assert.Equal("admin", file.GetProperty("currentOperator").GetString());
+            Assert.Equal(5, file.GetProperty("size").GetInt64());
+            Assert.DoesNotContain(fileId, released.GetProperty("files").EnumerateArray().Select(f => f.GetProperty("id").GetInt32()));
         }
     }
 }

@@ -98,6 +98,41 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// One page of the files (not deleted) that someone holds in an audit, the longest held first.
+        /// </summary>
+        public int GetAllAuditFile(string token, int pageNum, int pageSize, out int totalCount, out List<IEDoc2File> files)
+        {
+            totalCount = 0;
+            files = null;
+            int result = CheckToken(token);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            List<DmsFileDataEntity> audited = _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileCurrentOperatorId != 0).OrderBy(f => f.FileModifyTime).ToList();
+            totalCount = audited.Count;
+            files = audited.Skip((Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize).Select(ToFile).ToList();
+            return result;
+        }
+
+        /// <summary>
+        /// Gives the file to the operator who holds it in its audit; operator 0 (and no name) takes it out of the audit.
+        /// </summary>
+        public int UpdateWfFileInfo(string token, int fileId, int currentOperatorId, string currentOperatorName)
+        {
+            int result = CheckToken(token);
+            DmsFileDataEntity file = GetFileEntity(fileId);
+            if (result != (int)EDocErrorCode.Success || file == null)
+            {
+                return result != (int)EDocErrorCode.Success ? result : EDoc2WebCode.DS_FileNotFound;
+            }
+            file.FileCurrentOperatorId = currentOperatorId;
+            file.FileCurrentOperatorName = currentOperatorName;
+            _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+            return result;
+        }
+
+        /// <summary>
         /// How many files of the folder and the folders below it were made by the time.
         /// </summary>
         public int GetFilesCountByTime(int folderId, DateTime time)

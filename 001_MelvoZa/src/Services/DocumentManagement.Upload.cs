@@ -334,7 +334,9 @@ namespace MelvoZa.Services
                 FileModifyOperatorName = _instance.OrgnizationManagement.GetUserBasicInfo(entity.FileModifyOperator)?.Name,
                 SecurityLevelId = entity.SecurityLevelId,
                 FileType = entity.FileType,
-                IsDeleted = entity.IsDeleted
+                IsDeleted = entity.IsDeleted,
+                FileCurrentOperatorId = entity.FileCurrentOperatorId,
+                FileCurrentOperatorName = entity.FileCurrentOperatorName
             };
         }
 

@@ -151,5 +151,9 @@ namespace MelvoZa.Services
         int GetAllRptFileOperationCount(string token, string sortField, bool sortDesc, int pageNum, int pageSize, string searchString, int folderId, DateTime start, DateTime end, string filesStr, ref int totalCount, ref List<IEDoc2FileOptCount> counts);
 
         int GetChildFileList(string token, int folderId, int maxCount, string sortField, bool sortDesc, bool recursive, out List<IEDoc2File> childFileList);
+
+        int GetAllAuditFile(string token, int pageNum, int pageSize, out int totalCount, out List<IEDoc2File> files);
+
+        int UpdateWfFileInfo(string token, int fileId, int currentOperatorId, string currentOperatorName);
     }
 }

@@ -1,6 +1,5 @@
 using MelvoZa.Document;
 using MelvoZa.Dto;
-using MelvoZa.ICore;
 using MelvoZa.Package.Log;
 using System;
 using System.Collections.Generic;

@@ -43,5 +43,12 @@ namespace MelvoZa.Data.DataEntities
         public int FileType { get; set; }
 
         public bool IsDeleted { get; set; }
+
+        /// <summary>
+        /// Who holds the file in its audit (workflow); 0 when it is in none.
+        /// </summary>
+        public int FileCurrentOperatorId { get; set; }
+
+        public string FileCurrentOperatorName { get; set; }
     }
 }
