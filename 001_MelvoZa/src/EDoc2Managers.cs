@@ -16,6 +16,7 @@ namespace MelvoZa
             EDoc2InstanceConfigurationManager = new EDoc2InstanceConfigurationManager(instance);
             EDoc2TeamManager = new Team.EDoc2TeamManager(instance);
             EDoc2FileOperationCountManager = new Core.Managers.Report.EDoc2FileOperationCountManager(instance);
+            EDoc2FolderManager = new EDoc2FolderManager(instance);
         }
 
         public EDoc2FileVerManager EDoc2FileVerManager { get; private set; }
@@ -29,5 +30,12 @@ namespace MelvoZa
         public Team.EDoc2TeamManager EDoc2TeamManager { get; private set; }
 
         public Core.Managers.Report.EDoc2FileOperationCountManager EDoc2FileOperationCountManager { get; private set; }
+
+        public EDoc2FolderManager EDoc2FolderManager { get; private set; }
+
+        public Data.DataProviderManager DataProviderManager
+        {
+            get { return instance.DataProviderManager; }
+        }
     }
 }

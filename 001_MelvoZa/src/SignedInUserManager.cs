@@ -1,3 +1,4 @@
+using System.Linq;
 using MelvoZa.Data.DataEntities;
 
 namespace MelvoZa
@@ -25,6 +26,14 @@ namespace MelvoZa
             }
             SignedInUserModel signedInUser = instance.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(token);
             return signedInUser == null ? 0 : signedInUser.UserIdentityId;
+        }
+
+        /// <summary>
+        /// The tokens of all who are signed in.
+        /// </summary>
+        public System.Collections.Generic.List<string> GetOnlineUserToke()
+        {
+            return instance.DataProviderManager.SignedInUserDataProvider.Select().Select(u => u.Token).ToList();
         }
 
         /// <summary>

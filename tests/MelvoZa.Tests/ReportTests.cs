@@ -77,5 +77,36 @@ namespace MelvoZa.Tests
             Assert.Equal(0, noFolder.GetProperty("totalCount").GetInt32());
             Assert.True(noFolder.TryGetProperty("IsCountZeroMessage", out _));
         }
+
+        [Fact]
+        public async Task StatisticsCountTheUploadedFilesByTypeFolderAndDay()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await server.UploadAsync(token, "folderId=1", "stat.stattest", new byte[70]);
+
+            JsonElement types = await server.WebCoreAsync("StatisticsManager", "GetFileTypeStatistics", token, ("folderId", "1"), ("pageNum", "1"), ("pageSize", "100"), ("isContainChildFolder", "true"));
+            JsonElement uploads = await server.WebCoreAsync("StatisticsManager", "GetDownUpladStatiscs", token, ("optType", "302"));
+            JsonElement files = await server.WebCoreAsync("StatisticsManager", "GetFolderFileStatiscs", token);
+            JsonElement folders = await server.WebCoreAsync("StatisticsManager", "GetFolderByRangeFileCount", token, ("minChildFile", "1"));
+
+            JsonElement type = types.GetProperty("listTypeStatistics").EnumerateArray().Single(t => t.GetProperty("FileExtName").GetString() == ".stattest");
+            Assert.Equal(1, type.GetProperty("FileCount").GetInt32());
+            Assert.Equal(70, type.GetProperty("FileSize").GetInt64());
+            Assert.True(uploads.GetProperty("data").EnumerateArray().Last().GetProperty("Count").GetInt32() >= 1);
+            Assert.True(files.GetProperty("data").GetProperty("file").GetProperty("notDeleted").GetInt32() >= 1);
+            Assert.Contains(1, folders.GetProperty("folderList").EnumerateArray().Select(f => f.GetProperty("folderId").GetInt32()));
+        }
+
+        [Fact]
+        public async Task SignInStatisticsCountEachSignInOfTheDay()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            JsonElement before = await server.WebCoreAsync("StatisticsManager", "GetDalySignLogStatistics", token, ("clientType", "0"));
+            await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            JsonElement after = await server.WebCoreAsync("StatisticsManager", "GetDalySignLogStatistics", token, ("clientType", "0"));
+
+            int count(JsonElement e) => e.GetProperty("data").EnumerateArray().Last().GetProperty("LoginCount").GetInt32();
+            Assert.Equal(count(before) + 1, count(after));
+        }
     }
 }

@@ -53,6 +53,18 @@ namespace MelvoZa.Data
             }
         }
 
+        /// <summary>
+        /// How many entities are deleted (true) and how many are not (false), for an entity with IsDeleted.
+        /// </summary>
+        public virtual Dictionary<bool, int> GetCountInfoOfIsDelete()
+        {
+            using (ISession session = SessionManager.OpenSession())
+            {
+                return session.CreateQuery("select e.IsDeleted, count(*) from " + typeof(TEntity).Name + " e group by e.IsDeleted").List<object[]>()
+                    .ToDictionary(row => Convert.ToBoolean(row[0]), row => Convert.ToInt32(row[1]));
+            }
+        }
+
         public virtual object Insert(TEntity entity)
         {
             return Write(session => session.Save(entity));

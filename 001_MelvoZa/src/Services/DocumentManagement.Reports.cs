@@ -133,6 +133,28 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// One page of the file extensions in the folder (and in the folders below it when asked), the most files
+        /// first, with how many files of each and their size.
+        /// </summary>
+        public int GetFileTypeStatistics(string token, bool isContainChildFolder, int folderId, int pageNum, int pageSize, out int totalCount, out List<IFileTypeStatisticsEntity> statistics)
+        {
+            totalCount = 0;
+            statistics = null;
+            int result = CheckToken(token);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            List<IFileTypeStatisticsEntity> all = FilesBelow(folderId).Where(f => isContainChildFolder || f.ParentFolderId == folderId)
+                .GroupBy(f => (f.FileExtName ?? string.Empty).ToLowerInvariant())
+                .Select(g => new IFileTypeStatisticsEntity { FileExtName = g.Key, FileCount = g.Count(), FileSize = g.Sum(f => f.FileCurSize) })
+                .OrderByDescending(t => t.FileCount).ThenBy(t => t.FileExtName).ToList();
+            totalCount = all.Count;
+            statistics = all.Skip((Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize).ToList();
+            return result;
+        }
+
+        /// <summary>
         /// How many files of the folder and the folders below it were made by the time.
         /// </summary>
         public int GetFilesCountByTime(int folderId, DateTime time)

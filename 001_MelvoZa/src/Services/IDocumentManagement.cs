@@ -155,5 +155,7 @@ namespace MelvoZa.Services
         int GetAllAuditFile(string token, int pageNum, int pageSize, out int totalCount, out List<IEDoc2File> files);
 
         int UpdateWfFileInfo(string token, int fileId, int currentOperatorId, string currentOperatorName);
+
+        int GetFileTypeStatistics(string token, bool isContainChildFolder, int folderId, int pageNum, int pageSize, out int totalCount, out List<IFileTypeStatisticsEntity> statistics);
     }
 }

@@ -1,25 +1,14 @@
-using MelvoZa.Apim.Signature;
 using MelvoZa.AppService;
-using MelvoZa.AppService.BPM.Activiti;
-using MelvoZa.AppService.Organization;
-using MelvoZa.AppService.RbacAuth;
-using MelvoZa.Cache;
 using MelvoZa.Data.DataEntities;
-using MelvoZa.DataEntities;
 using MelvoZa.Dto.Org;
-using MelvoZa.IAppService.Organization;
-using MelvoZa.Package.Cache;
 using MelvoZa.Package.Log;
-using MelvoZa.RabbitMQ;
 using MelvoZa.Website.Core.Utils;
 using MelvoZa.Website.Utils;
-using MelvoZa.Website.Utils.Text;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using ZKWeb.System.Drawing;
 
 namespace MelvoZa.Website.WebControls
 {

@@ -1,0 +1,7 @@
+namespace MelvoZa.Data
+{
+    public partial class DataProviderManager
+    {
+        public DataProviders.DmsDocPermissionDataProvider DmsDocPermissionDataProvider { get; } = new DataProviders.DmsDocPermissionDataProvider();
+    }
+}
