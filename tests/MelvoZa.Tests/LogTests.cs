@@ -28,19 +28,19 @@ namespace MelvoZa.Tests
             int fileId = await server.UploadAsync(token, "folderId=1", "logtest.txt", new byte[10]);
 
             JsonElement all = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", ""));
-            JsonElement uploads = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", "302"), ("sourceName", "logtest"));
+            JsonElement uploads = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", "301"), ("sourceName", "logtest"));
 
             Assert.Equal(0, all.GetProperty("result").GetInt32());
             JsonElement upload = all.GetProperty("logOpteration")[0];
             JsonElement signIn = all.GetProperty("logOpteration")[1];
-            Assert.Equal(302, upload.GetProperty("OptType").GetInt32());
+            Assert.Equal(301, upload.GetProperty("OptType").GetInt32());
             Assert.Equal(fileId, upload.GetProperty("OptSourceId").GetInt32());
             Assert.Equal("logtest.txt", upload.GetProperty("OptSourceName").GetString());
-            Assert.Equal(314, signIn.GetProperty("OptType").GetInt32());
+            Assert.Equal(340, signIn.GetProperty("OptType").GetInt32());
             Assert.Equal(ServerFixture.AdminAccount, signIn.GetProperty("OptSourceName").GetString());
             Assert.True(all.GetProperty("logOpteration").EnumerateArray().All(l => l.GetProperty("UserRealName").GetString() == "admin"));
             Assert.Equal(1, uploads.GetProperty("totalCount").GetInt32());
-            Assert.Equal(302, uploads.GetProperty("logOpteration")[0].GetProperty("OptType").GetInt32());
+            Assert.Equal(301, uploads.GetProperty("logOpteration")[0].GetProperty("OptType").GetInt32());
         }
 
         [Fact]

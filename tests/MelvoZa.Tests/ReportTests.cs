@@ -85,14 +85,14 @@ namespace MelvoZa.Tests
             await server.UploadAsync(token, "folderId=1", "stat.stattest", new byte[70]);
 
             JsonElement types = await server.WebCoreAsync("StatisticsManager", "GetFileTypeStatistics", token, ("folderId", "1"), ("pageNum", "1"), ("pageSize", "100"), ("isContainChildFolder", "true"));
-            JsonElement uploads = await server.WebCoreAsync("StatisticsManager", "GetDownUpladStatiscs", token, ("optType", "302"));
+            JsonElement uploads = await server.WebCoreAsync("StatisticsManager", "GetDownUpladStatiscs", token);
             JsonElement files = await server.WebCoreAsync("StatisticsManager", "GetFolderFileStatiscs", token);
             JsonElement folders = await server.WebCoreAsync("StatisticsManager", "GetFolderByRangeFileCount", token, ("minChildFile", "1"));
 
             JsonElement type = types.GetProperty("listTypeStatistics").EnumerateArray().Single(t => t.GetProperty("FileExtName").GetString() == ".stattest");
             Assert.Equal(1, type.GetProperty("FileCount").GetInt32());
             Assert.Equal(70, type.GetProperty("FileSize").GetInt64());
-            Assert.True(uploads.GetProperty("data").EnumerateArray().Last().GetProperty("Count").GetInt32() >= 1);
+            Assert.True(uploads.GetProperty("data").EnumerateArray().Last(d => d.GetProperty("OptType").GetInt32() == 301).GetProperty("Count").GetInt32() >= 1);
             Assert.True(files.GetProperty("data").GetProperty("file").GetProperty("notDeleted").GetInt32() >= 1);
             Assert.Contains(1, folders.GetProperty("folderList").EnumerateArray().Select(f => f.GetProperty("folderId").GetInt32()));
         }

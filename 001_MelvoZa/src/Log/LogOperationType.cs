@@ -1,14 +1,15 @@
 namespace MelvoZa.Log
 {
     /// <summary>
-    /// The operation types (OptType) that the operations write to the operation log.
+    /// The operation types (OptType) that the operations write to the operation log (the upload and download
+    /// statistics count 301 and 314).
     /// </summary>
     public enum LogOperationType
     {
-        FileUpload = 302,
-        Login = 314,
+        FileUpload = 301,
+        FileDownload = 314,
         FileDelete = 316,
-        FileDownload = 402
+        Login = 340
     }
 
     /// <summary>
