@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MelvoZa.Data.DataEntities;
 using Newtonsoft.Json;
-using Log = MelvoZa.Package.Log.LogManager;
 
 namespace MelvoZa.Services
 {
@@ -42,24 +41,17 @@ namespace MelvoZa.Services
 
         public void BackgroundOperationLogAddorDelete(string token, string type, string remark, string operation)
         {
-            Log.Info("BackgroundOperation", string.Join(" | ", OperatorOf(token), type, operation, remark));
+            _instance.LogManagement.InsertManagerOptLog(token, type, operation, remark);
         }
 
         public void BackgroundOperationLogUpdate(string token, string type, object oldValue, object newValue, string remark)
         {
-            Log.Info("BackgroundOperation", string.Join(" | ", OperatorOf(token), type, "Update", remark, JsonConvert.SerializeObject(oldValue), JsonConvert.SerializeObject(newValue)));
+            _instance.LogManagement.InsertManagerOptLog(token, type, "Update", remark + " " + JsonConvert.SerializeObject(oldValue) + " -> " + JsonConvert.SerializeObject(newValue));
         }
 
         public void BackgroundOperationLogUpdate<T>(string token, string type, T oldValue, T newValue, string remark)
         {
             BackgroundOperationLogUpdate(token, type, (object)oldValue, (object)newValue, remark);
-        }
-
-        private string OperatorOf(string token)
-        {
-            Dto.Org.UserInfo user;
-            _instance.OrgnizationManagement.GetCurrentUserInfo(token, out user);
-            return user == null ? string.Empty : user.Account;
         }
     }
 }

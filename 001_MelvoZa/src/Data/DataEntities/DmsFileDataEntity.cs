@@ -53,6 +53,8 @@ namespace MelvoZa.Data.DataEntities
         /// <summary>
         /// The user who holds the file locked (0 when it is not).
         /// </summary>
-        public int? FileCurrentOperatorId { get; set; }
+        public int FileCurrentOperatorId { get; set; }
+
+        public string FileCurrentOperatorName { get; set; }
     }
 }
