@@ -16,7 +16,7 @@ namespace MelvoZa.Tests
     /// Starts the server as its README does (Program.Main in the built 003 folder) on an emptied database
     /// "melvoza_test", with the search and database-init stand-ins, and stops them after the tests.
     /// </summary>
-    public class ServerFixture : IAsyncLifetime
+    public partial class ServerFixture : IAsyncLifetime
     {
         public const string BaseUrl = "http://127.0.0.1:80";
         public const string AdminAccount = "admin";
@@ -115,6 +115,17 @@ namespace MelvoZa.Tests
         {
             HttpResponseMessage response = await Client.PostAsync("/WebCore/Login", new FormUrlEncodedContent(new Dictionary<string, string> { { "account", account }, { "password", password } }));
             return System.Text.Json.JsonSerializer.Deserialize<string>(await response.Content.ReadAsStringAsync());
+        }
+
+        /// <summary>
+        /// Uploads a new file into a folder through the temp-file upload, in one part; answers its JSON.
+        /// </summary>
+        public async Task<System.Text.Json.JsonElement> UploadAsync(string token, int folderId, string fileName, byte[] content)
+        {
+            var body = new ByteArrayContent(content);
+            body.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
+            HttpResponseMessage response = await Client.PostAsync($"/upload/tempfile?token={token}&folderId={folderId}&fileName={Uri.EscapeDataString(fileName)}", body);
+            return System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
         }
 
         private void Start(string file, string arguments, string folder, Dictionary<string, string> environment, StringBuilder output)

@@ -134,7 +134,8 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Ends the upload of a new file: it and its last version become normal, and the folder counts it.
+        /// Ends the upload of a new file: it and its last version become normal, the folder counts it, and the
+        /// upload is written to the operation log.
         /// </summary>
         public int SetFileStateNormal(string token, int fileId)
         {
@@ -154,6 +155,7 @@ namespace MelvoZa.Services
             if (wasUploading)
             {
                 AddToFolder(file.ParentFolderId, 1, fileVer.FileVerSize);
+                _instance.LogManagement.InsertLogOperation(token, MelvoZa.Log.LogOperationType.FileUpload, file.FileId, file.FileName, file.ParentFolderId, GetFolderEntity(file.ParentFolderId)?.FolderName, null);
             }
             return (int)EDocErrorCode.Success;
         }
@@ -173,6 +175,15 @@ namespace MelvoZa.Services
                 DeleteFileVerWithContent(fileVer);
             }
             _instance.DataProviderManager.DmsFileDataProvider.Delete(file);
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// The top folder of the attachments.
+        /// </summary>
+        public int GetAttachRootId(out int attachRootId)
+        {
+            attachRootId = TopAttachmentFolderId;
             return (int)EDocErrorCode.Success;
         }
 
@@ -326,11 +337,15 @@ namespace MelvoZa.Services
                 FileRemark = entity.FileRemark,
                 FileCreateTime = entity.FileCreateTime,
                 FileCreateOperator = entity.FileCreateOperator,
+                FileCreateOperatorName = _instance.OrgnizationManagement.GetUserBasicInfo(entity.FileCreateOperator)?.Name,
                 FileModifyTime = entity.FileModifyTime,
                 FileModifyOperator = entity.FileModifyOperator,
+                FileModifyOperatorName = _instance.OrgnizationManagement.GetUserBasicInfo(entity.FileModifyOperator)?.Name,
                 SecurityLevelId = entity.SecurityLevelId,
                 FileType = entity.FileType,
-                IsDeleted = entity.IsDeleted
+                IsDeleted = entity.IsDeleted,
+                FileCurrentOperatorId = entity.FileCurrentOperatorId,
+                FileCurrentOperatorName = entity.FileCurrentOperatorName
             };
         }
 

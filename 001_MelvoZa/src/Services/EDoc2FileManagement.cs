@@ -51,12 +51,20 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The names of the folders of a file's path of folder ids, joined by '\'.
+        /// </summary>
         public int GetFileNamePath(string filePath, out string namePath)
+        {
+            return _instance.EDoc2FolderManagement.GetFolderNamePath(filePath, out namePath);
+        }
+
+        public int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName)
         {
             throw new NotImplementedException();
         }
 
-        public int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName)
+        public int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions)
         {
             throw new NotImplementedException();
         }

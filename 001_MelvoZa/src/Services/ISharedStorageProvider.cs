@@ -14,7 +14,13 @@ namespace MelvoZa.Services
 
         Stream ReadFile(string filePath, long? timestamp, bool saveLocal, Func<Stream, Stream> convert = null);
 
+        bool Exists(string filePath, long? timestamp);
+
+        void CreateFile(string filePath, byte[] content, long? timestamp, bool saveLocal);
+
         void CreateFile(string filePath, Stream stream);
+
+        void CreateFile(string filePath, Stream stream, long? timestamp, bool saveLocal, bool overwrite);
 
         void DeleteFile(string filePath);
     }

@@ -15,6 +15,8 @@ namespace MelvoZa.Services
     {
         T GetInstanceCfgValue<T>(string cfgName, T defaultValue);
 
+        string GetRegisterInfo();
+
         string GetInstanceCfgImage(string cfgName);
 
         int GetConfigValue(string token, string cfgName, out string cfgValue);
@@ -28,10 +30,6 @@ namespace MelvoZa.Services
         int GetLoginStrategy(out LoginStrategyInfo strategy);
 
         int SetLoginStrategy(string userId, LoginStrategyInfo strategy);
-
-        int GetUpdatedVersion(string token, int clientType, int platform, out EDoc2UpdatedVersion version);
-
-        int GetUpdatedVersion(string token, int clientType, out EDoc2UpdatedVersion version);
 
         int GetAllMainNavigates(string token, out IList<MainNavigateOfList> navigates);
 
@@ -132,5 +130,7 @@ namespace MelvoZa.Services
         int EditNavActivity(string token, int id);
 
         int EditNavShow(string token, int id);
+
+        void SetCacheObject(string cacheName, string key, object value, TimeSpan expiration);
     }
 }

@@ -25,8 +25,6 @@ namespace MelvoZa.Api.Services.Organization
 
         UserBasicInfo GetUserBasicInfoByIdentityId(int identityId);
 
-        BasicInfo GetBasicInfo(int identityId);
-
         bool IsUserExisted(int identityId);
 
         int GetCurrentUserIdentityId(string token);
@@ -72,5 +70,7 @@ namespace MelvoZa.Api.Services.Organization
         void ChangePasswordByEmail(string email, string password);
 
         void ChangePasswordForFex(string userId, string newPassword, string oldPassword);
+
+        BasicInfo GetBasicInfo(int identityId);
     }
 }
