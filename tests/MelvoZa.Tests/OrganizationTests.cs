@@ -160,13 +160,16 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task OnlineUsersShowTheSignIn()
+        public async Task OnlineAndActiveUsersShowTheSignIn()
         {
             await AdminTokenAsync();
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
 
             JsonElement online = await CallAsync("GetOnlineUsers", "ActionUserManager");
+            JsonElement active = await CallAsync("FindActUserAggereate", "ActionUserManager", ("begTime", today), ("endTime", today), ("type", "1"));
 
             Assert.Contains(online.GetProperty("onlineUsers").EnumerateArray(), u => u.GetProperty("NameAccount").GetString() == "admin(admin)");
+            Assert.True(Assert.Single(active.GetProperty("actAgg").EnumerateArray()).GetProperty("Count").GetInt32() >= 1);
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using MelvoZa.Core.Services.Organization;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Dto.Org;
 using MelvoZa.Dto.Org.Exceptions;
+using MelvoZa.Log;
 
 namespace MelvoZa.Services
 {
@@ -754,7 +755,29 @@ namespace MelvoZa.Services
         /// </summary>
         public int FindActUsersAggereate(DateTime begin, DateTime end, AggereateType type, out IList<SamplingInfo> samplingInfos)
         {
-            throw new NotImplementedException();
+            int success = (int)LogLoginResult.Success;
+            DateTime last = NextPeriod(end, type);
+            List<LogLoginDataEntity> signIns = _instance.DataProviderManager.LogLoginDataProvider.Query(l => l.LoginResult == success && l.LoginTime >= begin && l.LoginTime < last).ToList();
+            samplingInfos = new List<SamplingInfo>();
+            for (DateTime start = begin; start <= end; start = NextPeriod(start, type))
+            {
+                DateTime next = NextPeriod(start, type);
+                samplingInfos.Add(new SamplingInfo { Time = start, Count = signIns.Where(l => l.LoginTime >= start && l.LoginTime < next).Select(l => l.UserLoginName).Distinct().Count() });
+            }
+            return (int)EDocErrorCode.Success;
+        }
+
+        private static DateTime NextPeriod(DateTime start, AggereateType type)
+        {
+            switch (type)
+            {
+                case AggereateType.Week:
+                    return start.AddDays(7);
+                case AggereateType.Month:
+                    return start.AddMonths(1);
+                default:
+                    return start.AddDays(1);
+            }
         }
 
         #endregion
