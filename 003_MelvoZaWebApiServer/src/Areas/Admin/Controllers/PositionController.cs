@@ -1,6 +1,6 @@
 using MelvoZa.Dto.Org;
 using MelvoZa.Dto.Org.Exceptions;
-using MelvoZa.WebApiServer.Common.WebUtilities;
+using MelvoZa.WebApiServer.Common;
 using MelvoZa.WebApiServer.Models;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
