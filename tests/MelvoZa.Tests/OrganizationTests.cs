@@ -253,9 +253,43 @@ namespace MelvoZa.Tests
             Assert.Equal(1, system.GetProperty("result").GetInt32());
         }
 
+        [Fact]
+        public async Task PositionAdministrationMakesPositionsWithALeaderAndPutsAUserInOne()
+        {
+            string top = (await AdminGetAsync("/Admin/Position/OrgTree"))[0].GetProperty("id").GetString();
+            string code = Unique("P");
+            JsonElement created = await AdminPostAsync("/Admin/Position/Create", ("json", "{\"name\":\"Analyst\",\"code\":\"" + code + "\",\"parentId\":\"" + top + "\",\"level\":2}"));
+            string analyst = created.GetProperty("data").GetProperty("position").GetProperty("id").GetString();
+            string lead = (await AdminPostAsync("/Admin/Position/Create", ("json", "{\"name\":\"Lead\",\"code\":\"" + Unique("P") + "\",\"parentId\":\"" + top + "\"}")))
+                .GetProperty("data").GetProperty("position").GetProperty("id").GetString();
+            JsonElement sameCode = await AdminPostAsync("/Admin/Position/Create", ("json", "{\"name\":\"Other\",\"code\":\"" + code + "\",\"parentId\":\"" + top + "\"}"));
+            await AdminPostAsync("/Admin/Position/Edit", ("json", "{\"id\":\"" + analyst + "\",\"name\":\"Analyst\",\"code\":\"" + code + "\",\"parentId\":\"" + lead + "\",\"leaderPositions\":[{\"id\":\"" + lead + "\"}]}"));
+            int user = await CreateUserAsync(Unique("p"));
+            string userId = (await CallAsync("LoadUser", ("userId", user.ToString()))).GetProperty("user").GetProperty("guid").GetString();
+            await AdminPostAsync("/Admin/Position/AddUsers", ("positionId", analyst), ("userIds", userId));
+            int identity = (await AdminGetAsync("/Admin/Position/GetPositionInfo?id=" + analyst)).GetProperty("IdentityId").GetInt32();
+            JsonElement listed = await CallAsync("GetPagedUsersInPosition", ("positionId", identity.ToString()), ("pageNum", "1"));
+            JsonElement read = await AdminGetAsync("/Admin/Position/Get?id=" + analyst);
+            JsonElement children = await AdminGetAsync("/Admin/Position/Children?json=" + Uri.EscapeDataString("{\"orgId\":\"" + lead + "\",\"orgType\":4}"));
+
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.Equal(1, sameCode.GetProperty("result").GetInt32());
+            Assert.Equal(user, Assert.Single(listed.GetProperty("users").EnumerateArray()).GetProperty("id").GetInt32());
+            Assert.Equal(lead, Assert.Single(read.GetProperty("leaderPositions").EnumerateArray()).GetProperty("id").GetString());
+            Assert.Equal(analyst, Assert.Single(children.EnumerateArray()).GetProperty("id").GetString());
+        }
+
         private async Task<JsonElement> AdminPostAsync(string path, params (string Name, string Value)[] values)
         {
             var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(values.ToDictionary(v => v.Name, v => v.Value)) };
+            request.Headers.Add("Cookie", "token=" + await AdminTokenAsync());
+            HttpResponseMessage response = await server.Client.SendAsync(request);
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
+        private async Task<JsonElement> AdminGetAsync(string path)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, path);
             request.Headers.Add("Cookie", "token=" + await AdminTokenAsync());
             HttpResponseMessage response = await server.Client.SendAsync(request);
             return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;

@@ -25,6 +25,10 @@ namespace MelvoZa.Data
 
         public DataProviderBase<DataEntities.UserPositionModel> UserPositionDataProvider { get; } = new DataProviderBase<DataEntities.UserPositionModel>();
 
+        public DataProviderBase<DataEntities.LeaderPositionModel> LeaderPositionDataProvider { get; } = new DataProviderBase<DataEntities.LeaderPositionModel>();
+
+        public DataProviderBase<DataEntities.OrgMetadataModel> OrgMetadataDataProvider { get; } = new DataProviderBase<DataEntities.OrgMetadataModel>();
+
         public DataProviderBase<DataEntities.SignedInUserModel> SignedInUserDataProvider { get; } = new DataProviderBase<DataEntities.SignedInUserModel>();
 
         public DataProviderBase<DataEntities.MemberFunctionModel> MemberFunctionDataProvider { get; } = new DataProviderBase<DataEntities.MemberFunctionModel>();

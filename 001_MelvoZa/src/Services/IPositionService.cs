@@ -52,5 +52,23 @@ namespace MelvoZa.Services
         void AddUsersToPosition(string positionId, IEnumerable<string> userIds);
 
         void RemoveUserFromPosition(string positionId, string userId);
+
+        PositionInfo GetPositionByCode(string code);
+
+        void ChangePositionInfo(string operatorId, PositionChangeInfo info);
+
+        void AddUsersToPosition(string operatorId, List<UserPositionInfo> userPositions);
+
+        void RemoveUserFromPosition(string operatorId, string positionId, string[] userIds);
+
+        List<PositionInfo> GetLeaderPositions(string positionId);
+
+        void AddLeaderPosition(string operatorId, string positionId, string leaderPositionId);
+
+        void RemoveLeaderPosition(string operatorId, string positionId, string leaderPositionId);
+
+        void RemoveAllLeaderPosition(string operatorId, string positionId);
+
+        List<PositionImportInfo> ExportPositions(string positionId);
     }
 }

@@ -230,7 +230,7 @@ namespace MelvoZa.Services
                 {
                     throw new OrganizationException("ex_nameEmpty", "The name is empty.");
                 }
-                id = Org.PositionService.Create(user.ID, new PositionCreateInfo { ParentId = GetPosition(parentPositionId).ID, Name = name, Level = level, Remark = remark }).IdentityId;
+                id = Org.PositionService.Create(user.ID, new PositionCreateInfo { ParentId = GetPosition(parentPositionId).ID, Name = name, LevelId = level, Remark = remark }).IdentityId;
             });
             positionId = id;
             return result;

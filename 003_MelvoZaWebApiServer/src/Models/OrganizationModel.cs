@@ -40,10 +40,9 @@ namespace MelvoZa.WebApiServer.Models
                 if (organizationInfo.Children != null) {
 
                     foreach (OrganizationInfo item in organizationInfo.Children) {
-                        // Assigns one enum value to the other, which relies on OrganizationType
-                        // values matching OrganizationTreeNodeType values for the types not
-                        // remapped below.
-                        var childTreeNodeTyp = item.OrganizationType;
+                        // OrganizationType values match OrganizationTreeNodeType values for the types
+                        // not remapped below.
+                        var childTreeNodeTyp = (OrganizationTreeNodeType)item.OrganizationType;
                         if (item.OrganizationType == Dto.Org.OrganizationType.Department) {
                             // Descendants of a virtual position stay virtual, so their ids are
                             // suffixed too.
@@ -61,7 +60,7 @@ namespace MelvoZa.WebApiServer.Models
 
                 if (organizationInfo.Children != null) {
                     foreach (OrganizationInfo item in organizationInfo.Children) {
-                        this.children.Add(new OrganizationModel(item, item.OrganizationType));
+                        this.children.Add(new OrganizationModel(item, (OrganizationTreeNodeType)item.OrganizationType));
                     }
                 }
             }

@@ -36,5 +36,9 @@ namespace MelvoZa.Data.DataEntities
         public string CreatorId { get; set; }
 
         public DateTime CreateTime { get; set; }
+
+        public DateTime? EnableTime { get; set; }
+
+        public DateTime? ExpirationTime { get; set; }
     }
 }

@@ -5,6 +5,7 @@ namespace MelvoZa.Dto.Org
     /// </summary>
     public enum MetadataType
     {
-        User = 0
+        User = 0,
+        Position = 1
     }
 }

@@ -15,6 +15,13 @@ namespace MelvoZa.Dto.Org
         /// </summary>
         PrincipalPosition = 16,
 
-        PrimaryPosition = PrincipalPosition
+        PrimaryPosition = PrincipalPosition,
+
+        ManagerPosition = PrincipalPosition,
+
+        /// <summary>
+        /// An ordinary position (not a department's manager position).
+        /// </summary>
+        Post = Position
     }
 }

@@ -13,6 +13,10 @@ namespace MelvoZa.Dto.Org
 
         public string Remark { get; set; }
 
-        public int Level { get; set; }
+        public int LevelId { get; set; }
+
+        public System.DateTime? EnableTime { get; set; }
+
+        public System.DateTime? ExpirationTime { get; set; }
     }
 }

@@ -26,5 +26,9 @@ namespace MelvoZa.Dto.Org
         /// PrincipalPosition for a department's manager position, else Position.
         /// </summary>
         public virtual OrganizationType PositionType { get; set; }
+
+        public virtual System.DateTime? EnableTime { get; set; }
+
+        public virtual System.DateTime? ExpirationTime { get; set; }
     }
 }

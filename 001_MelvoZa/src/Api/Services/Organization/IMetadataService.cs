@@ -8,5 +8,10 @@ namespace MelvoZa.Api.Services.Organization
     public interface IMetadataService
     {
         void SetMetadata(string operatorId, string objectId, MetadataType metadataType, string name, MetadataObject metadata);
+
+        /// <summary>
+        /// Keeps the object's customised attributes (JSON) in place of those it had.
+        /// </summary>
+        void SetMetadata(string operatorId, string objectId, MetadataType metadataType, string json);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using MelvoZa.Dto.Org;
 
 namespace MelvoZa.Api.Services.Organization
 {
@@ -8,5 +9,23 @@ namespace MelvoZa.Api.Services.Organization
     public partial interface IOrganizationService
     {
         int GetPermissionCountByUserIdentity(int userId);
+
+        /// <summary>
+        /// The department or position as a tree node, with its children one level down.
+        /// </summary>
+        OrganizationInfo GetOrganizationInfo(string orgId, OrganizationType orgType);
+
+        OrganizationInfo GetPositionOrganizationInfo(string positionId);
+
+        /// <summary>
+        /// The top position with the positions under it.
+        /// </summary>
+        OrganizationInfo GetAllPositionOrganizationInfo();
+
+        /// <summary>
+        /// The node with the user's permission on it and its children on which the user has one; null when the user
+        /// has none on either.
+        /// </summary>
+        OrganizationInfo FiltrateAndFillByPermission(string userId, OrganizationInfo info);
     }
 }

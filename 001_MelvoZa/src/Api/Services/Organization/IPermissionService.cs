@@ -16,5 +16,10 @@ namespace MelvoZa.Api.Services.Organization
         /// The permissions of the kind given on the department, with the members' names.
         /// </summary>
         List<PermissionInfo> GetDepartmentPermissionInfos(string departmentId, PermissionType objectType);
+
+        /// <summary>
+        /// What the user may do on a department or position (PermissionValue bits).
+        /// </summary>
+        long CalculationalPermission(string userId, string orgId, OrganizationType orgType);
     }
 }

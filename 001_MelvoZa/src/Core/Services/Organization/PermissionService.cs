@@ -10,7 +10,7 @@ namespace MelvoZa.Core.Services.Organization
     /// <summary>
     /// Permissions of members on organisation objects (table OrgPermissionModel).
     /// </summary>
-    public class PermissionService : EDoc2ServiceBase, IPermissionService, IBaseService
+    public partial class PermissionService : EDoc2ServiceBase, IPermissionService, IBaseService
     {
         private OrganizationServiceManager OrgServiceMgr;
 

@@ -61,6 +61,7 @@ namespace MelvoZa.Core.Services.Organization
         public PositionInfo Create(string operatorId, PositionCreateInfo info)
         {
             PositionModel parent = GetModel(info.ParentId);
+            CheckCode(info.Code, null);
             return CreatePosition(Guid.NewGuid().ToString("N"), parent.DepartmentId, operatorId, info);
         }
 
@@ -75,7 +76,9 @@ namespace MelvoZa.Core.Services.Organization
                 Name = info.Name,
                 Code = info.Code,
                 Remark = info.Remark,
-                Level = info.Level,
+                Level = info.LevelId,
+                EnableTime = info.EnableTime,
+                ExpirationTime = info.ExpirationTime,
                 ParentId = info.ParentId,
                 DepartmentId = departmentId,
                 CreatorId = operatorId,
@@ -179,6 +182,116 @@ namespace MelvoZa.Core.Services.Organization
             }
         }
 
+        public PositionInfo GetPositionByCode(string code)
+        {
+            return string.IsNullOrEmpty(code) ? null : Map(OrgServiceMgr.DataProviderManager.PositionDataProvider.SelectFirstOrDefault(p => p.Code == code));
+        }
+
+        /// <summary>
+        /// Changes the position's values; an ordinary position may also get another parent.
+        /// </summary>
+        public void ChangePositionInfo(string operatorId, PositionChangeInfo info)
+        {
+            PositionModel model = GetModel(info.ID);
+            CheckCode(info.Code, info.ID);
+            if (info.ParentId != model.ParentId)
+            {
+                Move(info.ID, info.ParentId);
+                model = GetModel(info.ID);
+            }
+            model.Name = info.Name;
+            model.Code = info.Code;
+            model.Level = info.LevelId;
+            model.Remark = info.Remark;
+            model.EnableTime = info.EnableTime;
+            model.ExpirationTime = info.ExpirationTime;
+            OrgServiceMgr.DataProviderManager.PositionDataProvider.Update(model);
+        }
+
+        public void AddUsersToPosition(string operatorId, List<UserPositionInfo> userPositions)
+        {
+            foreach (var group in userPositions.GroupBy(p => p.PositionId))
+            {
+                AddUsersToPosition(group.Key, group.Select(p => p.UserId));
+            }
+        }
+
+        public void RemoveUserFromPosition(string operatorId, string positionId, string[] userIds)
+        {
+            foreach (string userId in userIds)
+            {
+                RemoveUserFromPosition(positionId, userId);
+            }
+        }
+
+        /// <summary>
+        /// The positions that lead the position (table LeaderPositionModel).
+        /// </summary>
+        public List<PositionInfo> GetLeaderPositions(string positionId)
+        {
+            List<string> leaderIds = OrgServiceMgr.DataProviderManager.LeaderPositionDataProvider.Query(l => l.PositionId == positionId).Select(l => l.LeaderPositionId).ToList();
+            return OrgServiceMgr.DataProviderManager.PositionDataProvider.Query(p => leaderIds.Contains(p.ID)).Select(Map).ToList();
+        }
+
+        public void AddLeaderPosition(string operatorId, string positionId, string leaderPositionId)
+        {
+            GetModel(positionId);
+            GetModel(leaderPositionId);
+            var provider = OrgServiceMgr.DataProviderManager.LeaderPositionDataProvider;
+            if (provider.QueryCount(l => l.PositionId == positionId && l.LeaderPositionId == leaderPositionId) == 0)
+            {
+                provider.Insert(new LeaderPositionModel { PositionId = positionId, LeaderPositionId = leaderPositionId });
+            }
+        }
+
+        public void RemoveLeaderPosition(string operatorId, string positionId, string leaderPositionId)
+        {
+            var provider = OrgServiceMgr.DataProviderManager.LeaderPositionDataProvider;
+            foreach (LeaderPositionModel leader in provider.Query(l => l.PositionId == positionId && l.LeaderPositionId == leaderPositionId))
+            {
+                provider.Delete(leader);
+            }
+        }
+
+        public void RemoveAllLeaderPosition(string operatorId, string positionId)
+        {
+            foreach (PositionInfo leader in GetLeaderPositions(positionId))
+            {
+                RemoveLeaderPosition(operatorId, positionId, leader.ID);
+            }
+        }
+
+        /// <summary>
+        /// The position and all below it, as rows of the position sheet (the parent's code for each).
+        /// </summary>
+        public List<PositionImportInfo> ExportPositions(string positionId)
+        {
+            List<PositionModel> all = OrgServiceMgr.DataProviderManager.PositionDataProvider.Select().ToList();
+            var rows = all.Where(p => p.ID == positionId).ToList();
+            for (int i = 0; i < rows.Count; i++)
+            {
+                rows.AddRange(all.Where(p => p.ParentId == rows[i].ID).OrderBy(p => p.Sort));
+            }
+            return rows.Select(p => new PositionImportInfo
+            {
+                ID = p.ID,
+                PositionName = p.Name,
+                PositionCode = p.Code,
+                ParentCode = all.Where(x => x.ID == p.ParentId).Select(x => x.Code).FirstOrDefault(),
+                Remark = p.Remark
+            }).ToList();
+        }
+
+        private void CheckCode(string code, string positionId)
+        {
+            PositionModel other = string.IsNullOrEmpty(code) ? null
+                : OrgServiceMgr.DataProviderManager.PositionDataProvider.SelectFirstOrDefault(p => p.Code == code && p.ID != positionId);
+            if (other != null)
+            {
+                throw new CodeEqualsNameException(other.Name);
+            }
+        }
+
         private PositionModel GetModel(string positionId)
         {
             PositionModel model = OrgServiceMgr.DataProviderManager.PositionDataProvider.SelectFirstOrDefault(p => p.ID == positionId);
@@ -207,7 +320,9 @@ namespace MelvoZa.Core.Services.Organization
                 ParentId = model.ParentId,
                 DepartmentId = model.DepartmentId,
                 CreatorId = model.CreatorId,
-                CreateTime = model.CreateTime
+                CreateTime = model.CreateTime,
+                EnableTime = model.EnableTime,
+                ExpirationTime = model.ExpirationTime
             };
             if (!string.IsNullOrEmpty(model.ParentId))
             {

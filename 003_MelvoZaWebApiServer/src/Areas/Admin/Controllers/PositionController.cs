@@ -26,7 +26,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
             List<OrganizationModel> orgModelList = new List<OrganizationModel>();
             if (fillInfo != null)
             {
-                OrganizationModel orgModel = new OrganizationModel(fillInfo, fillInfo.OrganizationType);
+                OrganizationModel orgModel = new OrganizationModel(fillInfo, (OrganizationTreeNodeType)fillInfo.OrganizationType);
                 orgModelList.Add(orgModel);
             }
             return Json(orgModelList);
@@ -39,7 +39,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                 string orgId = node.orgId;
                 OrganizationInfo info = WebUtilities.OrganizationService.GetPositionOrganizationInfo(orgId);
                 OrganizationInfo fillInfo = WebUtilities.OrganizationService.FiltrateAndFillByPermission(WebUtilities.CurrentUserId, info);
-                OrganizationModel orgModel = new OrganizationModel(fillInfo, fillInfo.OrganizationType);
+                OrganizationModel orgModel = new OrganizationModel(fillInfo, (OrganizationTreeNodeType)fillInfo.OrganizationType);
                 return Json(orgModel.children);
             }
             catch (MelvoZa.Dto.Org.Exceptions.OrganizationException e)
@@ -124,7 +124,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                         data.deletedLeaders = oldLeaderInfos.Select(x =>
                         {
                             var info = WebUtilities.OrganizationService.GetOrganizationInfo(x.ID, OrganizationType.Post);
-                            return new OrganizationModel(info, info.OrganizationType);
+                            return new OrganizationModel(info, (OrganizationTreeNodeType)info.OrganizationType);
                         }).ToList();
 
                         WebUtilities.PositionService.RemoveAllLeaderPosition(WebUtilities.CurrentUserId, changeInfo.ID);
@@ -150,13 +150,13 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                     data.createdLeaders = createdLeaderPisitions.Select(x =>
                     {
                         var info = WebUtilities.OrganizationService.GetOrganizationInfo(x.id, OrganizationType.Post);
-                        OrganizationModel model = new OrganizationModel(info, info.OrganizationType);
+                        OrganizationModel model = new OrganizationModel(info, (OrganizationTreeNodeType)info.OrganizationType);
                         return model;
                     }).ToList();
                     data.deletedLeaders = deletedLeadPositions.Select(x =>
                     {
                         var info = WebUtilities.OrganizationService.GetOrganizationInfo(x.ID, OrganizationType.Post);
-                        return new OrganizationModel(info, info.OrganizationType);
+                        return new OrganizationModel(info, (OrganizationTreeNodeType)info.OrganizationType);
                     }).ToList();
 
                 }
@@ -217,7 +217,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                 var orgInfo = WebUtilities.OrganizationService.GetOrganizationInfo(info.ID, OrganizationType.Post);
                 orgInfo.PermissionValue = WebUtilities.PermissionService.CalculationalPermission(WebUtilities.CurrentUserId, orgInfo.ID, orgInfo.OrganizationType);
                 PositionCreatedResult data = new PositionCreatedResult();
-                data.org = new OrganizationModel(orgInfo,orgInfo.OrganizationType);
+                data.org = new OrganizationModel(orgInfo,(OrganizationTreeNodeType)orgInfo.OrganizationType);
                 data.position = new PositionStrongModel(info);
 
                 result.data = data;
