@@ -31,6 +31,7 @@ namespace MelvoZa
             RegionIpSegmentManagement = Create<RegionIpSegmentManagement>();
             RegionSyncConfigManagement = Create<RegionSyncConfigManagement>();
             ClientSyncManagement = Create<ClientSyncManagement>();
+            ImportSyncManagement = Create<ImportSyncManagement>();
             RuleStorageManagement = Create<RuleStorageManagement>();
             RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
@@ -106,6 +107,8 @@ namespace MelvoZa
         public IRegionSyncConfigManagement RegionSyncConfigManagement { get; private set; }
 
         public IClientSyncManagement ClientSyncManagement { get; private set; }
+
+        public IImportSyncManagement ImportSyncManagement { get; private set; }
 
         public IRuleStorageManagement RuleStorageManagement { get; private set; }
 

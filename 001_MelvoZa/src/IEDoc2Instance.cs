@@ -57,6 +57,8 @@ namespace MelvoZa
 
         IClientSyncManagement ClientSyncManagement { get; }
 
+        IImportSyncManagement ImportSyncManagement { get; }
+
         IRuleStorageManagement RuleStorageManagement { get; }
 
         IRuleManagement RuleManagement { get; }

@@ -11,7 +11,7 @@ namespace MelvoZa.Tests
 {
     /// <summary>
     /// K1: storages of the region and the storage rules that pick one for an upload; K2: regions, their client
-    /// address segments and synchronisation settings; K3: sync client strategies; K4: client packages.
+    /// address segments and synchronisation settings; K3: sync client strategies and import plans; K4: client packages.
     /// </summary>
     [Collection("server")]
     public class StorageTests
@@ -130,6 +130,37 @@ namespace MelvoZa.Tests
             string id = strategy.GetProperty("id").GetInt32().ToString();
             Assert.Equal(0, (await WebCoreAsync(token, "ClientSyncManager", "DeleteClientSyncStrategy", ("id", id))).GetProperty("result").GetInt32());
             Assert.Equal(1, (await WebCoreAsync(token, "ClientSyncManager", "DeleteClientSyncStrategy", ("id", id))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task ImportPlanRunBringsAFolderTreeFromDiskIntoAFolder()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string source = Path.Combine(Path.GetTempPath(), "melvoza-import-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(source, "sub"));
+            File.WriteAllText(Path.Combine(source, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "b");
+            JsonElement folder = await WebCoreAsync(token, "WebClient", "CreateFolder", ("parentFolderId", "1"), ("name", "Import " + Guid.NewGuid().ToString("N")));
+            string folderId = folder.GetProperty("folder").GetProperty("id").GetInt32().ToString();
+            string plan = "{\"PlanName\":\"import\",\"SourcePath\":" + JsonSerializer.Serialize(source) + ",\"TargetFolderId\":" + folderId + "}";
+            JsonElement added = await WebCoreAsync(token, "ImportSyncManager", "AddImportSyncPlan", ("sourceDirId", "1"), ("targetDirId", "1"), ("jsonImportSyncPlan", plan));
+            Assert.Equal(0, added.GetProperty("result").GetInt32());
+
+            Assert.Equal(0, (await WebCoreAsync(token, "ImportSyncManager", "InstantOperation", ("jobId", added.GetProperty("jobId").GetInt32().ToString()), ("isRun", "true"))).GetProperty("result").GetInt32());
+            string planId = added.GetProperty("planId").GetInt32().ToString();
+            JsonElement task = default;
+            for (int i = 0; i < 60 && (task.ValueKind != JsonValueKind.Object || task.GetProperty("Status").GetInt32() == 0); i++)
+            {
+                await Task.Delay(500);
+                (await WebCoreAsync(token, "ImportSyncManager", "GetFistImportSyncTaskByPlanId", ("planId", planId))).TryGetProperty("task", out task);
+            }
+
+            Assert.Equal(1, task.GetProperty("Status").GetInt32());
+            JsonElement children = (await WebCoreAsync(token, "WebClient", "GetFolderChildren", ("fid", folderId), ("argsXml", ""))).GetProperty("docListInfo");
+            Assert.Contains(children.GetProperty("FilesInfo").EnumerateArray(), f => f.GetProperty("name").GetString() == "a.txt");
+            JsonElement counts = await WebCoreAsync(token, "ImportSyncManager", "GetTaskCompletedAndFailedFileCount", ("taskId", task.GetProperty("TaskId").GetInt32().ToString()));
+            Assert.Equal(2, counts.GetProperty("completedCount").GetInt32());
+            Assert.Equal(7, (await WebCoreAsync(token, "ImportSyncManager", "AddImportSyncPlan", ("sourceDirId", "1"), ("targetDirId", "1"), ("jsonImportSyncPlan", "{\"SourcePath\":\"/no/such/folder\",\"TargetFolderId\":" + folderId + "}"))).GetProperty("result").GetInt32());
         }
 
         private async Task<int> UploadAsync(string token, string folderId, string fileName)

@@ -1,7 +1,7 @@
 namespace MelvoZa.Data
 {
     /// <summary>
-    /// The data providers of sync client strategies and computers, client packages, their upgrading strategies and installation reports, region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
+    /// The data providers of import plans, their runs and logs, sync client strategies and computers, client packages, their upgrading strategies and installation reports, region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
     /// </summary>
     public partial class DataProviderManager
     {
@@ -14,6 +14,12 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsRuleConditionDataEntity> RuleConditionDataProvider { get; } = new DataProviderBase<DataEntities.DmsRuleConditionDataEntity>();
 
         public DataProviderBase<DataEntities.DmsFolderCfgDataEntity> FolderCfgDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderCfgDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsImportSyncPlanDataEntity> ImportSyncPlanDataProvider { get; } = new DataProviderBase<DataEntities.DmsImportSyncPlanDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsImportSyncTaskDataEntity> ImportSyncTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsImportSyncTaskDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsImportSyncLogDataEntity> ImportSyncLogDataProvider { get; } = new DataProviderBase<DataEntities.DmsImportSyncLogDataEntity>();
 
         public DataProviderBase<DataEntities.DmsClientSyncStrategyDataEntity> ClientSyncStrategyDataProvider { get; } = new DataProviderBase<DataEntities.DmsClientSyncStrategyDataEntity>();
 

@@ -33,7 +33,7 @@ namespace MelvoZa.FDFS
 
         public FileStorageType FileStorageType { get; set; }
 
-        public int StorageType { get; set; }
+        public RegionStorageType StorageType { get; set; }
 
         public RegionStorageStatus StorageStatus { get; set; }
 

@@ -10,6 +10,7 @@ namespace MelvoZa.FDFS
         ConvertedFileStorage = 2,
         Normal = 1,
         NormalFile = 1,
+        FDFSDisk = 1,
         NormalConv = 2
     }
 }

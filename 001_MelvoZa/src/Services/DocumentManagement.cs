@@ -95,9 +95,21 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// The files directly in the folder (not deleted), by name, for a signed-in user.
+        /// </summary>
         public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
         {
-            throw new NotImplementedException();
+            childFileList = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                childFileList = _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted)
+                    .OrderBy(f => f.FileName)
+                    .Select(ToFile)
+                    .ToList();
+            }
+            return result;
         }
 
         public int GetFolderPublisInfoByCode(string code, out IEDoc2FolderPublish publish)

@@ -113,7 +113,7 @@ namespace MelvoZa.Services
                 entity.FileStorageType = (int)storage.FileStorageType;
             }
             entity.StorageName = storage.StorageName;
-            entity.StorageType = storage.StorageType;
+            entity.StorageType = (int)storage.StorageType;
             entity.StorageStatus = (int)storage.StorageStatus;
             entity.ReservedSpace = storage.ReservedSpace;
             entity.ReservedUnit = (int)storage.ReservedUnit;

@@ -141,7 +141,7 @@ namespace MelvoZa.Services
                 UsedSpace = entity.UsedSpace,
                 FreeSpace = entity.FreeSpace,
                 FileStorageType = (FileStorageType)entity.FileStorageType,
-                StorageType = entity.StorageType,
+                StorageType = (RegionStorageType)entity.StorageType,
                 StorageStatus = (RegionStorageStatus)entity.StorageStatus,
                 ReservedSpace = entity.ReservedSpace,
                 ReservedUnit = (StorageReservedUnit)entity.ReservedUnit,

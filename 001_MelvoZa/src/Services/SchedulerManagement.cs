@@ -17,7 +17,7 @@ namespace MelvoZa.Services
 
         int UpdateScheduler(string token, int jobId, string jobCron);
 
-        int TriggerScheduler(int jobId, string token, string data);
+        int TriggerScheduler(int jobId, string token, string data = null);
 
         int StopScheduler(int jobId, string token);
 
@@ -25,6 +25,8 @@ namespace MelvoZa.Services
         /// Makes the plan's job and trigger follow what is stored for the plan.
         /// </summary>
         void Schedule(int planId);
+
+        int GetSchedulerByJobId(int jobId, out DmsCronPlanDataEntity scheduler);
     }
 
     public class SchedulerManagement : EDoc2ServiceBase, ISchedulerManagement, IBaseManagement
@@ -110,6 +112,15 @@ namespace MelvoZa.Services
             }
             ITrigger trigger = TriggerBuilder.Create().WithIdentity("plan" + planId).WithCronSchedule(plan.JobCron).Build();
             scheduler.ScheduleJob(NewJob(planId, false), trigger).Wait();
+        }
+
+        /// <summary>
+        /// The plan of the job: its cron expression, whether it is enabled, when it last ran.
+        /// </summary>
+        public int GetSchedulerByJobId(int jobId, out DmsCronPlanDataEntity scheduler)
+        {
+            scheduler = _instance.DataProviderManager.DmsCronPlanDataProvider.SelectByPrimaryKeys(jobId);
+            return scheduler == null ? (int)EDocErrorCode.Unsuccessful : 0;
         }
 
         private static JobKey JobKeyOf(int planId)

@@ -34,7 +34,7 @@ namespace MelvoZa.Data.DataEntities
         public int StorageType { get; set; }
 
         /// <summary>
-        /// As in MelvoZa.Platform.RegionStorageStatus.
+        /// As in MelvoZa.FDFS.RegionStorageStatus.
         /// </summary>
         public int StorageStatus { get; set; }
 

@@ -1,4 +1,4 @@
-namespace MelvoZa.Platform
+namespace MelvoZa.FDFS
 {
     /// <summary>
     /// Whether a storage of a region takes new files.
@@ -6,6 +6,7 @@ namespace MelvoZa.Platform
     public enum RegionStorageStatus
     {
         Normal = 0,
+        Valid = 0,
         Disabled = 1
     }
 }

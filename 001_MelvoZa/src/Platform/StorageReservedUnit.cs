@@ -1,4 +1,4 @@
-namespace MelvoZa.FDFS.Storage
+namespace MelvoZa.Platform
 {
     /// <summary>
     /// The unit of a storage's reserved space.
