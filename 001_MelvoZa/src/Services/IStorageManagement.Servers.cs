@@ -61,6 +61,11 @@ namespace MelvoZa.Services
 
         bool CheckStorageServerIsEnabled(string token, int dirId);
 
+        /// <summary>
+        /// The region's directory of the kind (0 documents, 1 converted files, 2 imported history data) in use.
+        /// </summary>
+        IEDoc2StorageDirectory FindDirectory(int regionId, int storageType);
+
         string GetAbsolutePathInternal(string extension, int regionId, string storageName);
 
         string GetConversionFileAbsolutePath(string guidKey);

@@ -264,12 +264,12 @@ namespace MelvoZa.Services
 
         public IEDoc2StorageDirectory GetUsedStorageDirectory(int regionId)
         {
-            return FindDirectory(regionId, 0);
+            return _instance.StorageManagement.FindDirectory(regionId, 0);
         }
 
         public IEDoc2StorageDirectory GetImportStorageDirectory(int regionId)
         {
-            return FindDirectory(regionId, 2);
+            return _instance.StorageManagement.FindDirectory(regionId, 2);
         }
 
         public int RunImportSyncPlan(int planId)
@@ -372,14 +372,6 @@ namespace MelvoZa.Services
         {
             string logId;
             AddImportSyncLog(token, new EDoc2ImportSyncLog { PlanId = plan.PlanId, TaskId = taskId, FilePath = filePath, FileId = fileId, IsSuccess = fileId > 0, Message = message }, out logId);
-        }
-
-        private IEDoc2StorageDirectory FindDirectory(int regionId, int storageType)
-        {
-            return Data.StorageServerDataProvider.Query(s => s.RegionId == regionId && s.IsEnabled)
-                .OrderBy(s => s.ServerId)
-                .SelectMany(s => _instance.EDoc2StorageServerManagement.GetStorageDirectoryList(s.ServerId))
-                .FirstOrDefault(d => d.DirStorageType == storageType);
         }
 
         private List<EDoc2ImportSyncTask> Tasks(int planId)

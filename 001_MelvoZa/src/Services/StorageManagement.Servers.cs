@@ -302,7 +302,7 @@ namespace MelvoZa.Services
         /// <summary>
         /// The directory of the kind of the region's first enabled new server.
         /// </summary>
-        private IEDoc2StorageDirectory FindDirectory(int regionId, int storageType)
+        public IEDoc2StorageDirectory FindDirectory(int regionId, int storageType)
         {
             return Data.StorageServerDataProvider.Query(s => s.RegionId == regionId && s.IsEnabled && s.ServerIsNew)
                 .OrderBy(s => s.ServerId)
