@@ -42,5 +42,11 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.PreviewSettingDataEntity> PreviewSettingDataProvider { get; } = new DataProviderBase<DataEntities.PreviewSettingDataEntity>();
 
         public DataProviderBase<DataEntities.DmsShortcutDataEntity> DmsShortcutDataProvider { get; } = new DataProviderBase<DataEntities.DmsShortcutDataEntity>();
+
+        public DataProviderBase<DataEntities.LogLoginDataEntity> LogLoginDataProvider { get; } = new DataProviderBase<DataEntities.LogLoginDataEntity>();
+
+        public DataProviderBase<DataEntities.LogOperationDataEntity> LogOperationDataProvider { get; } = new DataProviderBase<DataEntities.LogOperationDataEntity>();
+
+        public DataProviderBase<DataEntities.LogManagerOptDescDataEntity> LogManagerOptDescDataProvider { get; } = new DataProviderBase<DataEntities.LogManagerOptDescDataEntity>();
     }
 }

@@ -96,7 +96,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The files directly in the folder (not deleted), by name, for a signed-in user.
+        /// The files of the folder by name, for a signed-in user.
         /// </summary>
         public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
         {
@@ -104,10 +104,7 @@ namespace MelvoZa.Services
             int result = CheckToken(token);
             if (result == (int)EDocErrorCode.Success)
             {
-                childFileList = _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted)
-                    .OrderBy(f => f.FileName)
-                    .Select(ToFile)
-                    .ToList();
+                childFileList = _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted).OrderBy(f => f.FileName).Select(ToFile).ToList();
             }
             return result;
         }
