@@ -65,14 +65,7 @@ namespace MelvoZa.Tests
         [Fact]
         public async Task UserMadeByTheAdministratorSignsInUntilDisabled()
         {
-            using (var connection = new MySqlConnection(server.ConnectionString))
-            {
-                await connection.OpenAsync();
-                var command = connection.CreateCommand();
-                command.CommandText = "REPLACE INTO DmsInstanceCfg (CfgName, CfgValue) VALUES ('passwordStrategy', @strategy)";
-                command.Parameters.AddWithValue("@strategy", "{\"DefaultPassword\":\"Start@2026\"}");
-                await command.ExecuteNonQueryAsync();
-            }
+            await SetDefaultPasswordAsync();
             string account = Unique("u");
             int user = await CreateUserAsync(account);
 
@@ -279,6 +272,26 @@ namespace MelvoZa.Tests
             Assert.Equal(analyst, Assert.Single(children.EnumerateArray()).GetProperty("id").GetString());
         }
 
+        [Fact]
+        public async Task PositionTreeShowsAUserOnlyWhatItsRightsOnTheDepartmentsGive()
+        {
+            await SetDefaultPasswordAsync();
+            string account = Unique("r");
+            int user = await CreateUserAsync(account);
+            string userId = (await CallAsync("LoadUser", ("userId", user.ToString()))).GetProperty("user").GetProperty("guid").GetString();
+            string token = await server.SignInAsync(account, "Start@2026");
+            JsonElement top = (await AdminGetAsync("/Admin/Position/OrgTree"))[0];
+            string department = (await AdminGetAsync("/Admin/Position/GetPositionInfo?id=" + top.GetProperty("id").GetString())).GetProperty("DepartmentId").GetString();
+
+            JsonElement before = await GetAsync("/Admin/Position/OrgTree", token);
+            await AdminPostAsync("/Admin/Permission/Set", ("json", "[{\"memberId\":\"" + userId + "\",\"memberType\":1,\"value\":1}]"), ("departmentId", department), ("objectType", "Department"));
+            JsonElement after = await GetAsync("/Admin/Position/OrgTree", token);
+
+            Assert.Empty(before.EnumerateArray());
+            Assert.Equal(7, top.GetProperty("permValue").GetInt64());
+            Assert.Equal(1, Assert.Single(after.EnumerateArray()).GetProperty("permValue").GetInt64());
+        }
+
         private async Task<JsonElement> AdminPostAsync(string path, params (string Name, string Value)[] values)
         {
             var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(values.ToDictionary(v => v.Name, v => v.Value)) };
@@ -289,10 +302,27 @@ namespace MelvoZa.Tests
 
         private async Task<JsonElement> AdminGetAsync(string path)
         {
+            return await GetAsync(path, await AdminTokenAsync());
+        }
+
+        private async Task<JsonElement> GetAsync(string path, string token)
+        {
             var request = new HttpRequestMessage(HttpMethod.Get, path);
-            request.Headers.Add("Cookie", "token=" + await AdminTokenAsync());
+            request.Headers.Add("Cookie", "token=" + token);
             HttpResponseMessage response = await server.Client.SendAsync(request);
             return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
+        private async Task SetDefaultPasswordAsync()
+        {
+            using (var connection = new MySqlConnection(server.ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = connection.CreateCommand();
+                command.CommandText = "REPLACE INTO DmsInstanceCfg (CfgName, CfgValue) VALUES ('passwordStrategy', @strategy)";
+                command.Parameters.AddWithValue("@strategy", "{\"DefaultPassword\":\"Start@2026\"}");
+                await command.ExecuteNonQueryAsync();
+            }
         }
 
         private async Task<JsonElement> GetAsync(string path)

@@ -1121,7 +1121,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
             List<OrganizationModel> models = new List<OrganizationModel>();
             if (filteredAndFilled != null)
             {
-                var model = new OrganizationModel(filteredAndFilled, filteredAndFilled.OrganizationType);
+                var model = new OrganizationModel(filteredAndFilled, (OrganizationTreeNodeType)filteredAndFilled.OrganizationType);
                 models.Add(model);
             }
             return Json(models);
@@ -1158,7 +1158,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                         break;
                 }
 
-                OrganizationType queryType = orgType;
+                OrganizationType queryType = (OrganizationType)orgType;
 
                 if (orgType == OrganizationTreeNodeType.VirtualPositionChildPosition)
                 {
@@ -1234,7 +1234,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                             break;
                     }
 
-                    OrganizationType queryType = orgType;
+                    OrganizationType queryType = (OrganizationType)orgType;
 
                     if (orgType == OrganizationTreeNodeType.VirtualPositionChildPosition)
                     {
@@ -1333,7 +1333,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                             break;
                     }
 
-                    OrganizationType queryType = orgType;
+                    OrganizationType queryType = (OrganizationType)orgType;
 
                     if (orgType == OrganizationTreeNodeType.VirtualPositionChildPosition)
                     {
@@ -1422,7 +1422,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                             break;
                     }
 
-                    OrganizationType queryType = orgType;
+                    OrganizationType queryType = (OrganizationType)orgType;
 
                     if (orgType == OrganizationTreeNodeType.VirtualPositionChildPosition)
                     {
@@ -1597,7 +1597,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                         break;
                 }
 
-                OrganizationType queryType = model.orgType;
+                OrganizationType queryType = (OrganizationType)model.orgType;
 
                 if (model.orgType == OrganizationTreeNodeType.VirtualPositionChildPosition)
                 {
@@ -1842,7 +1842,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                         break;
                 }
 
-                OrganizationType queryType = model.orgType;
+                OrganizationType queryType = (OrganizationType)model.orgType;
 
                 if (model.orgType == OrganizationTreeNodeType.VirtualPositionChildPosition)
                 {
