@@ -7,6 +7,7 @@ namespace MelvoZa.Document
     {
         public enum FileTypeEnum
         {
+            File = 2,
             ShortCut = 32
         }
 

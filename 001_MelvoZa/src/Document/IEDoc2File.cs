@@ -69,7 +69,7 @@ namespace MelvoZa.Document
 
         public int IncId { get; set; }
 
-        public DateTime? FileArchiveTime { get; set; }
+        public DateTime FileArchiveTime { get; set; }
 
         public int FileArchiveOperator { get; set; }
 
@@ -82,5 +82,11 @@ namespace MelvoZa.Document
         public string FileDeleteOperatorName { get; set; }
 
         public string FileLastVerName { get; set; }
+
+        public int FileCreateType { get; set; }
+
+        public string FileLastCode { get; set; }
+
+        public string FileLastRemark { get; set; }
     }
 }

@@ -26,5 +26,9 @@ namespace MelvoZa.Document
         public int File_CreateOperator { get; set; }
 
         public DateTime File_CreateTime { get; set; }
+
+        public string File_VerCode { get; set; }
+
+        public int File_CreateType { get; set; }
     }
 }

@@ -23,10 +23,73 @@ namespace MelvoZa.Services
         /// </summary>
         private List<Dictionary<string, object>> ChildFileDicts(int folderId)
         {
-            return _instance.DataProviderManager.DmsFileDataProvider
-                .Query(f => f.ParentFolderId == folderId && !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading)
-                .Select(ToFileDict)
-                .ToList();
+            return ChildFileEntities(folderId).Select(ToFileDict).ToList();
+        }
+
+        /// <summary>
+        /// The files (uploads not yet finished left out) directly in the folder, by name.
+        /// </summary>
+        public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
+        {
+            childFileList = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                childFileList = ChildFileEntities(folderId).OrderBy(f => f.FileName).Select(ToFile).ToList();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// One page of the files directly in the folder, of the extensions listed (",docx,pdf", all for none), sorted
+        /// by a column of the file (its name when there is no such column).
+        /// </summary>
+        public int GetChildFileList(string token, int userId, int folderId, string onlyShowFileType, int pageNum, int pageSize, string sortField, bool sortDesc, ref int totalCount, ref List<IEDoc2File> files)
+        {
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                files = PageOf(ChildFileEntities(folderId), onlyShowFileType, pageNum, pageSize, sortField, sortDesc, out totalCount);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// One page of the files whose name holds fileName (or is it, unless likeName), in the folder or, recursive,
+        /// under it too, of the extensions listed.
+        /// </summary>
+        public int ExistsFileForLike(string token, int folderId, string fileName, bool recursive, string onlyShowFileType, bool onlyFiles, int pageSize, int pageNum, ref int totalCount, ref List<IEDoc2File> files, bool likeName, string showFileTypes)
+        {
+            int result = CheckToken(token);
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (result != (int)EDocErrorCode.Success || folder == null)
+            {
+                return result == (int)EDocErrorCode.Success ? EDoc2WebCode.DS_FolderNotFound : result;
+            }
+            string inside = folder.FolderPath + PathSeparator;
+            string name = fileName ?? string.Empty;
+            IEnumerable<DmsFileDataEntity> found = _instance.DataProviderManager.DmsFileDataProvider
+                .Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading)
+                .Where(f => f.ParentFolderId == folderId || (recursive && f.FilePath.StartsWith(inside)))
+                .Where(f => likeName ? f.FileName.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0 : string.Equals(f.FileName, name, StringComparison.OrdinalIgnoreCase));
+            files = PageOf(found, showFileTypes, pageNum, pageSize, "FileName", false, out totalCount);
+            return result;
+        }
+
+        private IEnumerable<DmsFileDataEntity> ChildFileEntities(int folderId)
+        {
+            return _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading);
+        }
+
+        private List<IEDoc2File> PageOf(IEnumerable<DmsFileDataEntity> files, string fileTypes, int pageNum, int pageSize, string sortField, bool sortDesc, out int totalCount)
+        {
+            string[] extensions = (fileTypes ?? string.Empty).Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(e => e.Trim().TrimStart('.')).ToArray();
+            List<DmsFileDataEntity> shown = files.Where(f => extensions.Length == 0 || extensions.Contains((f.FileExtName ?? string.Empty).TrimStart('.'), StringComparer.OrdinalIgnoreCase)).ToList();
+            System.Reflection.PropertyInfo sortBy = typeof(DmsFileDataEntity).GetProperty(sortField ?? string.Empty) ?? typeof(DmsFileDataEntity).GetProperty("FileName");
+            shown = (sortDesc ? shown.OrderByDescending(f => sortBy.GetValue(f)) : shown.OrderBy(f => sortBy.GetValue(f))).ToList();
+            totalCount = shown.Count;
+            IEnumerable<DmsFileDataEntity> page = pageSize > 0 ? shown.Skip((Math.Max(1, pageNum) - 1) * pageSize).Take(pageSize) : shown;
+            return page.Select(ToFile).ToList();
         }
 
         /// <summary>
@@ -77,8 +140,8 @@ namespace MelvoZa.Services
                 return result == (int)EDocErrorCode.Success ? EDoc2WebCode.DS_FolderNotFound : result;
             }
             string inside = folder.FolderPath + PathSeparator;
-            file = ToFile(_instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FileName == fileName && !f.IsDeleted
-                && (f.ParentFolderId == folderId || (recursive && f.FilePath.StartsWith(inside)))).FirstOrDefault());
+            file = ToFile(_instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FileName == fileName && !f.IsDeleted)
+                .FirstOrDefault(f => f.ParentFolderId == folderId || (recursive && f.FilePath.StartsWith(inside))));
             return result;
         }
 

@@ -268,6 +268,22 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// Deletes the folders and files, into the recycle bin unless purge (or not toRecycleBin) deletes them for good.
+        /// </summary>
+        public int Delete(string token, int[] folderIds, int[] fileIds, bool toRecycleBin, bool purge, bool ignoreLock, string remark)
+        {
+            return DeleteAsync(token, folderIds, fileIds, toRecycleBin && !purge, out string taskId);
+        }
+
+        /// <summary>
+        /// Moves the folders and files as MoveAsync does, in the name of the operator.
+        /// </summary>
+        public int MoveIgnorePerm(string token, int operatorId, string operatorName, int[] folderIds, int[] fileIds, int targetFolderId, bool recursive, bool keepPermission)
+        {
+            return MoveIgnorePermAsync(token, operatorId, operatorName, folderIds, fileIds, targetFolderId, keepPermission, out string taskId);
+        }
+
+        /// <summary>
         /// The folders directly in the folder, newest first, that the user created; for the user's own token.
         /// </summary>
         public int GetChildFolderListByUserId(string token, int folderId, int userId, out List<IEDoc2Folder> folders)
@@ -299,7 +315,7 @@ namespace MelvoZa.Services
                     inside.FolderPath = newPath + inside.FolderPath.Substring(oldPath.Length);
                     _instance.DataProviderManager.DmsFolderDataProvider.Update(inside);
                 }
-                foreach (DmsFileDataEntity file in _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FilePath == oldPath || f.FilePath.StartsWith(oldPath + PathSeparator)))
+                foreach (DmsFileDataEntity file in _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FilePath.Length >= oldPath.Length).Where(f => f.FilePath == oldPath || f.FilePath.StartsWith(oldPath + PathSeparator)))
                 {
                     file.FilePath = newPath + file.FilePath.Substring(oldPath.Length);
                     _instance.DataProviderManager.DmsFileDataProvider.Update(file);
@@ -356,12 +372,14 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The folder and every folder under it, deleted ones included.
+        /// The folder and every folder under it, deleted ones included (the paths are compared here: the database's
+        /// LIKE takes their '\' as its escape).
         /// </summary>
         private IList<DmsFolderDataEntity> FolderTree(DmsFolderDataEntity folder)
         {
             string inside = folder.FolderPath + PathSeparator;
-            List<DmsFolderDataEntity> tree = _instance.DataProviderManager.DmsFolderDataProvider.Query(f => f.FolderPath.StartsWith(inside)).ToList();
+            int length = inside.Length;
+            List<DmsFolderDataEntity> tree = _instance.DataProviderManager.DmsFolderDataProvider.Query(f => f.FolderPath.Length > length).Where(f => f.FolderPath.StartsWith(inside)).ToList();
             tree.Add(folder);
             return tree;
         }

@@ -27,16 +27,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int Delete(string token, int[] folderIds, int[] fileIds, bool recursive, bool purge, bool ignoreLock, string remark)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int MoveIgnorePerm(string token, int operatorId, string operatorName, int[] folderIds, int[] fileIds, int targetFolderId, bool recursive, bool keepPermission)
-        {
-            throw new NotImplementedException();
-        }
-
         public IDocPermissionEntry Init_DocPermissionEntry(int entryId, int memberType, int memberId, string memberName, int perm, int permFolders, int permFiles, DateTime startTime, DateTime endTime)
         {
             throw new NotImplementedException();

@@ -68,7 +68,8 @@ namespace MelvoZa.Services
                 FileCreateOperator = userId,
                 FileModifyTime = now,
                 FileModifyOperator = userId,
-                SecurityLevelId = securityLevelId
+                SecurityLevelId = securityLevelId,
+                FileType = (int)EDoc2File.FileTypeEnum.File
             };
             entity.FileId = (int)_instance.DataProviderManager.DmsFileDataProvider.Insert(entity);
             entity.FileLastVerId = InsertFileVer(regionId, entity.FileId, fileName, fileExtName, fileSize, 1, 0, userId);

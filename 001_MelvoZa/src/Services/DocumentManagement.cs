@@ -95,11 +95,6 @@ namespace MelvoZa.Services
             return result;
         }
 
-        public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetFolderPublisInfoByCode(string code, out IEDoc2FolderPublish publish)
         {
             throw new NotImplementedException();

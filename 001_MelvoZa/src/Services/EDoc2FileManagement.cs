@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
@@ -51,9 +52,12 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The names of the folders of a file's path (its folder's path), joined by '\'.
+        /// </summary>
         public int GetFileNamePath(string filePath, out string namePath)
         {
-            throw new NotImplementedException();
+            return _instance.EDoc2FolderManagement.GetFolderNamePath(filePath, out namePath);
         }
 
         public int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName)
@@ -64,6 +68,20 @@ namespace MelvoZa.Services
         public int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions)
         {
             throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The versions of the file, oldest first.
+        /// </summary>
+        public int GetAllFileVersion(int fileId, ref List<IEDoc2FileVer> fileVerList)
+        {
+            fileVerList = new List<IEDoc2FileVer>();
+            foreach (var entity in _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId).OrderBy(v => v.FileVerId))
+            {
+                _instance.DocumentManagement.GetFileVerById(entity.FileVerId, out IEDoc2FileVer fileVer);
+                fileVerList.Add(fileVer);
+            }
+            return (int)Common.EDocErrorCode.Success;
         }
     }
 }

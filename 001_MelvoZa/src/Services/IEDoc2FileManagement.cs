@@ -32,5 +32,7 @@ namespace MelvoZa.Services
         int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName);
 
         int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions);
+
+        int GetAllFileVersion(int fileId, ref List<IEDoc2FileVer> fileVerList);
     }
 }

@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 
-namespace Melvoza.WebApiServer.Areas.Api.Models.Document
+namespace MelvoZa.WebApiServer.Areas.Api.Models.Document
 {
     /// <summary>
     /// Property names follow the WOPI CheckFileInfo response, so a WOPI client can only read them

@@ -1,4 +1,4 @@
-namespace Melvoza.WebApiServer.Areas.Api.Models.Document
+namespace MelvoZa.WebApiServer.Areas.Api.Models.Document
 {
     /// <summary>
     /// Paging and file-type filter for document lists; Index and Size select the window returned.

@@ -1,11 +1,11 @@
 using MelvoZa.Dto;
 
-namespace Melvoza.WebApiServer.Areas.Api.Models.Document
+namespace MelvoZa.WebApiServer.Areas.Api.Models.Document
 {
     /// <summary>
     /// EDoc文件信息类
     /// </summary>
-    public class PriroRoFileInfo
+    public class EDocFileInfo
     {
         /// <summary>
         /// 文件ID

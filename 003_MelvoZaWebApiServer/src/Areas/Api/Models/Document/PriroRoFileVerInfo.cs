@@ -1,17 +1,17 @@
 using MelvoZa.Dto;
 
-namespace Melvoza.WebApiServer.Areas.Api.Models.Document
+namespace MelvoZa.WebApiServer.Areas.Api.Models.Document
 {
     /// <summary>
-    /// Version record for one file. Its fields match PriroRoFileInfo, but it has no current
+    /// Version record for one file. Its fields match EDocFileInfo, but it has no current
     /// operator name, creator or modifier name, or security level fields, so display names come
     /// only from CreateUserName and ModifyUserName. The times are plain strings rather than
-    /// DateTime, unlike PriroRoFolderInfo, so their format is whatever the code that fills them
-    /// writes. FileCurrentOperatorId and FileState use the same codes as PriroRoFileInfo: operator
+    /// DateTime, unlike EDocFolderInfo, so their format is whatever the code that fills them
+    /// writes. FileCurrentOperatorId and FileState use the same codes as EDocFileInfo: operator
     /// 0 means not checked out, and state 0, 1 or 2 means normal, checked out or deleted. Callers
     /// that compare the two types must treat these codes the same way.
     /// </summary>
-    public class PriroRoFileVerInfo
+    public class EDocFileVerInfo
     {
         /// <summary>
         /// 源文件ID
@@ -151,7 +151,7 @@ namespace Melvoza.WebApiServer.Areas.Api.Models.Document
         public string ShowFileSize { get; set; }
 
         /// <summary>
-        /// File path, shown the same way as PriroRoFileInfo.FileNamePath. It stays null unless the
+        /// File path, shown the same way as EDocFileInfo.FileNamePath. It stays null unless the
         /// code building the record sets it, so callers must allow for a missing value.
         /// </summary>
         public string FileNamePath { get; set; }

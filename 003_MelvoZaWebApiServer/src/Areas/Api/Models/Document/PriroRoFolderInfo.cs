@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 
-namespace Melvoza.WebApiServer.Areas.Api.Models.Document
+namespace MelvoZa.WebApiServer.Areas.Api.Models.Document
 {
     /// <summary>
     /// EDoc文件夹信息类
     /// </summary>
-    public class PriroRoFolderInfo
+    public class EDocFolderInfo
     {
         /// <summary>
         /// 文件夹ID
@@ -165,6 +165,6 @@ namespace Melvoza.WebApiServer.Areas.Api.Models.Document
         /// <summary>
         /// 子项
         /// </summary>
-        public List<PriroRoFolderInfo> Children { get; set; }
+        public List<EDocFolderInfo> Children { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using MelvoZa.WebApiServer.Areas.Api.Models.Document;
 using MelvoZa.Website;
 using System;
 using System.Collections.Generic;
@@ -8,7 +9,6 @@ using Api = MelvoZa.Api;
 using Microsoft.AspNetCore.Mvc;
 using MelvoZa.Document;
 using System.Web;
-using MelvoZa.WebApiServer.Areas.Api.Models.Document;
 using MelvoZa.WebApiServer.Common;
 using Microsoft.AspNetCore.Http;
 
