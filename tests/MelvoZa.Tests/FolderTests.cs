@@ -102,6 +102,46 @@ namespace MelvoZa.Tests
             Assert.Equal(new[] { "renamed.txt" }, await FileNamesAsync(token, source));
         }
 
+        [Fact]
+        public async Task MovedFolderTakesItsSubfoldersAndFilesAlong()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string suffix = Guid.NewGuid().ToString("N");
+            int moved = await CreateFolderAsync(token, 1, "Moved " + suffix);
+            int inside = await CreateFolderAsync(token, moved, "Inside");
+            await server.UploadAsync(token, inside, "deep.pdf", new byte[] { 7 });
+            int target = await CreateFolderAsync(token, 1, "Into " + suffix);
+
+            Assert.Equal(0, await ResultAsync(token, "MoveFolderFiles", ("folders", moved.ToString()), ("destFolderId", target.ToString())));
+
+            JsonElement children = await ChildrenAsync(token, inside, "");
+            Assert.Equal($"1\\{target}\\{moved}\\{inside}", children.GetProperty("thisFolder").GetProperty("path").GetString());
+            Assert.Equal($"1\\{target}\\{moved}\\{inside}", children.GetProperty("docListInfo").GetProperty("FilesInfo")[0].GetProperty("path").GetString());
+            HttpResponseMessage found = await server.Client.PostAsync("/Api/FileRead/GetChildFileListPageByFolderIdAndFileName",
+                Form(("token", token), ("folderId", target.ToString()), ("fileName", "DEEP"), ("recursive", "true"), ("pageSize", "10"), ("pageNum", "1")));
+            Assert.Equal(1, JsonDocument.Parse(await found.Content.ReadAsStringAsync()).RootElement.GetProperty("Total").GetInt32());
+        }
+
+        [Fact]
+        public async Task ApiPagesRenamesAndDeletesTheFilesOfAFolder()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folder = await CreateFolderAsync(token, 1, "Api " + Guid.NewGuid().ToString("N"));
+            int first = (await server.UploadAsync(token, folder, "a.txt", new byte[] { 1 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await server.UploadAsync(token, folder, "b.txt", new byte[] { 2 });
+
+            HttpResponseMessage page = await server.Client.PostAsync("/Api/FileRead/GetChildFileListPageByFolderId",
+                Form(("token", token), ("folderId", folder.ToString()), ("pageSize", "1"), ("pageNum", "2"), ("sortField", "FileName"), ("sortDesc", "false")));
+            JsonElement pageResult = JsonDocument.Parse(await page.Content.ReadAsStringAsync()).RootElement;
+            Assert.Equal(2, pageResult.GetProperty("Total").GetInt32());
+            Assert.Equal("b.txt", pageResult.GetProperty("Info")[0].GetProperty("FileName").GetString());
+
+            Assert.Equal("0", await server.Client.GetStringAsync($"/Api/FileRead/ChanageFileName?token={token}&fileId={first}&newFileName=kept"));
+            Assert.Equal("610", await server.Client.GetStringAsync($"/Api/FileRead/ChanageFileName?token={token}&fileId={first}&newFileName=b.txt"));
+            Assert.Equal("0", await server.Client.GetStringAsync($"/Api/FileRead/DeleteFileList?token={token}&intoRecycleBin=true&fileIds={first}"));
+            Assert.Equal(new[] { "b.txt" }, await FileNamesAsync(token, folder));
+        }
+
         private async Task<string[]> FileNamesAsync(string token, int folderId)
         {
             JsonElement list = await ChildrenAsync(token, folderId, "");
