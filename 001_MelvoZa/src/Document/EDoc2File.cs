@@ -17,8 +17,8 @@ namespace MelvoZa.Document
         public enum FileStatus
         {
             Normal = 0,
-            StatusCheckout = 2,
-            StatusDwg = 4
+            StatusCheckout = 16,
+            StatusDwg = 8
         }
     }
 }
