@@ -14,6 +14,7 @@ namespace MelvoZa
             SignedInUserManager = new SignedInUserManager(instance);
             PermCategoryManager = new PermCtrl.DocPerm.PermCategoryManager(instance);
             EDoc2InstanceConfigurationManager = new EDoc2InstanceConfigurationManager(instance);
+            EDoc2FileEntityInfoManager = new EDoc2FileEntityInfoManager(instance);
             EDoc2TeamManager = new Team.EDoc2TeamManager(instance);
         }
 
@@ -24,6 +25,8 @@ namespace MelvoZa
         public PermCtrl.DocPerm.PermCategoryManager PermCategoryManager { get; private set; }
 
         public EDoc2InstanceConfigurationManager EDoc2InstanceConfigurationManager { get; private set; }
+
+        public EDoc2FileEntityInfoManager EDoc2FileEntityInfoManager { get; private set; }
 
         public Team.EDoc2TeamManager EDoc2TeamManager { get; private set; }
     }

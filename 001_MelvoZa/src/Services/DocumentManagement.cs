@@ -283,11 +283,6 @@ namespace MelvoZa.Services
             return result;
         }
 
-        public int GetFolderCfgById(string token, int folderId, int cfgKind, ref string cfgValue)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool CheckRepeatedFileNameForbidden(string token, int folderId, bool value, ref int fileNameRepeatDealType)
         {
             throw new NotImplementedException();

@@ -53,7 +53,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The names of the folders of a file's path (its folder's path), joined by '\'.
+        /// The names of the folders of a file's path of folder ids, joined by '\'.
         /// </summary>
         public int GetFileNamePath(string filePath, out string namePath)
         {
