@@ -24,6 +24,7 @@ namespace MelvoZa
             LogManagement = Create<LogManagement>();
             MessageManagement = Create<MessageManagement>();
             MetaDataManagement = Create<MetaDataManagement>();
+            SearchManagement = Create<SearchManagement>();
             OrgnizationManagement = Create<OrgnizationManagement>();
             RegionManagement = Create<RegionManagement>();
             RegionStorageManagement = Create<RegionStorageManagement>();
@@ -128,6 +129,8 @@ namespace MelvoZa
         public ISystemManagement SystemManagement { get; private set; }
 
         public ITeamManagement TeamManagement { get; private set; }
+
+        public ISearchManagement SearchManagement { get; private set; }
 
         public PermCtrl.PermModule PermModule { get; } = new PermCtrl.PermModule();
 

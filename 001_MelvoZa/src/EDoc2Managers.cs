@@ -16,6 +16,7 @@ namespace MelvoZa
             EDoc2InstanceConfigurationManager = new EDoc2InstanceConfigurationManager(instance);
             EDoc2FileEntityInfoManager = new EDoc2FileEntityInfoManager(instance);
             EDoc2TeamManager = new Team.EDoc2TeamManager(instance);
+            EDoc2FolderOperationManager = new EDoc2FolderOperationManager(instance);
         }
 
         public EDoc2FileVerManager EDoc2FileVerManager { get; private set; }
@@ -29,5 +30,7 @@ namespace MelvoZa
         public EDoc2FileEntityInfoManager EDoc2FileEntityInfoManager { get; private set; }
 
         public Team.EDoc2TeamManager EDoc2TeamManager { get; private set; }
+
+        public EDoc2FolderOperationManager EDoc2FolderOperationManager { get; private set; }
     }
 }

@@ -73,6 +73,8 @@ namespace MelvoZa
 
         ITeamManagement TeamManagement { get; }
 
+        ISearchManagement SearchManagement { get; }
+
         IWatermarkManagement WatermarkManagement { get; }
 
         PermCtrl.PermModule PermModule { get; }

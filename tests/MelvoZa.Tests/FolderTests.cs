@@ -46,6 +46,24 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FolderReportListsTheSubfoldersPageByPageAndCountsThem()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int parent = await CreateFolderAsync(token, 1, "Report " + Guid.NewGuid().ToString("N"));
+            await CreateFolderAsync(token, parent, "b");
+            int a = await CreateFolderAsync(token, parent, "a");
+            await CreateFolderAsync(token, a, "deeper");
+
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", Form(("module", "FolderOperationManager"), ("fun", "SearchFolderList"), ("token", token),
+                ("folderId", parent.ToString()), ("folderExpandSeries", "1"), ("sortField", "FolderName"), ("sortDesc", "false"), ("pageNum", "2"), ("pageSize", "1")));
+            JsonElement report = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+
+            Assert.Equal(2, report.GetProperty("totalCount").GetInt32());
+            Assert.Equal("b", report.GetProperty("folderOptCountList")[0].GetProperty("folderName").GetString());
+            Assert.Equal(2, (await ChildrenAsync(token, parent, "")).GetProperty("thisFolder").GetProperty("childFolderCount").GetInt32());
+        }
+
+        [Fact]
         public async Task FoldersAreCreatedRenamedMovedCopiedAndDeleted()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -96,5 +96,10 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public int NewCheckFolderPermission(int userId, IEDoc2Folder folder, int permission)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -39,6 +39,15 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// The company folder, the top of the public folders.
+        /// </summary>
+        public int GetTopPublicFolderId(string token, out int publicFolderId)
+        {
+            publicFolderId = TopPublicFolderId;
+            return CheckToken(token);
+        }
+
+        /// <summary>
         /// One page of the folder's children (its folders first, then its files) as the lists show them; without a
         /// page size (in the arguments or the instance's DocListPageSize) the page holds them all.
         /// argsXml: &lt;GetListArgs&gt;&lt;PageNum/&gt;&lt;PageSize/&gt;&lt;SortInfoName/&gt;&lt;SortDesc/&gt;&lt;/GetListArgs&gt;.
@@ -232,6 +241,7 @@ namespace MelvoZa.Services
             }
             foreach (DmsFolderDataEntity folder in folders)
             {
+                AddChildFolders(folder.ParentFolderId, -1);
                 if (toRecycleBin)
                 {
                     folder.IsDeleted = true;
@@ -320,6 +330,8 @@ namespace MelvoZa.Services
                     file.FilePath = newPath + file.FilePath.Substring(oldPath.Length);
                     _instance.DataProviderManager.DmsFileDataProvider.Update(file);
                 }
+                AddChildFolders(folder.ParentFolderId, -1);
+                AddChildFolders(target.FolderId, 1);
                 folder.ParentFolderId = target.FolderId;
                 folder.FolderModifyTime = DateTime.Now;
                 folder.FolderModifyOperator = operatorId;
@@ -424,7 +436,15 @@ namespace MelvoZa.Services
             _instance.DataProviderManager.DmsFolderDataProvider.Insert(entity);
             entity.FolderPath = parent.FolderPath + PathSeparator + entity.FolderId;
             _instance.DataProviderManager.DmsFolderDataProvider.Update(entity);
+            AddChildFolders(parent.FolderId, 1);
             return entity;
+        }
+
+        private void AddChildFolders(int folderId, int count)
+        {
+            _instance.DataProviderManager.DmsFolderDataProvider.UpdateBYHQL(
+                "update DmsFolderDataEntity set FolderChildFoldersCount = FolderChildFoldersCount + :count where FolderId = :folderId",
+                new System.Collections.Hashtable { { "count", count }, { "folderId", folderId } });
         }
 
         private static void Touch(DmsFolderDataEntity folder, UserInfo user)

@@ -14,6 +14,10 @@ namespace MelvoZa.Services
     {
         int GetTopPersonalFolderId(UserInfo user, out int personalFolderId);
 
+        int GetTopPublicFolderId(string token, out int publicFolderId);
+
+        int NewCheckFolderPermission(int userId, IEDoc2Folder folder, int permission);
+
         int GetFolderChildren(string token, int folderId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out IDocListInfo docList, bool noCalcPerm);
 
         int GetPersonFolderChildren(string token, int folderId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out IDocListInfo docList);

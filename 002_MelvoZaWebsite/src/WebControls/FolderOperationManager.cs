@@ -1,5 +1,4 @@
 using MelvoZa.Document;
-using MelvoZa.Store;
 using MelvoZa.Website.Core;
 using MelvoZa.Website.Core.Utils;
 using System;

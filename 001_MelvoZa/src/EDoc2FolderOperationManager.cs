@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Data.DataEntities;
+
+namespace MelvoZa
+{
+    /// <summary>
+    /// The folders under a folder, down to a number of levels, for the folder reports.
+    /// </summary>
+    public class EDoc2FolderOperationManager
+    {
+        private readonly IEDoc2Instance instance;
+
+        public EDoc2FolderOperationManager(IEDoc2Instance instance)
+        {
+            this.instance = instance;
+        }
+
+        /// <summary>
+        /// One page of the folders (not deleted) under the folder, down to depth levels (all for 0 or less), created
+        /// between start and end, sorted by a column of the folder (its name when there is no such column).
+        /// </summary>
+        public void GetFolderChildsByDepth(int folderId, int depth, DateTime start, DateTime end, int pageIndex, int pageSize, string sortField, bool sortDesc, ref int totalRecords, ref List<DmsFolderDataEntity> folderList)
+        {
+            DmsFolderDataEntity folder = instance.DataProviderManager.DmsFolderDataProvider.SelectByPrimaryKeys(folderId);
+            if (folder == null)
+            {
+                totalRecords = 0;
+                folderList = new List<DmsFolderDataEntity>();
+                return;
+            }
+            string inside = folder.FolderPath + "\\";
+            int levels = folder.FolderPath.Count(c => c == '\\') + depth;
+            List<DmsFolderDataEntity> folders = instance.DataProviderManager.DmsFolderDataProvider.Query(f => !f.IsDeleted)
+                .Where(f => f.FolderCreateTime >= start && f.FolderCreateTime <= end && f.FolderPath.StartsWith(inside) && (depth <= 0 || f.FolderPath.Count(c => c == '\\') <= levels))
+                .ToList();
+            System.Reflection.PropertyInfo sortBy = typeof(DmsFolderDataEntity).GetProperty(sortField ?? string.Empty) ?? typeof(DmsFolderDataEntity).GetProperty("FolderName");
+            folders = (sortDesc ? folders.OrderByDescending(f => sortBy.GetValue(f)) : folders.OrderBy(f => sortBy.GetValue(f))).ToList();
+            totalRecords = folders.Count;
+            folderList = pageSize > 0 ? folders.Skip((Math.Max(1, pageIndex) - 1) * pageSize).Take(pageSize).ToList() : folders;
+        }
+
+        /// <summary>
+        /// As GetFolderChildsByDepth, under the personal folders' top folder.
+        /// </summary>
+        public void GetPersonalFolderChildsByDepth(int folderId, int depth, DateTime start, DateTime end, int pageIndex, int pageSize, string sortField, bool sortDesc, ref int totalRecords, ref List<DmsFolderDataEntity> folderList)
+        {
+            GetFolderChildsByDepth(folderId, depth, start, end, pageIndex, pageSize, sortField, sortDesc, ref totalRecords, ref folderList);
+        }
+    }
+}
