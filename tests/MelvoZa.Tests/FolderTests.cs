@@ -160,6 +160,21 @@ namespace MelvoZa.Tests
             Assert.Equal(new[] { "b.txt" }, await FileNamesAsync(token, folder));
         }
 
+        [Fact]
+        public async Task CheckedOutFileIsNeitherMovedNorDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folder = await CreateFolderAsync(token, 1, "Locked " + Guid.NewGuid().ToString("N"));
+            int file = (await server.UploadAsync(token, folder, "locked.txt", new byte[] { 1 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await server.ExecuteAsync($"update DmsFile set FileState = 16 where FileId = {file}");
+
+            JsonElement move = await WebClientAsync(token, "MoveFolderFiles", ("files", file.ToString()), ("destFolderId", "1"));
+            Assert.Equal(4, move.GetProperty("result").GetInt32());
+            Assert.Equal(16, move.GetProperty("FileState").GetInt32());
+            Assert.Equal(725, await ResultAsync(token, "DeleteFolderFiles", ("files", file.ToString())));
+            Assert.Equal(new[] { "locked.txt" }, await FileNamesAsync(token, folder));
+        }
+
         private async Task<string[]> FileNamesAsync(string token, int folderId)
         {
             JsonElement list = await ChildrenAsync(token, folderId, "");

@@ -128,6 +128,20 @@ namespace MelvoZa.Tests
             return System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
         }
 
+        /// <summary>
+        /// Runs one SQL statement on the test database.
+        /// </summary>
+        public async Task ExecuteAsync(string sql)
+        {
+            using (var connection = new MySqlConnection(ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = connection.CreateCommand();
+                command.CommandText = sql;
+                await command.ExecuteNonQueryAsync();
+            }
+        }
+
         private void Start(string file, string arguments, string folder, Dictionary<string, string> environment, StringBuilder output)
         {
             var info = new ProcessStartInfo(file, arguments)
