@@ -32,6 +32,7 @@ namespace MelvoZa
             RegionIpSegmentManagement = Create<RegionIpSegmentManagement>();
             RegionSyncConfigManagement = Create<RegionSyncConfigManagement>();
             ClientSyncManagement = Create<ClientSyncManagement>();
+            ImportSyncManagement = Create<ImportSyncManagement>();
             RuleStorageManagement = Create<RuleStorageManagement>();
             RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
@@ -107,6 +108,8 @@ namespace MelvoZa
         public IRegionSyncConfigManagement RegionSyncConfigManagement { get; private set; }
 
         public IClientSyncManagement ClientSyncManagement { get; private set; }
+
+        public IImportSyncManagement ImportSyncManagement { get; private set; }
 
         public IRuleStorageManagement RuleStorageManagement { get; private set; }
 
