@@ -69,25 +69,27 @@ namespace MelvoZa.Tests
             int first = (await server.UploadAsync(token, 1, $"a{stamp}.txt", Encoding.UTF8.GetBytes("first"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
             int second = (await server.UploadAsync(token, 1, $"b{stamp}.txt", Encoding.UTF8.GetBytes("second"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
 
-            string hash = await CheckAsync(token, $"fileIds={first},{second}");
-            JsonElement task = JsonDocument.Parse(await PostFormAsync($"/DownLoad?regionHash={Uri.EscapeDataString(hash)}&token={token}", "async", "true")).RootElement;
-            string taskId = task.GetProperty("pTaskId").GetString();
-            JsonElement progress = default;
-            for (int i = 0; i < 30; i++)
-            {
-                progress = JsonDocument.Parse(await PostFormAsync($"/DownLoad/GetZipProgress?token={token}", "pTaskId", taskId)).RootElement;
-                if (progress.GetProperty("status").GetString() == "Complete")
-                {
-                    break;
-                }
-                await Task.Delay(500);
-            }
-            byte[] zip = await server.Client.GetByteArrayAsync($"/DownLoad/GetFile?fileName={progress.GetProperty("zipName").GetString()}");
+            byte[] zip = await DownloadZipAsync(token, $"fileIds={first},{second}");
 
             using (var archive = new ZipArchive(new MemoryStream(zip)))
             {
                 Assert.Equal("first", new StreamReader(archive.GetEntry($"a{stamp}.txt").Open()).ReadToEnd());
                 Assert.Equal("second", new StreamReader(archive.GetEntry($"b{stamp}.txt").Open()).ReadToEnd());
+            }
+        }
+
+        [Fact]
+        public async Task FolderDownloadsAsZipOfItsFolderAndFiles()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await server.UploadAsync(token, 6, "inside.txt", Encoding.UTF8.GetBytes("inside"));
+
+            byte[] zip = await DownloadZipAsync(token, "folderIds=6");
+
+            using (var archive = new ZipArchive(new MemoryStream(zip)))
+            {
+                Assert.NotNull(archive.GetEntry("Compressed/"));
+                Assert.Equal("inside", new StreamReader(archive.GetEntry("Compressed/inside.txt").Open()).ReadToEnd());
             }
         }
 
@@ -108,6 +110,28 @@ namespace MelvoZa.Tests
         {
             string hash = await CheckAsync(token, query);
             return await server.Client.GetByteArrayAsync($"/DownLoad?regionHash={Uri.EscapeDataString(hash)}&token={token}");
+        }
+
+        /// <summary>
+        /// The check, the zip built in the background, then the zip once it is complete.
+        /// </summary>
+        private async Task<byte[]> DownloadZipAsync(string token, string query)
+        {
+            string hash = await CheckAsync(token, query);
+            JsonElement task = JsonDocument.Parse(await PostFormAsync($"/DownLoad?regionHash={Uri.EscapeDataString(hash)}&token={token}", "async", "true")).RootElement;
+            string taskId = task.GetProperty("pTaskId").GetString();
+            JsonElement progress = default;
+            for (int i = 0; i < 30; i++)
+            {
+                progress = JsonDocument.Parse(await PostFormAsync($"/DownLoad/GetZipProgress?token={token}", "pTaskId", taskId)).RootElement;
+                if (progress.GetProperty("status").GetString() != "Begin" && progress.GetProperty("status").GetString() != "Ziping")
+                {
+                    break;
+                }
+                await Task.Delay(500);
+            }
+            Assert.Equal("Complete", progress.GetProperty("status").GetString());
+            return await server.Client.GetByteArrayAsync($"/DownLoad/GetFile?fileName={progress.GetProperty("zipName").GetString()}");
         }
 
         private async Task<string> CheckAsync(string token, string query)

@@ -43,6 +43,50 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// The files (finished uploads) directly in the folder, by name, for a signed-in user.
+        /// </summary>
+        public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
+        {
+            childFileList = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                childFileList = _instance.DataProviderManager.DmsFileDataProvider
+                    .Query(f => f.ParentFolderId == folderId && !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading)
+                    .OrderBy(f => f.FileName).Select(ToFile).ToList();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The folder's size and counts, of what is directly in it and of all under it: the folders below it
+        /// and the files in it and in them (finished uploads, deleted ones left out), with their current sizes.
+        /// </summary>
+        public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize, bool refresh)
+        {
+            folderSize = null;
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return EDoc2WebCode.DS_FolderNotFound;
+            }
+            string below = folder.FolderPath + "\\";
+            List<DmsFolderDataEntity> folders = _instance.DataProviderManager.DmsFolderDataProvider
+                .Query(f => !f.IsDeleted && f.FolderPath.StartsWith(below)).ToList();
+            List<DmsFileDataEntity> files = _instance.DataProviderManager.DmsFileDataProvider
+                .Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading && (f.ParentFolderId == folderId || f.FilePath.StartsWith(below))).ToList();
+            folderSize = new FolderSizeChildCacheEntity
+            {
+                FolderSize = files.Sum(f => f.FileCurSize),
+                ChildFiles = files.Count,
+                ChildFolders = folders.Count,
+                ChildFileCurr = files.Count(f => f.ParentFolderId == folderId),
+                ChildFolderCurr = folders.Count(f => f.ParentFolderId == folderId)
+            };
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
         /// The files of a list of ids ("3,5,8") that exist, in the list's order.
         /// </summary>
         public int GetFileByFileIds(string token, string fileIds, out List<IEDoc2File> fileList)

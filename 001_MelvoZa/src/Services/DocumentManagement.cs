@@ -76,11 +76,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize, bool refresh)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The folders directly in the folder, by name, for a signed-in user.
         /// </summary>
@@ -93,11 +88,6 @@ namespace MelvoZa.Services
                 childFolderList = GetChildFolderEntities(folderId).Select(ToFolder).ToList();
             }
             return result;
-        }
-
-        public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
-        {
-            throw new NotImplementedException();
         }
 
         public int GetFolderPublisInfoByCode(string code, out IEDoc2FolderPublish publish)

@@ -316,6 +316,9 @@ namespace MelvoZa.Website.Download.Downloader
                         // The files-and-folders archive is always built on a background thread,
                         // whatever Async says. This method returns 0 straight away, and progress
                         // is read from the cache.
+                        // The query string is copied before the thread starts, as for the files' archive.
+                        var queries = Current.Request.Query.ToDictionary(s => s.Key, s => s.Value.ToString());
+                        downLoadCheckResult.DownloadDocInfos.ForEach(docInfo => docInfo.Queries = queries);
                         var thread = new Thread(perm => { WriteMultiFileAndFolder(perm); })
                         {
                             IsBackground = true
