@@ -7,7 +7,7 @@ namespace MelvoZa
     /// <summary>
     /// One running document instance and the managements it offers.
     /// </summary>
-    public interface IEDoc2Instance
+    public partial interface IEDoc2Instance
     {
         string Name { get; }
 
@@ -64,6 +64,8 @@ namespace MelvoZa
         ITeamManagement TeamManagement { get; }
 
         IWatermarkManagement WatermarkManagement { get; }
+
+        PermCtrl.PermModule PermModule { get; }
 
         IMailManagement MailManagement { get; }
         IFileDecryptManagement FileDecryptManagement { get; }
