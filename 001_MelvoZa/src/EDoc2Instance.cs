@@ -19,6 +19,7 @@ namespace MelvoZa
             DocumentManagement = Create<DocumentManagement>();
             EDoc2FileManagement = Create<EDoc2FileManagement>();
             EDoc2FolderManagement = Create<EDoc2FolderManagement>();
+            EDoc2FileVerManagement = Create<EDoc2FileVerManagement>();
             EncryptionManagement = Create<EncryptionManagement>();
             FDFSManagement = Create<FDFSManagement>();
             LogManagement = Create<LogManagement>();
@@ -80,6 +81,8 @@ namespace MelvoZa
         public IEncryptionManagement EncryptionManagement { get; private set; }
 
         public IFDFSManagement FDFSManagement { get; private set; }
+
+        public IEDoc2FileVerManagement EDoc2FileVerManagement { get; private set; }
 
         public ILogManagement LogManagement { get; private set; }
 

@@ -37,6 +37,8 @@ namespace MelvoZa
 
         IFDFSManagement FDFSManagement { get; }
 
+        IEDoc2FileVerManagement EDoc2FileVerManagement { get; }
+
         ILogManagement LogManagement { get; }
 
         IMessageManagement MessageManagement { get; }

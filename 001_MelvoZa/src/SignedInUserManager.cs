@@ -28,6 +28,16 @@ namespace MelvoZa
         }
 
         /// <summary>
+        /// The account of the user the token stands for; empty when no signed-in user has the token.
+        /// </summary>
+        public string GetSignedInUserLoginName(string token)
+        {
+            int userId = GetSignedInUserId(token);
+            UserModel user = userId == 0 ? null : instance.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.IdentityId == userId);
+            return user == null ? string.Empty : user.Account;
+        }
+
+        /// <summary>
         /// Ends the token's sign-in.
         /// </summary>
         public void Remove(string token)

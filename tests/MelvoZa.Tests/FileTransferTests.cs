@@ -39,7 +39,7 @@ namespace MelvoZa.Tests
 
             Assert.Equal(0, done.GetProperty("result").GetInt32());
             int fileId = done.GetProperty("files")[0].GetProperty("fileId").GetInt32();
-            Assert.Equal(first.Concat(second).ToArray(), await DownloadAsync(token, $"fileIds={fileId}"));
+            Assert.Equal(first.Concat(second).ToArray(), await server.DownloadAsync(token, fileId));
         }
 
         [Fact]
@@ -101,15 +101,6 @@ namespace MelvoZa.Tests
             JsonElement check = JsonDocument.Parse(await PostFormAsync($"/DownLoad/DownLoadCheck?token={token}&file_id=99999", "x", "")).RootElement;
 
             Assert.Equal(701, check.GetProperty("nResult").GetInt32());
-        }
-
-        /// <summary>
-        /// The download check, then the download of what it allows.
-        /// </summary>
-        internal async Task<byte[]> DownloadAsync(string token, string query)
-        {
-            string hash = await CheckAsync(token, query);
-            return await server.Client.GetByteArrayAsync($"/DownLoad?regionHash={Uri.EscapeDataString(hash)}&token={token}");
         }
 
         /// <summary>

@@ -128,6 +128,16 @@ namespace MelvoZa.Tests
             return System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
         }
 
+        /// <summary>
+        /// Downloads a file: the download check, then the download of what it allows.
+        /// </summary>
+        public async Task<byte[]> DownloadAsync(string token, int fileId)
+        {
+            HttpResponseMessage check = await Client.PostAsync($"/DownLoad/DownLoadCheck?token={token}", new FormUrlEncodedContent(new Dictionary<string, string> { { "fileIds", fileId.ToString() } }));
+            string hash = System.Text.Json.JsonDocument.Parse(await check.Content.ReadAsStringAsync()).RootElement.GetProperty("RegionHash").GetString();
+            return await Client.GetByteArrayAsync($"/DownLoad?regionHash={Uri.EscapeDataString(hash)}&token={token}");
+        }
+
         private void Start(string file, string arguments, string folder, Dictionary<string, string> environment, StringBuilder output)
         {
             var info = new ProcessStartInfo(file, arguments)

@@ -9,8 +9,10 @@ namespace MelvoZa.Document
         None = 0,
         OverlayLatestVersion = 1,
         OverlayCurrentVersion = 1,
+        OverLay = 1,
         MajorUpgrade = 2,
         MinorUpgrade = 3,
-        PublishMajorVersion = 4
+        PublishMajorVersion = 4,
+        Publish = 4
     }
 }

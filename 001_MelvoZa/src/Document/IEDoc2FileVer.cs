@@ -26,5 +26,19 @@ namespace MelvoZa.Document
         public int File_CreateOperator { get; set; }
 
         public DateTime File_CreateTime { get; set; }
+
+        /// <summary>
+        /// The storage directory that holds the version's content.
+        /// </summary>
+        public int Dir_Id { get; set; }
+
+        public int File_CreateType { get; set; }
+
+        public int FileVerCreateType { get; set; }
+
+        /// <summary>
+        /// The version's number as shown: "major.minor".
+        /// </summary>
+        public string File_VerCode { get; set; }
     }
 }

@@ -22,6 +22,11 @@ namespace MelvoZa.Document
 
         public int OverlayStrategy { get; set; }
 
+        /// <summary>
+        /// Minor versions (1.1, 1.2 ...) may be made.
+        /// </summary>
+        public bool EnbleSubVer { get; set; }
+
         public bool AutoPubNewFile { get; set; }
     }
 }

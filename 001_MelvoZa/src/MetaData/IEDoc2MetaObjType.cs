@@ -28,5 +28,29 @@ namespace MelvoZa.MetaData
 
     public class EDoc2MetaObjType : IEDoc2MetaObjType
     {
+        public EDoc2MetaObjType()
+        {
+        }
+
+        /// <summary>
+        /// A type bound to an object with its values; a source inherited from the parent sets flag 64.
+        /// </summary>
+        public EDoc2MetaObjType(int sourceInherited, int objId, int objType, string typeId, int objData, List<IEDoc2MetaValue> metaValues)
+        {
+            TypeId = typeId;
+            ObjId = objId;
+            ObjType = objType;
+            ObjData = objData | (sourceInherited != 0 ? 64 : 0);
+            EDoc2MetaValueList = metaValues ?? new List<IEDoc2MetaValue>();
+        }
+
+        /// <summary>
+        /// A type as a folder's metadata form sends it: the attribute values come later, the target object and
+        /// its path tell where the binding is applied.
+        /// </summary>
+        public EDoc2MetaObjType(int sourceInherited, int objId, int objType, string typeId, int objData, string attrs, int toObjId, bool haveInherit, string toObjPath)
+            : this(sourceInherited, objId, objType, typeId, objData | (haveInherit ? 4 : 0), null)
+        {
+        }
     }
 }

@@ -343,7 +343,7 @@ namespace MelvoZa.Services
             };
         }
 
-        private static IEDoc2FileVer ToFileVer(DmsFileVerDataEntity entity)
+        internal static IEDoc2FileVer ToFileVer(DmsFileVerDataEntity entity)
         {
             return entity == null ? null : new IEDoc2FileVer
             {
@@ -356,7 +356,8 @@ namespace MelvoZa.Services
                 File_SubVerNum = entity.FileSubVerNum,
                 File_Remark = entity.FileVerRemark,
                 File_CreateOperator = entity.FileVerCreateOperator,
-                File_CreateTime = entity.FileVerCreateTime
+                File_CreateTime = entity.FileVerCreateTime,
+                File_VerCode = entity.FileVerNum + "." + entity.FileSubVerNum
             };
         }
     }

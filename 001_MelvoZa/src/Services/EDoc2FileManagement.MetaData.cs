@@ -72,11 +72,6 @@ namespace MelvoZa.Services
             return _instance.EDoc2MetaDataManagement.SetMetaObjTypes(FileVersionObjType, lastVerId, metaObjTypes);
         }
 
-        public IVersionStrategy GetVersionStrategy(int folderId)
-        {
-            throw new NotImplementedException();
-        }
-
         public int CheckInFileVersion(string token, string remark, int fileId)
         {
             throw new NotImplementedException();

@@ -11,11 +11,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList)
-        {
-            throw new NotImplementedException();
-        }
-
         public int SetFileState(string token, int fileVerId, int fileState)
         {
             throw new NotImplementedException();
@@ -26,7 +21,7 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime)
+        public int CheckInFileVersion(string token, string remark, int fileId, DateTime? modifyTime)
         {
             throw new NotImplementedException();
         }

@@ -7,11 +7,6 @@ namespace MelvoZa.Services
 {
     public partial class EDoc2FolderManagement : EDoc2ServiceBase, IEDoc2FolderManagement, IBaseManagement
     {
-        public int GetVersionStrategy(string folderPath, out IVersionStrategy versionStrategy)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The names of the folders of a path of folder ids ("1\5\9"), joined by '\'.
         /// </summary>

@@ -17,7 +17,7 @@ namespace MelvoZa.Services
 
         int SetFileStateByFileId(string token, int fileId, int fileState);
 
-        int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime);
+        int CheckInFileVersion(string token, string remark, int fileId, DateTime? modifyTime);
 
         int CheckOutFileVersion(string token, int fileId);
 

@@ -17,6 +17,28 @@ namespace MelvoZa.Services
 
         string GetRegisterInfo();
 
+        int AddUpdatedVersion(string token, int productType, string versionNumber, DateTime releaseTime, string remarks, byte[] image);
+
+        int AddUpgradingStrategy(string token, int distributionType, int strategyType, string versionNumber, string strategyContent, DateTime releaseTime, string remarks, int level);
+
+        int UpdateUpgradingStrategy(string token, string strategyId, int distributionType, int strategyType, string strategyContent, string remarks, int level);
+
+        int GetUpdatedVersionInfo(string token, int clientType, out EDoc2UpdatedVersionInfo version);
+
+        int GetUpdatedVersion(string token, int pageNum, int pageSize, out int totalCount, out List<EDoc2UpdatedVersion> versions);
+
+        int GetUpdatedVersion(string token, int pageNum, int pageSize, int productType, out int totalCount, out List<EDoc2UpdatedVersion> versions);
+
+        int DeleteUpdatedVersionById(string token, string versionId, string version);
+
+        int DeleteUpgradingStrategyById(string token, string strategyId);
+
+        int GetAllUpgradingStrategy(string token, int pageNum, int pageSize, int strategyType, out int totalCount, out List<EDoc2UpgradingStrategy> strategies);
+
+        int GetInstallationlogByStrategyId(string token, string ipAddress, string version, DateTime optTimeStart, DateTime optTimeEnd, string state, string userAccount, string strategyId, int vdType, int pageNum, int pageSize, out int totalCount, out List<EDoc2Installationlog> logs);
+
+        int GetClientInstallationlog(string token, string ipAddress, string version, DateTime optTimeStart, DateTime optTimeEnd, string state, string userAccount, string strategyId, int type, int pageNum, int pageSize, out int totalCount, out List<EDoc2Installationlog> logs);
+
         string GetInstanceCfgImage(string cfgName);
 
         int GetConfigValue(string token, string cfgName, out string cfgValue);

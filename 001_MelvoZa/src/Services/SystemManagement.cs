@@ -372,5 +372,60 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public int AddUpdatedVersion(string token, int productType, string versionNumber, DateTime releaseTime, string remarks, byte[] image)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int AddUpgradingStrategy(string token, int distributionType, int strategyType, string versionNumber, string strategyContent, DateTime releaseTime, string remarks, int level)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UpdateUpgradingStrategy(string token, string strategyId, int distributionType, int strategyType, string strategyContent, string remarks, int level)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetUpdatedVersionInfo(string token, int clientType, out EDoc2UpdatedVersionInfo version)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetUpdatedVersion(string token, int pageNum, int pageSize, out int totalCount, out List<EDoc2UpdatedVersion> versions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetUpdatedVersion(string token, int pageNum, int pageSize, int productType, out int totalCount, out List<EDoc2UpdatedVersion> versions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteUpdatedVersionById(string token, string versionId, string version)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteUpgradingStrategyById(string token, string strategyId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetAllUpgradingStrategy(string token, int pageNum, int pageSize, int strategyType, out int totalCount, out List<EDoc2UpgradingStrategy> strategies)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetInstallationlogByStrategyId(string token, string ipAddress, string version, DateTime optTimeStart, DateTime optTimeEnd, string state, string userAccount, string strategyId, int vdType, int pageNum, int pageSize, out int totalCount, out List<EDoc2Installationlog> logs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetClientInstallationlog(string token, string ipAddress, string version, DateTime optTimeStart, DateTime optTimeEnd, string state, string userAccount, string strategyId, int type, int pageNum, int pageSize, out int totalCount, out List<EDoc2Installationlog> logs)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

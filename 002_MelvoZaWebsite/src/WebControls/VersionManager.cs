@@ -1,12 +1,7 @@
-using MelvoZa.ICore.Dtos.Security;
-using MelvoZa.AppService.Core.Common;
-using MelvoZa.Api.Document;
 using MelvoZa.Core;
 using MelvoZa.Dto.Org;
 using MelvoZa.Document;
 using MelvoZa.MetaData;
-using MelvoZa.Package.Cache;
-using MelvoZa.Security;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -732,7 +727,7 @@ namespace MelvoZa.Website.WebControls
             if (file != null)
             {
                 List<IEDoc2MetaObjType> metaObjTypes = new List<IEDoc2MetaObjType>();
-                resultNum = WebsiteUtility.Instance.EDoc2FileManagement.GetMetaTypesAndValues(fileId, out metaObjTypes);
+                resultNum = WebsiteUtility.Instance.EDoc2FileManagement.GetMetaTypesAndValues(fileId, ref metaObjTypes);
                 List<Dictionary<string, object>> metaObjTypeLists = new List<Dictionary<string, object>>();
                 foreach (IEDoc2MetaObjType metaObjType in metaObjTypes)
                 {
@@ -1053,7 +1048,7 @@ namespace MelvoZa.Website.WebControls
             if (file.SecurityLevelId > 0)
             {
                 string securityLevelName = "";
-                WebsiteUtility.Instance.DocumentManagement.GetSecurityLevel(file.SecurityLevelId, ref securityLevelName);
+                WebsiteUtility.Instance.DocumentManagement.GetSecurityLevel(file.SecurityLevelId, out securityLevelName);
                 fileDict["securityLevelName"] = securityLevelName;
             }
             else
@@ -1130,7 +1125,7 @@ namespace MelvoZa.Website.WebControls
                 bool isPrevInherit = false;
 
                 // isPrevInherit is returned only together with a successful result.
-                resultNum = WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderMetaTypesAndValues(fldId, objType, out metaObjTypes, isUploadMetaData, out isPrevInherit);
+                resultNum = WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderMetaTypesAndValues(fldId, objType, ref metaObjTypes, isUploadMetaData, ref isPrevInherit);
                 if (resultNum == 0)
                 {
                     List<Dictionary<string, object>> metaObjTypeLists = new List<Dictionary<string, object>>();
@@ -1466,7 +1461,7 @@ namespace MelvoZa.Website.WebControls
                     result["result"] = resultNum;
                     return;
                 }
-                resultNum = WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderMetaTypesAndValues(fldId, objType, out metaObjTypes, isUploadMetaData, out isPrevInherit);
+                resultNum = WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderMetaTypesAndValues(fldId, objType, ref metaObjTypes, isUploadMetaData, ref isPrevInherit);
             }
             else if (objType == 2)
             {
@@ -1510,7 +1505,7 @@ namespace MelvoZa.Website.WebControls
                             WebsiteUtility.Instance.MetaDataManagement.GetCurrentUserMetaAttrPerm(WebsiteUtility.CurrentUserToken, metaValue.AttrId, out attrPermResult);
                             if (attrPermResult != (int)EDoc2PermType.None)
                             {
-                                WebsiteUtility.Instance.MetaDataManagement.GetMetaAttrById(metaValue.AttrId, out attr);
+                                WebsiteUtility.Instance.MetaDataManagement.GetMetaAttrById(WebsiteUtility.CurrentUserToken, metaValue.AttrId, out attr);
                                 // Attributes whose definition cannot be loaded are left out rather
                                 // than sent without a name.
                                 if (attr != null)

@@ -174,6 +174,7 @@ namespace MelvoZa.UploadTempFileMiddleware
                 return result;
             }
             string fileName = string.IsNullOrEmpty((string)temp["fileName"]) ? file.FileName : (string)temp["fileName"];
+            temp["fileName"] = fileName;
             WebsiteUtility.Instance.RuleStorageManagement.GetUploadRuleResult(token, file.ParentFolderId, fileId, size, true, 0, out RuleStorageResult rule);
             FileVerValueInfo fileVer;
             result = strategy == "minorUpgrade"

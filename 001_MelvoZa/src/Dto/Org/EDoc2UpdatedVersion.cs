@@ -6,5 +6,9 @@ namespace MelvoZa.Dto.Org
     public class EDoc2UpdatedVersion
     {
         public byte[] Image { get; set; }
+
+        public string VersionNumber { get; set; }
+
+        public System.DateTime ReleaseTime { get; set; }
     }
 }

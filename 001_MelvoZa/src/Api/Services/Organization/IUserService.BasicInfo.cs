@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using MelvoZa.Dto.Org;
 
@@ -5,6 +6,6 @@ namespace MelvoZa.Api.Services.Organization
 {
     public partial interface IUserService
     {
-        Dictionary<int, BasicInfo> GetBasicInfos(List<int> identityIds);
+        ConcurrentDictionary<int, BasicInfo> GetBasicInfos(List<int> identityIds);
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using MelvoZa.Dto.Org;
@@ -12,9 +13,9 @@ namespace MelvoZa.Core.Services.Organization
         /// <summary>
         /// The users of the numbers that exist, by number.
         /// </summary>
-        public Dictionary<int, BasicInfo> GetBasicInfos(List<int> identityIds)
+        public ConcurrentDictionary<int, BasicInfo> GetBasicInfos(List<int> identityIds)
         {
-            return identityIds.Distinct().Select(GetBasicInfo).Where(u => u != null).ToDictionary(u => u.IdentityId, u => u);
+            return new ConcurrentDictionary<int, BasicInfo>(identityIds.Distinct().Select(GetBasicInfo).Where(u => u != null).ToDictionary(u => u.IdentityId, u => u));
         }
     }
 }

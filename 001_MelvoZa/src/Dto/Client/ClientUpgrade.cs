@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+
+namespace MelvoZa.Dto.Org
+{
+    /// <summary>
+    /// Result codes of the client-upgrade calls.
+    /// </summary>
+    public enum CommonRetCode
+    {
+        OK = 0,
+        UNKNOWNERROR = 1
+    }
+
+    /// <summary>
+    /// How an upgrading strategy is pushed: to everyone, or to the users and departments it names.
+    /// </summary>
+    public enum PushType
+    {
+        Custome = 1
+    }
+
+    public static class CommonConst
+    {
+        /// <summary>
+        /// The separator of the id lists of an upgrading strategy's content.
+        /// </summary>
+        public static readonly string[] COMMPA_STRING = { "," };
+    }
+
+    /// <summary>
+    /// The code of a client package version.
+    /// </summary>
+    public class EDoc2UpdatedVersionInfo
+    {
+        public byte[] Image { get; set; }
+    }
+
+    /// <summary>
+    /// How a client version is pushed to the users.
+    /// </summary>
+    public class EDoc2UpgradingStrategy
+    {
+        public int DistributionType { get; set; }
+
+        public string StrategyContent { get; set; }
+
+        public Dictionary<int, string> userInfo { get; set; }
+
+        public Dictionary<int, string> detpartInfo { get; set; }
+
+        /// <summary>
+        /// The names of the departments and users a custom push goes to, each followed by ','.
+        /// </summary>
+        public string name { get; set; }
+    }
+
+    /// <summary>
+    /// A client's installation of an upgrade.
+    /// </summary>
+    public class EDoc2Installationlog
+    {
+    }
+}

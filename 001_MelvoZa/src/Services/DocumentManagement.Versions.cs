@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using MelvoZa.Common;
+using MelvoZa.Document;
+using MelvoZa.MetaData;
+
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// What the version pages read of a file: its versions and the user's permission on them.
+    /// </summary>
+    public partial class DocumentManagement
+    {
+        /// <summary>
+        /// The version whatever the state or kind the caller names: a version has one of each.
+        /// </summary>
+        public int GetFileVerById(int fileVerId, int fileVerState, out IEDoc2FileVer fileVer)
+        {
+            return GetFileVerById(fileVerId, out fileVer);
+        }
+
+        public int CompleteFileverForStrategyUpdate(string token, int fileId, int fileVerId, long fileLength, EdocFileVerUpdateStrategy strategy, string fileMd5, string fileCode, string fileRemark, DateTime? modifyTime, int? sourceFileVerId)
+        {
+            return CompleteFileverForStrategyUpdate(token, fileId, fileVerId, fileLength, strategy, fileMd5, null, fileRemark, modifyTime ?? DateTime.Now);
+        }
+
+        /// <summary>
+        /// The signed-in user's permission on the file's versions. No permission entries are kept in this build,
+        /// so a signed-in user holds them all (every bit set).
+        /// </summary>
+        public int CalculateFileVerPerm(string token, int fileId, out int permission)
+        {
+            return GetFileUserPermission(token, fileId, out permission);
+        }
+
+        /// <summary>
+        /// The signed-in user's permission on the file: every bit, as no permission entries are kept in this
+        /// build; 0 and the code of the file or token check otherwise.
+        /// </summary>
+        public int GetFileUserPermission(string token, int fileId, out int permission)
+        {
+            int result = GetFileById(token, fileId, out IEDoc2File file);
+            permission = result == EDoc2WebCode.OK ? -1 : 0;
+            return result;
+        }
+
+        public int GetSecurityLevel(int securityLevelId, out string levelName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetShortcutByScObjId(int fileId, out List<Dictionary<string, object>> shortcuts)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UserUndoCheckedOutFileVersion(string token, List<int> fileIds)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int AdminUndoCheckedOutFileVersion(string token, List<int> fileIds)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SaveUploadFileMeta(string token, Dictionary<string, List<IEDoc2MetaObjType>> fileMetaObjTypes)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

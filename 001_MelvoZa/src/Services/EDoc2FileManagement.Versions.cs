@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
+using MelvoZa.Document;
+using MelvoZa.FileAgent;
+using MelvoZa.MetaData;
+
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// A file's versions: their list, which one is current, deleting them, and the folder's version strategy
+    /// that says how many a file keeps.
+    /// </summary>
+    public partial class EDoc2FileManagement
+    {
+        public int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList)
+        {
+            fileVerList = null;
+            int result = _instance.DocumentManagement.GetFileById(token, fileId, out IEDoc2File file);
+            return result == EDoc2WebCode.OK ? GetAllFileVersion(fileId, out fileVerList) : result;
+        }
+
+        /// <summary>
+        /// The file's finished versions, the newest first.
+        /// </summary>
+        public int GetAllFileVersion(int fileId, out List<IEDoc2FileVer> fileVerList)
+        {
+            fileVerList = FinishedVersions(fileId).Select(DocumentManagement.ToFileVer).ToList();
+            return EDoc2WebCode.OK;
+        }
+
+        /// <summary>
+        /// A page (from 1) of the file's finished versions, the newest first, and how many there are.
+        /// </summary>
+        public int GetFileVersionByPageSize(string token, int fileId, int currentPage, int pageSize, bool secVersion, out int totalCount, out List<IEDoc2FileVer> fileVerList)
+        {
+            totalCount = 0;
+            int result = GetAllFileVersion(token, fileId, out fileVerList);
+            if (result == EDoc2WebCode.OK)
+            {
+                totalCount = fileVerList.Count;
+                fileVerList = fileVerList.Skip(Math.Max(0, currentPage - 1) * pageSize).Take(pageSize).ToList();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The file's newest finished version; null when it has none.
+        /// </summary>
+        public IEDoc2FileVer GetLastVersion(int fileId, int fileType)
+        {
+            return FinishedVersions(fileId).Select(DocumentManagement.ToFileVer).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Makes an older version of the file its current one again: its content is what the file gives.
+        /// </summary>
+        public int RollBackCurrentFileVersion(string token, int fileVerId, int fileId)
+        {
+            DmsFileDataEntity file;
+            int result = CheckFileVersion(token, fileVerId, fileId, out file, out DmsFileVerDataEntity fileVer);
+            if (result != EDoc2WebCode.OK)
+            {
+                return result;
+            }
+            SetCurrentVersion(file, fileVer);
+            return EDoc2WebCode.OK;
+        }
+
+        /// <summary>
+        /// Deletes a version of the file and its content. A file keeps at least one version; when the current
+        /// one goes, the newest left becomes current.
+        /// </summary>
+        public int DeleteFileVersion(string token, int fileVerId, int fileId)
+        {
+            DmsFileDataEntity file;
+            int result = CheckFileVersion(token, fileVerId, fileId, out file, out DmsFileVerDataEntity fileVer);
+            if (result != EDoc2WebCode.OK)
+            {
+                return result;
+            }
+            List<DmsFileVerDataEntity> versions = FinishedVersions(fileId);
+            if (versions.Count < 2)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            DeleteVersions(file, new[] { fileVer });
+            return EDoc2WebCode.OK;
+        }
+
+        /// <summary>
+        /// Applies the folder's strategy to the file's major versions: the oldest past MainVersionCount go.
+        /// </summary>
+        public int DeleteFileLongTimeVerCount(string token, int fileId)
+        {
+            return DeleteOldVersions(token, fileId, false);
+        }
+
+        /// <summary>
+        /// Applies the folder's strategy to the file's minor versions: of each major version, the oldest minor
+        /// versions past SubVersionCount go.
+        /// </summary>
+        public int DeleteFileLongTimeSubVerCount(string token, int fileId)
+        {
+            return DeleteOldVersions(token, fileId, true);
+        }
+
+        /// <summary>
+        /// A new major version of the file, waiting for its content.
+        /// </summary>
+        public int CreateFileVersion(int regionId, string token, long fileLength, string fileName, string fileExtName, int fileId, int operatorId, out IEDoc2FileVer fileVer, string strategy)
+        {
+            fileVer = null;
+            int result = _instance.DocumentManagement.CreateFileVersion(regionId, token, fileId, fileLength, fileName, fileExtName, operatorId, out FileVerValueInfo created, strategy);
+            if (result == EDoc2WebCode.OK)
+            {
+                _instance.DocumentManagement.GetFileVerById(created.FileVerId, out fileVer);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The version strategy of the folder: its own, else that of the nearest folder above it that has one,
+        /// else major upgrades that keep every version.
+        /// </summary>
+        public IVersionStrategy GetVersionStrategy(int folderId)
+        {
+            _instance.DocumentManagement.GetFolderById(folderId, out IEDoc2Folder folder);
+            _instance.EDoc2FolderManagement.GetVersionStrategy(folder == null ? folderId.ToString() : folder.FolderPath, out IVersionStrategy strategy);
+            return strategy;
+        }
+
+        public int CreateFileVerAndPublish(string token, int fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UndoCheckedOutFileVersion(string token, int fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileMetaData(int fileVerId, int fileId, out List<IEDoc2MetaObjType> metaObjTypes)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFileTag(string fileTag, int fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileTag(int fileId, out IEDoc2FileTag fileTag)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UpdateFileMeta(string token, List<IEDoc2MetaObjType> metaObjTypes, int fileId, ref int lastVerId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetMetaTypesAndValues(string token, int folderId, out List<IEDoc2MetaObjType> metaObjTypes)
+        {
+            throw new NotImplementedException();
+        }
+
+        private int DeleteOldVersions(string token, int fileId, bool minor)
+        {
+            int result = _instance.DocumentManagement.GetFileById(token, fileId, out IEDoc2File file);
+            if (result != EDoc2WebCode.OK)
+            {
+                return result;
+            }
+            IVersionStrategy strategy = GetVersionStrategy(file.ParentFolderId);
+            int keep = minor ? strategy.SubVersionCount : strategy.MainVersionCount;
+            if (keep < 1)
+            {
+                return EDoc2WebCode.OK;
+            }
+            var old = FinishedVersions(fileId)
+                .Where(v => minor ? v.FileSubVerNum > 0 : v.FileSubVerNum == 0)
+                .GroupBy(v => minor ? v.FileVerNum : 0)
+                .SelectMany(g => g.Skip(keep))
+                .Where(v => v.FileVerId != file.FileCurVerId);
+            DeleteVersions(_instance.DataProviderManager.DmsFileDataProvider.SelectByPrimaryKeys(fileId), old.ToList());
+            return EDoc2WebCode.OK;
+        }
+
+        /// <summary>
+        /// Deletes versions and their content; when the current one goes, the newest left becomes current.
+        /// </summary>
+        private void DeleteVersions(DmsFileDataEntity file, IEnumerable<DmsFileVerDataEntity> fileVers)
+        {
+            IFileAgent fileAgent = FileAgentBase.Create(FA.FAInstance, _instance);
+            foreach (DmsFileVerDataEntity fileVer in fileVers)
+            {
+                _instance.FDFSManagement.GetFileStorageInfo(fileVer.FileVerId, out IList<FDFS.EDoc2FileStorageInfo> storages);
+                foreach (FDFS.EDoc2FileStorageInfo storage in storages)
+                {
+                    fileAgent.DeleteFileAsync(storage.StorageId, storage.StoragePath).Wait();
+                }
+                _instance.DataProviderManager.DmsFileVerDataProvider.Delete(fileVer);
+            }
+            DmsFileVerDataEntity newest = FinishedVersions(file.FileId).First();
+            if (_instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(file.FileCurVerId) == null)
+            {
+                SetCurrentVersion(file, newest);
+            }
+            if (_instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(file.FileLastVerId) == null)
+            {
+                file = _instance.DataProviderManager.DmsFileDataProvider.SelectByPrimaryKeys(file.FileId);
+                file.FileLastVerId = newest.FileVerId;
+                _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+            }
+        }
+
+        private void SetCurrentVersion(DmsFileDataEntity file, DmsFileVerDataEntity fileVer)
+        {
+            long previousSize = file.FileCurSize;
+            file.FileCurVerId = fileVer.FileVerId;
+            file.FileCurSize = fileVer.FileVerSize;
+            file.FileModifyTime = DateTime.Now;
+            _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+            _instance.DataProviderManager.DmsFolderDataProvider.UpdateBYHQL(
+                "update DmsFolderDataEntity set FolderSize = FolderSize + :size where FolderId = :folderId",
+                new System.Collections.Hashtable { { "size", fileVer.FileVerSize - previousSize }, { "folderId", file.ParentFolderId } });
+        }
+
+        /// <summary>
+        /// The signed-in user's file (not deleted, not uploading) and its finished version.
+        /// </summary>
+        private int CheckFileVersion(string token, int fileVerId, int fileId, out DmsFileDataEntity file, out DmsFileVerDataEntity fileVer)
+        {
+            file = null;
+            fileVer = null;
+            int result = _instance.DocumentManagement.GetFileById(token, fileId, out IEDoc2File found);
+            if (result != EDoc2WebCode.OK)
+            {
+                return result;
+            }
+            file = _instance.DataProviderManager.DmsFileDataProvider.SelectByPrimaryKeys(fileId);
+            fileVer = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            if (fileVer == null || fileVer.FileId != fileId || fileVer.FileVerState != (int)EDoc2FileStatus.Normal)
+            {
+                return EDoc2WebCode.DS_FileVersionNotFoundById;
+            }
+            return EDoc2WebCode.OK;
+        }
+
+        private List<DmsFileVerDataEntity> FinishedVersions(int fileId)
+        {
+            return _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId && v.FileVerState == (int)EDoc2FileStatus.Normal)
+                .OrderByDescending(v => v.FileVerNum).ThenByDescending(v => v.FileSubVerNum).ToList();
+        }
+    }
+}

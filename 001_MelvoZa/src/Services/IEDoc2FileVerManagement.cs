@@ -1,0 +1,12 @@
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// The numbers and state of file versions.
+    /// </summary>
+    public interface IEDoc2FileVerManagement
+    {
+        int GetFileVerSecStatie(int fileId, int fileVerId);
+
+        int CustomVersionNumber(string token, int fileId, int verNum, int subVerNum);
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using MySqlConnector;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// E3: a file's versions: a new one uploaded, the list, restoring an older one, deleting, and the folder's
+    /// strategy of how many to keep.
+    /// </summary>
+    [Collection("server")]
+    public class VersionTests
+    {
+        private readonly ServerFixture server;
+
+        public VersionTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task RestoredFirstVersionIsTheContentAgain()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "one");
+            await NewVersionAsync(token, fileId, "two");
+
+            JsonElement[] versions = await VersionsAsync(token, fileId);
+            Assert.Equal(new[] { "2.0", "1.0" }, versions.Select(v => v.GetProperty("verCode").GetString()));
+            Assert.Equal("two", await DownloadAsync(token, fileId));
+
+            JsonElement restored = await WebCoreAsync(token, "SetCurrentFileVersion", $"fileId={fileId}&fileVerId={versions[1].GetProperty("fileVerId").GetInt32()}");
+
+            Assert.Equal(0, restored.GetProperty("result").GetInt32());
+            Assert.Equal("one", await DownloadAsync(token, fileId));
+        }
+
+        [Fact]
+        public async Task VersionIsDeletedButNotTheLastOneNorAnotherFilesVersion()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "one");
+            await NewVersionAsync(token, fileId, "two");
+            int other = await UploadAsync(token, "other");
+            JsonElement[] versions = await VersionsAsync(token, fileId);
+
+            JsonElement foreign = await WebCoreAsync(token, "DeleteFileVersion", $"fileId={other}&fileVerId={versions[0].GetProperty("fileVerId").GetInt32()}");
+            JsonElement deleted = await WebCoreAsync(token, "DeleteFileVersion", $"fileId={fileId}&fileVerId={versions[0].GetProperty("fileVerId").GetInt32()}");
+            JsonElement last = await WebCoreAsync(token, "DeleteFileVersion", $"fileId={fileId}&fileVerId={versions[1].GetProperty("fileVerId").GetInt32()}");
+
+            Assert.Equal(701, foreign.GetProperty("result").GetInt32());
+            Assert.Equal(0, deleted.GetProperty("result").GetInt32());
+            Assert.NotEqual(0, last.GetProperty("result").GetInt32());
+            Assert.Equal("one", await DownloadAsync(token, fileId));
+        }
+
+        [Fact]
+        public async Task StrategyKeepsTheNewestMajorVersionsAndOverlayReplacesTheLatest()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "1");
+            await NewVersionAsync(token, fileId, "2");
+            await NewVersionAsync(token, fileId, "3");
+            await NewVersionAsync(token, fileId, "3 again", "overlayLatestVersion");
+            await NewVersionAsync(token, fileId, "3.1", "minorUpgrade");
+            using (var connection = new MySqlConnection(server.ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = connection.CreateCommand();
+                command.CommandText = "delete from DmsVersionStrategy where FolderId = 7; insert into DmsVersionStrategy (FolderId, VersionType, MainVersionCount, SubVersionCount, NeedApprove, StrategyEnableMetaVer, VerStrategyCheckOut, AutoDelSubVer, AutoDelVer, AutoPubNewFile, AutoDelOldVers, OverlayStrategy, EnbleSubVer) values (7, 1, 2, -1, 0, 0, 0, 0, 0, 0, 0, 1, 1)";
+                await command.ExecuteNonQueryAsync();
+            }
+
+            JsonElement kept = await WebCoreAsync(token, "DeleteFileLongTimeVersion", $"fileId={fileId}");
+
+            Assert.Equal(0, kept.GetProperty("result").GetInt32());
+            Assert.Equal(new[] { "3.1", "3.0", "2.0" }, (await VersionsAsync(token, fileId)).Select(v => v.GetProperty("verCode").GetString()));
+            Assert.Equal("3.1", await DownloadAsync(token, fileId));
+        }
+
+        private async Task<int> UploadAsync(string token, string content)
+        {
+            JsonElement upload = await server.UploadAsync(token, 7, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes(content));
+            return upload.GetProperty("files")[0].GetProperty("fileId").GetInt32();
+        }
+
+        private async Task NewVersionAsync(string token, int fileId, string content, string strategy = "")
+        {
+            var body = new ByteArrayContent(Encoding.UTF8.GetBytes(content));
+            body.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
+            HttpResponseMessage response = await server.Client.PostAsync($"/upload/tempfile?token={token}&fileId={fileId}&strategy={strategy}", body);
+            Assert.Equal(0, JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.GetProperty("result").GetInt32());
+        }
+
+        private async Task<JsonElement[]> VersionsAsync(string token, int fileId)
+        {
+            JsonElement list = await WebCoreAsync(token, "GetAllFileVersion", $"fileId={fileId}");
+            return list.GetProperty("fileVersion").EnumerateArray().ToArray();
+        }
+
+        private async Task<JsonElement> WebCoreAsync(string token, string fun, string values)
+        {
+            var form = new Dictionary<string, string> { { "module", "VersionManager" }, { "fun", fun }, { "token", token } };
+            foreach (string pair in values.Split('&'))
+            {
+                form[pair.Split('=')[0]] = pair.Split('=')[1];
+            }
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(form));
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
+        private async Task<string> DownloadAsync(string token, int fileId)
+        {
+            return Encoding.UTF8.GetString(await server.DownloadAsync(token, fileId));
+        }
+    }
+}
