@@ -132,5 +132,10 @@ namespace MelvoZa
             management.Initialize(this);
             return management;
         }
+
+        public int TeamRootFolderId
+        {
+            get { return Services.DocumentManagement.TopTeamFolderId; }
+        }
     }
 }

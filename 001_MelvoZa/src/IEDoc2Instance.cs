@@ -72,6 +72,11 @@ namespace MelvoZa
         IMailManagement MailManagement { get; }
         IFileDecryptManagement FileDecryptManagement { get; }
 
+        /// <summary>
+        /// The folder that holds the teams' folders.
+        /// </summary>
+        int TeamRootFolderId { get; }
+
         ICronTaskManagement CronTaskManagement { get; }
 
         ISchedulerManagement SchedulerManagement { get; }

@@ -87,7 +87,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The files of a list of ids ("3,5,8") that exist, in the list's order.
+        /// The files of a list of ids ("3,5,8") that exist, in the list's order (none for no list).
         /// </summary>
         public int GetFileByFileIds(string token, string fileIds, out List<IEDoc2File> fileList)
         {
@@ -95,7 +95,7 @@ namespace MelvoZa.Services
             int result = CheckToken(token);
             if (result == (int)EDocErrorCode.Success)
             {
-                fileList = fileIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                fileList = (fileIds ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(id => ToFile(GetFileEntity(Convert.ToInt32(id))))
                     .Where(file => file != null)
                     .ToList();

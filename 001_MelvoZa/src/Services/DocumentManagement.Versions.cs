@@ -44,11 +44,6 @@ namespace MelvoZa.Services
             return result;
         }
 
-        public int GetSecurityLevel(int securityLevelId, out string levelName)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetShortcutByScObjId(int fileId, out List<Dictionary<string, object>> shortcuts)
         {
             throw new NotImplementedException();

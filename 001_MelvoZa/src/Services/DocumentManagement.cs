@@ -303,16 +303,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetShortcut(int fileId, out Dictionary<string, object> shortCut)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFolderChildren(string token, int folderId, int docViewId, string argsXml, out IDocListInfo docList)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetEntyDocViewList(string token, int entryType, int entryId, out List<DocView.DocViewInfo> docViewList)
         {
             throw new NotImplementedException();

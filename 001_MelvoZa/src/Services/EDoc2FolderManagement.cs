@@ -30,5 +30,10 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public int UpdateFolderOfflinePermission(string token, int folderId, int offlineState)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -36,6 +36,8 @@ namespace MelvoZa.Services
         /// </summary>
         DepartmentInfo Create(string operatorId, DepartmentCreateInfo info);
 
+        DepartmentInfo GetParentDepartmentByIdentityId(int identityId);
+
         DepartmentInfo Create(string operatorId, string parentId, DepartmentCreateInfo info);
 
         void ChangeInfo(string departmentId, string name, string code, string remark, int sort);

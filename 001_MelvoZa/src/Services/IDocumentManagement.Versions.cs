@@ -13,10 +13,6 @@ namespace MelvoZa.Services
 
         int CalculateFileVerPerm(string token, int fileId, out int permission);
 
-        int GetFileUserPermission(string token, int fileId, out int permission);
-
-        int GetSecurityLevel(int securityLevelId, out string levelName);
-
         int GetShortcutByScObjId(int fileId, out List<Dictionary<string, object>> shortcuts);
 
         int UserUndoCheckedOutFileVersion(string token, List<int> fileIds);

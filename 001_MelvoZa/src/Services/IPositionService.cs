@@ -13,6 +13,8 @@ namespace MelvoZa.Services
         /// </summary>
         PositionInfo GetTopPosition();
 
+        PositionInfo GetParentPositionByIdentityId(int identityId);
+
         PositionInfo GetPositionById(string positionId);
 
         PositionInfo GetPositionByIdentityId(int identityId);

@@ -222,5 +222,10 @@ namespace MelvoZa.Core.Services.Organization
             }
             return info;
         }
+
+        public DepartmentInfo GetParentDepartmentByIdentityId(int identityId)
+        {
+            throw new NotImplementedException();
+        }
     }
 }
