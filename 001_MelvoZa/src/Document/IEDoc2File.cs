@@ -81,6 +81,19 @@ namespace MelvoZa.Document
 
         public string FileDeleteOperatorName { get; set; }
 
+        /// <summary>
+        /// When the file went into the recycle bin (FileDeleteTime; MinValue when it is not there).
+        /// </summary>
+        public DateTime FilePurgeTime
+        {
+            get { return FileDeleteTime ?? DateTime.MinValue; }
+        }
+
+        public string FilePurgeOperatorName
+        {
+            get { return FileDeleteOperatorName; }
+        }
+
         public string FileLastVerName { get; set; }
     }
 }

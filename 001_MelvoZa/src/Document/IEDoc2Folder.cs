@@ -58,5 +58,18 @@ namespace MelvoZa.Document
         public DateTime? FolderDeleteTime { get; set; }
 
         public string FolderDeleteOperatorName { get; set; }
+
+        /// <summary>
+        /// When the folder went into the recycle bin (FolderDeleteTime; MinValue when it is not there).
+        /// </summary>
+        public DateTime FolderPurgeTime
+        {
+            get { return FolderDeleteTime ?? DateTime.MinValue; }
+        }
+
+        public string FolderPurgeOperatorName
+        {
+            get { return FolderDeleteOperatorName; }
+        }
     }
 }

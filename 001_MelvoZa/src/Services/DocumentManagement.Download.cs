@@ -64,12 +64,17 @@ namespace MelvoZa.Services
         /// </summary>
         public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize, bool refresh)
         {
+            return CountFolder(GetFolderEntity(folderId), out folderSize);
+        }
+
+        private int CountFolder(DmsFolderDataEntity folder, out IFolderSizeChildCacheEntity folderSize)
+        {
             folderSize = null;
-            DmsFolderDataEntity folder = GetFolderEntity(folderId);
             if (folder == null)
             {
                 return EDoc2WebCode.DS_FolderNotFound;
             }
+            int folderId = folder.FolderId;
             string below = folder.FolderPath + "\\";
             List<DmsFolderDataEntity> folders = _instance.DataProviderManager.DmsFolderDataProvider
                 .Query(f => !f.IsDeleted && f.FolderPath.StartsWith(below)).ToList();

@@ -22,9 +22,14 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The name of a security level: empty for none (0). No security levels are kept in this build, so any
+        /// other level is not found.
+        /// </summary>
         public int GetSecurityLevel(int securityLevelId, out string levelName)
         {
-            throw new NotImplementedException();
+            levelName = string.Empty;
+            return securityLevelId <= 0 ? (int)Common.EDocErrorCode.Success : (int)Common.EDocErrorCode.Unsuccessful;
         }
 
         public int GetFilePublishByCode(string code, out IEDoc2FilePublish publish)

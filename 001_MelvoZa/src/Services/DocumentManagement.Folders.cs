@@ -21,7 +21,7 @@ namespace MelvoZa.Services
 
         private static readonly char[] InvalidNameChars = { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
 
-        private static readonly int[] TopFolderIds = { TopPublicFolderId, TopPersonalFolderId, TopCompressedFolderId, TopTeamFolderId };
+        private static readonly int[] TopFolderIds = { TopPublicFolderId, TopPersonalFolderId, TopAttachmentFolderId, TopCompressedFolderId, TopTeamFolderId };
 
         /// <summary>
         /// The personal folder of the user, made under the personal folders' top folder the first time it is asked for.

@@ -339,7 +339,10 @@ namespace MelvoZa.Services
                 FileModifyOperator = entity.FileModifyOperator,
                 SecurityLevelId = entity.SecurityLevelId,
                 FileType = entity.FileType,
-                IsDeleted = entity.IsDeleted
+                IsDeleted = entity.IsDeleted,
+                FileDeleteTime = entity.FileDeleteTime,
+                FileDeleteOperatorName = entity.FileDeleteOperatorName,
+                FileCurrentOperatorId = entity.FileCurrentOperatorId ?? 0
             };
         }
 

@@ -46,9 +46,12 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The names of the folders of a file's path (its folder's path of ids), joined by '\'.
+        /// </summary>
         public int GetFileNamePath(string filePath, out string namePath)
         {
-            throw new NotImplementedException();
+            return _instance.EDoc2FolderManagement.GetFolderNamePath(filePath, out namePath);
         }
 
         public int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName)

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using MelvoZa.Document;
-using MelvoZa.Security;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Data;
-using MelvoZa.Data.Filters;
-using MelvoZa.Data.Enums;
 
 using System.IO;
 using MelvoZa.Common;

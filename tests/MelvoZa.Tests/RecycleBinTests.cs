@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// E4: what is deleted goes into the recycle bin, where it is listed, restored to its place or purged with
+    /// its content; the administrator's view of the bins lists and restores too.
+    /// </summary>
+    [Collection("server")]
+    public class RecycleBinTests
+    {
+        private readonly ServerFixture server;
+
+        public RecycleBinTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task DeletedFileIsInTheBinIsRestoredThenPurged()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = Guid.NewGuid().ToString("N") + ".txt";
+            int fileId = (await server.UploadAsync(token, 1, name, Encoding.UTF8.GetBytes("binned"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            await CallAsync(token, "WebClient", "DeleteFileById", ("fileid", fileId.ToString()), ("intorecycle", "1"));
+            JsonElement bin = await CallAsync(token, "WebClient", "LoadPagedDocRecycle", ("pageNum", "1"), ("pageSize", "100"));
+            Assert.Contains(bin.GetProperty("files").EnumerateArray(), f => f.GetProperty("id").GetInt32() == fileId && f.GetProperty("deletedBy").GetString() == "admin");
+
+            JsonElement restored = await CallAsync(token, "WebClient", "RestoreFolderFiles", ("files", fileId.ToString()));
+            Assert.Equal(0, restored.GetProperty("result").GetInt32());
+            Assert.Equal("binned", Encoding.UTF8.GetString(await server.DownloadAsync(token, fileId)));
+
+            await CallAsync(token, "WebClient", "DeleteFileById", ("fileid", fileId.ToString()), ("intorecycle", "1"));
+            JsonElement purged = await CallAsync(token, "WebClient", "ClearRecycleBin1", ("files", fileId.ToString()));
+            JsonElement again = await CallAsync(token, "WebClient", "RestoreFolderFiles", ("files", fileId.ToString()));
+
+            Assert.Equal(0, purged.GetProperty("result").GetInt32());
+            Assert.Equal(701, again.GetProperty("result").GetInt32());
+            Assert.DoesNotContain((await CallAsync(token, "WebClient", "LoadPagedDocRecycle", ("pageNum", "1"), ("pageSize", "100"))).GetProperty("files").EnumerateArray(), f => f.GetProperty("id").GetInt32() == fileId);
+        }
+
+        [Fact]
+        public async Task RestoreIsRefusedWhereTheNameIsTakenAndPurgeOnlyTakesWhatIsInTheBin()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = Guid.NewGuid().ToString("N") + ".txt";
+            int first = (await server.UploadAsync(token, 1, name, new byte[] { 1 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await CallAsync(token, "WebClient", "DeleteFileById", ("fileid", first.ToString()), ("intorecycle", "1"));
+            int second = (await server.UploadAsync(token, 1, name, new byte[] { 2 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            JsonElement taken = await CallAsync(token, "WebClient", "RestoreFolderFiles", ("files", first.ToString()));
+            JsonElement notInBin = await CallAsync(token, "WebClient", "ClearRecycleBin1", ("files", second.ToString()));
+
+            Assert.Equal(610, taken.GetProperty("result").GetInt32());
+            Assert.Equal(701, notInBin.GetProperty("result").GetInt32());
+            Assert.Equal(new byte[] { 2 }, await server.DownloadAsync(token, second));
+        }
+
+        [Fact]
+        public async Task AdministratorsBinViewFiltersByNameAndRestores()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string stamp = Guid.NewGuid().ToString("N");
+            int fileId = (await server.UploadAsync(token, 1, stamp + ".txt", new byte[] { 3 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await server.UploadAsync(token, 1, "other" + stamp.Substring(1) + ".txt", new byte[] { 4 });
+            await CallAsync(token, "WebClient", "DeleteFileById", ("fileid", fileId.ToString()), ("intorecycle", "1"));
+
+            JsonElement purge = await CallAsync(token, "PurgeManager", "LoadPurgeByCondition", ("pageNum", "1"), ("pageSize", "10"), ("optObjectNames", stamp), ("orderDesc", "true"));
+            JsonElement restored = await CallAsync(token, "PurgeManager", "PurgeToRecycle", ("files", fileId.ToString()));
+
+            Assert.Equal(1, purge.GetProperty("totalCount").GetInt32());
+            Assert.Equal(fileId, purge.GetProperty("purge")[0].GetProperty("ExtImg").GetInt32());
+            Assert.Equal(0, restored.GetProperty("result").GetInt32());
+            Assert.Equal(new byte[] { 3 }, await server.DownloadAsync(token, fileId));
+        }
+
+        [Fact]
+        public async Task DeletedFolderIsRestoredWithItsFileThenPurgedWithIt()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            JsonElement created = await CallAsync(token, "WebClient", "CreateFolder", ("parentFolderId", "1"), ("name", "Bin " + Guid.NewGuid().ToString("N")));
+            int folderId = created.GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = (await server.UploadAsync(token, folderId, "inside.txt", new byte[] { 5 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            await CallAsync(token, "WebClient", "DeleteFolderFiles", ("folders", folderId.ToString()));
+            JsonElement bin = await CallAsync(token, "WebClient", "LoadPagedDocRecycle", ("pageNum", "1"), ("pageSize", "100"));
+            Assert.Contains(bin.GetProperty("folders").EnumerateArray(), f => f.GetProperty("id").GetInt32() == folderId);
+            Assert.Equal(0, (await CallAsync(token, "WebClient", "RestoreFolderFiles", ("folders", folderId.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(new byte[] { 5 }, await server.DownloadAsync(token, fileId));
+
+            await CallAsync(token, "WebClient", "DeleteFolderFiles", ("folders", folderId.ToString()));
+            JsonElement purged = await CallAsync(token, "WebClient", "ClearRecycleBin1", ("folders", folderId.ToString()));
+            HttpResponseMessage check = await server.Client.PostAsync($"/DownLoad/DownLoadCheck?token={token}", new FormUrlEncodedContent(new Dictionary<string, string> { { "fileIds", fileId.ToString() } }));
+
+            Assert.Equal(0, purged.GetProperty("result").GetInt32());
+            Assert.Equal(701, JsonDocument.Parse(await check.Content.ReadAsStringAsync()).RootElement.GetProperty("nResult").GetInt32());
+        }
+
+        private async Task<JsonElement> CallAsync(string token, string module, string fun, params (string, string)[] values)
+        {
+            var form = new Dictionary<string, string> { { "module", module }, { "fun", fun }, { "token", token } };
+            foreach (var (key, value) in values)
+            {
+                form[key] = value;
+            }
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(form));
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+    }
+}
