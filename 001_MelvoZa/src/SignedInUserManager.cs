@@ -1,3 +1,4 @@
+using System.Linq;
 using MelvoZa.Data.DataEntities;
 
 namespace MelvoZa
@@ -35,6 +36,14 @@ namespace MelvoZa
             int userId = GetSignedInUserId(token);
             UserModel user = userId == 0 ? null : instance.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.IdentityId == userId);
             return user == null ? string.Empty : user.Account;
+        }
+
+        /// <summary>
+        /// The tokens of all who are signed in.
+        /// </summary>
+        public System.Collections.Generic.List<string> GetOnlineUserToke()
+        {
+            return instance.DataProviderManager.SignedInUserDataProvider.Select().Select(u => u.Token).ToList();
         }
 
         /// <summary>

@@ -134,7 +134,8 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Ends the upload of a new file: it and its last version become normal, and the folder counts it.
+        /// Ends the upload of a new file: it and its last version become normal, the folder counts it, and the
+        /// upload is written to the operation log.
         /// </summary>
         public int SetFileStateNormal(string token, int fileId)
         {
@@ -154,6 +155,7 @@ namespace MelvoZa.Services
             if (wasUploading)
             {
                 AddToFolder(file.ParentFolderId, 1, fileVer.FileVerSize);
+                _instance.LogManagement.InsertLogOperation(token, MelvoZa.Log.LogOperationType.FileUpload, file.FileId, file.FileName, file.ParentFolderId, GetFolderEntity(file.ParentFolderId)?.FolderName, null);
             }
             return (int)EDocErrorCode.Success;
         }
@@ -335,14 +337,17 @@ namespace MelvoZa.Services
                 FileRemark = entity.FileRemark,
                 FileCreateTime = entity.FileCreateTime,
                 FileCreateOperator = entity.FileCreateOperator,
+                FileCreateOperatorName = _instance.OrgnizationManagement.GetUserBasicInfo(entity.FileCreateOperator)?.Name,
                 FileModifyTime = entity.FileModifyTime,
                 FileModifyOperator = entity.FileModifyOperator,
+                FileModifyOperatorName = _instance.OrgnizationManagement.GetUserBasicInfo(entity.FileModifyOperator)?.Name,
                 SecurityLevelId = entity.SecurityLevelId,
                 FileType = entity.FileType,
                 IsDeleted = entity.IsDeleted,
                 FileDeleteTime = entity.FileDeleteTime,
                 FileDeleteOperatorName = entity.FileDeleteOperatorName,
-                FileCurrentOperatorId = entity.FileCurrentOperatorId ?? 0
+                FileCurrentOperatorId = entity.FileCurrentOperatorId,
+                FileCurrentOperatorName = entity.FileCurrentOperatorName
             };
         }
 

@@ -121,17 +121,6 @@ namespace MelvoZa.Services
             return result;
         }
 
-        /// <summary>
-        /// The version strategy of the folder: its own, else that of the nearest folder above it that has one,
-        /// else major upgrades that keep every version.
-        /// </summary>
-        public IVersionStrategy GetVersionStrategy(int folderId)
-        {
-            _instance.DocumentManagement.GetFolderById(folderId, out IEDoc2Folder folder);
-            _instance.EDoc2FolderManagement.GetVersionStrategy(folder == null ? folderId.ToString() : folder.FolderPath, out IVersionStrategy strategy);
-            return strategy;
-        }
-
         public int CreateFileVerAndPublish(string token, int fileId)
         {
             throw new NotImplementedException();

@@ -47,7 +47,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The names of the folders of a file's path (its folder's path of ids), joined by '\'.
+        /// The names of the folders of a file's path of folder ids, joined by '\'.
         /// </summary>
         public int GetFileNamePath(string filePath, out string namePath)
         {

@@ -17,8 +17,6 @@ namespace MelvoZa.Services
 
         string GetRegisterInfo();
 
-        int AddUpdatedVersion(string token, int productType, string versionNumber, DateTime releaseTime, string remarks, byte[] image);
-
         int AddUpgradingStrategy(string token, int distributionType, int strategyType, string versionNumber, string strategyContent, DateTime releaseTime, string remarks, int level);
 
         int UpdateUpgradingStrategy(string token, string strategyId, int distributionType, int strategyType, string strategyContent, string remarks, int level);
@@ -52,10 +50,6 @@ namespace MelvoZa.Services
         int GetLoginStrategy(out LoginStrategyInfo strategy);
 
         int SetLoginStrategy(string userId, LoginStrategyInfo strategy);
-
-        int GetUpdatedVersion(string token, int clientType, int platform, out EDoc2UpdatedVersion version);
-
-        int GetUpdatedVersion(string token, int clientType, out EDoc2UpdatedVersion version);
 
         int GetAllMainNavigates(string token, out IList<MainNavigateOfList> navigates);
 

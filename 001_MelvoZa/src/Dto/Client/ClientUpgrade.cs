@@ -37,25 +37,6 @@ namespace MelvoZa.Dto.Org
     }
 
     /// <summary>
-    /// How a client version is pushed to the users.
-    /// </summary>
-    public class EDoc2UpgradingStrategy
-    {
-        public int DistributionType { get; set; }
-
-        public string StrategyContent { get; set; }
-
-        public Dictionary<int, string> userInfo { get; set; }
-
-        public Dictionary<int, string> detpartInfo { get; set; }
-
-        /// <summary>
-        /// The names of the departments and users a custom push goes to, each followed by ','.
-        /// </summary>
-        public string name { get; set; }
-    }
-
-    /// <summary>
     /// A client's installation of an upgrade.
     /// </summary>
     public class EDoc2Installationlog

@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using MySqlConnector;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// L2: the operations write the sign-in and operation logs, and the log handlers list, filter, page and clear them.
+    /// </summary>
+    [Collection("server")]
+    public class LogTests
+    {
+        private readonly ServerFixture server;
+
+        public LogTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task MyOperationLogListsMySignInAndUploadAndFiltersByType()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await server.UploadAsync(token, "folderId=1", "logtest.txt", new byte[10]);
+
+            JsonElement all = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", ""));
+            JsonElement uploads = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", "301"), ("sourceName", "logtest"));
+
+            Assert.Equal(0, all.GetProperty("result").GetInt32());
+            JsonElement upload = all.GetProperty("logOpteration")[0];
+            JsonElement signIn = all.GetProperty("logOpteration")[1];
+            Assert.Equal(301, upload.GetProperty("OptType").GetInt32());
+            Assert.Equal(fileId, upload.GetProperty("OptSourceId").GetInt32());
+            Assert.Equal("logtest.txt", upload.GetProperty("OptSourceName").GetString());
+            Assert.Equal(340, signIn.GetProperty("OptType").GetInt32());
+            Assert.Equal(ServerFixture.AdminAccount, signIn.GetProperty("OptSourceName").GetString());
+            Assert.True(all.GetProperty("logOpteration").EnumerateArray().All(l => l.GetProperty("UserRealName").GetString() == "admin"));
+            Assert.Equal(1, uploads.GetProperty("totalCount").GetInt32());
+            Assert.Equal(301, uploads.GetProperty("logOpteration")[0].GetProperty("OptType").GetInt32());
+        }
+
+        [Fact]
+        public async Task SignInLogKeepsFailedSignInsFiltersThemAndIsCleared()
+        {
+            await server.SignInAsync("logtest-nobody", "x");
+            await server.SignInAsync(ServerFixture.AdminAccount, "not-the-password");
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            JsonElement page = await server.WebCoreAsync("LogManager", "LoadLogLoginNameList", token, ("pageNum", "1"), ("pageSize", "1"));
+            JsonElement failed = await server.WebCoreAsync("LogManager", "LogLoginQuery", token, ("pageNum", "1"), ("pageSize", "100"), ("str", "adm;;;1"));
+            JsonElement badQuery = await server.WebCoreAsync("LogManager", "LogLoginQuery", token, ("pageNum", "1"), ("pageSize", "100"), ("str", "adm"));
+
+            Assert.Equal(0, page.GetProperty("list")[0].GetProperty("loginResult").GetInt32());
+            Assert.True(page.GetProperty("searchTotalCount").GetInt32() >= 2);
+            Assert.Equal(page.GetProperty("searchTotalCount").GetInt32(), page.GetProperty("pageCount").GetInt32());
+            Assert.True(failed.GetProperty("list").GetArrayLength() >= 1);
+            Assert.True(failed.GetProperty("list").EnumerateArray().All(l => l.GetProperty("loginResult").GetInt32() == 1));
+            Assert.Equal(1, badQuery.GetProperty("Exception").GetInt32());
+
+            await server.Client.PostAsync("/Admin/Log/Delete?token=" + token, new FormUrlEncodedContent(new Dictionary<string, string> { { "json", "{\"logType\":[1],\"endDate\":\"2000-01-01\"}" } }));
+            Assert.Equal(page.GetProperty("searchTotalCount").GetInt32(), (await server.WebCoreAsync("LogManager", "LoadLogLoginNameList", token, ("pageNum", "1"), ("pageSize", "1"))).GetProperty("searchTotalCount").GetInt32());
+            await server.Client.PostAsync("/Admin/Log/Delete?token=" + token, new FormUrlEncodedContent(new Dictionary<string, string> { { "json", "{\"logType\":[1]}" } }));
+            Assert.Equal(0, (await server.WebCoreAsync("LogManager", "LoadLogLoginNameList", token, ("pageNum", "1"), ("pageSize", "1"))).GetProperty("searchTotalCount").GetInt32());
+        }
+
+        [Fact]
+        public async Task AdministrationLogListsANavigationChangeByModuleAndName()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await server.WebCoreAsync("SystemManager", "editNavActivity", token, ("id", "999999"));
+
+            JsonElement logs = await server.WebCoreAsync("LogManager", "GetManagerOptLogs", token, ("moduleName", "UIConfiguration"), ("pageNum", "1"), ("pageSize", "10"));
+            JsonElement byOther = await server.WebCoreAsync("LogManager", "GetManagerOptLogs", token, ("moduleName", "UIConfiguration"), ("User_RealName", "nobody"));
+
+            JsonElement newest = logs.GetProperty("logs")[0];
+            Assert.Equal("Add", newest.GetProperty("Opt_Type").GetString());
+            Assert.Equal("admin", newest.GetProperty("User_RealName").GetString());
+            Assert.StartsWith("默认:(ID为：0,名称为:NotConfig)", newest.GetProperty("Opt_Desc").GetString());
+            Assert.Equal(0, byOther.GetProperty("searchTotalCount").GetInt32());
+        }
+
+        [Fact]
+        public async Task AuditFilesListsTheFilesHeldInAnAuditUntilReleased()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await server.UploadAsync(token, "folderId=1", "audited.txt", new byte[5]);
+            using (var connection = new MySqlConnection(server.ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = connection.CreateCommand();
+                command.CommandText = "UPDATE DmsFile SET FileCurrentOperatorId = 2, FileCurrentOperatorName = 'admin' WHERE FileId = @fileId";
+                command.Parameters.AddWithValue("@fileId", fileId);
+                await command.ExecuteNonQueryAsync();
+            }
+
+            JsonElement held = await server.WebCoreAsync("AdminAllAuditFilesManager", "GetAllAuditFileList", token, ("pageNum", "1"), ("pageSize", "100"));
+            await server.WebCoreAsync("AdminAllAuditFilesManager", "ChangeAuditFile", token, ("fileIds", fileId.ToString()));
+            JsonElement released = await server.WebCoreAsync("AdminAllAuditFilesManager", "GetAllAuditFileList", token, ("pageNum", "1"), ("pageSize", "100"));
+
+            JsonElement file = held.GetProperty("files").EnumerateArray().Single(f => f.GetProperty("id").GetInt32() == fileId);
+            Assert.Equal("admin", file.GetProperty("currentOperator").GetString());
+            Assert.Equal(5, file.GetProperty("size").GetInt64());
+            Assert.DoesNotContain(fileId, released.GetProperty("files").EnumerateArray().Select(f => f.GetProperty("id").GetInt32()));
+        }
+    }
+}

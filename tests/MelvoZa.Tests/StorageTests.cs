@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// K1: storages of the region and the storage rules that pick one for an upload; K2: regions, their client
+    /// address segments and synchronisation settings; K3: sync client strategies; K4: client packages.
+    /// </summary>
+    [Collection("server")]
+    public class StorageTests
+    {
+        private readonly ServerFixture server;
+
+        public StorageTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task FileUploadedUnderAnAppliedFolderRuleLandsInTheRuleStorage()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string secondPath = Path.Combine(Path.GetTempPath(), "melvoza-storage-" + Guid.NewGuid().ToString("N"));
+            JsonElement created = await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "1"), ("storagePath", secondPath), ("storageName", "Second"), ("storagePlatform", "1"));
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            string storageId = created.GetProperty("storageId").GetInt32().ToString();
+            string ruleId = (await WebCoreAsync(token, "RegionStorageManager", "GetStorageRuleByStorageId", ("storageId", storageId))).GetProperty("rule").GetProperty("RuleId").GetInt32().ToString();
+            await WebCoreAsync(token, "RuleManagements", "CreateRuleConditionGroup", ("RuleId", ruleId), ("GroupId", "0"), ("GroupName", "folder"), ("andIsOr", "0"));
+            string groupId = (await WebCoreAsync(token, "RuleManagements", "GetRuleConditionGroupByRuleId", ("ruleId", ruleId))).GetProperty("result")[0].GetProperty("GroupId").GetInt32().ToString();
+            string condition = "{\"GroupId\":" + groupId + ",\"InputObject\":\"FolderInput\",\"CompareAttr\":\"FolderId\",\"CompareValue\":\"1\",\"MemberType\":0,\"RuleCondintionComparator\":0}";
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "CreateRuleCondition", ("ruleData", condition))).GetProperty("result").GetInt32());
+
+            int beforeApply = await UploadAsync(token, "1", "before.txt");
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "ApplyRule", ("ruleId", ruleId), ("storageRuleType", "4"))).GetProperty("result").GetInt32());
+            int afterApply = await UploadAsync(token, "1", "after.txt");
+
+            Assert.False(File.Exists(Path.Combine(secondPath, "files", beforeApply.ToString())));
+            Assert.Equal("after.txt", File.ReadAllText(Path.Combine(secondPath, "files", afterApply.ToString())));
+            JsonElement storages = (await WebCoreAsync(token, "RegionStorageManager", "GetRegionStorageByRegionId", ("regionId", "1"))).GetProperty("RegionStorageList");
+            Assert.Equal(1, storages.EnumerateArray().Single(s => s.GetProperty("StorageId").GetInt32().ToString() == storageId).GetProperty("FileTotalCount").GetInt32());
+        }
+
+        [Fact]
+        public async Task StorageWithoutPathOrRegionAndRuleWithoutTypeOrIdAreRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            Assert.Equal(908, (await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "1"), ("storagePath", ""), ("storagePlatform", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(3001, (await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "999"), ("storagePath", "/tmp/x"), ("storagePlatform", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(4106, (await WebCoreAsync(token, "RuleManagements", "ApplyRule", ("ruleId", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(4207, (await WebCoreAsync(token, "RuleManagements", "ApplyRule", ("storageRuleType", "4"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task ClientAddressSegmentsOfARegionAreKeptAndMalformedOnesRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            JsonElement created = await WebCoreAsync(token, "RegionIpSegmentManager", "CreateRegionIpSegment", ("regionId", "1"), ("ipSegment", "127.0.0.0/8"));
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            JsonElement segments = (await WebCoreAsync(token, "RegionIpSegmentManager", "GetRegionIpSegmentByRegionId", ("regionId", "1"))).GetProperty("regionIpSegmentList");
+            Assert.Contains(segments.EnumerateArray(), s => s.GetProperty("IPSegment").GetString() == "127.0.0.0/8");
+            Assert.Equal(7, (await WebCoreAsync(token, "RegionIpSegmentManager", "CreateRegionIpSegment", ("regionId", "1"), ("ipSegment", "10.0.0.9-10.0.0.1"))).GetProperty("result").GetInt32());
+            Assert.Equal(3001, (await WebCoreAsync(token, "RegionIpSegmentManager", "CreateRegionIpSegment", ("regionId", "999"), ("ipSegment", "10.0.0.1"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task BranchRegionNeedsTheRegisterCodeAndALicenceAndTheMainRegionStays()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string code = (await WebCoreAsync(token, "RegionManager", "UpdateRegisterCode")).GetProperty("registerCode").GetString();
+
+            Assert.Equal(3005, (await WebCoreAsync(token, "RegionManager", "InitRegionServerInfo", ("registerCode", "wrong"), ("regionName", "Branch"), ("regionServer", "http://127.0.0.1:8080"))).GetProperty("result").GetInt32());
+            Assert.Equal(3003, (await WebCoreAsync(token, "RegionManager", "InitRegionServerInfo", ("registerCode", code), ("regionName", "Branch"), ("regionServer", "http://127.0.0.1:8080"))).GetProperty("result").GetInt32());
+            Assert.Equal(3002, (await WebCoreAsync(token, "RegionManager", "DeleteRegionById", ("regionId", "1"))).GetProperty("result").GetInt32());
+            Assert.Single((await WebCoreAsync(token, "RegionManager", "GetAllRegions")).GetProperty("regions").EnumerateArray());
+        }
+
+        [Fact]
+        public async Task SyncPlanSettingsAreSavedReadAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            Assert.Equal(0, (await WebCoreAsync(token, "RegionSyncConfigManager", "Save", ("planId", "5"), ("byteSize", "1024"), ("threadCount", "3"), ("beginDate", "2026-01-01T00:00"))).GetProperty("result").GetInt32());
+            Assert.Equal(3, (await WebCoreAsync(token, "RegionSyncConfigManager", "GetThreadCount", ("planId", "5"))).GetProperty("data").GetInt32());
+            Assert.Equal(0, (await WebCoreAsync(token, "RegionSyncConfigManager", "Delete", ("planId", "5"))).GetProperty("result").GetInt32());
+            Assert.Equal(-1, (await WebCoreAsync(token, "RegionSyncConfigManager", "GetByteSize", ("planId", "5"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task ClientPackagePlacedInTheClientFolderDownloadsAndNoPathLeavesIt()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string package = Path.Combine(server.ServerFolder, "wwwroot", "client", "VBoxMac.dmg");
+            File.WriteAllText(package, "mac package");
+            try
+            {
+                HttpResponseMessage download = await server.Client.GetAsync("/Client/Download?type=3&token=" + token);
+                Assert.Equal("mac package", await download.Content.ReadAsStringAsync());
+                Assert.Equal("mac package", await server.Client.GetStringAsync("/Client/DownloadPack?fileName=VBoxMac.dmg"));
+                Assert.Equal("{\"Result\":1}", await server.Client.GetStringAsync("/Client/DownloadPack?fileName=../appsettings.json"));
+                JsonElement newVersion = JsonDocument.Parse(await server.Client.GetStringAsync("/Client/GetNewVersion?type=3&version=1.0.0.0&token=" + token)).RootElement;
+                Assert.Equal(404, newVersion.GetProperty("Result").GetInt32());
+            }
+            finally
+            {
+                File.Delete(package);
+            }
+        }
+
+        [Fact]
+        public async Task SyncClientStrategyIsKeptListedWithItsFolderAndMembersAndRefusedWithoutNameOrFolder()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            Assert.Equal(0, (await WebCoreAsync(token, "ClientSyncManager", "AddClientSyncStrategy", ("name", "Docs"), ("serverFolderId", "1"), ("includeMembers", "1|1;"), ("clientName", "pc1"), ("recursive", "true"))).GetProperty("result").GetInt32());
+            JsonElement strategy = (await WebCoreAsync(token, "ClientSyncManager", "GetAllSyncServerStrategy")).GetProperty("clientSync").EnumerateArray().Single(s => s.GetProperty("name").GetString() == "Docs");
+            Assert.Equal("Company", strategy.GetProperty("serverFolderName").GetString());
+            Assert.Equal("system", strategy.GetProperty("includeMembers")[0].GetProperty("memberName").GetString());
+            Assert.True(strategy.GetProperty("recursive").GetBoolean());
+            Assert.Equal(7, (await WebCoreAsync(token, "ClientSyncManager", "AddClientSyncStrategy", ("name", ""), ("serverFolderId", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(7, (await WebCoreAsync(token, "ClientSyncManager", "AddClientSyncStrategy", ("name", "Bad"), ("serverFolderId", "999999"))).GetProperty("result").GetInt32());
+            string id = strategy.GetProperty("id").GetInt32().ToString();
+            Assert.Equal(0, (await WebCoreAsync(token, "ClientSyncManager", "DeleteClientSyncStrategy", ("id", id))).GetProperty("result").GetInt32());
+            Assert.Equal(1, (await WebCoreAsync(token, "ClientSyncManager", "DeleteClientSyncStrategy", ("id", id))).GetProperty("result").GetInt32());
+        }
+
+        private async Task<int> UploadAsync(string token, string folderId, string fileName)
+        {
+            var content = new MultipartFormDataContent
+            {
+                { new StringContent(token), "token" },
+                { new StringContent(folderId), "folderId" },
+                { new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(fileName)), "file", fileName }
+            };
+            HttpResponseMessage response = await server.Client.PostAsync("/upload/tempfile", content);
+            JsonElement result = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+            Assert.Equal(0, result.GetProperty("result").GetInt32());
+            return result.GetProperty("files")[0].GetProperty("fileVerId").GetInt32();
+        }
+
+        private async Task<JsonElement> WebCoreAsync(string token, string module, string fun, params (string Name, string Value)[] values)
+        {
+            var form = new Dictionary<string, string> { { "module", module }, { "fun", fun }, { "token", token } };
+            foreach (var value in values)
+            {
+                form[value.Name] = value.Value;
+            }
+            HttpResponseMessage response = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(form));
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+    }
+}
