@@ -84,6 +84,25 @@ namespace MelvoZa.Tests
             Assert.Equal("3.1", await DownloadAsync(token, fileId));
         }
 
+        [Fact]
+        public async Task CheckedOutFileIsHeldUntilCheckedInWithItsRemark()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "one");
+            await NewVersionAsync(token, fileId, "two");
+            int first = (await VersionsAsync(token, fileId))[1].GetProperty("fileVerId").GetInt32();
+
+            JsonElement checkedOut = await WebCoreAsync(token, "CheckOutFile", $"fileId={fileId}");
+            JsonElement held = await WebCoreAsync(token, "SetCurrentFileVersion", $"fileId={fileId}&fileVerId={first}");
+            JsonElement checkedIn = await WebCoreAsync(token, "CheckInFile", $"fileId={fileId}&remark=reviewed");
+
+            Assert.Equal(2, checkedOut.GetProperty("file").GetProperty("state").GetInt32());
+            Assert.Equal(708, held.GetProperty("result").GetInt32());
+            Assert.Equal(0, checkedIn.GetProperty("file").GetProperty("state").GetInt32());
+            Assert.Equal("reviewed", (await VersionsAsync(token, fileId))[0].GetProperty("remark").GetString());
+            Assert.Equal(0, (await WebCoreAsync(token, "SetCurrentFileVersion", $"fileId={fileId}&fileVerId={first}")).GetProperty("result").GetInt32());
+        }
+
         private async Task<int> UploadAsync(string token, string content)
         {
             JsonElement upload = await server.UploadAsync(token, 7, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes(content));

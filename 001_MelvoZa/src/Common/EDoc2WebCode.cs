@@ -16,6 +16,11 @@ namespace MelvoZa.Common
         public const int DS_FileSizeExceedMaxFileSize = 619;
         public const int DS_FileNotFound = 701;
         public const int DS_FileVersionNotFoundById = 701;
+
+        /// <summary>
+        /// Another user has the file checked out.
+        /// </summary>
+        public const int DS_FileCheckedOut = 708;
         public const int DS_FolderNotFound = 801;
         public const int DS_FileNameNotFoundByDir = 4401;
 

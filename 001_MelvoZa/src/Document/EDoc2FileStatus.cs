@@ -6,6 +6,11 @@ namespace MelvoZa.Document
     public enum EDoc2FileStatus
     {
         Normal = 0,
-        Uploading = 1
+        Uploading = 1,
+
+        /// <summary>
+        /// A user has checked the file out (its current operator): only that user changes its versions.
+        /// </summary>
+        CheckedOut = 2
     }
 }

@@ -233,6 +233,10 @@ namespace MelvoZa.Services
             {
                 return EDoc2WebCode.DS_FileNotFound;
             }
+            if (file.FileState == (int)EDoc2FileStatus.CheckedOut && file.FileCurrentOperatorId != userId)
+            {
+                return EDoc2WebCode.DS_FileCheckedOut;
+            }
             DmsFileVerDataEntity last = _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId && v.FileVerState == (int)EDoc2FileStatus.Normal)
                 .OrderByDescending(v => v.FileVerNum).ThenByDescending(v => v.FileSubVerNum).FirstOrDefault();
             int verNum = last == null ? 1 : (minor ? last.FileVerNum : last.FileVerNum + 1);

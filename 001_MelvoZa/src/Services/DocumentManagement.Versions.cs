@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Document;
 using MelvoZa.MetaData;
@@ -44,19 +45,30 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// The shortcuts to the file: each one's own file id ("fileId").
+        /// </summary>
         public int GetShortcutByScObjId(int fileId, out List<Dictionary<string, object>> shortcuts)
         {
-            throw new NotImplementedException();
+            shortcuts = _instance.DataProviderManager.DmsShortcutDataProvider.Query(s => s.ScObjId == fileId && s.ScObjType == (int)EDoc2AccessType.File)
+                .Select(s => new Dictionary<string, object> { { "fileId", s.FileId } }).ToList();
+            return EDoc2WebCode.OK;
         }
 
+        /// <summary>
+        /// Ends the user's own check-outs of the files; the first refusal stops.
+        /// </summary>
         public int UserUndoCheckedOutFileVersion(string token, List<int> fileIds)
         {
-            throw new NotImplementedException();
+            return fileIds.Select(id => _instance.EDoc2FileManagement.UndoCheckedOutFileVersion(token, id)).FirstOrDefault(r => r != EDoc2WebCode.OK);
         }
 
+        /// <summary>
+        /// Ends anyone's check-outs of the files, for a system administrator.
+        /// </summary>
         public int AdminUndoCheckedOutFileVersion(string token, List<int> fileIds)
         {
-            throw new NotImplementedException();
+            return fileIds.Select(id => _instance.EDoc2FileManagement.AdminUndoCheckedOutFileVersion(token, id)).FirstOrDefault(r => r != EDoc2WebCode.OK);
         }
 
         public int SaveUploadFileMeta(string token, Dictionary<string, List<IEDoc2MetaObjType>> fileMetaObjTypes)

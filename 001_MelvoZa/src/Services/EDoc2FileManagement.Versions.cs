@@ -126,9 +126,94 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Checks the file out to the token's user, who becomes its current operator; 708 when another user has
+        /// it checked out.
+        /// </summary>
+        public int CheckOutFileVersion(string token, int fileId)
+        {
+            int result = CheckedOutFile(token, fileId, false, out DmsFileDataEntity file, out Dto.Org.UserInfo user);
+            if (result == EDoc2WebCode.OK)
+            {
+                file.FileState = (int)EDoc2FileStatus.CheckedOut;
+                file.FileCurrentOperatorId = user.IdentityId;
+                file.FileCurrentOperatorName = user.Name;
+                _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Checks the file in: the user's check-out ends, and the remark is set on the current version.
+        /// </summary>
+        public int CheckInFileVersion(string token, string remark, int fileId, DateTime? modifyTime)
+        {
+            int result = UndoCheckedOutFileVersion(token, fileId);
+            if (result == EDoc2WebCode.OK && !string.IsNullOrEmpty(remark))
+            {
+                DmsFileDataEntity file = _instance.DataProviderManager.DmsFileDataProvider.SelectByPrimaryKeys(fileId);
+                DmsFileVerDataEntity fileVer = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(file.FileCurVerId);
+                fileVer.FileVerRemark = remark;
+                _instance.DataProviderManager.DmsFileVerDataProvider.Update(fileVer);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Ends the token's user's check-out of the file (nothing to do when it isn't checked out).
+        /// </summary>
         public int UndoCheckedOutFileVersion(string token, int fileId)
         {
-            throw new NotImplementedException();
+            int result = CheckedOutFile(token, fileId, false, out DmsFileDataEntity file, out Dto.Org.UserInfo user);
+            return result == EDoc2WebCode.OK ? EndCheckOut(file) : result;
+        }
+
+        /// <summary>
+        /// Ends whoever's check-out of the file, for a system administrator.
+        /// </summary>
+        public int AdminUndoCheckedOutFileVersion(string token, int fileId)
+        {
+            int result = CheckedOutFile(token, fileId, true, out DmsFileDataEntity file, out Dto.Org.UserInfo user);
+            return result == EDoc2WebCode.OK ? EndCheckOut(file) : result;
+        }
+
+        /// <summary>
+        /// The file, when the token's user may change its check-out: it is not checked out, or by that user, or
+        /// the user is a system administrator who asks as one.
+        /// </summary>
+        private int CheckedOutFile(string token, int fileId, bool asAdministrator, out DmsFileDataEntity file, out Dto.Org.UserInfo user)
+        {
+            file = null;
+            if (_instance.OrgnizationManagement.GetCurrentUserInfo(token, out user) != EDoc2WebCode.OK)
+            {
+                return EDoc2WebCode.DS_TokenInvalid;
+            }
+            if (asAdministrator && user.Role != Dto.Org.UserRole.SystemAdministrator)
+            {
+                return EDoc2WebCode.DS_AccessDenyed;
+            }
+            file = _instance.DataProviderManager.DmsFileDataProvider.SelectFirstOrDefault(f => f.FileId == fileId && !f.IsDeleted);
+            if (file == null)
+            {
+                return EDoc2WebCode.DS_FileNotFound;
+            }
+            if (file.FileState == (int)EDoc2FileStatus.CheckedOut && file.FileCurrentOperatorId != user.IdentityId && !asAdministrator)
+            {
+                return EDoc2WebCode.DS_FileCheckedOut;
+            }
+            return EDoc2WebCode.OK;
+        }
+
+        private int EndCheckOut(DmsFileDataEntity file)
+        {
+            if (file.FileState == (int)EDoc2FileStatus.CheckedOut)
+            {
+                file.FileState = (int)EDoc2FileStatus.Normal;
+                file.FileCurrentOperatorId = 0;
+                file.FileCurrentOperatorName = null;
+                _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+            }
+            return EDoc2WebCode.OK;
         }
 
         public int GetFileMetaData(int fileVerId, int fileId, out List<IEDoc2MetaObjType> metaObjTypes)

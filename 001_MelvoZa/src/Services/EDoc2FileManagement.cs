@@ -21,21 +21,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int CheckInFileVersion(string token, string remark, int fileId, DateTime? modifyTime)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CheckOutFileVersion(string token, int fileId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int AdminUndoCheckedOutFileVersion(string token, int fileId)
-        {
-            throw new NotImplementedException();
-        }
-
         public int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy)
         {
             throw new NotImplementedException();
