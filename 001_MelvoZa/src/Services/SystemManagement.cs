@@ -145,7 +145,6 @@ namespace MelvoZa.Services
             return 0;
         }
 
-
         public bool ExistFavor(string token, string fileId)
         {
             throw new NotImplementedException();
@@ -194,47 +193,29 @@ namespace MelvoZa.Services
             return _instance.License;
         }
 
-
-
-
-
-
-
-
-
-
-
-
-
         public int DeleteLog(DateTime date, int logType)
         {
             throw new NotImplementedException();
         }
-
-
-
-
-
-
-
-
 
         public int HandArchiveLoginLog(string token, DateTime date, ref string error)
         {
             throw new NotImplementedException();
         }
 
-
-
-
         public void SetCacheObject(string cacheName, string key, object value, TimeSpan expiration)
         {
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The text of this installation's register file, which an activation request sends: its instance name
+        /// and machine code, as JSON.
+        /// </summary>
         public string GetRegisterInfo()
         {
-            throw new NotImplementedException();
+            LicenseInfo license = GetLicenseInfo();
+            return JsonConvert.SerializeObject(new { license?.InstanceName, license?.MachineCode });
         }
 
         public int AddUpgradingStrategy(string token, int distributionType, int strategyType, string versionNumber, string strategyContent, DateTime releaseTime, string remarks, int level)
