@@ -103,6 +103,20 @@ namespace MelvoZa.Tests
             Assert.Equal(0, (await WebCoreAsync(token, "SetCurrentFileVersion", $"fileId={fileId}&fileVerId={first}")).GetProperty("result").GetInt32());
         }
 
+        [Fact]
+        public async Task PublishedMinorVersionIsTheNextMajorOne()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "draft");
+            await NewVersionAsync(token, fileId, "draft 1.1", "minorUpgrade");
+
+            JsonElement published = await WebCoreAsync(token, "PublishFileVersion", $"fileId={fileId}");
+
+            Assert.Equal("2.0", published.GetProperty("file").GetProperty("curVerNumStr").GetString());
+            Assert.Equal(new[] { "2.0", "1.1", "1.0" }, (await VersionsAsync(token, fileId)).Select(v => v.GetProperty("verCode").GetString()));
+            Assert.Equal("draft 1.1", await DownloadAsync(token, fileId));
+        }
+
         private async Task<int> UploadAsync(string token, string content)
         {
             JsonElement upload = await server.UploadAsync(token, 7, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes(content));

@@ -121,9 +121,30 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// Publishes the file's current version: a new major version is made with its content and becomes current.
+        /// </summary>
         public int CreateFileVerAndPublish(string token, int fileId)
         {
-            throw new NotImplementedException();
+            int result = _instance.DocumentManagement.GetFileById(token, fileId, out IEDoc2File file);
+            if (result != EDoc2WebCode.OK)
+            {
+                return result;
+            }
+            _instance.DocumentManagement.GetFileVerById(file.FileCurVerId, out IEDoc2FileVer current);
+            _instance.RuleStorageManagement.GetDownloadRuleResult(token, current.File_VerId, out RuleStorageService.RuleStorageResult readRule);
+            _instance.RuleStorageManagement.GetUploadRuleResult(token, file.ParentFolderId, fileId, current.File_Size, true, 0, out RuleStorageService.RuleStorageResult writeRule);
+            result = _instance.DocumentManagement.CreateFileVersion(writeRule.RegionId, token, fileId, current.File_Size, current.File_VerName, current.File_VerExtName, 0, out FileVerValueInfo published);
+            if (result != EDoc2WebCode.OK)
+            {
+                return result;
+            }
+            IFileAgent fileAgent = FileAgentBase.Create(FA.FAInstance, _instance);
+            using (var content = fileAgent.OpenReadAsync(new FAInput(current.File_VerId, FDFS.FileStorageType.FILE_DATA, readRule, current.File_VerName)).Result)
+            {
+                fileAgent.WriteFileAsync(token, writeRule.RegionId, new FAWriteFileInput(published.FileVerId, FDFS.FileStorageType.FILE_DATA, writeRule, "", "", current.File_Size), content).Wait();
+            }
+            return _instance.DocumentManagement.CompleteFileverForStrategyUpdate(token, fileId, published.FileVerId, current.File_Size, EdocFileVerUpdateStrategy.PublishMajorVersion, null, null, null, DateTime.Now);
         }
 
         /// <summary>
