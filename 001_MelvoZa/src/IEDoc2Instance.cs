@@ -59,6 +59,8 @@ namespace MelvoZa
 
         IClientSyncManagement ClientSyncManagement { get; }
 
+        IImportSyncManagement ImportSyncManagement { get; }
+
         IRuleStorageManagement RuleStorageManagement { get; }
 
         IRuleManagement RuleManagement { get; }
