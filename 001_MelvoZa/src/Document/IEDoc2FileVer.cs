@@ -27,8 +27,18 @@ namespace MelvoZa.Document
 
         public DateTime File_CreateTime { get; set; }
 
-        public string File_VerCode { get; set; }
+        /// <summary>
+        /// The storage directory that holds the version's content.
+        /// </summary>
+        public int Dir_Id { get; set; }
 
         public int File_CreateType { get; set; }
+
+        public int FileVerCreateType { get; set; }
+
+        /// <summary>
+        /// The version's number as shown: "major.minor".
+        /// </summary>
+        public string File_VerCode { get; set; }
     }
 }

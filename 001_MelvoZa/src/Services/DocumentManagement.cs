@@ -76,11 +76,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize, bool refresh)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The folders directly in the folder, by name, for a signed-in user.
         /// </summary>

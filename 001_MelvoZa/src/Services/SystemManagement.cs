@@ -145,7 +145,6 @@ namespace MelvoZa.Services
             return 0;
         }
 
-
         public bool ExistFavor(string token, string fileId)
         {
             throw new NotImplementedException();
@@ -194,45 +193,77 @@ namespace MelvoZa.Services
             return _instance.License;
         }
 
-
-
-
-
-
-
-
-
-
-
-
-
         public int DeleteLog(DateTime date, int logType)
         {
             throw new NotImplementedException();
         }
-
-
-
-
-
-
-
-
 
         public int HandArchiveLoginLog(string token, DateTime date, ref string error)
         {
             throw new NotImplementedException();
         }
 
-
-
-
         public void SetCacheObject(string cacheName, string key, object value, TimeSpan expiration)
         {
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The text of this installation's register file, which an activation request sends: its instance name
+        /// and machine code, as JSON.
+        /// </summary>
         public string GetRegisterInfo()
+        {
+            LicenseInfo license = GetLicenseInfo();
+            return JsonConvert.SerializeObject(new { license?.InstanceName, license?.MachineCode });
+        }
+
+        public int AddUpgradingStrategy(string token, int distributionType, int strategyType, string versionNumber, string strategyContent, DateTime releaseTime, string remarks, int level)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UpdateUpgradingStrategy(string token, string strategyId, int distributionType, int strategyType, string strategyContent, string remarks, int level)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetUpdatedVersionInfo(string token, int clientType, out EDoc2UpdatedVersionInfo version)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetUpdatedVersion(string token, int pageNum, int pageSize, out int totalCount, out List<EDoc2UpdatedVersion> versions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetUpdatedVersion(string token, int pageNum, int pageSize, int productType, out int totalCount, out List<EDoc2UpdatedVersion> versions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteUpdatedVersionById(string token, string versionId, string version)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteUpgradingStrategyById(string token, string strategyId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetAllUpgradingStrategy(string token, int pageNum, int pageSize, int strategyType, out int totalCount, out List<EDoc2UpgradingStrategy> strategies)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetInstallationlogByStrategyId(string token, string ipAddress, string version, DateTime optTimeStart, DateTime optTimeEnd, string state, string userAccount, string strategyId, int vdType, int pageNum, int pageSize, out int totalCount, out List<EDoc2Installationlog> logs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetClientInstallationlog(string token, string ipAddress, string version, DateTime optTimeStart, DateTime optTimeEnd, string state, string userAccount, string strategyId, int type, int pageNum, int pageSize, out int totalCount, out List<EDoc2Installationlog> logs)
         {
             throw new NotImplementedException();
         }
