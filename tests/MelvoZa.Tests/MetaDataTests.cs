@@ -108,6 +108,23 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task ApiAddsTypesToAFileAndUpdateReplacesThem()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (string first, _, _) = await CreateContractTypeAsync(token);
+            (string second, _, _) = await CreateContractTypeAsync(token);
+            int fileId = await UploadAsync(token);
+            string query = "?token=" + token + "&objId=" + fileId + "&objType=2&metaRange=128&typeIds=";
+
+            Assert.Equal("0", (await GetAsync("/MetaRead/AddMetaData" + query + first)).GetProperty("result").GetString());
+            Assert.Equal("0", (await GetAsync("/MetaRead/AddMetaData" + query + second)).GetProperty("result").GetString());
+            Assert.Equal(new[] { first, second }, await FileTypesAsync(token, fileId));
+            Assert.Equal("0", (await GetAsync("/MetaRead/UpdateMetaData" + query + second)).GetProperty("result").GetString());
+            Assert.Equal(new[] { second }, await FileTypesAsync(token, fileId));
+            Assert.NotEqual("0", (await GetAsync("/MetaRead/AddMetaData?token=" + token + "&objId=999999&objType=2&metaRange=128&typeIds=" + first)).GetProperty("result").GetString());
+        }
+
+        [Fact]
         public async Task ReportCountsTheFilesOfEachType()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -160,6 +177,12 @@ namespace MelvoZa.Tests
         {
             return CallAsync(token, "CreateAttrConfig", ("typeId", typeId), ("attrName", name), ("attrType", kind), ("attrMandatory", mandatory.ToString()),
                 ("attrDefaultValue", ""), ("attrConfig", ""), ("attrRemark", ""), ("attrAccess", "0"), ("parentAttr", "0"), ("attrCode", ""));
+        }
+
+        private async Task<string[]> FileTypesAsync(string token, int fileId)
+        {
+            JsonElement info = await GetAsync("/MetaRead/GetEDocMetaObjTypeInfo?token=" + token + "&objId=" + fileId + "&objType=2&metaRange=128");
+            return info.GetProperty("MetaObjTypes").EnumerateArray().Select(t => t.GetProperty("TypeId").GetString()).ToArray();
         }
 
         private Task<JsonElement> SetValuesAsync(string token, int fileId, string typeId, string dataset)
