@@ -46,5 +46,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.LogOperationDataEntity> LogOperationDataProvider { get; } = new DataProviderBase<DataEntities.LogOperationDataEntity>();
 
         public DataProviderBase<DataEntities.LogManagerOptDescDataEntity> LogManagerOptDescDataProvider { get; } = new DataProviderBase<DataEntities.LogManagerOptDescDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsShortcutDataEntity> DmsShortcutDataProvider { get; } = new DataProviderBase<DataEntities.DmsShortcutDataEntity>();
     }
 }

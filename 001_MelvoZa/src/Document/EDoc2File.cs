@@ -7,7 +7,18 @@ namespace MelvoZa.Document
     {
         public enum FileTypeEnum
         {
+            File = 2,
             ShortCut = 32
+        }
+
+        /// <summary>
+        /// The states of a file that stop moving or deleting it (checked out, drawing in progress).
+        /// </summary>
+        public enum FileStatus
+        {
+            Normal = 0,
+            StatusCheckout = 2,
+            StatusDwg = 4
         }
     }
 }

@@ -69,7 +69,7 @@ namespace MelvoZa.Document
 
         public int IncId { get; set; }
 
-        public DateTime? FileArchiveTime { get; set; }
+        public DateTime FileArchiveTime { get; set; }
 
         public int FileArchiveOperator { get; set; }
 
@@ -77,6 +77,16 @@ namespace MelvoZa.Document
 
         public string FileLastVerExtName { get; set; }
 
+        public DateTime? FileDeleteTime { get; set; }
+
+        public string FileDeleteOperatorName { get; set; }
+
         public string FileLastVerName { get; set; }
+
+        public int FileCreateType { get; set; }
+
+        public string FileLastCode { get; set; }
+
+        public string FileLastRemark { get; set; }
     }
 }

@@ -68,7 +68,8 @@ namespace MelvoZa.Services
                 FileCreateOperator = userId,
                 FileModifyTime = now,
                 FileModifyOperator = userId,
-                SecurityLevelId = securityLevelId
+                SecurityLevelId = securityLevelId,
+                FileType = (int)EDoc2File.FileTypeEnum.File
             };
             entity.FileId = (int)_instance.DataProviderManager.DmsFileDataProvider.Insert(entity);
             entity.FileLastVerId = InsertFileVer(regionId, entity.FileId, fileName, fileExtName, fileSize, 1, 0, userId);
@@ -175,6 +176,15 @@ namespace MelvoZa.Services
                 DeleteFileVerWithContent(fileVer);
             }
             _instance.DataProviderManager.DmsFileDataProvider.Delete(file);
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// The top folder of the attachments.
+        /// </summary>
+        public int GetAttachRootId(out int attachRootId)
+        {
+            attachRootId = TopAttachmentFolderId;
             return (int)EDocErrorCode.Success;
         }
 
@@ -335,7 +345,7 @@ namespace MelvoZa.Services
                 SecurityLevelId = entity.SecurityLevelId,
                 FileType = entity.FileType,
                 IsDeleted = entity.IsDeleted,
-                FileCurrentOperatorId = entity.FileCurrentOperatorId,
+                FileCurrentOperatorId = entity.FileCurrentOperatorId ?? 0,
                 FileCurrentOperatorName = entity.FileCurrentOperatorName
             };
         }

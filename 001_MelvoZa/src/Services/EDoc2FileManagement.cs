@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
@@ -52,7 +53,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The names of the folders on a file's path (the path of its folder), as GetFolderNamePath gives them.
+        /// The names of the folders of a file's path (its folder's path), joined by '\'.
         /// </summary>
         public int GetFileNamePath(string filePath, out string namePath)
         {
@@ -62,6 +63,25 @@ namespace MelvoZa.Services
         public int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName)
         {
             throw new NotImplementedException();
+        }
+
+        public int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The versions of the file, oldest first.
+        /// </summary>
+        public int GetAllFileVersion(int fileId, ref List<IEDoc2FileVer> fileVerList)
+        {
+            fileVerList = new List<IEDoc2FileVer>();
+            foreach (var entity in _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId).OrderBy(v => v.FileVerId))
+            {
+                _instance.DocumentManagement.GetFileVerById(entity.FileVerId, out IEDoc2FileVer fileVer);
+                fileVerList.Add(fileVer);
+            }
+            return (int)Common.EDocErrorCode.Success;
         }
     }
 }

@@ -12,5 +12,7 @@ namespace MelvoZa.Services
         int GetFolderNamePath(string folderPath, out string namePath);
 
         int CalculatePermission(string token, int folderId, out int permission);
+
+        int UpdateFolderOfflinePermission(string token, int folderId, int offlineState);
     }
 }

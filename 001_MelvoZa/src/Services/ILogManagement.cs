@@ -26,5 +26,7 @@ namespace MelvoZa.Services
         void InsertManagerOptLog(string token, string moduleName, string optType, string optDesc);
 
         int GetManagerOptLogs(LogManagerOptDecSearchInfo searchInfo, out int searchTotalCount, out IList<LogManagerOptDesc> logs);
+
+        int GetFilePublishPreviewCount(int fileId, string publishCode);
     }
 }

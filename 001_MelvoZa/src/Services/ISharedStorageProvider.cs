@@ -14,6 +14,10 @@ namespace MelvoZa.Services
 
         Stream ReadFile(string filePath, long? timestamp, bool saveLocal, Func<Stream, Stream> convert = null);
 
+        bool Exists(string filePath, long? timestamp);
+
+        void CreateFile(string filePath, byte[] content, long? timestamp, bool saveLocal);
+
         void CreateFile(string filePath, Stream stream);
 
         void DeleteFile(string filePath);

@@ -23,6 +23,11 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        public int GetFilePublishPreviewCount(int fileId, string publishCode)
+        {
+            throw new NotImplementedException();
+        }
+
         /// <summary>
         /// The number (IdentityId) of the user the token stands for.
         /// </summary>

@@ -44,10 +44,16 @@ namespace MelvoZa.Data.DataEntities
 
         public bool IsDeleted { get; set; }
 
+        public DateTime? FileDeleteTime { get; set; }
+
+        public int? FileDeleteOperator { get; set; }
+
+        public string FileDeleteOperatorName { get; set; }
+
         /// <summary>
-        /// Who holds the file in its audit (workflow); 0 when it is in none.
+        /// The user who holds the file locked or in its audit (0 when nobody does), and that user's name.
         /// </summary>
-        public int FileCurrentOperatorId { get; set; }
+        public int? FileCurrentOperatorId { get; set; }
 
         public string FileCurrentOperatorName { get; set; }
     }

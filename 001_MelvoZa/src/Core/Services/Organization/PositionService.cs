@@ -213,5 +213,10 @@ namespace MelvoZa.Core.Services.Organization
             info.DepartmentIdentityId = department == null ? 0 : department.IdentityId;
             return info;
         }
+
+        public PositionInfo GetParentPositionByIdentityId(int identityId)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

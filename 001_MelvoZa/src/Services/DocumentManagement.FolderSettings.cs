@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using MelvoZa.Document;
+using MelvoZa.PermCtrl.DocPerm;
+using MelvoZa.Team;
+
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// The other calls of the folder handlers: root folders, folder sizes and settings, team folders, and the
+    /// permissions and offline permissions of folders and files.
+    /// </summary>
+    public partial class DocumentManagement
+    {
+        public int CreateRootFolder(string token, string folderName, string folderCode, string folderRemark)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetRootFolderList(string token, string folderName, int pageNum, int pageSize, string sortField, bool sortDesc, out int totalCount, out List<EDoc2FolderInfo> folderList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetSecurityLevel(int securityLevelId, out string levelName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFilePublishByCode(string code, out IEDoc2FilePublish publish)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFolderSize(int folderId, IFolderSizeChildCacheEntity folderSize)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFolderIsArcFolder(string token, int folderId, ref bool isArcFolder)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileVersionContent(string token, int fileVerId, out string content)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int FileVersionContentTypeCheck(string extension)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetDissolvedTeamFolderChildren(string token, int folderId, int docViewId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out List<DocView.DocViewInfo> docViewInfos, out IDocListInfo docList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamChildren(string token, int folderId, string sortName, bool sortDesc, int pageSize, int pageNum, out int total, out List<TeamInfo> teamList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetNewTeamChildren(string token, int folderId, string sortName, bool sortDesc, int pageSize, int pageNum, out int total, out List<TeamInfo> teamList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamUserCount(string token, int teamId, out int writeCount, out int readCount)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamFolderMaxSizeDefault(string token, ref long maxSize)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFilePermissions(string token, int fileId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetOfflineAllPerms(string token, string objectType, int objectId, out List<IEDoc2OfflinePerm> perms)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetOfflinePerms(string token, string objectType, List<IEDoc2OfflinePerm> addPerms, List<IEDoc2OfflinePerm> deletePerms, List<IEDoc2OfflinePerm> updatePerms)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFolderOfflinePerm(string token, int folderId, out bool offlineEnable)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
