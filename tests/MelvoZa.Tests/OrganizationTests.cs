@@ -169,6 +169,101 @@ namespace MelvoZa.Tests
             Assert.Contains(online.GetProperty("onlineUsers").EnumerateArray(), u => u.GetProperty("NameAccount").GetString() == "admin(admin)");
         }
 
+        [Fact]
+        public async Task ReadApiGivesTheChildDepartmentsAndPositions()
+        {
+            int department = await CreateDepartmentAsync(TopDepartmentId, "Read");
+            int child = await CreateDepartmentAsync(department, "ReadChild");
+            JsonElement created = await CallAsync("InsertPosition", ("parentPositionId", TopPositionId.ToString()), ("name", "Reader"), ("remark", ""));
+            int position = created.GetProperty("position").GetProperty("id").GetInt32();
+            string token = await AdminTokenAsync();
+
+            JsonElement departments = await GetAsync($"/Api/DeptRead/GetChildDepartmentListByIdentityId?token={token}&deptId={department}");
+            JsonElement positions = await GetAsync($"/Api/PositionRead/GetChildPositionListByIdentityId?token={token}&positionId={TopPositionId}");
+
+            JsonElement found = Assert.Single(departments.EnumerateArray());
+            Assert.Equal(child, found.GetProperty("IdentityId").GetInt32());
+            Assert.Equal("Read", found.GetProperty("ParentName").GetString());
+            Assert.Contains(positions.EnumerateArray(), p => p.GetProperty("IdentityId").GetInt32() == position);
+        }
+
+        [Fact]
+        public async Task OrgShareSearchFindsTheMembersMadeByName()
+        {
+            string name = Unique("Share");
+            int department = await CreateDepartmentAsync(TopDepartmentId, name);
+            int user = await CreateUserAsync(name.ToLowerInvariant());
+            var form = new Dictionary<string, string>
+            {
+                { "token", await AdminTokenAsync() }, { "whereInfo.SearchContent", name.ToLowerInvariant() },
+                { "whereInfo.AllowUser", "true" }, { "whereInfo.AllowDept", "true" }, { "whereInfo.AllowGroup", "true" }
+            };
+
+            HttpResponseMessage response = await server.Client.PostAsync("/Api/OrgShare/Search?topNum=10", new FormUrlEncodedContent(form));
+            JsonElement result = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+
+            Assert.Equal(2, result.GetProperty("MemberList").GetArrayLength());
+            Assert.Equal(user, Assert.Single(result.GetProperty("UserList").EnumerateArray()).GetProperty("IdentityId").GetInt32());
+            Assert.Equal(name, Assert.Single(result.GetProperty("DeptList").EnumerateArray()).GetProperty("DeptName").GetString());
+        }
+
+        [Fact]
+        public async Task UserPictureIsKeptAndIntegratedApplicationSignsInAsItsUser()
+        {
+            string account = Unique("i");
+            int user = await CreateUserAsync(account);
+            JsonElement found = await CallAsync("LoadUser", ("userId", user.ToString()));
+            string token = "0034" + Guid.NewGuid().ToString("N");
+
+            JsonElement uploaded = await CallAsync("UploadUserIcon", ("UserId", user.ToString()), ("Extension", ".png"), ("UserFaceData", "iVBORw0KGgo="));
+            JsonElement picture = await CallAsync("GetUserIcon", ("userId", user.ToString()));
+            JsonElement saved = await CallAsync("SaveInteg", ("integtoken", token), ("appid", "crm"), ("appname", "CRM"), ("userid", found.GetProperty("user").GetProperty("guid").GetString()));
+            JsonElement unknownUser = await CallAsync("SaveInteg", ("integtoken", token + "x"), ("appid", "bad"), ("userid", "nobody"));
+            JsonElement asApplication = await CallAsync("GetUserInfoByToken", ("token", token));
+
+            Assert.Equal(0, uploaded.GetProperty("result").GetInt32());
+            Assert.Equal("iVBORw0KGgo=", picture.GetProperty("UserFaceData").GetString());
+            Assert.Equal(0, saved.GetProperty("result").GetInt32());
+            Assert.Equal(1, unknownUser.GetProperty("result").GetInt32());
+            Assert.Equal(account, asApplication.GetProperty("userInfo").GetProperty("account").GetString());
+        }
+
+        [Fact]
+        public async Task GroupAdministrationMakesAGroupAndChangesItsMembers()
+        {
+            string account = Unique("a");
+            int user = await CreateUserAsync(account);
+            string userId = (await CallAsync("LoadUser", ("userId", user.ToString()))).GetProperty("user").GetProperty("guid").GetString();
+            string code = Unique("G");
+
+            JsonElement created = await AdminPostAsync("/Admin/Group/CreateGroup", ("jsonGroupInfo", "{\"name\":\"Auditors\",\"code\":\"" + code + "\"}"));
+            string group = created.GetProperty("data").GetProperty("id").GetString();
+            JsonElement sameCode = await AdminPostAsync("/Admin/Group/CreateGroup", ("jsonGroupInfo", "{\"name\":\"Other\",\"code\":\"" + code + "\"}"));
+            string member = "[{\"groupId\":\"" + group + "\",\"id\":\"" + userId + "\",\"memberType\":1}]";
+            await AdminPostAsync("/Admin/Group/AddMembers", ("jsonMembersInfo", member));
+            JsonElement listed = await AdminPostAsync("/Admin/Group/SearchUserInGroupPage", ("groupId", group), ("organizationType", "1"), ("order", "asc"), ("page", "1"), ("rows", "10"));
+            JsonElement system = await AdminPostAsync("/Admin/Group/DeleteGroup", ("groupId", "551d47e8c4e344b3a1afbb3cf6019e98"));
+
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.Equal(1, sameCode.GetProperty("result").GetInt32());
+            Assert.Equal(account, Assert.Single(listed.GetProperty("rows").EnumerateArray()).GetProperty("account").GetString());
+            Assert.Equal(1, system.GetProperty("result").GetInt32());
+        }
+
+        private async Task<JsonElement> AdminPostAsync(string path, params (string Name, string Value)[] values)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(values.ToDictionary(v => v.Name, v => v.Value)) };
+            request.Headers.Add("Cookie", "token=" + await AdminTokenAsync());
+            HttpResponseMessage response = await server.Client.SendAsync(request);
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
+        private async Task<JsonElement> GetAsync(string path)
+        {
+            HttpResponseMessage response = await server.Client.GetAsync(path);
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
         private async Task<int> CreateDepartmentAsync(int parent, string name, string code = null)
         {
             JsonElement result = await CallAsync("InsertDepartment", ("ParentDeptId", parent.ToString()), ("name", name), ("code", code ?? Unique("D")), ("remark", ""), ("level", "0"));

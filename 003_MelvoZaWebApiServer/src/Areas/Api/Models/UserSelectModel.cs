@@ -1,6 +1,7 @@
-using Melvoza.Dto.Org;
+using MelvoZa.Dto.Org;
+using MelvoZa.WebApiServer.Models;
 
-namespace Melvoza.WebApiServer.Areas.Api.Models
+namespace MelvoZa.WebApiServer.Areas.Api.Models
 {
     public class UserSelectModel : MemberWebApiModel
     {
