@@ -7,6 +7,7 @@ namespace MelvoZa.Log
     public enum LogOperationType
     {
         FileUpload = 301,
+        FilePreview = 306,
         FileDownload = 314,
         FileDelete = 316,
         Login = 340

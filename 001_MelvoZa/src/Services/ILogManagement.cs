@@ -13,7 +13,7 @@ namespace MelvoZa.Services
 
         int GetCurUserId(string token, out int userId);
 
-        void InsertLogOperation(string token, LogOperationType optType, int sourceId, string sourceName, int sourceParentId, string sourceParentName, string optContent);
+        void InsertLogOperation(string token, LogOperationType optType, int sourceId, string sourceName, int sourceParentId, string sourceParentName, string optContent, string destName = null);
 
         int GetLogOperationByCondition(string token, int page, int pageSize, ref int pageCount, ref int totalCount, int optId, string destName, int destId, int sourceId, string sourceName, int optResult, string optSourceParentName, DateTime optStart, DateTime optEnd, string optType, int userId, string optContent, ref List<ILogOperation> logOperations);
 

@@ -40,9 +40,10 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Writes an operation of the user the token stands for (from the address it signed in from) on the source
-        /// entry in its parent folder. Nothing is written for a token that is signed in no more.
+        /// entry in its parent folder, and to the destination named (such as the publication a file is downloaded from).
+        /// Nothing is written for a token that is signed in no more.
         /// </summary>
-        public void InsertLogOperation(string token, LogOperationType optType, int sourceId, string sourceName, int sourceParentId, string sourceParentName, string optContent)
+        public void InsertLogOperation(string token, LogOperationType optType, int sourceId, string sourceName, int sourceParentId, string sourceParentName, string optContent, string destName = null)
         {
             SignedInUserModel signedIn = _instance.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(token);
             UserInfo user = signedIn == null ? null : OrganizationServiceManager.GetInstance().UserService.GetUserById(signedIn.UserId);
@@ -59,6 +60,7 @@ namespace MelvoZa.Services
                 OptSourceName = sourceName,
                 OptSourceParentId = sourceParentId,
                 OptSourceParentName = sourceParentName,
+                OptDestName = destName,
                 UserId = user.IdentityId,
                 UserRealName = user.Name,
                 DeptName = user.MainDepartmentName,
