@@ -18,14 +18,20 @@ namespace MelvoZa.Services
     /// </summary>
     public class LogManagement : EDoc2ServiceBase, ILogManagement, IBaseManagement
     {
+        /// <summary>
+        /// How often the file was downloaded through the publication of the code.
+        /// </summary>
         public int GetPublishFileDownloadCount(int fileId, string publishCode)
         {
-            throw new NotImplementedException();
+            return _instance.DataProviderManager.LogOperationDataProvider.QueryCount(l => l.OptSourceId == fileId && l.OptDestName == publishCode && l.OptType == (int)LogOperationType.FileDownload);
         }
 
+        /// <summary>
+        /// How often the file was previewed through the publication of the code.
+        /// </summary>
         public int GetFilePublishPreviewCount(int fileId, string publishCode)
         {
-            throw new NotImplementedException();
+            return _instance.DataProviderManager.LogOperationDataProvider.QueryCount(l => l.OptSourceId == fileId && l.OptDestName == publishCode && l.OptType == (int)LogOperationType.FilePreview);
         }
 
         /// <summary>
