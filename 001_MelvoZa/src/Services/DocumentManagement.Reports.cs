@@ -109,7 +109,7 @@ namespace MelvoZa.Services
             {
                 return result;
             }
-            List<DmsFileDataEntity> audited = _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileCurrentOperatorId != null && f.FileCurrentOperatorId != 0).OrderBy(f => f.FileModifyTime).ToList();
+            List<DmsFileDataEntity> audited = _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileCurrentOperatorId != 0).OrderBy(f => f.FileModifyTime).ToList();
             totalCount = audited.Count;
             files = audited.Skip((Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize).Select(ToFile).ToList();
             return result;

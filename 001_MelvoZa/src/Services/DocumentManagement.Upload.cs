@@ -345,7 +345,7 @@ namespace MelvoZa.Services
                 SecurityLevelId = entity.SecurityLevelId,
                 FileType = entity.FileType,
                 IsDeleted = entity.IsDeleted,
-                FileCurrentOperatorId = entity.FileCurrentOperatorId ?? 0,
+                FileCurrentOperatorId = entity.FileCurrentOperatorId,
                 FileCurrentOperatorName = entity.FileCurrentOperatorName
             };
         }

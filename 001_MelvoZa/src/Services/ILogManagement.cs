@@ -11,6 +11,8 @@ namespace MelvoZa.Services
     {
         int GetPublishFileDownloadCount(int fileId, string publishCode);
 
+        int GetFilePublishPreviewCount(int fileId, string publishCode);
+
         int GetCurUserId(string token, out int userId);
 
         void InsertLogOperation(string token, LogOperationType optType, int sourceId, string sourceName, int sourceParentId, string sourceParentName, string optContent, string destName = null);
@@ -26,7 +28,5 @@ namespace MelvoZa.Services
         void InsertManagerOptLog(string token, string moduleName, string optType, string optDesc);
 
         int GetManagerOptLogs(LogManagerOptDecSearchInfo searchInfo, out int searchTotalCount, out IList<LogManagerOptDesc> logs);
-
-        int GetFilePublishPreviewCount(int fileId, string publishCode);
     }
 }

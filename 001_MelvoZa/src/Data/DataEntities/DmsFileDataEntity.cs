@@ -53,7 +53,7 @@ namespace MelvoZa.Data.DataEntities
         /// <summary>
         /// The user who holds the file locked or in its audit (0 when nobody does), and that user's name.
         /// </summary>
-        public int? FileCurrentOperatorId { get; set; }
+        public int FileCurrentOperatorId { get; set; }
 
         public string FileCurrentOperatorName { get; set; }
     }
