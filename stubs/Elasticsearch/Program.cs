@@ -142,6 +142,24 @@ app.MapDelete("/{index}/_doc/{id}", (string index, string id) =>
     return Json(version == 0 ? 404 : 200, result);
 });
 
+app.MapMethods("/{index}/_search", new[] { "GET", "POST" }, async (string index, HttpRequest request) =>
+{
+    var body = await ReadBody(request);
+    var names = index.Split(',');
+    if (names.Any(n => store.GetIndex(n) == null))
+    {
+        return IndexNotFound(index);
+    }
+    try
+    {
+        return Json(200, Search.Run(names.SelectMany(store.GetDocuments), index, body));
+    }
+    catch (Exception ex) when (ex is FormatException || ex is NotSupportedException)
+    {
+        return Error(400, "query_shard_exception", ex.Message, index);
+    }
+});
+
 app.Run();
 
 static async Task<JsonObject> ReadBody(HttpRequest request)
@@ -304,6 +322,23 @@ class Store
             }
             File.Delete(DocFile(index, id));
             return (long)old["version"];
+        }
+    }
+
+    /// <summary>
+    /// The documents of the index (id, source), in the order of their ids.
+    /// </summary>
+    public List<KeyValuePair<string, JsonObject>> GetDocuments(string index)
+    {
+        lock (locker)
+        {
+            if (!Directory.Exists(DocFolder(index)))
+            {
+                return new List<KeyValuePair<string, JsonObject>>();
+            }
+            return Directory.GetFiles(DocFolder(index), "*.json")
+                .Select(f => new KeyValuePair<string, JsonObject>(Encoding.UTF8.GetString(Convert.FromHexString(Path.GetFileNameWithoutExtension(f))), (JsonObject)Read(f)["source"]))
+                .OrderBy(d => d.Key.Length).ThenBy(d => d.Key, StringComparer.Ordinal).ToList();
         }
     }
 
