@@ -142,6 +142,7 @@ namespace MelvoZa.Services
                 entity.SecurityLevelId = securityLevelId;
             });
             folder = ToFolder(entity);
+            _instance.SearchManagement.IndexFolder(folder);
             return result;
         }
 
@@ -167,6 +168,7 @@ namespace MelvoZa.Services
                 folder.FolderName = newName.Trim();
                 Touch(folder, user);
                 _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+                _instance.SearchManagement.IndexFolder(ToFolder(folder));
             }
             return result;
         }

@@ -126,6 +126,7 @@ namespace MelvoZa.Services
             file.FileModifyOperator = userId;
             _instance.DataProviderManager.DmsFileDataProvider.Update(file);
             AddToFolder(file.ParentFolderId, 0, fileLength - previousSize);
+            _instance.SearchManagement.IndexFile(fileId);
             return (int)EDocErrorCode.Success;
         }
 
@@ -158,6 +159,7 @@ namespace MelvoZa.Services
                 AddToFolder(file.ParentFolderId, 1, fileVer.FileVerSize);
                 _instance.LogManagement.InsertLogOperation(token, MelvoZa.Log.LogOperationType.FileUpload, file.FileId, file.FileName, file.ParentFolderId, GetFolderEntity(file.ParentFolderId)?.FolderName, null);
             }
+            _instance.SearchManagement.IndexFile(fileId);
             return (int)EDocErrorCode.Success;
         }
 

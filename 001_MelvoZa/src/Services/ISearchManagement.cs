@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using MelvoZa.Api;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
@@ -8,6 +9,12 @@ namespace MelvoZa.Services
     /// </summary>
     public interface ISearchManagement
     {
+        int IndexFolder(IEDoc2Folder folder);
+
+        int IndexFile(int fileId);
+
+        int FileSearch(string searchString, int pageNum, int pageSize, ref long dataTotal, ref IList<FileData> fileDatas);
+
         int FolderSearch(string fieldSearch, int pageIndex, int pageSize, ref long totalRecords, ref IList<IEDoc2Folder> folderList);
     }
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using MelvoZa.Data;
 using NHibernate.Criterion;
-using EasyNet.Solr;
+using Expression = System.Linq.Expressions.Expression;
 
 namespace MelvoZa.Services
 {

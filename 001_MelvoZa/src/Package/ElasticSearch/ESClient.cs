@@ -55,6 +55,25 @@ namespace MelvoZa.Package.ElasticSearch
         }
 
         /// <summary>
+        /// Indexes the document under the id it gives, made searchable at once when refresh is set; its id, or null.
+        /// </summary>
+        public string Index<T>(string index, T document, System.Func<T, string> getId, bool refresh) where T : class
+        {
+            var response = client.Index(document, i => i.Index(index).Id(getId(document)).Refresh(refresh ? Refresh.True : Refresh.False));
+            return response.IsValid ? response.Id : null;
+        }
+
+        /// <summary>
+        /// The documents of the index that the query (Lucene syntax; all when empty) finds, a page of them.
+        /// </summary>
+        public System.Collections.Generic.IList<T> SearchByQueryString<T>(string index, string query, int from, int size, out long total) where T : class
+        {
+            var response = client.Search<T>(s => s.Index(index).From(from).Size(size).Query(q => q.QueryString(qs => qs.Query(query))));
+            total = response.IsValid ? response.Total : 0;
+            return response.IsValid ? System.Linq.Enumerable.ToList(response.Documents) : new System.Collections.Generic.List<T>();
+        }
+
+        /// <summary>
         /// Whether a low-level call got a 2xx answer (the low-level client counts a 404 as a success).
         /// </summary>
         private static bool Accepted(StringResponse response)

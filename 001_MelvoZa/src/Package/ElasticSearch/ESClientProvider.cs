@@ -70,6 +70,8 @@ namespace MelvoZa.Package.ElasticSearch
             IConnection connection = serviceProvider?.GetService<IConnection>();
             var pool = new SingleNodeConnectionPool(new Uri(url));
             var settings = connection == null ? new ConnectionSettings(pool) : new ConnectionSettings(pool, connection);
+            // The indexes name their fields in lower case (filename, filecreatetime, parentfolderid ...).
+            settings.DefaultFieldNameInferrer(name => name.ToLowerInvariant());
             return new ESClient(new ElasticClient(settings));
         }
     }
