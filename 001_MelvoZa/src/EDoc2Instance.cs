@@ -19,11 +19,13 @@ namespace MelvoZa
             DocumentManagement = Create<DocumentManagement>();
             EDoc2FileManagement = Create<EDoc2FileManagement>();
             EDoc2FolderManagement = Create<EDoc2FolderManagement>();
+            EDoc2FileVerManagement = Create<EDoc2FileVerManagement>();
             EncryptionManagement = Create<EncryptionManagement>();
             FDFSManagement = Create<FDFSManagement>();
             LogManagement = Create<LogManagement>();
             MessageManagement = Create<MessageManagement>();
             MetaDataManagement = Create<MetaDataManagement>();
+            SearchManagement = Create<SearchManagement>();
             OrgnizationManagement = Create<OrgnizationManagement>();
             RegionManagement = Create<RegionManagement>();
             RegionStorageManagement = Create<RegionStorageManagement>();
@@ -88,6 +90,8 @@ namespace MelvoZa
 
         public IFDFSManagement FDFSManagement { get; private set; }
 
+        public IEDoc2FileVerManagement EDoc2FileVerManagement { get; private set; }
+
         public ILogManagement LogManagement { get; private set; }
 
         public IMessageManagement MessageManagement { get; private set; }
@@ -131,6 +135,8 @@ namespace MelvoZa
         public ISystemManagement SystemManagement { get; private set; }
 
         public ITeamManagement TeamManagement { get; private set; }
+
+        public ISearchManagement SearchManagement { get; private set; }
 
         public PermCtrl.PermModule PermModule { get; } = new PermCtrl.PermModule();
 

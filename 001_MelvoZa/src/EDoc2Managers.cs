@@ -16,6 +16,8 @@ namespace MelvoZa
             EDoc2InstanceConfigurationManager = new EDoc2InstanceConfigurationManager(instance);
             EDoc2FileEntityInfoManager = new EDoc2FileEntityInfoManager(instance);
             EDoc2TeamManager = new Team.EDoc2TeamManager(instance);
+            EDoc2FolderOperationManager = new EDoc2FolderOperationManager(instance);
+
             EDoc2FileOperationCountManager = new Core.Managers.Report.EDoc2FileOperationCountManager(instance);
             EDoc2FolderManager = new EDoc2FolderManager(instance);
         }
@@ -31,6 +33,8 @@ namespace MelvoZa
         public EDoc2FileEntityInfoManager EDoc2FileEntityInfoManager { get; private set; }
 
         public Team.EDoc2TeamManager EDoc2TeamManager { get; private set; }
+
+        public EDoc2FolderOperationManager EDoc2FolderOperationManager { get; private set; }
 
         public Core.Managers.Report.EDoc2FileOperationCountManager EDoc2FileOperationCountManager { get; private set; }
 

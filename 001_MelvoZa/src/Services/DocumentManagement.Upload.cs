@@ -68,7 +68,8 @@ namespace MelvoZa.Services
                 FileCreateOperator = userId,
                 FileModifyTime = now,
                 FileModifyOperator = userId,
-                SecurityLevelId = securityLevelId
+                SecurityLevelId = securityLevelId,
+                FileType = (int)EDoc2File.FileTypeEnum.File
             };
             entity.FileId = (int)_instance.DataProviderManager.DmsFileDataProvider.Insert(entity);
             entity.FileLastVerId = InsertFileVer(regionId, entity.FileId, fileName, fileExtName, fileSize, 1, 0, userId);
@@ -125,6 +126,7 @@ namespace MelvoZa.Services
             file.FileModifyOperator = userId;
             _instance.DataProviderManager.DmsFileDataProvider.Update(file);
             AddToFolder(file.ParentFolderId, 0, fileLength - previousSize);
+            _instance.SearchManagement.IndexFile(fileId);
             return (int)EDocErrorCode.Success;
         }
 
@@ -157,6 +159,7 @@ namespace MelvoZa.Services
                 AddToFolder(file.ParentFolderId, 1, fileVer.FileVerSize);
                 _instance.LogManagement.InsertLogOperation(token, MelvoZa.Log.LogOperationType.FileUpload, file.FileId, file.FileName, file.ParentFolderId, GetFolderEntity(file.ParentFolderId)?.FolderName, null);
             }
+            _instance.SearchManagement.IndexFile(fileId);
             return (int)EDocErrorCode.Success;
         }
 
@@ -232,6 +235,10 @@ namespace MelvoZa.Services
             if (file == null)
             {
                 return EDoc2WebCode.DS_FileNotFound;
+            }
+            if (file.FileState == (int)EDoc2FileStatus.CheckedOut && file.FileCurrentOperatorId != userId)
+            {
+                return EDoc2WebCode.DS_FileCheckedOut;
             }
             DmsFileVerDataEntity last = _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId && v.FileVerState == (int)EDoc2FileStatus.Normal)
                 .OrderByDescending(v => v.FileVerNum).ThenByDescending(v => v.FileSubVerNum).FirstOrDefault();
@@ -344,12 +351,14 @@ namespace MelvoZa.Services
                 SecurityLevelId = entity.SecurityLevelId,
                 FileType = entity.FileType,
                 IsDeleted = entity.IsDeleted,
+                FileDeleteTime = entity.FileDeleteTime,
+                FileDeleteOperatorName = entity.FileDeleteOperatorName,
                 FileCurrentOperatorId = entity.FileCurrentOperatorId,
                 FileCurrentOperatorName = entity.FileCurrentOperatorName
             };
         }
 
-        private static IEDoc2FileVer ToFileVer(DmsFileVerDataEntity entity)
+        internal static IEDoc2FileVer ToFileVer(DmsFileVerDataEntity entity)
         {
             return entity == null ? null : new IEDoc2FileVer
             {
@@ -362,7 +371,8 @@ namespace MelvoZa.Services
                 File_SubVerNum = entity.FileSubVerNum,
                 File_Remark = entity.FileVerRemark,
                 File_CreateOperator = entity.FileVerCreateOperator,
-                File_CreateTime = entity.FileVerCreateTime
+                File_CreateTime = entity.FileVerCreateTime,
+                File_VerCode = entity.FileVerNum + "." + entity.FileSubVerNum
             };
         }
     }

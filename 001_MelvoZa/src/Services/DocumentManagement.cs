@@ -32,26 +32,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int SendDownloadMessage(string token, int fileId, bool isFolderObj, string userHostAddress, string code = "")
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SendPreviewMessage(string token, int fileId, string userHostAddress, string code = "")
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SendPreviewFileVersionMessage(string token, int fileId, string userHostAddress, int fileVerId)
-        {
-            throw new NotImplementedException();
-        }
-
         public int SendSecpublishMessage(int fileId, bool isExpiredAt, string expiredAt)
         {
             throw new NotImplementedException();
@@ -76,11 +56,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize, bool refresh)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The folders directly in the folder, by name, for a signed-in user.
         /// </summary>
@@ -91,20 +66,6 @@ namespace MelvoZa.Services
             if (result == (int)EDocErrorCode.Success)
             {
                 childFolderList = GetChildFolderEntities(folderId).Select(ToFolder).ToList();
-            }
-            return result;
-        }
-
-        /// <summary>
-        /// The files of the folder by name, for a signed-in user.
-        /// </summary>
-        public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
-        {
-            childFileList = null;
-            int result = CheckToken(token);
-            if (result == (int)EDocErrorCode.Success)
-            {
-                childFileList = _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted).OrderBy(f => f.FileName).Select(ToFile).ToList();
             }
             return result;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
@@ -11,32 +12,12 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList)
-        {
-            throw new NotImplementedException();
-        }
-
         public int SetFileState(string token, int fileVerId, int fileState)
         {
             throw new NotImplementedException();
         }
 
         public int SetFileStateByFileId(string token, int fileId, int fileState)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CheckOutFileVersion(string token, int fileId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int AdminUndoCheckedOutFileVersion(string token, int fileId)
         {
             throw new NotImplementedException();
         }

@@ -18,14 +18,20 @@ namespace MelvoZa.Services
     /// </summary>
     public class LogManagement : EDoc2ServiceBase, ILogManagement, IBaseManagement
     {
+        /// <summary>
+        /// How often the file was downloaded through the publication of the code.
+        /// </summary>
         public int GetPublishFileDownloadCount(int fileId, string publishCode)
         {
-            throw new NotImplementedException();
+            return _instance.DataProviderManager.LogOperationDataProvider.QueryCount(l => l.OptSourceId == fileId && l.OptDestName == publishCode && l.OptType == (int)LogOperationType.FileDownload);
         }
 
+        /// <summary>
+        /// How often the file was previewed through the publication of the code.
+        /// </summary>
         public int GetFilePublishPreviewCount(int fileId, string publishCode)
         {
-            throw new NotImplementedException();
+            return _instance.DataProviderManager.LogOperationDataProvider.QueryCount(l => l.OptSourceId == fileId && l.OptDestName == publishCode && l.OptType == (int)LogOperationType.FilePreview);
         }
 
         /// <summary>
@@ -40,9 +46,10 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Writes an operation of the user the token stands for (from the address it signed in from) on the source
-        /// entry in its parent folder. Nothing is written for a token that is signed in no more.
+        /// entry in its parent folder, and to the destination named (such as the publication a file is downloaded from).
+        /// Nothing is written for a token that is signed in no more.
         /// </summary>
-        public void InsertLogOperation(string token, LogOperationType optType, int sourceId, string sourceName, int sourceParentId, string sourceParentName, string optContent)
+        public void InsertLogOperation(string token, LogOperationType optType, int sourceId, string sourceName, int sourceParentId, string sourceParentName, string optContent, string destName = null)
         {
             SignedInUserModel signedIn = _instance.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(token);
             UserInfo user = signedIn == null ? null : OrganizationServiceManager.GetInstance().UserService.GetUserById(signedIn.UserId);
@@ -59,6 +66,7 @@ namespace MelvoZa.Services
                 OptSourceName = sourceName,
                 OptSourceParentId = sourceParentId,
                 OptSourceParentName = sourceParentName,
+                OptDestName = destName,
                 UserId = user.IdentityId,
                 UserRealName = user.Name,
                 DeptName = user.MainDepartmentName,
