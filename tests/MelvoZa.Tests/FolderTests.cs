@@ -175,6 +175,28 @@ namespace MelvoZa.Tests
             Assert.Equal(new[] { "locked.txt" }, await FileNamesAsync(token, folder));
         }
 
+        [Fact]
+        public async Task RightSidePanelsAreAddedOrderedHiddenAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string type = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            foreach (string name in new[] { "first", "second" })
+            {
+                Assert.Equal(0, await ResultAsync(token, "SetRightSidePanel", ("type", type), ("TextEn", name), ("sort", "1"), ("command", "../" + name), ("classname", name), ("ContentType", "2")));
+            }
+            Assert.Equal(5403, await ResultAsync(token, "SetRightSidePanel", ("type", ""), ("TextEn", "none"), ("sort", "1"), ("ContentType", "1")));
+
+            await WebClientAsync(token, "EditRightSidePanelSort", ("sort1", "1"), ("sort2", "2"), ("direct", "down"), ("navType", type));
+            JsonElement panels = (await WebClientAsync(token, "GetTypeRightSidePanelList", ("type", type))).GetProperty("list");
+            Assert.Equal(new[] { "second", "first" }, panels.EnumerateArray().Select(p => p.GetProperty("TextEn").GetString()).ToArray());
+
+            string first = panels[1].GetProperty("Id").GetInt32().ToString();
+            Assert.Equal(0, await ResultAsync(token, "RightSidePanelSetVisible", ("key", first), ("isVisible", "false")));
+            Assert.False((await WebClientAsync(token, "GetAllRightSidePanelList", ("id", first))).GetProperty("list")[0].GetProperty("IsShow").GetBoolean());
+            Assert.Equal(0, await ResultAsync(token, "DeleteRightSidePanel", ("key", first)));
+            Assert.Equal(1, await ResultAsync(token, "DeleteRightSidePanel", ("key", first)));
+        }
+
         private async Task<string[]> FileNamesAsync(string token, int folderId)
         {
             JsonElement list = await ChildrenAsync(token, folderId, "");

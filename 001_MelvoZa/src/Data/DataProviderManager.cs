@@ -48,5 +48,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.LogOperationDataEntity> LogOperationDataProvider { get; } = new DataProviderBase<DataEntities.LogOperationDataEntity>();
 
         public DataProviderBase<DataEntities.LogManagerOptDescDataEntity> LogManagerOptDescDataProvider { get; } = new DataProviderBase<DataEntities.LogManagerOptDescDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsRightSidePanelDataEntity> DmsRightSidePanelDataProvider { get; } = new DataProviderBase<DataEntities.DmsRightSidePanelDataEntity>();
     }
 }

@@ -1,11 +1,10 @@
+using MelvoZa.Api.Document;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using MelvoZa.Dto.Org;
-using Jalravo.Library.Utilities.Net;
 using Newtonsoft.Json;
 using System.Linq;
-using MelvoZa.Api.Document;
 using MelvoZa.Common.Cache;
 
 namespace MelvoZa.Website.WebControls
