@@ -83,6 +83,19 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task RootFoldersAreMadeAndFoundByName()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "Library " + Guid.NewGuid().ToString("N");
+
+            Assert.Equal(0, await ResultAsync(token, "CreateRootFolder", ("name", name), ("folderCode", "L1"), ("isIndex", "true")));
+            Assert.Equal(806, await ResultAsync(token, "CreateRootFolder", ("name", name.ToLower())));
+            JsonElement list = await WebClientAsync(token, "GetRootFolderList", ("folderName", name.Substring(8)), ("pageNum", "1"), ("pageSize", "5"), ("sortField", "FolderName"), ("sortDesc", "false"));
+            Assert.Equal(1, list.GetProperty("totalCount").GetInt32());
+            Assert.Equal("[index]|||L1", list.GetProperty("folderList")[0].GetProperty("Code").GetString());
+        }
+
+        [Fact]
         public async Task EmptyOrTakenNamesAndMovesIntoItselfAreRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

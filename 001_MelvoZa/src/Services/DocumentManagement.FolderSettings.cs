@@ -12,16 +12,6 @@ namespace MelvoZa.Services
     /// </summary>
     public partial class DocumentManagement
     {
-        public int CreateRootFolder(string token, string folderName, string folderCode, string folderRemark)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetRootFolderList(string token, string folderName, int pageNum, int pageSize, string sortField, bool sortDesc, out int totalCount, out List<EDoc2FolderInfo> folderList)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetSecurityLevel(int securityLevelId, out string levelName)
         {
             throw new NotImplementedException();

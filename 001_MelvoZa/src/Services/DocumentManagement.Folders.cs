@@ -146,6 +146,41 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// Creates a folder at the top of the company folder, refused as CreateFolder refuses.
+        /// </summary>
+        public int CreateRootFolder(string token, string folderName, string folderCode, string folderRemark)
+        {
+            return CreateFolder(token, TopPublicFolderId, folderName, folderCode, 0, 0, 0, folderRemark, string.Empty, 0, out IEDoc2Folder folder);
+        }
+
+        /// <summary>
+        /// One page of the folders at the top of the company folder whose name holds folderName (all for none),
+        /// sorted by a column of the folder (its name when there is no such column).
+        /// </summary>
+        public int GetRootFolderList(string token, string folderName, int pageNum, int pageSize, string sortField, bool sortDesc, out int totalCount, out List<EDoc2FolderInfo> folderList)
+        {
+            totalCount = 0;
+            folderList = null;
+            int result = CheckToken(token);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            List<DmsFolderDataEntity> folders = GetChildFolderEntities(TopPublicFolderId)
+                .Where(f => string.IsNullOrEmpty(folderName) || f.FolderName.IndexOf(folderName, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+            System.Reflection.PropertyInfo sortBy = typeof(DmsFolderDataEntity).GetProperty(sortField ?? string.Empty) ?? typeof(DmsFolderDataEntity).GetProperty("FolderName");
+            folders = (sortDesc ? folders.OrderByDescending(f => sortBy.GetValue(f)) : folders.OrderBy(f => sortBy.GetValue(f))).ToList();
+            totalCount = folders.Count;
+            folderList = new List<EDoc2FolderInfo>();
+            foreach (DmsFolderDataEntity folder in pageSize > 0 ? folders.Skip((Math.Max(1, pageNum) - 1) * pageSize).Take(pageSize) : folders)
+            {
+                GetFolderById(token, folder.FolderId, out EDoc2FolderInfo info);
+                folderList.Add(info);
+            }
+            return result;
+        }
+
+        /// <summary>
         /// Renames the folder; the top folders keep their names. Refuses as CreateFolder does.
         /// </summary>
         public int RenameFolder(string token, int folderId, string newName)
