@@ -29,6 +29,16 @@ namespace MelvoZa
         }
 
         /// <summary>
+        /// The account of the user the token stands for; empty when no signed-in user has the token.
+        /// </summary>
+        public string GetSignedInUserLoginName(string token)
+        {
+            int userId = GetSignedInUserId(token);
+            UserModel user = userId == 0 ? null : instance.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.IdentityId == userId);
+            return user == null ? string.Empty : user.Account;
+        }
+
+        /// <summary>
         /// The tokens of all who are signed in.
         /// </summary>
         public System.Collections.Generic.List<string> GetOnlineUserToke()

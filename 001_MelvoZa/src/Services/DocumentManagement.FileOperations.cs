@@ -147,7 +147,8 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Deletes the file: into the recycle bin (marked deleted, with the time and who did it), or for good with
-        /// its versions and their content. Its folder's count and size go down.
+        /// its versions and their content. Its folder's count and size go down, and the deletion is written to the
+        /// operation log.
         /// </summary>
         public int DeleteFile(string token, int fileId, bool toRecycleBin, string reason, string remark)
         {
@@ -179,6 +180,7 @@ namespace MelvoZa.Services
                 _instance.DataProviderManager.DmsFileDataProvider.Delete(file);
             }
             AddToFolder(file.ParentFolderId, -1, -file.FileCurSize);
+            _instance.LogManagement.InsertLogOperation(token, MelvoZa.Log.LogOperationType.FileDelete, file.FileId, file.FileName, file.ParentFolderId, GetFolderEntity(file.ParentFolderId)?.FolderName, null);
             return result;
         }
 
@@ -358,11 +360,6 @@ namespace MelvoZa.Services
                 { "shortcut", entity == null ? new Dictionary<string, object>() : new Dictionary<string, object> { { "entryId", entity.ScObjId }, { "entryType", entity.ScObjType } } }
             };
             return entity == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
-        }
-
-        public int GetFileUserPermission(string token, int fileId, out int permission)
-        {
-            throw new NotImplementedException();
         }
     }
 }

@@ -51,7 +51,7 @@ namespace MelvoZa.Data.DataEntities
         public string FileDeleteOperatorName { get; set; }
 
         /// <summary>
-        /// The user who holds the file locked (0 when it is not).
+        /// The user who holds the file locked or in its audit (0 when nobody does), and that user's name.
         /// </summary>
         public int FileCurrentOperatorId { get; set; }
 
