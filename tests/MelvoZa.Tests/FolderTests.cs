@@ -83,6 +83,19 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task RootFoldersAreMadeAndFoundByName()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "Library " + Guid.NewGuid().ToString("N");
+
+            Assert.Equal(0, await ResultAsync(token, "CreateRootFolder", ("name", name), ("folderCode", "L1"), ("isIndex", "true")));
+            Assert.Equal(806, await ResultAsync(token, "CreateRootFolder", ("name", name.ToLower())));
+            JsonElement list = await WebClientAsync(token, "GetRootFolderList", ("folderName", name.Substring(8)), ("pageNum", "1"), ("pageSize", "5"), ("sortField", "FolderName"), ("sortDesc", "false"));
+            Assert.Equal(1, list.GetProperty("totalCount").GetInt32());
+            Assert.Equal("[index]|||L1", list.GetProperty("folderList")[0].GetProperty("Code").GetString());
+        }
+
+        [Fact]
         public async Task EmptyOrTakenNamesAndMovesIntoItselfAreRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -173,6 +186,28 @@ namespace MelvoZa.Tests
             Assert.Equal(16, move.GetProperty("FileState").GetInt32());
             Assert.Equal(725, await ResultAsync(token, "DeleteFolderFiles", ("files", file.ToString())));
             Assert.Equal(new[] { "locked.txt" }, await FileNamesAsync(token, folder));
+        }
+
+        [Fact]
+        public async Task RightSidePanelsAreAddedOrderedHiddenAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string type = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            foreach (string name in new[] { "first", "second" })
+            {
+                Assert.Equal(0, await ResultAsync(token, "SetRightSidePanel", ("type", type), ("TextEn", name), ("sort", "1"), ("command", "../" + name), ("classname", name), ("ContentType", "2")));
+            }
+            Assert.Equal(5403, await ResultAsync(token, "SetRightSidePanel", ("type", ""), ("TextEn", "none"), ("sort", "1"), ("ContentType", "1")));
+
+            await WebClientAsync(token, "EditRightSidePanelSort", ("sort1", "1"), ("sort2", "2"), ("direct", "down"), ("navType", type));
+            JsonElement panels = (await WebClientAsync(token, "GetTypeRightSidePanelList", ("type", type))).GetProperty("list");
+            Assert.Equal(new[] { "second", "first" }, panels.EnumerateArray().Select(p => p.GetProperty("TextEn").GetString()).ToArray());
+
+            string first = panels[1].GetProperty("Id").GetInt32().ToString();
+            Assert.Equal(0, await ResultAsync(token, "RightSidePanelSetVisible", ("key", first), ("isVisible", "false")));
+            Assert.False((await WebClientAsync(token, "GetAllRightSidePanelList", ("id", first))).GetProperty("list")[0].GetProperty("IsShow").GetBoolean());
+            Assert.Equal(0, await ResultAsync(token, "DeleteRightSidePanel", ("key", first)));
+            Assert.Equal(1, await ResultAsync(token, "DeleteRightSidePanel", ("key", first)));
         }
 
         private async Task<string[]> FileNamesAsync(string token, int folderId)

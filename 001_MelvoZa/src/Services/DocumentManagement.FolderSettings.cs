@@ -12,16 +12,6 @@ namespace MelvoZa.Services
     /// </summary>
     public partial class DocumentManagement
     {
-        public int CreateRootFolder(string token, string folderName, string folderCode, string folderRemark)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetRootFolderList(string token, string folderName, int pageNum, int pageSize, string sortField, bool sortDesc, out int totalCount, out List<EDoc2FolderInfo> folderList)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The name of a security level: empty for none (0). No security levels are kept in this build, so any
         /// other level is not found.
