@@ -7,7 +7,7 @@ namespace MelvoZa
     /// <summary>
     /// The instance the application runs: it creates each management once and hands itself to them.
     /// </summary>
-    public class EDoc2Instance : IEDoc2Instance
+    public partial class EDoc2Instance : IEDoc2Instance
     {
         public EDoc2Instance(string name)
         {
@@ -108,6 +108,8 @@ namespace MelvoZa
         public ISystemManagement SystemManagement { get; private set; }
 
         public ITeamManagement TeamManagement { get; private set; }
+
+        public PermCtrl.PermModule PermModule { get; } = new PermCtrl.PermModule();
 
         public IWatermarkManagement WatermarkManagement { get; private set; }
 

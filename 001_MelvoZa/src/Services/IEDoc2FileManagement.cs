@@ -7,7 +7,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// File operations: versions, state, permission.
     /// </summary>
-    public interface IEDoc2FileManagement
+    public partial interface IEDoc2FileManagement
     {
         int CalculatePermission(string token, int fileId, out int currentPerm, string shareCode);
 
@@ -20,6 +20,8 @@ namespace MelvoZa.Services
         int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime);
 
         int CheckOutFileVersion(string token, int fileId);
+
+        int AdminUndoCheckedOutFileVersion(string token, int fileId);
 
         int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy);
 

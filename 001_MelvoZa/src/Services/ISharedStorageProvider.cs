@@ -6,12 +6,16 @@ namespace MelvoZa.Services
     /// <summary>
     /// The shared storage folder on the local disk.
     /// </summary>
-    public interface ISharedStorageProvider
+    public partial interface ISharedStorageProvider
     {
         bool ExistsLocalFile(string filePath, long? timestamp = null);
 
         string GetDiskFilePath(string filePath);
 
         Stream ReadFile(string filePath, long? timestamp, bool saveLocal, Func<Stream, Stream> convert = null);
+
+        void CreateFile(string filePath, Stream stream);
+
+        void DeleteFile(string filePath);
     }
 }
