@@ -38,6 +38,7 @@ namespace MelvoZa
             MailManagement = Create<MailManagement>();
             CronTaskManagement = Create<CronTaskManagement>();
             SchedulerManagement = Create<SchedulerManagement>();
+            FileIsolatedManagement = Create<FileIsolatedManagement>();
         }
 
         public string Name { get; private set; }
@@ -117,6 +118,8 @@ namespace MelvoZa
         public ICronTaskManagement CronTaskManagement { get; private set; }
 
         public ISchedulerManagement SchedulerManagement { get; private set; }
+
+        public IFileIsolatedManagement FileIsolatedManagement { get; private set; }
 
         public IFileDecryptManagement FileDecryptManagement
         {

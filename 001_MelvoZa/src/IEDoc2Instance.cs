@@ -73,5 +73,7 @@ namespace MelvoZa
         ICronTaskManagement CronTaskManagement { get; }
 
         ISchedulerManagement SchedulerManagement { get; }
+
+        IFileIsolatedManagement FileIsolatedManagement { get; }
     }
 }

@@ -10,5 +10,13 @@ namespace MelvoZa.Website
             int wfType;
             return int.TryParse(InstanceConfig.WokflowType, out wfType) ? wfType : 0;
         }
+
+        /// <summary>
+        /// The name of the team space in the request's language (setting "docFuncTeam_" + language).
+        /// </summary>
+        public static string GetTeamSpaceName()
+        {
+            return Instance.SystemManagement.GetInstanceCfgValue("docFuncTeam_" + CurUserLanguage, string.Empty);
+        }
     }
 }

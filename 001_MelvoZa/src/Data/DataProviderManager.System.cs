@@ -17,5 +17,9 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsCronPlanDataEntity> DmsCronPlanDataProvider { get; } = new DataProviderBase<DataEntities.DmsCronPlanDataEntity>();
 
         public DataProviderBase<DataEntities.DmsCronTaskDataEntity> DmsCronTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsCronTaskDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFolderIPLimitDataEntity> DmsFolderIPLimitDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderIPLimitDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFileAntivirusDataEntity> DmsFileAntivirusDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileAntivirusDataEntity>();
     }
 }

@@ -6,6 +6,11 @@ namespace MelvoZa.Document
     public enum EDoc2FileStatus
     {
         Normal = 0,
-        Uploading = 1
+        Uploading = 1,
+
+        /// <summary>
+        /// In the isolation area after a scan engine did not pass it (hidden from its folder until restored).
+        /// </summary>
+        Isolated = 2
     }
 }

@@ -3,34 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using MelvoZa.Common;
 using System.Web;
-using Jalravo.Util;
-using Jalravo.Web.FormInvoke.UI;
-using MelvoZa.Dto.System;
 using MelvoZa.Dto.Org;
-using MelvoZa.Dto.AppService;
-using MelvoZa.Dto.User;
 using MelvoZa.Data;
 using MelvoZa.Core;
-using MelvoZa.Dto.Meta;
 using MelvoZa.Watermark;
-using MelvoZa.Exception;
-using Jalravo.Logging;
-using Jalravo.Common;
-using MelvoZa.Aop;
-using MelvoZa.Cache;
-using MelvoZa.Dto.Document;
 using System.Collections;
-using MelvoZa.Dto.Security;
-using MelvoZa.Exceptions;
-using MelvoZa.Dto.Document.DataParser;
-using MelvoZa.Dto.Document.DataParser.Result;
-using MelvoZa.Dto.Document.DataParser.Template;
 using System.IO.Compression;
 using System.Data;
-using MelvoZa.Dto.IH;
 using CsQuery;
 using MelvoZa.FileAgent;
-using MelvoZa.CacheContracts;
 using System.Net.Sockets;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
@@ -180,7 +161,7 @@ namespace MelvoZa.Website.WebControls
         public void RestoreIsolatedFiles(Dictionary<string, object> result)
         {
             int ret = 1;
-            var fileIds = Context.Request.Form["fileIds"];
+            string fileIds = Context.Request.Form["fileIds"];
             var userToken = WebsiteUtility.CurrentUserToken;
             if (!string.IsNullOrEmpty(fileIds))
             {
@@ -204,7 +185,7 @@ namespace MelvoZa.Website.WebControls
         public void DeleteIsolatedFiles(Dictionary<string, object> result)
         {
             int ret = 1;
-            var fileIds = Context.Request.Form["fileIds"];
+            string fileIds = Context.Request.Form["fileIds"];
             var userToken = WebsiteUtility.CurrentUserToken;
             if (!string.IsNullOrEmpty(fileIds))
             {

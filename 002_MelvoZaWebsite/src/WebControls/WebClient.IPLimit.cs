@@ -2,9 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using MelvoZa.Dto.Org;
-using Jalravo.Library.Utilities.Net;
 using Newtonsoft.Json;
-using MelvoZa.Api.Document;
 using MelvoZa.Document;
 
 namespace MelvoZa.Website.WebControls
