@@ -39,6 +39,7 @@ namespace MelvoZa
             CronTaskManagement = Create<CronTaskManagement>();
             SchedulerManagement = Create<SchedulerManagement>();
             FileIsolatedManagement = Create<FileIsolatedManagement>();
+            SafetyScanManagement = Create<SafetyScanManagement>();
         }
 
         public string Name { get; private set; }
@@ -120,6 +121,8 @@ namespace MelvoZa
         public ISchedulerManagement SchedulerManagement { get; private set; }
 
         public IFileIsolatedManagement FileIsolatedManagement { get; private set; }
+
+        public ISafetyScanManagement SafetyScanManagement { get; private set; }
 
         public IFileDecryptManagement FileDecryptManagement
         {

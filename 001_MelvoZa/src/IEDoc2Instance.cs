@@ -75,5 +75,7 @@ namespace MelvoZa
         ISchedulerManagement SchedulerManagement { get; }
 
         IFileIsolatedManagement FileIsolatedManagement { get; }
+
+        ISafetyScanManagement SafetyScanManagement { get; }
     }
 }

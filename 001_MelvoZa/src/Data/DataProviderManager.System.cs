@@ -21,5 +21,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsFolderIPLimitDataEntity> DmsFolderIPLimitDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderIPLimitDataEntity>();
 
         public DataProviderBase<DataEntities.DmsFileAntivirusDataEntity> DmsFileAntivirusDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileAntivirusDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsScanLocalControlDataEntity> DmsScanLocalControlDataProvider { get; } = new DataProviderBase<DataEntities.DmsScanLocalControlDataEntity>();
     }
 }

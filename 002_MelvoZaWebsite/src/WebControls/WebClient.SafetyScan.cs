@@ -1,7 +1,4 @@
-using Jalravo.Library.Utilities;
-using MelvoZa.Api.SafetyScan;
 using MelvoZa.Dto.Org;
-using MelvoZa.Security.Core;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

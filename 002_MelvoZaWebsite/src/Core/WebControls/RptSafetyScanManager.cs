@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using MelvoZa.Website.VDriveControls;
 
-namespace MelvoZa.Website.Core.WebControls
+namespace MelvoZa.Website.WebControls
 {
     public class RptSafetyScanManager : RichClientControl
     {
