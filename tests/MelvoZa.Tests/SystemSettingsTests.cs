@@ -96,6 +96,25 @@ namespace MelvoZa.Tests
             Assert.Equal(1, missing.GetProperty("result").GetInt32());
         }
 
+        [Fact]
+        public async Task AppNavigationWithATakenNameIsRefusedAndAHiddenOneIsNotShown()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = System.Guid.NewGuid().ToString("N");
+
+            JsonElement added = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "AddAppNavigate", "zhcn", name, "en", name, "type", "3", "iconName", "app");
+            JsonElement taken = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "AddAppNavigate", "zhcn", "other", "en", name, "type", "3", "iconName", "app");
+            string id = added.GetProperty("subKey").GetInt32().ToString();
+            JsonElement shown = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetShowSubNav", "navType", "3", "lang", "en");
+            await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "editSubNavShow", "id", id);
+            JsonElement hidden = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetShowSubNav", "navType", "3", "lang", "en");
+
+            Assert.Equal(0, added.GetProperty("result").GetInt32());
+            Assert.Equal(2, taken.GetProperty("result").GetInt32());
+            Assert.Contains(shown.GetProperty("nav").EnumerateArray(), n => n.GetProperty("title").GetString() == name);
+            Assert.DoesNotContain(hidden.GetProperty("nav").EnumerateArray(), n => n.GetProperty("title").GetString() == name);
+        }
+
         private static string[] InstanceSettings(string batchDownLoadMaxFileSize)
         {
             return new[]

@@ -23,5 +23,11 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsFileAntivirusDataEntity> DmsFileAntivirusDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileAntivirusDataEntity>();
 
         public DataProviderBase<DataEntities.DmsScanLocalControlDataEntity> DmsScanLocalControlDataProvider { get; } = new DataProviderBase<DataEntities.DmsScanLocalControlDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsSubNavigationDataEntity> DmsSubNavigationDataProvider { get; } = new DataProviderBase<DataEntities.DmsSubNavigationDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsInfoBarDataEntity> DmsInfoBarDataProvider { get; } = new DataProviderBase<DataEntities.DmsInfoBarDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsInfoBarSourceDataEntity> DmsInfoBarSourceDataProvider { get; } = new DataProviderBase<DataEntities.DmsInfoBarSourceDataEntity>();
     }
 }

@@ -41,7 +41,7 @@ namespace MelvoZa.Services
 
         int SetPermission(string token, string navId, List<MainNavigatePermInfo> permissions, string navType = "main");
 
-        int GetSubNav(int type, string token, ref List<ISubNavigation> subNavigations);
+        int GetSubNav(int type, string token, out List<ISubNavigation> subNavigations);
 
         int EditSubNavActivity(string token, int subNavId, int active);
 

@@ -131,15 +131,7 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetSubNav(int type, string token, ref List<ISubNavigation> subNavigations)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int EditSubNavActivity(string token, int subNavId, int active)
-        {
-            throw new NotImplementedException();
-        }
 
         public object GetCacheObject(string cacheName, string key)
         {

@@ -6,13 +6,9 @@ using MelvoZa;
 using MelvoZa.AppService;
 using MelvoZa.Common;
 using MelvoZa.Common.Cache;
-using MelvoZa.Core.FileSystem;
-using MelvoZa.Core.FileSystem.Info;
-using MelvoZa.Core.FileSystem.VirtualDiskPath;
-using MelvoZa.Data.VirtualDisk;
 using MelvoZa.IAppService;
-using MelvoZa.Sdk.Config;
 using MelvoZa.UI;
+using MelvoZa.Website.Utils;
 using CommonValueConst = MelvoZa.Website.Models.CommonValueConst;
 using SubNvaViewConfigViewModel = MelvoZa.Website.Models.SubNvaViewConfigViewModel;
 
@@ -399,12 +395,12 @@ namespace MelvoZa.Website.WebControls
                     NvaType = SubNvaViewConfigViewModel.NvaTypeValue.BottomNavigation,
                     NvaView = SubNvaViewConfigViewModel.NvaViewValue.IcoView,
                 };
-                var xml =SerializeHelper.XmlSerialize(cfg);
+                var xml =SerializeHelper.ToXml(cfg);
                 WebsiteUtility.Instance.SystemManagement.SetConfigValue(GetTokenByCondition(),MelvoZa.Website.Models.CfgKeyName.SubNveViewInfo, xml, true);
             }
             else
             {
-                cfg = SerializeHelper.XmlDeserialize<SubNvaViewConfigViewModel>(configValue);
+                cfg = SerializeHelper.FromXml<SubNvaViewConfigViewModel>(configValue);
             }
 
             result[CommonValueConst.SubNvaViewConfig] = cfg;
@@ -421,7 +417,7 @@ namespace MelvoZa.Website.WebControls
             var navview = Convert.ToInt32(Context.Request.Form["navview"]);
             // The integers are cast straight to the enums. Casting does not check that a value is
             // a defined member.
-            var xml = SerializeHelper.XmlSerialize(new SubNvaViewConfigViewModel { NvaType = (SubNvaViewConfigViewModel.NvaTypeValue)navtype, NvaView = (SubNvaViewConfigViewModel.NvaViewValue)navview });
+            var xml = SerializeHelper.ToXml(new SubNvaViewConfigViewModel { NvaType = (SubNvaViewConfigViewModel.NvaTypeValue)navtype, NvaView = (SubNvaViewConfigViewModel.NvaViewValue)navview });
             WebsiteUtility.Instance.SystemManagement.SetConfigValue(GetTokenByCondition(), MelvoZa.Website.Models.CfgKeyName.SubNveViewInfo, xml, true);
         }
 

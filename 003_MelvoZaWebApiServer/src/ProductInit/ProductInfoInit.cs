@@ -399,7 +399,7 @@ namespace MelvoZa.WebApiServer.ProductInit
             var errorCore = WebsiteUtility.Instance.OrgnizationManagement.ImpersonateByLoginName(account, password, ImpersonateHelper.GetAccessToken(), out var accessToken);
             var cache = new EDoc2CacheManager("navs", false);
             var subNavigationInfos = new List<ISubNavigation>();
-            var navResult = WebsiteUtility.Instance.SystemManagement.GetSubNav(1, accessToken, ref subNavigationInfos);
+            var navResult = WebsiteUtility.Instance.SystemManagement.GetSubNav(1, accessToken, out subNavigationInfos);
             if (navResult == 0 && subNavigationInfos != null)
             {
                 foreach (var item in subNavigationInfos)
