@@ -115,6 +115,21 @@ namespace MelvoZa.Tests
             Assert.DoesNotContain(hidden.GetProperty("nav").EnumerateArray(), n => n.GetProperty("title").GetString() == name);
         }
 
+        [Fact]
+        public async Task FileHandedOverIsListedForItsNewCreator()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await IsolationTests.UploadAsync(server, token);
+
+            JsonElement assigned = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "AssignFileCreatorOrModifyOperator", "fileIds", fileId.ToString(), "newUserId", "1", "oldUserId", "2", "isCreate", "true");
+            JsonElement ofNew = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetCreateOrModifyFileByUserId", "userId", "1", "isCreate", "true", "pageSize", "1000");
+            JsonElement ofOld = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetCreateOrModifyFileByUserId", "userId", "2", "isCreate", "true", "pageSize", "1000");
+
+            Assert.Equal(0, assigned.GetProperty("result").GetInt32());
+            Assert.Contains(ofNew.GetProperty("files").EnumerateArray(), f => f.GetProperty("fileId").GetInt32() == fileId);
+            Assert.DoesNotContain(ofOld.GetProperty("files").EnumerateArray(), f => f.GetProperty("fileId").GetInt32() == fileId);
+        }
+
         private static string[] InstanceSettings(string batchDownLoadMaxFileSize)
         {
             return new[]

@@ -158,25 +158,9 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetCreateOrModifyFileByUserId(string token, int pageNum, int pageSize, int userId, bool isCreate, DateTime startTime, DateTime endTime, out int pageCount, out List<IEDoc2File> files)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int GetCreateOrModifyFolderByUserId(string token, int pageNum, int pageSize, int userId, bool isCreate, DateTime startTime, DateTime endTime, out int pageCount, out List<IEDoc2Folder> folders)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int AssignFileCreatorOrModifyOperator(string token, int[] fileIds, int newUserId, int oldUserId, bool isCreate, DateTime startTime, DateTime endTime, bool isFullAssign, bool isAssignAllQueryData)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int AssignFolderCreatorOrModifyOperator(string token, int[] folderIds, int newUserId, int oldUserId, bool isCreate, DateTime startTime, DateTime endTime, bool isFullAssign, bool isAssignAllQueryData)
-        {
-            throw new NotImplementedException();
-        }
 
         public int GetFileListInUserPerm(string token, int pageNum, int pageSize, int userId, out int pageCount, out List<IEDoc2File> files)
         {
