@@ -28,7 +28,11 @@ namespace MelvoZa
             RegionManagement = Create<RegionManagement>();
             RegionStorageManagement = Create<RegionStorageManagement>();
             RegionSyncManagement = Create<RegionSyncManagement>();
+            RegionIpSegmentManagement = Create<RegionIpSegmentManagement>();
+            RegionSyncConfigManagement = Create<RegionSyncConfigManagement>();
+            ClientSyncManagement = Create<ClientSyncManagement>();
             RuleStorageManagement = Create<RuleStorageManagement>();
+            RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
             SharedStorageProvider = Create<SharedStorageProvider>();
             StorageManagement = Create<StorageManagement>();
@@ -99,13 +103,29 @@ namespace MelvoZa
 
         public IRegionSyncManagement RegionSyncManagement { get; private set; }
 
+        public IRegionIpSegmentManagement RegionIpSegmentManagement { get; private set; }
+
+        public IRegionSyncConfigManagement RegionSyncConfigManagement { get; private set; }
+
+        public IClientSyncManagement ClientSyncManagement { get; private set; }
+
         public IRuleStorageManagement RuleStorageManagement { get; private set; }
+
+        public IRuleManagement RuleManagement { get; private set; }
 
         public IShareManagement ShareManagement { get; private set; }
 
         public ISharedStorageProvider SharedStorageProvider { get; private set; }
 
         public IStorageManagement StorageManagement { get; private set; }
+
+        /// <summary>
+        /// The directories of the storage servers, which the storage management keeps.
+        /// </summary>
+        public IEDoc2StorageServerManagement EDoc2StorageServerManagement
+        {
+            get { return (IEDoc2StorageServerManagement)StorageManagement; }
+        }
 
         public ISystemManagement SystemManagement { get; private set; }
 
@@ -134,6 +154,11 @@ namespace MelvoZa
             var management = new T();
             management.Initialize(this);
             return management;
+        }
+
+        public int TeamRootFolderId
+        {
+            get { return Services.DocumentManagement.TopTeamFolderId; }
         }
     }
 }

@@ -76,16 +76,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetAttachRootId(out int attachRootId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetPhysicalFileVer(string token, int fileId, int fileVerId, int requiredPermission, out IEDoc2FileVer fileVer)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize, bool refresh)
         {
             throw new NotImplementedException();
@@ -105,14 +95,18 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// The files of the folder by name, for a signed-in user.
+        /// </summary>
         public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
         {
-            throw new NotImplementedException();
-        }
-
-        public int GetFileByFileIds(string token, string fileIds, out List<IEDoc2File> fileList)
-        {
-            throw new NotImplementedException();
+            childFileList = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                childFileList = _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted).OrderBy(f => f.FileName).Select(ToFile).ToList();
+            }
+            return result;
         }
 
         public int GetFolderPublisInfoByCode(string code, out IEDoc2FolderPublish publish)
@@ -164,6 +158,11 @@ namespace MelvoZa.Services
         /// The folder that holds the users' personal folders.
         /// </summary>
         public const int TopPersonalFolderId = 2;
+
+        /// <summary>
+        /// The folder that holds the files attached to other files and to messages.
+        /// </summary>
+        public const int TopAttachmentFolderId = 3;
 
         /// <summary>
         /// The folder that holds the folders of decompressed archives.
@@ -298,11 +297,6 @@ namespace MelvoZa.Services
             return result;
         }
 
-        public int GetFolderCfgById(string token, int folderId, int cfgKind, ref string cfgValue)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool CheckRepeatedFileNameForbidden(string token, int folderId, bool value, ref int fileNameRepeatDealType)
         {
             throw new NotImplementedException();
@@ -319,16 +313,6 @@ namespace MelvoZa.Services
         }
 
         public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetShortcut(int fileId, out Dictionary<string, object> shortCut)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFolderChildren(string token, int folderId, int docViewId, string argsXml, out IDocListInfo docList)
         {
             throw new NotImplementedException();
         }
@@ -418,7 +402,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Creates, once, the top folders whose ids the program names: the company folder 1, the personal folders' 2,
+        /// Creates, once, the top folders whose ids the program names: the company folder 1, the personal folders' 2, the attachments' 3,
         /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is).
         /// </summary>
         private void CreateTopFolders()
@@ -435,6 +419,7 @@ namespace MelvoZa.Services
                 }
                 CreateTopFolder(TopPublicFolderId, "Company", (int)FolderTypeEnum.PublicFolder);
                 CreateTopFolder(TopPersonalFolderId, "Personal", 0);
+                CreateTopFolder(TopAttachmentFolderId, "Attachment", 0);
                 CreateTopFolder(TopCompressedFolderId, "Compressed", 0);
                 CreateTopFolder(TopTeamFolderId, "Team", 0);
                 topFoldersCreated = true;

@@ -13,6 +13,8 @@ namespace MelvoZa.Services
         /// </summary>
         PositionInfo GetTopPosition();
 
+        PositionInfo GetParentPositionByIdentityId(int identityId);
+
         PositionInfo GetPositionById(string positionId);
 
         PositionInfo GetPositionByIdentityId(int identityId);
@@ -21,6 +23,8 @@ namespace MelvoZa.Services
         /// The positions right below the parent, in their order.
         /// </summary>
         List<PositionInfo> GetChildPositions(string parentId);
+
+        List<PositionInfo> GetChildPositions(string parentId, string token);
 
         List<PositionInfo> SearchByName(string name);
 

@@ -101,16 +101,6 @@ namespace MelvoZa.Services
             return SetConfigValue(null, LoginStrategyName, JsonConvert.SerializeObject(strategy));
         }
 
-        public int GetUpdatedVersion(string token, int clientType, int platform, out EDoc2UpdatedVersion version)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetUpdatedVersion(string token, int clientType, out EDoc2UpdatedVersion version)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetAllMainNavigates(string token, out IList<MainNavigateOfList> navigates)
         {
             throw new NotImplementedException();
@@ -213,5 +203,14 @@ namespace MelvoZa.Services
 
 
 
+        public void SetCacheObject(string cacheName, string key, object value, TimeSpan expiration)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetRegisterInfo()
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -25,8 +25,6 @@ namespace MelvoZa.Api.Services.Organization
 
         UserBasicInfo GetUserBasicInfoByIdentityId(int identityId);
 
-        BasicInfo GetBasicInfo(int identityId);
-
         bool IsUserExisted(int identityId);
 
         int GetCurrentUserIdentityId(string token);
@@ -59,6 +57,8 @@ namespace MelvoZa.Api.Services.Organization
 
         IList<UserInfo> SearchByName(OrgQueryInfo queryInfo, int start, int count);
 
+        PageResult<IList<UserInfo>> GetUserInfos(string searchContent);
+
         PageResult<IList<UserInfo>> GetUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize);
 
         PageResult<IList<UserInfo>> GetUserInfos(OrgWhereInfo whereInfo, int pageIndex, int pageSize);
@@ -70,5 +70,7 @@ namespace MelvoZa.Api.Services.Organization
         void ChangePasswordByEmail(string email, string password);
 
         void ChangePasswordForFex(string userId, string newPassword, string oldPassword);
+
+        BasicInfo GetBasicInfo(int identityId);
     }
 }
