@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Xunit;
@@ -57,20 +56,16 @@ namespace MelvoZa.Tests
             Assert.DoesNotContain(infected, await IsolatedFileIdsAsync(token));
         }
 
+        internal static async Task<int> UploadAsync(ServerFixture server, string token)
+        {
+            JsonElement uploaded = await server.UploadAsync(token, 1, Guid.NewGuid().ToString("N") + ".txt", System.Text.Encoding.UTF8.GetBytes("scanned"));
+            return uploaded.GetProperty("files")[0].GetProperty("fileId").GetInt32();
+        }
+
         private async Task<int[]> IsolatedFileIdsAsync(string token)
         {
             JsonElement files = await WebCore.PostAsync(server, token, "module", "IsolatedManager", "fun", "GetIsolatdFiles", "pageNumber", "1", "pageSize", "100", "sortField", "FileCheckTime", "sortOrder", "desc");
             return files.GetProperty("files").EnumerateArray().Select(f => f.GetProperty("FileId").GetInt32()).ToArray();
-        }
-
-        /// <summary>
-        /// Uploads a new text file to the company folder and returns its id.
-        /// </summary>
-        internal static async Task<int> UploadAsync(ServerFixture server, string token)
-        {
-            var content = new MultipartFormDataContent { { new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("scanned")), "file", Guid.NewGuid().ToString("N") + ".txt" } };
-            HttpResponseMessage response = await server.Client.PostAsync("/upload/tempfile?token=" + token + "&folderId=1", content);
-            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.GetProperty("files")[0].GetProperty("fileId").GetInt32();
         }
     }
 }
