@@ -130,6 +130,22 @@ namespace MelvoZa.Tests
             Assert.DoesNotContain(ofOld.GetProperty("files").EnumerateArray(), f => f.GetProperty("fileId").GetInt32() == fileId);
         }
 
+        [Fact]
+        public async Task FolderMailTemplateIsCreatedOnceAndChanged()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string[] template = { "module", "SystemManager", "fun", "CreateFolderTemplate", "folderId", "6", "category", "ShareMail", "name", "Share", "lang", "en", "content", "Hello", "title", "Shared" };
+
+            JsonElement created = await WebCore.PostAsync(server, token, template);
+            JsonElement again = await WebCore.PostAsync(server, token, template);
+            await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "ChangeFolderTemplate", "folderId", "6", "category", "ShareMail", "name", "Share", "lang", "en", "content", "Hi", "title", "Shared");
+            JsonElement templates = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetFolderTemplates", "folderId", "6", "category", "ShareMail");
+
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.Equal(1, again.GetProperty("result").GetInt32());
+            Assert.Equal("Hi", templates.GetProperty("templates").EnumerateArray().Single().GetProperty("content").GetString());
+        }
+
         private static string[] InstanceSettings(string batchDownLoadMaxFileSize)
         {
             return new[]

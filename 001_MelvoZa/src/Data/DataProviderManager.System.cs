@@ -29,5 +29,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsInfoBarDataEntity> DmsInfoBarDataProvider { get; } = new DataProviderBase<DataEntities.DmsInfoBarDataEntity>();
 
         public DataProviderBase<DataEntities.DmsInfoBarSourceDataEntity> DmsInfoBarSourceDataProvider { get; } = new DataProviderBase<DataEntities.DmsInfoBarSourceDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFolderMailTemplateDataEntity> DmsFolderMailTemplateDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderMailTemplateDataEntity>();
     }
 }

@@ -40,6 +40,40 @@ namespace MelvoZa.Services
             return 0;
         }
 
+        /// <summary>
+        /// Adds the file type of the extension, or changes it when it stands.
+        /// </summary>
+        public int SetFileType(string token, string extensionName, string iconTypeName, bool isCustomIconType, string remark, string contentType, bool canExtEdit, bool canLocalPreview)
+        {
+            var provider = _instance.DataProviderManager.DmsFileTypeDataProvider;
+            DmsFileTypeDataEntity fileType = provider.SelectByPrimaryKeys(extensionName);
+            bool isNew = fileType == null;
+            fileType = fileType ?? new DmsFileTypeDataEntity { ExtensionName = extensionName };
+            fileType.IconType = iconTypeName;
+            fileType.CustomIcon = isCustomIconType;
+            fileType.Remark = remark;
+            fileType.ContentType = contentType;
+            fileType.CanExtEdit = canExtEdit;
+            fileType.CanLocalPreview = canLocalPreview;
+            if (isNew)
+            {
+                provider.Insert(fileType);
+            }
+            else
+            {
+                provider.Update(fileType);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Deletes the file type of the extension (Unsuccessful when there is none).
+        /// </summary>
+        public int DeleteFileType(string token, string extName)
+        {
+            return _instance.DataProviderManager.DmsFileTypeDataProvider.DeleteByPrimaryKeys(extName) > 0 ? 0 : 1;
+        }
+
         public void BackgroundOperationLogAddorDelete(string token, string type, string remark, string operation)
         {
             Log.Info("BackgroundOperation", string.Join(" | ", OperatorOf(token), type, operation, remark));

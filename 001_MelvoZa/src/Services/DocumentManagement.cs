@@ -453,15 +453,7 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int DeleteFileType(string token, string extName)
-        {
-            throw new NotImplementedException();
-        }
 
-        public int SetFileType(string token, string extensionName, string iconTypeName, bool isCustomIconType, string remark, string contentType, bool canExtEdit, bool canLocalPreview)
-        {
-            throw new NotImplementedException();
-        }
 
         public int ZipFileOrFolder(string token, string strJson, FexAgentInfo fexAgentInfo)
         {
