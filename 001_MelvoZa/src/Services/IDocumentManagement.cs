@@ -139,5 +139,27 @@ namespace MelvoZa.Services
         int ZipFileOrFolder(string token, string strJson, FexAgentInfo fexAgentInfo);
 
         int FexAgentFileSave(string path);
+
+        int GetAllRptFileSizeSort(string token, int pageNum, int pageSize, string searchXml, ref int totalCount, ref List<IEDoc2File> files);
+
+        int GetFilesCountByTime(int folderId, DateTime time);
+
+        int GetFilesNewCount(int folderId, DateTime start, DateTime end);
+
+        int GetFilesNewList(int folderId, DateTime start, DateTime end, out List<IEDoc2File> files);
+
+        int GetFileTotalSizeByTime(int folderId, DateTime time);
+
+        int GetFileTotalSizeNew(int folderId, DateTime start, DateTime end);
+
+        int GetAllRptFileOperationCount(string token, string sortField, bool sortDesc, int pageNum, int pageSize, string searchString, int folderId, DateTime start, DateTime end, string filesStr, ref int totalCount, ref List<IEDoc2FileOptCount> counts);
+
+        int GetChildFileList(string token, int folderId, int maxCount, string sortField, bool sortDesc, bool recursive, out List<IEDoc2File> childFileList);
+
+        int GetAllAuditFile(string token, int pageNum, int pageSize, out int totalCount, out List<IEDoc2File> files);
+
+        int UpdateWfFileInfo(string token, int fileId, int currentOperatorId, string currentOperatorName);
+
+        int GetFileTypeStatistics(string token, bool isContainChildFolder, int folderId, int pageNum, int pageSize, out int totalCount, out List<IFileTypeStatisticsEntity> statistics);
     }
 }
