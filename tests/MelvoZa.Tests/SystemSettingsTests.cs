@@ -146,6 +146,21 @@ namespace MelvoZa.Tests
             Assert.Equal("Hi", templates.GetProperty("templates").EnumerateArray().Single().GetProperty("content").GetString());
         }
 
+        [Fact]
+        public async Task LoginLogArchiveWithoutItsDatabaseAnswersTheErrorAndOtherLogTypesAreNotCleared()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string tomorrow = System.DateTime.Now.AddDays(1).ToString("yyyy-MM-dd");
+            await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "SetInstanceArchiveConfig", "serverName", "127.0.0.1", "dbName", "no_such_archive", "dbUser", "melvoza", "dbPwd", "melvoza");
+
+            JsonElement archived = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "HandArchiveLog", "time", tomorrow, "logType", "1");
+            JsonElement otherType = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "DeleteLog", "time", tomorrow, "logType", "2");
+
+            Assert.Equal(1, archived.GetProperty("result").GetInt32());
+            Assert.Contains("no_such_archive", archived.GetProperty("error").GetString());
+            Assert.Equal(1, otherType.GetProperty("result").GetInt32());
+        }
+
         private static string[] InstanceSettings(string batchDownLoadMaxFileSize)
         {
             return new[]

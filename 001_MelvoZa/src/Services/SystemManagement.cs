@@ -182,10 +182,6 @@ namespace MelvoZa.Services
 
 
 
-        public int DeleteLog(DateTime date, int logType)
-        {
-            throw new NotImplementedException();
-        }
 
 
 
@@ -195,10 +191,6 @@ namespace MelvoZa.Services
 
 
 
-        public int HandArchiveLoginLog(string token, DateTime date, ref string error)
-        {
-            throw new NotImplementedException();
-        }
 
 
 
