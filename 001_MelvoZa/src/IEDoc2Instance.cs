@@ -37,6 +37,8 @@ namespace MelvoZa
 
         IFDFSManagement FDFSManagement { get; }
 
+        IEDoc2FileVerManagement EDoc2FileVerManagement { get; }
+
         ILogManagement LogManagement { get; }
 
         IMessageManagement MessageManagement { get; }
@@ -74,6 +76,8 @@ namespace MelvoZa
         ISystemManagement SystemManagement { get; }
 
         ITeamManagement TeamManagement { get; }
+
+        ISearchManagement SearchManagement { get; }
 
         IWatermarkManagement WatermarkManagement { get; }
 

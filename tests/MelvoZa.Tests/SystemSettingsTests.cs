@@ -25,7 +25,7 @@ namespace MelvoZa.Tests
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
 
-            JsonElement saved = await WebCore.PostAsync(server, token, InstanceSettings("100"));
+            JsonElement saved = await WebCore.PostAsync(server, token, InstanceSettings("0"));
             JsonElement config = (await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetInstanceConfig")).GetProperty("config");
 
             Assert.Equal(0, saved.GetProperty("result").GetInt32());
@@ -174,7 +174,7 @@ namespace MelvoZa.Tests
                 "smtpUserName", "mailer", "smtpServer", "smtp.example.org", "smtpPort", "2525", "smtpUseSSL", "false",
                 "smtpUseAuthentication", "true", "searchNoPermItem", "false", "searchNoRemarkInfo", "false",
                 "openTheThirdPartyProcess", "false", "searchTrsUserPassword", "", "batchDownLoadMaxFileSize", batchDownLoadMaxFileSize,
-                "batchDownLoadMaxFileCount", "100", "MemberOptionMode", "0",
+                "batchDownLoadMaxFileCount", "0", "MemberOptionMode", "0", "secondPass", "false", "isEnablePublicDown", "false", "isEnablePublicEdit", "false",
             };
         }
     }

@@ -69,7 +69,7 @@ namespace MelvoZa.Document
 
         public int IncId { get; set; }
 
-        public DateTime? FileArchiveTime { get; set; }
+        public DateTime FileArchiveTime { get; set; }
 
         public int FileArchiveOperator { get; set; }
 
@@ -81,6 +81,25 @@ namespace MelvoZa.Document
 
         public string FileDeleteOperatorName { get; set; }
 
+        /// <summary>
+        /// When the file went into the recycle bin (FileDeleteTime; MinValue when it is not there).
+        /// </summary>
+        public DateTime FilePurgeTime
+        {
+            get { return FileDeleteTime ?? DateTime.MinValue; }
+        }
+
+        public string FilePurgeOperatorName
+        {
+            get { return FileDeleteOperatorName; }
+        }
+
         public string FileLastVerName { get; set; }
+
+        public int FileCreateType { get; set; }
+
+        public string FileLastCode { get; set; }
+
+        public string FileLastRemark { get; set; }
     }
 }

@@ -17,7 +17,7 @@ namespace MelvoZa.Services
 
         int SetFileStateByFileId(string token, int fileId, int fileState);
 
-        int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime);
+        int CheckInFileVersion(string token, string remark, int fileId, DateTime? modifyTime);
 
         int CheckOutFileVersion(string token, int fileId);
 
@@ -32,5 +32,6 @@ namespace MelvoZa.Services
         int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName);
 
         int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions);
+
     }
 }
