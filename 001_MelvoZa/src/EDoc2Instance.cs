@@ -45,6 +45,8 @@ namespace MelvoZa
             MailManagement = Create<MailManagement>();
             CronTaskManagement = Create<CronTaskManagement>();
             SchedulerManagement = Create<SchedulerManagement>();
+            FileIsolatedManagement = Create<FileIsolatedManagement>();
+            SafetyScanManagement = Create<SafetyScanManagement>();
         }
 
         public string Name { get; private set; }
@@ -146,6 +148,10 @@ namespace MelvoZa
         public ICronTaskManagement CronTaskManagement { get; private set; }
 
         public ISchedulerManagement SchedulerManagement { get; private set; }
+
+        public IFileIsolatedManagement FileIsolatedManagement { get; private set; }
+
+        public ISafetyScanManagement SafetyScanManagement { get; private set; }
 
         public IFileDecryptManagement FileDecryptManagement
         {

@@ -17,5 +17,19 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsCronPlanDataEntity> DmsCronPlanDataProvider { get; } = new DataProviderBase<DataEntities.DmsCronPlanDataEntity>();
 
         public DataProviderBase<DataEntities.DmsCronTaskDataEntity> DmsCronTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsCronTaskDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFolderIPLimitDataEntity> DmsFolderIPLimitDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderIPLimitDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFileAntivirusDataEntity> DmsFileAntivirusDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileAntivirusDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsScanLocalControlDataEntity> DmsScanLocalControlDataProvider { get; } = new DataProviderBase<DataEntities.DmsScanLocalControlDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsSubNavigationDataEntity> DmsSubNavigationDataProvider { get; } = new DataProviderBase<DataEntities.DmsSubNavigationDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsInfoBarDataEntity> DmsInfoBarDataProvider { get; } = new DataProviderBase<DataEntities.DmsInfoBarDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsInfoBarSourceDataEntity> DmsInfoBarSourceDataProvider { get; } = new DataProviderBase<DataEntities.DmsInfoBarSourceDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFolderMailTemplateDataEntity> DmsFolderMailTemplateDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderMailTemplateDataEntity>();
     }
 }
