@@ -97,7 +97,8 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// A new type; its name must be given and not be another type's. The base type, when given, must exist.
+        /// A new type, numbered after the others (type ids are numbers: attribute paths such as "12-3" join them with
+        /// '-'); its name must be given and not be another type's. The base type, when given, must exist.
         /// </summary>
         public int CreateMetaType(string token, string typeBaseId, string typeName, string typeCode, int metaRange, string typeRemark, out string typeId)
         {
@@ -107,7 +108,7 @@ namespace MelvoZa.Services
             {
                 return result;
             }
-            typeId = Guid.NewGuid().ToString();
+            typeId = (Data.DmsMetaTypeDataProvider.Select().Select(t => int.TryParse(t.TypeId, out int id) ? id : 0).DefaultIfEmpty(0).Max() + 1).ToString();
             Data.DmsMetaTypeDataProvider.Insert(new DmsMetaTypeDataEntity
             {
                 TypeId = typeId,
