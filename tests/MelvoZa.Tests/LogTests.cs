@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using MySqlConnector;
 using Xunit;
@@ -22,25 +24,24 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task MyOperationLogListsMySignInAndUploadAndFiltersByType()
+        public async Task MyOperationLogListsMySignInUploadAndDeleteAndFiltersByType()
         {
+            DateTimeOffset start = DateTimeOffset.Now.AddSeconds(-1);
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             int fileId = await server.UploadAsync(token, "folderId=1", "logtest.txt", new byte[10]);
+            await server.WebCoreAsync("WebClient", "DeleteFolderFiles", token, ("files", fileId.ToString()));
 
-            JsonElement all = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", ""));
-            JsonElement uploads = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", "301"), ("sourceName", "logtest"));
+            JsonElement all = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "3"), ("optType", ""));
+            JsonElement deletes = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "100"), ("optType", "316"), ("sourceName", "logtest"));
 
             Assert.Equal(0, all.GetProperty("result").GetInt32());
-            JsonElement upload = all.GetProperty("logOpteration")[0];
-            JsonElement signIn = all.GetProperty("logOpteration")[1];
-            Assert.Equal(301, upload.GetProperty("OptType").GetInt32());
-            Assert.Equal(fileId, upload.GetProperty("OptSourceId").GetInt32());
-            Assert.Equal("logtest.txt", upload.GetProperty("OptSourceName").GetString());
-            Assert.Equal(340, signIn.GetProperty("OptType").GetInt32());
-            Assert.Equal(ServerFixture.AdminAccount, signIn.GetProperty("OptSourceName").GetString());
-            Assert.True(all.GetProperty("logOpteration").EnumerateArray().All(l => l.GetProperty("UserRealName").GetString() == "admin"));
-            Assert.Equal(1, uploads.GetProperty("totalCount").GetInt32());
-            Assert.Equal(301, uploads.GetProperty("logOpteration")[0].GetProperty("OptType").GetInt32());
+            JsonElement[] newest = all.GetProperty("logOpteration").EnumerateArray().ToArray();
+            Assert.Equal(new[] { 316, 301, 340 }, newest.Select(l => l.GetProperty("OptType").GetInt32()));
+            Assert.Equal(new[] { "logtest.txt", "logtest.txt", ServerFixture.AdminAccount }, newest.Select(l => l.GetProperty("OptSourceName").GetString()));
+            Assert.Equal(fileId, newest[0].GetProperty("OptSourceId").GetInt32());
+            Assert.All(newest, l => Assert.InRange(DateTimeOffset.FromUnixTimeMilliseconds(long.Parse(Regex.Match(l.GetProperty("OptTime").GetString(), @"\d+").Value)), start, DateTimeOffset.Now.AddSeconds(1)));
+            Assert.Equal(1, deletes.GetProperty("totalCount").GetInt32());
+            Assert.Equal(316, deletes.GetProperty("logOpteration")[0].GetProperty("OptType").GetInt32());
         }
 
         [Fact]

@@ -43,22 +43,6 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The files (finished uploads) directly in the folder, by name, for a signed-in user.
-        /// </summary>
-        public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
-        {
-            childFileList = null;
-            int result = CheckToken(token);
-            if (result == (int)EDocErrorCode.Success)
-            {
-                childFileList = _instance.DataProviderManager.DmsFileDataProvider
-                    .Query(f => f.ParentFolderId == folderId && !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading)
-                    .OrderBy(f => f.FileName).Select(ToFile).ToList();
-            }
-            return result;
-        }
-
-        /// <summary>
         /// The folder's size and counts, of what is directly in it and of all under it: the folders below it
         /// and the files in it and in them (finished uploads, deleted ones left out), with their current sizes.
         /// </summary>

@@ -14,6 +14,10 @@ namespace MelvoZa.Services
     {
         int GetTopPersonalFolderId(UserInfo user, out int personalFolderId);
 
+        int GetTopPublicFolderId(string token, out int publicFolderId);
+
+        int NewCheckFolderPermission(int userId, IEDoc2Folder folder, int permission);
+
         int GetFolderChildren(string token, int folderId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out IDocListInfo docList, bool noCalcPerm);
 
         int GetPersonFolderChildren(string token, int folderId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out IDocListInfo docList);
@@ -29,6 +33,10 @@ namespace MelvoZa.Services
         int GetTeamFolderMaxSizeDefault(string token, ref long maxSize);
 
         int ExistsFile(string token, int folderId, string fileName, bool recursive, out IEDoc2File file);
+
+        int GetChildFileList(string token, int userId, int folderId, string onlyShowFileType, int pageNum, int pageSize, string sortField, bool sortDesc, ref int totalCount, ref List<IEDoc2File> files);
+
+        int ExistsFileForLike(string token, int folderId, string fileName, bool recursive, string onlyShowFileType, bool onlyFiles, int pageSize, int pageNum, ref int totalCount, ref List<IEDoc2File> files, bool likeName, string showFileTypes);
 
         int CreateFolder(string token, int parentFolderId, string folderName, string folderCode, long maxFolderSize, long alertSize, long maxFileSize, string folderRemark, string forbiddenFileExtensions, int securityLevelId, out IEDoc2Folder folder, string userDefined = "");
 

@@ -1,3 +1,4 @@
+using MelvoZa.WebApiServer.Areas.Api.Models.Document;
 using MelvoZa.Website;
 using System;
 using System.Collections.Generic;
@@ -8,7 +9,6 @@ using Api = MelvoZa.Api;
 using Microsoft.AspNetCore.Mvc;
 using MelvoZa.Document;
 using System.Web;
-using MelvoZa.WebApiServer.Areas.Api.Models.Document;
 using MelvoZa.WebApiServer.Common;
 using Microsoft.AspNetCore.Http;
 
@@ -287,7 +287,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Document.File
             int resultCode = WebsiteUtility.Instance.DocumentManagement.GetFileById(token, fileId, out iDoc);
             if (resultCode == 0 && iDoc != null)
             {
-                WebsiteUtility.Instance.EDoc2FileManagement.GetAllFileVersion(iDoc.FileId, ref iFileVers);
+                WebsiteUtility.Instance.EDoc2FileManagement.GetAllFileVersion(iDoc.FileId, out iFileVers);
                 foreach (var item in iFileVers)
                 {
                     EDocFileVerInfo info = this.Convert(item);
