@@ -222,9 +222,8 @@ namespace MelvoZa.Tests
         /// </summary>
         private async Task<int> UploadAsync(string token)
         {
-            var content = new MultipartFormDataContent { { new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("contract")), "file", Guid.NewGuid().ToString("N") + ".txt" } };
-            HttpResponseMessage response = await server.Client.PostAsync("/upload/tempfile?token=" + token + "&folderId=" + CompanyFolderId, content);
-            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            JsonElement upload = await server.UploadAsync(token, CompanyFolderId, Guid.NewGuid().ToString("N") + ".txt", System.Text.Encoding.UTF8.GetBytes("contract"));
+            return upload.GetProperty("files")[0].GetProperty("fileId").GetInt32();
         }
 
         private async Task<JsonElement> GetAsync(string path)
