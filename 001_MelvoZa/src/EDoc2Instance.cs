@@ -129,5 +129,10 @@ namespace MelvoZa
             management.Initialize(this);
             return management;
         }
+
+        public int TeamRootFolderId
+        {
+            get { return Services.DocumentManagement.TopTeamFolderId; }
+        }
     }
 }

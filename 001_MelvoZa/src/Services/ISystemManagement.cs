@@ -15,6 +15,8 @@ namespace MelvoZa.Services
     {
         T GetInstanceCfgValue<T>(string cfgName, T defaultValue);
 
+        string GetRegisterInfo();
+
         string GetInstanceCfgImage(string cfgName);
 
         int GetConfigValue(string token, string cfgName, out string cfgValue);
@@ -132,5 +134,7 @@ namespace MelvoZa.Services
         int EditNavActivity(string token, int id);
 
         int EditNavShow(string token, int id);
+
+        void SetCacheObject(string cacheName, string key, object value, TimeSpan expiration);
     }
 }

@@ -237,5 +237,14 @@ namespace MelvoZa.Services
 
 
 
+        public void SetCacheObject(string cacheName, string key, object value, TimeSpan expiration)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetRegisterInfo()
+        {
+            throw new NotImplementedException();
+        }
     }
 }
