@@ -15,6 +15,7 @@ namespace MelvoZa
             PermCategoryManager = new PermCtrl.DocPerm.PermCategoryManager(instance);
             EDoc2InstanceConfigurationManager = new EDoc2InstanceConfigurationManager(instance);
             EDoc2TeamManager = new Team.EDoc2TeamManager(instance);
+            EDoc2UserOperationCountManager = new EDoc2UserOperationCountManager(instance);
         }
 
         public EDoc2FileVerManager EDoc2FileVerManager { get; private set; }
@@ -26,5 +27,7 @@ namespace MelvoZa
         public EDoc2InstanceConfigurationManager EDoc2InstanceConfigurationManager { get; private set; }
 
         public Team.EDoc2TeamManager EDoc2TeamManager { get; private set; }
+
+        public EDoc2UserOperationCountManager EDoc2UserOperationCountManager { get; private set; }
     }
 }

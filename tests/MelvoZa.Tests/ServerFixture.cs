@@ -128,6 +128,20 @@ namespace MelvoZa.Tests
             return System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
         }
 
+        /// <summary>
+        /// Calls a handler through the dispatcher (module, fun, the token and the form values); answers its JSON.
+        /// </summary>
+        public async Task<System.Text.Json.JsonElement> WebCoreAsync(string token, string module, string fun, params (string Key, string Value)[] values)
+        {
+            var form = new List<KeyValuePair<string, string>> { new("module", module), new("fun", fun), new("token", token) };
+            foreach (var (key, value) in values)
+            {
+                form.Add(new KeyValuePair<string, string>(key, value));
+            }
+            HttpResponseMessage response = await Client.PostAsync("/WebCore", new FormUrlEncodedContent(form));
+            return System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+
         private void Start(string file, string arguments, string folder, Dictionary<string, string> environment, StringBuilder output)
         {
             var info = new ProcessStartInfo(file, arguments)

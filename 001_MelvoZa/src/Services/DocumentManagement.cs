@@ -313,9 +313,15 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The list views configured for the entry (table DmsDocView).
+        /// </summary>
         public int GetEntyDocViewList(string token, int entryType, int entryId, out List<DocView.DocViewInfo> docViewList)
         {
-            throw new NotImplementedException();
+            docViewList = _instance.DataProviderManager.DmsDocViewDataProvider.Query(v => v.EntryType == entryType && v.EntryId == entryId)
+                .Select(v => new DocView.DocViewInfo { EntryType = v.EntryType, EntryId = v.EntryId, ViewName = v.ViewName, ConfigString = v.ConfigString, IsDefault = v.IsDefault })
+                .ToList();
+            return (int)EDocErrorCode.Success;
         }
 
         public bool IsCompanyManagementVisible()

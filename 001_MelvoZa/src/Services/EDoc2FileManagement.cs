@@ -65,5 +65,24 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        /// <summary>
+        /// The file's last version; null when there is no such file.
+        /// </summary>
+        public IEDoc2FileVer GetLastVersion(int fileId, int fileType)
+        {
+            _instance.DocumentManagement.GetFileById(fileId, out IEDoc2File file);
+            IEDoc2FileVer fileVer = null;
+            if (file != null)
+            {
+                _instance.DocumentManagement.GetFileVerById(file.FileLastVerId, out fileVer);
+            }
+            return fileVer;
+        }
+
+        public int GetFileMetaData(int fileVerId, int fileId, out List<MetaData.IEDoc2MetaObjType> objTypes)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -11,6 +11,10 @@ namespace MelvoZa.Services
     {
         int CalculatePermission(string token, int fileId, out int currentPerm, string shareCode);
 
+        IEDoc2FileVer GetLastVersion(int fileId, int fileType);
+
+        int GetFileMetaData(int fileVerId, int fileId, out List<MetaData.IEDoc2MetaObjType> objTypes);
+
         int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList);
 
         int SetFileState(string token, int fileVerId, int fileState);

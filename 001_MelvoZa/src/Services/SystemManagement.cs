@@ -156,16 +156,6 @@ namespace MelvoZa.Services
         }
 
 
-        public bool ExistFavor(string token, string fileId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool ExistFolderFavor(string token, string folderId)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetCreateOrModifyFileByUserId(string token, int pageNum, int pageSize, int userId, bool isCreate, DateTime startTime, DateTime endTime, out int pageCount, out List<IEDoc2File> files)
         {
             throw new NotImplementedException();

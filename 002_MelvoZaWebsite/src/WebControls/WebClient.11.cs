@@ -1,111 +1,25 @@
 using MelvoZa;
-using MelvoZa.App;
-using MelvoZa.ApplicationSetting;
-using MelvoZa.Attachment;
-using MelvoZa.BPM.FlowChart.Activiti;
-using MelvoZa.BPM.FlowChart.Activiti.Factories;
-using MelvoZa.BPM.FlowChart.Activiti.Helper;
-using MelvoZa.ClientRestrict;
 using MelvoZa.Common;
-using MelvoZa.Common.Crypto;
-using MelvoZa.Condition;
-using MelvoZa.Configuration;
-using MelvoZa.Core.Common.Logger;
-using MelvoZa.Create;
-using MelvoZa.Dao;
-using MelvoZa.DAO.Sql;
-using MelvoZa.DAOV3;
 using MelvoZa.Data;
-using MelvoZa.Data.Audit;
-using MelvoZa.Data.DataOperation;
-using MelvoZa.Data.Dynamic;
-using MelvoZa.Data.InfoTips;
-using MelvoZa.Data.Opm;
-using MelvoZa.Data.Org;
-using MelvoZa.Data.OuterOrg;
-using MelvoZa.Data.Sql;
-using MelvoZa.Dbo;
 using MelvoZa.Document;
-using MelvoZa.Document.DocView;
-using MelvoZa.Document.Export;
-using MelvoZa.Document.ExportRtf;
-using MelvoZa.Document.FileAttachment;
-using MelvoZa.Document.FileSample;
-using MelvoZa.Document.HistoryVersion;
-using MelvoZa.Document.Import;
-using MelvoZa.Document.Mark;
-using MelvoZa.Document.RecentView;
-using MelvoZa.Document.RecycleBin;
-using MelvoZa.Document.SmartSearch;
-using MelvoZa.DocView;
+using static MelvoZa.Document.DocView;
 using MelvoZa.Dto;
-using MelvoZa.Event;
-using MelvoZa.Exception;
-using MelvoZa.ExceptionV2;
 using MelvoZa.Favor;
-using MelvoZa.FileTransmit;
-using MelvoZa.FileTransmit.Download;
-using MelvoZa.FileTransmit.Upload;
 using MelvoZa.Form.Core;
 using MelvoZa.Form.Data;
-using MelvoZa.Fusion;
 using MelvoZa.IAppService;
-using MelvoZa.InfoTips;
-using MelvoZa.License;
-using MelvoZa.Listener;
-using MelvoZa.Log;
-using MelvoZa.Log2;
-using MelvoZa.Jalravo.Portal.Platform.Services;
 using MelvoZa.Message;
-using MelvoZa.Message2;
 using MelvoZa.MetaData;
-using MelvoZa.ModuleLog;
-using MelvoZa.ModuleLogCore;
-using MelvoZa.OuterService;
-using MelvoZa.Package.Helper;
-using MelvoZa.Permission;
-using MelvoZa.Pinyin;
-using MelvoZa.PluginOuter;
-using MelvoZa.Printer;
-using MelvoZa.Privilege;
-using MelvoZa.Read;
-using MelvoZa.RealtimeClientMethods.ServerManager;
-using MelvoZa.Relation;
-using MelvoZa.ScanCopy;
-using MelvoZa.ScanOrder;
-using MelvoZa.SearchKeyword;
-using MelvoZa.Security;
-using MelvoZa.ServiceConfiguration;
-using MelvoZa.SharedDoc;
-using MelvoZa.Sign;
-using MelvoZa.Sync;
-using MelvoZa.TableStructure;
-using MelvoZa.Updater;
-using MelvoZa.Util;
-using MelvoZa.WeChat;
-using MelvoZa.Website.Common;
-using MelvoZa.Website.ScanOrder;
-using MelvoZa.WebSite.WebApp;
-using MelvoZa.Website.WebApp;
-using MelvoZa.Website.WebApp.App.Common;
-using MelvoZa.Website.WebApp.App.RealtimeClient;
-using MelvoZa.Website.WebApp.App.ScanCopy;
-using MelvoZa.WebSite.WebApp.Config;
-using MelvoZa.Workflow.Activity;
-using MelvoZa.Workflow2;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization.Json;
-using MelvoZa.Website.App.Code.HistoryVersion;
-using MelvoZa.Document.Remapping;
-using MelvoZa.Website.App.Code.Share;
 
 namespace MelvoZa.Website.WebControls
 {
-	public class WebClient : RichClientControl
+	public partial class WebClient : RichClientControl
 	{
 		/// <summary>
 		/// 获取常用收藏夹
@@ -737,7 +651,7 @@ namespace MelvoZa.Website.WebControls
 			string name = useVer ? fileVerInfo.File_VerName : fileInfo.FileName;
 
 			int userId = OrgServiceFactory.UserService.GetCurrentUserIdentityId(token);
-			r = WebsiteUtility.Instance.DocumentManagement.GetFileUserPermission(userId, fId, out docPermission);
+			r = WebsiteUtility.Instance.DocumentManagement.GetFileUserPermission(token, fId, out docPermission);
 
 			Dictionary<string, object> docInfo = new Dictionary<string, object>();
 			SetDocValue(docInfo, "code", string.IsNullOrEmpty(code) ? string.Empty : code.ToString());
@@ -802,7 +716,7 @@ namespace MelvoZa.Website.WebControls
 			{
 				List<IEDoc2MetaObjType> objTypes;
 				r = WebsiteUtility.Instance.EDoc2FileManagement.GetFileMetaData(fileVerId, fileId, out objTypes);
-				if (r == EDoc2ErrorCode.NoError)
+				if (r == (int)EDocErrorCode.Success)
 				{
 					List<Dictionary<string, object>> objtypes = new List<Dictionary<string, object>>();
 
@@ -860,7 +774,7 @@ namespace MelvoZa.Website.WebControls
 										{
 											IEDoc2File attrFile;
 											r = WebsiteUtility.Instance.DocumentManagement.GetFileById(int.Parse(value.AttrValue), out attrFile);
-											if (r == EDoc2ErrorCode.NoError)
+											if (r == (int)EDocErrorCode.Success)
 											{
 												val["attrValue"] = attrFile.FileName;
 											}
@@ -874,7 +788,7 @@ namespace MelvoZa.Website.WebControls
 										{
 											IEDoc2Folder attrFolder;
 											r = WebsiteUtility.Instance.DocumentManagement.GetFolderById(int.Parse(value.AttrValue), out attrFolder);
-											if (r == EDoc2ErrorCode.NoError)
+											if (r == (int)EDocErrorCode.Success)
 											{
 												val["attrValue"] = attrFolder.FolderName.Replace("PublicRoot", WebsiteUtility.GetCompanyName()).Replace("PersonalRoot", WebsiteUtility.GetPersonalSpaceName());
 											}
@@ -933,8 +847,8 @@ namespace MelvoZa.Website.WebControls
 
 			List<IEDoc2MetaObjType> metaTypeList = new List<IEDoc2MetaObjType>();
 			bool updateFolderMetaData = false;
-			int r = WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderMetaTypesAndValues(folderId, EDoc2StandardModuleConst.Folder, out metaTypeList, false, out updateFolderMetaData);
-			if (r == EDoc2ErrorCode.NoError)
+			int r = WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderMetaTypesAndValues(folderId, EDoc2StandardModuleConst.Folder, ref metaTypeList, false, ref updateFolderMetaData);
+			if (r == (int)EDocErrorCode.Success)
 			{
 				foreach (var type in metaTypeList)
 				{

@@ -1,0 +1,13 @@
+namespace MelvoZa.Data
+{
+    public partial class DataProviderManager
+    {
+        public DataProviderBase<DataEntities.DmsFavoriteDataEntity> DmsFavoriteDataProvider { get; } = new DataProviderBase<DataEntities.DmsFavoriteDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFavoriteClassifyDataEntity> DmsFavoriteClassifyDataProvider { get; } = new DataProviderBase<DataEntities.DmsFavoriteClassifyDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUserOperationCountDataEntity> DmsUserOperationCountDataProvider { get; } = new DataProviderBase<DataEntities.DmsUserOperationCountDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsDocViewDataEntity> DmsDocViewDataProvider { get; } = new DataProviderBase<DataEntities.DmsDocViewDataEntity>();
+    }
+}
