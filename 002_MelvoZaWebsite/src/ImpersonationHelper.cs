@@ -23,9 +23,19 @@ namespace MelvoZa.Website
             return WebsiteUtility.Instance.OrgnizationManagement.Impersonate(publish.UserId, ip, MelvoZa.Common.ImpersonateHelper.GetAccessToken(), out token);
         }
 
+        /// <summary>
+        /// A token of the user who shared under the code, the share's id (empty when no share has it).
+        /// </summary>
         public static int ImpersonateShare(string code, string ip, out string token)
         {
-            throw new NotImplementedException();
+            token = string.Empty;
+            int.TryParse(code, out int shareId);
+            int result = WebsiteUtility.Instance.ShareManagement.GetShareById(null, shareId, out MelvoZa.Share.EDoc2Share share);
+            if (share == null)
+            {
+                return result;
+            }
+            return WebsiteUtility.Instance.OrgnizationManagement.Impersonate(share.UserId, ip, MelvoZa.Common.ImpersonateHelper.GetAccessToken(), out token);
         }
 
         public static int UndoImpersonate(string token)

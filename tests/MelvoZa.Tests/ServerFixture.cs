@@ -142,6 +142,20 @@ namespace MelvoZa.Tests
             return System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
         }
 
+        /// <summary>
+        /// Runs SQL on the test database; answers the first value it selects.
+        /// </summary>
+        public async Task<object> ExecuteScalarAsync(string sql)
+        {
+            using (var connection = new MySqlConnection(ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = connection.CreateCommand();
+                command.CommandText = sql;
+                return await command.ExecuteScalarAsync();
+            }
+        }
+
         private void Start(string file, string arguments, string folder, Dictionary<string, string> environment, StringBuilder output)
         {
             var info = new ProcessStartInfo(file, arguments)

@@ -1,3 +1,5 @@
+using MelvoZa.Share;
+
 namespace MelvoZa.Services
 {
     /// <summary>
@@ -5,6 +7,8 @@ namespace MelvoZa.Services
     /// </summary>
     public interface IShareManagement
     {
+        int GetShareById(string token, int shareId, out EDoc2Share share);
+
         int HashSharePermission(string token, int shareId, int permission, int fileId, out bool result);
     }
 }

@@ -1,12 +1,66 @@
 using System;
+using System.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
+using MelvoZa.Document;
+using MelvoZa.Share;
 
 namespace MelvoZa.Services
 {
+    /// <summary>
+    /// Shares of files and folders (tables DmsShare, DmsShareDoc, DmsShareMember).
+    /// </summary>
     public class ShareManagement : EDoc2ServiceBase, IShareManagement, IBaseManagement
     {
+        /// <summary>
+        /// The share with its files, folders and members; InvalidArgument and null when there is none.
+        /// </summary>
+        public int GetShareById(string token, int shareId, out EDoc2Share share)
+        {
+            share = null;
+            DmsShareDataEntity entity = _instance.DataProviderManager.DmsShareDataProvider.SelectByPrimaryKeys(shareId);
+            if (entity == null)
+            {
+                return (int)EDocErrorCode.InvalidArgument;
+            }
+            share = new EDoc2Share
+            {
+                ShareId = entity.ShareId, UserId = entity.UserId, UserName = entity.UserName, ShareName = entity.ShareName,
+                SharePermission = entity.SharePermission, ShareBeginTime = entity.ShareBeginTime, ShareEndTime = entity.ShareEndTime,
+                ShareTime = entity.ShareTime, ShareSp1 = entity.ShareSp1,
+                EDoc2ShareDocList = _instance.DataProviderManager.DmsShareDocDataProvider.Query(d => d.ShareId == shareId)
+                    .Select(d => new EDoc2ShareDoc { ShareId = d.ShareId, EntryId = d.EntryId, EntryName = d.EntryName, EntryType = d.EntryType }).ToList(),
+                EDoc2ShareMemberList = _instance.DataProviderManager.DmsShareMemberDataProvider.Query(m => m.ShareId == shareId)
+                    .Select(m => new EDoc2ShareMember { ShareId = m.ShareId, MemberId = m.MemberId, MemberName = m.MemberName, MemberType = m.MemberType }).ToList()
+            };
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// Whether the share gives the permission bits on the file now: the share runs at this time, holds all the bits,
+        /// and has the file or a folder the file lies in.
+        /// </summary>
         public int HashSharePermission(string token, int shareId, int permission, int fileId, out bool result)
         {
-            throw new NotImplementedException();
+            result = false;
+            int r = GetShareById(token, shareId, out EDoc2Share share);
+            if (share == null)
+            {
+                return r;
+            }
+            DateTime now = DateTime.Now;
+            if (now < share.ShareBeginTime || now > share.ShareEndTime || (share.SharePermission & permission) != permission)
+            {
+                return (int)EDocErrorCode.Success;
+            }
+            _instance.DocumentManagement.GetFileById(fileId, out IEDoc2File file);
+            if (file == null)
+            {
+                return (int)EDocErrorCode.Success;
+            }
+            string[] folderIds = file.FilePath.Split('\\');
+            result = share.EDoc2ShareDocList.Any(d => d.EntryType == 1 ? folderIds.Contains(d.EntryId.ToString()) : d.EntryId == fileId);
+            return (int)EDocErrorCode.Success;
         }
     }
 }

@@ -9,5 +9,11 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsUserOperationCountDataEntity> DmsUserOperationCountDataProvider { get; } = new DataProviderBase<DataEntities.DmsUserOperationCountDataEntity>();
 
         public DataProviderBase<DataEntities.DmsDocViewDataEntity> DmsDocViewDataProvider { get; } = new DataProviderBase<DataEntities.DmsDocViewDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsShareDataEntity> DmsShareDataProvider { get; } = new DataProviderBase<DataEntities.DmsShareDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsShareDocDataEntity> DmsShareDocDataProvider { get; } = new DataProviderBase<DataEntities.DmsShareDocDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsShareMemberDataEntity> DmsShareMemberDataProvider { get; } = new DataProviderBase<DataEntities.DmsShareMemberDataEntity>();
     }
 }
