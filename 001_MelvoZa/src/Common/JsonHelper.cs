@@ -25,5 +25,10 @@ namespace MelvoZa.Common
                 return defaultValue;
             }
         }
+
+        public static string JsonSerialize(object value)
+        {
+            return JsonConvert.SerializeObject(value);
+        }
     }
 }

@@ -15,5 +15,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsShareDocDataEntity> DmsShareDocDataProvider { get; } = new DataProviderBase<DataEntities.DmsShareDocDataEntity>();
 
         public DataProviderBase<DataEntities.DmsShareMemberDataEntity> DmsShareMemberDataProvider { get; } = new DataProviderBase<DataEntities.DmsShareMemberDataEntity>();
+
+        public DmsMessageDataProvider DmsMessageDataProvider { get; } = new DmsMessageDataProvider();
     }
 }

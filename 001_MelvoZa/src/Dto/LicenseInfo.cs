@@ -8,6 +8,11 @@ namespace MelvoZa.Dto
         public string InstanceName { get; set; }
 
         /// <summary>
+        /// The accessory products the licence adds (empty without one).
+        /// </summary>
+        public string AccessoryProducts { get; set; } = string.Empty;
+
+        /// <summary>
         /// The licence was verified.
         /// </summary>
         public bool VerifiedOk { get; set; }

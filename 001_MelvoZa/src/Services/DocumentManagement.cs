@@ -37,7 +37,7 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress)
+        public int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress = "")
         {
             throw new NotImplementedException();
         }

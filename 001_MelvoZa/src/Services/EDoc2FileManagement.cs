@@ -80,6 +80,15 @@ namespace MelvoZa.Services
             return fileVer;
         }
 
+        /// <summary>
+        /// The folder a file lies in, by the file's ParentFolderId; null when there is none.
+        /// </summary>
+        public IEDoc2Folder GetParentFolder(int parentFolderId)
+        {
+            _instance.DocumentManagement.GetFolderById(parentFolderId, out IEDoc2Folder folder);
+            return folder;
+        }
+
         public int GetFileMetaData(int fileVerId, int fileId, out List<MetaData.IEDoc2MetaObjType> objTypes)
         {
             throw new NotImplementedException();

@@ -36,7 +36,7 @@ namespace MelvoZa.Services
 
         int SendDownloadMessage(string token, int fileId, bool isFolderObj, string userHostAddress, string code = "");
 
-        int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress);
+        int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress = "");
 
         int SendPreviewMessage(string token, int fileId, string userHostAddress, string code = "");
 

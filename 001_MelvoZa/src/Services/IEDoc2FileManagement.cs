@@ -13,6 +13,8 @@ namespace MelvoZa.Services
 
         IEDoc2FileVer GetLastVersion(int fileId, int fileType);
 
+        IEDoc2Folder GetParentFolder(int parentFolderId);
+
         int GetFileMetaData(int fileVerId, int fileId, out List<MetaData.IEDoc2MetaObjType> objTypes);
 
         int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList);

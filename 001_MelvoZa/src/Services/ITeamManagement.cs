@@ -11,6 +11,8 @@ namespace MelvoZa.Services
     {
         int GetTopTeamFolderId();
 
+        string GetTeamIconModifyTimeByTeamId(int teamId);
+
         int GetTeamInfoByFolderId(int folderId, out TeamInfo team);
 
         int GetTeamUserInfoByTeamId(string token, int teamId, out TeamUserInfo teamUser);

@@ -101,5 +101,10 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        public string GetTeamIconModifyTimeByTeamId(int teamId)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -1,4 +1,3 @@
-using MelvoZa.Core.Org;
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
 using MelvoZa.Message;

@@ -1,0 +1,55 @@
+using System.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// I5: the message centre through MessagesManager: a message is listed unread, then read; deleted, it leaves.
+    /// </summary>
+    [Collection("server")]
+    public class MessageTests
+    {
+        private readonly ServerFixture server;
+
+        public MessageTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task AMessageIsListedUnreadThenRead()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await server.WebCoreAsync(token, "MessagesManager", "SetMongoMessageRead", ("msgIds", ""));
+            int msgId = (await server.WebCoreAsync(token, "MessagesManager", "Send", ("userId", "2"), ("optUserId", "2"), ("type", "0"), ("title", "T"), ("content", "Read me"), ("url", ""))).GetProperty("result").GetInt32();
+
+            JsonElement unread = await ListAsync(token, "GetMongoMsg", "0");
+            Assert.Equal(new[] { msgId }, unread.GetProperty("messages").EnumerateArray().Select(m => m.GetProperty("messageId").GetInt32()).ToArray());
+            Assert.Contains("Read me", unread.GetProperty("messages")[0].GetProperty("optContent").GetString());
+
+            Assert.Equal(0, (await server.WebCoreAsync(token, "MessagesManager", "SetMongoMessageRead", ("msgIds", msgId.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await ListAsync(token, "GetMongoMsg", "0")).GetProperty("totalCount").GetInt32());
+            Assert.True((await ListAsync(token, "GetMessages1", "1")).GetProperty("messages").EnumerateArray().Any(m => m.GetProperty("messageId").GetInt32() == msgId));
+        }
+
+        [Fact]
+        public async Task ADeletedMessageLeavesAndAnUnknownOneIsRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int msgId = (await server.WebCoreAsync(token, "MessagesManager", "Send", ("userId", "2"), ("optUserId", "2"), ("type", "0"), ("title", "T"), ("content", "Delete me"), ("url", ""))).GetProperty("result").GetInt32();
+
+            JsonElement deleted = await server.WebCoreAsync(token, "MessagesManager", "DeleteMessage", ("msgIds", msgId.ToString()), ("readState", "-1"), ("pageNum", "1"), ("pageSize", "100"));
+            Assert.Equal(0, deleted.GetProperty("result").GetInt32());
+            Assert.DoesNotContain(deleted.GetProperty("messages").EnumerateArray(), m => m.GetProperty("messageId").GetInt32() == msgId);
+            Assert.Equal(2, (await server.WebCoreAsync(token, "MessagesManager", "DeleteMessage", ("msgIds", msgId.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(2, (await server.WebCoreAsync(token, "MessagesManager", "SetMessageRead", ("msgIds", "999999"))).GetProperty("result").GetInt32());
+        }
+
+        private Task<JsonElement> ListAsync(string token, string fun, string readState)
+        {
+            return server.WebCoreAsync(token, "MessagesManager", fun, ("readState", readState), ("msgType", "0"), ("pageNum", "1"), ("pageSize", "100"));
+        }
+    }
+}
