@@ -14,8 +14,11 @@ namespace MelvoZa
             SignedInUserManager = new SignedInUserManager(instance);
             PermCategoryManager = new PermCtrl.DocPerm.PermCategoryManager(instance);
             EDoc2InstanceConfigurationManager = new EDoc2InstanceConfigurationManager(instance);
+            EDoc2FileEntityInfoManager = new EDoc2FileEntityInfoManager(instance);
             EDoc2TeamManager = new Team.EDoc2TeamManager(instance);
             EDoc2UserOperationCountManager = new EDoc2UserOperationCountManager(instance);
+            EDoc2FileOperationCountManager = new Core.Managers.Report.EDoc2FileOperationCountManager(instance);
+            EDoc2FolderManager = new EDoc2FolderManager(instance);
         }
 
         public EDoc2FileVerManager EDoc2FileVerManager { get; private set; }
@@ -26,8 +29,19 @@ namespace MelvoZa
 
         public EDoc2InstanceConfigurationManager EDoc2InstanceConfigurationManager { get; private set; }
 
+        public EDoc2FileEntityInfoManager EDoc2FileEntityInfoManager { get; private set; }
+
         public Team.EDoc2TeamManager EDoc2TeamManager { get; private set; }
 
         public EDoc2UserOperationCountManager EDoc2UserOperationCountManager { get; private set; }
+
+        public Core.Managers.Report.EDoc2FileOperationCountManager EDoc2FileOperationCountManager { get; private set; }
+
+        public EDoc2FolderManager EDoc2FolderManager { get; private set; }
+
+        public Data.DataProviderManager DataProviderManager
+        {
+            get { return instance.DataProviderManager; }
+        }
     }
 }

@@ -31,10 +31,10 @@ namespace MelvoZa.Tests
             Assert.Equal(0, (await AddAsync(token, "1", "1", "Public")).GetProperty("result").GetInt32());
             Assert.Equal(new[] { "Public", fileName }, await NamesAsync(token, fileName));
 
-            JsonElement removed = await server.WebCoreAsync(token, "WebClient", "DeleteFavoriteByIdType", ("id", fileId), ("type", "2"));
+            JsonElement removed = await server.WebCoreAsync("WebClient", "DeleteFavoriteByIdType", token, ("id", fileId), ("type", "2"));
             Assert.Equal(0, removed.GetProperty("result").GetInt32());
             Assert.Equal(new[] { "Public" }, await NamesAsync(token, fileName));
-            await server.WebCoreAsync(token, "WebClient", "DeleteFavoriteByIdType", ("id", "1"), ("type", "1"));
+            await server.WebCoreAsync("WebClient", "DeleteFavoriteByIdType", token, ("id", "1"), ("type", "1"));
         }
 
         [Fact]
@@ -45,20 +45,20 @@ namespace MelvoZa.Tests
 
             Assert.Equal(0, (await AddAsync(token, "1", "2", name)).GetProperty("result").GetInt32());
             Assert.Equal("exist", (await AddAsync(token, "1", "2", name)).GetProperty("result").GetString());
-            Assert.Equal(2, (await server.WebCoreAsync(token, "WebClient", "DeleteFavoriteByUserId", ("id", "999999"))).GetProperty("result").GetInt32());
-            Assert.Equal(0, (await server.WebCoreAsync(token, "WebClient", "AddFavoriteClassify", ("favName", name))).GetProperty("result").GetInt32());
-            Assert.Equal("exist", (await server.WebCoreAsync(token, "WebClient", "AddFavoriteClassify", ("favName", name))).GetProperty("result").GetString());
-            await server.WebCoreAsync(token, "WebClient", "DeleteFavoriteByIdType", ("id", "2"), ("type", "1"));
+            Assert.Equal(2, (await server.WebCoreAsync("WebClient", "DeleteFavoriteByUserId", token, ("id", "999999"))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("WebClient", "AddFavoriteClassify", token, ("favName", name))).GetProperty("result").GetInt32());
+            Assert.Equal("exist", (await server.WebCoreAsync("WebClient", "AddFavoriteClassify", token, ("favName", name))).GetProperty("result").GetString());
+            await server.WebCoreAsync("WebClient", "DeleteFavoriteByIdType", token, ("id", "2"), ("type", "1"));
         }
 
         private Task<JsonElement> AddAsync(string token, string type, string fvData, string favName)
         {
-            return server.WebCoreAsync(token, "WebClient", "AddFavorite", ("type", type), ("fvData", fvData), ("favName", favName));
+            return server.WebCoreAsync("WebClient", "AddFavorite", token, ("type", type), ("fvData", fvData), ("favName", favName));
         }
 
         private async Task<string[]> NamesAsync(string token, params string[] among)
         {
-            JsonElement list = await server.WebCoreAsync(token, "WebClient", "GetTopFavorites", ("sortField", "basic:name"), ("sortDesc", "true"), ("pageSize", "100"));
+            JsonElement list = await server.WebCoreAsync("WebClient", "GetTopFavorites", token, ("sortField", "basic:name"), ("sortDesc", "true"), ("pageSize", "100"));
             return list.GetProperty("mapNodes").EnumerateArray().Select(n => n.GetProperty("fvName").GetString())
                 .Where(n => n == "Public" || among.Contains(n)).ToArray();
         }

@@ -22,14 +22,14 @@ namespace MelvoZa.Tests
         public async Task AMessageIsListedUnreadThenRead()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            await server.WebCoreAsync(token, "MessagesManager", "SetMongoMessageRead", ("msgIds", ""));
-            int msgId = (await server.WebCoreAsync(token, "MessagesManager", "Send", ("userId", "2"), ("optUserId", "2"), ("type", "0"), ("title", "T"), ("content", "Read me"), ("url", ""))).GetProperty("result").GetInt32();
+            await server.WebCoreAsync("MessagesManager", "SetMongoMessageRead", token, ("msgIds", ""));
+            int msgId = (await server.WebCoreAsync("MessagesManager", "Send", token, ("userId", "2"), ("optUserId", "2"), ("type", "0"), ("title", "T"), ("content", "Read me"), ("url", ""))).GetProperty("result").GetInt32();
 
             JsonElement unread = await ListAsync(token, "GetMongoMsg", "0");
             Assert.Equal(new[] { msgId }, unread.GetProperty("messages").EnumerateArray().Select(m => m.GetProperty("messageId").GetInt32()).ToArray());
             Assert.Contains("Read me", unread.GetProperty("messages")[0].GetProperty("optContent").GetString());
 
-            Assert.Equal(0, (await server.WebCoreAsync(token, "MessagesManager", "SetMongoMessageRead", ("msgIds", msgId.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("MessagesManager", "SetMongoMessageRead", token, ("msgIds", msgId.ToString()))).GetProperty("result").GetInt32());
             Assert.Equal(0, (await ListAsync(token, "GetMongoMsg", "0")).GetProperty("totalCount").GetInt32());
             Assert.True((await ListAsync(token, "GetMessages1", "1")).GetProperty("messages").EnumerateArray().Any(m => m.GetProperty("messageId").GetInt32() == msgId));
         }
@@ -38,18 +38,18 @@ namespace MelvoZa.Tests
         public async Task ADeletedMessageLeavesAndAnUnknownOneIsRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int msgId = (await server.WebCoreAsync(token, "MessagesManager", "Send", ("userId", "2"), ("optUserId", "2"), ("type", "0"), ("title", "T"), ("content", "Delete me"), ("url", ""))).GetProperty("result").GetInt32();
+            int msgId = (await server.WebCoreAsync("MessagesManager", "Send", token, ("userId", "2"), ("optUserId", "2"), ("type", "0"), ("title", "T"), ("content", "Delete me"), ("url", ""))).GetProperty("result").GetInt32();
 
-            JsonElement deleted = await server.WebCoreAsync(token, "MessagesManager", "DeleteMessage", ("msgIds", msgId.ToString()), ("readState", "-1"), ("pageNum", "1"), ("pageSize", "100"));
+            JsonElement deleted = await server.WebCoreAsync("MessagesManager", "DeleteMessage", token, ("msgIds", msgId.ToString()), ("readState", "-1"), ("pageNum", "1"), ("pageSize", "100"));
             Assert.Equal(0, deleted.GetProperty("result").GetInt32());
             Assert.DoesNotContain(deleted.GetProperty("messages").EnumerateArray(), m => m.GetProperty("messageId").GetInt32() == msgId);
-            Assert.Equal(2, (await server.WebCoreAsync(token, "MessagesManager", "DeleteMessage", ("msgIds", msgId.ToString()))).GetProperty("result").GetInt32());
-            Assert.Equal(2, (await server.WebCoreAsync(token, "MessagesManager", "SetMessageRead", ("msgIds", "999999"))).GetProperty("result").GetInt32());
+            Assert.Equal(2, (await server.WebCoreAsync("MessagesManager", "DeleteMessage", token, ("msgIds", msgId.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(2, (await server.WebCoreAsync("MessagesManager", "SetMessageRead", token, ("msgIds", "999999"))).GetProperty("result").GetInt32());
         }
 
         private Task<JsonElement> ListAsync(string token, string fun, string readState)
         {
-            return server.WebCoreAsync(token, "MessagesManager", fun, ("readState", readState), ("msgType", "0"), ("pageNum", "1"), ("pageSize", "100"));
+            return server.WebCoreAsync("MessagesManager", fun, token, ("readState", readState), ("msgType", "0"), ("pageNum", "1"), ("pageSize", "100"));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace MelvoZa.Tests
     /// Starts the server as its README does (Program.Main in the built 003 folder) on an emptied database
     /// "melvoza_test", with the search and database-init stand-ins, and stops them after the tests.
     /// </summary>
-    public class ServerFixture : IAsyncLifetime
+    public partial class ServerFixture : IAsyncLifetime
     {
         public const string BaseUrl = "http://127.0.0.1:80";
         public const string AdminAccount = "admin";
@@ -125,20 +125,6 @@ namespace MelvoZa.Tests
             var body = new ByteArrayContent(content);
             body.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
             HttpResponseMessage response = await Client.PostAsync($"/upload/tempfile?token={token}&folderId={folderId}&fileName={Uri.EscapeDataString(fileName)}", body);
-            return System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
-        }
-
-        /// <summary>
-        /// Calls a handler through the dispatcher (module, fun, the token and the form values); answers its JSON.
-        /// </summary>
-        public async Task<System.Text.Json.JsonElement> WebCoreAsync(string token, string module, string fun, params (string Key, string Value)[] values)
-        {
-            var form = new List<KeyValuePair<string, string>> { new("module", module), new("fun", fun), new("token", token) };
-            foreach (var (key, value) in values)
-            {
-                form.Add(new KeyValuePair<string, string>(key, value));
-            }
-            HttpResponseMessage response = await Client.PostAsync("/WebCore", new FormUrlEncodedContent(form));
             return System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
         }
 
