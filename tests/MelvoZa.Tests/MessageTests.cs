@@ -6,7 +6,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I5: the message centre through MessagesManager: a message is listed unread, then read; deleted, it leaves.
+    /// I5: the message centre through MessagesManager: a message is listed unread, then read; deleted, it leaves;
+    /// the announcements through AnnouncementManager.
     /// </summary>
     [Collection("server")]
     public class MessageTests
@@ -45,6 +46,26 @@ namespace MelvoZa.Tests
             Assert.DoesNotContain(deleted.GetProperty("messages").EnumerateArray(), m => m.GetProperty("messageId").GetInt32() == msgId);
             Assert.Equal(2, (await server.WebCoreAsync("MessagesManager", "DeleteMessage", token, ("msgIds", msgId.ToString()))).GetProperty("result").GetInt32());
             Assert.Equal(2, (await server.WebCoreAsync("MessagesManager", "SetMessageRead", token, ("msgIds", "999999"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task AnAnnouncementIsListedChangedAndDeletedAndOneWithoutTitleIsRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int ancId = (await server.WebCoreAsync("AnnouncementManager", "CreateAnnouncement", token, ("ancTitle", "Maintenance"), ("ancContent", "Saturday"))).GetProperty("ancId").GetInt32();
+
+            Assert.Equal(2, (await server.WebCoreAsync("AnnouncementManager", "CreateAnnouncement", token, ("ancTitle", ""), ("ancContent", "x"))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("AnnouncementManager", "ChangeAnnouncement", token, ("ancId", ancId.ToString()), ("ancTitle", "Moved"), ("ancContent", "Sunday"))).GetProperty("result").GetInt32());
+            JsonElement first = (await AnnouncementsAsync(token))[0];
+            Assert.Equal(("Moved", "Sunday"), (first.GetProperty("ancTitle").GetString(), first.GetProperty("ancContent").GetString()));
+            Assert.Equal(0, (await server.WebCoreAsync("AnnouncementManager", "DeleteAnnouncement", token, ("ancIds", ancId.ToString()))).GetProperty("result").GetInt32());
+            Assert.DoesNotContain(await AnnouncementsAsync(token), a => a.GetProperty("id").GetInt32() == ancId);
+        }
+
+        private async Task<JsonElement[]> AnnouncementsAsync(string token)
+        {
+            JsonElement list = await server.WebCoreAsync("AnnouncementManager", "GetAllAnnouncement", token, ("pageNum", "1"), ("pageSize", "100"));
+            return list.GetProperty("announcement").EnumerateArray().ToArray();
         }
 
         private Task<JsonElement> ListAsync(string token, string fun, string readState)

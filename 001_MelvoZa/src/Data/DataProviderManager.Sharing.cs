@@ -17,5 +17,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsShareMemberDataEntity> DmsShareMemberDataProvider { get; } = new DataProviderBase<DataEntities.DmsShareMemberDataEntity>();
 
         public DmsMessageDataProvider DmsMessageDataProvider { get; } = new DmsMessageDataProvider();
+
+        public DataProviderBase<DataEntities.DmsAnnouncementDataEntity> DmsAnnouncementDataProvider { get; } = new DataProviderBase<DataEntities.DmsAnnouncementDataEntity>();
     }
 }
