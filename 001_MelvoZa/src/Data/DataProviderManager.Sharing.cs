@@ -19,5 +19,9 @@ namespace MelvoZa.Data
         public DmsMessageDataProvider DmsMessageDataProvider { get; } = new DmsMessageDataProvider();
 
         public DataProviderBase<DataEntities.DmsAnnouncementDataEntity> DmsAnnouncementDataProvider { get; } = new DataProviderBase<DataEntities.DmsAnnouncementDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFolderSubscriptionDataEntity> DmsFolderSubscriptionDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderSubscriptionDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFolderSubscriptionMemberDataEntity> DmsFolderSubscriptionMemberDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderSubscriptionMemberDataEntity>();
     }
 }

@@ -44,7 +44,7 @@ namespace MelvoZa.Message
     public enum EDoc2MessageType
     {
         Custom = 1,
-        Subscription = 2,
+        Subscription = 2048,
         TeamCreate = 4,
         AddTeammate = 8
     }

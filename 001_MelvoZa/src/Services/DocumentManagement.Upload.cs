@@ -156,6 +156,8 @@ namespace MelvoZa.Services
             {
                 AddToFolder(file.ParentFolderId, 1, fileVer.FileVerSize);
                 _instance.LogManagement.InsertLogOperation(token, MelvoZa.Log.LogOperationType.FileUpload, file.FileId, file.FileName, file.ParentFolderId, GetFolderEntity(file.ParentFolderId)?.FolderName, null);
+                GetFileById(fileId, out IEDoc2File uploaded);
+                SendSubscriptionMessages(_instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(token), uploaded, (int)MelvoZa.Log.LogOperationType.FileUpload);
             }
             return (int)EDocErrorCode.Success;
         }

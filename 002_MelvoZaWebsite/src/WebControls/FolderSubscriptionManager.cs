@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using MelvoZa.Dto.Common;
 using MelvoZa.Dto.Org;
 
 namespace MelvoZa.Website.WebControls

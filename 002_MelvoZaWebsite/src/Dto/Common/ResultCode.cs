@@ -17,6 +17,16 @@ namespace MelvoZa.Dto.Common
         KeyEmpty = 9,
         KeyError = 10,
         SendEmailError = 11,
-        CodeNoMatch = 12
+        CodeNoMatch = 12,
+
+        /// <summary>
+        /// The code the handlers answer for bad form values (as EDocErrorCode.InvalidArgument).
+        /// </summary>
+        InvalidParameters = 2,
+
+        /// <summary>
+        /// The code the handlers answer without a signed-in user.
+        /// </summary>
+        NotLogIn = 4
     }
 }

@@ -1,0 +1,7 @@
+namespace MelvoZa.Services
+{
+    public partial interface IOrgnizationManagement
+    {
+        void GetEveryOneGroupId(string token, ref int groupId);
+    }
+}
