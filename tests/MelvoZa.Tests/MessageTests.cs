@@ -7,7 +7,7 @@ namespace MelvoZa.Tests
 {
     /// <summary>
     /// I5: the message centre through MessagesManager: a message is listed unread, then read; deleted, it leaves;
-    /// the announcements through AnnouncementManager.
+    /// the messages users send each other; the announcements through AnnouncementManager.
     /// </summary>
     [Collection("server")]
     public class MessageTests
@@ -60,6 +60,32 @@ namespace MelvoZa.Tests
             Assert.Equal(("Moved", "Sunday"), (first.GetProperty("ancTitle").GetString(), first.GetProperty("ancContent").GetString()));
             Assert.Equal(0, (await server.WebCoreAsync("AnnouncementManager", "DeleteAnnouncement", token, ("ancIds", ancId.ToString()))).GetProperty("result").GetInt32());
             Assert.DoesNotContain(await AnnouncementsAsync(token), a => a.GetProperty("id").GetInt32() == ancId);
+        }
+
+        [Fact]
+        public async Task AMessageToAUserReachesItsInboxWithItsAttachmentAndOneWithoutTitleIsRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = (await server.UploadAsync(token, 1, "1_agenda" + System.Guid.NewGuid().ToString("N") + ".txt", System.Text.Encoding.UTF8.GetBytes("x"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            string title = "Meeting " + System.Guid.NewGuid().ToString("N");
+
+            Assert.Equal(0, (await SendAsync(token, title, $"{fileId};1")).GetProperty("result").GetInt32());
+            Assert.Equal(2, (await SendAsync(token, "", "")).GetProperty("result").GetInt32());
+            JsonElement inbox = await server.WebCoreAsync("MessagesManager", "GetUserInceptMessage", token, ("pageSize", "100"), ("pageNum", "1"));
+            JsonElement received = inbox.GetProperty("inceptMsgList").EnumerateArray().Single(m => m.GetProperty("msgTitle").GetString() == title);
+            Assert.Equal(fileId, received.GetProperty("msgAttachFiles")[0].GetProperty("id").GetInt32());
+            JsonElement sent = await server.WebCoreAsync("MessagesManager", "GetUserMessageListSended", token, ("pageSize", "100"), ("pageNum", "1"), ("title", title));
+            Assert.Equal(1, sent.GetProperty("sendMsgList").GetArrayLength());
+
+            string inceptId = received.GetProperty("msgId").GetInt32().ToString();
+            Assert.Equal(0, (await server.WebCoreAsync("MessagesManager", "SetMessageForReaded", token, ("inceptMsgId", inceptId))).GetProperty("result").GetInt32());
+            await server.WebCoreAsync("MessagesManager", "DeleteInceptedMessage", token, ("inceptMsgIds", inceptId));
+            Assert.Equal(2, (await server.WebCoreAsync("MessagesManager", "SetMessageForReaded", token, ("inceptMsgId", inceptId))).GetProperty("result").GetInt32());
+        }
+
+        private Task<JsonElement> SendAsync(string token, string title, string attachFiles)
+        {
+            return server.WebCoreAsync("MessagesManager", "SendMessage", token, ("msgTitle", title), ("msgContent", "At ten"), ("inceptManType", "1"), ("inceptMan", "2"), ("isUrgent", "false"), ("attachFiles", attachFiles));
         }
 
         private async Task<JsonElement[]> AnnouncementsAsync(string token)

@@ -23,5 +23,11 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsFolderSubscriptionDataEntity> DmsFolderSubscriptionDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderSubscriptionDataEntity>();
 
         public DataProviderBase<DataEntities.DmsFolderSubscriptionMemberDataEntity> DmsFolderSubscriptionMemberDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderSubscriptionMemberDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsSendMessageDataEntity> DmsSendMessageDataProvider { get; } = new DataProviderBase<DataEntities.DmsSendMessageDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsInceptMessageDataEntity> DmsInceptMessageDataProvider { get; } = new DataProviderBase<DataEntities.DmsInceptMessageDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsMessageAttachDataEntity> DmsMessageAttachDataProvider { get; } = new DataProviderBase<DataEntities.DmsMessageAttachDataEntity>();
     }
 }
