@@ -17,6 +17,8 @@ namespace MelvoZa
             EDoc2FileEntityInfoManager = new EDoc2FileEntityInfoManager(instance);
             EDoc2TeamManager = new Team.EDoc2TeamManager(instance);
             EDoc2UserOperationCountManager = new EDoc2UserOperationCountManager(instance);
+            EDoc2FolderOperationManager = new EDoc2FolderOperationManager(instance);
+
             EDoc2FileOperationCountManager = new Core.Managers.Report.EDoc2FileOperationCountManager(instance);
             EDoc2FolderManager = new EDoc2FolderManager(instance);
         }
@@ -34,6 +36,8 @@ namespace MelvoZa
         public Team.EDoc2TeamManager EDoc2TeamManager { get; private set; }
 
         public EDoc2UserOperationCountManager EDoc2UserOperationCountManager { get; private set; }
+
+        public EDoc2FolderOperationManager EDoc2FolderOperationManager { get; private set; }
 
         public Core.Managers.Report.EDoc2FileOperationCountManager EDoc2FileOperationCountManager { get; private set; }
 

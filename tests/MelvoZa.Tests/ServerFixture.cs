@@ -129,6 +129,14 @@ namespace MelvoZa.Tests
         }
 
         /// <summary>
+        /// Runs one SQL statement on the test database.
+        /// </summary>
+        public Task ExecuteAsync(string sql)
+        {
+            return ExecuteScalarAsync(sql);
+        }
+
+        /// <summary>
         /// Runs SQL on the test database; answers the first value it selects.
         /// </summary>
         public async Task<object> ExecuteScalarAsync(string sql)

@@ -7,6 +7,7 @@ namespace MelvoZa.Document
     {
         public enum FileTypeEnum
         {
+            File = 2,
             ShortCut = 32
         }
 
@@ -16,8 +17,8 @@ namespace MelvoZa.Document
         public enum FileStatus
         {
             Normal = 0,
-            StatusCheckout = 2,
-            StatusDwg = 4
+            StatusCheckout = 16,
+            StatusDwg = 8
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
@@ -95,6 +96,20 @@ namespace MelvoZa.Services
         public int GetFileMetaData(int fileVerId, int fileId, out List<MetaData.IEDoc2MetaObjType> objTypes)
         {
             throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The versions of the file, oldest first.
+        /// </summary>
+        public int GetAllFileVersion(int fileId, ref List<IEDoc2FileVer> fileVerList)
+        {
+            fileVerList = new List<IEDoc2FileVer>();
+            foreach (var entity in _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId).OrderBy(v => v.FileVerId))
+            {
+                _instance.DocumentManagement.GetFileVerById(entity.FileVerId, out IEDoc2FileVer fileVer);
+                fileVerList.Add(fileVer);
+            }
+            return (int)Common.EDocErrorCode.Success;
         }
     }
 }
