@@ -1,27 +1,13 @@
-using MelvoZa.Approval;
-using MelvoZa.Bpm;
 using MelvoZa.Common;
 using MelvoZa.Document;
-using MelvoZa.Distribute;
-using MelvoZa.Liteflow;
-using MelvoZa.Mail;
 using MelvoZa.Organization;
 using MelvoZa.Package.Log;
-using MelvoZa.Schedule;
-using MelvoZa.Sms;
-using MelvoZa.System;
 using MelvoZa.Website;
-using MelvoZa.Website.app.controllers;
-using MelvoZa.Website.Core.TreeViews;
 using MelvoZa.Website.Core.Utils;
-using MelvoZa.Website.Core.IinkEditing;
-using MelvoZa.Website.Core.OnlineEditing;
-using MelvoZa.Website.Core.OnlineEditing.Models;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System.Collections.Generic;
 
-using MelvoZa.Website.Core.Controller;
 
 using System.Linq;
 using MelvoZa.Swagger.Extensions;
