@@ -13,6 +13,8 @@ namespace MelvoZa.Data
 
         public DataProviderBase<DataEntities.DmsFileDataEntity> DmsFileDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileDataEntity>();
 
+        public DataProviderBase<DataEntities.DmsVersionStrategyDataEntity> DmsVersionStrategyDataProvider { get; } = new DataProviderBase<DataEntities.DmsVersionStrategyDataEntity>();
+
         public DataProviderBase<DataEntities.UserModel> UserDataProvider { get; } = new DataProviderBase<DataEntities.UserModel>();
 
         public DataProviderBase<DataEntities.DepartmentModel> DepartmentDataProvider { get; } = new DataProviderBase<DataEntities.DepartmentModel>();
@@ -24,6 +26,10 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.GroupMemberModel> GroupMemberDataProvider { get; } = new DataProviderBase<DataEntities.GroupMemberModel>();
 
         public DataProviderBase<DataEntities.UserPositionModel> UserPositionDataProvider { get; } = new DataProviderBase<DataEntities.UserPositionModel>();
+
+        public DataProviderBase<DataEntities.LeaderPositionModel> LeaderPositionDataProvider { get; } = new DataProviderBase<DataEntities.LeaderPositionModel>();
+
+        public DataProviderBase<DataEntities.OrgMetadataModel> OrgMetadataDataProvider { get; } = new DataProviderBase<DataEntities.OrgMetadataModel>();
 
         public DataProviderBase<DataEntities.SignedInUserModel> SignedInUserDataProvider { get; } = new DataProviderBase<DataEntities.SignedInUserModel>();
 

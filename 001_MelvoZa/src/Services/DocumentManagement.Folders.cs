@@ -21,7 +21,7 @@ namespace MelvoZa.Services
 
         private static readonly char[] InvalidNameChars = { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
 
-        private static readonly int[] TopFolderIds = { TopPublicFolderId, TopPersonalFolderId, TopCompressedFolderId, TopTeamFolderId };
+        private static readonly int[] TopFolderIds = { TopPublicFolderId, TopPersonalFolderId, TopAttachmentFolderId, TopCompressedFolderId, TopTeamFolderId };
 
         /// <summary>
         /// The personal folder of the user, made under the personal folders' top folder the first time it is asked for.
@@ -142,6 +142,7 @@ namespace MelvoZa.Services
                 entity.SecurityLevelId = securityLevelId;
             });
             folder = ToFolder(entity);
+            _instance.SearchManagement.IndexFolder(folder);
             return result;
         }
 
@@ -167,6 +168,7 @@ namespace MelvoZa.Services
                 folder.FolderName = newName.Trim();
                 Touch(folder, user);
                 _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+                _instance.SearchManagement.IndexFolder(ToFolder(folder));
             }
             return result;
         }

@@ -12,32 +12,12 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList)
-        {
-            throw new NotImplementedException();
-        }
-
         public int SetFileState(string token, int fileVerId, int fileState)
         {
             throw new NotImplementedException();
         }
 
         public int SetFileStateByFileId(string token, int fileId, int fileState)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CheckOutFileVersion(string token, int fileId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int AdminUndoCheckedOutFileVersion(string token, int fileId)
         {
             throw new NotImplementedException();
         }
@@ -71,45 +51,12 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The file's last version; null when there is no such file.
-        /// </summary>
-        public IEDoc2FileVer GetLastVersion(int fileId, int fileType)
-        {
-            _instance.DocumentManagement.GetFileById(fileId, out IEDoc2File file);
-            IEDoc2FileVer fileVer = null;
-            if (file != null)
-            {
-                _instance.DocumentManagement.GetFileVerById(file.FileLastVerId, out fileVer);
-            }
-            return fileVer;
-        }
-
-        /// <summary>
         /// The folder a file lies in, by the file's ParentFolderId; null when there is none.
         /// </summary>
         public IEDoc2Folder GetParentFolder(int parentFolderId)
         {
             _instance.DocumentManagement.GetFolderById(parentFolderId, out IEDoc2Folder folder);
             return folder;
-        }
-
-        public int GetFileMetaData(int fileVerId, int fileId, out List<MetaData.IEDoc2MetaObjType> objTypes)
-        {
-            throw new NotImplementedException();
-        }
-
-        /// <summary>
-        /// The versions of the file, oldest first.
-        /// </summary>
-        public int GetAllFileVersion(int fileId, ref List<IEDoc2FileVer> fileVerList)
-        {
-            fileVerList = new List<IEDoc2FileVer>();
-            foreach (var entity in _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId).OrderBy(v => v.FileVerId))
-            {
-                _instance.DocumentManagement.GetFileVerById(entity.FileVerId, out IEDoc2FileVer fileVer);
-                fileVerList.Add(fileVer);
-            }
-            return (int)Common.EDocErrorCode.Success;
         }
     }
 }

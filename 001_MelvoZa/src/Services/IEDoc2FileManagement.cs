@@ -11,11 +11,8 @@ namespace MelvoZa.Services
     {
         int CalculatePermission(string token, int fileId, out int currentPerm, string shareCode);
 
-        IEDoc2FileVer GetLastVersion(int fileId, int fileType);
-
         IEDoc2Folder GetParentFolder(int parentFolderId);
 
-        int GetFileMetaData(int fileVerId, int fileId, out List<MetaData.IEDoc2MetaObjType> objTypes);
 
         int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList);
 
@@ -23,7 +20,7 @@ namespace MelvoZa.Services
 
         int SetFileStateByFileId(string token, int fileId, int fileState);
 
-        int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime);
+        int CheckInFileVersion(string token, string remark, int fileId, DateTime? modifyTime);
 
         int CheckOutFileVersion(string token, int fileId);
 
@@ -39,6 +36,5 @@ namespace MelvoZa.Services
 
         int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions);
 
-        int GetAllFileVersion(int fileId, ref List<IEDoc2FileVer> fileVerList);
     }
 }
