@@ -131,14 +131,22 @@ namespace MelvoZa.Tests
         /// <summary>
         /// Runs one SQL statement on the test database.
         /// </summary>
-        public async Task ExecuteAsync(string sql)
+        public Task ExecuteAsync(string sql)
+        {
+            return ExecuteScalarAsync(sql);
+        }
+
+        /// <summary>
+        /// Runs SQL on the test database; answers the first value it selects.
+        /// </summary>
+        public async Task<object> ExecuteScalarAsync(string sql)
         {
             using (var connection = new MySqlConnection(ConnectionString))
             {
                 await connection.OpenAsync();
                 var command = connection.CreateCommand();
                 command.CommandText = sql;
-                await command.ExecuteNonQueryAsync();
+                return await command.ExecuteScalarAsync();
             }
         }
 

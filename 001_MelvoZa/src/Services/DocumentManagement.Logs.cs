@@ -17,7 +17,7 @@ namespace MelvoZa.Services
             return isFolderObj ? LogFolderOperation(token, LogOperationType.FileDownload, fileId, code) : LogFileOperation(token, LogOperationType.FileDownload, fileId, code);
         }
 
-        public int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress)
+        public int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress = "")
         {
             return LogFileOperation(token, LogOperationType.FileDownload, fileId, null);
         }

@@ -49,5 +49,14 @@ namespace MelvoZa.Services
         {
             throw new NotImplementedException();
         }
+
+        /// <summary>
+        /// The folder a file lies in, by the file's ParentFolderId; null when there is none.
+        /// </summary>
+        public IEDoc2Folder GetParentFolder(int parentFolderId)
+        {
+            _instance.DocumentManagement.GetFolderById(parentFolderId, out IEDoc2Folder folder);
+            return folder;
+        }
     }
 }

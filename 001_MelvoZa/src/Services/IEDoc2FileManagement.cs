@@ -11,6 +11,9 @@ namespace MelvoZa.Services
     {
         int CalculatePermission(string token, int fileId, out int currentPerm, string shareCode);
 
+        IEDoc2Folder GetParentFolder(int parentFolderId);
+
+
         int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList);
 
         int SetFileState(string token, int fileVerId, int fileState);

@@ -135,15 +135,6 @@ namespace MelvoZa.Services
             return 0;
         }
 
-        public bool ExistFavor(string token, string fileId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool ExistFolderFavor(string token, string folderId)
-        {
-            throw new NotImplementedException();
-        }
 
         public int GetFileListInUserPerm(string token, int pageNum, int pageSize, int userId, out int pageCount, out List<IEDoc2File> files)
         {
