@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using MySqlConnector;
 using Xunit;
 
 namespace MelvoZa.Tests
@@ -28,7 +27,7 @@ namespace MelvoZa.Tests
         {
             DateTimeOffset start = DateTimeOffset.Now.AddSeconds(-1);
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await server.UploadAsync(token, "folderId=1", "logtest.txt", new byte[10]);
+            int fileId = (await server.UploadAsync(token, 1, "logtest.txt", new byte[10])).GetProperty("files")[0].GetProperty("fileId").GetInt32();
             await server.WebCoreAsync("WebClient", "DeleteFolderFiles", token, ("files", fileId.ToString()));
 
             JsonElement all = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "3"), ("optType", ""));
@@ -88,15 +87,8 @@ namespace MelvoZa.Tests
         public async Task AuditFilesListsTheFilesHeldInAnAuditUntilReleased()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await server.UploadAsync(token, "folderId=1", "audited.txt", new byte[5]);
-            using (var connection = new MySqlConnection(server.ConnectionString))
-            {
-                await connection.OpenAsync();
-                var command = connection.CreateCommand();
-                command.CommandText = "UPDATE DmsFile SET FileCurrentOperatorId = 2, FileCurrentOperatorName = 'admin' WHERE FileId = @fileId";
-                command.Parameters.AddWithValue("@fileId", fileId);
-                await command.ExecuteNonQueryAsync();
-            }
+            int fileId = (await server.UploadAsync(token, 1, "audited.txt", new byte[5])).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await server.ExecuteAsync($"UPDATE DmsFile SET FileCurrentOperatorId = 2, FileCurrentOperatorName = 'admin' WHERE FileId = {fileId}");
 
             JsonElement held = await server.WebCoreAsync("AdminAllAuditFilesManager", "GetAllAuditFileList", token, ("pageNum", "1"), ("pageSize", "100"));
             await server.WebCoreAsync("AdminAllAuditFilesManager", "ChangeAuditFile", token, ("fileIds", fileId.ToString()));

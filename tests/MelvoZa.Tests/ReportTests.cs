@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Xunit;
@@ -22,8 +23,8 @@ namespace MelvoZa.Tests
         public async Task SizeReportListsFilesLargestFirstWithTheirSizes()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            await server.UploadAsync(token, "folderId=1", "rptsize-small.txt", new byte[1200]);
-            await server.UploadAsync(token, "folderId=1", "rptsize-large.txt", new byte[3000]);
+            await server.UploadAsync(token, 1, "rptsize-small.txt", new byte[1200]);
+            await server.UploadAsync(token, 1, "rptsize-large.txt", new byte[3000]);
 
             JsonElement report = await server.WebCoreAsync("RptFileSizeSortManager", "GetAllRptFileSizeSort", token, ("pageNum", "1"), ("pageSize", "10"), ("miniSize", "0"), ("maxSize", "maxValue"), ("fileName", "rptsize"));
             JsonElement large = await server.WebCoreAsync("RptFileSizeSortManager", "GetAllRptFileSizeSort", token, ("pageNum", "1"), ("pageSize", "10"), ("miniSize", "2000"), ("maxSize", "maxValue"), ("fileName", "rptsize"));
@@ -48,7 +49,7 @@ namespace MelvoZa.Tests
         public async Task NewFilesChartCountsTodaysUploadsOfTheFolder()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await server.UploadAsync(token, "folderId=1", "rptchart.txt", new byte[50]);
+            int fileId = (await server.UploadAsync(token, 1, "rptchart.txt", new byte[50])).GetProperty("files")[0].GetProperty("fileId").GetInt32();
 
             JsonElement days = await server.WebCoreAsync("RptSpaceUsedRate", "NewFileSizeInFolderChart", token, ("folderId", "1"), ("tNew", "1"), ("type", "1"));
             JsonElement unknownFolder = await server.WebCoreAsync("RptSpaceUsedRate", "NewFileSizeInFolderChart", token, ("folderId", "999999"), ("tNew", "1"), ("type", "1"));
@@ -63,9 +64,11 @@ namespace MelvoZa.Tests
         public async Task UpdateReportCountsTheNewVersionsOfAFile()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await server.UploadAsync(token, "folderId=1", "rptupdate.txt", new byte[20]);
-            await server.UploadAsync(token, $"fileId={fileId}&strategy=majorUpgrade", "rptupdate.txt", new byte[30]);
-            await server.UploadAsync(token, $"fileId={fileId}&strategy=minorUpgrade", "rptupdate.txt", new byte[40]);
+            int fileId = (await server.UploadAsync(token, 1, "rptupdate.txt", new byte[20])).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            foreach (string strategy in new[] { "majorUpgrade", "minorUpgrade" })
+            {
+                await server.Client.PostAsync($"/upload/tempfile?token={token}&fileId={fileId}&strategy={strategy}&fileName=rptupdate.txt", new ByteArrayContent(new byte[30]));
+            }
 
             JsonElement report = await server.WebCoreAsync("RptFileUpdate", "GetAllRptFileOperationCount", token, ("folderId", "1"), ("recursive", "1"), ("searchString", "rptupdate"));
             JsonElement noFolder = await server.WebCoreAsync("RptFileUpdate", "GetAllRptFileOperationCount", token, ("folderId", "999999"), ("recursive", "1"));
@@ -82,7 +85,7 @@ namespace MelvoZa.Tests
         public async Task StatisticsCountTheUploadedFilesByTypeFolderAndDay()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            await server.UploadAsync(token, "folderId=1", "stat.stattest", new byte[70]);
+            await server.UploadAsync(token, 1, "stat.stattest", new byte[70]);
 
             JsonElement types = await server.WebCoreAsync("StatisticsManager", "GetFileTypeStatistics", token, ("folderId", "1"), ("pageNum", "1"), ("pageSize", "100"), ("isContainChildFolder", "true"));
             JsonElement uploads = await server.WebCoreAsync("StatisticsManager", "GetDownUpladStatiscs", token);
