@@ -15,7 +15,7 @@ namespace MelvoZa.Services
     public partial class DocumentManagement
     {
         /// <summary>
-        /// One page of the files (normal, not deleted) that the search condition (the XML of a search: its
+        /// One page of the files (uploaded, not deleted) that the search condition (the XML of a search: its
         /// SearchString and SearchSort) selects, largest first unless the sort ends with "asc". The search string
         /// holds "+Field:(value)" clauses, or " and Field>=value" clauses for a database search: a file name matches
         /// a part of it; a size (FileVerSize, filesize) lies in a range "[a TO b]" whose empty bound is open.
@@ -30,7 +30,7 @@ namespace MelvoZa.Services
             XElement condition = XDocument.Parse(searchXml).Root.Element("SearchCondition");
             string search = (string)condition.Element("SearchString") ?? string.Empty;
             string sort = (string)condition.Element("SearchSort") ?? string.Empty;
-            IEnumerable<DmsFileDataEntity> selected = _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState == (int)EDoc2FileStatus.Normal);
+            IEnumerable<DmsFileDataEntity> selected = _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading);
             foreach (Match clause in Regex.Matches(search, @"[+]?(\w+):\((.*?)\)(?=\s*[+]?\w+:\(|\s*$)"))
             {
                 selected = selected.Where(FileFilter(clause.Groups[1].Value, "=", clause.Groups[2].Value.Trim()));
@@ -80,7 +80,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// At most maxCount files (normal, not deleted) of the folder, and with recursive also of the folders below
+        /// At most maxCount files (uploaded, not deleted) of the folder, and with recursive also of the folders below
         /// it, sorted by the property of the file that sortField names (by file id when empty).
         /// </summary>
         public int GetChildFileList(string token, int folderId, int maxCount, string sortField, bool sortDesc, bool recursive, out List<IEDoc2File> childFileList)
@@ -196,7 +196,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The files (normal, not deleted) of the folder and the folders below it; none when there is no such folder.
+        /// The files (uploaded, not deleted) of the folder and the folders below it; none when there is no such folder.
         /// </summary>
         private List<DmsFileDataEntity> FilesBelow(int folderId)
         {
@@ -206,7 +206,7 @@ namespace MelvoZa.Services
                 return new List<DmsFileDataEntity>();
             }
             string path = folder.FolderPath, below = folder.FolderPath + "\\";
-            return _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState == (int)EDoc2FileStatus.Normal && (f.FilePath == path || f.FilePath.StartsWith(below))).ToList();
+            return _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading && (f.FilePath == path || f.FilePath.StartsWith(below))).ToList();
         }
 
         private static Func<DmsFileDataEntity, bool> FileFilter(string field, string comparison, string value)

@@ -18,7 +18,7 @@ namespace MelvoZa.Core.Managers.Report
         }
 
         /// <summary>
-        /// The ids, comma-separated, of the files (normal, not deleted) in the folder, and with recursive 1 also in the
+        /// The ids, comma-separated, of the files (uploaded, not deleted) in the folder, and with recursive 1 also in the
         /// folders below it; empty when there is no such folder.
         /// </summary>
         public void GetFilesByFolderId(int folderId, int recursive, ref string filesStr)
@@ -30,7 +30,7 @@ namespace MelvoZa.Core.Managers.Report
                 return;
             }
             string below = folder.FolderPath + "\\";
-            IList<DmsFileDataEntity> files = instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState == (int)EDoc2FileStatus.Normal
+            IList<DmsFileDataEntity> files = instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading
                 && (f.ParentFolderId == folderId || (recursive == 1 && f.FilePath.StartsWith(below))));
             filesStr = string.Join(",", files.Select(f => f.FileId));
         }
