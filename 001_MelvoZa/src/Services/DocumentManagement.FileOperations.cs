@@ -361,10 +361,5 @@ namespace MelvoZa.Services
             };
             return entity == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
         }
-
-        public int GetFileUserPermission(string token, int fileId, out int permission)
-        {
-            throw new NotImplementedException();
-        }
     }
 }

@@ -287,7 +287,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Document.File
             int resultCode = WebsiteUtility.Instance.DocumentManagement.GetFileById(token, fileId, out iDoc);
             if (resultCode == 0 && iDoc != null)
             {
-                WebsiteUtility.Instance.EDoc2FileManagement.GetAllFileVersion(iDoc.FileId, ref iFileVers);
+                WebsiteUtility.Instance.EDoc2FileManagement.GetAllFileVersion(iDoc.FileId, out iFileVers);
                 foreach (var item in iFileVers)
                 {
                     EDocFileVerInfo info = this.Convert(item);
