@@ -99,5 +99,26 @@ namespace MelvoZa.Tests
             Assert.Equal(5, file.GetProperty("size").GetInt64());
             Assert.DoesNotContain(fileId, released.GetProperty("files").EnumerateArray().Select(f => f.GetProperty("id").GetInt32()));
         }
+
+        [Fact]
+        public async Task DownloadIsWrittenToMyOperationLog()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = (await server.UploadAsync(token, 1, "logdownload.txt", new byte[8])).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            HttpResponseMessage check = await server.Client.PostAsync($"/DownLoad/DownLoadCheck?token={token}", new FormUrlEncodedContent(new Dictionary<string, string> { { "fileIds", fileId.ToString() } }));
+            string hash = JsonDocument.Parse(await check.Content.ReadAsStringAsync()).RootElement.GetProperty("RegionHash").GetString();
+            HttpResponseMessage download = await server.Client.PostAsync($"/DownLoad?regionHash={Uri.EscapeDataString(hash)}&token={token}", new FormUrlEncodedContent(new Dictionary<string, string> { { "async", "false" } }));
+
+            Assert.Equal(8, (await download.Content.ReadAsByteArrayAsync()).Length);
+            JsonElement downloads = default;
+            for (int i = 0; i < 20 && (i == 0 || downloads.GetProperty("totalCount").GetInt32() == 0); i++)
+            {
+                await Task.Delay(i == 0 ? 0 : 250);
+                downloads = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "10"), ("optType", "314"), ("sourceName", "logdownload"));
+            }
+
+            Assert.Equal(1, downloads.GetProperty("totalCount").GetInt32());
+            Assert.Equal(fileId, downloads.GetProperty("logOpteration")[0].GetProperty("OptSourceId").GetInt32());
+        }
     }
 }
