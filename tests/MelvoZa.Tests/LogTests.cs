@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using MySqlConnector;
 using Xunit;
 
 namespace MelvoZa.Tests
@@ -28,7 +27,7 @@ namespace MelvoZa.Tests
         {
             DateTimeOffset start = DateTimeOffset.Now.AddSeconds(-1);
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await server.UploadAsync(token, "folderId=1", "logtest.txt", new byte[10]);
+            int fileId = (await server.UploadAsync(token, 1, "logtest.txt", new byte[10])).GetProperty("files")[0].GetProperty("fileId").GetInt32();
             await server.WebCoreAsync("WebClient", "DeleteFolderFiles", token, ("files", fileId.ToString()));
 
             JsonElement all = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "3"), ("optType", ""));
@@ -88,15 +87,8 @@ namespace MelvoZa.Tests
         public async Task AuditFilesListsTheFilesHeldInAnAuditUntilReleased()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await server.UploadAsync(token, "folderId=1", "audited.txt", new byte[5]);
-            using (var connection = new MySqlConnection(server.ConnectionString))
-            {
-                await connection.OpenAsync();
-                var command = connection.CreateCommand();
-                command.CommandText = "UPDATE DmsFile SET FileCurrentOperatorId = 2, FileCurrentOperatorName = 'admin' WHERE FileId = @fileId";
-                command.Parameters.AddWithValue("@fileId", fileId);
-                await command.ExecuteNonQueryAsync();
-            }
+            int fileId = (await server.UploadAsync(token, 1, "audited.txt", new byte[5])).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await server.ExecuteAsync($"UPDATE DmsFile SET FileCurrentOperatorId = 2, FileCurrentOperatorName = 'admin' WHERE FileId = {fileId}");
 
             JsonElement held = await server.WebCoreAsync("AdminAllAuditFilesManager", "GetAllAuditFileList", token, ("pageNum", "1"), ("pageSize", "100"));
             await server.WebCoreAsync("AdminAllAuditFilesManager", "ChangeAuditFile", token, ("fileIds", fileId.ToString()));
@@ -106,6 +98,27 @@ namespace MelvoZa.Tests
             Assert.Equal("admin", file.GetProperty("currentOperator").GetString());
             Assert.Equal(5, file.GetProperty("size").GetInt64());
             Assert.DoesNotContain(fileId, released.GetProperty("files").EnumerateArray().Select(f => f.GetProperty("id").GetInt32()));
+        }
+
+        [Fact]
+        public async Task DownloadIsWrittenToMyOperationLog()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = (await server.UploadAsync(token, 1, "logdownload.txt", new byte[8])).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            HttpResponseMessage check = await server.Client.PostAsync($"/DownLoad/DownLoadCheck?token={token}", new FormUrlEncodedContent(new Dictionary<string, string> { { "fileIds", fileId.ToString() } }));
+            string hash = JsonDocument.Parse(await check.Content.ReadAsStringAsync()).RootElement.GetProperty("RegionHash").GetString();
+            HttpResponseMessage download = await server.Client.PostAsync($"/DownLoad?regionHash={Uri.EscapeDataString(hash)}&token={token}", new FormUrlEncodedContent(new Dictionary<string, string> { { "async", "false" } }));
+
+            Assert.Equal(8, (await download.Content.ReadAsByteArrayAsync()).Length);
+            JsonElement downloads = default;
+            for (int i = 0; i < 20 && (i == 0 || downloads.GetProperty("totalCount").GetInt32() == 0); i++)
+            {
+                await Task.Delay(i == 0 ? 0 : 250);
+                downloads = await server.WebCoreAsync("MyLogOptQueryManager", "LoadLogOperationByCondition", token, ("pageNum", "1"), ("pageSize", "10"), ("optType", "314"), ("sourceName", "logdownload"));
+            }
+
+            Assert.Equal(1, downloads.GetProperty("totalCount").GetInt32());
+            Assert.Equal(fileId, downloads.GetProperty("logOpteration")[0].GetProperty("OptSourceId").GetInt32());
         }
     }
 }
