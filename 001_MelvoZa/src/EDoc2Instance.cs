@@ -25,6 +25,7 @@ namespace MelvoZa
             MessageManagement = Create<MessageManagement>();
             MetaDataManagement = Create<MetaDataManagement>();
             SearchManagement = Create<SearchManagement>();
+            SensitiveWordFilterManagement = Create<SensitiveWordFilterManagement>();
             OrgnizationManagement = Create<OrgnizationManagement>();
             RegionManagement = Create<RegionManagement>();
             RegionStorageManagement = Create<RegionStorageManagement>();
@@ -134,6 +135,8 @@ namespace MelvoZa
         public ITeamManagement TeamManagement { get; private set; }
 
         public ISearchManagement SearchManagement { get; private set; }
+
+        public ISensitiveWordFilterManagement SensitiveWordFilterManagement { get; private set; }
 
         public PermCtrl.PermModule PermModule { get; } = new PermCtrl.PermModule();
 

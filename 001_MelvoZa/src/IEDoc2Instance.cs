@@ -77,6 +77,8 @@ namespace MelvoZa
 
         ISearchManagement SearchManagement { get; }
 
+        ISensitiveWordFilterManagement SensitiveWordFilterManagement { get; }
+
         IWatermarkManagement WatermarkManagement { get; }
 
         PermCtrl.PermModule PermModule { get; }
