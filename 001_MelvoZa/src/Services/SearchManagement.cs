@@ -79,12 +79,13 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The files that the query (Lucene syntax over the file index's fields) finds, a page of them (pageNum from 1).
+        /// The files that the query (Lucene syntax over the file index's fields) finds, a page of them (pageNum from 1);
+        /// those deleted since they were indexed are left out.
         /// </summary>
         public int FileSearch(string searchString, int pageNum, int pageSize, ref long dataTotal, ref IList<FileData> fileDatas)
         {
             fileDatas = ESClientProvider.GetESSearchClient().SearchByQueryString<FileData>("file", searchString, Math.Max(pageNum - 1, 0) * pageSize, pageSize, out dataTotal)
-                .Where(f => !f.IsDeleted).ToList();
+                .Where(f => _instance.DataProviderManager.DmsFileDataProvider.SelectByPrimaryKeys(f.FileId) is DmsFileDataEntity file && !file.IsDeleted).ToList();
             return (int)EDocErrorCode.Success;
         }
 
