@@ -236,6 +236,10 @@ namespace MelvoZa.Services
             {
                 return EDoc2WebCode.DS_FileNotFound;
             }
+            if (file.FileState == (int)EDoc2FileStatus.CheckedOut && file.FileCurrentOperatorId != userId)
+            {
+                return EDoc2WebCode.DS_FileCheckedOut;
+            }
             DmsFileVerDataEntity last = _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId && v.FileVerState == (int)EDoc2FileStatus.Normal)
                 .OrderByDescending(v => v.FileVerNum).ThenByDescending(v => v.FileSubVerNum).FirstOrDefault();
             int verNum = last == null ? 1 : (minor ? last.FileVerNum : last.FileVerNum + 1);
@@ -347,12 +351,14 @@ namespace MelvoZa.Services
                 SecurityLevelId = entity.SecurityLevelId,
                 FileType = entity.FileType,
                 IsDeleted = entity.IsDeleted,
+                FileDeleteTime = entity.FileDeleteTime,
+                FileDeleteOperatorName = entity.FileDeleteOperatorName,
                 FileCurrentOperatorId = entity.FileCurrentOperatorId,
                 FileCurrentOperatorName = entity.FileCurrentOperatorName
             };
         }
 
-        private static IEDoc2FileVer ToFileVer(DmsFileVerDataEntity entity)
+        internal static IEDoc2FileVer ToFileVer(DmsFileVerDataEntity entity)
         {
             return entity == null ? null : new IEDoc2FileVer
             {
@@ -365,7 +371,8 @@ namespace MelvoZa.Services
                 File_SubVerNum = entity.FileSubVerNum,
                 File_Remark = entity.FileVerRemark,
                 File_CreateOperator = entity.FileVerCreateOperator,
-                File_CreateTime = entity.FileVerCreateTime
+                File_CreateTime = entity.FileVerCreateTime,
+                File_VerCode = entity.FileVerNum + "." + entity.FileSubVerNum
             };
         }
     }

@@ -12,32 +12,12 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetAllFileVersion(string token, int fileId, out List<IEDoc2FileVer> fileVerList)
-        {
-            throw new NotImplementedException();
-        }
-
         public int SetFileState(string token, int fileVerId, int fileState)
         {
             throw new NotImplementedException();
         }
 
         public int SetFileStateByFileId(string token, int fileId, int fileState)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CheckOutFileVersion(string token, int fileId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int AdminUndoCheckedOutFileVersion(string token, int fileId)
         {
             throw new NotImplementedException();
         }
@@ -68,20 +48,6 @@ namespace MelvoZa.Services
         public int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions)
         {
             throw new NotImplementedException();
-        }
-
-        /// <summary>
-        /// The versions of the file, oldest first.
-        /// </summary>
-        public int GetAllFileVersion(int fileId, ref List<IEDoc2FileVer> fileVerList)
-        {
-            fileVerList = new List<IEDoc2FileVer>();
-            foreach (var entity in _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId).OrderBy(v => v.FileVerId))
-            {
-                _instance.DocumentManagement.GetFileVerById(entity.FileVerId, out IEDoc2FileVer fileVer);
-                fileVerList.Add(fileVer);
-            }
-            return (int)Common.EDocErrorCode.Success;
         }
     }
 }

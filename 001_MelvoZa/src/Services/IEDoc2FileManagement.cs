@@ -17,7 +17,7 @@ namespace MelvoZa.Services
 
         int SetFileStateByFileId(string token, int fileId, int fileState);
 
-        int CheckInFileVersion(string token, string remark, int fileId, DateTime modifyTime);
+        int CheckInFileVersion(string token, string remark, int fileId, DateTime? modifyTime);
 
         int CheckOutFileVersion(string token, int fileId);
 
@@ -33,6 +33,5 @@ namespace MelvoZa.Services
 
         int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions);
 
-        int GetAllFileVersion(int fileId, ref List<IEDoc2FileVer> fileVerList);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace MelvoZa.Dto.Org
 {
@@ -26,5 +27,14 @@ namespace MelvoZa.Dto.Org
         public string Remarks { get; set; }
 
         public int Level { get; set; }
+
+        /// <summary>
+        /// For a custom push: the users and departments it goes to, by id, and their names, each followed by ','.
+        /// </summary>
+        public Dictionary<int, string> userInfo { get; set; }
+
+        public Dictionary<int, string> detpartInfo { get; set; }
+
+        public string name { get; set; }
     }
 }
