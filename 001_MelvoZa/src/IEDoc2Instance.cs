@@ -79,6 +79,8 @@ namespace MelvoZa
 
         ISearchManagement SearchManagement { get; }
 
+        ISensitiveWordFilterManagement SensitiveWordFilterManagement { get; }
+
         IWatermarkManagement WatermarkManagement { get; }
 
         PermCtrl.PermModule PermModule { get; }
