@@ -71,9 +71,22 @@ namespace MelvoZa.Services
             return fileIds.Select(id => _instance.EDoc2FileManagement.AdminUndoCheckedOutFileVersion(token, id)).FirstOrDefault(r => r != EDoc2WebCode.OK);
         }
 
+        /// <summary>
+        /// Binds to each uploaded file's latest version (by file id) its metadata types with their values; the
+        /// first refusal stops.
+        /// </summary>
         public int SaveUploadFileMeta(string token, Dictionary<string, List<IEDoc2MetaObjType>> fileMetaObjTypes)
         {
-            throw new NotImplementedException();
+            foreach (var pair in fileMetaObjTypes)
+            {
+                int lastVerId = 0;
+                int result = _instance.EDoc2FileManagement.UpdateFileMeta(token, pair.Value, int.Parse(pair.Key), ref lastVerId);
+                if (result != EDoc2WebCode.OK)
+                {
+                    return result;
+                }
+            }
+            return EDoc2WebCode.OK;
         }
     }
 }

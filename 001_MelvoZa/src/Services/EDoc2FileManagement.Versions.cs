@@ -237,9 +237,18 @@ namespace MelvoZa.Services
             return EDoc2WebCode.OK;
         }
 
+        /// <summary>
+        /// The metadata types, with their values, bound to a version of the file.
+        /// </summary>
         public int GetFileMetaData(int fileVerId, int fileId, out List<IEDoc2MetaObjType> metaObjTypes)
         {
-            throw new NotImplementedException();
+            metaObjTypes = new List<IEDoc2MetaObjType>();
+            int result = _instance.DocumentManagement.GetFileVerById(fileVerId, out IEDoc2FileVer fileVer);
+            if (result != EDoc2WebCode.OK || fileVer.File_Id != fileId)
+            {
+                return EDoc2WebCode.DS_FileVersionNotFoundById;
+            }
+            return _instance.EDoc2MetaDataManagement.GetMetaObjTypes(FileVersionObjType, fileVerId, ref metaObjTypes);
         }
 
         public int SetFileTag(string fileTag, int fileId)
@@ -254,12 +263,17 @@ namespace MelvoZa.Services
 
         public int UpdateFileMeta(string token, List<IEDoc2MetaObjType> metaObjTypes, int fileId, ref int lastVerId)
         {
-            throw new NotImplementedException();
+            return UpdataFileMetaData(token, metaObjTypes, fileId, ref lastVerId);
         }
 
-        public int GetMetaTypesAndValues(string token, int folderId, out List<IEDoc2MetaObjType> metaObjTypes)
+        /// <summary>
+        /// The metadata types, with their values, of the file's latest version, for a signed-in user.
+        /// </summary>
+        public int GetMetaTypesAndValues(string token, int fileId, out List<IEDoc2MetaObjType> metaObjTypes)
         {
-            throw new NotImplementedException();
+            metaObjTypes = new List<IEDoc2MetaObjType>();
+            int result = _instance.DocumentManagement.GetFileById(token, fileId, out IEDoc2File file);
+            return result == EDoc2WebCode.OK ? GetMetaTypesAndValues(fileId, ref metaObjTypes) : result;
         }
 
         private int DeleteOldVersions(string token, int fileId, bool minor)

@@ -88,9 +88,16 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The metadata types of objType of the folder (and, unless onlySelf, those its parents pass on), for a
+        /// signed-in user.
+        /// </summary>
         public int GetDefFolderMetaTypesAndValues(string token, int folderId, int objType, out List<IEDoc2MetaObjType> metaObjTypes, bool onlySelf, out bool isPrevInherit)
         {
-            throw new NotImplementedException();
+            metaObjTypes = new List<IEDoc2MetaObjType>();
+            isPrevInherit = false;
+            int result = _instance.DocumentManagement.GetFolderById(token, folderId, out IEDoc2Folder folder);
+            return result == EDoc2WebCode.OK ? GetFolderMetaTypesAndValues(folderId, objType, ref metaObjTypes, onlySelf, ref isPrevInherit) : result;
         }
     }
 }
