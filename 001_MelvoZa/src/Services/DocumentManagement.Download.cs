@@ -43,6 +43,40 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// Records a download of the file (or folder) in the operation log, with the address it went to and the
+        /// publish code it came through.
+        /// </summary>
+        public int SendDownloadMessage(string token, int fileId, bool isFolderObj, string userHostAddress, string code = "")
+        {
+            string name;
+            int parentId;
+            if (isFolderObj)
+            {
+                DmsFolderDataEntity folder = GetFolderEntity(fileId);
+                name = folder?.FolderName;
+                parentId = folder?.ParentFolderId ?? 0;
+            }
+            else
+            {
+                DmsFileDataEntity file = GetFileEntity(fileId);
+                name = file?.FileName;
+                parentId = file?.ParentFolderId ?? 0;
+            }
+            if (name == null)
+            {
+                return isFolderObj ? EDoc2WebCode.DS_FolderNotFound : EDoc2WebCode.DS_FileNotFound;
+            }
+            DmsFolderDataEntity parent = GetFolderEntity(parentId);
+            _instance.LogManagement.InsertLogOperation(token, Log.LogOperationType.FileDownload, fileId, name, parentId, parent?.FolderName, string.IsNullOrEmpty(code) ? userHostAddress : userHostAddress + " " + code);
+            return EDoc2WebCode.OK;
+        }
+
+        public int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress)
+        {
+            return SendDownloadMessage(token, fileId, false, userHostAddress);
+        }
+
+        /// <summary>
         /// The files (finished uploads) directly in the folder, by name, for a signed-in user.
         /// </summary>
         public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)

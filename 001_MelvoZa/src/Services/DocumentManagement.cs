@@ -32,16 +32,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int SendDownloadMessage(string token, int fileId, bool isFolderObj, string userHostAddress, string code = "")
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress)
-        {
-            throw new NotImplementedException();
-        }
-
         public int SendPreviewMessage(string token, int fileId, string userHostAddress, string code = "")
         {
             throw new NotImplementedException();
