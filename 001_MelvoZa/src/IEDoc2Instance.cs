@@ -77,6 +77,8 @@ namespace MelvoZa
 
         ITeamManagement TeamManagement { get; }
 
+        ISearchManagement SearchManagement { get; }
+
         IWatermarkManagement WatermarkManagement { get; }
 
         PermCtrl.PermModule PermModule { get; }

@@ -129,6 +129,20 @@ namespace MelvoZa.Tests
         }
 
         /// <summary>
+        /// Runs one SQL statement on the test database.
+        /// </summary>
+        public async Task ExecuteAsync(string sql)
+        {
+            using (var connection = new MySqlConnection(ConnectionString))
+            {
+                await connection.OpenAsync();
+                var command = connection.CreateCommand();
+                command.CommandText = sql;
+                await command.ExecuteNonQueryAsync();
+            }
+        }
+
+        /// <summary>
         /// Downloads a file: the download check, then the download of what it allows.
         /// </summary>
         public async Task<byte[]> DownloadAsync(string token, int fileId)

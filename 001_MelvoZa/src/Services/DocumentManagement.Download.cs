@@ -43,56 +43,6 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Records a download of the file (or folder) in the operation log, with the address it went to and the
-        /// publish code it came through.
-        /// </summary>
-        public int SendDownloadMessage(string token, int fileId, bool isFolderObj, string userHostAddress, string code = "")
-        {
-            string name;
-            int parentId;
-            if (isFolderObj)
-            {
-                DmsFolderDataEntity folder = GetFolderEntity(fileId);
-                name = folder?.FolderName;
-                parentId = folder?.ParentFolderId ?? 0;
-            }
-            else
-            {
-                DmsFileDataEntity file = GetFileEntity(fileId);
-                name = file?.FileName;
-                parentId = file?.ParentFolderId ?? 0;
-            }
-            if (name == null)
-            {
-                return isFolderObj ? EDoc2WebCode.DS_FolderNotFound : EDoc2WebCode.DS_FileNotFound;
-            }
-            DmsFolderDataEntity parent = GetFolderEntity(parentId);
-            _instance.LogManagement.InsertLogOperation(token, Log.LogOperationType.FileDownload, fileId, name, parentId, parent?.FolderName, string.IsNullOrEmpty(code) ? userHostAddress : userHostAddress + " " + code);
-            return EDoc2WebCode.OK;
-        }
-
-        public int SendFileVersionDownloadMessage(string token, int fileId, string userHostAddress)
-        {
-            return SendDownloadMessage(token, fileId, false, userHostAddress);
-        }
-
-        /// <summary>
-        /// The files (finished uploads) directly in the folder, by name, for a signed-in user.
-        /// </summary>
-        public int GetChildFileList(string token, int folderId, out List<IEDoc2File> childFileList)
-        {
-            childFileList = null;
-            int result = CheckToken(token);
-            if (result == (int)EDocErrorCode.Success)
-            {
-                childFileList = _instance.DataProviderManager.DmsFileDataProvider
-                    .Query(f => f.ParentFolderId == folderId && !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading)
-                    .OrderBy(f => f.FileName).Select(ToFile).ToList();
-            }
-            return result;
-        }
-
-        /// <summary>
         /// The folder's size and counts, of what is directly in it and of all under it: the folders below it
         /// and the files in it and in them (finished uploads, deleted ones left out), with their current sizes.
         /// </summary>

@@ -39,6 +39,15 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// The company folder, the top of the public folders.
+        /// </summary>
+        public int GetTopPublicFolderId(string token, out int publicFolderId)
+        {
+            publicFolderId = TopPublicFolderId;
+            return CheckToken(token);
+        }
+
+        /// <summary>
         /// One page of the folder's children (its folders first, then its files) as the lists show them; without a
         /// page size (in the arguments or the instance's DocListPageSize) the page holds them all.
         /// argsXml: &lt;GetListArgs&gt;&lt;PageNum/&gt;&lt;PageSize/&gt;&lt;SortInfoName/&gt;&lt;SortDesc/&gt;&lt;/GetListArgs&gt;.
@@ -133,6 +142,7 @@ namespace MelvoZa.Services
                 entity.SecurityLevelId = securityLevelId;
             });
             folder = ToFolder(entity);
+            _instance.SearchManagement.IndexFolder(folder);
             return result;
         }
 
@@ -158,6 +168,7 @@ namespace MelvoZa.Services
                 folder.FolderName = newName.Trim();
                 Touch(folder, user);
                 _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+                _instance.SearchManagement.IndexFolder(ToFolder(folder));
             }
             return result;
         }
@@ -232,6 +243,7 @@ namespace MelvoZa.Services
             }
             foreach (DmsFolderDataEntity folder in folders)
             {
+                AddChildFolders(folder.ParentFolderId, -1);
                 if (toRecycleBin)
                 {
                     folder.IsDeleted = true;
@@ -268,6 +280,22 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// Deletes the folders and files, into the recycle bin unless purge (or not toRecycleBin) deletes them for good.
+        /// </summary>
+        public int Delete(string token, int[] folderIds, int[] fileIds, bool toRecycleBin, bool purge, bool ignoreLock, string remark)
+        {
+            return DeleteAsync(token, folderIds, fileIds, toRecycleBin && !purge, out string taskId);
+        }
+
+        /// <summary>
+        /// Moves the folders and files as MoveAsync does, in the name of the operator.
+        /// </summary>
+        public int MoveIgnorePerm(string token, int operatorId, string operatorName, int[] folderIds, int[] fileIds, int targetFolderId, bool recursive, bool keepPermission)
+        {
+            return MoveIgnorePermAsync(token, operatorId, operatorName, folderIds, fileIds, targetFolderId, keepPermission, out string taskId);
+        }
+
+        /// <summary>
         /// The folders directly in the folder, newest first, that the user created; for the user's own token.
         /// </summary>
         public int GetChildFolderListByUserId(string token, int folderId, int userId, out List<IEDoc2Folder> folders)
@@ -299,11 +327,13 @@ namespace MelvoZa.Services
                     inside.FolderPath = newPath + inside.FolderPath.Substring(oldPath.Length);
                     _instance.DataProviderManager.DmsFolderDataProvider.Update(inside);
                 }
-                foreach (DmsFileDataEntity file in _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FilePath == oldPath || f.FilePath.StartsWith(oldPath + PathSeparator)))
+                foreach (DmsFileDataEntity file in _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FilePath.Length >= oldPath.Length).Where(f => f.FilePath == oldPath || f.FilePath.StartsWith(oldPath + PathSeparator)))
                 {
                     file.FilePath = newPath + file.FilePath.Substring(oldPath.Length);
                     _instance.DataProviderManager.DmsFileDataProvider.Update(file);
                 }
+                AddChildFolders(folder.ParentFolderId, -1);
+                AddChildFolders(target.FolderId, 1);
                 folder.ParentFolderId = target.FolderId;
                 folder.FolderModifyTime = DateTime.Now;
                 folder.FolderModifyOperator = operatorId;
@@ -356,12 +386,14 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The folder and every folder under it, deleted ones included.
+        /// The folder and every folder under it, deleted ones included (the paths are compared here: the database's
+        /// LIKE takes their '\' as its escape).
         /// </summary>
         private IList<DmsFolderDataEntity> FolderTree(DmsFolderDataEntity folder)
         {
             string inside = folder.FolderPath + PathSeparator;
-            List<DmsFolderDataEntity> tree = _instance.DataProviderManager.DmsFolderDataProvider.Query(f => f.FolderPath.StartsWith(inside)).ToList();
+            int length = inside.Length;
+            List<DmsFolderDataEntity> tree = _instance.DataProviderManager.DmsFolderDataProvider.Query(f => f.FolderPath.Length > length).Where(f => f.FolderPath.StartsWith(inside)).ToList();
             tree.Add(folder);
             return tree;
         }
@@ -406,7 +438,15 @@ namespace MelvoZa.Services
             _instance.DataProviderManager.DmsFolderDataProvider.Insert(entity);
             entity.FolderPath = parent.FolderPath + PathSeparator + entity.FolderId;
             _instance.DataProviderManager.DmsFolderDataProvider.Update(entity);
+            AddChildFolders(parent.FolderId, 1);
             return entity;
+        }
+
+        private void AddChildFolders(int folderId, int count)
+        {
+            _instance.DataProviderManager.DmsFolderDataProvider.UpdateBYHQL(
+                "update DmsFolderDataEntity set FolderChildFoldersCount = FolderChildFoldersCount + :count where FolderId = :folderId",
+                new System.Collections.Hashtable { { "count", count }, { "folderId", folderId } });
         }
 
         private static void Touch(DmsFolderDataEntity folder, UserInfo user)

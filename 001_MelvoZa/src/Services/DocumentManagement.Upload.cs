@@ -68,7 +68,8 @@ namespace MelvoZa.Services
                 FileCreateOperator = userId,
                 FileModifyTime = now,
                 FileModifyOperator = userId,
-                SecurityLevelId = securityLevelId
+                SecurityLevelId = securityLevelId,
+                FileType = (int)EDoc2File.FileTypeEnum.File
             };
             entity.FileId = (int)_instance.DataProviderManager.DmsFileDataProvider.Insert(entity);
             entity.FileLastVerId = InsertFileVer(regionId, entity.FileId, fileName, fileExtName, fileSize, 1, 0, userId);
@@ -125,6 +126,7 @@ namespace MelvoZa.Services
             file.FileModifyOperator = userId;
             _instance.DataProviderManager.DmsFileDataProvider.Update(file);
             AddToFolder(file.ParentFolderId, 0, fileLength - previousSize);
+            _instance.SearchManagement.IndexFile(fileId);
             return (int)EDocErrorCode.Success;
         }
 
@@ -157,6 +159,7 @@ namespace MelvoZa.Services
                 AddToFolder(file.ParentFolderId, 1, fileVer.FileVerSize);
                 _instance.LogManagement.InsertLogOperation(token, MelvoZa.Log.LogOperationType.FileUpload, file.FileId, file.FileName, file.ParentFolderId, GetFolderEntity(file.ParentFolderId)?.FolderName, null);
             }
+            _instance.SearchManagement.IndexFile(fileId);
             return (int)EDocErrorCode.Success;
         }
 

@@ -32,16 +32,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int SendPreviewMessage(string token, int fileId, string userHostAddress, string code = "")
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SendPreviewFileVersionMessage(string token, int fileId, string userHostAddress, int fileVerId)
-        {
-            throw new NotImplementedException();
-        }
-
         public int SendSecpublishMessage(int fileId, bool isExpiredAt, string expiredAt)
         {
             throw new NotImplementedException();
