@@ -13,6 +13,8 @@ namespace MelvoZa.Data
 
         public DataProviderBase<DataEntities.DmsFileDataEntity> DmsFileDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileDataEntity>();
 
+        public DataProviderBase<DataEntities.DmsFileTagDataEntity> DmsFileTagDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileTagDataEntity>();
+
         public DataProviderBase<DataEntities.DmsVersionStrategyDataEntity> DmsVersionStrategyDataProvider { get; } = new DataProviderBase<DataEntities.DmsVersionStrategyDataEntity>();
 
         public DataProviderBase<DataEntities.UserModel> UserDataProvider { get; } = new DataProviderBase<DataEntities.UserModel>();

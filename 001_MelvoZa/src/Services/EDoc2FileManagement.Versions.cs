@@ -251,14 +251,33 @@ namespace MelvoZa.Services
             return _instance.EDoc2MetaDataManagement.GetMetaObjTypes(FileVersionObjType, fileVerId, ref metaObjTypes);
         }
 
+        /// <summary>
+        /// Sets the file's tag, in place of the one it had.
+        /// </summary>
         public int SetFileTag(string fileTag, int fileId)
         {
-            throw new NotImplementedException();
+            DmsFileTagDataEntity tag = _instance.DataProviderManager.DmsFileTagDataProvider.SelectFirstOrDefault(t => t.FileId == fileId)
+                ?? new DmsFileTagDataEntity { FileId = fileId };
+            tag.FileTagContent = fileTag;
+            if (tag.Id == 0)
+            {
+                _instance.DataProviderManager.DmsFileTagDataProvider.Insert(tag);
+            }
+            else
+            {
+                _instance.DataProviderManager.DmsFileTagDataProvider.Update(tag);
+            }
+            return EDoc2WebCode.OK;
         }
 
+        /// <summary>
+        /// The file's tag; null when it has none.
+        /// </summary>
         public int GetFileTag(int fileId, out IEDoc2FileTag fileTag)
         {
-            throw new NotImplementedException();
+            DmsFileTagDataEntity tag = _instance.DataProviderManager.DmsFileTagDataProvider.SelectFirstOrDefault(t => t.FileId == fileId);
+            fileTag = tag == null ? null : new IEDoc2FileTag { FileId = tag.FileId, FileTagContent = tag.FileTagContent };
+            return EDoc2WebCode.OK;
         }
 
         public int UpdateFileMeta(string token, List<IEDoc2MetaObjType> metaObjTypes, int fileId, ref int lastVerId)
