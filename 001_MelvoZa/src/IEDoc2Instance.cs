@@ -94,5 +94,9 @@ namespace MelvoZa
         ICronTaskManagement CronTaskManagement { get; }
 
         ISchedulerManagement SchedulerManagement { get; }
+
+        IFileIsolatedManagement FileIsolatedManagement { get; }
+
+        ISafetyScanManagement SafetyScanManagement { get; }
     }
 }

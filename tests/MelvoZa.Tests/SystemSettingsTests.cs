@@ -25,7 +25,7 @@ namespace MelvoZa.Tests
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
 
-            JsonElement saved = await WebCore.PostAsync(server, token, InstanceSettings("100"));
+            JsonElement saved = await WebCore.PostAsync(server, token, InstanceSettings("0"));
             JsonElement config = (await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetInstanceConfig")).GetProperty("config");
 
             Assert.Equal(0, saved.GetProperty("result").GetInt32());
@@ -96,6 +96,71 @@ namespace MelvoZa.Tests
             Assert.Equal(1, missing.GetProperty("result").GetInt32());
         }
 
+        [Fact]
+        public async Task AppNavigationWithATakenNameIsRefusedAndAHiddenOneIsNotShown()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = System.Guid.NewGuid().ToString("N");
+
+            JsonElement added = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "AddAppNavigate", "zhcn", name, "en", name, "type", "3", "iconName", "app");
+            JsonElement taken = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "AddAppNavigate", "zhcn", "other", "en", name, "type", "3", "iconName", "app");
+            string id = added.GetProperty("subKey").GetInt32().ToString();
+            JsonElement shown = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetShowSubNav", "navType", "3", "lang", "en");
+            await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "editSubNavShow", "id", id);
+            JsonElement hidden = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetShowSubNav", "navType", "3", "lang", "en");
+
+            Assert.Equal(0, added.GetProperty("result").GetInt32());
+            Assert.Equal(2, taken.GetProperty("result").GetInt32());
+            Assert.Contains(shown.GetProperty("nav").EnumerateArray(), n => n.GetProperty("title").GetString() == name);
+            Assert.DoesNotContain(hidden.GetProperty("nav").EnumerateArray(), n => n.GetProperty("title").GetString() == name);
+        }
+
+        [Fact]
+        public async Task FileHandedOverIsListedForItsNewCreator()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await IsolationTests.UploadAsync(server, token);
+
+            JsonElement assigned = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "AssignFileCreatorOrModifyOperator", "fileIds", fileId.ToString(), "newUserId", "1", "oldUserId", "2", "isCreate", "true");
+            JsonElement ofNew = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetCreateOrModifyFileByUserId", "userId", "1", "isCreate", "true", "pageSize", "1000");
+            JsonElement ofOld = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetCreateOrModifyFileByUserId", "userId", "2", "isCreate", "true", "pageSize", "1000");
+
+            Assert.Equal(0, assigned.GetProperty("result").GetInt32());
+            Assert.Contains(ofNew.GetProperty("files").EnumerateArray(), f => f.GetProperty("fileId").GetInt32() == fileId);
+            Assert.DoesNotContain(ofOld.GetProperty("files").EnumerateArray(), f => f.GetProperty("fileId").GetInt32() == fileId);
+        }
+
+        [Fact]
+        public async Task FolderMailTemplateIsCreatedOnceAndChanged()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string[] template = { "module", "SystemManager", "fun", "CreateFolderTemplate", "folderId", "6", "category", "ShareMail", "name", "Share", "lang", "en", "content", "Hello", "title", "Shared" };
+
+            JsonElement created = await WebCore.PostAsync(server, token, template);
+            JsonElement again = await WebCore.PostAsync(server, token, template);
+            await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "ChangeFolderTemplate", "folderId", "6", "category", "ShareMail", "name", "Share", "lang", "en", "content", "Hi", "title", "Shared");
+            JsonElement templates = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetFolderTemplates", "folderId", "6", "category", "ShareMail");
+
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.Equal(1, again.GetProperty("result").GetInt32());
+            Assert.Equal("Hi", templates.GetProperty("templates").EnumerateArray().Single().GetProperty("content").GetString());
+        }
+
+        [Fact]
+        public async Task LoginLogArchiveWithoutItsDatabaseAnswersTheErrorAndOtherLogTypesAreNotCleared()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string tomorrow = System.DateTime.Now.AddDays(1).ToString("yyyy-MM-dd");
+            await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "SetInstanceArchiveConfig", "serverName", "127.0.0.1", "dbName", "no_such_archive", "dbUser", "melvoza", "dbPwd", "melvoza");
+
+            JsonElement archived = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "HandArchiveLog", "time", tomorrow, "logType", "1");
+            JsonElement otherType = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "DeleteLog", "time", tomorrow, "logType", "2");
+
+            Assert.Equal(1, archived.GetProperty("result").GetInt32());
+            Assert.Contains("no_such_archive", archived.GetProperty("error").GetString());
+            Assert.Equal(1, otherType.GetProperty("result").GetInt32());
+        }
+
         private static string[] InstanceSettings(string batchDownLoadMaxFileSize)
         {
             return new[]
@@ -109,7 +174,7 @@ namespace MelvoZa.Tests
                 "smtpUserName", "mailer", "smtpServer", "smtp.example.org", "smtpPort", "2525", "smtpUseSSL", "false",
                 "smtpUseAuthentication", "true", "searchNoPermItem", "false", "searchNoRemarkInfo", "false",
                 "openTheThirdPartyProcess", "false", "searchTrsUserPassword", "", "batchDownLoadMaxFileSize", batchDownLoadMaxFileSize,
-                "batchDownLoadMaxFileCount", "100", "MemberOptionMode", "0",
+                "batchDownLoadMaxFileCount", "0", "MemberOptionMode", "0", "secondPass", "false", "isEnablePublicDown", "false", "isEnablePublicEdit", "false",
             };
         }
     }

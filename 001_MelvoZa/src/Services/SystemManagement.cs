@@ -121,16 +121,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetSubNav(int type, string token, ref List<ISubNavigation> subNavigations)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int EditSubNavActivity(string token, int subNavId, int active)
-        {
-            throw new NotImplementedException();
-        }
-
         public object GetCacheObject(string cacheName, string key)
         {
             throw new NotImplementedException();
@@ -155,26 +145,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetCreateOrModifyFileByUserId(string token, int pageNum, int pageSize, int userId, bool isCreate, DateTime startTime, DateTime endTime, out int pageCount, out List<IEDoc2File> files)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetCreateOrModifyFolderByUserId(string token, int pageNum, int pageSize, int userId, bool isCreate, DateTime startTime, DateTime endTime, out int pageCount, out List<IEDoc2Folder> folders)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int AssignFileCreatorOrModifyOperator(string token, int[] fileIds, int newUserId, int oldUserId, bool isCreate, DateTime startTime, DateTime endTime, bool isFullAssign, bool isAssignAllQueryData)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int AssignFolderCreatorOrModifyOperator(string token, int[] folderIds, int newUserId, int oldUserId, bool isCreate, DateTime startTime, DateTime endTime, bool isFullAssign, bool isAssignAllQueryData)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetFileListInUserPerm(string token, int pageNum, int pageSize, int userId, out int pageCount, out List<IEDoc2File> files)
         {
             throw new NotImplementedException();
@@ -191,16 +161,6 @@ namespace MelvoZa.Services
         public LicenseInfo GetLicenseInfo()
         {
             return _instance.License;
-        }
-
-        public int DeleteLog(DateTime date, int logType)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int HandArchiveLoginLog(string token, DateTime date, ref string error)
-        {
-            throw new NotImplementedException();
         }
 
         public void SetCacheObject(string cacheName, string key, object value, TimeSpan expiration)
