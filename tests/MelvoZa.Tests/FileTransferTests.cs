@@ -82,14 +82,17 @@ namespace MelvoZa.Tests
         public async Task FolderDownloadsAsZipOfItsFolderAndFiles()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            await server.UploadAsync(token, 6, "inside.txt", Encoding.UTF8.GetBytes("inside"));
+            string name = "Zip " + Guid.NewGuid().ToString("N");
+            HttpResponseMessage created = await server.Client.PostAsync("/WebCore", new FormUrlEncodedContent(new Dictionary<string, string> { { "module", "WebClient" }, { "fun", "CreateFolder" }, { "token", token }, { "parentFolderId", "1" }, { "name", name } }));
+            int folderId = JsonDocument.Parse(await created.Content.ReadAsStringAsync()).RootElement.GetProperty("folder").GetProperty("id").GetInt32();
+            await server.UploadAsync(token, folderId, "inside.txt", Encoding.UTF8.GetBytes("inside"));
 
-            byte[] zip = await DownloadZipAsync(token, "folderIds=6");
+            byte[] zip = await DownloadZipAsync(token, $"folderIds={folderId}");
 
             using (var archive = new ZipArchive(new MemoryStream(zip)))
             {
-                Assert.NotNull(archive.GetEntry("Compressed/"));
-                Assert.Equal("inside", new StreamReader(archive.GetEntry("Compressed/inside.txt").Open()).ReadToEnd());
+                Assert.NotNull(archive.GetEntry(name + "/"));
+                Assert.Equal("inside", new StreamReader(archive.GetEntry(name + "/inside.txt").Open()).ReadToEnd());
             }
         }
 
