@@ -6,7 +6,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Mail: the folders' mail templates.
     /// </summary>
-    public interface IMailManagement
+    public partial interface IMailManagement
     {
         int GetFolderTemplates(string token, int folderId, string category, out List<IEDoc2FolderMailTemplate> templates);
 

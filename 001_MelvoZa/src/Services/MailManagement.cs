@@ -10,7 +10,7 @@ namespace MelvoZa.Services
     /// The mail templates of folders (table DmsFolderMailTemplate): a folder without templates of a category takes
     /// those of its nearest parent that has some (marked Inherit).
     /// </summary>
-    public class MailManagement : EDoc2ServiceBase, IMailManagement, IBaseManagement
+    public partial class MailManagement : EDoc2ServiceBase, IMailManagement, IBaseManagement
     {
         public int GetFolderTemplates(string token, int folderId, string category, out List<IEDoc2FolderMailTemplate> templates)
         {

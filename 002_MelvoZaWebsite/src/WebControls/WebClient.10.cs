@@ -1,6 +1,5 @@
 #region Using Directives
 
-using MelvoZa.CallerFactory;
 using MelvoZa.CustomEvent;
 using MelvoZa.Document;
 using MelvoZa.KnowledgeMap;
@@ -8,14 +7,15 @@ using MelvoZa.PermCtrl;
 using MelvoZa.Search;
 using MelvoZa.Security;
 using MelvoZa.TaskPlan;
-using MelvoZa.Version;
 using MelvoZa.WorkFlow;
 using System;
 using System.Collections.Generic;
 using System.Xml;
 using MelvoZa.Org;
 using MelvoZa.Dto.Org;
-using MelvoZa.FileSys;
+using System.Linq;
+using MelvoZa.Common;
+using MelvoZa.PermCtrl.DocPerm;
 #endregion
 
 namespace MelvoZa.Website.WebControls
@@ -743,6 +743,248 @@ namespace MelvoZa.Website.WebControls
         }
 
         #endregion
+
+
+        /// <summary>
+        /// 获取EDoc2IFile字典对象（文档目录视图）
+        /// </summary>
+        /// <param name="file"></param>
+        /// <param name="fileVer"></param>
+        /// <returns></returns>
+        protected Dictionary<string, object> GetFileDict2(IEDoc2File file, Document.IEDoc2FileVer fileVer, bool isViewFileVer, string token, int nPermission)
+        {
+            if (file == null || file.FileId < 1)
+            {
+                return null;
+            }
+            Dictionary<string, object> fileInfo = new Dictionary<string, object>();
+
+            fileInfo = new Dictionary<string, object>();
+            if (file.FilePath == $"3\\")
+            {
+                WebsiteUtility.Instance.EDoc2FileManagement.getAttachByAttachId(file.FileId, out IEDoc2FileAttach attach);
+                if (attach != null)
+                {
+                    fileInfo["AttachTypeZhcn"] = attach.AttachTypeZhcn;
+                    fileInfo["AttachTypeZhtw"] = attach.AttachTypeZhtw;
+                    fileInfo["AttachTypeEn"] = attach.AttachTypeEn;
+                    fileInfo["AttachTypeJa"] = attach.AttachTypeJa;
+                }
+            }
+            fileInfo["id"] = file.FileId;
+            if (nPermission == 0)
+            {
+                fileInfo["sourcePermission"] = 0;
+                fileInfo["name"] = "没有权限的文件.txt";
+                nPermission = 1;
+                return fileInfo;
+            }
+            fileInfo["name"] = file.FileName;
+            fileInfo["size"] = fileVer?.File_Size;
+            fileInfo["type"] = 2; //文件
+
+            fileInfo["code"] = file.FileCurCode;
+            fileInfo["modifyTime"] = isViewFileVer ? fileVer?.File_CreateTime : file.FileModifyTime;
+            fileInfo["editorId"] = file.FileModifyOperator;
+
+            if (!isViewFileVer)
+            {
+                fileInfo["editorName"] = file.FileModifyOperatorName;
+            }
+            else
+            {
+                BasicInfo org = OrgServiceFactory.UserService.GetBasicInfo(fileVer == null ? 0 : fileVer.File_CreateOperator);
+                if (org != null)
+                {
+                    fileInfo["editorName"] = org.Name;
+                }
+                else
+                {
+                    fileInfo["editorName"] = "";
+                }
+            }
+            fileInfo["createTime"] = file.FileCreateTime;
+            int intcreatorId = file.FileCreateOperator;
+            fileInfo["creatorId"] = intcreatorId;
+            fileInfo["creatorName"] = file.FileCreateOperatorName;
+            fileInfo["currentOperator"] = file.FileCurrentOperatorName;
+            fileInfo["currentOperatorId"] = file.FileCurrentOperatorId;
+            fileInfo["curVerId"] = file.FileCurVerId;
+            fileInfo["lastVerId"] = file.FileLastVerId;
+            fileInfo["curVerNumStr"] = file.FileCurVerNumStr;
+            fileInfo["lastVerNumStr"] = fileVer?.File_VerNum + "." + fileVer?.File_SubVerNum;
+            fileInfo["state"] = file.FileState;
+            fileInfo["remark"] = !isViewFileVer ? file.FileRemark : fileVer?.File_Remark;
+            fileInfo["parentFolderId"] = file.ParentFolderId;
+            fileInfo["path"] = file.FilePath;
+            string pathName;
+            WebsiteUtility.Instance.EDoc2FileManagement.GetFileNamePath(file.FilePath, out pathName);
+            fileInfo["namePath"] = pathName;
+
+            fileInfo["incId"] = file.IncId;
+            fileInfo["checkOutTime"] = file.FileArchiveTime;
+            fileInfo["permission"] =nPermission;
+            fileInfo["fileType"] = file.FileType;
+            fileInfo["isDeleted"] = file.IsDeleted;
+            fileInfo["securityLevelId"] = file.SecurityLevelId;
+            if (file.SecurityLevelId > 0)
+            {
+                WebsiteUtility.Instance.DocumentManagement.GetSecLevelById("", file.SecurityLevelId, out SecLevel secLevel);
+                fileInfo["securityLevelName"] = secLevel.SecLevelName;
+                fileInfo["secLevelDegree"] = secLevel.SecLevelDegree;
+            }
+            else
+            {
+                fileInfo["securityLevelName"] = "";
+                fileInfo["secLevelDegree"] = -1;
+            }
+
+            if (file.FileEffectiveTime != null) fileInfo["effectiveTime"] = (DateTime)file.FileEffectiveTime;
+            else fileInfo["effectiveTime"] = DateTime.MinValue.Date;
+            if (file.FileExpirationTime != null) fileInfo["expirationTime"] = (DateTime)file.FileExpirationTime;
+            else fileInfo["expirationTime"] = DateTime.MinValue.Date;
+            fileInfo["isfavorite"] = WebsiteUtility.Instance.SystemManagement.ExistFavor(GetTokenByCondition(), file.FileId.ToString());
+            fileInfo["FileCipherText"] = file.FileCipherText;
+            fileInfo["isCodeRules"] = false;
+            fileInfo["extName"] = string.IsNullOrEmpty(file.FileExtName) ? file.FileLastVerExtName : file.FileExtName;
+
+            if (!string.IsNullOrEmpty(PageHelper.GetRequestValue("fileId")))
+            {
+                int fileId = Convert.ToInt32(PageHelper.GetRequestValue("fileId"));
+                bool isVierDraft = false;
+                WebsiteUtility.Instance.EDoc2FileManagement.CalculatePermission(WebsiteUtility.CurrentUserToken, fileId, out int calPermission, "");
+                isVierDraft = (calPermission & (int)DocPermMask.DMERMS_DOC_MASK_IS_DRAFT) > 0 ? true : false;
+                fileInfo["isViewDraft"] = isVierDraft;//草稿权限
+
+            }
+
+            bool isViewCompressed = false;
+
+
+            int retParentFolderId = Convert.ToInt32(file.FilePath.Split("\\", StringSplitOptions.RemoveEmptyEntries).FirstOrDefault());
+            WebsiteUtility.Instance.DocumentManagement.GetFolderById(retParentFolderId, out IEDoc2Folder folderInfo);
+            if (folderInfo != null)
+            {                
+                if (!string.IsNullOrWhiteSpace(file.FileRemark) 
+                    && file.FileRemark.StartsWith("_$&compr_essed&$=") 
+                    && retParentFolderId == 6)//文件为压缩包
+                {
+                    WebsiteUtility.Instance.DocumentManagement.GetFolderById(file.ParentFolderId, out IEDoc2Folder folder);
+                    if (folder != null &&
+                        folder.FolderCode.Contains("_$&compr_essed&$=", StringComparison.OrdinalIgnoreCase))//解压文件夹
+                    {                       
+                        var str = folder.FolderName.Split('_');
+                        var srcFileId = Convert.ToInt32(str[0]);
+                        var srcVerId = Convert.ToInt32(str[1]);
+                        WebsiteUtility.Instance.EDoc2FileManagement.CalculatePermission(token, srcFileId, out int srcPerm);
+                        isViewCompressed = true;
+                        nPermission = srcPerm;
+                        fileInfo["compressedFileId"] = srcFileId;
+                        fileInfo["compressedFileVerId"] = srcVerId;
+                    }
+                }
+                string special = PageHelper.GetConfigurationSettingsValue("ErmsSpecialFolderCode", "erms");//获取web.config    
+                fileInfo["isErmsSplitFileName"] = folderInfo.FolderCode.Contains(special, StringComparison.OrdinalIgnoreCase) || isViewCompressed;
+            }
+            fileInfo["isViewCompressed"] = isViewCompressed;
+
+            if (nPermission == 0)
+            {
+                fileInfo["sourcePermission"] = 0;
+                nPermission = 1;
+            }
+            fileInfo["permission"] = nPermission;
+            fileInfo["canExtEdit"] = CheckFileExtension(file.FileId) && !CheckISOFile(file.FileId);
+
+
+            string code = PageHelper.GetFormValue("code", "");//文件发布code
+            if (!string.IsNullOrWhiteSpace(code))
+            {
+                string verifyCode = Guid.NewGuid().ToString("N");
+                if (code.StartsWith("A"))//document
+                {
+                    WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(code, out IEDoc2FilePublish filePublish);
+                    if (filePublish != null && filePublish.PublishAuthType == 2)
+                    {
+                        string md5Pwd = WebsiteUtility.CurrentPublishPwe(code);
+                        if(Cryptography.MD5Encode(filePublish.Publish_Password).ToLower() != md5Pwd)
+                        {
+                            verifyCode = "";
+                        }
+                    }
+                }
+                else
+                {
+                    WebsiteUtility.Instance.DocumentManagement.GetFolderPublisInfoByCode(code, out IEDoc2FolderPublish folderPublish);
+                    if (folderPublish != null && folderPublish.PublishAuthType == 2)
+                    {
+                        string md5Pwd = WebsiteUtility.CurrentPublishPwe(code);
+                        if (Cryptography.MD5Encode(folderPublish.Publish_Password).ToLower() != md5Pwd)
+                        {
+                            verifyCode = "";
+                        }
+                    }
+
+                }
+                if (!string.IsNullOrWhiteSpace(verifyCode))
+                {
+                    //grab_download_permission 允许客户端下载的有效期为30分钟
+                    WebsiteUtility.Instance.SystemManagement.SetCacheObject("File_Download_Verify_Code", verifyCode, code, TimeSpan.FromMinutes(30));
+                    fileInfo["verifyCode"] = verifyCode;
+                }
+
+            }
+            return fileInfo;
+        }
+
+        /// <summary>
+        /// 判断是否是ISO文件，如果是，就不能新建在线编辑功能。
+        /// </summary>
+        /// <param name="QueryFileId"></param>
+        /// <returns></returns>
+        private bool CheckISOFile(int QueryFileId)
+        {
+            string url;
+            bool isUsableExecute;
+            // A non-empty custom operation URL for this file counts as a match. The flag returned
+            // alongside it is not used.
+            WebsiteUtility.Instance.DocumentManagement.GetCustomOperationUrl(this.GetTokenByCondition(), QueryFileId, 2, out url, out isUsableExecute, 0);
+            if (!string.IsNullOrEmpty(url))
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// 检查文件后缀名是否可以在线编辑
+        /// </summary>
+        private bool CheckFileExtension(int QueryFileId)
+        {
+            IEDoc2File file;
+            WebsiteUtility.Instance.DocumentManagement.GetFileById(QueryFileId, out file);
+            // A file with no versions has an empty extension, which never matches a registered
+            // type, so editing is refused.
+            IEDoc2FileVer version = WebsiteUtility.Instance.EDoc2FileManagement.GetLastVersion(file.FileId, file.FileType);
+            string fileExt = version == null ? "" : version.File_VerExtName;
+
+            Dictionary<string, IFileType> fileTypes = new Dictionary<string, IFileType>();
+            WebsiteUtility.Instance.DocumentManagement.GetFileTypes(GetTokenByCondition(), out fileTypes);
+            bool IsCanExtEdit = false;
+            foreach (var fileType in fileTypes)
+            {
+                // Registered extensions are stored without a leading dot, so one is added before a
+                // case-insensitive comparison with the version's extension. For example, "DOCX"
+                // matches ".docx".
+                if (("." + fileType.Value.ExtensionName).ToLower() == fileExt.ToLower() && fileType.Value.CanExtEdit)
+                {
+                    IsCanExtEdit = true;
+                    break;
+                }
+
+            }
+            return IsCanExtEdit;
+        }
 
         private void GetUploadTypes(Dictionary<string, object> result)
         {

@@ -421,37 +421,6 @@ namespace MelvoZa.Website.WebControls
             }
 
         }
-        protected Dictionary<string, object> GetTemplatePermissionDic(IPermissionTemplate PermissionTemplate)
-        {
-            var templateDict = new Dictionary<string, object>();
-            templateDict["template_id"] = PermissionTemplate.TemplateId;
-            templateDict["template_name"] = PermissionTemplate.TemplateName;
-            templateDict["template_ownerType"] = PermissionTemplate.OwnerType;
-            templateDict["template_ownerId"] = PermissionTemplate.OwnerId;
-            templateDict["template_flag"] = 0;
-            templateDict["template_ownerType"] = PermissionTemplate.OwnerType;
-
-            return templateDict;
-        }
-
-        protected List<Dictionary<string, object>> GetTemplatePermission()
-        {
-            int folderId = PageHelper.GetQueryStringValue("folderId", 0);
-
-            List<IPermissionTemplate> PermissionTemplate;
-            WebsiteUtility.Instance.DocumentManagement.GetTemplatePermissionByOwnerId(folderId, out PermissionTemplate);
-
-
-            List<Dictionary<string, object>> templatePermissionDictList = new List<Dictionary<string, object>>();
-
-            foreach (IPermissionTemplate templateDetailSpun in PermissionTemplate)
-            {
-                templatePermissionDictList.Add(this.GetTemplatePermissionDic(templateDetailSpun));
-            }
-
-            return templatePermissionDictList;
-        }
-
         protected List<Dictionary<string, object>> GetTemplatePermissionNext()
         {
 

@@ -403,55 +403,6 @@ namespace MelvoZa.Website.WebControls
         }
 
         /// <summary>
-        /// 判断是否是ISO文件，如果是，就不能新建在线编辑功能。
-        /// </summary>
-        /// <param name="QueryFileId"></param>
-        /// <returns></returns>
-        private bool CheckISOFile(int QueryFileId)
-        {
-            string url;
-            bool isUsableExecute;
-            // A non-empty custom operation URL for this file counts as a match. The flag returned
-            // alongside it is not used.
-            WebsiteUtility.Instance.DocumentManagement.GetCustomOperationUrl(this.GetTokenByCondition(), QueryFileId, 2, out url, out isUsableExecute, 0);
-            if (!string.IsNullOrEmpty(url))
-            {
-                return true;
-            }
-            return false;
-        }
-
-        /// <summary>
-        /// 检查文件后缀名是否可以在线编辑
-        /// </summary>
-        private bool CheckFileExtension(int QueryFileId)
-        {
-            IEDoc2File file;
-            WebsiteUtility.Instance.DocumentManagement.GetFileById(QueryFileId, out file);
-            // A file with no versions has an empty extension, which never matches a registered
-            // type, so editing is refused.
-            IEDoc2FileVer version = WebsiteUtility.Instance.EDoc2FileManagement.GetLastVersion(file.FileId, file.FileType);
-            string fileExt = version == null ? "" : version.File_VerExtName;
-
-            Dictionary<string, IFileType> fileTypes = new Dictionary<string, IFileType>();
-            WebsiteUtility.Instance.DocumentManagement.GetFileTypes(GetTokenByCondition(), out fileTypes);
-            bool IsCanExtEdit = false;
-            foreach (var fileType in fileTypes)
-            {
-                // Registered extensions are stored without a leading dot, so one is added before a
-                // case-insensitive comparison with the version's extension. For example, "DOCX"
-                // matches ".docx".
-                if (("." + fileType.Value.ExtensionName).ToLower() == fileExt.ToLower() && fileType.Value.CanExtEdit)
-                {
-                    IsCanExtEdit = true;
-                    break;
-                }
-
-            }
-            return IsCanExtEdit;
-        }
-
-        /// <summary>
         /// 检查是否启用过密
         /// </summary>
         /// <param name="QueryFileId"></param>

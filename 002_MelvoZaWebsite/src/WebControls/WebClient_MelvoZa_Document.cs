@@ -6,19 +6,12 @@ using System.Data;
 
 using MelvoZa.Common;
 using MelvoZa.Document;
-using MelvoZa.Document.Drm;
-using MelvoZa.ESProvider.Dto;
 using MelvoZa.ESProvider.Report;
 using MelvoZa.Package.Log;
 using MelvoZa.PermCtrl.DocPerm;
 using MelvoZa.Security;
 using MelvoZa.Team;
 using MelvoZa.WorkFlow;
-using MelvoZa.Document.Dto;
-using MelvoZa.Dto.Attachment;
-using MelvoZa.PermCtrl.Dto;
-using MelvoZa.Paging;
-using MelvoZa.SpaceQuota;
 using MelvoZa.Dto.Org;
 
 #endregion
@@ -800,6 +793,37 @@ namespace MelvoZa.Website.WebControls
         {
             result["templatePermission"] = GetTemplatePermission();
 
+        }
+
+        protected Dictionary<string, object> GetTemplatePermissionDic(IPermissionTemplate PermissionTemplate)
+        {
+            var templateDict = new Dictionary<string, object>();
+            templateDict["template_id"] = PermissionTemplate.TemplateId;
+            templateDict["template_name"] = PermissionTemplate.TemplateName;
+            templateDict["template_ownerType"] = PermissionTemplate.OwnerType;
+            templateDict["template_ownerId"] = PermissionTemplate.OwnerId;
+            templateDict["template_flag"] = 0;
+            templateDict["template_ownerType"] = PermissionTemplate.OwnerType;
+
+            return templateDict;
+        }
+
+        protected List<Dictionary<string, object>> GetTemplatePermission()
+        {
+            int folderId = PageHelper.GetQueryStringValue("folderId", 0);
+
+            List<IPermissionTemplate> PermissionTemplate;
+            WebsiteUtility.Instance.DocumentManagement.GetTemplatePermissionByOwnerId(folderId, out PermissionTemplate);
+
+
+            List<Dictionary<string, object>> templatePermissionDictList = new List<Dictionary<string, object>>();
+
+            foreach (IPermissionTemplate templateDetailSpun in PermissionTemplate)
+            {
+                templatePermissionDictList.Add(this.GetTemplatePermissionDic(templateDetailSpun));
+            }
+
+            return templatePermissionDictList;
         }
         #endregion
 
