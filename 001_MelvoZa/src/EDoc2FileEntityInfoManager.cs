@@ -35,5 +35,15 @@ namespace MelvoZa
             }
             return (int)EDocErrorCode.Success;
         }
+
+        /// <summary>
+        /// The bytes the region's storages save by sharing stored files between versions: none, as each version's
+        /// data is a stored file of its own.
+        /// </summary>
+        public int GetSaveSpaceByRegionId(int regionId, out long saveSpace)
+        {
+            saveSpace = 0;
+            return (int)EDocErrorCode.Success;
+        }
     }
 }

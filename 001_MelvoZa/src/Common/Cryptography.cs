@@ -33,5 +33,21 @@ namespace MelvoZa.Common
         {
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(text ?? string.Empty));
         }
+
+        /// <summary>
+        /// The text encrypted with AES (CBC, PKCS7) under the SHA-256 of the key, the random IV before it, in Base64.
+        /// </summary>
+        public static string AESEncrypt(string text, string key)
+        {
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(key ?? string.Empty));
+                byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(text ?? string.Empty), aes.IV);
+                byte[] output = new byte[aes.IV.Length + cipher.Length];
+                aes.IV.CopyTo(output, 0);
+                cipher.CopyTo(output, aes.IV.Length);
+                return Convert.ToBase64String(output);
+            }
+        }
     }
 }

@@ -73,7 +73,7 @@ namespace MelvoZa.Document
 
         public int FileArchiveOperator { get; set; }
 
-        public string FileCipherText { get; set; }
+        public bool FileCipherText { get; set; }
 
         public string FileLastVerExtName { get; set; }
 

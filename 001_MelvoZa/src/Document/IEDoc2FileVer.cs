@@ -32,6 +32,11 @@ namespace MelvoZa.Document
         /// </summary>
         public int Dir_Id { get; set; }
 
+        /// <summary>
+        /// The name of the version's content in a storage directory, where it has one.
+        /// </summary>
+        public string FilePhyStorageName { get; set; }
+
         public int File_CreateType { get; set; }
 
         public int FileVerCreateType { get; set; }

@@ -26,5 +26,25 @@ namespace MelvoZa.FDFS
         public FileStorageType FileStorageType { get; set; }
 
         public string FileName { get; set; }
+
+        /// <summary>
+        /// The stored file (file entity) that holds the data: its path inside the storages.
+        /// </summary>
+        public string FileEntityId { get; set; }
+
+        /// <summary>
+        /// The MD5 of the data, where it is known.
+        /// </summary>
+        public string FileMd5 { get; set; }
+
+        /// <summary>
+        /// The MD5 of the data's first part, where it is known.
+        /// </summary>
+        public string HeadMD5 { get; set; }
+
+        /// <summary>
+        /// Whether the data is written to the end.
+        /// </summary>
+        public bool Finished { get; set; }
     }
 }

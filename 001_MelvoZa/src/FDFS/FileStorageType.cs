@@ -6,6 +6,8 @@ namespace MelvoZa.FDFS
     public enum FileStorageType
     {
         FILE_DATA = 1,
+        Document = 1,
+        Default = 1,
         Download = 1,
         ConvertedFileStorage = 2,
         Normal = 1,

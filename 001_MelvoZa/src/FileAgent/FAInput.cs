@@ -16,6 +16,17 @@ namespace MelvoZa.FileAgent
             FileName = fileName;
         }
 
+        public FAInput(int fileVerId, FileStorageType fileStorageType, RuleStorageResult ruleStorageResult, string fileName, bool fileCipherText, bool isHistoryStorage)
+            : this(fileVerId, fileStorageType, ruleStorageResult, fileName)
+        {
+            FileCipherText = fileCipherText;
+            IsHistoryStorage = isHistoryStorage;
+        }
+
+        public bool FileCipherText { get; set; }
+
+        public bool IsHistoryStorage { get; set; }
+
         public int FileVerId { get; set; }
 
         public FileStorageType FileStorageType { get; set; }

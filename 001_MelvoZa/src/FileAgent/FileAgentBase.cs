@@ -91,6 +91,19 @@ namespace MelvoZa.FileAgent
             return new FADownloadResult { IsSuccess = true, Reason = string.Empty, EDoc2ErrorCode = 0 };
         }
 
+        public Task<FileAgentResult> GetRealFileInfoAsync(FAInput input)
+        {
+            var file = new FileInfo(GetFullPath(input));
+            return Task.FromResult(new FileAgentResult { RealFileInfo = file.Exists ? new RealFileInfo { FileSize = file.Length } : null });
+        }
+
+        public Task<RegionStorageInfo> GetStorageInfo(int storageId)
+        {
+            instance.RegionStorageManagement.GetRegionStorageById(storageId, out var storage);
+            instance.RegionStorageManagement.UpdateStorageSpaceCache(storage);
+            return Task.FromResult(new RegionStorageInfo { StorageId = storageId, TotalSpace = storage.TotalSpace, UsedSpace = storage.UsedSpace, FreeSpace = storage.FreeSpace });
+        }
+
         /// <summary>
         /// The path of a file inside a storage, on this disk.
         /// </summary>

@@ -36,5 +36,15 @@ namespace MelvoZa.FileAgent
         /// Copies the stored file an input names into the given stream.
         /// </summary>
         Task<FADownloadResult> DownloadFileAsync(string token, int regionId, FAInput input, Stream outputStream);
+
+        /// <summary>
+        /// The stored file an input names, as it is on the storage.
+        /// </summary>
+        Task<FileAgentResult> GetRealFileInfoAsync(FAInput input);
+
+        /// <summary>
+        /// Measures the space of a storage.
+        /// </summary>
+        Task<RegionStorageInfo> GetStorageInfo(int storageId);
     }
 }

@@ -43,6 +43,28 @@ namespace MelvoZa.Region
         }
 
         /// <summary>
+        /// The key that the object storage's settings are encrypted with for the file agents (setting "Region:Key").
+        /// </summary>
+        public static string Key
+        {
+            get { return ConfigManager.Get("Region:Key", string.Empty); }
+        }
+
+        /// <summary>
+        /// The region's object storage (settings "Region:Ceph:Endpoint", "AccessKey", "SecretKey", "BucketName").
+        /// </summary>
+        public static CephConfig GetCephConfig()
+        {
+            return new CephConfig
+            {
+                Endpoint = ConfigManager.Get("Region:Ceph:Endpoint", string.Empty),
+                AccessKey = ConfigManager.Get("Region:Ceph:AccessKey", string.Empty),
+                SecretKey = ConfigManager.Get("Region:Ceph:SecretKey", string.Empty),
+                BucketName = ConfigManager.Get("Region:Ceph:BucketName", string.Empty)
+            };
+        }
+
+        /// <summary>
         /// The regions nearest to the client, first the nearest; none on a single server.
         /// </summary>
         public static List<IEDoc2Region> FastRegionList { get; } = new List<IEDoc2Region>();

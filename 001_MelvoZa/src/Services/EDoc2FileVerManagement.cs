@@ -4,7 +4,7 @@ using MelvoZa.Document;
 
 namespace MelvoZa.Services
 {
-    public class EDoc2FileVerManagement : EDoc2ServiceBase, IEDoc2FileVerManagement, IBaseManagement
+    public partial class EDoc2FileVerManagement : EDoc2ServiceBase, IEDoc2FileVerManagement, IBaseManagement
     {
         /// <summary>
         /// Whether the version's content is being encrypted (1) or is plain (0): always plain, as no encryption

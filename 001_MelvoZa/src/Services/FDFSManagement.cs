@@ -36,7 +36,9 @@ namespace MelvoZa.Services
                     StoragePlatform = (StoragePlatform)s.StoragePlatform,
                     StorageId = s.StorageId,
                     StoragePath = storagePath,
-                    FileSize = new FileInfo(Path.Combine(s.StoragePath, storagePath)).Length
+                    FileSize = new FileInfo(Path.Combine(s.StoragePath, storagePath)).Length,
+                    FileEntityId = storagePath,
+                    Finished = true
                 })
                 .ToList();
             return (int)EDocErrorCode.Success;
@@ -77,7 +79,9 @@ namespace MelvoZa.Services
                 StoragePlatform = (StoragePlatform)storage.StoragePlatform,
                 StorageId = storage.StorageId,
                 StoragePath = storagePath,
-                FileSize = new FileInfo(Path.Combine(storage.StoragePath, storagePath)).Length
+                FileSize = new FileInfo(Path.Combine(storage.StoragePath, storagePath)).Length,
+                FileEntityId = storagePath,
+                Finished = true
             };
             return (int)EDocErrorCode.Success;
         }

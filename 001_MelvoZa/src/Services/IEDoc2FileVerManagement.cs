@@ -3,7 +3,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// The numbers and state of file versions.
     /// </summary>
-    public interface IEDoc2FileVerManagement
+    public partial interface IEDoc2FileVerManagement
     {
         int GetFileVerSecStatie(int fileId, int fileVerId);
 

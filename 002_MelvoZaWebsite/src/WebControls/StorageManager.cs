@@ -210,7 +210,7 @@ namespace MelvoZa.Website.WebControls
 		protected void SaveStorageServer(Dictionary<string, object> result)
 		{
 			try {
-				if (Context.Request.Form["updateData"].ToString() != null) {
+				if (Context.Request.Form["updateData"].Count > 0) {
 					var updataStr = Context.Request.Form["updateData"].ToString();
 					var arr = updataStr.Split('$');
 					int returnFlag = 0;
@@ -277,7 +277,7 @@ namespace MelvoZa.Website.WebControls
 		protected void SaveStorageArea(Dictionary<string, object> result)
 		{
 			try {
-				if (Context.Request.Form["stAreaId"].ToString() != null) {
+				if (Context.Request.Form["stAreaId"].Count > 0) {
 					var areaId = Convert.ToInt32(Context.Request.Form["stAreaId"]);
 					var areaName = Context.Request.Form["stAreaName"];
 					var areaType = Convert.ToInt32(Context.Request.Form["stAreaType"]);
@@ -478,7 +478,7 @@ namespace MelvoZa.Website.WebControls
 		protected void EnabledNewStorageServer(Dictionary<string, object> result)
 		{
 			try {
-				if (Context.Request.Form["enabledData"].ToString() != null) {
+				if (Context.Request.Form["enabledData"].Count > 0) {
 					var enabledStr = Context.Request.Form["enabledData"].ToString();
 					var returnFlag = 0;
 					var itemarr = enabledStr.Split('|');
@@ -1194,14 +1194,14 @@ namespace MelvoZa.Website.WebControls
 			var serverPath = Path.Combine(storageRootPath, "Document");
 			var nowTimeStr = DateTime.Now.ToString("yyyyMMddHHmm");
 			flag = WebsiteUtility.Instance.StorageManagement.AddNewStorageServer(token, regionId, "NewServer"+ nowTimeStr, EDoc2StorageServerType.Local, "loaclhost", "",
-				"", serverPath, 0, out _);
+				"", serverPath, 0, out _) == 1 ? 0 : 1;
 			result["result"] = flag;
 			if (flag != 0) {
 				return;
 			}
 			var conversionServerPath = Path.Combine(storageRootPath, "Conversion");
 			flag = WebsiteUtility.Instance.StorageManagement.AddNewStorageServer(token, regionId, "NewConversion" + nowTimeStr, EDoc2StorageServerType.Local, "loaclhost", "",
-				"", conversionServerPath, 1, out _);
+				"", conversionServerPath, 1, out _) == 1 ? 0 : 1;
 			result["result"] = flag;
 			if (flag != 0) {
 				return;

@@ -1,0 +1,54 @@
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// K1: the storage handlers the file agents call: where a version is stored, its stored file (file entity)
+    /// moved and deleted, and their refusals.
+    /// </summary>
+    [Collection("server")]
+    public class StorageManagerTests
+    {
+        private readonly ServerFixture server;
+
+        public StorageManagerTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task StoredFileOfAVersionIsFoundMeasuredMovedAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string verId = (await server.UploadAsync(token, 1, "stored.txt", Encoding.UTF8.GetBytes("stored data"))).GetProperty("files")[0].GetProperty("fileVerId").GetInt32().ToString();
+
+            JsonElement info = (await server.WebCoreAsync("StorageManager", "GetFileStorageInfo", token, ("fileVerId", verId), ("regionId", "1"))).GetProperty("fileStorageInfo");
+            string entity = info.GetProperty("FileEntityId").GetString();
+            Assert.Equal(11, info.GetProperty("FileSize").GetInt64());
+            Assert.Equal(11, (await server.WebCoreAsync("StorageManager", "GetFileRealSize", token, ("fileVerId", verId), ("regionId", "1"))).GetProperty("fileRealSize").GetInt64());
+            Assert.Equal(0, (await server.WebCoreAsync("StorageManager", "UpdateFileEntityInfoPath", token, ("fileEntityId", entity), ("storagePath", "moved/" + verId))).GetProperty("result").GetInt32());
+            Assert.False((await server.WebCoreAsync("StorageManager", "CheckFileEntityExists", token, ("fileEntityId", entity))).GetProperty("exists").GetBoolean());
+            Assert.True((await server.WebCoreAsync("StorageManager", "CheckFileEntityExists", token, ("fileEntityId", "moved/" + verId))).GetProperty("exists").GetBoolean());
+            Assert.Equal(0, (await server.WebCoreAsync("StorageManager", "DeleteFileEntityByEntityIds", token, ("entityIds", "moved/" + verId))).GetProperty("result").GetInt32());
+            Assert.False((await server.WebCoreAsync("StorageManager", "CheckFileEntityExists", token, ("fileEntityId", "moved/" + verId))).GetProperty("exists").GetBoolean());
+        }
+
+        [Fact]
+        public async Task StorageHandlersRefuseMissingIdsAndPathsOutOfTheStorage()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string verId = (await server.UploadAsync(token, 1, "kept.txt", Encoding.UTF8.GetBytes("kept"))).GetProperty("files")[0].GetProperty("fileVerId").GetInt32().ToString();
+
+            Assert.Equal(7, (await server.WebCoreAsync("StorageManager", "GetFileStorageInfo", token, ("regionId", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(7, (await server.WebCoreAsync("StorageManager", "UpdateFileEntityInfoPath", token, ("fileEntityId", "files/" + verId), ("storagePath", "../../outside"))).GetProperty("result").GetInt32());
+            Assert.True((await server.WebCoreAsync("StorageManager", "CheckFileEntityExists", token, ("fileEntityId", "files/" + verId))).GetProperty("exists").GetBoolean());
+            Assert.Equal(7, (await server.WebCoreAsync("StorageManager", "DeleteFileEntityByEntityIds", token)).GetProperty("result").GetInt32());
+            Assert.Equal(7, (await server.WebCoreAsync("StorageManager", "GegRegionStorageRule", token, ("regionId", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(3001, (await server.WebCoreAsync("StorageManager", "GegRegionStorageRule", token, ("fileStorageType", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(908, (await server.WebCoreAsync("StorageManager", "CreateNewStorageAndDisableOldStorage", token, ("regionId", "1"))).GetProperty("result").GetInt32());
+        }
+    }
+}
