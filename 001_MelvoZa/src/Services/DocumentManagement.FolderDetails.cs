@@ -287,9 +287,28 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// The permission template the folder inherits: the first of those of the folder or of the nearest folder above
+        /// it that has one; Unsuccessful when none has.
+        /// </summary>
         public int GetSuccessionPermissionTemplateId(string token, int folderId, out int templateId)
         {
-            throw new NotImplementedException();
+            templateId = 0;
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return EDoc2WebCode.DS_FolderNotFound;
+            }
+            foreach (string id in folder.FolderPath.Split(PathSeparator).Reverse())
+            {
+                GetTemplatePermissionByOwnerId(int.Parse(id), out List<IPermissionTemplate> templates);
+                if (templates.Count > 0)
+                {
+                    templateId = templates[0].TemplateId;
+                    return (int)EDocErrorCode.Success;
+                }
+            }
+            return (int)EDocErrorCode.Unsuccessful;
         }
 
         public int GeneratePdfAttachment(string token, int fileId)

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
 using MelvoZa.PermCtrl.DocPerm;
 using MelvoZa.Team;
@@ -32,9 +35,19 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Whether files of the folder are archived: it or a folder above it has an archive condition.
+        /// </summary>
         public int GetFolderIsArcFolder(string token, int folderId, ref bool isArcFolder)
         {
-            throw new NotImplementedException();
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return EDoc2WebCode.DS_FolderNotFound;
+            }
+            var configs = _instance.DataProviderManager.DmsFolderConfigDataProvider;
+            isArcFolder = folder.FolderPath.Split(PathSeparator).Any(id => !string.IsNullOrEmpty(configs.SelectByPrimaryKeys(int.Parse(id))?.ArchiveConditionXml));
+            return (int)EDocErrorCode.Success;
         }
 
         public int GetFileVersionContent(string token, int fileVerId, out string content)

@@ -64,7 +64,7 @@ namespace MelvoZa.WebApiServer.Controllers
                 {
                     string TypeName = string.Format("MelvoZa.Website.WebControls.{0},MelvoZa.Website.Core", requestModuleName);
                     methodType = Type.GetType(TypeName);
-                    method = methodType.GetMethod(requestMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    method = methodType.GetMethod(requestMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Dictionary<string, object>) }, null);
                     HandleInstanece = Activator.CreateInstance(methodType);
                     if (method != null)
                         Methods[cacheKey] = method;

@@ -1,0 +1,200 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// The folder and file details handlers (WebClient.10, WebClient_MelvoZa_Document): folder settings, security
+    /// strategies, expirations, archive conditions, shortcuts, inner links, index sites, the user operation report.
+    /// </summary>
+    [Collection("server")]
+    public class FolderDetailsTests
+    {
+        private readonly ServerFixture server;
+
+        public FolderDetailsTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task FolderConfigurationListsTheFolderAndTheFoldersAboveIt()
+        {
+            string token = await SignInAsync();
+            int parent = await CreateFolderAsync(token, 1);
+            int child = await CreateFolderAsync(token, parent);
+            Assert.Equal(0, (await CallAsync(token, "SetFolderCfg", ("folderId", parent.ToString()), ("xmlCfg", "<cfg>p</cfg>"))).GetProperty("result").GetInt32());
+            await CallAsync(token, "SetFolderCfg", ("folderId", child.ToString()), ("xmlCfg", "<cfg>c</cfg>"));
+
+            JsonElement cfg = await CallAsync(token, "GetFolderCfg", ("folderId", child.ToString()));
+
+            Assert.Equal(new[] { "<cfg>p</cfg>", "<cfg>c</cfg>" }, cfg.GetProperty("folderCfg").EnumerateArray().Select(c => c.GetProperty("xmlCfg").GetString()));
+            Assert.Equal(1, (await CallAsync(token, "SetFolderCfg", ("folderId", "999999"), ("xmlCfg", "<cfg/>"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task SecurityStrategyIsKeptAndAMissingFolderIsRefused()
+        {
+            string token = await SignInAsync();
+            int folder = await CreateFolderAsync(token, 1);
+
+            JsonElement set = await CallAsync(token, "SetFolderSecurityStrategy", ("folderId", folder.ToString()), ("enabled", "true"), ("mustOnline", "true"),
+                ("startTime", ""), ("expiredTime", ""), ("validateType", "1"), ("ipRange", "10.0.0.0/8"), ("macAddress", ""));
+            JsonElement strategy = (await CallAsync(token, "GetFolderSecurityStrategy", ("folderId", folder.ToString()))).GetProperty("folderSecurityStrategy");
+
+            Assert.Equal(0, set.GetProperty("result").GetInt32());
+            Assert.True(strategy.GetProperty("Enabled").GetBoolean());
+            Assert.Equal("10.0.0.0/8", strategy.GetProperty("IpRange").GetString());
+            JsonElement missing = await CallAsync(token, "SetFolderSecurityStrategy", ("folderId", "999999"), ("mustOnline", "true"), ("startTime", ""), ("expiredTime", ""));
+            Assert.Equal(801, missing.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task ExpirationPlanIsSavedReadAndDeleted()
+        {
+            string token = await SignInAsync();
+            int folder = await CreateFolderAsync(token, 1);
+            await CallAsync(token, "SaveExpiration", ("folderId", folder.ToString()), ("userInfo", "2,1"), ("day", "30"));
+
+            JsonElement saved = await CallAsync(token, "GetExpiration", ("folderId", folder.ToString()));
+            Assert.Equal("30", saved.GetProperty("day").GetString());
+            Assert.Equal("admin,1,2", saved.GetProperty("expirationMemberStr").GetString());
+
+            Assert.Equal(0, (await CallAsync(token, "DeleteExpiration", ("folderId", folder.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(1, (await CallAsync(token, "GetExpiration", ("folderId", folder.ToString()))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task ArchiveConditionMakesTheFilesBelowArchived()
+        {
+            string token = await SignInAsync();
+            int parent = await CreateFolderAsync(token, 1);
+            int child = await CreateFolderAsync(token, parent);
+            int file = await UploadAsync(token, child, "arc.txt");
+            Assert.False((await CallAsync(token, "GetFolderIsArcFolder", ("entryId", file.ToString()), ("entryType", "2"))).GetProperty("isArcFolder").GetBoolean());
+
+            await CallAsync(token, "SetFolderArchiveStrategy", ("folderId", parent.ToString()), ("destFolderId", "1"), ("cdtXml", "<condition/>"));
+
+            Assert.True((await CallAsync(token, "GetFolderIsArcFolder", ("entryId", file.ToString()), ("entryType", "2"))).GetProperty("isArcFolder").GetBoolean());
+        }
+
+        [Fact]
+        public async Task ShortcutIsAFileThatPointsAtTheEntryAndASecondOneIsNumbered()
+        {
+            string token = await SignInAsync();
+            int folder = await CreateFolderAsync(token, 1);
+
+            await CallAsync(token, "CreateShortcut", ("parentId", folder.ToString()), ("name", "to company"), ("entryId", "1"), ("entryType", "1"));
+            JsonElement second = await CallAsync(token, "CreateShortcut", ("parentId", folder.ToString()), ("name", "to company"), ("entryId", "1"), ("entryType", "1"));
+
+            Assert.Equal(0, second.GetProperty("result").GetInt32());
+            Assert.Equal("to company(1).link", await server.ExecuteScalarAsync($"select FileName from DmsFile where ParentFolderId = {folder} and FileType = 32 order by FileId desc limit 1"));
+            Assert.Equal(2L, await server.ExecuteScalarAsync($"select count(*) from DmsShortcut s join DmsFile f on f.FileId = s.FileId where f.ParentFolderId = {folder} and s.ScObjId = 1 and s.ScObjType = 1"));
+        }
+
+        [Fact]
+        public async Task InnerLinkReachesTheMembersAsAMessage()
+        {
+            string token = await SignInAsync();
+            int folder = await CreateFolderAsync(token, 1);
+
+            JsonElement sent = await CallAsync(token, "SendLink", ("type", "1"), ("id", folder.ToString()), ("userInfo", "2,1;2,1"), ("message", "see this"));
+
+            Assert.Equal(0, sent.GetProperty("result").GetInt32());
+            Assert.Equal(1L, await server.ExecuteScalarAsync($"select count(*) from DmsMessage where MsgUserId = 2 and MsgOptSourceId = {folder} and MsgContent = 'see this'"));
+        }
+
+        [Fact]
+        public async Task IndexSitesAndCoresAreSavedChangedAndDeleted()
+        {
+            string token = await SignInAsync();
+            int site = (await CallAsync(token, "SaveIndexSite", ("siteIsmaster", "true"), ("siteState", "1"), ("siteUrl", "http://index-a"), ("parentSiteId", "0"))).GetProperty("siteId").GetInt32();
+            int core = (await CallAsync(token, "SaveIndexCore", ("coreMaxCount", "100"), ("coreName", "c1"), ("coreState", "1"), ("siteId", site.ToString()))).GetProperty("coreId").GetInt32();
+
+            await CallAsync(token, "ChangeIndexCore", ("coreIds", core.ToString()), ("coreMaxCounts", "500"));
+            JsonElement cores = (await CallAsync(token, "GetIndexCoreList", ("siteId", site.ToString()))).GetProperty("indexCores");
+            Assert.Equal(500, cores.EnumerateArray().Single().GetProperty("CoreMaxCount").GetInt64());
+
+            await CallAsync(token, "DeleteIndexSite", ("siteIds", site.ToString()));
+            Assert.DoesNotContain((await CallAsync(token, "GetIndexSiteList")).GetProperty("indexSites").EnumerateArray(), s => s.GetProperty("SiteId").GetInt32() == site);
+            Assert.Empty((await CallAsync(token, "GetIndexCoreList", ("siteId", site.ToString()))).GetProperty("indexCores").EnumerateArray());
+            Assert.Equal(1, (await CallAsync(token, "SaveIndexCore", ("coreName", "c2"), ("siteId", site.ToString()))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task UserOperationReportCountsTheFoldersAndFilesCreated()
+        {
+            string token = await SignInAsync();
+            int folders = await AdminRowAsync(token, "CreateFolderCount");
+            int files = await AdminRowAsync(token, "CreateFileCount");
+
+            await UploadAsync(token, await CreateFolderAsync(token, 1), "counted.txt");
+
+            Assert.Equal(folders + 1, await AdminRowAsync(token, "CreateFolderCount"));
+            Assert.Equal(files + 1, await AdminRowAsync(token, "CreateFileCount"));
+        }
+
+        [Fact]
+        public async Task CopyToOtherFoldersAndDownloadReasonAreKept()
+        {
+            string token = await SignInAsync();
+            int source = await CreateFolderAsync(token, 1);
+            int target = await CreateFolderAsync(token, 1);
+            int file = await UploadAsync(token, source, "sent.txt");
+
+            await CallAsync(token, "SendFileToOtherFolders", ("fileId", file.ToString()), ("folderIds", target.ToString()));
+            await CallAsync(token, "InsertDownloadDesc", ("fileId", file.ToString()), ("downloadDesc", "for the audit"));
+
+            Assert.Equal(1L, await server.ExecuteScalarAsync($"select count(*) from DmsFile where ParentFolderId = {target} and FileName = 'sent.txt'"));
+            Assert.Equal(1L, await server.ExecuteScalarAsync($"select count(*) from LogOperation where OptSourceId = {file} and OptType = 314 and OptContent = 'for the audit'"));
+        }
+
+        [Fact]
+        public async Task PermissionTemplateOfAFolderIsInheritedBelowIt()
+        {
+            string token = await SignInAsync();
+            int parent = await CreateFolderAsync(token, 1);
+            int child = await CreateFolderAsync(token, parent);
+            await server.ExecuteAsync($"insert into DmsPermissionTemplate (TemplateName, OwnerType, OwnerId) values ('readers', 1, {parent})");
+
+            JsonElement inherited = await CallAsync(token, "GetSuccessionPermissionTemplateId", ("folderId", child.ToString()));
+            JsonElement none = await CallAsync(token, "GetSuccessionPermissionTemplateId", ("folderId", (await CreateFolderAsync(token, 1)).ToString()));
+
+            Assert.Equal(0, inherited.GetProperty("result").GetInt32());
+            Assert.Equal(Convert.ToInt32(await server.ExecuteScalarAsync($"select TemplateId from DmsPermissionTemplate where OwnerId = {parent}")), inherited.GetProperty("templateId").GetInt32());
+            Assert.Equal(1, none.GetProperty("result").GetInt32());
+        }
+
+        private async Task<int> AdminRowAsync(string token, string column)
+        {
+            JsonElement report = await CallAsync(token, "GetAllRptUserOperationCount", ("pageNum", "1"), ("pageSize", "10"), ("sortField", "UserName"), ("sortDesc", "false"),
+                ("userIdArray", "2"), ("deptId", ""), ("beginTime", DateTime.Today.ToString("yyyy-MM-dd")), ("endTime", DateTime.Today.ToString("yyyy-MM-dd")));
+            return report.GetProperty("rptUserOperationCount").EnumerateArray().Single().GetProperty(column).GetInt32();
+        }
+
+        private async Task<string> SignInAsync()
+        {
+            return await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+        }
+
+        private async Task<int> CreateFolderAsync(string token, int parentFolderId)
+        {
+            JsonElement created = await CallAsync(token, "CreateFolder", ("parentFolderId", parentFolderId.ToString()), ("name", "Details " + Guid.NewGuid().ToString("N")));
+            return created.GetProperty("folder").GetProperty("id").GetInt32();
+        }
+
+        private async Task<int> UploadAsync(string token, int folderId, string name)
+        {
+            return (await server.UploadAsync(token, folderId, name, Encoding.UTF8.GetBytes(name))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+        }
+
+        private Task<JsonElement> CallAsync(string token, string fun, params (string Name, string Value)[] fields)
+        {
+            return server.WebCoreAsync("WebClient", fun, token, fields);
+        }
+    }
+}
