@@ -79,6 +79,11 @@ namespace MelvoZa
             get { return MelvoZa.Services.DocumentManagement.TopPublicFolderId; }
         }
 
+        public int TopTeamFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopTeamFolderId; }
+        }
+
         public IAccessControlModule AccessControlModule { get; private set; }
 
         public IConversionManagement ConversionManagement { get; private set; }

@@ -23,6 +23,8 @@ namespace MelvoZa
 
         int TopPublicFolderId { get; }
 
+        int TopTeamFolderId { get; }
+
         IAccessControlModule AccessControlModule { get; }
 
         IConversionManagement ConversionManagement { get; }

@@ -17,7 +17,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Indexing of files and folders in the search server's indexes "file" and "folder", and their searches.
     /// </summary>
-    public class SearchManagement : EDoc2ServiceBase, ISearchManagement, IBaseManagement
+    public partial class SearchManagement : EDoc2ServiceBase, ISearchManagement, IBaseManagement
     {
         /// <summary>
         /// The extensions of the files whose text is indexed as their content.

@@ -1,14 +1,7 @@
-using MelvoZa.Api.Document.Annotations;
-using MelvoZa.Data.MongoDataProviders;
 using MelvoZa.Document;
 using MelvoZa.Dto;
-using MelvoZa.Dto.Document;
 using MelvoZa.Dto.Org;
-using MelvoZa.Download;
 using MelvoZa.Package.Log;
-using MelvoZa.People;
-using MelvoZa.Web.ControlHandles;
-using MelvoZa.Web.WebControls;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using System;

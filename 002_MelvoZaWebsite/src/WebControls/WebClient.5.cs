@@ -1,17 +1,11 @@
-using MelvoZa.BPM.Activit.ApiModule.Entities;
-using MelvoZa.Cache;
 using MelvoZa.Core;
 using MelvoZa.Document;
-using MelvoZa.Document.DocInfo;
 using MelvoZa.FileAgent;
-using MelvoZa.FileAgent.Excel;
 using MelvoZa.ICore;
 using MelvoZa.Package.Log;
-using MelvoZa.Search;
 using MelvoZa.TaskPlan;
 using MelvoZa.Utils;
 using MelvoZa.Watermark;
-using MelvoZa.Watermark.ImageWatermark;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

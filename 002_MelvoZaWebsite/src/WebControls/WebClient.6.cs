@@ -4,21 +4,16 @@ using System.Web;
 using System.Text.RegularExpressions;
 using System.Collections.Concurrent;
 using System.Linq;
-using MelvoZa.Website.WebControls.Office;
 using MelvoZa.ICore;
 using MelvoZa.MetaData;
-using MelvoZa.Web;
 using MelvoZa.Form.Core.Api;
 using MelvoZa.Form.Core.Api.Model;
-using MelvoZa.Document.DocView;
 using MelvoZa.Dto;
 using MelvoZa.Document;
-using MelvoZa.ApiClient.Api;
+using static MelvoZa.Document.DocView;
 using Newtonsoft.Json;
-using MelvoZa.Document.Dto;
 using System.Security.Claims;
 using MelvoZa.Package.Log;
-using MelvoZa.Api.File;
 using MelvoZa.Document.Core;
 
 namespace MelvoZa.Website.WebControls
@@ -26,7 +21,6 @@ namespace MelvoZa.Website.WebControls
     public partial class WebClient : RichClientControl
     {
         private int parallelism = 0;
-        private static Word2vec.Tools.Vocabulary vocabulary = null;
 
         private string GetSearchCondition(string searchArea, string[] searchField, bool isLike, string curFolderId, string searchContent, string perWhere, string docType, int pageIndex, int pageSize, string preTag, string postTag, ref string searchType)
         {

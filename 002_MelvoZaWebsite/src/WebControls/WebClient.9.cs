@@ -1,7 +1,4 @@
-using MelvoZa.Converters;
 using MelvoZa.Document;
-using MelvoZa.WebClientApi.Helpers;
-using MelvoZa.WebClientServices;
 using NPOI.XWPF.UserModel;
 using System;
 using System.Collections.Concurrent;

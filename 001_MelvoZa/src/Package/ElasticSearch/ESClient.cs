@@ -74,6 +74,18 @@ namespace MelvoZa.Package.ElasticSearch
         }
 
         /// <summary>
+        /// The sources of the hits of a search given as its JSON body (query, from, size ...), and how many it finds.
+        /// </summary>
+        public System.Collections.Generic.IList<Newtonsoft.Json.Linq.JObject> SearchByJson(string index, string jsonBody, out long total)
+        {
+            var response = client.LowLevel.Search<StringResponse>(index, PostData.String(jsonBody));
+            var hits = Accepted(response) ? Newtonsoft.Json.Linq.JObject.Parse(response.Body)["hits"] : null;
+            total = hits == null ? 0 : (long)hits["total"]["value"];
+            return hits == null ? new System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject>()
+                : System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(hits["hits"], h => (Newtonsoft.Json.Linq.JObject)h["_source"]));
+        }
+
+        /// <summary>
         /// Whether a low-level call got a 2xx answer (the low-level client counts a 404 as a success).
         /// </summary>
         private static bool Accepted(StringResponse response)

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using MelvoZa.Document;
+
+namespace MelvoZa.Services
+{
+    public partial interface ISearchManagement
+    {
+        int FileSearch(string token, string searchString, int docViewId, string argsXml, int startNum, int pageSize, ref int endNum, ref IDocListInfo docListInfo, string searchType);
+
+        int FileSearch(string token, string searchString, string searchType, string argsXml, int docViewId, ref long endNum, ref IDocListInfo docListInfo, Dictionary<string, object> settings, int pageSize, int startNum);
+
+        string BuildQueryByPermTree(int userId, int topFolderId, string query, string searchType);
+    }
+}

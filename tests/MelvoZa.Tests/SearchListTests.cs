@@ -1,0 +1,69 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// The search result lists of WebClient: a search by name or content below a folder, one page of the hits
+    /// with their paths of names.
+    /// </summary>
+    [Collection("server")]
+    public class SearchListTests
+    {
+        private readonly ServerFixture server;
+
+        public SearchListTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task TheSearchListFindsTheFilesOfTheWordBelowTheFolderFromTheStartNumber()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string folderName = "List " + Guid.NewGuid().ToString("N");
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", folderName))).GetProperty("folder").GetProperty("id").GetInt32();
+            string word = "w" + Guid.NewGuid().ToString("N");
+            await server.UploadAsync(token, folderId, word + " one.txt", Encoding.UTF8.GetBytes("a"));
+            await server.UploadAsync(token, folderId, "two.txt", Encoding.UTF8.GetBytes("b " + word));
+            await server.UploadAsync(token, 1, word + " elsewhere.txt", Encoding.UTF8.GetBytes("c"));
+            string query = $"(filename:{word} OR filecontent:{word}) AND filepath:({folderId})";
+
+            JsonElement found = await SearchAsync(token, query, "0");
+            Assert.Equal(0, found.GetProperty("result").GetInt32());
+            Assert.Equal(2, found.GetProperty("endNum").GetInt32());
+            JsonElement[] files = found.GetProperty("docListInfo").GetProperty("FilesInfo").EnumerateArray().ToArray();
+            Assert.Equal(new[] { "two.txt", word + " one.txt" }, files.Select(f => f.GetProperty("name").GetString()).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.All(files, f => Assert.EndsWith(@"\" + folderName, f.GetProperty("relativePath").GetString()));
+
+            JsonElement second = await SearchAsync(token, query, "1");
+            Assert.Single(second.GetProperty("docListInfo").GetProperty("FilesInfo").EnumerateArray());
+        }
+
+        [Fact]
+        public async Task TheSearchListTakesAQueryAndAMissingViewIdAnswersNothing()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string word = "q" + Guid.NewGuid().ToString("N");
+            await server.UploadAsync(token, 1, word + ".txt", Encoding.UTF8.GetBytes("x"));
+
+            JsonElement found = await server.WebCoreAsync("WebClient", "GetMapSearchResultList", token, ("mnId", "1"), ("docViewId", "0"), ("startNum", "0"),
+                ("searchXml", "filename:" + word), ("searchType", "File"));
+            Assert.Equal(1, found.GetProperty("endNum").GetInt32());
+            Assert.Equal(word + ".txt", found.GetProperty("docListInfo").GetProperty("FilesInfo")[0].GetProperty("name").GetString());
+
+            JsonElement none = await server.WebCoreAsync("WebClient", "GetMapSearchResultList", token, ("mnId", "1"), ("docViewId", "x"), ("searchXml", "filename:" + word));
+            Assert.False(none.TryGetProperty("docListInfo", out _));
+        }
+
+        private Task<JsonElement> SearchAsync(string token, string query, string startNum)
+        {
+            return server.WebCoreAsync("WebClient", "GetMapSearchResultList2", token, ("mnId", "1"), ("docViewId", "0"), ("startNum", startNum),
+                ("searchXml", query), ("searchType", "File"));
+        }
+    }
+}
