@@ -1,7 +1,7 @@
 namespace MelvoZa.Data
 {
     /// <summary>
-    /// The data providers of import plans, their runs and logs, sync client strategies and computers, client packages, their upgrading strategies and installation reports, region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
+    /// The data providers of import plans, their runs and logs, region synchronisation plans, their runs and logs, sync client strategies and computers, client packages, their upgrading strategies and installation reports, region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
     /// </summary>
     public partial class DataProviderManager
     {
@@ -20,6 +20,12 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsImportSyncTaskDataEntity> ImportSyncTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsImportSyncTaskDataEntity>();
 
         public DataProviderBase<DataEntities.DmsImportSyncLogDataEntity> ImportSyncLogDataProvider { get; } = new DataProviderBase<DataEntities.DmsImportSyncLogDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsRegionSyncPlanDataEntity> RegionSyncPlanDataProvider { get; } = new DataProviderBase<DataEntities.DmsRegionSyncPlanDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsRegionSyncTaskDataEntity> RegionSyncTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsRegionSyncTaskDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsRegionSyncLogDataEntity> RegionSyncLogDataProvider { get; } = new DataProviderBase<DataEntities.DmsRegionSyncLogDataEntity>();
 
         public DataProviderBase<DataEntities.DmsClientSyncStrategyDataEntity> ClientSyncStrategyDataProvider { get; } = new DataProviderBase<DataEntities.DmsClientSyncStrategyDataEntity>();
 

@@ -134,6 +134,73 @@ namespace MelvoZa.Services
             return GetFileAgentOperateData(parameter);
         }
 
+        /// <summary>
+        /// A page (from 1) of the versions after the given one that the source region stores and the target region
+        /// does not, where the source region stores them.
+        /// </summary>
+        public int GetFileStorageByRegionId(int planId, int sourceRegionId, int targetRegionId, int pageSize, int pageNumber, int beginFileVerId, out bool isLast, out List<EDoc2FileStorageInfo> fileList)
+        {
+            List<int> missing = _instance.DataProviderManager.RegionStorageDataProvider.Query(s => s.RegionId == sourceRegionId)
+                .Select(s => Path.Combine(s.StoragePath, "files")).Where(Directory.Exists)
+                .SelectMany(Directory.GetFiles).Select(f => int.TryParse(Path.GetFileName(f), out int id) ? id : 0)
+                .Where(id => id > beginFileVerId).Distinct().OrderBy(id => id)
+                .Where(id => GetFileStorageInfo(id, targetRegionId, out _) != (int)EDocErrorCode.Success).ToList();
+            fileList = missing.Skip((pageNumber - 1) * pageSize).Take(pageSize)
+                .Select(id => { GetFileStorageInfo(id, sourceRegionId, out EDoc2FileStorageInfo info); return info; }).ToList();
+            isLast = (long)pageNumber * pageSize >= missing.Count;
+            return (int)EDocErrorCode.Success;
+        }
+
+        public int GetFileStorageByRegionId_new(int planId, int sourceRegionId, int targetRegionId, int pageSize, int pageNumber, int beginFileVerId, out bool isLast, out List<EDoc2FileStorageInfo> fileList)
+        {
+            return GetFileStorageByRegionId(planId, sourceRegionId, targetRegionId, pageSize, pageNumber, beginFileVerId, out isLast, out fileList);
+        }
+
+        /// <summary>
+        /// The stored versions of the region whose data has the given MD5.
+        /// </summary>
+        public int GetFileEntityInfoByFileMd5AndAreaId(string fileMd5, int regionId, out List<EDoc2FileEntityInfo> fileEntityInfos)
+        {
+            fileEntityInfos = _instance.DataProviderManager.RegionStorageDataProvider.Query(s => s.RegionId == regionId).OrderBy(s => s.StorageId)
+                .SelectMany(s => (Directory.Exists(Path.Combine(s.StoragePath, "files")) ? Directory.GetFiles(Path.Combine(s.StoragePath, "files")) : new string[0])
+                    .Where(f => string.Equals(Md5Of(f), fileMd5, System.StringComparison.OrdinalIgnoreCase))
+                    .Select(f => new EDoc2FileEntityInfo { FileEntityId = Path.GetRelativePath(s.StoragePath, f), StorageId = s.StorageId, FileSize = new FileInfo(f).Length }))
+                .ToList();
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// Gives the version in the region the data of the stored file.
+        /// </summary>
+        public int UpdateFileStorageInfoEntityId(int fileVerId, int regionId, string fileEntityId)
+        {
+            RegionStorageDataEntity source = StoragesHolding(fileEntityId).FirstOrDefault();
+            if (source == null || GetFileStorageInfo(fileVerId, regionId, out EDoc2FileStorageInfo info) != (int)EDocErrorCode.Success)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            File.Copy(EntityPath(source, fileEntityId), EntityPath(StorageOf(info.StorageId), info.StoragePath), true);
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// The storages keep no MD5 beside the data: successful when the stored file's data has the given MD5.
+        /// </summary>
+        public int UpdateFileEntityMd5(string fileEntityId, string fileMd5, bool finished)
+        {
+            RegionStorageDataEntity storage = StoragesHolding(fileEntityId).FirstOrDefault();
+            return storage != null && string.Equals(Md5Of(EntityPath(storage, fileEntityId)), fileMd5, System.StringComparison.OrdinalIgnoreCase)
+                ? (int)EDocErrorCode.Success : (int)EDocErrorCode.Unsuccessful;
+        }
+
+        private static string Md5Of(string path)
+        {
+            using (Stream stream = File.OpenRead(path))
+            {
+                return System.Convert.ToHexString(System.Security.Cryptography.MD5.HashData(stream)).ToLowerInvariant();
+            }
+        }
+
         private RegionStorageDataEntity StorageOf(int storageId)
         {
             return _instance.DataProviderManager.RegionStorageDataProvider.SelectByPrimaryKeys(storageId);

@@ -26,5 +26,15 @@ namespace MelvoZa.Services
         FileAgentAuthData GetFileAgentOperateData(FileAgentOperateParameter parameter);
 
         FileAgentAuthData GetFileAgentOperateData_FA(FileAgentOperateParameter parameter);
+
+        int GetFileStorageByRegionId(int planId, int sourceRegionId, int targetRegionId, int pageSize, int pageNumber, int beginFileVerId, out bool isLast, out List<EDoc2FileStorageInfo> fileList);
+
+        int GetFileStorageByRegionId_new(int planId, int sourceRegionId, int targetRegionId, int pageSize, int pageNumber, int beginFileVerId, out bool isLast, out List<EDoc2FileStorageInfo> fileList);
+
+        int GetFileEntityInfoByFileMd5AndAreaId(string fileMd5, int regionId, out List<EDoc2FileEntityInfo> fileEntityInfos);
+
+        int UpdateFileStorageInfoEntityId(int fileVerId, int regionId, string fileEntityId);
+
+        int UpdateFileEntityMd5(string fileEntityId, string fileMd5, bool finished);
     }
 }
