@@ -32,23 +32,11 @@ namespace MelvoZa.RegionSync
         public DateTime CreateTime { get; set; }
     }
 
-    public class EDoc2RegionSyncTask
+    /// <summary>
+    /// A run of a region synchronisation plan: the same as a run of an import plan.
+    /// </summary>
+    public class EDoc2RegionSyncTask : MelvoZa.ImportSync.EDoc2ImportSyncTask
     {
-        public const int Running = 0;
-        public const int Finished = 1;
-        public const int Failed = 2;
-
-        public int TaskId { get; set; }
-
-        public int PlanId { get; set; }
-
-        public int Status { get; set; }
-
-        public DateTime StartTime { get; set; }
-
-        public DateTime? EndTime { get; set; }
-
-        public string Remark { get; set; }
     }
 
     public class EDoc2RegionSyncLog

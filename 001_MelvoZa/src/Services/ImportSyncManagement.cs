@@ -50,19 +50,8 @@ namespace MelvoZa.Services
                 CreateTime = DateTime.Now
             };
             Data.ImportSyncPlanDataProvider.Insert(entity);
-            var cronPlan = new DmsCronPlanDataEntity { PlanName = "ImportSync " + entity.PlanId, Description = plan.PlanName, IsEnabled = false };
-            Data.DmsCronPlanDataProvider.Insert(cronPlan);
-            Data.DmsCronTaskDataProvider.Insert(new DmsCronTaskDataEntity
-            {
-                PlanId = cronPlan.PlanId,
-                TaskName = "ImportSync",
-                TaskAssembly = typeof(ImportSyncJob).FullName + ", " + typeof(ImportSyncJob).Assembly.GetName().Name,
-                TaskParam = entity.PlanId.ToString(),
-                IsEnabled = true
-            });
-            entity.JobId = cronPlan.PlanId;
+            entity.JobId = _instance.SchedulerManagement.AddJob("ImportSync " + entity.PlanId, plan.PlanName, typeof(ImportSyncJob), entity.PlanId.ToString());
             Data.ImportSyncPlanDataProvider.Update(entity);
-            _instance.SchedulerManagement.Schedule(cronPlan.PlanId);
             planId = entity.PlanId;
             jobId = entity.JobId;
             return (int)EDocErrorCode.Success;
@@ -79,12 +68,7 @@ namespace MelvoZa.Services
                 return (int)EDocErrorCode.Unsuccessful;
             }
             Data.ImportSyncPlanDataProvider.Delete(plan);
-            Data.DmsCronPlanDataProvider.DeleteByPrimaryKeys(plan.JobId);
-            foreach (DmsCronTaskDataEntity cronTask in Data.DmsCronTaskDataProvider.Query(t => t.PlanId == plan.JobId))
-            {
-                Data.DmsCronTaskDataProvider.Delete(cronTask);
-            }
-            _instance.SchedulerManagement.Schedule(plan.JobId);
+            _instance.SchedulerManagement.RemoveJob(plan.JobId);
             foreach (DmsImportSyncTaskDataEntity task in Data.ImportSyncTaskDataProvider.Query(t => t.PlanId == planId))
             {
                 Data.ImportSyncTaskDataProvider.Delete(task);

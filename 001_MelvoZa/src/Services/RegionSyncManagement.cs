@@ -55,19 +55,8 @@ namespace MelvoZa.Services
             var entity = new DmsRegionSyncPlanDataEntity { CreatorAccount = user.Account, CreateTime = DateTime.Now };
             CopyPlan(plan, entity);
             Data.RegionSyncPlanDataProvider.Insert(entity);
-            var cronPlan = new DmsCronPlanDataEntity { PlanName = "RegionSync " + entity.PlanId, Description = plan.PlanName, IsEnabled = false };
-            Data.DmsCronPlanDataProvider.Insert(cronPlan);
-            Data.DmsCronTaskDataProvider.Insert(new DmsCronTaskDataEntity
-            {
-                PlanId = cronPlan.PlanId,
-                TaskName = "RegionSync",
-                TaskAssembly = typeof(RegionSyncJob).FullName + ", " + typeof(RegionSyncJob).Assembly.GetName().Name,
-                TaskParam = entity.PlanId.ToString(),
-                IsEnabled = true
-            });
-            entity.JobId = cronPlan.PlanId;
+            entity.JobId = _instance.SchedulerManagement.AddJob("RegionSync " + entity.PlanId, plan.PlanName, typeof(RegionSyncJob), entity.PlanId.ToString());
             Data.RegionSyncPlanDataProvider.Update(entity);
-            _instance.SchedulerManagement.Schedule(cronPlan.PlanId);
             planId = entity.PlanId;
             jobId = entity.JobId;
             return (int)EDocErrorCode.Success;
@@ -103,12 +92,7 @@ namespace MelvoZa.Services
                 return (int)EDocErrorCode.Unsuccessful;
             }
             Data.RegionSyncPlanDataProvider.Delete(plan);
-            Data.DmsCronPlanDataProvider.DeleteByPrimaryKeys(plan.JobId);
-            foreach (DmsCronTaskDataEntity cronTask in Data.DmsCronTaskDataProvider.Query(t => t.PlanId == plan.JobId))
-            {
-                Data.DmsCronTaskDataProvider.Delete(cronTask);
-            }
-            _instance.SchedulerManagement.Schedule(plan.JobId);
+            _instance.SchedulerManagement.RemoveJob(plan.JobId);
             foreach (DmsRegionSyncTaskDataEntity task in Data.RegionSyncTaskDataProvider.Query(t => t.PlanId == planId))
             {
                 Data.RegionSyncTaskDataProvider.Delete(task);

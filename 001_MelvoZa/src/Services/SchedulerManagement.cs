@@ -27,6 +27,16 @@ namespace MelvoZa.Services
         void Schedule(int planId);
 
         int GetSchedulerByJobId(int jobId, out DmsCronPlanDataEntity scheduler);
+
+        /// <summary>
+        /// Adds a plan, not yet enabled, whose one task runs the job type with the parameter; answers the plan's id.
+        /// </summary>
+        int AddJob(string planName, string description, Type jobType, string taskParam);
+
+        /// <summary>
+        /// Deletes the plan with its tasks and takes its job off the scheduler.
+        /// </summary>
+        void RemoveJob(int jobId);
     }
 
     public class SchedulerManagement : EDoc2ServiceBase, ISchedulerManagement, IBaseManagement
@@ -121,6 +131,32 @@ namespace MelvoZa.Services
         {
             scheduler = _instance.DataProviderManager.DmsCronPlanDataProvider.SelectByPrimaryKeys(jobId);
             return scheduler == null ? (int)EDocErrorCode.Unsuccessful : 0;
+        }
+
+        public int AddJob(string planName, string description, Type jobType, string taskParam)
+        {
+            var cronPlan = new DmsCronPlanDataEntity { PlanName = planName, Description = description, IsEnabled = false };
+            _instance.DataProviderManager.DmsCronPlanDataProvider.Insert(cronPlan);
+            _instance.DataProviderManager.DmsCronTaskDataProvider.Insert(new DmsCronTaskDataEntity
+            {
+                PlanId = cronPlan.PlanId,
+                TaskName = jobType.Name,
+                TaskAssembly = jobType.FullName + ", " + jobType.Assembly.GetName().Name,
+                TaskParam = taskParam,
+                IsEnabled = true
+            });
+            Schedule(cronPlan.PlanId);
+            return cronPlan.PlanId;
+        }
+
+        public void RemoveJob(int jobId)
+        {
+            _instance.DataProviderManager.DmsCronPlanDataProvider.DeleteByPrimaryKeys(jobId);
+            foreach (DmsCronTaskDataEntity cronTask in _instance.DataProviderManager.DmsCronTaskDataProvider.Query(t => t.PlanId == jobId))
+            {
+                _instance.DataProviderManager.DmsCronTaskDataProvider.Delete(cronTask);
+            }
+            Schedule(jobId);
         }
 
         private static JobKey JobKeyOf(int planId)
