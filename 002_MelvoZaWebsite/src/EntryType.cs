@@ -5,6 +5,16 @@ namespace MelvoZa.Website
     /// </summary>
     public enum EntryType
     {
-        Folder = 1
+        Folder = 1,
+
+        /// <summary>
+        /// Permission sets of documents and their versions.
+        /// </summary>
+        Category = 2,
+
+        /// <summary>
+        /// Permission sets given to users on folders.
+        /// </summary>
+        User = 3
     }
 }

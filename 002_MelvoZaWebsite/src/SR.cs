@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +28,14 @@ namespace MelvoZa.Website
                 lang = "zh-cn";
             }
             return resources.GetOrAdd(lang, Load).TryGetValue(name, out string value) ? value : name;
+        }
+
+        /// <summary>
+        /// All strings of the language (zh-cn when none is given), by name.
+        /// </summary>
+        public static Hashtable loadresource(string lang)
+        {
+            return new Hashtable(resources.GetOrAdd(string.IsNullOrEmpty(lang) ? "zh-cn" : lang, Load));
         }
 
         private static Dictionary<string, string> Load(string lang)

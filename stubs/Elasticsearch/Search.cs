@@ -1,5 +1,5 @@
 // Stand-in for the Elasticsearch server: the search of the documents kept, for the queries NEST sends
-// (query_string with fields, phrases, ranges, AND/OR/NOT and groups; bool, term(s), match, match_all),
+// (query_string with fields, phrases, wildcards, ranges, AND/OR/NOT and groups; bool, term(s), match, match_all),
 // with from/size paging and sorting. Text is split into words as the standard analyzer does (each CJK
 // character a word); a term or phrase matches when its words stand in a row in the field.
 using System.Globalization;
@@ -81,9 +81,10 @@ static class Search
     static bool FieldMatches(JsonObject doc, string field, string text)
     {
         var wanted = Words(text);
-        if (text.EndsWith('*') && wanted.Count == 1)
+        if (text.Contains('*') && wanted.Count == 1)
         {
-            return Values(doc, field).Any(v => Words(v.ToString()).Any(w => w.StartsWith(wanted[0].TrimEnd('*'))));
+            var pattern = new System.Text.RegularExpressions.Regex("^" + string.Join(".*", wanted[0].Split('*').Select(System.Text.RegularExpressions.Regex.Escape)) + "$");
+            return Values(doc, field).Any(v => Words(v.ToString()).Any(w => pattern.IsMatch(w)));
         }
         return wanted.Count > 0 && Values(doc, field).Any(v =>
         {
@@ -223,7 +224,7 @@ static class Search
             {
                 string[] bounds = Until(']', '}').Split(" TO ");
                 pos++;
-                return InRange(doc, field, bounds[0].Trim(), bounds[^1].Trim());
+                return InRange(doc, field, bounds[0].Trim().Trim('"'), bounds[^1].Trim().Trim('"'));
             }
             if (Symbol("\""))
             {

@@ -5,6 +5,8 @@ namespace MelvoZa.Document
     /// </summary>
     public class SecLevel
     {
+        public int SecLevelId { get; set; }
+
         public string SecLevelName { get; set; }
 
         public int SecLevelDegree { get; set; }

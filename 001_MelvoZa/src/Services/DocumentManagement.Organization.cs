@@ -22,9 +22,13 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The permission sets of the type kept in the language: none are stored in this build, so the list is empty.
+        /// </summary>
         public int GetPermCategoryList(string token, int categoryType, string language, out List<PermCategory> permCategories)
         {
-            throw new NotImplementedException();
+            permCategories = new List<PermCategory>();
+            return (int)Common.EDocErrorCode.Success;
         }
 
         public IDocPermissionEntry Init_DocPermissionEntry(int entryId, int memberType, int memberId, string memberName, int perm, int permFolders, int permFiles, DateTime startTime, DateTime endTime)

@@ -19,6 +19,10 @@ namespace MelvoZa.Services
 
         int GetLogOperationByCondition(string token, int page, int pageSize, ref int pageCount, ref int totalCount, int optId, string destName, int destId, int sourceId, string sourceName, int optResult, string optSourceParentName, DateTime optStart, DateTime optEnd, string optType, int userId, string optContent, ref List<ILogOperation> logOperations);
 
+        int GetDocOperationLogs(string token, int entryType, int entryId, int pageNum, int pageSize, ref int realPageSize, out int totalCount, out List<ILogOperation> logs);
+
+        int GetOptDescLogs(string token, int pageNum, int pageSize, string userRealNames, string fileName, string optTypes, out int totalCount, out List<ILogOptDesc> logs);
+
         void InsertLogLogin(string account, string ip, int clientType, LogLoginResult loginResult);
 
         int GetAllLoginList(int pageNum, int pageSize, out int pageCount, out int searchCount, out List<ILogLogin> lists);

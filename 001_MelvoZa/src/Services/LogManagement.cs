@@ -47,7 +47,7 @@ namespace MelvoZa.Services
         /// <summary>
         /// Writes an operation of the user the token stands for (from the address it signed in from) on the source
         /// entry in its parent folder, and to the destination named (such as the publication a file is downloaded from).
-        /// Nothing is written for a token that is signed in no more.
+        /// Nothing is written for a token that is signed in no more. The entry goes to the search index "filelog" too.
         /// </summary>
         public void InsertLogOperation(string token, LogOperationType optType, int sourceId, string sourceName, int sourceParentId, string sourceParentName, string optContent, string destName = null)
         {
@@ -57,7 +57,7 @@ namespace MelvoZa.Services
             {
                 return;
             }
-            _instance.DataProviderManager.LogOperationDataProvider.Insert(new LogOperationDataEntity
+            var entry = new LogOperationDataEntity
             {
                 OptType = (int)optType,
                 OptTime = DateTime.Now,
@@ -71,7 +71,9 @@ namespace MelvoZa.Services
                 UserRealName = user.Name,
                 DeptName = user.MainDepartmentName,
                 IP = signedIn.ClientIP
-            });
+            };
+            _instance.DataProviderManager.LogOperationDataProvider.Insert(entry);
+            SearchManagement.Index("filelog", entry, e => e.OptId.ToString());
         }
 
         /// <summary>
@@ -109,11 +111,49 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Writes a sign-in of the account.
+        /// A page of the operations on the folder (entryType 1: the folder operations, types 4xx) or the file (the
+        /// others); realPageSize is the page size used (10 when the one given is not positive).
+        /// </summary>
+        public int GetDocOperationLogs(string token, int entryType, int entryId, int pageNum, int pageSize, ref int realPageSize, out int totalCount, out List<ILogOperation> logs)
+        {
+            realPageSize = pageSize > 0 ? pageSize : 10;
+            bool folder = entryType == 1;
+            using (ISession session = SessionManager.OpenSession())
+            {
+                IQueryable<LogOperationDataEntity> query = session.Query<LogOperationDataEntity>().Where(l => l.OptSourceId == entryId && (l.OptType / 100 == 4) == folder);
+                totalCount = query.Count();
+                logs = Page(query.OrderByDescending(l => l.OptTime).ThenByDescending(l => l.OptId), pageNum, realPageSize).ToList<ILogOperation>();
+            }
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// A page of the operations, with their descriptions, by the users named (a comma-separated list of real
+        /// names), on the entries whose name contains fileName, of the types listed (comma-separated); empty leaves a
+        /// condition out.
+        /// </summary>
+        public int GetOptDescLogs(string token, int pageNum, int pageSize, string userRealNames, string fileName, string optTypes, out int totalCount, out List<ILogOptDesc> logs)
+        {
+            List<string> names = string.IsNullOrEmpty(userRealNames) ? null : userRealNames.Split(',').ToList();
+            List<int> types = string.IsNullOrEmpty(optTypes) ? null : optTypes.Split(',').Select(int.Parse).ToList();
+            using (ISession session = SessionManager.OpenSession())
+            {
+                IQueryable<LogOperationDataEntity> query = session.Query<LogOperationDataEntity>();
+                if (names != null) query = query.Where(l => names.Contains(l.UserRealName));
+                if (!string.IsNullOrEmpty(fileName)) query = query.Where(l => l.OptSourceName.Contains(fileName));
+                if (types != null) query = query.Where(l => types.Contains(l.OptType));
+                totalCount = query.Count();
+                logs = Page(query.OrderByDescending(l => l.OptTime).ThenByDescending(l => l.OptId), pageNum, pageSize).ToList<ILogOptDesc>();
+            }
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// Writes a sign-in of the account, in the table and in the search index "signlog".
         /// </summary>
         public void InsertLogLogin(string account, string ip, int clientType, LogLoginResult loginResult)
         {
-            _instance.DataProviderManager.LogLoginDataProvider.Insert(new LogLoginDataEntity
+            var entry = new LogLoginDataEntity
             {
                 InstanceId = _instance.Name,
                 UserLoginName = account,
@@ -121,7 +161,10 @@ namespace MelvoZa.Services
                 ClientType = clientType,
                 LoginResult = (int)loginResult,
                 LoginTime = DateTime.Now
-            });
+            };
+            _instance.DataProviderManager.LogLoginDataProvider.Insert(entry);
+            string userName = OrganizationServiceManager.GetInstance().UserService.GetUserByAccount(account)?.Name;
+            SearchManagement.Index("signlog", new { Account = account, UserName = userName, SignInTime = entry.LoginTime, IP = ip, ClientType = clientType, Result = (int)loginResult }, e => entry.LoginId.ToString());
         }
 
         public int GetAllLoginList(int pageNum, int pageSize, out int pageCount, out int searchCount, out List<ILogLogin> lists)

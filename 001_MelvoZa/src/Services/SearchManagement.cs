@@ -89,7 +89,7 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
-        private static int Index<T>(string index, T document, Func<T, string> getId) where T : class
+        internal static int Index<T>(string index, T document, Func<T, string> getId) where T : class
         {
             try
             {

@@ -1,14 +1,11 @@
-namespace Melvoza.Website.WebControls
+namespace MelvoZa.Website.WebControls
 {
-    using Melvoza.ESProvider.Dto;
-    using Melvoza.ESProvider.Log;
-    using Melvoza.PluginInstall;
-    using Melvoza.Website.Core.Model;
-    using Melvoza.Website.Core.Utils;
-    using Melvoza.Website.UI;
-    using Melvoza.Website.UI.WebControls;
-    using Melvoza.Website.Utils;
-    using Jalravo.Encrypt;
+    using MelvoZa.ESProvider.Dto;
+    using MelvoZa.ESProvider.Log;
+    using MelvoZa.PluginInstall;
+    using MelvoZa.Website.Core.Model;
+    using MelvoZa.Website.Core.Utils;
+    using MelvoZa.Website.Utils;
     using Quartz;
     using System;
     using System.Collections;
@@ -161,12 +158,12 @@ namespace Melvoza.Website.WebControls
             var logs = FileLogProvider.GetFileLogByCondition(currentpageNum, currentpageSize, sb.ToString(), outputFields, SortParams, out long totalCount);
 
             //构造对象
-            List<Melvoza.Log.ILogOperation> listLogOperation = new List<Melvoza.Log.ILogOperation>();
+            List<MelvoZa.Log.ILogOperation> listLogOperation = new List<MelvoZa.Log.ILogOperation>();
             if (logs != null)
             {
                 foreach (var item in logs)
                 {
-                    Melvoza.Log.ILogOperation logOperationTemp = new Melvoza.Log.LogOperation();
+                    MelvoZa.Log.ILogOperation logOperationTemp = new MelvoZa.Log.LogOperation();
                     logOperationTemp.OptContent = item.OptContent;
                     logOperationTemp.OptDestId = item.OptDestId;
                     logOperationTemp.OptDestName = item.OptDestName;
@@ -202,12 +199,12 @@ namespace Melvoza.Website.WebControls
                     {
                         try
                         {
-                            Melvoza.Document.IEDoc2Folder objFolder;
+                            MelvoZa.Document.IEDoc2Folder objFolder;
                             WebsiteUtility.Instance.DocumentManagement.GetFolderById(item.OptSourceId, out objFolder);
                             if (objFolder != null)
                             {
                                 string s1;
-                                WebsiteUtility.Instance.PriroRo2FolderManagement.GetFolderNamePath(objFolder.FolderPath, out s1);
+                                WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderNamePath(objFolder.FolderPath, out s1);
                                 if (!string.IsNullOrEmpty(s1))
                                 {
                                     logOperationTemp.OptSourceParentName = CommonHelper.ReplacetopFolderName(s1);
@@ -238,7 +235,7 @@ namespace Melvoza.Website.WebControls
             var result2 = ConvertLogMark.ConvertLogOperationList(optTypeCollection, lang, listLogOperation);
 
             //设置返回值
-            result["logOpteration"] = result2 == null ? new List<Melvoza.Log.ILogOperation>() : result2;
+            result["logOpteration"] = result2 == null ? new List<MelvoZa.Log.ILogOperation>() : result2;
             result["result"] = totalCount;
             result["pageCount"] = (totalCount + currentpageSize - 1) / currentpageSize;
             result["totalCount"] = totalCount;
@@ -322,7 +319,7 @@ namespace Melvoza.Website.WebControls
             }
 
             int total = 0;
-            List<Melvoza.Log.ArchiveRecordModel> dbList = null;
+            List<MelvoZa.Log.ArchiveRecordModel> dbList = null;
             var dbResult = WebsiteUtility.Instance.ArchiveRecordManagement.GetArchiveRecordList(fileName, pageIndex, pageSize, out total,out dbList);
             result["result"] = dbResult;
             result["totalCount"] = total;
@@ -343,7 +340,7 @@ namespace Melvoza.Website.WebControls
             string fileName = this.Context.Request.Form["fileName"];
             string fileKey = this.Context.Request.Form["fileKey"];
 
-            var model = new Melvoza.Log.ArchiveRecordModel()
+            var model = new MelvoZa.Log.ArchiveRecordModel()
             {
                 RegionId = regionId,
                 StorageId = storageId,
@@ -471,12 +468,12 @@ namespace Melvoza.Website.WebControls
             var token = WebsiteUtility.CurrentUserToken;
 
             // 权限检查
-            if (WebsiteUtility.CurrentUserInfo.Role != Melvoza.Dto.Org.UserRole.Administrator) // 不是管理员
+            if (WebsiteUtility.CurrentUserInfo.Role != MelvoZa.Dto.Org.UserRole.SystemAdministrator) // 不是管理员
             {
                 int permissions = 0;
-                if (nEntryType == (int)Melvoza.Document.PriroRo2EntryType.Folder)
+                if (nEntryType == (int)EntryType.Folder)
                 {
-                    WebsiteUtility.Instance.PriroRo2FolderManagement.CalculatePermission(token, nEntryId, out permissions);
+                    WebsiteUtility.Instance.EDoc2FolderManagement.CalculatePermission(token, nEntryId, out permissions);
                 }
                 else
                 {
@@ -505,7 +502,7 @@ namespace Melvoza.Website.WebControls
 
             // 公共操作日志查询
             int nResult = 0;
-            nResult = WebsiteUtility.Instance.LogManagement.GetDocOperationLogs(WebsiteUtility.CurrentUserToken, nEntryType, nEntryId, pageNum, pageSize, ref pageSize, out int totalCount, out List<Melvoza.Log.ILogOperation> logs);
+            nResult = WebsiteUtility.Instance.LogManagement.GetDocOperationLogs(WebsiteUtility.CurrentUserToken, nEntryType, nEntryId, pageNum, pageSize, ref pageSize, out int totalCount, out List<MelvoZa.Log.ILogOperation> logs);
             if (nResult != 0)
             {
                 result["result"] = nResult;
@@ -549,7 +546,7 @@ namespace Melvoza.Website.WebControls
             string userRealNames = this.Context.Request.Form["userRealNames"];
             string fileName = this.Context.Request.Form["fileName"];
             string optTypes = this.Context.Request.Form["optTypes"];
-            int dbResult = WebsiteUtility.Instance.LogManagement.GetOptDescLogs(WebsiteUtility.CurrentUserToken, pageNum, pageSize, userRealNames, fileName, optTypes, out int totalCount, out List<Melvoza.Log.ILogOptDesc> listLogOptDesc);
+            int dbResult = WebsiteUtility.Instance.LogManagement.GetOptDescLogs(WebsiteUtility.CurrentUserToken, pageNum, pageSize, userRealNames, fileName, optTypes, out int totalCount, out List<MelvoZa.Log.ILogOptDesc> listLogOptDesc);
             result["result"] = dbResult;
             result["totalCount"] = totalCount;
             result["listLogOptDesc"] = listLogOptDesc;

@@ -7,7 +7,7 @@ namespace MelvoZa.Data.DataEntities
     /// <summary>
     /// The operation log (table LogOperation).
     /// </summary>
-    public class LogOperationDataEntity : ILogOperation
+    public class LogOperationDataEntity : ILogOptDesc
     {
         [Key]
         public int OptId { get; set; }

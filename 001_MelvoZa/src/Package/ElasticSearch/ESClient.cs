@@ -64,11 +64,13 @@ namespace MelvoZa.Package.ElasticSearch
         }
 
         /// <summary>
-        /// The documents of the index that the query (Lucene syntax; all when empty) finds, a page of them.
+        /// The documents of the index that the query (Lucene syntax; all when empty) finds, a page of them, sorted by
+        /// the field when one is named.
         /// </summary>
-        public System.Collections.Generic.IList<T> SearchByQueryString<T>(string index, string query, int from, int size, out long total) where T : class
+        public System.Collections.Generic.IList<T> SearchByQueryString<T>(string index, string query, int from, int size, out long total, string sortField = null, bool descending = false) where T : class
         {
-            var response = client.Search<T>(s => s.Index(index).From(from).Size(size).Query(q => q.QueryString(qs => qs.Query(query))));
+            var response = client.Search<T>(s => s.Index(index).From(from).Size(size).Query(q => q.QueryString(qs => qs.Query(query)))
+                .Sort(so => sortField == null ? so : descending ? so.Descending(sortField) : so.Ascending(sortField)));
             total = response.IsValid ? response.Total : 0;
             return response.IsValid ? System.Linq.Enumerable.ToList(response.Documents) : new System.Collections.Generic.List<T>();
         }

@@ -7,6 +7,8 @@ namespace MelvoZa.PermCtrl.DocPerm
     {
         public int CateId { get; set; }
 
+        public string Name { get; set; }
+
         /// <summary>
         /// The permission bits of the set.
         /// </summary>

@@ -4,9 +4,7 @@ namespace MelvoZa.Website.Core.Utils
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;
-    using MelvoZa.CustomSearch;
     using MelvoZa.Document;
-    using Jalravo.Portal.Platform.Core.Utils.Attribute;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
 
@@ -1156,8 +1154,8 @@ namespace MelvoZa.Website.Core.Utils
                                 // Each security-level change calls the document service twice,
                                 // once for the old id and once for the new. Both ids are required
                                 // keys.
-                                WebsiteUtility.Instance.DocumentManagement.GetSecurityLevel(Convert.ToInt32(js["OldSecurityLevelId"].ToString()), ref oldSecLevelText);
-                                WebsiteUtility.Instance.DocumentManagement.GetSecurityLevel(Convert.ToInt32(js["SecurityLevelId"].ToString()), ref newSecLevelText);
+                                WebsiteUtility.Instance.DocumentManagement.GetSecurityLevel(Convert.ToInt32(js["OldSecurityLevelId"].ToString()), out oldSecLevelText);
+                                WebsiteUtility.Instance.DocumentManagement.GetSecurityLevel(Convert.ToInt32(js["SecurityLevelId"].ToString()), out newSecLevelText);
                                 logTypeContent = "密级由" + (oldSecLevelText==null?"\"\"": oldSecLevelText) + "变更为" + newSecLevelText;
                                 logTypes.Add(logTypeContent);
                             }
