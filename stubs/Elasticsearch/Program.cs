@@ -1,6 +1,6 @@
 // Stand-in for the Elasticsearch server: answers the REST calls NEST 7.17.5 makes (info, cluster health,
-// indices, mappings, ingest pipelines, documents) and keeps indices, pipelines and documents as JSON files
-// under the data folder (setting "DataPath", default ./data) so they survive a restart.
+// indices, mappings, ingest pipelines, documents, searches and SQL) and keeps indices, pipelines and documents
+// as JSON files under the data folder (setting "DataPath", default ./data) so they survive a restart.
 using System.Text;
 using System.Text.Json.Nodes;
 
@@ -140,6 +140,23 @@ app.MapDelete("/{index}/_doc/{id}", (string index, string id) =>
     result["result"] = version == 0 ? "not_found" : "deleted";
     result["_shards"] = new JsonObject { ["total"] = 1, ["successful"] = 1, ["failed"] = 0 };
     return Json(version == 0 ? 404 : 200, result);
+});
+
+app.MapPost("/_sql", async (HttpRequest request) =>
+{
+    var body = await ReadBody(request);
+    try
+    {
+        return Json(200, Sql.Run(body["query"].ToString(), index => store.GetIndex(index) == null ? throw new KeyNotFoundException(index) : store.GetDocuments(index).Select(d => d.Value)));
+    }
+    catch (KeyNotFoundException ex)
+    {
+        return Error(400, "verification_exception", "Unknown index [" + ex.Message + "]", ex.Message);
+    }
+    catch (Exception ex) when (ex is FormatException || ex is NotSupportedException || ex is ArgumentOutOfRangeException)
+    {
+        return Error(400, "parsing_exception", ex.Message, "_sql");
+    }
 });
 
 app.MapMethods("/{index}/_search", new[] { "GET", "POST" }, async (string index, HttpRequest request) =>

@@ -1,7 +1,8 @@
 // Stand-in for the Elasticsearch server: the search of the documents kept, for the queries NEST sends
 // (query_string with fields, phrases, wildcards, ranges, AND/OR/NOT and groups; bool, term(s), match, match_all),
-// with from/size paging and sorting. Text is split into words as the standard analyzer does (each CJK
-// character a word); a term or phrase matches when its words stand in a row in the field.
+// with from/size paging and sorting, date_histogram and sum aggregations, and the SQL of count(*) and SUM over
+// comparisons. Text is split into words as the standard analyzer does (each CJK character a word); a term or
+// phrase matches when its words stand in a row in the field.
 using System.Globalization;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -28,13 +29,94 @@ static class Search
         {
             ["_index"] = index, ["_type"] = "_doc", ["_id"] = h.Key, ["_score"] = 1.0, ["_source"] = h.Value.DeepClone()
         }).ToArray());
-        return new JsonObject
+        var result = new JsonObject
         {
             ["took"] = 1, ["timed_out"] = false,
             ["_shards"] = new JsonObject { ["total"] = 1, ["successful"] = 1, ["skipped"] = 0, ["failed"] = 0 },
             ["hits"] = new JsonObject { ["total"] = new JsonObject { ["value"] = hits.Count, ["relation"] = "eq" }, ["max_score"] = 1.0, ["hits"] = page }
         };
+        if ((body["aggs"] ?? body["aggregations"]) is JsonObject aggs)
+        {
+            result["aggregations"] = Aggregate(aggs, hits.Select(h => h.Value).ToList());
+        }
+        return result;
     }
+
+    /// <summary>
+    /// The aggregations the code asks for over the documents found: date_histogram (buckets of a calendar interval
+    /// over a date field, empty ones included, widened to extended_bounds) with their sub-aggregations, and sum.
+    /// </summary>
+    static JsonObject Aggregate(JsonObject aggs, List<JsonObject> docs)
+    {
+        var result = new JsonObject();
+        foreach (var (name, node) in aggs)
+        {
+            var def = (JsonObject)node;
+            if (def["sum"] is JsonObject sum)
+            {
+                result[name] = new JsonObject { ["value"] = docs.SelectMany(d => Values(d, sum["field"].ToString())).Sum(v => double.Parse(v.ToString(), CultureInfo.InvariantCulture)) };
+            }
+            else if (def["date_histogram"] is JsonObject histogram)
+            {
+                string interval = (histogram["calendar_interval"] ?? histogram["interval"]).ToString().TrimStart('1');
+                string format = histogram["format"]?.ToString() ?? "yyyy-MM-dd'T'HH:mm:ss.fff'Z'";
+                var dated = docs.SelectMany(d => Values(d, histogram["field"].ToString()).Select(v => (Doc: d, Key: Floor(Date(v.ToString()), interval)))).ToList();
+                var keys = dated.Select(d => d.Key).ToList();
+                foreach (var bound in new[] { histogram["extended_bounds"]?["min"], histogram["extended_bounds"]?["max"] }.Where(b => b != null))
+                {
+                    keys.Add(Floor(Date(bound.ToString()), interval));
+                }
+                var buckets = new JsonArray();
+                for (DateTime key = keys.Count == 0 ? DateTime.MaxValue : keys.Min(); keys.Count > 0 && key <= keys.Max(); key = Next(key, interval))
+                {
+                    var inBucket = dated.Where(d => d.Key == key).Select(d => d.Doc).ToList();
+                    var bucket = new JsonObject
+                    {
+                        ["key_as_string"] = key.ToString(format.Replace("'", ""), CultureInfo.InvariantCulture),
+                        ["key"] = new DateTimeOffset(key, TimeSpan.Zero).ToUnixTimeMilliseconds(),
+                        ["doc_count"] = inBucket.Count
+                    };
+                    if (def["aggs"] is JsonObject sub)
+                    {
+                        foreach (var pair in Aggregate(sub, inBucket).ToList())
+                        {
+                            bucket[pair.Key] = pair.Value.DeepClone();
+                        }
+                    }
+                    buckets.Add(bucket);
+                }
+                result[name] = new JsonObject { ["buckets"] = buckets };
+            }
+            else
+            {
+                throw new NotSupportedException("aggregation " + name);
+            }
+        }
+        return result;
+    }
+
+    static DateTime Date(string text) => DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
+
+    static DateTime Floor(DateTime t, string interval) => interval switch
+    {
+        "minute" or "m" => new DateTime(t.Year, t.Month, t.Day, t.Hour, t.Minute, 0),
+        "hour" or "h" => new DateTime(t.Year, t.Month, t.Day, t.Hour, 0, 0),
+        "day" or "d" => t.Date,
+        "week" or "w" => t.Date.AddDays(-(((int)t.DayOfWeek + 6) % 7)),
+        "month" or "M" => new DateTime(t.Year, t.Month, 1),
+        "year" or "y" => new DateTime(t.Year, 1, 1),
+        _ => throw new NotSupportedException("interval " + interval)
+    };
+
+    static DateTime Next(DateTime t, string interval) => interval switch
+    {
+        "minute" or "m" => t.AddMinutes(1),
+        "hour" or "h" => t.AddHours(1),
+        "day" or "d" => t.AddDays(1),
+        "week" or "w" => t.AddDays(7),
+        "month" or "M" => t.AddMonths(1),
+        _ => t.AddYears(1)
+    };
 
     static bool Matches(JsonObject query, JsonObject doc)
     {
@@ -66,7 +148,7 @@ static class Search
     static IEnumerable<JsonObject> Clauses(JsonNode node) =>
         node == null ? Enumerable.Empty<JsonObject>() : node is JsonArray a ? a.Cast<JsonObject>() : new[] { (JsonObject)node };
 
-    static IEnumerable<JsonNode> Values(JsonObject doc, string field)
+    public static IEnumerable<JsonNode> Values(JsonObject doc, string field)
     {
         if (field == "*" || field == null)
         {
@@ -78,7 +160,7 @@ static class Search
 
     static object Value(JsonObject doc, string field) => Values(doc, field).FirstOrDefault()?.ToString();
 
-    static bool FieldMatches(JsonObject doc, string field, string text)
+    public static bool FieldMatches(JsonObject doc, string field, string text)
     {
         var wanted = Words(text);
         if (text.Contains('*') && wanted.Count == 1)
@@ -93,11 +175,17 @@ static class Search
         });
     }
 
-    static bool InRange(JsonObject doc, string field, string low, string high) =>
-        Values(doc, field).Any(v => (low == null || low == "*" || CompareValues(v.ToString(), low) >= 0)
+    /// <summary>
+    /// Whether a value of the field lies in the bounds (both included); a date-only upper bound takes in its whole day.
+    /// </summary>
+    static bool InRange(JsonObject doc, string field, string low, string high)
+    {
+        high = high != null && System.Text.RegularExpressions.Regex.IsMatch(high, @"^\d{4}-\d{2}-\d{2}$") ? high + "T23:59:59.9999999" : high;
+        return Values(doc, field).Any(v => (low == null || low == "*" || CompareValues(v.ToString(), low) >= 0)
                                   && (high == null || high == "*" || CompareValues(v.ToString(), high) <= 0));
+    }
 
-    static int CompareValues(object a, object b)
+    public static int CompareValues(object a, object b)
     {
         string x = a?.ToString(), y = b?.ToString();
         if (x == null || y == null)

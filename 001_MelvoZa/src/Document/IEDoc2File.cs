@@ -7,6 +7,11 @@ namespace MelvoZa.Document
     /// </summary>
     public class IEDoc2File
     {
+        /// <summary>
+        /// The permission of the user a list is made for on the file's folder.
+        /// </summary>
+        public int currentUserPerm { get; set; }
+
         public int FileId { get; set; }
 
         public string FileName { get; set; }

@@ -180,6 +180,60 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// A page (from 1) of the files of the folder and the folders below it made from start to end whose name
+        /// contains fileName (all when empty), oldest first; count is how many there are.
+        /// </summary>
+        public int GetFilesNewList(int folderId, DateTime start, DateTime end, int pageNum, int pageSize, string fileName, ref int count, ref List<IEDoc2File> files)
+        {
+            return PageOfFiles(FilesBelow(folderId).Where(f => f.FileCreateTime >= start && f.FileCreateTime <= end), pageNum, pageSize, fileName, ref count, ref files);
+        }
+
+        /// <summary>
+        /// A page (from 1) of the files of the folder and the folders below it made by the time whose name contains
+        /// fileName (all when empty), oldest first; count is how many there are.
+        /// </summary>
+        public int GetFilesListByTime(int folderId, DateTime time, int pageNum, int pageSize, string fileName, ref int count, ref List<IEDoc2File> files)
+        {
+            return PageOfFiles(FilesBelow(folderId).Where(f => f.FileCreateTime <= time), pageNum, pageSize, fileName, ref count, ref files);
+        }
+
+        /// <summary>
+        /// How many files the folder and the folders below it hold.
+        /// </summary>
+        public int GetFileCount(int folderId)
+        {
+            return FilesBelow(folderId).Count;
+        }
+
+        /// <summary>
+        /// For each period (a date in the MySQL DATE_FORMAT format, such as "%Y-%m-%d") from start's to end's in which
+        /// files were made under the folder path (such as "1\"), the size of the files made there by its end.
+        /// </summary>
+        public int GetSpaceUsedList(string folderPath, string format, DateTime start, DateTime end, out List<IEDoc2SpaceUsedEntity> list)
+        {
+            string netFormat = format.Replace("%Y", "yyyy").Replace("%m", "MM").Replace("%d", "dd").Replace("%H", "HH");
+            string first = start.ToString(netFormat), last = end.ToString(netFormat);
+            var files = _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading).Where(f => (f.FilePath + "\\").StartsWith(folderPath))
+                .Select(f => new { Date = f.FileCreateTime.ToString(netFormat), Size = f.FileCurSize }).ToList();
+            list = files.Select(f => f.Date).Where(d => string.CompareOrdinal(d, first) >= 0 && string.CompareOrdinal(d, last) <= 0).Distinct().OrderBy(d => d, StringComparer.Ordinal)
+                .Select(d => new IEDoc2SpaceUsedEntity { FileDate = d, TotalSize = files.Where(f => string.CompareOrdinal(f.Date, d) <= 0).Sum(f => f.Size) }).ToList();
+            return (int)EDocErrorCode.Success;
+        }
+
+        public int GetFolderUserPermission(int userId, int folderId, ref int permission)
+        {
+            throw new NotImplementedException();
+        }
+
+        private int PageOfFiles(IEnumerable<DmsFileDataEntity> selected, int pageNum, int pageSize, string fileName, ref int count, ref List<IEDoc2File> files)
+        {
+            List<DmsFileDataEntity> all = selected.Where(f => string.IsNullOrEmpty(fileName) || f.FileName.IndexOf(fileName, StringComparison.OrdinalIgnoreCase) >= 0).OrderBy(f => f.FileCreateTime).ToList();
+            count = all.Count;
+            files = all.Skip((Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize).Select(ToFile).ToList();
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
         /// The size of the files of the folder and the folders below it made by the time.
         /// </summary>
         public int GetFileTotalSizeByTime(int folderId, DateTime time)

@@ -148,6 +148,16 @@ namespace MelvoZa.Services
 
         int GetFilesNewList(int folderId, DateTime start, DateTime end, out List<IEDoc2File> files);
 
+        int GetFilesNewList(int folderId, DateTime start, DateTime end, int pageNum, int pageSize, string fileName, ref int count, ref List<IEDoc2File> files);
+
+        int GetFilesListByTime(int folderId, DateTime time, int pageNum, int pageSize, string fileName, ref int count, ref List<IEDoc2File> files);
+
+        int GetFileCount(int folderId);
+
+        int GetSpaceUsedList(string folderPath, string format, DateTime start, DateTime end, out List<IEDoc2SpaceUsedEntity> list);
+
+        int GetFolderUserPermission(int userId, int folderId, ref int permission);
+
         int GetFileTotalSizeByTime(int folderId, DateTime time);
 
         int GetFileTotalSizeNew(int folderId, DateTime start, DateTime end);

@@ -16,5 +16,7 @@ namespace MelvoZa.Services
         int FileSearch(string searchString, int pageNum, int pageSize, ref long dataTotal, ref IList<FileData> fileDatas);
 
         int FolderSearch(string fieldSearch, int pageIndex, int pageSize, ref long totalRecords, ref IList<IEDoc2Folder> folderList);
+
+        int IndexAggsSearch(string index, string json, ref string returnMesg);
     }
 }

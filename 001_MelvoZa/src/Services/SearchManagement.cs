@@ -89,6 +89,15 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// Runs the search request (JSON, with its aggregations) over the index; returnMesg is the server's answer.
+        /// </summary>
+        public int IndexAggsSearch(string index, string json, ref string returnMesg)
+        {
+            returnMesg = ESClientProvider.GetESSearchClient().Search(index, json);
+            return returnMesg == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
+        }
+
         internal static int Index<T>(string index, T document, Func<T, string> getId) where T : class
         {
             try

@@ -76,6 +76,23 @@ namespace MelvoZa.Package.ElasticSearch
         }
 
         /// <summary>
+        /// The answer of the SQL query (Elasticsearch SQL) over the indexes.
+        /// </summary>
+        public QuerySqlResponse SearchBySql(string sql)
+        {
+            return client.Sql.Query(q => q.Query(sql));
+        }
+
+        /// <summary>
+        /// The search server's answer (JSON) to the search request given as JSON, or null when it refuses it.
+        /// </summary>
+        public string Search(string index, string jsonBody)
+        {
+            var response = client.LowLevel.Search<StringResponse>(index, PostData.String(jsonBody));
+            return Accepted(response) ? response.Body : null;
+        }
+
+        /// <summary>
         /// Whether a low-level call got a 2xx answer (the low-level client counts a 404 as a success).
         /// </summary>
         private static bool Accepted(StringResponse response)
