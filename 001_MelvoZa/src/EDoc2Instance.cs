@@ -48,6 +48,7 @@ namespace MelvoZa
             SchedulerManagement = Create<SchedulerManagement>();
             FileIsolatedManagement = Create<FileIsolatedManagement>();
             SafetyScanManagement = Create<SafetyScanManagement>();
+            FileDecryptManagement = Create<FileDecryptManagement>();
         }
 
         public string Name { get; private set; }
@@ -156,10 +157,7 @@ namespace MelvoZa
 
         public ISafetyScanManagement SafetyScanManagement { get; private set; }
 
-        public IFileDecryptManagement FileDecryptManagement
-        {
-            get { throw new System.NotImplementedException(); }
-        }
+        public IFileDecryptManagement FileDecryptManagement { get; private set; }
 
         private T Create<T>() where T : EDoc2ServiceBase, new()
         {

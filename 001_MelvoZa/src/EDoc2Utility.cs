@@ -27,6 +27,15 @@ namespace MelvoZa
         public static bool IsDefaultLogin { get; set; } = true;
 
         /// <summary>
+        /// The name of the property that the expression reads (p => p.Name gives "Name").
+        /// </summary>
+        public static string GetPropertyName<T>(System.Linq.Expressions.Expression<Func<T, object>> property)
+        {
+            var body = property.Body is System.Linq.Expressions.UnaryExpression convert ? convert.Operand : property.Body;
+            return ((System.Linq.Expressions.MemberExpression)body).Member.Name;
+        }
+
+        /// <summary>
         /// Opens a connection to the database; throws when it can't.
         /// </summary>
         public static void IsConnction()

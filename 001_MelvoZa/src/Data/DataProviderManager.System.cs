@@ -31,5 +31,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsInfoBarSourceDataEntity> DmsInfoBarSourceDataProvider { get; } = new DataProviderBase<DataEntities.DmsInfoBarSourceDataEntity>();
 
         public DataProviderBase<DataEntities.DmsFolderMailTemplateDataEntity> DmsFolderMailTemplateDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderMailTemplateDataEntity>();
+
+        public DataProviders.DmsFileDecryptDataProvider DmsFileDecryptDataProvider { get; } = new DataProviders.DmsFileDecryptDataProvider();
     }
 }

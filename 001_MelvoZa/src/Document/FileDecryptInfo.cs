@@ -23,5 +23,9 @@ namespace MelvoZa.Document
         public int DecryptState { get; set; }
 
         public string DecryptError { get; set; }
+
+        public System.DateTime? DecStartTime { get; set; }
+
+        public System.DateTime? DecEndTime { get; set; }
     }
 }

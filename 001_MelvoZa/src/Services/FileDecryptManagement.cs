@@ -11,7 +11,8 @@ using MelvoZa.Document;
 using MelvoZa.Dto.Org;
 using MelvoZa.Encryption;
 using MelvoZa.FileAgent;
-using MelvoZa.FileAgent.FA;
+using static MelvoZa.FileAgent.FA;
+using MelvoZa.Region;
 using Newtonsoft.Json;
 using MagicOnion;
 

@@ -16,5 +16,13 @@ namespace MelvoZa.Services
         FileDecryptInfo GetDecryptFile(int fileVerId);
 
         bool VerifyFileEncrypted(int fileVerId, int fileId, string fileName);
+
+        bool VerifyFileEncrypted(int fileVerId, int fileId, string fileName, int regionId, Region.RegionTypes type);
+
+        int Insert(int FileVerId, int RegionId, string FileName);
+
+        int StartDecryption(int fileVerId, int fileId, string fileName, string redisKey, int regionId, Region.RegionTypes type);
+
+        int DeleteDecryptFile(int FileVerId);
     }
 }
