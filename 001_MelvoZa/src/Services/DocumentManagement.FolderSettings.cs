@@ -77,16 +77,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetOfflineAllPerms(string token, string objectType, int objectId, out List<IEDoc2OfflinePerm> perms)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SetOfflinePerms(string token, string objectType, List<IEDoc2OfflinePerm> addPerms, List<IEDoc2OfflinePerm> deletePerms, List<IEDoc2OfflinePerm> updatePerms)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetFolderOfflinePerm(string token, int folderId, out bool offlineEnable)
         {
             throw new NotImplementedException();

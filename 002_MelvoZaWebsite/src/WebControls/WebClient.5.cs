@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using MelvoZa.PermCtrl;
+using DocPerm = MelvoZa.PermCtrl.DocPerm;
 
 namespace MelvoZa.Website.WebControls
 {
@@ -57,8 +58,7 @@ namespace MelvoZa.Website.WebControls
             // flag update already made stays in place and "result" is not set.
             if (bofflinePerm)
             {//需要离线权限
-                //更改数据库一下文件夹为纳入离线   1   纳入   2 不纳入
-                WebsiteUtility.Instance.DocumentManagement.UpdateFolderInfo(GetTokenByCondition(), iFileId, 1);
+                //更改数据库一下文件为纳入离线   1   纳入   2 不纳入
                 iResult=WebsiteUtility.Instance.EDoc2FileManagement.UpdateFileOfflinePermission(GetTokenByCondition(), iFileId, 1);
 
                 // Each row of permData is one line with comma-separated fields: permId,

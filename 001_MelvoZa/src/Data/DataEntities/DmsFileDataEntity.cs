@@ -56,5 +56,10 @@ namespace MelvoZa.Data.DataEntities
         public int FileCurrentOperatorId { get; set; }
 
         public string FileCurrentOperatorName { get; set; }
+
+        /// <summary>
+        /// 1: the file is kept offline (under its offline permissions), 2 (or 0): it is not.
+        /// </summary>
+        public int FileOfflineState { get; set; }
     }
 }

@@ -1,0 +1,135 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// The WebClient handlers of comments and grades on files and folders, a file's offline permissions, a
+    /// folder's version strategy and the mobile search list.
+    /// </summary>
+    [Collection("server")]
+    public class CommentTests
+    {
+        private readonly ServerFixture server;
+
+        public CommentTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task AUserGradesAFileOnceAndTheSumAndCountFollow()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "graded.txt");
+            Assert.True((await GradeCallAsync(token, "IsCanCommentFileGrade", fileId)).GetProperty("canSetGrade").GetBoolean());
+
+            JsonElement graded = await GradeCallAsync(token, "CommentFileGrade", fileId, ("grade", "4"));
+            Assert.Equal((0, 4, 1), (graded.GetProperty("result").GetInt32(), graded.GetProperty("gradeSum").GetInt32(), graded.GetProperty("gradeCount").GetInt32()));
+            JsonElement again = await GradeCallAsync(token, "CommentFileGrade", fileId, ("grade", "1"));
+            Assert.Equal((1, 4, 1), (again.GetProperty("result").GetInt32(), again.GetProperty("gradeSum").GetInt32(), again.GetProperty("gradeCount").GetInt32()));
+            Assert.False((await GradeCallAsync(token, "IsCanCommentFileGrade", fileId)).GetProperty("canSetGrade").GetBoolean());
+
+            string other = await OtherUserAsync();
+            await GradeCallAsync(other, "CommentFileGrade", fileId, ("grade", "2"));
+            Assert.Equal(6, (await GradeCallAsync(token, "GetFileGradeCase", fileId)).GetProperty("gradeSum").GetInt32());
+            Assert.False((await GradeCallAsync(token, "GetFileGradeCase", 987654)).TryGetProperty("result", out _));
+        }
+
+        [Fact]
+        public async Task AFileKeptOfflineListsItsOfflinePermissionsUntilItIsNoLongerKept()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "offline.txt");
+            int adminId = Convert.ToInt32(await server.ExecuteScalarAsync("SELECT IdentityId FROM UserModel WHERE Account = 'admin'"));
+
+            JsonElement set = await server.WebCoreAsync("WebClient", "SetFileOfflinePermission", token, ("fileId", fileId.ToString()), ("offlinePerm", "true"),
+                ("permData", $"new,1,{adminId},1,3,,,1:5;2:3\n"));
+            Assert.Equal(0, set.GetProperty("result").GetInt32());
+            JsonElement perms = await server.WebCoreAsync("WebClient", "GetFileOfflinePermission", token, ("fileId", fileId.ToString()));
+            Assert.True(perms.GetProperty("fileOfflinePerm").GetBoolean());
+            JsonElement perm = Assert.Single(perms.GetProperty("offlinePerm").EnumerateArray());
+            Assert.Equal((adminId, "5", "3"), (perm.GetProperty("memberId").GetInt32(), perm.GetProperty("permReadNum").GetString(), perm.GetProperty("permPrintNum").GetString()));
+
+            await server.WebCoreAsync("WebClient", "SetFileOfflinePermission", token, ("fileId", fileId.ToString()), ("offlinePerm", "false"));
+            Assert.False((await server.WebCoreAsync("WebClient", "GetFileOfflinePermission", token, ("fileId", fileId.ToString()))).GetProperty("fileOfflinePerm").GetBoolean());
+            Assert.False((await server.WebCoreAsync("WebClient", "SetFileOfflinePermission", token, ("fileId", fileId.ToString()), ("offlinePerm", "maybe"))).TryGetProperty("result", out _));
+        }
+
+        [Fact]
+        public async Task AFolderAnswersItsVersionStrategyAndAMissingFolderAnswers801()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await FolderAsync(token);
+            JsonElement strategy = await server.WebCoreAsync("WebClient", "GetFolderPropertyVerStrategy", token, ("folderId", folderId.ToString()));
+            Assert.Equal(0, strategy.GetProperty("result").GetInt32());
+            Assert.Equal(folderId, strategy.GetProperty("verStrategy").GetProperty("FolderId").GetInt32());
+            Assert.Equal(801, (await server.WebCoreAsync("WebClient", "GetFolderPropertyVerStrategy", token, ("folderId", "987654"))).GetProperty("result").GetInt32());
+            Assert.Equal(801, (await server.WebCoreAsync("WebClient", "GetFolderPropertyVerStrategy", token)).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task TheMobileSearchFindsAFileByItsNameBelowTheFolder()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await FolderAsync(token);
+            string word = "m" + Guid.NewGuid().ToString("N");
+            await server.UploadAsync(token, folderId, word + ".txt", Encoding.UTF8.GetBytes("a"));
+            await server.UploadAsync(token, 1, word + " outside.txt", Encoding.UTF8.GetBytes("b"));
+
+            JsonElement found = await server.WebCoreAsync("WebClient", "GetMapSearchResultListByMobile", token, ("docViewId", "0"), ("curFolderId", folderId.ToString()),
+                ("searchContent", word), ("searchField", "filename"), ("pageSize", "5"));
+            Assert.Equal(1, found.GetProperty("endNum").GetInt32());
+            Assert.Equal(word + ".txt", Assert.Single(found.GetProperty("docListInfo").GetProperty("FilesInfo").EnumerateArray()).GetProperty("name").GetString());
+        }
+
+        [Fact]
+        public async Task TheAdministratorIsCheckedAsAdministrator()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            Assert.True((await server.WebCoreAsync("WebClient", "CheckedUserADMIN", token)).GetProperty("checkeduser").GetBoolean());
+            Assert.False((await server.WebCoreAsync("WebClient", "CheckedUserADMIN", await OtherUserAsync())).GetProperty("checkeduser").GetBoolean());
+        }
+
+        private async Task<int> UploadAsync(string token, string name)
+        {
+            return (await server.UploadAsync(token, 1, Guid.NewGuid().ToString("N") + name, Encoding.UTF8.GetBytes("text"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+        }
+
+        private async Task<int> FolderAsync(string token)
+        {
+            JsonElement created = await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "Comments " + Guid.NewGuid().ToString("N")));
+            return created.GetProperty("folder").GetProperty("id").GetInt32();
+        }
+
+        private Task<JsonElement> ListAsync(string token, int fileId)
+        {
+            return server.WebCoreAsync("WebClient", "GetFileComment", token, ("fId", fileId.ToString()), ("entryType", "2"), ("pageNum", "1"), ("pageSize", "10"));
+        }
+
+        private Task<JsonElement> DeleteAsync(string token, int commentId)
+        {
+            return server.WebCoreAsync("WebClient", "DelFileComment", token, ("commentId", commentId.ToString()), ("entryType", "2"));
+        }
+
+        private Task<JsonElement> GradeCallAsync(string token, string fun, int fileId, params (string, string)[] fields)
+        {
+            return server.WebCoreAsync("WebClient", fun, token, new[] { ("fId", fileId.ToString()), ("entryType", "2") }.Concat(fields).ToArray());
+        }
+
+        /// <summary>
+        /// Signs in a new user who is no administrator.
+        /// </summary>
+        private async Task<string> OtherUserAsync()
+        {
+            string account = "c" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            await server.ExecuteAsync("INSERT INTO UserModel (ID, Account, Name, Password, Status, Role, Gender, PasswordWrongCount, EnablePersonFolder, MaxFolderSzie, PasswordLastChangeTime, CreateTime) "
+                + $"VALUES ('{Guid.NewGuid():N}', '{account}', '{account}', UPPER(MD5('Other@2026')), 0, 0, 0, 0, 0, 0, NOW(), NOW())");
+            return await server.SignInAsync(account, "Other@2026");
+        }
+    }
+}
