@@ -7,6 +7,11 @@ namespace MelvoZa.Document
     /// </summary>
     public class IEDoc2File
     {
+        /// <summary>
+        /// The permission of the user a list is made for on the file's folder.
+        /// </summary>
+        public int currentUserPerm { get; set; }
+
         public int FileId { get; set; }
 
         public string FileName { get; set; }
@@ -73,7 +78,7 @@ namespace MelvoZa.Document
 
         public int FileArchiveOperator { get; set; }
 
-        public string FileCipherText { get; set; }
+        public bool FileCipherText { get; set; }
 
         public string FileLastVerExtName { get; set; }
 

@@ -64,11 +64,13 @@ namespace MelvoZa.Package.ElasticSearch
         }
 
         /// <summary>
-        /// The documents of the index that the query (Lucene syntax; all when empty) finds, a page of them.
+        /// The documents of the index that the query (Lucene syntax; all when empty) finds, a page of them, sorted by
+        /// the field when one is named.
         /// </summary>
-        public System.Collections.Generic.IList<T> SearchByQueryString<T>(string index, string query, int from, int size, out long total) where T : class
+        public System.Collections.Generic.IList<T> SearchByQueryString<T>(string index, string query, int from, int size, out long total, string sortField = null, bool descending = false) where T : class
         {
-            var response = client.Search<T>(s => s.Index(index).From(from).Size(size).Query(q => q.QueryString(qs => qs.Query(query))));
+            var response = client.Search<T>(s => s.Index(index).From(from).Size(size).Query(q => q.QueryString(qs => qs.Query(query)))
+                .Sort(so => sortField == null ? so : descending ? so.Descending(sortField) : so.Ascending(sortField)));
             total = response.IsValid ? response.Total : 0;
             return response.IsValid ? System.Linq.Enumerable.ToList(response.Documents) : new System.Collections.Generic.List<T>();
         }
@@ -78,11 +80,28 @@ namespace MelvoZa.Package.ElasticSearch
         /// </summary>
         public System.Collections.Generic.IList<Newtonsoft.Json.Linq.JObject> SearchByJson(string index, string jsonBody, out long total)
         {
-            var response = client.LowLevel.Search<StringResponse>(index, PostData.String(jsonBody));
-            var hits = Accepted(response) ? Newtonsoft.Json.Linq.JObject.Parse(response.Body)["hits"] : null;
+            var body = Search(index, jsonBody);
+            var hits = body != null ? Newtonsoft.Json.Linq.JObject.Parse(body)["hits"] : null;
             total = hits == null ? 0 : (long)hits["total"]["value"];
             return hits == null ? new System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject>()
                 : System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(hits["hits"], h => (Newtonsoft.Json.Linq.JObject)h["_source"]));
+        }
+
+        /// <summary>
+        /// The answer of the SQL query (Elasticsearch SQL) over the indexes.
+        /// </summary>
+        public QuerySqlResponse SearchBySql(string sql)
+        {
+            return client.Sql.Query(q => q.Query(sql));
+        }
+
+        /// <summary>
+        /// The search server's answer (JSON) to the search request given as JSON, or null when it refuses it.
+        /// </summary>
+        public string Search(string index, string jsonBody)
+        {
+            var response = client.LowLevel.Search<StringResponse>(index, PostData.String(jsonBody));
+            return Accepted(response) ? response.Body : null;
         }
 
         /// <summary>
