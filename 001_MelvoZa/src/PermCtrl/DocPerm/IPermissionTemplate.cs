@@ -3,6 +3,20 @@ using System;
 namespace MelvoZa.PermCtrl.DocPerm
 {
     /// <summary>
+    /// A named permission template of a folder (OwnerType 1) or file (2); OwnerId 0: a template for all.
+    /// </summary>
+    public class IPermissionTemplate
+    {
+        public int TemplateId { get; set; }
+
+        public string TemplateName { get; set; }
+
+        public int OwnerType { get; set; }
+
+        public int OwnerId { get; set; }
+    }
+
+    /// <summary>
     /// A member's permissions in a permission template.
     /// </summary>
     public class IPermissionTemplatePerm
