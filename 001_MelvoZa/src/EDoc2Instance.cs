@@ -79,6 +79,11 @@ namespace MelvoZa
             get { return MelvoZa.Services.DocumentManagement.TopPublicFolderId; }
         }
 
+        public int TopPersonalFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
+        }
+
         public IAccessControlModule AccessControlModule { get; private set; }
 
         public IConversionManagement ConversionManagement { get; private set; }

@@ -23,6 +23,8 @@ namespace MelvoZa
 
         int TopPublicFolderId { get; }
 
+        int TopPersonalFolderId { get; }
+
         IAccessControlModule AccessControlModule { get; }
 
         IConversionManagement ConversionManagement { get; }

@@ -7,8 +7,6 @@ using MelvoZa.Common;
 using MelvoZa.Common.HttpRequest;
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
-using MelvoZa.ESProvider.Dto;
-using MelvoZa.ESProvider.File;
 using MelvoZa.MetaData;
 using MelvoZa.Package.Log;
 using MelvoZa.Team;
@@ -779,7 +777,7 @@ namespace MelvoZa.Website.WebControls
                 IEDoc2File file = null;
                 if (WebsiteUtility.Instance.DocumentManagement.GetFileById(GetTokenByCondition(), id, out file) == (int)Constants.ReturnValue.RETURN_OK)
                 {
-                    WebsiteUtility.Instance.EDoc2FileManagement.GetFileTags(id, out tagList);
+                    WebsiteUtility.Instance.EDoc2FileManagement.GetFileTags(id, ref tagList);
                 }
             }
             result["tags"] = tagList;

@@ -1,7 +1,5 @@
 using MelvoZa;
 using MelvoZa.Document;
-using MelvoZa.Statistics;
-using MelvoZa.Watermark.Api;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;

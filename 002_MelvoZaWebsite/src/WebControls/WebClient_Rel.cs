@@ -9,8 +9,6 @@ using System.Xml;
 using Microsoft.Extensions.Primitives;
 using System.Collections.Concurrent;
 using MelvoZa.Package.Log;
-using MelvoZa.Package.Cache.Interfaces;
-using MelvoZa.Package.Cache;
 using MelvoZa.Dto.Org;
 
 namespace MelvoZa.Website.WebControls

@@ -1,0 +1,16 @@
+namespace MelvoZa.Data
+{
+    /// <summary>
+    /// The data providers of the files' relations, relation rules, attachments and tags.
+    /// </summary>
+    public partial class DataProviderManager
+    {
+        public DataProviderBase<DataEntities.DmsFileRelationDataEntity> DmsFileRelationDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileRelationDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFileRelateRuleDataEntity> DmsFileRelateRuleDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileRelateRuleDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFileAttachDataEntity> DmsFileAttachDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileAttachDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsObjTagDataEntity> DmsObjTagDataProvider { get; } = new DataProviderBase<DataEntities.DmsObjTagDataEntity>();
+    }
+}

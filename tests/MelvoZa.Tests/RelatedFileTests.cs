@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// D3: a file's related files and relation rules, and the administrator's list of checked-out files.
+    /// </summary>
+    [Collection("server")]
+    public class RelatedFileTests
+    {
+        private readonly ServerFixture server;
+
+        public RelatedFileTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        private async Task<int> UploadAsync(string token, string name)
+        {
+            JsonElement uploaded = await server.UploadAsync(token, 1, $"{name}{Guid.NewGuid():N}.txt", Encoding.UTF8.GetBytes(name));
+            return uploaded.GetProperty("files")[0].GetProperty("fileId").GetInt32();
+        }
+
+        private Task<JsonElement> WebClientAsync(string token, string fun, params (string, string)[] fields)
+        {
+            return server.WebCoreAsync("WebClient", fun, token, fields);
+        }
+
+        private async Task<int[]> RelatedAsync(string token, int fileId, int other)
+        {
+            JsonElement found = await WebClientAsync(token, "GetRelationFileByFileIds", ("fileIds", $"{fileId},{other}"));
+            return found.GetProperty("fileList").EnumerateArray().Select(f => f.GetProperty("fileId").GetInt32()).ToArray();
+        }
+
+        [Fact]
+        public async Task FileIsRelatedThenTheRelationIsRemoved()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int master = await UploadAsync(token, "master");
+            int related = await UploadAsync(token, "related");
+
+            JsonElement created = await WebClientAsync(token, "CreateRelationFile", ("fileId", master.ToString()), ("relatedFileIds", related.ToString()));
+            int[] afterCreate = await RelatedAsync(token, master, related);
+            await WebClientAsync(token, "DeleteRelationFile", ("fileId", master.ToString()), ("relatedFileId", related.ToString()));
+
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.Equal(new[] { related }, afterCreate);
+            Assert.Empty(await RelatedAsync(token, master, related));
+        }
+
+        [Fact]
+        public async Task RelationToAMissingFileIsRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int master = await UploadAsync(token, "lonely");
+
+            JsonElement toMissing = await WebClientAsync(token, "CreateRelationFile", ("fileId", master.ToString()), ("relatedFileIds", "99999"));
+            JsonElement fromMissing = await WebClientAsync(token, "CreateRelationFile", ("fileId", "99999"), ("relatedFileIds", master.ToString()));
+
+            Assert.Equal(2, toMissing.GetProperty("result").GetInt32());
+            Assert.NotEqual(0, fromMissing.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task RuleOfATypeIsReplacedThenDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "ruled");
+
+            await WebClientAsync(token, "SaveFileRelationRule", ("fileId", fileId.ToString()), ("ruleType", "1"), ("ruleContent", "budget"));
+            await WebClientAsync(token, "SaveFileRelationRule", ("fileId", fileId.ToString()), ("ruleType", "1"), ("ruleContent", "report"));
+            JsonElement rules = await WebClientAsync(token, "GetFileRelationRule", ("fileId", fileId.ToString()));
+            await WebClientAsync(token, "DeleteFileRelationRule", ("fileId", fileId.ToString()));
+            JsonElement after = await WebClientAsync(token, "GetFileRelationRule", ("fileId", fileId.ToString()));
+
+            Assert.Equal(new[] { "report" }, rules.GetProperty("fileRelateRule").EnumerateArray().Select(r => r.GetProperty("ruleContent").GetString()));
+            Assert.Equal(0, after.GetProperty("fileRelateRule").GetArrayLength());
+        }
+
+        [Fact]
+        public async Task CheckedOutFileIsInTheAdministratorsListByName()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "locked");
+            await server.WebCoreAsync("VersionManager", "CheckOutFile", token, ("fileId", fileId.ToString()));
+
+            JsonElement found = await WebClientAsync(token, "GetAllAdminCheckoutFileByQuery", ("pageNum", "1"), ("pageSize", "10"), ("fileName", "locked"), ("sortDesc", "false"));
+
+            Assert.Contains(fileId, found.GetProperty("files").EnumerateArray().Select(f => f.GetProperty("id").GetInt32()));
+        }
+    }
+}
