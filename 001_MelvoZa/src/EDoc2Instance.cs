@@ -38,6 +38,7 @@ namespace MelvoZa
             RuleStorageManagement = Create<RuleStorageManagement>();
             RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
+            AnnotationManagement = Create<AnnotationManagement>();
             SharedStorageProvider = Create<SharedStorageProvider>();
             StorageManagement = Create<StorageManagement>();
             SystemManagement = Create<SystemManagement>();
@@ -77,11 +78,6 @@ namespace MelvoZa
         public int TopPublicFolderId
         {
             get { return MelvoZa.Services.DocumentManagement.TopPublicFolderId; }
-        }
-
-        public int TopPersonalFolderId
-        {
-            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
         }
 
         public IAccessControlModule AccessControlModule { get; private set; }
@@ -127,6 +123,8 @@ namespace MelvoZa
         public IRuleManagement RuleManagement { get; private set; }
 
         public IShareManagement ShareManagement { get; private set; }
+
+        public IAnnotationManagement AnnotationManagement { get; private set; }
 
         public ISharedStorageProvider SharedStorageProvider { get; private set; }
 
@@ -176,6 +174,11 @@ namespace MelvoZa
         public int TeamRootFolderId
         {
             get { return Services.DocumentManagement.TopTeamFolderId; }
+        }
+
+        public int TopPersonalFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
         }
     }
 }

@@ -23,8 +23,6 @@ namespace MelvoZa
 
         int TopPublicFolderId { get; }
 
-        int TopPersonalFolderId { get; }
-
         IAccessControlModule AccessControlModule { get; }
 
         IConversionManagement ConversionManagement { get; }
@@ -94,6 +92,10 @@ namespace MelvoZa
         /// The folder that holds the teams' folders.
         /// </summary>
         int TeamRootFolderId { get; }
+
+        int TopPersonalFolderId { get; }
+
+        IAnnotationManagement AnnotationManagement { get; }
 
         ICronTaskManagement CronTaskManagement { get; }
 

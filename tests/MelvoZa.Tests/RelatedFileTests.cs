@@ -93,5 +93,26 @@ namespace MelvoZa.Tests
 
             Assert.Contains(fileId, found.GetProperty("files").EnumerateArray().Select(f => f.GetProperty("id").GetInt32()));
         }
+    
+
+        [Fact]
+        public async Task FileIsAttachedNamedAndDetachedButNotToItself()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int master = await UploadAsync(token, "drawing");
+            int attached = await UploadAsync(token, "sheet");
+            string where = $"from DmsFileAttach where FileId = {master} and AttachFileId = {attached}";
+
+            JsonElement created = await WebClientAsync(token, "CreateAttachFile", ("fileId", master.ToString()), ("attachFileId", attached.ToString()), ("attachType", "1"));
+            JsonElement itself = await WebClientAsync(token, "CreateAttachFile", ("fileId", master.ToString()), ("attachFileId", master.ToString()), ("attachType", "1"));
+            await WebClientAsync(token, "UpdateAttachByFileId", ("attachFileId", attached.ToString()), ("AttachTypeEn", "Sheet"));
+            object named = await server.ExecuteScalarAsync("select AttachTypeEn " + where);
+            await WebClientAsync(token, "DeleteAttachFile", ("fileId", master.ToString()), ("attachFileId", attached.ToString()));
+
+            Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.Equal(2, itself.GetProperty("result").GetInt32());
+            Assert.Equal("Sheet", named);
+            Assert.Equal(0L, Convert.ToInt64(await server.ExecuteScalarAsync("select count(*) " + where)));
+        }
     }
 }

@@ -1,7 +1,7 @@
 namespace MelvoZa.Data
 {
     /// <summary>
-    /// The data providers of the files' relations, relation rules, attachments and tags.
+    /// The data providers of the files' relations, relation rules, attachments and tags, and of the knowledge map.
     /// </summary>
     public partial class DataProviderManager
     {
@@ -12,5 +12,9 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsFileAttachDataEntity> DmsFileAttachDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileAttachDataEntity>();
 
         public DataProviderBase<DataEntities.DmsObjTagDataEntity> DmsObjTagDataProvider { get; } = new DataProviderBase<DataEntities.DmsObjTagDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsMapNodeDataEntity> DmsMapNodeDataProvider { get; } = new DataProviderBase<DataEntities.DmsMapNodeDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsMapNodeMemberDataEntity> DmsMapNodeMemberDataProvider { get; } = new DataProviderBase<DataEntities.DmsMapNodeMemberDataEntity>();
     }
 }

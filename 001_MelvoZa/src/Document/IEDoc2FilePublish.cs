@@ -1,3 +1,5 @@
+using System;
+
 namespace MelvoZa.Document
 {
     /// <summary>
@@ -18,5 +20,10 @@ namespace MelvoZa.Document
         public int PublishAuthType { get; set; }
 
         public string Publish_Password { get; set; }
+
+        /// <summary>
+        /// The last day the publication may be reached (MaxValue: no end).
+        /// </summary>
+        public DateTime Publish_EndTime { get; set; }
     }
 }

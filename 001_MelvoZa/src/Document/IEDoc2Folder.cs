@@ -9,6 +9,11 @@ namespace MelvoZa.Document
     {
         public int FolderId { get; set; }
 
+        /// <summary>
+        /// The user whose personal folder it is.
+        /// </summary>
+        public int FolderOwnerId { get; set; }
+
         public int FolderType { get; set; }
 
         public string FolderName { get; set; }

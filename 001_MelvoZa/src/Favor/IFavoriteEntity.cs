@@ -17,6 +17,11 @@ namespace MelvoZa.Favor
         int FsId { get; set; }
 
         int UserId { get; set; }
+
+        /// <summary>
+        /// The permission a favorite of the knowledge map gives.
+        /// </summary>
+        int FvmPermission { get; set; }
     }
 
     /// <summary>

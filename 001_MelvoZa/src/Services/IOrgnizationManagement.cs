@@ -7,6 +7,8 @@ namespace MelvoZa.Services
     /// </summary>
     public partial interface IOrgnizationManagement
     {
+        int ChangeCurrentUserInfo(string token, string realName, string email, int gender, System.DateTime birthday, string telephone, string mobile, string userFace);
+
         bool IsLogin(string token);
 
         int UndoImpersonate(string token);

@@ -20,6 +20,8 @@ namespace MelvoZa.Data.DataEntities
         public int FsId { get; set; }
 
         public int UserId { get; set; }
+
+        public int FvmPermission { get; set; }
     }
 
     /// <summary>

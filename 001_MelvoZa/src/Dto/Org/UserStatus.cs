@@ -33,6 +33,11 @@ namespace MelvoZa.Dto.Org
         /// <summary>
         /// A user an administrator disabled is locked: it may not sign in until it is enabled again.
         /// </summary>
-        Disabled = Lock
+        Disabled = Lock,
+
+        /// <summary>
+        /// A user whose account was cancelled (logged off for good).
+        /// </summary>
+        Cancelled = Logoff
     }
 }

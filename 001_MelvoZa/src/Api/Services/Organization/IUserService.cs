@@ -72,5 +72,7 @@ namespace MelvoZa.Api.Services.Organization
         void ChangePasswordForFex(string userId, string newPassword, string oldPassword);
 
         BasicInfo GetBasicInfo(int identityId);
+
+        BasicInfo GetBasicInfoByMobile(string mobile);
     }
 }

@@ -69,6 +69,11 @@ namespace MelvoZa.Core.Services.Organization
             return Map(OrgServiceMgr.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.Email == email));
         }
 
+        public BasicInfo GetBasicInfoByMobile(string mobile)
+        {
+            return Map(OrgServiceMgr.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.Mobile == mobile));
+        }
+
         public UserInfo GetAdministrator()
         {
             return GetUserById(OrganizationInitializer.AdministratorId);

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
+using MelvoZa.Document;
+using MelvoZa.Favor;
+using MelvoZa.Statistics;
+
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// The folders and files a knowledge-map node names, a folder's basic settings, and the personal and team space
+    /// reports.
+    /// </summary>
+    public partial class DocumentManagement
+    {
+        public int GetMapFolders(string token, int[] folderIds, int viewId, string argsXml, out IDocListInfo docListInfo)
+        {
+            return MapList(token, folderIds.Select(GetFolderEntity).Where(f => f != null).Select(ToFolderDict), Enumerable.Empty<Dictionary<string, object>>(), out docListInfo);
+        }
+
+        public int GetMapFiles(string token, int[] fileIds, int viewId, string argsXml, out IDocListInfo docListInfo)
+        {
+            return MapList(token, Enumerable.Empty<Dictionary<string, object>>(), fileIds.Select(GetFileEntity).Where(f => f != null).Select(ToFileDict), out docListInfo);
+        }
+
+        /// <summary>
+        /// The folders and files among the token's user's favorites in the category mnParentId.
+        /// </summary>
+        public int GetMapFavors(string token, int mnParentId, int mnPermission, int viewId, string argsXml, out IDocListInfo docListInfo)
+        {
+            _instance.SystemManagement.GetFavoritesByParentId(token, mnParentId, mnPermission, out List<IFavoriteEntity> favorites);
+            Func<int, IEnumerable<int>> idsOf = type => favorites.Where(f => f.FvType == type).Select(f => int.TryParse(f.FvData, out int id) ? id : 0);
+            return MapList(token, idsOf(EDoc2FavorateType.OpenBox).Select(GetFolderEntity).Where(f => f != null).Select(ToFolderDict),
+                idsOf(EDoc2FavorateType.OpenFile).Select(GetFileEntity).Where(f => f != null).Select(ToFileDict), out docListInfo);
+        }
+
+        private int MapList(string token, IEnumerable<Dictionary<string, object>> folders, IEnumerable<Dictionary<string, object>> files, out IDocListInfo docListInfo)
+        {
+            docListInfo = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                docListInfo = new IDocListInfo { FoldersInfo = folders.ToList(), FilesInfo = files.ToList(), InfoItems = ListColumns(), Settings = new Dictionary<string, object>() };
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Sets the folder's name (refused as RenameFolder refuses it), code, remark, size limits, forbidden
+        /// extensions and security level.
+        /// </summary>
+        public int UpdateFolderInfo(string token, int folderId, string folderName, string folderCode, string remark, long maxFolderSize, long maxFileSize, long alertSize, string forbiddenFileExtensions, int accessLimit, int securityLevelId, int extensionVerifyType)
+        {
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            int result = folder == null ? EDoc2WebCode.DS_FolderNotFound : folder.FolderName == folderName ? CheckToken(token) : RenameFolder(token, folderId, folderName);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                folder = GetFolderEntity(folderId);
+                folder.FolderCode = folderCode;
+                folder.FolderRemark = remark;
+                folder.FolderMaxFolderSize = maxFolderSize;
+                folder.FolderMaxFileSize = maxFileSize;
+                folder.FolderAlertSize = alertSize;
+                folder.FolderForbiddenFileExtensions = forbiddenFileExtensions;
+                folder.FolderExtensionVerifyType = extensionVerifyType;
+                folder.SecurityLevelId = securityLevelId;
+                _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+            }
+            return result;
+        }
+
+        public int SetRepeatedFileNameForbidden(string token, int folderId, bool repeatedFileNameForbidden)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SetFolderUploadType(string token, int folderId, int uploadType)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetDeptUsersPersonalSpaceList(string token, string sortField, bool sortDesc, int pageNum, int pageSize, int deptId, string percentStart, string percentEnd, bool includeChildDept, int userState, out int totalCount, out List<IEDoc2Folder> folders)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetUserPersonalSpaceList(string token, string sortField, bool sortDesc, int pageNum, int pageSize, string userIds, string percentStart, string percentEnd, out int totalCount, out List<IEDoc2Folder> folders, string keyWord)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetUserPersonalSpaceCountByUsagePercent(string token, string percentStart, string percentEnd, ref int count)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamSpaceCountByUsagePercent(string token, string percentStart, string percentEnd, ref int count)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetTeamSpaceListExceptQuited(string token, int pageNum, int pageSize, string sortField, bool sortDesc, string teamName, int ownerId, int userId, out int totalCount, out List<IRptTeamFolderAndUserCount> teams)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int SearchTeamSpaceListExceptQuited(string token, int pageNum, int pageSize, string sortField, bool sortDesc, string teamName, string creatorIds, int userId, DateTime? createStart, DateTime? createEnd, long startSize, long endSize, int teamState, out int totalCount, out List<IRptTeamFolderAndUserCount> teams)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int UpdateTeamFolderMaxSize(string token, int teamId, long maxSize, int folderId)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
