@@ -160,7 +160,8 @@ namespace MelvoZa.Website
         }
 
         /// <summary>
-        /// The language of the request: query "lang", cookie "lang", the user's, the instance's, else "zh-cn".
+        /// The language of the request: query "lang", cookie "lang", the user's, the instance's, else "zh-cn"; set, the
+        /// cookie "lang" of the answer.
         /// </summary>
         public static string CurUserLanguage
         {
@@ -180,6 +181,10 @@ namespace MelvoZa.Website
                     lang = InstanceConfig.Language;
                 }
                 return string.IsNullOrEmpty(lang) ? "zh-cn" : lang.ToLower();
+            }
+            set
+            {
+                Code_Expand.HttpContext.Current.Response.Cookies.Append("lang", value);
             }
         }
 

@@ -7,6 +7,8 @@ using MelvoZa.Common;
 using MelvoZa.Common.HttpRequest;
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
+using MelvoZa.ESProvider.Dto;
+using MelvoZa.ESProvider.File;
 using MelvoZa.MetaData;
 using MelvoZa.Package.Log;
 using MelvoZa.Team;
