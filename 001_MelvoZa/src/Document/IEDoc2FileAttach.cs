@@ -1,10 +1,13 @@
 namespace MelvoZa.Document
 {
     /// <summary>
-    /// A file attached to another file, with the name of its kind of attachment in each language.
+    /// An attachment file (AttachId, Edoc2File) of a file, of a kind (AttachType): the name of its attachment type in
+    /// each language.
     /// </summary>
     public class IEDoc2FileAttach
     {
+        public int AttachId { get; set; }
+
         public IEDoc2File Edoc2File { get; set; }
 
         public int AttachType { get; set; }

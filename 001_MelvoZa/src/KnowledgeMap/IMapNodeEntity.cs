@@ -1,34 +1,22 @@
 namespace MelvoZa.KnowledgeMap
 {
     /// <summary>
-    /// A node of the knowledge map: its name, type, data and parent node.
+    /// A node of the knowledge map: its name, kind, data, parent and creator, and the current user's permission on it.
     /// </summary>
-    public interface IMapNodeEntity
+    public class IMapNodeEntity
     {
-        int MnId { get; }
+        public int MnId { get; set; }
 
-        string MnName { get; }
+        public string MnName { get; set; }
 
-        string MnData { get; }
+        public int MnType { get; set; }
 
-        int MnType { get; }
+        public string MnData { get; set; }
 
-        int MnParentId { get; }
-    }
+        public int MnParentId { get; set; }
 
-    /// <summary>
-    /// A member's permission on a node of the knowledge map.
-    /// </summary>
-    public interface IMapNodeMemberEntity
-    {
-        int MnmId { get; }
+        public int UserId { get; set; }
 
-        int MnId { get; }
-
-        int MnmMemberId { get; }
-
-        int MnmMemberType { get; }
-
-        int MnmPermission { get; }
+        public int MnmPermission { get; set; }
     }
 }

@@ -56,14 +56,19 @@ namespace MelvoZa.Services
         /// </summary>
         public int GetAllFileAttachDataEntityList(int fileId, out List<IEDoc2FileAttach> attaches)
         {
+            return GetAllFileAttachDataEntityList(a => a.FileId == fileId, out attaches);
+        }
+
+        private int GetAllFileAttachDataEntityList(System.Linq.Expressions.Expression<Func<DmsFileAttachDataEntity, bool>> which, out List<IEDoc2FileAttach> attaches)
+        {
             attaches = new List<IEDoc2FileAttach>();
-            foreach (DmsFileAttachDataEntity attach in _instance.DataProviderManager.DmsFileAttachDataProvider.Query(a => a.FileId == fileId))
+            foreach (DmsFileAttachDataEntity attach in _instance.DataProviderManager.DmsFileAttachDataProvider.Query(which))
             {
                 if (_instance.DocumentManagement.GetFileById(attach.AttachFileId, out IEDoc2File file) == 0)
                 {
                     attaches.Add(new IEDoc2FileAttach
                     {
-                        Edoc2File = file, AttachType = attach.AttachType, AttachTypeZhcn = attach.AttachTypeZhcn,
+                        AttachId = attach.AttachFileId, Edoc2File = file, AttachType = attach.AttachType, AttachTypeZhcn = attach.AttachTypeZhcn,
                         AttachTypeZhtw = attach.AttachTypeZhtw, AttachTypeEn = attach.AttachTypeEn, AttachTypeJa = attach.AttachTypeJa
                     });
                 }

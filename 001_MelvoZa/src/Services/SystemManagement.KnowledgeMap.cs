@@ -14,17 +14,22 @@ namespace MelvoZa.Services
     public partial class SystemManagement
     {
         /// <summary>
-        /// The nodes under the parent (0: the top ones); with mnPermission, only those that name no member or give
-        /// the token's user those permission bits.
+        /// The nodes under the parent (0: the top ones), each with the token's user's permission on it (-1 where the
+        /// node names no member); with mnPermission, only those that name no member or give the user those bits.
         /// </summary>
         public int GetMapChildNodes(string token, int mnParentId, int mnPermission, out List<IMapNodeEntity> nodes)
         {
             int userId = _instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(token);
-            var members = _instance.DataProviderManager.DmsMapNodeMemberDataProvider;
-            nodes = _instance.DataProviderManager.DmsMapNodeDataProvider.Query(n => n.MnParentId == mnParentId)
-                .Where(n => mnPermission == 0 || members.QueryCount(m => m.MnId == n.MnId) == 0
-                    || members.QueryCount(m => m.MnId == n.MnId && m.MnmMemberType == 1 && m.MnmMemberId == userId && (m.MnmPermission & mnPermission) == mnPermission) > 0)
-                .Cast<IMapNodeEntity>().ToList();
+            nodes = new List<IMapNodeEntity>();
+            foreach (DmsMapNodeDataEntity node in _instance.DataProviderManager.DmsMapNodeDataProvider.Query(n => n.MnParentId == mnParentId))
+            {
+                var members = _instance.DataProviderManager.DmsMapNodeMemberDataProvider.Query(m => m.MnId == node.MnId);
+                int permission = members.Count == 0 ? -1 : members.Where(m => m.MnmMemberType == 1 && m.MnmMemberId == userId).Select(m => m.MnmPermission).DefaultIfEmpty(0).Aggregate((a, p) => a | p);
+                if (mnPermission == 0 || permission == -1 || (permission & mnPermission) == mnPermission)
+                {
+                    nodes.Add(new IMapNodeEntity { MnId = node.MnId, MnName = node.MnName, MnType = node.MnType, MnData = node.MnData, MnParentId = node.MnParentId, UserId = node.UserId, MnmPermission = permission });
+                }
+            }
             return (int)EDocErrorCode.Success;
         }
 
@@ -38,7 +43,8 @@ namespace MelvoZa.Services
             {
                 return (int)EDocErrorCode.InvalidArgument;
             }
-            mnId = (int)_instance.DataProviderManager.DmsMapNodeDataProvider.Insert(new DmsMapNodeDataEntity { MnName = mnName, MnData = mnData, MnType = mnType, MnParentId = mnParentId });
+            int userId = _instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(token);
+            mnId = (int)_instance.DataProviderManager.DmsMapNodeDataProvider.Insert(new DmsMapNodeDataEntity { MnName = mnName, MnData = mnData, MnType = mnType, MnParentId = mnParentId, UserId = userId });
             return (int)EDocErrorCode.Success;
         }
 
