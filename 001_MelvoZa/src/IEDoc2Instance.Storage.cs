@@ -5,5 +5,7 @@ namespace MelvoZa
     public partial interface IEDoc2Instance
     {
         ISingleInstanceFileStatisticsManagement SingleInstanceFileStatisticsManagement { get; }
+
+        IUnionSyncManagement UnionSyncManagement { get; }
     }
 }

@@ -1,7 +1,7 @@
 namespace MelvoZa.Data
 {
     /// <summary>
-    /// The data providers of import plans, their runs and logs, region synchronisation plans, their runs and logs, sync client strategies and computers, client packages, their upgrading strategies and installation reports, region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
+    /// The data providers of import plans, their runs and logs, region synchronisation plans, their runs and logs, union servers, union sync plans, their runs and logs, sync client strategies and computers, client packages, their upgrading strategies and installation reports, region address segments, synchronisation settings and preview addresses, storage servers, areas and directories, rules, storage rules and folder settings.
     /// </summary>
     public partial class DataProviderManager
     {
@@ -26,6 +26,14 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsRegionSyncTaskDataEntity> RegionSyncTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsRegionSyncTaskDataEntity>();
 
         public DataProviderBase<DataEntities.DmsRegionSyncLogDataEntity> RegionSyncLogDataProvider { get; } = new DataProviderBase<DataEntities.DmsRegionSyncLogDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUnionSyncDataEntity> UnionSyncDataProvider { get; } = new DataProviderBase<DataEntities.DmsUnionSyncDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUnionSyncPlanDataEntity> UnionSyncPlanDataProvider { get; } = new DataProviderBase<DataEntities.DmsUnionSyncPlanDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUnionSyncTaskDataEntity> UnionSyncTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsUnionSyncTaskDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsUnionSyncLogDataEntity> UnionSyncLogDataProvider { get; } = new DataProviderBase<DataEntities.DmsUnionSyncLogDataEntity>();
 
         public DataProviderBase<DataEntities.DmsClientSyncStrategyDataEntity> ClientSyncStrategyDataProvider { get; } = new DataProviderBase<DataEntities.DmsClientSyncStrategyDataEntity>();
 

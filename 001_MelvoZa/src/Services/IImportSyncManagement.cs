@@ -23,6 +23,12 @@ namespace MelvoZa.Services
         /// </summary>
         Tuple<int, int> GetLogCountByPlanId(int planId, int sourceDirId);
 
+        /// <summary>
+        /// Makes the file in the folder with the content (which it closes), in the storage the upload rules choose;
+        /// the new file's id, else 0 and why.
+        /// </summary>
+        int ImportFile(string token, int folderId, string fileName, long length, System.IO.Stream content, out string error);
+
         int AddImportSyncTask(string token, EDoc2ImportSyncTask task, out int taskId);
 
         int UpdateImportSyncTask(string token, EDoc2ImportSyncTask task);

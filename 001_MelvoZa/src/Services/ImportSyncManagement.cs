@@ -316,7 +316,7 @@ namespace MelvoZa.Services
             {
                 IEDoc2File existing = (files ?? new List<IEDoc2File>()).FirstOrDefault(f => string.Equals(f.FileName, source.Name, StringComparison.OrdinalIgnoreCase));
                 string message = "already there";
-                int fileId = existing?.FileId ?? ImportFile(token, folderId, source, out message);
+                int fileId = existing?.FileId ?? ImportFile(token, folderId, source.Name, source.Length, source.OpenRead(), out message);
                 Log(token, plan, taskId, path + "\\" + source.Name, fileId, message);
             }
         }
@@ -325,21 +325,22 @@ namespace MelvoZa.Services
         /// Makes the file in the folder and writes its content to the storage the upload rules choose; the id of
         /// the new file, else 0 and why.
         /// </summary>
-        private int ImportFile(string token, int folderId, FileInfo source, out string error)
+        public int ImportFile(string token, int folderId, string fileName, long length, Stream content, out string error)
         {
             RuleStorageResult rule;
-            _instance.RuleStorageManagement.GetUploadRuleResult(token, folderId, 0, source.Length, false, 0, out rule);
+            _instance.RuleStorageManagement.GetUploadRuleResult(token, folderId, 0, length, false, 0, out rule);
             IEDoc2File file;
-            int result = _instance.DocumentManagement.CreateFile(rule.RegionId, token, folderId, source.Name, null, null, source.Extension, null, 0, source.Length, false, null, null, out file);
+            int result = _instance.DocumentManagement.CreateFile(rule.RegionId, token, folderId, fileName, null, null, Path.GetExtension(fileName), null, 0, length, false, null, null, out file);
             if (result != (int)EDocErrorCode.Success)
             {
+                content.Dispose();
                 error = "file not made: " + result;
                 return 0;
             }
-            using (Stream stream = source.OpenRead())
+            using (Stream stream = content)
             {
                 FADownloadResult written = FileAgentBase.Create(FA.FAInstance, _instance)
-                    .WriteFileAsync(token, rule.RegionId, new FAInput(file.FileLastVerId, FileStorageType.FILE_DATA, rule, source.Name), stream).Result;
+                    .WriteFileAsync(token, rule.RegionId, new FAInput(file.FileLastVerId, FileStorageType.FILE_DATA, rule, fileName), stream).Result;
                 if (!written.IsSuccess)
                 {
                     _instance.DocumentManagement.UndoCreateFile(token, file.FileId);

@@ -1,6 +1,4 @@
-using MelvoZa.Json;
 using MelvoZa.Swagger.Extensions;
-using MelvoZa.Tools;
 using MelvoZa.UnionSync;
 using MelvoZa.Website;
 using Jalravo;
