@@ -169,6 +169,19 @@ namespace MelvoZa.Tests
             Assert.Equal(1, none.GetProperty("result").GetInt32());
         }
 
+        [Fact]
+        public async Task MapNodeIsReadByItsIdAndAMissingOneIsRefused()
+        {
+            string token = await SignInAsync();
+            int node = (await CallAsync(token, "AddMapNode", ("mnName", "details node"), ("mnData", "d"), ("mnParentId", "0"), ("mnType", "1"))).GetProperty("mnId").GetInt32();
+
+            JsonElement map = await CallAsync(token, "GetMapNodeById", ("entryId", node.ToString()));
+
+            Assert.Equal("details node", map.GetProperty("map").GetProperty("name").GetString());
+            Assert.Equal(-1, map.GetProperty("map").GetProperty("perm").GetInt32());
+            Assert.Equal(1, (await CallAsync(token, "GetMapNodeById", ("entryId", "999999"))).GetProperty("result").GetInt32());
+        }
+
         private async Task<int> AdminRowAsync(string token, string column)
         {
             JsonElement report = await CallAsync(token, "GetAllRptUserOperationCount", ("pageNum", "1"), ("pageSize", "10"), ("sortField", "UserName"), ("sortDesc", "false"),

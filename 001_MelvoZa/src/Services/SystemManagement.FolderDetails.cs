@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.KnowledgeMap;
@@ -20,13 +22,20 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The node of the knowledge map (table DmsMapNode); Unsuccessful when there is none.
+        /// The node of the knowledge map, with the token's user's permission on it as GetMapChildNodes works it out;
+        /// Unsuccessful when there is none.
         /// </summary>
         public int GetMapNodeById(string token, int mnId, out IMapNodeEntity map)
         {
             DmsMapNodeDataEntity e = _instance.DataProviderManager.DmsMapNodeDataProvider.SelectByPrimaryKeys(mnId);
-            map = e == null ? null : new IMapNodeEntity { MnId = e.MnId, MnName = e.MnName, MnType = e.MnType, MnData = e.MnData, MnParentId = e.MnParentId, UserId = e.UserId };
-            return e == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
+            map = null;
+            if (e == null)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            GetMapChildNodes(token, e.MnParentId, 0, out List<IMapNodeEntity> siblings);
+            map = siblings.First(n => n.MnId == mnId);
+            return (int)EDocErrorCode.Success;
         }
     }
 }
