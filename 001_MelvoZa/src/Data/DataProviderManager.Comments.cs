@@ -7,5 +7,9 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsGradeDataEntity> DmsGradeDataProvider { get; } = new DataProviderBase<DataEntities.DmsGradeDataEntity>();
 
         public DataProviderBase<DataEntities.DmsOfflinePermDataEntity> DmsOfflinePermDataProvider { get; } = new DataProviderBase<DataEntities.DmsOfflinePermDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsPublishDataEntity> DmsPublishDataProvider { get; } = new DataProviderBase<DataEntities.DmsPublishDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsPublishFileDataEntity> DmsPublishFileDataProvider { get; } = new DataProviderBase<DataEntities.DmsPublishFileDataEntity>();
     }
 }

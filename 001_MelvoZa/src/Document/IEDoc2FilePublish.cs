@@ -18,5 +18,62 @@ namespace MelvoZa.Document
         public int PublishAuthType { get; set; }
 
         public string Publish_Password { get; set; }
+
+        public int PublishId { get; set; }
+
+        public string Publish_Code { get; set; }
+
+        public string Publish_Name { get; set; }
+
+        public string UserName { get; set; }
+
+        public System.DateTime Publish_BeginTime { get; set; }
+
+        public System.DateTime Publish_EndTime { get; set; }
+
+        public int Publish_Permission { get; set; }
+
+        public bool Publish_Recursive { get; set; }
+
+        public string Publish_RefuseFolderIds { get; set; }
+
+        public string Publish_RefuseFileIds { get; set; }
+
+        public string Publish_Remark { get; set; }
+
+        /// <summary>
+        /// 1: a folder's publication, 2: files'.
+        /// </summary>
+        public int Publish_DocType { get; set; }
+
+        /// <summary>
+        /// The folder, or the first file, published.
+        /// </summary>
+        public int Publish_DocId { get; set; }
+
+        public string Publish_DocName { get; set; }
+
+        public int Publish_DocNum { get; set; }
+
+        public int Publish_DownLoadTime { get; set; }
+
+        public int Publish_PreviewTimes { get; set; }
+    }
+}
+
+namespace MelvoZa.Document
+{
+    /// <summary>
+    /// A publication of files as the publication lists hand it out.
+    /// </summary>
+    public class EDoc2FilePublish : IEDoc2FilePublish
+    {
+    }
+
+    /// <summary>
+    /// A publication of a folder as the publication lists hand it out.
+    /// </summary>
+    public class EDoc2FolderPublish : IEDoc2FolderPublish
+    {
     }
 }

@@ -80,9 +80,16 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The files of the publication of files with that code, as they are now (deleted ones left out).
+        /// </summary>
         public int GetPublishFilesByCode(string code, out List<IEDoc2FilePublishDetail> files)
         {
-            throw new NotImplementedException();
+            files = _instance.DataProviderManager.DmsPublishFileDataProvider.Query(p => p.Publish_Code == code)
+                .Select(p => GetFileEntity(p.FileId)).Where(f => f != null)
+                .Select(f => new IEDoc2FilePublishDetail { FileId = f.FileId, FileName = f.FileName, FolderId = f.ParentFolderId, Publish_Code = code })
+                .ToList();
+            return (int)EDocErrorCode.Success;
         }
 
         public int GetAttachmentMasterFileId(int fileId, out int masterFileId)

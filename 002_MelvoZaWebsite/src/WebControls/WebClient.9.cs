@@ -40,7 +40,7 @@ namespace MelvoZa.Website.WebControls
                 userIds.AddRange(searchPublishFile.Select(x => x.UserId));
 
             if (userIds.Count > 0)
-                userNames = MelvoZa.WebServiceProxy.OrgServiceFactory.UserService.GetBasicInfos(userIds);
+                userNames = MelvoZa.OrgServiceFactory.UserService.GetBasicInfos(userIds);
 
             #endregion
 
@@ -184,7 +184,7 @@ namespace MelvoZa.Website.WebControls
                 userIds.AddRange(searchPublishFolder.Select(x => x.UserId));
 
             if (userIds.Count > 0)
-                userNames = MelvoZa.WebServiceProxy.OrgServiceFactory.UserService.GetBasicInfos(userIds);
+                userNames = MelvoZa.OrgServiceFactory.UserService.GetBasicInfos(userIds);
 
             #endregion
 
@@ -368,7 +368,7 @@ namespace MelvoZa.Website.WebControls
                 userIds.AddRange(searchPublishFolder.Select(x => x.UserId));
 
             if (userIds.Count > 0)
-                userNames = MelvoZa.WebServiceProxy.OrgServiceFactory.UserService.GetBasicInfos(userIds);
+                userNames = MelvoZa.OrgServiceFactory.UserService.GetBasicInfos(userIds);
 
             #endregion
 
