@@ -1,3 +1,5 @@
+using System;
+
 namespace MelvoZa.Document
 {
     /// <summary>
@@ -27,9 +29,12 @@ namespace MelvoZa.Document
 
         public string UserName { get; set; }
 
-        public System.DateTime Publish_BeginTime { get; set; }
+        public DateTime Publish_BeginTime { get; set; }
 
-        public System.DateTime Publish_EndTime { get; set; }
+        /// <summary>
+        /// The last day the publication may be reached (MaxValue: no end).
+        /// </summary>
+        public DateTime Publish_EndTime { get; set; }
 
         public int Publish_Permission { get; set; }
 

@@ -1,13 +1,20 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
 {
     public partial class EDoc2FileManagement
     {
+        /// <summary>
+        /// The file attached as attachId, with the names of its kind of attachment; null when it is attached nowhere.
+        /// </summary>
         public int getAttachByAttachId(int attachId, out IEDoc2FileAttach attach)
         {
-            throw new NotImplementedException();
+            GetAllFileAttachDataEntityList(a => a.AttachFileId == attachId, out List<IEDoc2FileAttach> attaches);
+            attach = attaches.FirstOrDefault();
+            return (int)Common.EDocErrorCode.Success;
         }
     }
 }
