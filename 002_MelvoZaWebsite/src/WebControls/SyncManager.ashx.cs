@@ -1,24 +1,15 @@
 using MelvoZa.Document;
-using MelvoZa.Exchange;
-using MelvoZa.Office.SaveAs;
 using MelvoZa.SyncEntry;
-using MelvoZa.Version;
-using MelvoZa.Website.MixControl;
-using MelvoZa.Website.Utility;
-using Jalravo.Portal.Platform.Core;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Text;
 using System.Xml;
 using Newtonsoft.Json;
-using MelvoZa.OfficeSwitchConverter;
 using System.Security;
 using static ICSharpCode.SharpZipLib.Zip.FastZip;
 using System.Linq;
 using MelvoZa.Security;
-using MelvoZa.Document.Attributes;
-using MelvoZa.BPM.Activti.ApiClient.Clients;
 using System.Net.Http;
 
 namespace MelvoZa.Website.WebControls
