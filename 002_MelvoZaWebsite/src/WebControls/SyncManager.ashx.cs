@@ -122,7 +122,7 @@ namespace MelvoZa.Website.WebControls
             List<Dictionary<string, object>> listClientSyncStrategy = new List<Dictionary<string, object>>();
             List<IEDoc2ClientSyncStrategy> tempSyncList = null;
 #pragma warning disable CS0618 // 类型或成员已过时
-            WebsiteUtility.Instance.ClientSyncManagement.GetAllSyncServerStrategy(WebsiteUtility.CurrentUserToken, ref tempSyncList);
+            WebsiteUtility.Instance.ClientSyncManagement.GetAllSyncServerStrategy(WebsiteUtility.CurrentUserToken, out tempSyncList);
 #pragma warning restore CS0618 // 类型或成员已过时
             if (tempSyncList != null)
             {
@@ -176,7 +176,7 @@ namespace MelvoZa.Website.WebControls
                         sb.Append(name + ":" + memberId + ":" + memberType);
                         sb.Append(";");
                     }
-                    tempSyc["shareNameMember"] = sb;
+                    tempSyc["shareNameMember"] = sb.ToString();
                     XmlDocument doc = new XmlDocument();
                     try
                     {
