@@ -38,11 +38,16 @@ namespace MelvoZa
         }
 
         /// <summary>
+        /// The listeners of the instances' messages.
+        /// </summary>
+        public event System.Action<MelvoZa.Message.EDoc2InstanceMessageData> EDoc2InstanceMessage;
+
+        /// <summary>
         /// Hands an instance's message to the application's listeners.
         /// </summary>
         public void NotifyEDoc2InstanceMessage(MelvoZa.Message.EDoc2InstanceMessageData message)
         {
-            throw new System.NotImplementedException();
+            EDoc2InstanceMessage?.Invoke(message);
         }
 
         public int GetEDoc2Instance(string name, out IEDoc2Instance instance)

@@ -35,6 +35,14 @@ namespace MelvoZa.Common
         }
 
         /// <summary>
+        /// The text whose UTF-8 bytes the Base64 holds.
+        /// </summary>
+        public static string DecodingFromBase64(string base64)
+        {
+            return Encoding.UTF8.GetString(Convert.FromBase64String(base64 ?? string.Empty));
+        }
+
+        /// <summary>
         /// The text encrypted with AES (CBC, PKCS7) under the SHA-256 of the key, the random IV before it, in Base64.
         /// </summary>
         public static string AESEncrypt(string text, string key)

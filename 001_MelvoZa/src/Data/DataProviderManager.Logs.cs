@@ -3,5 +3,13 @@ namespace MelvoZa.Data
     public partial class DataProviderManager
     {
         public DataProviderBase<DataEntities.ArchiveRecordDataEntity> ArchiveRecordDataProvider { get; } = new DataProviderBase<DataEntities.ArchiveRecordDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsIndexDataEntity> DmsIndexDataProvider { get; } = new DataProviderBase<DataEntities.DmsIndexDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsIndexCoreDataEntity> DmsIndexCoreDataProvider { get; } = new DataProviderBase<DataEntities.DmsIndexCoreDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFolderAnalyzerDataEntity> DmsFolderAnalyzerDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderAnalyzerDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsCAnalyzerStateDataEntity> DmsCAnalyzerStateDataProvider { get; } = new DataProviderBase<DataEntities.DmsCAnalyzerStateDataEntity>();
     }
 }

@@ -7,7 +7,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Searches of the search index.
     /// </summary>
-    public interface ISearchManagement
+    public partial interface ISearchManagement
     {
         int IndexFolder(IEDoc2Folder folder);
 

@@ -11,53 +11,47 @@ using MelvoZa.FDFS;
 using MelvoZa.FileAgent;
 using MelvoZa.Package.ElasticSearch;
 using MelvoZa.RuleStorageService;
+using MelvoZa.Search;
 
 namespace MelvoZa.Services
 {
     /// <summary>
     /// Indexing of files and folders in the search server's indexes "file" and "folder", and their searches.
     /// </summary>
-    public class SearchManagement : EDoc2ServiceBase, ISearchManagement, IBaseManagement
+    public partial class SearchManagement : EDoc2ServiceBase, ISearchManagement, IBaseManagement
     {
         /// <summary>
         /// The extensions of the files whose text is indexed as their content.
         /// </summary>
-        private static readonly string[] TextExtensions = { ".txt", ".text", ".log", ".csv", ".md", ".xml", ".json", ".htm", ".html" };
+        internal static readonly string[] TextExtensions = { ".txt", ".text", ".log", ".csv", ".md", ".xml", ".json", ".htm", ".html" };
 
         /// <summary>
-        /// Indexes the folder (its record); Unsuccessful when the search server doesn't take it.
+        /// Indexes the folder (its record) and keeps its index state; Unsuccessful when the search server doesn't take it.
         /// </summary>
         public int IndexFolder(IEDoc2Folder folder)
         {
-            return Index("folder", folder, f => f.FolderId.ToString());
+            int result = Index("folder", folder, f => f.FolderId.ToString());
+            SetIndexState(_instance, FolderObject, folder.FolderId, result == (int)EDocErrorCode.Success ? EFileIndexState.Normal : EFileIndexState.Failed, "folder");
+            return result;
         }
 
         /// <summary>
-        /// Indexes the file: its record and, for a text file, the text of its current version.
+        /// Indexes the file: its record and, for a text file, the text of its current version; keeps the index states
+        /// of its record and its content.
         /// </summary>
         public int IndexFile(int fileId)
         {
-            DmsFileDataEntity file = _instance.DataProviderManager.DmsFileDataProvider.SelectByPrimaryKeys(fileId);
-            if (file == null)
+            FileData data = null;
+            _instance.DocumentManagement.GetFileById(ref data, fileId);
+            if (data == null)
             {
                 return (int)EDocErrorCode.Unsuccessful;
             }
-            var data = new FileData
-            {
-                FileId = file.FileId,
-                FileName = file.FileName,
-                FileExtName = file.FileExtName,
-                FilePath = file.FilePath,
-                ParentFolderId = file.ParentFolderId,
-                FileSize = file.FileCurSize,
-                FileRemark = file.FileRemark,
-                FileCreateTime = file.FileCreateTime,
-                FileCreateOperator = file.FileCreateOperator,
-                FileModifyTime = file.FileModifyTime,
-                IsDeleted = file.IsDeleted,
-                FileContent = TextExtensions.Contains((file.FileExtName ?? "").ToLowerInvariant()) ? ReadText(file.FileCurVerId) : null
-            };
-            return Index("file", data, f => f.FileId.ToString());
+            int result = Index("file", data, f => f.FileId.ToString());
+            EFileIndexState state = result == (int)EDocErrorCode.Success ? EFileIndexState.Normal : EFileIndexState.Failed;
+            SetIndexState(_instance, FileObject, fileId, state, "file");
+            SetIndexState(_instance, ContentObject, fileId, FileContent.FileContentUtil.CheckFileType(data.FileExtName, data.FileSize) ? state : EFileIndexState.NotSupport, "file");
+            return result;
         }
 
         /// <summary>
@@ -112,24 +106,6 @@ namespace MelvoZa.Services
                 MelvoZa.Package.Log.LogManager.Error($"Index {index} {getId(document)}: {ex}");
             }
             return (int)EDocErrorCode.Unsuccessful;
-        }
-
-        /// <summary>
-        /// The text of the version's stored content (UTF-8), or null when it isn't stored.
-        /// </summary>
-        private string ReadText(int fileVerId)
-        {
-            _instance.FDFSManagement.GetFileStorageInfo(fileVerId, out IList<EDoc2FileStorageInfo> storages);
-            EDoc2FileStorageInfo storage = storages?.FirstOrDefault();
-            if (storage == null)
-            {
-                return null;
-            }
-            using (Stream input = FileAgentBase.Create(FA.FAInstance, _instance).OpenReadAsync(storage.StorageId, storage.StoragePath).Result)
-            using (var reader = new StreamReader(input, Encoding.UTF8, true))
-            {
-                return reader.ReadToEnd();
-            }
         }
     }
 }

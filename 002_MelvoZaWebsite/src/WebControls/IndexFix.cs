@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 using MelvoZa.Common;
 using MelvoZa.Package.ElasticSearch;
 using MelvoZa.MetaData;
+using MelvoZa.Form.Core.Api;
 using MelvoZa.Form.Core.Api.Model;
 using MelvoZa.FDFS;
 using System.Threading.Tasks;
@@ -285,7 +286,7 @@ namespace MelvoZa.Website.WebControls
         {
             Dictionary<string, object> dicFile = new Dictionary<string, object>();
             dicFile["dirId"] = fileVer.Dir_Id;
-            MelvoZa.Dto.Org.BasicInfo createoperator = this.OrgServiceFactory.UserService.GetBasicInfo(fileVer.File_CreateOperator);
+            MelvoZa.Dto.Org.BasicInfo createoperator = OrgServiceFactory.UserService.GetBasicInfo(fileVer.File_CreateOperator);
             if (createoperator != null)
                 dicFile["createOperator"] = createoperator.Name;
             else
@@ -1076,7 +1077,7 @@ namespace MelvoZa.Website.WebControls
             string fileId = (String)PageHelper.GetFormValue("fileId", "");
             string fileType = (String)PageHelper.GetFormValue("fileType", "");
             List<EDoc2Entitymetamap> eDoc2Entitymetamaplist;
-            int ret = WebsiteUtility.Instance.MetaDataManagement.GetEntityMetaMapByentityIdAndType(fileId, fileType, 0, out eDoc2Entitymetamaplist);
+            int ret = WebsiteUtility.Instance.MetaDataManagement.GetEntityMetaMapByentityIdAndType(WebsiteUtility.CurrentUserToken, fileId, fileType, 0, out eDoc2Entitymetamaplist);
             if (eDoc2Entitymetamaplist!=null && eDoc2Entitymetamaplist.Count > 0)
             {
                 foreach (EDoc2Entitymetamap eDoc2Entitymetamap in eDoc2Entitymetamaplist)

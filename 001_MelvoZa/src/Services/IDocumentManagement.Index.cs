@@ -1,0 +1,11 @@
+using MelvoZa.Api;
+
+namespace MelvoZa.Services
+{
+    public partial interface IDocumentManagement
+    {
+        int GetFileById(ref FileData fileData, int fileId);
+
+        int UpdateFileIndexState(int fileId, int indexState);
+    }
+}
