@@ -38,6 +38,7 @@ namespace MelvoZa
             RuleStorageManagement = Create<RuleStorageManagement>();
             RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
+            AnnotationManagement = Create<AnnotationManagement>();
             SharedStorageProvider = Create<SharedStorageProvider>();
             StorageManagement = Create<StorageManagement>();
             SystemManagement = Create<SystemManagement>();
@@ -48,6 +49,7 @@ namespace MelvoZa
             SchedulerManagement = Create<SchedulerManagement>();
             FileIsolatedManagement = Create<FileIsolatedManagement>();
             SafetyScanManagement = Create<SafetyScanManagement>();
+            FileDecryptManagement = Create<FileDecryptManagement>();
         }
 
         public string Name { get; private set; }
@@ -77,6 +79,11 @@ namespace MelvoZa
         public int TopPublicFolderId
         {
             get { return MelvoZa.Services.DocumentManagement.TopPublicFolderId; }
+        }
+
+        public int TopTeamFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopTeamFolderId; }
         }
 
         public IAccessControlModule AccessControlModule { get; private set; }
@@ -123,6 +130,8 @@ namespace MelvoZa
 
         public IShareManagement ShareManagement { get; private set; }
 
+        public IAnnotationManagement AnnotationManagement { get; private set; }
+
         public ISharedStorageProvider SharedStorageProvider { get; private set; }
 
         public IStorageManagement StorageManagement { get; private set; }
@@ -156,10 +165,7 @@ namespace MelvoZa
 
         public ISafetyScanManagement SafetyScanManagement { get; private set; }
 
-        public IFileDecryptManagement FileDecryptManagement
-        {
-            get { throw new System.NotImplementedException(); }
-        }
+        public IFileDecryptManagement FileDecryptManagement { get; private set; }
 
         private T Create<T>() where T : EDoc2ServiceBase, new()
         {
@@ -171,6 +177,11 @@ namespace MelvoZa
         public int TeamRootFolderId
         {
             get { return Services.DocumentManagement.TopTeamFolderId; }
+        }
+
+        public int TopPersonalFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
         }
     }
 }

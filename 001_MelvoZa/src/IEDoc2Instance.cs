@@ -23,6 +23,8 @@ namespace MelvoZa
 
         int TopPublicFolderId { get; }
 
+        int TopTeamFolderId { get; }
+
         IAccessControlModule AccessControlModule { get; }
 
         IConversionManagement ConversionManagement { get; }
@@ -92,6 +94,10 @@ namespace MelvoZa
         /// The folder that holds the teams' folders.
         /// </summary>
         int TeamRootFolderId { get; }
+
+        int TopPersonalFolderId { get; }
+
+        IAnnotationManagement AnnotationManagement { get; }
 
         ICronTaskManagement CronTaskManagement { get; }
 

@@ -3,11 +3,11 @@ using System;
 namespace MelvoZa.Document
 {
     /// <summary>
-    /// A tag of an object (a file's tag: its content).
+    /// A tag set on a document.
     /// </summary>
     public class IEDoc2ObjTags
     {
-        public int TagId { get; set; }
+        public string TagId { get; set; }
 
         public string TagName { get; set; }
 

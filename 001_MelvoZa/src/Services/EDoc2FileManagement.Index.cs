@@ -6,7 +6,7 @@ using MelvoZa.Document;
 namespace MelvoZa.Services
 {
     /// <summary>
-    /// The files by the index state of their content, and their tags.
+    /// The files by the index state of their content.
     /// </summary>
     public partial class EDoc2FileManagement
     {
@@ -30,16 +30,6 @@ namespace MelvoZa.Services
         public int GetIndexFileList(int indexState, int maxCount, ref List<IEDoc2File> files)
         {
             files = FilesInContentState(indexState).Take(maxCount).ToList();
-            return (int)EDocErrorCode.Success;
-        }
-
-        /// <summary>
-        /// The file's tags: the one tag set on it (its content), or none.
-        /// </summary>
-        public int GetFileTags(int fileId, ref List<IEDoc2ObjTags> tags)
-        {
-            var tag = _instance.DataProviderManager.DmsFileTagDataProvider.SelectFirstOrDefault(t => t.FileId == fileId);
-            tags = tag == null ? new List<IEDoc2ObjTags>() : new List<IEDoc2ObjTags> { new IEDoc2ObjTags { TagId = tag.Id, Content = tag.FileTagContent } };
             return (int)EDocErrorCode.Success;
         }
 

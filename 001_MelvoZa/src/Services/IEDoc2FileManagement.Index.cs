@@ -8,7 +8,5 @@ namespace MelvoZa.Services
         int SelectPageByIndexState(int indexState, string sortField, bool sortDesc, int pageNum, int pageSize, out int totalCount, out List<IEDoc2File> files);
 
         int GetIndexFileList(int indexState, int maxCount, ref List<IEDoc2File> files);
-
-        int GetFileTags(int fileId, ref List<IEDoc2ObjTags> tags);
     }
 }

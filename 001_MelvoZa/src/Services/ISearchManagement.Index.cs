@@ -76,14 +76,8 @@ namespace MelvoZa.Services
 
         int DeleteIndex(string objectIds, int objType);
 
-        int SaveIndexCore(string token, int coreMaxCount, string coreName, int coreState, int siteId, out int coreId);
-
         int ChangeIndexCoreState(string token, int coreId, int coreState);
 
-        int GetIndexCoreListBySiteId(string token, int siteId, out List<IEDoc2IndexCore> indexCores);
-
         int GetIndexCoreByCoreId(string token, int coreId, out IEDoc2IndexCore indexCore);
-
-        int GetIndexSiteList(string token, out List<IEDoc2IndexSite> indexSites);
     }
 }

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MelvoZa.Api.Configuration;
 using MelvoZa.Common;
 using MelvoZa.Data;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
 using MelvoZa.Message;
-using MelvoZa.Package.ElasticSearch;
 using MelvoZa.Search;
 using NHibernate;
 
@@ -15,8 +13,8 @@ namespace MelvoZa.Services
 {
     /// <summary>
     /// The index states of files (ObjectType 1), file contents (2) and folders (3), kept in table DmsIndex, and their
-    /// repair: a failed or waiting object is indexed again. The search server of the settings is the one index site;
-    /// its index stores are kept in table DmsIndexCore. Only current versions are indexed, so no version is listed.
+    /// repair: a failed or waiting object is indexed again; the state of an index site's cores. Only current versions
+    /// are indexed, so no version is listed.
     /// </summary>
     public partial class SearchManagement
     {
@@ -202,14 +200,6 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
-        public int SaveIndexCore(string token, int coreMaxCount, string coreName, int coreState, int siteId, out int coreId)
-        {
-            var core = new DmsIndexCoreDataEntity { CoreName = coreName, CoreMaxcount = coreMaxCount, CoreState = coreState, SiteId = siteId };
-            _instance.DataProviderManager.DmsIndexCoreDataProvider.Insert(core);
-            coreId = core.CoreId;
-            return (int)EDocErrorCode.Success;
-        }
-
         public int ChangeIndexCoreState(string token, int coreId, int coreState)
         {
             DmsIndexCoreDataEntity core = _instance.DataProviderManager.DmsIndexCoreDataProvider.SelectByPrimaryKeys(coreId);
@@ -222,37 +212,11 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
-        public int GetIndexCoreListBySiteId(string token, int siteId, out List<IEDoc2IndexCore> indexCores)
-        {
-            indexCores = _instance.DataProviderManager.DmsIndexCoreDataProvider.Query(c => c.SiteId == siteId).OrderBy(c => c.CoreId).ToList<IEDoc2IndexCore>();
-            return (int)EDocErrorCode.Success;
-        }
-
         public int GetIndexCoreByCoreId(string token, int coreId, out IEDoc2IndexCore indexCore)
         {
-            indexCore = _instance.DataProviderManager.DmsIndexCoreDataProvider.SelectByPrimaryKeys(coreId);
+            DmsIndexCoreDataEntity core = _instance.DataProviderManager.DmsIndexCoreDataProvider.SelectByPrimaryKeys(coreId);
+            indexCore = core == null ? null : new IEDoc2IndexCore { CoreId = core.CoreId, CoreName = core.CoreName, CoreState = core.CoreState, CoreMaxCount = core.CoreMaxCount, SiteId = core.SiteId };
             return indexCore == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
-        }
-
-        /// <summary>
-        /// The one index site: the search server of the setting "ElasticSearch:SearchUrl", in state 1 when it answers.
-        /// </summary>
-        public int GetIndexSiteList(string token, out List<IEDoc2IndexSite> indexSites)
-        {
-            bool answers;
-            try
-            {
-                answers = ESClientProvider.GetESSearchClient().ClusterHealth();
-            }
-            catch (Exception)
-            {
-                answers = false;
-            }
-            indexSites = new List<IEDoc2IndexSite>
-            {
-                new IEDoc2IndexSite { InstanceId = _instance.Name, SiteId = 1, SiteIsmaster = true, SiteState = answers ? 1 : 0, SiteUrl = ConfigManager.Get("ElasticSearch:SearchUrl", "http://127.0.0.1:9200") }
-            };
-            return (int)EDocErrorCode.Success;
         }
 
         /// <summary>

@@ -1101,7 +1101,7 @@ namespace MelvoZa.Website.WebControls
                     {"CoreId",indexCore.CoreId},
                     {"CoreName",indexCore.CoreName},
                     {"CoreState",indexCore.CoreState},
-                    {"CoreMaxcount",indexCore.CoreMaxcount},
+                    {"CoreMaxcount",indexCore.CoreMaxCount},
                     {"SiteId",indexCore.SiteId},
                     
             };

@@ -1,11 +1,21 @@
-using MelvoZa.Search;
+using System.ComponentModel.DataAnnotations;
 
 namespace MelvoZa.Data.DataEntities
 {
     /// <summary>
-    /// The index stores of the search sites (table DmsIndexCore).
+    /// A core of an index site (table DmsIndexCore).
     /// </summary>
-    public class DmsIndexCoreDataEntity : IEDoc2IndexCore
+    public class DmsIndexCoreDataEntity
     {
+        [Key]
+        public int CoreId { get; set; }
+
+        public string CoreName { get; set; }
+
+        public int CoreState { get; set; }
+
+        public long CoreMaxCount { get; set; }
+
+        public int SiteId { get; set; }
     }
 }

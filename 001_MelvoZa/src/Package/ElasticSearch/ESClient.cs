@@ -76,6 +76,18 @@ namespace MelvoZa.Package.ElasticSearch
         }
 
         /// <summary>
+        /// The sources of the hits of a search given as its JSON body (query, from, size ...), and how many it finds.
+        /// </summary>
+        public System.Collections.Generic.IList<Newtonsoft.Json.Linq.JObject> SearchByJson(string index, string jsonBody, out long total)
+        {
+            var body = Search(index, jsonBody);
+            var hits = body != null ? Newtonsoft.Json.Linq.JObject.Parse(body)["hits"] : null;
+            total = hits == null ? 0 : (long)hits["total"]["value"];
+            return hits == null ? new System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject>()
+                : System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(hits["hits"], h => (Newtonsoft.Json.Linq.JObject)h["_source"]));
+        }
+
+        /// <summary>
         /// The answer of the SQL query (Elasticsearch SQL) over the indexes.
         /// </summary>
         public QuerySqlResponse SearchBySql(string sql)
