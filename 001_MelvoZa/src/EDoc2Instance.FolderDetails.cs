@@ -9,6 +9,7 @@ namespace MelvoZa
     public partial class EDoc2Instance
     {
         private ISecurityManagement securityManagement;
+        private IWorkFlowManagement workFlowManagement;
         private ICustomEventManagement customEventManagement;
         private IPermissionManagement permissionManagement;
 
@@ -19,7 +20,7 @@ namespace MelvoZa
 
         public IWorkFlowManagement WorkFlowManagement
         {
-            get { throw new NotImplementedException(); }
+            get { return workFlowManagement ?? (workFlowManagement = Create<WorkFlowManagement>()); }
         }
 
         public ICustomEventManagement CustomEventManagement

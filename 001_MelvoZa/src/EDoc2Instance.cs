@@ -85,6 +85,11 @@ namespace MelvoZa
             get { return MelvoZa.Services.DocumentManagement.TopTeamFolderId; }
         }
 
+        public int TopPersonalFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
+        }
+
         public IAccessControlModule AccessControlModule { get; private set; }
 
         public IConversionManagement ConversionManagement { get; private set; }
@@ -163,6 +168,16 @@ namespace MelvoZa
         public ISafetyScanManagement SafetyScanManagement { get; private set; }
 
         public IFileDecryptManagement FileDecryptManagement { get; private set; }
+
+        public int Success
+        {
+            get { return Common.ErrorCode.Success; }
+        }
+
+        public string SystemUserId
+        {
+            get { return Core.Services.Organization.OrganizationInitializer.SystemUserId; }
+        }
 
         private T Create<T>() where T : EDoc2ServiceBase, new()
         {

@@ -21,6 +21,7 @@ namespace MelvoZa
 
             EDoc2FileOperationCountManager = new Core.Managers.Report.EDoc2FileOperationCountManager(instance);
             EDoc2FolderManager = new EDoc2FolderManager(instance);
+            MwProcessStrategyManager = new MwProcessStrategyManager(instance);
         }
 
         public EDoc2FileVerManager EDoc2FileVerManager { get; private set; }
@@ -42,6 +43,8 @@ namespace MelvoZa
         public Core.Managers.Report.EDoc2FileOperationCountManager EDoc2FileOperationCountManager { get; private set; }
 
         public EDoc2FolderManager EDoc2FolderManager { get; private set; }
+
+        public MwProcessStrategyManager MwProcessStrategyManager { get; private set; }
 
         public Data.DataProviderManager DataProviderManager
         {

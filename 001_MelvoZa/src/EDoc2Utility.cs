@@ -27,6 +27,14 @@ namespace MelvoZa
         public static bool IsDefaultLogin { get; set; } = true;
 
         /// <summary>
+        /// The kind of database the data layer runs on.
+        /// </summary>
+        public static DatabaseType DatabaseType
+        {
+            get { return DatabaseType.MySql; }
+        }
+
+        /// <summary>
         /// The name of the property that the expression reads (p => p.Name gives "Name").
         /// </summary>
         public static string GetPropertyName<T>(System.Linq.Expressions.Expression<Func<T, object>> property)

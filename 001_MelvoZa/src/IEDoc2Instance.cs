@@ -25,6 +25,8 @@ namespace MelvoZa
 
         int TopTeamFolderId { get; }
 
+        int TopPersonalFolderId { get; }
+
         IAccessControlModule AccessControlModule { get; }
 
         IConversionManagement ConversionManagement { get; }
@@ -89,6 +91,16 @@ namespace MelvoZa
 
         IMailManagement MailManagement { get; }
         IFileDecryptManagement FileDecryptManagement { get; }
+
+        /// <summary>
+        /// The result code of a call that succeeded.
+        /// </summary>
+        int Success { get; }
+
+        /// <summary>
+        /// The id of the system user, who acts for the server itself.
+        /// </summary>
+        string SystemUserId { get; }
 
         /// <summary>
         /// The folder that holds the teams' folders.

@@ -257,6 +257,28 @@ namespace MelvoZa
 
         public bool EnableClamAV { get; set; }
 
+        /// <summary>
+        /// The security scan engines' access: whether scanning is on, the engines, and the addresses and accounts
+        /// (comma lists) they may call from.
+        /// </summary>
+        public bool EnableSecurityScan { get; set; }
+
+        /// <summary>
+        /// The engines (a field, so that the settings, stored by property, leave it out).
+        /// </summary>
+        public System.Collections.Generic.List<SecurityScanEngine> SecurityScanEngineList = new System.Collections.Generic.List<SecurityScanEngine>();
+
+        public string SecurityScanIPWhiteList { get; set; }
+
+        public string SecurityScanAccounts { get; set; }
+
+        /// <summary>
+        /// The backup engine's access: whether backup is on, and the addresses (a comma list) it may call from.
+        /// </summary>
+        public bool FuseBackupEnable { get; set; }
+
+        public string FuseBackupIPWhitelist { get; set; }
+
         public bool EnableSensitiveWordFilter { get; set; }
 
         public string Integratedkey { get; set; }

@@ -25,7 +25,7 @@ namespace MelvoZa.Website
             return MelvoZa.Common.Cryptography.MD5Encode(text);
         }
 
-        internal static IEDoc2Instance _instance;
+        public static IEDoc2Instance _instance;
 
         /// <summary>
         /// The "default" document instance.
@@ -188,20 +188,7 @@ namespace MelvoZa.Website
         /// </summary>
         public static string UserHostAddress
         {
-            get
-            {
-                string forwarded = Request.Headers["X-Forwarded-For"];
-                if (!string.IsNullOrEmpty(forwarded))
-                {
-                    return forwarded.Split(',')[0].Trim();
-                }
-                IPAddress address = Code_Expand.HttpContext.Current.Connection.RemoteIpAddress;
-                if (address == null)
-                {
-                    return string.Empty;
-                }
-                return address.IsIPv4MappedToIPv6 ? address.MapToIPv4().ToString() : address.ToString();
-            }
+            get { return Common.HttpRequest.HttpWebResponseUtility.GetRequestIP(); }
         }
 
         /// <summary>

@@ -8,6 +8,8 @@ namespace MelvoZa.Api
     public class FileData
     {
         public int FileId { get; set; }
+
+        public int FileVerId { get; set; }
         public string FileName { get; set; }
         public string FileExtName { get; set; }
         public string FilePath { get; set; }

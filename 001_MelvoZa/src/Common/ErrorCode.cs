@@ -6,5 +6,10 @@ namespace MelvoZa.Common
     public static class ErrorCode
     {
         public const int Success = 0;
+
+        /// <summary>
+        /// The call failed on an exception.
+        /// </summary>
+        public const int Exception = -1;
     }
 }

@@ -99,7 +99,7 @@ namespace MelvoZa.Data
         /// <summary>
         /// Runs an HQL update or delete; the parameters are bound by name.
         /// </summary>
-        public virtual int UpdateBYHQL(string hql, Hashtable parameters)
+        public virtual int UpdateBYHQL(string hql, IDictionary parameters)
         {
             return (int)Write(session =>
             {
@@ -113,6 +113,14 @@ namespace MelvoZa.Data
                 }
                 return query.ExecuteUpdate();
             });
+        }
+
+        /// <summary>
+        /// The name of the entity's property that the expression reads.
+        /// </summary>
+        public string P(Expression<Func<TEntity, object>> property)
+        {
+            return EDoc2Utility.GetPropertyName(property);
         }
 
         protected object Write(Func<ISession, object> work)

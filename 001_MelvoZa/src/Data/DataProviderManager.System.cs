@@ -32,6 +32,10 @@ namespace MelvoZa.Data
 
         public DataProviderBase<DataEntities.DmsFolderMailTemplateDataEntity> DmsFolderMailTemplateDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderMailTemplateDataEntity>();
 
+        public DataProviderBase<DataEntities.MwProcessStrategyDataEntity> MwProcessStrategyDataProvider { get; } = new DataProviderBase<DataEntities.MwProcessStrategyDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFileFuseBackupDataEntity> DmsFileFuseBackupDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileFuseBackupDataEntity>();
+
         public DataProviders.DmsFileDecryptDataProvider DmsFileDecryptDataProvider { get; } = new DataProviders.DmsFileDecryptDataProvider();
     }
 }

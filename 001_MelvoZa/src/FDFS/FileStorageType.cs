@@ -8,6 +8,7 @@ namespace MelvoZa.FDFS
         FILE_DATA = 1,
         Document = 1,
         Default = 1,
+        WshSmartFtpSDK = 1,
         Download = 1,
         ConvertedFileStorage = 2,
         Normal = 1,

@@ -104,6 +104,15 @@ namespace MelvoZa.FileAgent
             return Task.FromResult(new RegionStorageInfo { StorageId = storageId, TotalSpace = storage.TotalSpace, UsedSpace = storage.UsedSpace, FreeSpace = storage.FreeSpace });
         }
 
+        public async Task<FADownloadResult> CopyFileAsync(FAInput input)
+        {
+            var copy = (FACopyFileInput)input;
+            using (Stream content = await OpenReadAsync(input))
+            {
+                return await WriteFileAsync(null, 0, new FAInput(copy.TargetFileVerId, input.FileStorageType, input.RuleStorageResult, input.FileName), content);
+            }
+        }
+
         /// <summary>
         /// The path of a file inside a storage, on this disk.
         /// </summary>

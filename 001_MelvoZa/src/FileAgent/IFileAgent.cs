@@ -46,5 +46,10 @@ namespace MelvoZa.FileAgent
         /// Measures the space of a storage.
         /// </summary>
         Task<RegionStorageInfo> GetStorageInfo(int storageId);
+
+        /// <summary>
+        /// Copies the content of a version to the target version of a FACopyFileInput.
+        /// </summary>
+        Task<FADownloadResult> CopyFileAsync(FAInput input);
     }
 }

@@ -22,7 +22,7 @@ namespace MelvoZa.Services
         /// has a list) doesn't forbid, a size within the folder's largest file and free space, and no other
         /// file of the same name in the folder.
         /// </summary>
-        public int CreateFile(int regionId, string token, int folderId, string fileName, string fileRemark, string fileCode, string fileExtName, string contentType, int securityLevelId, long fileSize, bool isSecurity, DateTime? effectiveTime, DateTime? expirationTime, out IEDoc2File file, string cipherText = null)
+        public int CreateFile(int regionId, string token, int folderId, string fileName, string fileRemark, string fileCode, string fileExtName, string contentType, int securityLevelId, long fileSize, bool isSecurity, DateTime? effectiveTime, DateTime? expirationTime, out IEDoc2File file, bool cipherText = false)
         {
             file = null;
             UserInfoOf(token, out int userId, out int result);
@@ -356,7 +356,8 @@ namespace MelvoZa.Services
                 FileDeleteTime = entity.FileDeleteTime,
                 FileDeleteOperatorName = entity.FileDeleteOperatorName,
                 FileCurrentOperatorId = entity.FileCurrentOperatorId,
-                FileCurrentOperatorName = entity.FileCurrentOperatorName
+                FileCurrentOperatorName = entity.FileCurrentOperatorName,
+                FileCipherText = entity.FileCipherText == true
             };
         }
 

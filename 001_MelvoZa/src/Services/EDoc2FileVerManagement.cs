@@ -41,5 +41,20 @@ namespace MelvoZa.Services
             _instance.DataProviderManager.DmsFileVerDataProvider.Update(fileVer);
             return EDoc2WebCode.OK;
         }
+
+        public int Complete(string token, bool isNewFile, long fileSize, int fileVerId, int regionId)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        /// <summary>
+        /// Gives the version a new name.
+        /// </summary>
+        public int ReName(string fileVerName, int fileVerId)
+        {
+            DmsFileVerDataEntity fileVer = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            fileVer.FileVerName = fileVerName;
+            return _instance.DataProviderManager.DmsFileVerDataProvider.Update(fileVer) == 1 ? EDoc2WebCode.OK : (int)EDocErrorCode.Unsuccessful;
+        }
     }
 }

@@ -58,7 +58,7 @@ namespace MelvoZa.Services
 
         int DeleteAsync(string token, int[] folderIds, int[] fileIds, bool toRecycleBin, out string taskId);
 
-        int DeleteFile(string token, int fileId, bool toRecycleBin, string reason, string remark);
+        int DeleteFile(string token, int fileId, bool toRecycleBin, string reason = null, string remark = null);
 
         int GetSecurityLevel(int securityLevelId, out string levelName);
 

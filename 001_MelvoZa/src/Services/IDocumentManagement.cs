@@ -32,7 +32,7 @@ namespace MelvoZa.Services
 
         int SetFileStateNormal(string token, int fileId);
 
-        int CreateFile(int regionId, string token, int folderId, string fileName, string fileRemark, string fileCode, string fileExtName, string contentType, int securityLevelId, long fileSize, bool isSecurity, DateTime? effectiveTime, DateTime? expirationTime, out IEDoc2File file, string cipherText = null);
+        int CreateFile(int regionId, string token, int folderId, string fileName, string fileRemark, string fileCode, string fileExtName, string contentType, int securityLevelId, long fileSize, bool isSecurity, DateTime? effectiveTime, DateTime? expirationTime, out IEDoc2File file, bool cipherText = false);
 
         int SendDownloadMessage(string token, int fileId, bool isFolderObj, string userHostAddress, string code = "");
 

@@ -8,5 +8,9 @@ namespace MelvoZa.Services
         int GetFileVerSecStatie(int fileId, int fileVerId);
 
         int CustomVersionNumber(string token, int fileId, int verNum, int subVerNum);
+
+        int Complete(string token, bool isNewFile, long fileSize, int fileVerId, int regionId);
+
+        int ReName(string fileVerName, int fileVerId);
     }
 }

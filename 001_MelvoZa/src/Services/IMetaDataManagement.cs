@@ -71,6 +71,10 @@ namespace MelvoZa.Services
 
         int GetEntityMetaMapByentityIdAndType(string token, string entityId, string entityType, int metaStrategy, out List<EDoc2Entitymetamap> metaMaps);
 
+        int GetEntityMetaMapByentityIdAndType(string entityId, string entityType, int metaStrategy, int fileVerId, out List<EDoc2Entitymetamap> metaMaps);
+
+        int InsertEntityMetaMap(string token, string id, int entityType, int entityId, string metaTypeId, string metaRecordId, int metaStrategy, int fileVerId);
+
         int GetEntityMetaMapByByCondition(string token, string entityId, string entityType, string typeId, string metaStrategy, ref List<EDoc2Entitymetamap> metaMaps);
 
         int GetEntityMetaMapByTypeId(string token, string typeId, ref List<EDoc2Entitymetamap> metaMaps);

@@ -13,6 +13,8 @@ namespace MelvoZa.Services
 
         int GetDownloadRuleResult(string token, int fileVerId, out RuleStorageResult ruleStorageResult);
 
+        int GetDownloadRuleResult(string token, int fileVerId, int regionId, out RuleStorageResult ruleStorageResult);
+
         int GetUploadRuleResult(string token, int folderId, int fileId, long fileSize, bool isUpdate, int masterFileId, out RuleStorageResult ruleStorageResult);
 
         int GetDownloadRuleResult(string token, List<int> fileVerIds, out RuleStorageResult ruleStorageResult);

@@ -524,6 +524,19 @@ namespace MelvoZa.Services
             return Success;
         }
 
+        /// <summary>
+        /// The maps of an entity; the maps are kept per entity, so those of each of its versions are the same.
+        /// </summary>
+        public int GetEntityMetaMapByentityIdAndType(string entityId, string entityType, int metaStrategy, int fileVerId, out List<EDoc2Entitymetamap> metaMaps)
+        {
+            return GetEntityMetaMapByentityIdAndType(null, entityId, entityType, metaStrategy, out metaMaps);
+        }
+
+        public int InsertEntityMetaMap(string token, string id, int entityType, int entityId, string metaTypeId, string metaRecordId, int metaStrategy, int fileVerId)
+        {
+            return InsertEntityMetaMap(token, id, entityType, entityId, metaTypeId, metaRecordId, metaStrategy);
+        }
+
         public int GetEntityMetaMapByTypeIdAndEntityId(string token, string entityId, string entityType, string typeId, out List<EDoc2Entitymetamap> metaMaps)
         {
             metaMaps = QueryMaps(entityId, entityType, typeId, null);

@@ -45,6 +45,14 @@ namespace MelvoZa.Services
         /// Where the file versions are read from: this region, and the storage of the region that holds the
         /// (first) version, else the region's first storage.
         /// </summary>
+        /// <summary>
+        /// Where the version is read from, for a region: every region's storages are on this machine.
+        /// </summary>
+        public int GetDownloadRuleResult(string token, int fileVerId, int regionId, out RuleStorageResult ruleStorageResult)
+        {
+            return GetDownloadRuleResult(token, fileVerId, out ruleStorageResult);
+        }
+
         public int GetDownloadRuleResult(string token, List<int> fileVerIds, out RuleStorageResult ruleStorageResult)
         {
             IEDoc2Region region = GetClientRegion(token);

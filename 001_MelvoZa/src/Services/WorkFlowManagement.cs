@@ -5,6 +5,7 @@ using System.Linq;
 using MelvoZa;
 using MelvoZa.WorkFlow;
 using MelvoZa.Document;
+using MelvoZa.Common;
 using MelvoZa.Common.Cache;
 using MelvoZa.Data;
 using MelvoZa.Data.DataEntities;
@@ -18,6 +19,7 @@ using MelvoZa.MetaData.EFormModule;
 using MelvoZa.InBizGrpcClient;
 using MelvoZa.InBiz.Grpc;
 using MelvoZa.ICore.Service;
+using MelvoZa.Region;
 
 namespace MelvoZa.Services
 {
@@ -56,7 +58,7 @@ namespace MelvoZa.Services
                 return 0;
             }
             //文件文件夹本身没有存在微模式配置
-            EDoc2Folder folder;
+            IEDoc2Folder folder;
             result = _instance.DocumentManagement.GetFolderById(entryId, out folder);
             if (result != 0)
             {
@@ -241,7 +243,7 @@ namespace MelvoZa.Services
         /// <returns></returns>
         public virtual int IsoToReleaseWorkFlow(string token, MWProcessDocuments mwProcessDocuments, out IEDoc2File file)
         {
-            EDoc2File f = null;
+            IEDoc2File f = null;
             _instance.DocumentManagement.GetFileById(mwProcessDocuments.NewFileID, out f);
             int result = 0;
             using (var ctx = new ImpersonationContext(_instance,f.FileCreateOperator))
@@ -264,7 +266,7 @@ namespace MelvoZa.Services
             file = null;
             if (mwProcessDocuments.ProcessType == (int)EDOC2FILE_MWPROCESS.ISO_TO_RELEASE)
             {
-                EDoc2File rfile = null;
+                IEDoc2File rfile = null;
                 _instance.DocumentManagement.GetFileById(mwProcessDocuments.NewFileID, out rfile);
                 if (rfile == null)
                 {
@@ -443,7 +445,7 @@ namespace MelvoZa.Services
         private int UpdateFileFieldInfoToNewIsoFile(IEDoc2File newFile, bool fileCipherText)
         {
             _instance.DocumentManagement.RemoveFileCache(newFile.FileId);
-            _instance.DocumentManagement.GetFileById(newFile.FileId, out EDoc2File file);
+            _instance.DocumentManagement.GetFileById(newFile.FileId, out IEDoc2File file);
             file.FileCipherText = fileCipherText;
             UpdateFileCipherText(file.FileCipherText, file.FileId);
             return ExceptionCode.NoError;
@@ -465,7 +467,7 @@ namespace MelvoZa.Services
         public int UpdateFileInfoWorkFlow(int fromFileId, int toFileId, string strategy, string token, string fileName, string fileCode,
             string remark, int securityLevelId, DateTime effectiveTime, DateTime expirationTime, string fileTag)
         {
-            EDoc2File fromFile = null;
+            IEDoc2File fromFile = null;
             _instance.DocumentManagement.GetFileById(fromFileId, out fromFile);
 
             int err;
@@ -473,7 +475,7 @@ namespace MelvoZa.Services
             err = _instance.RuleStorageManagement.GetDownloadRuleResult(token, fromFile.FileLastVerId,
                 RegionConfig.CurrentRegion.RegionId, out fromLoc);
 
-            EDoc2File toFile = null;
+            IEDoc2File toFile = null;
             _instance.DocumentManagement.RemoveFileCache(toFileId);
             _instance.DocumentManagement.GetFileById(toFileId, out toFile);
             string curCode = toFile.FileCurCode;

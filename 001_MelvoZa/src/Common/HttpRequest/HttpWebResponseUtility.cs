@@ -1,6 +1,8 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
+using Microsoft.AspNetCore.Http;
 
 namespace MelvoZa.Common.HttpRequest
 {
@@ -9,6 +11,27 @@ namespace MelvoZa.Common.HttpRequest
     /// </summary>
     public static class HttpWebResponseUtility
     {
+        private static readonly IHttpContextAccessor accessor = new HttpContextAccessor();
+
+        /// <summary>
+        /// The current request's client address: the first of X-Forwarded-For, else the connection's.
+        /// </summary>
+        public static string GetRequestIP()
+        {
+            HttpContext context = accessor.HttpContext;
+            string forwarded = context.Request.Headers["X-Forwarded-For"];
+            if (!string.IsNullOrEmpty(forwarded))
+            {
+                return forwarded.Split(',')[0].Trim();
+            }
+            IPAddress address = context.Connection.RemoteIpAddress;
+            if (address == null)
+            {
+                return string.Empty;
+            }
+            return address.IsIPv4MappedToIPv6 ? address.MapToIPv4().ToString() : address.ToString();
+        }
+
         /// <summary>
         /// GETs the address within the timeout (milliseconds), with the user agent and cookies given (when not
         /// empty), and reads the answer in the encoding; throws when the server cannot be reached or answers an

@@ -44,6 +44,8 @@ namespace MelvoZa.Data.DataEntities
 
         public bool IsDeleted { get; set; }
 
+        public bool? FileCipherText { get; set; }
+
         public DateTime? FileDeleteTime { get; set; }
 
         public int? FileDeleteOperator { get; set; }

@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using MelvoZa.WebApiServer.Filters.SecurityScan;
+using LogManager = MelvoZa.Package.Log.LogManager;
 
 namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Document.SecurityScan
 {

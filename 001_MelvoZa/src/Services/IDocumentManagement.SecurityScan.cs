@@ -1,0 +1,29 @@
+using MelvoZa.Api;
+using MelvoZa.Document;
+
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// What the security scan and backup engines ask of the files.
+    /// </summary>
+    public partial interface IDocumentManagement
+    {
+        bool GetEnableSecurityScan();
+
+        bool CheckSecurityScanAccounts(string account);
+
+        bool CheckSecurityScanAccountsByToken(string token);
+
+        int GetFolderChildrenForSecurityScan(string token, int folderId, string argsXml, out IDocListInfoSecurityScan docList);
+
+        int GetFolderChildrenForFuseBackup(string token, int folderId, string argsXml, out IDocListInfoFuseBackup docList);
+
+        int GetFileById(out FileData fileData, int fileId);
+
+        int SecurityScanSetComplete(int fileId, int operatorId, int engine);
+
+        int FuseBackupSetComplete(int fileId, int operatorId, int engine);
+
+        int FuseBackupResetStatus();
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the InBiz client factory. No InBiz form platform is to be had here, so the service is a plain
+// stand-in that holds no form record: it has none to copy.
+using System;
+using System.Threading.Tasks;
+using MelvoZa.InBiz.Grpc;
+
+namespace MelvoZa.InBizGrpcClient
+{
+    public static class InBizGrpcServerFactory
+    {
+        public static T Create<T>()
+        {
+            if (typeof(T) == typeof(IEFormServiceGrpc))
+            {
+                return (T)(object)new EFormServiceStandin();
+            }
+            throw new NotSupportedException(typeof(T).FullName);
+        }
+
+        private class EFormServiceStandin : IEFormServiceGrpc
+        {
+            public Task<string> CopyMetaTypeRecordDataAsync(string metaTypeId, string metaRecordId, string appId, string formId, string token)
+            {
+                return Task.FromResult<string>(null);
+            }
+        }
+    }
+}
