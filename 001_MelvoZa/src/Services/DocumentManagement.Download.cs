@@ -61,9 +61,9 @@ namespace MelvoZa.Services
             int folderId = folder.FolderId;
             string below = folder.FolderPath + "\\";
             List<DmsFolderDataEntity> folders = _instance.DataProviderManager.DmsFolderDataProvider
-                .Query(f => !f.IsDeleted && f.FolderPath.StartsWith(below)).ToList();
+                .Query(f => !f.IsDeleted).Where(f => f.FolderPath.StartsWith(below)).ToList();
             List<DmsFileDataEntity> files = _instance.DataProviderManager.DmsFileDataProvider
-                .Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading && (f.ParentFolderId == folderId || f.FilePath.StartsWith(below))).ToList();
+                .Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading).Where(f => f.ParentFolderId == folderId || f.FilePath.StartsWith(below)).ToList();
             folderSize = new FolderSizeChildCacheEntity
             {
                 FolderSize = files.Sum(f => f.FileCurSize),

@@ -27,9 +27,21 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Keeps the counted size and the counts of the folders and files directly in it on the folder.
+        /// </summary>
         public int SetFolderSize(int folderId, IFolderSizeChildCacheEntity folderSize)
         {
-            throw new NotImplementedException();
+            Data.DataEntities.DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return Common.EDoc2WebCode.DS_FolderNotFound;
+            }
+            folder.FolderSize = folderSize.FolderSize;
+            folder.FolderChildFoldersCount = folderSize.ChildFolderCurr;
+            folder.FolderChildFilesCount = folderSize.ChildFileCurr;
+            _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+            return (int)Common.EDocErrorCode.Success;
         }
 
         public int GetFolderIsArcFolder(string token, int folderId, ref bool isArcFolder)
@@ -67,9 +79,13 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The size limit a new team folder gets (the instance's setting).
+        /// </summary>
         public int GetTeamFolderMaxSizeDefault(string token, ref long maxSize)
         {
-            throw new NotImplementedException();
+            maxSize = _instance.InstanceConfiguration.TeamContentLibDefaultSize;
+            return CheckToken(token);
         }
 
         public int SetFilePermissions(string token, int fileId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)

@@ -81,24 +81,67 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// One page of the personal folders of the users of the department (by its number; only users in the Normal
+        /// state unless userState is another), used between the percents, sorted by a folder column.
+        /// </summary>
         public int GetDeptUsersPersonalSpaceList(string token, string sortField, bool sortDesc, int pageNum, int pageSize, int deptId, string percentStart, string percentEnd, bool includeChildDept, int userState, out int totalCount, out List<IEDoc2Folder> folders)
         {
-            throw new NotImplementedException();
+            string department = _instance.DataProviderManager.DepartmentDataProvider.SelectByPrimaryKeys(deptId)?.ID;
+            var owners = _instance.DataProviderManager.UserDataProvider.Query(u => u.MainDepartmentId == department)
+                .Where(u => userState != (int)Dto.Org.UserStatus.Normal || u.Status == userState).Select(u => u.IdentityId).ToList();
+            return PersonalSpacePage(token, SpaceFolders(TopPersonalFolderId, percentStart, percentEnd).Where(f => owners.Contains(f.FolderCreateOperator)), sortField, sortDesc, pageNum, pageSize, out totalCount, out folders);
         }
 
+        /// <summary>
+        /// One page of the personal folders of the users listed ("2,5"; all for none), used between the percents,
+        /// sorted by a folder column.
+        /// </summary>
         public int GetUserPersonalSpaceList(string token, string sortField, bool sortDesc, int pageNum, int pageSize, string userIds, string percentStart, string percentEnd, out int totalCount, out List<IEDoc2Folder> folders, string keyWord)
         {
-            throw new NotImplementedException();
+            int[] owners = (userIds ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+            return PersonalSpacePage(token, SpaceFolders(TopPersonalFolderId, percentStart, percentEnd).Where(f => owners.Length == 0 || owners.Contains(f.FolderCreateOperator)), sortField, sortDesc, pageNum, pageSize, out totalCount, out folders);
         }
 
+        /// <summary>
+        /// How many personal folders are used from percentStart (included) to percentEnd (excluded; no end when empty).
+        /// </summary>
         public int GetUserPersonalSpaceCountByUsagePercent(string token, string percentStart, string percentEnd, ref int count)
         {
-            throw new NotImplementedException();
+            count = SpaceFolders(TopPersonalFolderId, percentStart, percentEnd).Count();
+            return CheckToken(token);
         }
 
+        private IEnumerable<DmsFolderDataEntity> SpaceFolders(int topFolderId, string percentStart, string percentEnd)
+        {
+            double start = double.TryParse(percentStart, out double s) ? s : double.MinValue;
+            double end = double.TryParse(percentEnd, out double e) ? e : double.MaxValue;
+            return _instance.DataProviderManager.DmsFolderDataProvider.Query(f => f.ParentFolderId == topFolderId && !f.IsDeleted)
+                .Where(f => (f.FolderMaxFolderSize > 0 ? f.FolderSize * 100.0 / f.FolderMaxFolderSize : 0) is double used && used >= start && used < end);
+        }
+
+        private int PersonalSpacePage(string token, IEnumerable<DmsFolderDataEntity> found, string sortField, bool sortDesc, int pageNum, int pageSize, out int totalCount, out List<IEDoc2Folder> folders)
+        {
+            System.Reflection.PropertyInfo sortBy = typeof(DmsFolderDataEntity).GetProperty(sortField ?? string.Empty, System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
+                ?? typeof(DmsFolderDataEntity).GetProperty("FolderName");
+            List<DmsFolderDataEntity> sorted = (sortDesc ? found.OrderByDescending(f => sortBy.GetValue(f)) : found.OrderBy(f => sortBy.GetValue(f))).ToList();
+            totalCount = sorted.Count;
+            folders = sorted.Skip((Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize).Select(f =>
+            {
+                IEDoc2Folder folder = ToFolder(f);
+                folder.FolderOwnerId = f.FolderCreateOperator;
+                return folder;
+            }).ToList();
+            return CheckToken(token);
+        }
+
+        /// <summary>
+        /// How many team folders are used from percentStart (included) to percentEnd (excluded; no end when empty).
+        /// </summary>
         public int GetTeamSpaceCountByUsagePercent(string token, string percentStart, string percentEnd, ref int count)
         {
-            throw new NotImplementedException();
+            count = SpaceFolders(TopTeamFolderId, percentStart, percentEnd).Count();
+            return CheckToken(token);
         }
 
         public int GetTeamSpaceListExceptQuited(string token, int pageNum, int pageSize, string sortField, bool sortDesc, string teamName, int ownerId, int userId, out int totalCount, out List<IRptTeamFolderAndUserCount> teams)
