@@ -114,5 +114,23 @@ namespace MelvoZa.Tests
             Assert.Equal("Sheet", named);
             Assert.Equal(0L, Convert.ToInt64(await server.ExecuteScalarAsync("select count(*) " + where)));
         }
+    
+
+        [Fact]
+        public async Task TwoVersionsOfATextFileAreComparedButNotThoseOfAnotherKind()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "line one");
+            var body = new System.Net.Http.ByteArrayContent(Encoding.UTF8.GetBytes("line two"));
+            body.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
+            await server.Client.PostAsync($"/upload/tempfile?token={token}&fileId={fileId}", body);
+            JsonElement[] versions = (await server.WebCoreAsync("VersionManager", "GetAllFileVersion", token, ("fileId", fileId.ToString()))).GetProperty("fileVersion").EnumerateArray().ToArray();
+
+            JsonElement compared = await WebClientAsync(token, "FileVersionCompare", ("firstFileVersionId", versions[1].GetProperty("fileVerId").GetInt32().ToString()), ("secdFileVersionId", versions[0].GetProperty("fileVerId").GetInt32().ToString()));
+
+            Assert.Equal(("line one", "line two"), (compared.GetProperty("firstText").GetString(), compared.GetProperty("secdText").GetString()));
+            Assert.Equal(0, (await WebClientAsync(token, "FileVersionCompareTypeCheck", ("fileName", "notes.TXT"))).GetProperty("result").GetInt32());
+            Assert.Equal(1, (await WebClientAsync(token, "FileVersionCompareTypeCheck", ("fileName", "movie.mp4"))).GetProperty("result").GetInt32());
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Document;
 using MelvoZa.PermCtrl.DocPerm;
 using MelvoZa.Team;
@@ -49,14 +50,30 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The text of a version of a file whose kind is text (as the search index reads it); "EX:" and a code when
+        /// its kind isn't, or its content isn't stored.
+        /// </summary>
         public int GetFileVersionContent(string token, int fileVerId, out string content)
         {
-            throw new NotImplementedException();
+            content = null;
+            int result = CheckToken(token);
+            Data.DataEntities.DmsFileVerDataEntity version = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            if (result == (int)Common.EDocErrorCode.Success)
+            {
+                content = version == null ? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById
+                    : FileVersionContentTypeCheck(version.FileVerExtName) != 0 ? "EX:" + (int)Common.EDocErrorCode.InvalidArgument
+                    : ((SearchManagement)_instance.SearchManagement).ReadText(fileVerId) ?? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById;
+            }
+            return result;
         }
 
+        /// <summary>
+        /// 0 when versions of files of the extension (".txt") compare as text, else 1.
+        /// </summary>
         public int FileVersionContentTypeCheck(string extension)
         {
-            throw new NotImplementedException();
+            return SearchManagement.TextExtensions.Contains((extension ?? string.Empty).ToLowerInvariant()) ? 0 : 1;
         }
 
         public int GetDissolvedTeamFolderChildren(string token, int folderId, int docViewId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out List<DocView.DocViewInfo> docViewInfos, out IDocListInfo docList)

@@ -22,7 +22,7 @@ namespace MelvoZa.Services
         /// <summary>
         /// The extensions of the files whose text is indexed as their content.
         /// </summary>
-        private static readonly string[] TextExtensions = { ".txt", ".text", ".log", ".csv", ".md", ".xml", ".json", ".htm", ".html" };
+        internal static readonly string[] TextExtensions = { ".txt", ".text", ".log", ".csv", ".md", ".xml", ".json", ".htm", ".html" };
 
         /// <summary>
         /// Indexes the folder (its record); Unsuccessful when the search server doesn't take it.
@@ -108,7 +108,7 @@ namespace MelvoZa.Services
         /// <summary>
         /// The text of the version's stored content (UTF-8), or null when it isn't stored.
         /// </summary>
-        private string ReadText(int fileVerId)
+        internal string ReadText(int fileVerId)
         {
             _instance.FDFSManagement.GetFileStorageInfo(fileVerId, out IList<EDoc2FileStorageInfo> storages);
             EDoc2FileStorageInfo storage = storages?.FirstOrDefault();
