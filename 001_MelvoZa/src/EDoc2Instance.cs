@@ -193,10 +193,5 @@ namespace MelvoZa
         {
             get { return Services.DocumentManagement.TopTeamFolderId; }
         }
-
-        public int TopPersonalFolderId
-        {
-            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
-        }
     }
 }

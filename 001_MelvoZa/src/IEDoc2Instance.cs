@@ -107,8 +107,6 @@ namespace MelvoZa
         /// </summary>
         int TeamRootFolderId { get; }
 
-        int TopPersonalFolderId { get; }
-
         IAnnotationManagement AnnotationManagement { get; }
 
         ICronTaskManagement CronTaskManagement { get; }

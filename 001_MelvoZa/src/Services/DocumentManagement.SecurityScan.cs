@@ -45,28 +45,6 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The file's current version, name, path and creation, as the security scan records it.
-        /// </summary>
-        public int GetFileById(out FileData fileData, int fileId)
-        {
-            fileData = null;
-            int result = GetFileById(fileId, out IEDoc2File file);
-            if (file != null)
-            {
-                fileData = new FileData
-                {
-                    FileId = file.FileId,
-                    FileVerId = file.FileCurVerId,
-                    FileName = file.FileName,
-                    FilePath = file.FilePath,
-                    FileCreateOperator = file.FileCreateOperator,
-                    FileCreateTime = file.FileCreateTime
-                };
-            }
-            return result;
-        }
-
-        /// <summary>
         /// Records that the engine scanned the file and found it clean.
         /// </summary>
         public int SecurityScanSetComplete(int fileId, int operatorId, int engine)

@@ -18,8 +18,6 @@ namespace MelvoZa.Services
 
         int GetFolderChildrenForFuseBackup(string token, int folderId, string argsXml, out IDocListInfoFuseBackup docList);
 
-        int GetFileById(out FileData fileData, int fileId);
-
         int SecurityScanSetComplete(int fileId, int operatorId, int engine);
 
         int FuseBackupSetComplete(int fileId, int operatorId, int engine);
