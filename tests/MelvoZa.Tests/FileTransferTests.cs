@@ -118,7 +118,8 @@ namespace MelvoZa.Tests
             for (int i = 0; i < 30; i++)
             {
                 progress = JsonDocument.Parse(await PostFormAsync($"/DownLoad/GetZipProgress?token={token}", "pTaskId", taskId)).RootElement;
-                if (progress.GetProperty("status").GetString() != "Begin" && progress.GetProperty("status").GetString() != "Ziping")
+                // result -2: the zip's thread has not registered the task yet.
+                if (progress.GetProperty("result").GetInt32() != -2 && progress.GetProperty("status").GetString() != "Begin" && progress.GetProperty("status").GetString() != "Ziping")
                 {
                     break;
                 }
