@@ -182,6 +182,58 @@ namespace MelvoZa.Tests
             Assert.Equal(1, (await CallAsync(token, "GetMapNodeById", ("entryId", "999999"))).GetProperty("result").GetInt32());
         }
 
+        [Fact]
+        public async Task VersionStrategyWithOldVersionCleanupMakesItsPlanAndTask()
+        {
+            string token = await SignInAsync();
+            int folder = await CreateFolderAsync(token, 1);
+
+            JsonElement set = await CallAsync(token, "SetFolderPropertyVerStrategy", ("folderId", folder.ToString()), ("folderProperty_VerStrategyIsAuditing", "0"),
+                ("folderProperty_StrategyEnableMetaVer", "0"), ("folderProperty_VerStrategyType", "1"), ("folderProperty_PrimaryVerNum", "3"), ("folderProperty_SecondaryVerNum", "2"),
+                ("folderProperty_VerStrategyIsCheckOut", "0"), ("folderProperty_AutoDelVer", "true"), ("folderProperty_StrategyAutoDelOldVers", "true"),
+                ("planPerods", "1"), ("day", "2"), ("time", "3"), ("taskInfo", "clean"), ("planId", "0"), ("taskId", "0"));
+
+            Assert.Equal(0, set.GetProperty("result").GetInt32());
+            JsonElement plan = set.GetProperty("plan");
+            Assert.Equal("AutoDelOldVer_" + folder, plan.GetProperty("planName").GetString());
+            Assert.Equal(3, plan.GetProperty("planTime").GetInt32());
+            Assert.Equal("clean", plan.GetProperty("taskInfo").GetString());
+            Assert.Equal(3L, Convert.ToInt64(await server.ExecuteScalarAsync($"select MainVersionCount from DmsVersionStrategy where FolderId = {folder}")));
+        }
+
+        [Fact]
+        public async Task SecurityLevelsAreCreatedChangedDeletedAndANameIsTakenOnce()
+        {
+            string token = await SignInAsync();
+            string name = "Level " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int level = (await CallAsync(token, "CreateSecLevel", ("secLevelName", name), ("secLevelDegree", "3"))).GetProperty("secLevelId").GetInt32();
+            Assert.Equal(2, (await CallAsync(token, "CreateSecLevel", ("secLevelName", name), ("secLevelDegree", "4"))).GetProperty("result").GetInt32());
+
+            await CallAsync(token, "ChangeSecLevel", ("secLevelId", level.ToString()), ("secLevelName", name + "!"), ("secLevelDegree", "5"));
+            JsonElement changed = (await CallAsync(token, "GetSecLevel")).GetProperty("secLevelList").EnumerateArray().Single(l => l.GetProperty("SecLevelId").GetInt32() == level);
+            Assert.Equal(5, changed.GetProperty("SecLevelDegree").GetInt32());
+
+            Assert.Equal(0, (await CallAsync(token, "DeleteSecLevel", ("secLevelId", level.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(2, (await CallAsync(token, "DeleteSecLevel", ("secLevelId", level.ToString()))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task TagsAreCountedAndAUsersTagIsDeletedByName()
+        {
+            string token = await SignInAsync();
+            string tag = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int file = await UploadAsync(token, await CreateFolderAsync(token, 1), "tagged.txt");
+            await server.ExecuteAsync($"insert into DmsObjTag (ObjId, TagName, Content, CreateTime, Creator) values ({file}, '{tag}', null, now(), 2)");
+            await CallAsync(token, "CreateUserTagBatch", ("tagNames", tag + ", other"));
+
+            JsonElement all = (await CallAsync(token, "GetTagsAll", ("PageNum", "1"), ("themeColor", "0"))).GetProperty("Tags");
+            Assert.Equal("1", all.EnumerateArray().Single(t => t.GetProperty("tagName").GetString() == tag).GetProperty("count").GetString());
+            Assert.Contains("other", (await CallAsync(token, "GetCurrentUserTagList")).GetProperty("tags").EnumerateArray().Select(t => t.GetString()));
+
+            await CallAsync(token, "DeleteFileTagByTagName", ("tagName", tag));
+            Assert.DoesNotContain(tag, (await CallAsync(token, "GetCurrentUserTagList")).GetProperty("tags").EnumerateArray().Select(t => t.GetString()));
+        }
+
         private async Task<int> AdminRowAsync(string token, string column)
         {
             JsonElement report = await CallAsync(token, "GetAllRptUserOperationCount", ("pageNum", "1"), ("pageSize", "10"), ("sortField", "UserName"), ("sortDesc", "false"),

@@ -17,5 +17,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsFolderConfigDataEntity> DmsFolderConfigDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderConfigDataEntity>();
 
         public DataProviderBase<DataEntities.DmsPermissionTemplateDataEntity> DmsPermissionTemplateDataProvider { get; } = new DataProviderBase<DataEntities.DmsPermissionTemplateDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsSecLevelDataEntity> DmsSecLevelDataProvider { get; } = new DataProviderBase<DataEntities.DmsSecLevelDataEntity>();
     }
 }

@@ -16,5 +16,18 @@ namespace MelvoZa.Services
             attach = attaches.FirstOrDefault();
             return (int)Common.EDocErrorCode.Success;
         }
+
+        /// <summary>
+        /// Deletes the user's tags of that name, on every document.
+        /// </summary>
+        public int DelTagByUserIdTagName(int userId, string tagName)
+        {
+            var provider = _instance.DataProviderManager.DmsObjTagDataProvider;
+            foreach (Data.DataEntities.DmsObjTagDataEntity tag in provider.Query(t => t.Creator == userId && t.TagName == tagName))
+            {
+                provider.Delete(tag);
+            }
+            return (int)Common.EDocErrorCode.Success;
+        }
     }
 }

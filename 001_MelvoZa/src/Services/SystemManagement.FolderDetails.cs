@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using MelvoZa.Common;
@@ -8,6 +9,29 @@ namespace MelvoZa.Services
 {
     public partial class SystemManagement
     {
+        /// <summary>
+        /// A plan that runs by its periods from the time given, with no end.
+        /// </summary>
+        public int CreatePlan(string token, DateTime execTime, string planName, int planPeriods, ref int planId)
+        {
+            int result = CreatePlan(token, execTime, planName, planPeriods, 0, string.Empty, execTime, DateTime.MaxValue.Date, out int id);
+            planId = id;
+            return result;
+        }
+
+        /// <summary>
+        /// Changes the time, name and periods of the plan; it keeps its interval, configuration and dates.
+        /// </summary>
+        public int ChangePlan(string token, int planId, DateTime execTime, string planName, int planPeriods)
+        {
+            DmsPlanDataEntity plan = _instance.DataProviderManager.DmsPlanDataProvider.SelectByPrimaryKeys(planId);
+            if (plan == null)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            return ChangePlan(token, planId, execTime, planName, planPeriods, plan.PlanSpace, plan.PlanConfig, plan.StartDate, plan.EndDate);
+        }
+
         /// <summary>
         /// Deletes the tasks of that name.
         /// </summary>

@@ -1,10 +1,7 @@
 using MelvoZa.Document;
 using MelvoZa.Dto;
-using MelvoZa.Dto.Document;
 using MelvoZa.Dto.Org;
 using MelvoZa.Package.Log;
-using MelvoZa.Web.ControlHandles;
-using MelvoZa.Web.WebControls;
 using MelvoZa.WorkFlow;
 using System;
 using System.Collections.Generic;

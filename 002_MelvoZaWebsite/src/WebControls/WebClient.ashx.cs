@@ -4,13 +4,10 @@ using System.Data;
 using System.IO;
 using System.Text;
 using System.Collections;
-using Jalravo.Portal.Platform.Core;
 using MelvoZa.Document;
 using MelvoZa.ICore;
-using MelvoZa.Server;
 using MelvoZa.Dto.Org;
 using MelvoZa.Common;
-using MelvoZa.Tool;
 using System.Linq;
 using System.Drawing.Imaging;
 using DIR = System.IO.Directory;
@@ -19,11 +16,7 @@ using PATH = System.IO.Path;
 using MelvoZa.Watermark;
 using System.Net;
 using System.Net.Sockets;
-using uploadapi;
-using MelvoZa.Document.Admin;
-using MelvoZa.RabbitMQComponents;
 using System.Text.RegularExpressions;
-using MelvoZa.Core.LayData;
 using MelvoZa.Security;
 using MelvoZa.Package.Log;
 using MelvoZa.TaskPlan;
@@ -35,7 +28,6 @@ namespace MelvoZa.Website.WebControls
 {
     public partial class WebClient : RichClientControl
     {
-        int parallelism = 0;
         /// <summary>
         /// 获取文件打包下载进度信息
         /// </summary>
@@ -1026,7 +1018,7 @@ namespace MelvoZa.Website.WebControls
             result["systemInfo"] = new SystemManager().GetSystemInfoBasic(browserPlatform);
             Dictionary<string, object> userinfo = new OrgnizationManager().GetCurrentUserInfo();
             result["userInfo"] = userinfo;
-            result["productInfo"] = new ProdMesManager().GetProdMesInfo();
+            result["productInfo"] = new ProdMesManager().GetProdMesPage();
         }
         protected void GetUserByToken(System.Collections.Generic.Dictionary<string, object> result)
         {

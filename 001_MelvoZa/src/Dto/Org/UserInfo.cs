@@ -10,6 +10,11 @@ namespace MelvoZa.Dto.Org
         public virtual string ThirdPartId { get; set; }
 
         /// <summary>
+        /// The category of the user's favorites that the client opens first: 0, the top of them.
+        /// </summary>
+        public virtual int FavoriteId { get; set; }
+
+        /// <summary>
         /// The stored password: the upper-case hex MD5 of the password.
         /// </summary>
         public virtual string Password { get; set; }

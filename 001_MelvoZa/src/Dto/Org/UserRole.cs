@@ -8,6 +8,8 @@ namespace MelvoZa.Dto.Org
         User = 0,
         SystemAdministrator = 1,
 
+        Administrator = SystemAdministrator,
+
         /// <summary>
         /// A user from outside the organisation.
         /// </summary>

@@ -1,0 +1,10 @@
+namespace MelvoZa.Dto
+{
+    /// <summary>
+    /// Result codes of the document calls.
+    /// </summary>
+    public enum ErrorCode
+    {
+        Success = 0
+    }
+}
