@@ -14,5 +14,9 @@ namespace MelvoZa.Search
         public string SiteUrl { get; set; }
 
         public int ParentSiteId { get; set; }
+
+        public string ParentSiteUrl { get; set; }
+
+        public string InstanceId { get; set; }
     }
 }

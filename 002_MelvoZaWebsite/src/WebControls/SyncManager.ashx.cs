@@ -1,24 +1,15 @@
 using MelvoZa.Document;
-using MelvoZa.Exchange;
-using MelvoZa.Office.SaveAs;
 using MelvoZa.SyncEntry;
-using MelvoZa.Version;
-using MelvoZa.Website.MixControl;
-using MelvoZa.Website.Utility;
-using Jalravo.Portal.Platform.Core;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Text;
 using System.Xml;
 using Newtonsoft.Json;
-using MelvoZa.OfficeSwitchConverter;
 using System.Security;
 using static ICSharpCode.SharpZipLib.Zip.FastZip;
 using System.Linq;
 using MelvoZa.Security;
-using MelvoZa.Document.Attributes;
-using MelvoZa.BPM.Activti.ApiClient.Clients;
 using System.Net.Http;
 
 namespace MelvoZa.Website.WebControls
@@ -131,7 +122,7 @@ namespace MelvoZa.Website.WebControls
             List<Dictionary<string, object>> listClientSyncStrategy = new List<Dictionary<string, object>>();
             List<IEDoc2ClientSyncStrategy> tempSyncList = null;
 #pragma warning disable CS0618 // 类型或成员已过时
-            WebsiteUtility.Instance.ClientSyncManagement.GetAllSyncServerStrategy(WebsiteUtility.CurrentUserToken, ref tempSyncList);
+            WebsiteUtility.Instance.ClientSyncManagement.GetAllSyncServerStrategy(WebsiteUtility.CurrentUserToken, out tempSyncList);
 #pragma warning restore CS0618 // 类型或成员已过时
             if (tempSyncList != null)
             {
@@ -185,7 +176,7 @@ namespace MelvoZa.Website.WebControls
                         sb.Append(name + ":" + memberId + ":" + memberType);
                         sb.Append(";");
                     }
-                    tempSyc["shareNameMember"] = sb;
+                    tempSyc["shareNameMember"] = sb.ToString();
                     XmlDocument doc = new XmlDocument();
                     try
                     {
