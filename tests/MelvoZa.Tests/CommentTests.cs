@@ -34,7 +34,7 @@ namespace MelvoZa.Tests
             Assert.Equal((1, 4, 1), (again.GetProperty("result").GetInt32(), again.GetProperty("gradeSum").GetInt32(), again.GetProperty("gradeCount").GetInt32()));
             Assert.False((await GradeCallAsync(token, "IsCanCommentFileGrade", fileId)).GetProperty("canSetGrade").GetBoolean());
 
-            string other = await OtherUserAsync();
+            string other = await server.SignInNewUserAsync();
             await GradeCallAsync(other, "CommentFileGrade", fileId, ("grade", "2"));
             Assert.Equal(6, (await GradeCallAsync(token, "GetFileGradeCase", fileId)).GetProperty("gradeSum").GetInt32());
             Assert.False((await GradeCallAsync(token, "GetFileGradeCase", 987654)).TryGetProperty("result", out _));
@@ -92,7 +92,7 @@ namespace MelvoZa.Tests
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             Assert.True((await server.WebCoreAsync("WebClient", "CheckedUserADMIN", token)).GetProperty("checkeduser").GetBoolean());
-            Assert.False((await server.WebCoreAsync("WebClient", "CheckedUserADMIN", await OtherUserAsync())).GetProperty("checkeduser").GetBoolean());
+            Assert.False((await server.WebCoreAsync("WebClient", "CheckedUserADMIN", await server.SignInNewUserAsync())).GetProperty("checkeduser").GetBoolean());
         }
 
         private async Task<int> UploadAsync(string token, string name)
@@ -119,17 +119,6 @@ namespace MelvoZa.Tests
         private Task<JsonElement> GradeCallAsync(string token, string fun, int fileId, params (string, string)[] fields)
         {
             return server.WebCoreAsync("WebClient", fun, token, new[] { ("fId", fileId.ToString()), ("entryType", "2") }.Concat(fields).ToArray());
-        }
-
-        /// <summary>
-        /// Signs in a new user who is no administrator.
-        /// </summary>
-        private async Task<string> OtherUserAsync()
-        {
-            string account = "c" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            await server.ExecuteAsync("INSERT INTO UserModel (ID, Account, Name, Password, Status, Role, Gender, PasswordWrongCount, EnablePersonFolder, MaxFolderSzie, PasswordLastChangeTime, CreateTime) "
-                + $"VALUES ('{Guid.NewGuid():N}', '{account}', '{account}', UPPER(MD5('Other@2026')), 0, 0, 0, 0, 0, 0, NOW(), NOW())");
-            return await server.SignInAsync(account, "Other@2026");
         }
     }
 }

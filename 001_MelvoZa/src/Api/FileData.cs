@@ -19,5 +19,10 @@ namespace MelvoZa.Api
         public DateTime FileModifyTime { get; set; }
         public bool IsDeleted { get; set; }
         public string FileContent { get; set; }
+
+        /// <summary>
+        /// The name again, for the suggestions of names (field filename_suggest).
+        /// </summary>
+        public string FileName_Suggest { get; set; }
     }
 }

@@ -11,5 +11,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsPublishDataEntity> DmsPublishDataProvider { get; } = new DataProviderBase<DataEntities.DmsPublishDataEntity>();
 
         public DataProviderBase<DataEntities.DmsPublishFileDataEntity> DmsPublishFileDataProvider { get; } = new DataProviderBase<DataEntities.DmsPublishFileDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsAnnotationDataEntity> DmsAnnotationDataProvider { get; } = new DataProviderBase<DataEntities.DmsAnnotationDataEntity>();
     }
 }

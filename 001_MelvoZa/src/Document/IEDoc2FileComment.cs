@@ -12,6 +12,10 @@ namespace MelvoZa.Document
 
         public int FileId { get; set; }
 
+        public int FileVerId { get; set; }
+
+        public int AnnotationId { get; set; }
+
         public int ParentCommentId { get; set; }
 
         public string Content { get; set; }

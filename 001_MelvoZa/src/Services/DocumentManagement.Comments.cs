@@ -53,18 +53,8 @@ namespace MelvoZa.Services
         /// </summary>
         public int GetFileCommentListByFileId(string token, int fileId, int pageNum, int pageSize, ref List<IEDoc2FileComment> comments, ref int totalPageNum, bool withReplies)
         {
-            int result = CommentPage(token, FileEntry, fileId, pageNum, pageSize, out List<DmsCommentDataEntity> page, out List<DmsCommentDataEntity> replies, ref totalPageNum);
-            Func<DmsCommentDataEntity, IEDoc2FileComment> convert = c => new IEDoc2FileComment
-            {
-                CommentId = c.CommentId, FileId = c.EntryId, ParentCommentId = c.ParentCommentId, Content = c.Content, Anonymous = c.Anonymous,
-                CreatorId = c.Anonymous ? 0 : c.CreatorId, CreatorName = c.Anonymous ? string.Empty : c.CreatorName, CreateTime = c.CreateTime
-            };
-            comments = page?.Select(c =>
-            {
-                IEDoc2FileComment comment = convert(c);
-                comment.Replies = withReplies ? replies.Where(r => r.ParentCommentId == c.CommentId).Select(convert).ToList() : null;
-                return comment;
-            }).ToList();
+            int result = CommentPage(token, FileEntry, fileId, c => true, pageNum, pageSize, out List<DmsCommentDataEntity> page, out List<DmsCommentDataEntity> replies, ref totalPageNum);
+            comments = page?.Select(c => ToFileComment(c, withReplies ? replies : null)).ToList();
             return result;
         }
 
@@ -74,7 +64,7 @@ namespace MelvoZa.Services
         /// </summary>
         public int GetFolderCommentListByFolderId(string token, int folderId, int pageNum, int pageSize, ref List<IEDoc2FolderComment> comments, ref int totalPageNum)
         {
-            int result = CommentPage(token, FolderEntry, folderId, pageNum, pageSize, out List<DmsCommentDataEntity> page, out List<DmsCommentDataEntity> replies, ref totalPageNum);
+            int result = CommentPage(token, FolderEntry, folderId, c => true, pageNum, pageSize, out List<DmsCommentDataEntity> page, out List<DmsCommentDataEntity> replies, ref totalPageNum);
             Func<DmsCommentDataEntity, IEDoc2FolderComment> convert = c => new IEDoc2FolderComment
             {
                 CommentId = c.CommentId, FolderId = c.EntryId, ParentCommentId = c.ParentCommentId, Content = c.Content, Anonymous = c.Anonymous,
@@ -98,7 +88,17 @@ namespace MelvoZa.Services
                 && user != null && user.Role == UserRole.SystemAdministrator;
         }
 
-        private int AddComment(string token, int entryType, int entryId, string content, int parentCommentId, bool anonymous, ref int commentId)
+        private IEDoc2FileComment ToFileComment(DmsCommentDataEntity c, List<DmsCommentDataEntity> replies)
+        {
+            return new IEDoc2FileComment
+            {
+                CommentId = c.CommentId, FileId = c.EntryId, FileVerId = c.FileVerId, AnnotationId = c.AnnotationId, ParentCommentId = c.ParentCommentId, Content = c.Content,
+                Anonymous = c.Anonymous, CreatorId = c.Anonymous ? 0 : c.CreatorId, CreatorName = c.Anonymous ? string.Empty : c.CreatorName, CreateTime = c.CreateTime,
+                Replies = replies?.Where(r => r.ParentCommentId == c.CommentId).Select(r => ToFileComment(r, null)).ToList()
+            };
+        }
+
+        private int AddComment(string token, int entryType, int entryId, string content, int parentCommentId, bool anonymous, ref int commentId, int annotationId = 0, int fileVerId = 0)
         {
             int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
             if (result != (int)EDocErrorCode.Success)
@@ -118,6 +118,8 @@ namespace MelvoZa.Services
                 EntryType = entryType,
                 EntryId = entryId,
                 ParentCommentId = parentCommentId,
+                AnnotationId = annotationId,
+                FileVerId = fileVerId,
                 Content = content,
                 Anonymous = anonymous,
                 CreatorId = user.IdentityId,
@@ -130,12 +132,18 @@ namespace MelvoZa.Services
 
         private int DeleteComment(string token, int entryType, int commentId)
         {
+            return DeleteComment(token, entryType, commentId, out _);
+        }
+
+        private int DeleteComment(string token, int entryType, int commentId, out DmsCommentDataEntity comment)
+        {
+            comment = null;
             int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
             }
-            DmsCommentDataEntity comment = _instance.DataProviderManager.DmsCommentDataProvider.SelectFirstOrDefault(c => c.CommentId == commentId && c.EntryType == entryType);
+            comment = _instance.DataProviderManager.DmsCommentDataProvider.SelectFirstOrDefault(c => c.CommentId == commentId && c.EntryType == entryType);
             if (comment == null)
             {
                 return (int)EDocErrorCode.Unsuccessful;
@@ -152,7 +160,7 @@ namespace MelvoZa.Services
             return result;
         }
 
-        private int CommentPage(string token, int entryType, int entryId, int pageNum, int pageSize, out List<DmsCommentDataEntity> page, out List<DmsCommentDataEntity> replies, ref int totalPageNum)
+        private int CommentPage(string token, int entryType, int entryId, Func<DmsCommentDataEntity, bool> which, int pageNum, int pageSize, out List<DmsCommentDataEntity> page, out List<DmsCommentDataEntity> replies, ref int totalPageNum)
         {
             page = null;
             replies = null;
@@ -161,7 +169,7 @@ namespace MelvoZa.Services
             {
                 return result;
             }
-            List<DmsCommentDataEntity> all = _instance.DataProviderManager.DmsCommentDataProvider.Query(c => c.EntryType == entryType && c.EntryId == entryId).ToList();
+            List<DmsCommentDataEntity> all = _instance.DataProviderManager.DmsCommentDataProvider.Query(c => c.EntryType == entryType && c.EntryId == entryId).Where(which).ToList();
             List<DmsCommentDataEntity> top = all.Where(c => c.ParentCommentId == 0).OrderByDescending(c => c.CommentId).ToList();
             pageSize = pageSize > 0 ? pageSize : Math.Max(1, top.Count);
             totalPageNum = (top.Count + pageSize - 1) / pageSize;

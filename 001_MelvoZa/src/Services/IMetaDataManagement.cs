@@ -59,6 +59,8 @@ namespace MelvoZa.Services
 
         void SaveSearchData(int userId, string keyWord);
 
+        void DelSearchData(string userId);
+
         int GetMetaFolderListByTypeId(string typeId, string objType, int pageNum, int pageSize, string sortField, bool desc, out int totalCount, out List<IEDoc2MetaObjType> metaObjTypes);
 
         int InsertEntityMetaMap(string token, string id, int entityType, int entityId, string metaTypeId, string metaRecordId, int metaStrategy);

@@ -10,5 +10,13 @@ namespace MelvoZa.Services
         int FileSearch(string token, string searchString, string searchType, string argsXml, int docViewId, ref long endNum, ref IDocListInfo docListInfo, Dictionary<string, object> settings, int pageSize, int startNum);
 
         string BuildQueryByPermTree(int userId, int topFolderId, string query, string searchType);
+
+        int GetSearchData<T>(string index, string json, out IList<T> list, out long total) where T : class;
+
+        List<string> GetSuggestSearch(string token, string field, string keyword, int folderId);
+
+        int IndexHotWord(int userId, string keyWord, int searchCount);
+
+        int DeleteHotWord(int userId, string keyWord);
     }
 }

@@ -452,6 +452,20 @@ namespace MelvoZa.Services
             if (!string.IsNullOrWhiteSpace(keyWord))
             {
                 Data.DmsMetaSearchDataProvider.Insert(new DmsMetaSearchDataEntity { UserId = userId, KeyWord = keyWord.Trim(), SearchTime = DateTime.Now });
+                _instance.SearchManagement.IndexHotWord(userId, keyWord.Trim(), Data.DmsMetaSearchDataProvider.QueryCount(s => s.UserId == userId && s.KeyWord == keyWord.Trim()));
+            }
+        }
+
+        /// <summary>
+        /// Forgets the words the user (by number) searched for.
+        /// </summary>
+        public void DelSearchData(string userId)
+        {
+            int id = Convert.ToInt32(userId);
+            foreach (DmsMetaSearchDataEntity search in Data.DmsMetaSearchDataProvider.Query(s => s.UserId == id))
+            {
+                _instance.SearchManagement.DeleteHotWord(id, search.KeyWord);
+                Data.DmsMetaSearchDataProvider.Delete(search);
             }
         }
 

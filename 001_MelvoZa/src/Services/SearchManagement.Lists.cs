@@ -87,6 +87,49 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// The documents that a search given as its JSON body finds, and how many there are.
+        /// </summary>
+        public int GetSearchData<T>(string index, string json, out IList<T> list, out long total) where T : class
+        {
+            list = ESClientProvider.GetESSearchClient().SearchByJson(index, json, out total).Select(h => h.ToObject<T>()).ToList();
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// Up to ten names ("filename", "foldername") or tags ("filetag") of the files or folders below the folder that
+        /// hold the keyword, for a signed-in user.
+        /// </summary>
+        public List<string> GetSuggestSearch(string token, string field, string keyword, int folderId)
+        {
+            if (_instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user) != (int)EDocErrorCode.Success)
+            {
+                return new List<string>();
+            }
+            bool folders = field == "foldername";
+            string term = System.Text.RegularExpressions.Regex.Replace(keyword.ToLowerInvariant(), @"[+\-=&|><!(){}\[\]^""~:\\/\s*?]", @"\$0");
+            var body = new JObject
+            {
+                ["size"] = 10,
+                ["query"] = new JObject { ["query_string"] = new JObject { ["query"] = $"{field}:*{term}* AND {(folders ? "folderpath" : "filepath")}:({folderId})", ["default_operator"] = "AND" } }
+            };
+            return ESClientProvider.GetESSearchClient().SearchByJson(folders ? "folder" : "file", body.ToString(), out _)
+                .Select(h => (string)h[field]).Where(v => !string.IsNullOrEmpty(v)).Distinct().ToList();
+        }
+
+        /// <summary>
+        /// Keeps in the index "hotword" how often the user searched for the word.
+        /// </summary>
+        public int IndexHotWord(int userId, string keyWord, int searchCount)
+        {
+            return Index("hotword", new MelvoZa.Data.MongoDataProviders.HotWords { keyWord = keyWord, userId = userId, searchCount = searchCount }, h => h.userId + "_" + h.keyWord);
+        }
+
+        public int DeleteHotWord(int userId, string keyWord)
+        {
+            return ESClientProvider.GetESSearchClient().Delete("hotword", userId + "_" + keyWord) ? (int)EDocErrorCode.Success : (int)EDocErrorCode.Unsuccessful;
+        }
+
+        /// <summary>
         /// A search body as JSON: the one given, or a query_string query of the text (every word required).
         /// </summary>
         private static JObject QueryBody(string query)

@@ -46,6 +46,7 @@ namespace MelvoZa.Services
             {
                 FileId = file.FileId,
                 FileName = file.FileName,
+                FileName_Suggest = file.FileName,
                 FileExtName = file.FileExtName,
                 FilePath = file.FilePath,
                 ParentFolderId = file.ParentFolderId,

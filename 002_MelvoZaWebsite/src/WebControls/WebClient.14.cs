@@ -1,3 +1,6 @@
+using MelvoZa.Api.Document.Annotations;
+using MelvoZa.Common;
+using MelvoZa.Data.MongoDataProviders;
 using MelvoZa.Document;
 using MelvoZa.Dto;
 using MelvoZa.Dto.Org;
@@ -352,7 +355,7 @@ namespace MelvoZa.Website.WebControls
             else if (entryType == 1)
             {
                 List<IEDoc2FolderComment> comment = null;
-                result1 = WebsiteUtility.Instance.DocumentManagement.GetFolderCommentListByFolderId(token, fileId, pageNum, pageSize, out comment, out totalPageNum);
+                result1 = WebsiteUtility.Instance.DocumentManagement.GetFolderCommentListByFolderId(token, fileId, pageNum, pageSize, ref comment, ref totalPageNum);
                 IEDoc2Folder folder = null;
                 WebsiteUtility.Instance.DocumentManagement.GetFolderById(token, fileId, out folder);
                 // 判断权限

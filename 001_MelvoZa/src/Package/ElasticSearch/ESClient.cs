@@ -76,6 +76,15 @@ namespace MelvoZa.Package.ElasticSearch
         }
 
         /// <summary>
+        /// Deletes the document of that id; whether it was there.
+        /// </summary>
+        public bool Delete(string index, string id)
+        {
+            var response = client.LowLevel.Delete<StringResponse>(index, id);
+            return response.HttpStatusCode == 200;
+        }
+
+        /// <summary>
         /// The sources of the hits of a search given as its JSON body (query, from, size ...), and how many it finds.
         /// </summary>
         public System.Collections.Generic.IList<Newtonsoft.Json.Linq.JObject> SearchByJson(string index, string jsonBody, out long total)
