@@ -1,4 +1,7 @@
+using System.Linq;
 using System.Net;
+using MelvoZa.PermCtrl;
+using MelvoZa.PermCtrl.DocPerm;
 
 namespace MelvoZa.Website
 {
@@ -11,6 +14,16 @@ namespace MelvoZa.Website
         public static string FilterXss(string text)
         {
             return text == null ? null : WebUtility.HtmlEncode(text);
+        }
+
+        /// <summary>
+        /// Whether a folder the user may not read is still shown in the lists: the user may read a folder below it.
+        /// </summary>
+        public static bool CanDisplayInList(this IDocPermCalculator calculator, int folderId, int userId, string folderPath)
+        {
+            string below = folderPath + "\\";
+            return Instance.DataProviderManager.DmsFolderDataProvider.Query(f => !f.IsDeleted && f.FolderPath.StartsWith(below))
+                .Any(f => (calculator.CalculateFolderPerm(f.FolderId, f.FolderPath, f.FolderCreateOperator, userId) & (int)DocPermission.PERM_DOC_READ) != 0);
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Elasticsearch server: the search of the documents kept, for the queries NEST sends
 // (query_string with fields, phrases, wildcards, ranges, AND/OR/NOT and groups; bool, term(s), match, match_all),
-// with from/size paging and sorting, date_histogram and sum aggregations, and the SQL of count(*) and SUM over
+// with from/size paging and sorting, date_histogram, terms and sum aggregations, and the SQL of count(*) and SUM over
 // comparisons. Text is split into words as the standard analyzer does (each CJK character a word); a term or
 // phrase matches when its words stand in a row in the field.
 using System.Globalization;
@@ -44,7 +44,7 @@ static class Search
 
     /// <summary>
     /// The aggregations the code asks for over the documents found: date_histogram (buckets of a calendar interval
-    /// over a date field, empty ones included, widened to extended_bounds) with their sub-aggregations, and sum.
+    /// over a date field, empty ones included, widened to extended_bounds) with their sub-aggregations, terms and sum.
     /// </summary>
     static JsonObject Aggregate(JsonObject aggs, List<JsonObject> docs)
     {
@@ -86,6 +86,14 @@ static class Search
                     buckets.Add(bucket);
                 }
                 result[name] = new JsonObject { ["buckets"] = buckets };
+            }
+            else if (def["terms"] is JsonObject terms)
+            {
+                // Buckets of the field's values, the most frequent first (then by value), at most size (10) of them.
+                var buckets = docs.SelectMany(d => Values(d, terms["field"].ToString()).Select(v => v.ToString()).Distinct())
+                    .GroupBy(v => v).OrderByDescending(g => g.Count()).ThenBy(g => g.Key, StringComparer.Ordinal).Take((int?)terms["size"] ?? 10)
+                    .Select(g => (JsonNode)new JsonObject { ["key"] = g.Key, ["doc_count"] = g.Count() });
+                result[name] = new JsonObject { ["buckets"] = new JsonArray(buckets.ToArray()) };
             }
             else
             {

@@ -18,5 +18,7 @@ namespace MelvoZa.Services
         int IndexHotWord(int userId, string keyWord, int searchCount);
 
         int DeleteHotWord(int userId, string keyWord);
+
+        int GetQueryList(string token, string searchString, string searchType, out List<MelvoZa.Dto.Search.IEDoc2SearchClause> clauses);
     }
 }

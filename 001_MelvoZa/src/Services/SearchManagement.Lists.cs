@@ -130,6 +130,37 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// The clauses of a query (query_string text): each term or field:term (a phrase in quotes), MUST after AND
+        /// or a +, MUST_NOT after NOT or a -, else SHOULD; a term without a field searches the name of searchType's
+        /// objects (foldername for "Folder", else filename). Answers how many there are.
+        /// </summary>
+        public int GetQueryList(string token, string searchString, string searchType, out List<MelvoZa.Dto.Search.IEDoc2SearchClause> clauses)
+        {
+            clauses = new List<MelvoZa.Dto.Search.IEDoc2SearchClause>();
+            string occur = "SHOULD";
+            foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(searchString ?? string.Empty, @"[+-]?(?:[^\s:""]+:)?(?:""[^""]*""|[^\s""]+)"))
+            {
+                string term = match.Value;
+                if (term == "AND" || term == "OR" || term == "NOT")
+                {
+                    occur = term == "AND" ? "MUST" : term == "NOT" ? "MUST_NOT" : "SHOULD";
+                    continue;
+                }
+                occur = term[0] == '+' ? "MUST" : term[0] == '-' ? "MUST_NOT" : occur;
+                term = term.TrimStart('+', '-');
+                int colon = term.StartsWith("\"") ? -1 : term.IndexOf(':');
+                clauses.Add(new MelvoZa.Dto.Search.IEDoc2SearchClause
+                {
+                    Occur = occur,
+                    Field = colon > 0 ? term.Substring(0, colon) : string.Equals(searchType, "Folder", StringComparison.OrdinalIgnoreCase) ? "foldername" : "filename",
+                    Text = (colon > 0 ? term.Substring(colon + 1) : term).Trim('"')
+                });
+                occur = "SHOULD";
+            }
+            return clauses.Count;
+        }
+
+        /// <summary>
         /// A search body as JSON: the one given, or a query_string query of the text (every word required).
         /// </summary>
         private static JObject QueryBody(string query)

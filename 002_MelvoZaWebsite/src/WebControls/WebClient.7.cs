@@ -1,6 +1,7 @@
 using MelvoZa;
 using MelvoZa.Document;
 using MelvoZa.Dto;
+using MelvoZa.Dto.Search;
 using MelvoZa.Form;
 using MelvoZa.Form.Data;
 using MelvoZa.IAppService;
@@ -130,7 +131,7 @@ namespace MelvoZa.Website.WebControls
                 if (facetType == 0 || facetType == 1)
                 {
                     var operatorId = WebsiteUtility.CurrentUser.IdentityId;
-                    if (operatorId == WebsiteUtility.Instance.SystemUserId)
+                    if (WebsiteUtility.CurrentUser.ID == WebsiteUtility.Instance.SystemUserId)
                     {
                         Parallel.For(0, facetfilepath.Count, options, (i) =>
                         {

@@ -1,0 +1,13 @@
+namespace MelvoZa.PermCtrl.DocPerm
+{
+    /// <summary>
+    /// The bits of a folder or file permission that the website reads.
+    /// </summary>
+    public enum DocPermission
+    {
+        /// <summary>
+        /// The folder or file may be seen and read.
+        /// </summary>
+        PERM_DOC_READ = 1
+    }
+}
