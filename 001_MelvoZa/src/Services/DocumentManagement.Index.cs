@@ -27,6 +27,7 @@ namespace MelvoZa.Services
                 FileId = file.FileId,
                 FileVerId = file.FileCurVerId,
                 FileName = file.FileName,
+                FileName_Suggest = file.FileName,
                 FileExtName = file.FileExtName,
                 FilePath = file.FilePath,
                 ParentFolderId = file.ParentFolderId,
