@@ -95,6 +95,10 @@ namespace MelvoZa
         /// </summary>
         int TeamRootFolderId { get; }
 
+        int TopPersonalFolderId { get; }
+
+        IAnnotationManagement AnnotationManagement { get; }
+
         ICronTaskManagement CronTaskManagement { get; }
 
         ISchedulerManagement SchedulerManagement { get; }

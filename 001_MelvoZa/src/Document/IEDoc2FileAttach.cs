@@ -1,11 +1,16 @@
 namespace MelvoZa.Document
 {
     /// <summary>
-    /// An attachment file: the name of its attachment type in each language.
+    /// An attachment file (AttachId, Edoc2File) of a file, of a kind (AttachType): the name of its attachment type in
+    /// each language.
     /// </summary>
     public class IEDoc2FileAttach
     {
         public int AttachId { get; set; }
+
+        public IEDoc2File Edoc2File { get; set; }
+
+        public int AttachType { get; set; }
 
         public string AttachTypeZhcn { get; set; }
 
