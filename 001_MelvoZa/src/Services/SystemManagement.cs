@@ -136,14 +136,34 @@ namespace MelvoZa.Services
         }
 
 
+        /// <summary>
+        /// One page (from 1) of the files that the user (by number) is given a permission on, and how many pages there are.
+        /// </summary>
         public int GetFileListInUserPerm(string token, int pageNum, int pageSize, int userId, out int pageCount, out List<IEDoc2File> files)
         {
-            throw new NotImplementedException();
+            files = PageOfGrantedEntries(EDoc2AccessType.File, pageNum, pageSize, userId, out pageCount)
+                .Select(id => { _instance.DocumentManagement.GetFileById(id, out IEDoc2File file); return file; }).Where(f => f != null).ToList();
+            return 0;
         }
 
+        /// <summary>
+        /// One page (from 1) of the folders that the user (by number) is given a permission on, and how many pages there are.
+        /// </summary>
         public int GetFolderListInUserPerm(string token, int pageNum, int pageSize, int userId, out int pageCount, out List<IEDoc2Folder> folders)
         {
-            throw new NotImplementedException();
+            folders = PageOfGrantedEntries(EDoc2AccessType.Folder, pageNum, pageSize, userId, out pageCount)
+                .Select(id => { _instance.DocumentManagement.GetFolderById(id, out IEDoc2Folder folder); return folder; }).Where(f => f != null).ToList();
+            return 0;
+        }
+
+        private List<int> PageOfGrantedEntries(EDoc2AccessType entryType, int pageNum, int pageSize, int userId, out int pageCount)
+        {
+            List<int> ids = _instance.DataProviderManager.DmsDocPermissionDataProvider
+                .Query(p => p.EntryType == (int)entryType && p.MemberType == (int)OrgType.User && p.MemberId == userId)
+                .Select(p => p.EntryId).Distinct().OrderBy(id => id).ToList();
+            pageSize = Math.Max(1, pageSize);
+            pageCount = (ids.Count + pageSize - 1) / pageSize;
+            return ids.Skip((Math.Max(1, pageNum) - 1) * pageSize).Take(pageSize).ToList();
         }
 
         /// <summary>
