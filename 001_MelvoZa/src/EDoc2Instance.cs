@@ -38,6 +38,7 @@ namespace MelvoZa
             RuleStorageManagement = Create<RuleStorageManagement>();
             RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
+            AnnotationManagement = Create<AnnotationManagement>();
             SharedStorageProvider = Create<SharedStorageProvider>();
             StorageManagement = Create<StorageManagement>();
             SystemManagement = Create<SystemManagement>();
@@ -134,6 +135,8 @@ namespace MelvoZa
 
         public IShareManagement ShareManagement { get; private set; }
 
+        public IAnnotationManagement AnnotationManagement { get; private set; }
+
         public ISharedStorageProvider SharedStorageProvider { get; private set; }
 
         public IStorageManagement StorageManagement { get; private set; }
@@ -189,6 +192,11 @@ namespace MelvoZa
         public int TeamRootFolderId
         {
             get { return Services.DocumentManagement.TopTeamFolderId; }
+        }
+
+        public int TopPersonalFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
         }
     }
 }

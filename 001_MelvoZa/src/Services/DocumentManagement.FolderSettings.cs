@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
 using MelvoZa.PermCtrl.DocPerm;
 using MelvoZa.Team;
@@ -32,9 +35,19 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Whether files of the folder are archived: it or a folder above it has an archive condition.
+        /// </summary>
         public int GetFolderIsArcFolder(string token, int folderId, ref bool isArcFolder)
         {
-            throw new NotImplementedException();
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return EDoc2WebCode.DS_FolderNotFound;
+            }
+            var configs = _instance.DataProviderManager.DmsFolderConfigDataProvider;
+            isArcFolder = folder.FolderPath.Split(PathSeparator).Any(id => !string.IsNullOrEmpty(configs.SelectByPrimaryKeys(int.Parse(id))?.ArchiveConditionXml));
+            return (int)EDocErrorCode.Success;
         }
 
         public int GetFileVersionContent(string token, int fileVerId, out string content)
@@ -73,16 +86,6 @@ namespace MelvoZa.Services
         }
 
         public int SetFilePermissions(string token, int fileId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetOfflineAllPerms(string token, string objectType, int objectId, out List<IEDoc2OfflinePerm> perms)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SetOfflinePerms(string token, string objectType, List<IEDoc2OfflinePerm> addPerms, List<IEDoc2OfflinePerm> deletePerms, List<IEDoc2OfflinePerm> updatePerms)
         {
             throw new NotImplementedException();
         }

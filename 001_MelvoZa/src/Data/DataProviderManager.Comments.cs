@@ -1,0 +1,15 @@
+namespace MelvoZa.Data
+{
+    public partial class DataProviderManager
+    {
+        public DataProviderBase<DataEntities.DmsCommentDataEntity> DmsCommentDataProvider { get; } = new DataProviderBase<DataEntities.DmsCommentDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsGradeDataEntity> DmsGradeDataProvider { get; } = new DataProviderBase<DataEntities.DmsGradeDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsOfflinePermDataEntity> DmsOfflinePermDataProvider { get; } = new DataProviderBase<DataEntities.DmsOfflinePermDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsPublishDataEntity> DmsPublishDataProvider { get; } = new DataProviderBase<DataEntities.DmsPublishDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsPublishFileDataEntity> DmsPublishFileDataProvider { get; } = new DataProviderBase<DataEntities.DmsPublishFileDataEntity>();
+    }
+}
