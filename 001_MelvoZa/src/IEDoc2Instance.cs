@@ -25,8 +25,6 @@ namespace MelvoZa
 
         int TopTeamFolderId { get; }
 
-        int TopPersonalFolderId { get; }
-
         IAccessControlModule AccessControlModule { get; }
 
         IConversionManagement ConversionManagement { get; }

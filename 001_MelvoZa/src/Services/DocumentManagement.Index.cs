@@ -25,6 +25,7 @@ namespace MelvoZa.Services
             fileData = file == null ? null : new FileData
             {
                 FileId = file.FileId,
+                FileVerId = file.FileCurVerId,
                 FileName = file.FileName,
                 FileExtName = file.FileExtName,
                 FilePath = file.FilePath,

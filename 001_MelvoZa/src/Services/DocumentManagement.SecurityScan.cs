@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using MelvoZa.Api;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
 
@@ -41,28 +40,6 @@ namespace MelvoZa.Services
         {
             int result = GetFolderChildren(token, folderId, 0, argsXml, out IDocListInfo list);
             docList = list == null ? null : new IDocListInfoFuseBackup { FoldersInfo = list.FoldersInfo, FilesInfo = list.FilesInfo, Settings = list.Settings };
-            return result;
-        }
-
-        /// <summary>
-        /// The file's current version, name, path and creation, as the security scan records it.
-        /// </summary>
-        public int GetFileById(out FileData fileData, int fileId)
-        {
-            fileData = null;
-            int result = GetFileById(fileId, out IEDoc2File file);
-            if (file != null)
-            {
-                fileData = new FileData
-                {
-                    FileId = file.FileId,
-                    FileVerId = file.FileCurVerId,
-                    FileName = file.FileName,
-                    FilePath = file.FilePath,
-                    FileCreateOperator = file.FileCreateOperator,
-                    FileCreateTime = file.FileCreateTime
-                };
-            }
             return result;
         }
 

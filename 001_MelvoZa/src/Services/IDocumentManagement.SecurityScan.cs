@@ -1,4 +1,3 @@
-using MelvoZa.Api;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
@@ -17,8 +16,6 @@ namespace MelvoZa.Services
         int GetFolderChildrenForSecurityScan(string token, int folderId, string argsXml, out IDocListInfoSecurityScan docList);
 
         int GetFolderChildrenForFuseBackup(string token, int folderId, string argsXml, out IDocListInfoFuseBackup docList);
-
-        int GetFileById(out FileData fileData, int fileId);
 
         int SecurityScanSetComplete(int fileId, int operatorId, int engine);
 

@@ -163,7 +163,8 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Document.SecurityScan
             UserInfo userInfo = WebsiteUtility.CurrentUser;
             int result = 0;
             var dict = new Dictionary<string, object>();
-             result = WebsiteUtility.Instance.DocumentManagement.GetFileById(out FileData fileData, fileId);
+            FileData fileData = null;
+             result = WebsiteUtility.Instance.DocumentManagement.GetFileById(ref fileData, fileId);
             // When the file lookup fails, the response holds only "result", with no "reason" key,
             // and no record or notification is produced.
             if (result != 0)
