@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using MelvoZa.Api;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
 
