@@ -25,6 +25,8 @@ namespace MelvoZa
 
         int TopTeamFolderId { get; }
 
+        int TopPersonalFolderId { get; }
+
         IAccessControlModule AccessControlModule { get; }
 
         IConversionManagement ConversionManagement { get; }

@@ -1,5 +1,4 @@
 using MelvoZa.Api.Document.Annotations;
-using MelvoZa.Common;
 using MelvoZa.Data.MongoDataProviders;
 using MelvoZa.Document;
 using MelvoZa.Dto;

@@ -163,8 +163,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Document.SecurityScan
             UserInfo userInfo = WebsiteUtility.CurrentUser;
             int result = 0;
             var dict = new Dictionary<string, object>();
-            FileData fileData = null;
-             result = WebsiteUtility.Instance.DocumentManagement.GetFileById(ref fileData, fileId);
+             result = WebsiteUtility.Instance.DocumentManagement.GetFileById(out FileData fileData, fileId);
             // When the file lookup fails, the response holds only "result", with no "reason" key,
             // and no record or notification is produced.
             if (result != 0)
