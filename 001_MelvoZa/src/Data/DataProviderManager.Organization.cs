@@ -13,5 +13,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.LogDumpModel> LogDumpDataProvider { get; } = new DataProviderBase<DataEntities.LogDumpModel>();
 
         public DataProviderBase<DataEntities.AppintegrationModel> AppintegrationDataProvider { get; } = new DataProviderBase<DataEntities.AppintegrationModel>();
+
+        public DataProviderBase<DataEntities.GridViewDataEntity> GridViewDataProvider { get; } = new DataProviderBase<DataEntities.GridViewDataEntity>();
     }
 }

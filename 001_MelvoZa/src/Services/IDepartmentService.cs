@@ -49,5 +49,21 @@ namespace MelvoZa.Services
         void Move(string departmentId, string newParentId);
 
         void Delete(string departmentId);
+
+        /// <summary>
+        /// The department and all below it, parents first, as rows of the department sheet.
+        /// </summary>
+        IList<DepartmentImportInfo> ExportDepartments(string departmentId);
+
+        /// <summary>
+        /// Makes or changes (by code) the departments of the sheet, each row on its own.
+        /// </summary>
+        IList<DepartmentImportInfo> ImportDepartments(string operatorId, IList<DepartmentImportInfo> departments);
+
+        void DeleteDepartmentById(string operatorId, string departmentId);
+
+        void MoveUp(string operatorId, string departmentId);
+
+        void MoveDown(string operatorId, string departmentId);
     }
 }

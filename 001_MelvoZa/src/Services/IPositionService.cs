@@ -70,5 +70,26 @@ namespace MelvoZa.Services
         void RemoveAllLeaderPosition(string operatorId, string positionId);
 
         List<PositionImportInfo> ExportPositions(string positionId);
+
+        void DeletePositionById(string operatorId, string positionId);
+
+        void MoveUp(string operatorId, string positionId);
+
+        void MoveDown(string operatorId, string positionId);
+
+        /// <summary>
+        /// The position with the code, with the name of its department.
+        /// </summary>
+        PositionInfo GetPositionExtByCode(string code);
+
+        /// <summary>
+        /// The positions the user holds, the main one marked.
+        /// </summary>
+        List<UserPositionInfo> GetUserPositionsOfUser(string userId);
+
+        /// <summary>
+        /// Makes or changes (by code) the positions of the sheet, each row on its own.
+        /// </summary>
+        IList<PositionImportInfo> ImportPositions(string operatorId, IList<PositionImportInfo> positions);
     }
 }

@@ -13,7 +13,7 @@ namespace MelvoZa.WebApiServer.Models
         /// </summary>
         public List<OrganizationModel> leaders { get; set; }
 
-        public List<DepartmentModel> departments { get; set; }
+        public List<OrgDepartmentModel> departments { get; set; }
 
         public List<PositionStrongModel> positions { get; set; }
     }

@@ -20,6 +20,18 @@ namespace MelvoZa.WebApiServer.Models
         }
 
         /// <summary>
+        /// A bare node: its id, name and type, with no children.
+        /// </summary>
+        public OrganizationModel(string id, string name, OrganizationType orgType)
+        {
+            this.id = id;
+            this.text = name;
+            this.name = name;
+            this.orgType = (OrganizationTreeNodeType)orgType;
+            this.children = new List<OrganizationModel>();
+        }
+
+        /// <summary>
         /// Recursively builds the node and all of its loaded children. Nodes under a virtual
         /// position get derived ids and a fixed permission value.
         /// </summary>

@@ -19,8 +19,8 @@ namespace MelvoZa.WebApiServer.Models {
         {
             get {
                 List<SelectListItem> secLevelNames = new List<SelectListItem>();
-                List<Document.SecLevel> secList;
-                int result = WebsiteUtility.Instance.DocumentManagement.GetSecLevelList(out secList);
+                List<Document.SecLevel> secList = null;
+                int result = WebsiteUtility.Instance.DocumentManagement.GetSecLevelList(ref secList);
                 foreach (var item in secList)
                 {
                     // The option value is the level id as text, which is what SecLevel is expected

@@ -10,6 +10,8 @@ namespace MelvoZa.Dto.Org
         /// <summary>
         /// A time-based one-time password of an authenticator app, from the user's secret key.
         /// </summary>
-        GoogleAuthenticator = 1
+        GoogleAuthenticator = 1,
+
+        GoogleAuthenticationApp = GoogleAuthenticator
     }
 }

@@ -12,6 +12,8 @@ namespace MelvoZa.Dto.Org
         /// <summary>
         /// No gender given.
         /// </summary>
-        Unspecified = None
+        Unspecified = None,
+
+        Unknown = None
     }
 }

@@ -5,5 +5,9 @@ namespace MelvoZa.Dto.Org
     /// </summary>
     public class OrgConfigInfo
     {
+        /// <summary>
+        /// 1 when the administrators see only the departments they are given.
+        /// </summary>
+        public int EnabledDepartmentFilter { get; set; }
     }
 }

@@ -28,5 +28,19 @@ namespace MelvoZa.Dto.Org
         public string OrgId { get; set; }
 
         public OrganizationType OrgType { get; set; }
+
+        public OrganizationOrder OrderBy { get; set; }
+
+        public bool Descending { get; set; }
+
+        /// <summary>
+        /// Finds the text anywhere in the name or account, not only at the start.
+        /// </summary>
+        public bool IsLike { get; set; }
+
+        /// <summary>
+        /// Lists the users from outside the organisation too.
+        /// </summary>
+        public bool DisplayExternalUser { get; set; }
     }
 }

@@ -10,5 +10,7 @@ namespace MelvoZa.Dto.Org
         public string PositionCode { get; set; }
         public string ParentCode { get; set; }
         public string Remark { get; set; }
+        public ImportExportResult Result { get; set; }
+        public string Message { get; set; }
     }
 }

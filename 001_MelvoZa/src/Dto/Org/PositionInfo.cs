@@ -14,6 +14,8 @@ namespace MelvoZa.Dto.Org
 
         public virtual int DepartmentIdentityId { get; set; }
 
+        public virtual string DepartmentName { get; set; }
+
         public virtual int ParentIdentityId { get; set; }
 
         public virtual string ParentName { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace MelvoZa.Dto.Org
 {
@@ -64,5 +65,10 @@ namespace MelvoZa.Dto.Org
         public string MainPositionId { get; set; }
 
         public int Sort { get; set; }
+
+        /// <summary>
+        /// The positions the user holds besides those already held; null leaves them as they are.
+        /// </summary>
+        public List<UserPositionDto> UserPositions { get; set; }
     }
 }

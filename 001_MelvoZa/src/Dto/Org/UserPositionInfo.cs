@@ -8,5 +8,12 @@ namespace MelvoZa.Dto.Org
         public string UserId { get; set; }
 
         public string PositionId { get; set; }
+
+        public string PositionName { get; set; }
+
+        /// <summary>
+        /// The user's main position.
+        /// </summary>
+        public bool Main { get; set; }
     }
 }

@@ -10,6 +10,8 @@ namespace MelvoZa.Dto.Org
 
         Administrator = SystemAdministrator,
 
+        Admin = SystemAdministrator,
+
         /// <summary>
         /// A user from outside the organisation.
         /// </summary>

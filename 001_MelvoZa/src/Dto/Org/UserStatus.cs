@@ -7,6 +7,8 @@ namespace MelvoZa.Dto.Org
     {
         Normal = 0,
         Lock = 1,
+
+        Locked = Lock,
         Logoff = 2,
         PasswordExpired = 3,
 

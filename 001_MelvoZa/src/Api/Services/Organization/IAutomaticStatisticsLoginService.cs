@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using MelvoZa.Dto.Org;
+
 namespace MelvoZa.Api.Services.Organization
 {
     /// <summary>
@@ -5,5 +8,8 @@ namespace MelvoZa.Api.Services.Organization
     /// </summary>
     public interface IAutomaticStatisticsLoginService
     {
+        List<LoginStatisticsInfo> ExportAutomaticStatisticsLogin(SelectContext context);
+
+        LoginStatisticsInfo GetLoginstatisticsInfo(int id);
     }
 }

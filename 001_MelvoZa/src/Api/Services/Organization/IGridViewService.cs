@@ -1,3 +1,5 @@
+using MelvoZa.Dto.Org;
+
 namespace MelvoZa.Api.Services.Organization
 {
     /// <summary>
@@ -5,5 +7,9 @@ namespace MelvoZa.Api.Services.Organization
     /// </summary>
     public interface IGridViewService
     {
+        /// <summary>
+        /// The user's default view, else the user's first or a shared one, else the view of all the columns.
+        /// </summary>
+        GridViewInfo GetFirstOrDefaultGridView(string userId);
     }
 }

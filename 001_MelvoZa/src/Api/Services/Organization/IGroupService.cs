@@ -65,5 +65,10 @@ namespace MelvoZa.Api.Services.Organization
         IList<GroupMemberInfo> SearchGroupMember(GroupMemberSearchInfo searchInfo);
 
         PageResult<IList<GroupMemberInfo>> GetGroupMembersOfUserAndContact(string token, string groupId, string name, bool descending, int pageSize, int pageNum);
+
+        /// <summary>
+        /// Makes the groups of the sheet, each row on its own; a code already used is refused.
+        /// </summary>
+        IList<GroupImportInfo> ImportGroups(string operatorId, IList<GroupImportInfo> groups);
     }
 }

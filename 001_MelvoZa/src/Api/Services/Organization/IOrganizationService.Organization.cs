@@ -27,5 +27,12 @@ namespace MelvoZa.Api.Services.Organization
         /// has none on either.
         /// </summary>
         OrganizationInfo FiltrateAndFillByPermission(string userId, OrganizationInfo info);
+
+        /// <summary>
+        /// The top department as a tree node; with loadAll, the whole tree below it.
+        /// </summary>
+        OrganizationInfo GetRoot(bool loadAll);
+
+        OrganizationInfo GetOrganizationInfo(string orgId, OrganizationType orgType, bool loadAll);
     }
 }

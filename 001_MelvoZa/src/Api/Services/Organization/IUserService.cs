@@ -74,5 +74,13 @@ namespace MelvoZa.Api.Services.Organization
         BasicInfo GetBasicInfo(int identityId);
 
         BasicInfo GetBasicInfoByMobile(string mobile);
+
+        UserInfo GetUserByCode(string code);
+
+        Dictionary<string, ImportUserInfo> ImportUsers(string operatorId, List<UserCreateInfo> users);
+
+        PageResult<IList<UserInfoStrategy>> GetStrategyUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize);
+
+        PageResult<IList<UserInfoExt>> GetSecLevelUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize);
     }
 }

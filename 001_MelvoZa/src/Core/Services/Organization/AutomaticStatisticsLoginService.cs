@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using MelvoZa.Api.Services.Organization;
+using MelvoZa.Dto.Org;
 using MelvoZa.Services;
 
 namespace MelvoZa.Core.Services.Organization
@@ -14,6 +17,16 @@ namespace MelvoZa.Core.Services.Organization
         {
             OrgServiceMgr = orgServiceMgr;
             Initialize(orgServiceMgr.Instance);
+        }
+
+        public List<LoginStatisticsInfo> ExportAutomaticStatisticsLogin(SelectContext context)
+        {
+            throw new NotImplementedException();
+        }
+
+        public LoginStatisticsInfo GetLoginstatisticsInfo(int id)
+        {
+            throw new NotImplementedException();
         }
     }
 }

@@ -245,5 +245,121 @@ namespace MelvoZa.Core.Services.Organization
         {
             throw new NotImplementedException();
         }
+
+        public IList<DepartmentImportInfo> ExportDepartments(string departmentId)
+        {
+            var providers = OrgServiceMgr.DataProviderManager;
+            List<DepartmentModel> all = providers.DepartmentDataProvider.Select().ToList();
+            List<PositionModel> managers = providers.PositionDataProvider.Select().ToList();
+            var rows = all.Where(d => d.ID == departmentId).ToList();
+            for (int i = 0; i < rows.Count; i++)
+            {
+                rows.AddRange(all.Where(d => d.ParentId == rows[i].ID).OrderBy(d => d.Sort).ThenBy(d => d.IdentityId));
+            }
+            return rows.Select(d => new DepartmentImportInfo
+            {
+                ID = d.ID,
+                ParentId = d.ID == departmentId ? null : d.ParentId,
+                DepartmentPath = string.Join("\\", GetDepartmentPath(all, d)),
+                DepartmentName = d.Name,
+                DepartmentCode = d.Code ?? string.Empty,
+                ParentCode = all.Where(x => x.ID == d.ParentId).Select(x => x.Code).FirstOrDefault() ?? string.Empty,
+                ManagerPositionName = managers.Where(p => p.ID == d.ManagerPositionId).Select(p => p.Name).FirstOrDefault(),
+                ManagerPositionCode = managers.Where(p => p.ID == d.ManagerPositionId).Select(p => p.Code).FirstOrDefault(),
+                Remark = d.Remark
+            }).ToList();
+        }
+
+        private static List<string> GetDepartmentPath(List<DepartmentModel> all, DepartmentModel department)
+        {
+            var path = new List<string>();
+            for (DepartmentModel d = department; d != null; d = all.FirstOrDefault(x => x.ID == d.ParentId))
+            {
+                path.Insert(0, d.ID);
+            }
+            return path;
+        }
+
+        public IList<DepartmentImportInfo> ImportDepartments(string operatorId, IList<DepartmentImportInfo> departments)
+        {
+            foreach (DepartmentImportInfo row in departments)
+            {
+                try
+                {
+                    DepartmentInfo parent = string.IsNullOrEmpty(row.ParentCode) ? GetTopDepartment() : GetDepartmentByCode(row.ParentCode);
+                    if (parent == null)
+                    {
+                        throw new OrganizationException("ex_departmentNotFound", "The parent department does not exist.");
+                    }
+                    DepartmentInfo department = GetDepartmentByCode(row.DepartmentCode);
+                    if (department == null)
+                    {
+                        PositionInfo parentManager = string.IsNullOrEmpty(parent.ManagerPositionId) ? OrgServiceMgr.PositionService.GetTopPosition() : OrgServiceMgr.PositionService.GetPositionById(parent.ManagerPositionId);
+                        Create(operatorId, parent.ID, new DepartmentCreateInfo
+                        {
+                            Name = row.DepartmentName,
+                            Code = row.DepartmentCode,
+                            Remark = row.Remark,
+                            ManagerPositionInfo = new PositionCreateInfo { Name = row.ManagerPositionName, Code = row.ManagerPositionCode, ParentId = parentManager == null ? null : parentManager.ID }
+                        });
+                    }
+                    else
+                    {
+                        ChangeInfo(department.ID, row.DepartmentName, row.DepartmentCode, row.Remark, department.Sort);
+                        if (department.ParentId != parent.ID && !string.IsNullOrEmpty(department.ParentId))
+                        {
+                            Move(department.ID, parent.ID);
+                        }
+                    }
+                    row.Result = ImportExportResult.Succeed;
+                }
+                catch (OrganizationException ex)
+                {
+                    row.Result = ImportExportResult.Failed;
+                    row.Message = ex.Message;
+                }
+            }
+            return departments;
+        }
+
+        public void DeleteDepartmentById(string operatorId, string departmentId)
+        {
+            Delete(departmentId);
+        }
+
+        public void MoveUp(string operatorId, string departmentId)
+        {
+            DepartmentModel model = GetModel(departmentId);
+            MoveAmongSiblings(OrgServiceMgr.DataProviderManager.DepartmentDataProvider, OrgServiceMgr.DataProviderManager.DepartmentDataProvider.Query(d => d.ParentId == model.ParentId)
+                .OrderBy(d => d.Sort).ThenBy(d => d.IdentityId).ToList(), d => d.ID == departmentId, -1, (d, sort) => d.Sort = sort);
+        }
+
+        public void MoveDown(string operatorId, string departmentId)
+        {
+            DepartmentModel model = GetModel(departmentId);
+            MoveAmongSiblings(OrgServiceMgr.DataProviderManager.DepartmentDataProvider, OrgServiceMgr.DataProviderManager.DepartmentDataProvider.Query(d => d.ParentId == model.ParentId)
+                .OrderBy(d => d.Sort).ThenBy(d => d.IdentityId).ToList(), d => d.ID == departmentId, 1, (d, sort) => d.Sort = sort);
+        }
+
+        /// <summary>
+        /// Numbers the siblings in their order, with the one chosen swapped with its neighbour step places away;
+        /// the first can't go up nor the last down.
+        /// </summary>
+        internal static void MoveAmongSiblings<T>(MelvoZa.Data.DataProviderBase<T> provider, List<T> siblings, Func<T, bool> chosen, int step, Action<T, int> setSort) where T : class
+        {
+            int index = siblings.FindIndex(x => chosen(x));
+            if (index + step < 0 || index + step >= siblings.Count)
+            {
+                throw new OrganizationException("ex_cannotMove", "It can't be moved further.");
+            }
+            T other = siblings[index + step];
+            siblings[index + step] = siblings[index];
+            siblings[index] = other;
+            for (int i = 0; i < siblings.Count; i++)
+            {
+                setSort(siblings[i], i);
+                provider.Update(siblings[i]);
+            }
+        }
     }
 }

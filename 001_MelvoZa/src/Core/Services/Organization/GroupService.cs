@@ -334,5 +334,23 @@ namespace MelvoZa.Core.Services.Organization
                 CreateTime = model.CreateTime
             };
         }
+
+        public IList<GroupImportInfo> ImportGroups(string operatorId, IList<GroupImportInfo> groups)
+        {
+            foreach (GroupImportInfo row in groups)
+            {
+                try
+                {
+                    Create(operatorId, new GroupCreateInfo { Name = row.GroupName, Code = row.GroupCode, Remark = row.Remark });
+                    row.Result = ImportExportResult.Succeed;
+                }
+                catch (OrganizationException ex)
+                {
+                    row.Result = ImportExportResult.Failed;
+                    row.Message = ex.Message;
+                }
+            }
+            return groups;
+        }
     }
 }

@@ -79,5 +79,20 @@ namespace MelvoZa.Core.Services.Organization
                 HaveChildren = OrgServiceMgr.DataProviderManager.PositionDataProvider.QueryCount(p => p.ParentId == position.ID) > 0
             };
         }
+
+        public OrganizationInfo GetRoot(bool loadAll)
+        {
+            return GetOrganizationInfo(OrgServiceMgr.DepartmentService.GetTopDepartment().ID, OrganizationType.Department, loadAll);
+        }
+
+        public OrganizationInfo GetOrganizationInfo(string orgId, OrganizationType orgType, bool loadAll)
+        {
+            OrganizationInfo node = GetOrganizationInfo(orgId, orgType);
+            if (loadAll)
+            {
+                node.Children = node.Children.Select(c => GetOrganizationInfo(c.ID, c.OrganizationType == OrganizationType.Department ? OrganizationType.Department : OrganizationType.Position, true)).ToList();
+            }
+            return node;
+        }
     }
 }

@@ -343,5 +343,76 @@ namespace MelvoZa.Core.Services.Organization
         {
             throw new NotImplementedException();
         }
+
+        public void DeletePositionById(string operatorId, string positionId)
+        {
+            Delete(positionId);
+        }
+
+        public void MoveUp(string operatorId, string positionId)
+        {
+            MoveAmongSiblings(positionId, -1);
+        }
+
+        public void MoveDown(string operatorId, string positionId)
+        {
+            MoveAmongSiblings(positionId, 1);
+        }
+
+        private void MoveAmongSiblings(string positionId, int step)
+        {
+            PositionModel model = GetModel(positionId);
+            var provider = OrgServiceMgr.DataProviderManager.PositionDataProvider;
+            DepartmentService.MoveAmongSiblings(provider, provider.Query(p => p.ParentId == model.ParentId).OrderBy(p => p.Sort).ThenBy(p => p.IdentityId).ToList(),
+                p => p.ID == positionId, step, (p, sort) => p.Sort = sort);
+        }
+
+        public PositionInfo GetPositionExtByCode(string code)
+        {
+            PositionInfo position = GetPositionByCode(code);
+            if (position != null)
+            {
+                DepartmentInfo department = OrgServiceMgr.DepartmentService.GetDepartmentById(position.DepartmentId);
+                position.DepartmentName = department == null ? null : department.Name;
+            }
+            return position;
+        }
+
+        public List<UserPositionInfo> GetUserPositionsOfUser(string userId)
+        {
+            UserInfo user = OrgServiceMgr.UserService.GetUserById(userId);
+            return GetPositionsOfUser(userId).Select(p => new UserPositionInfo { UserId = userId, PositionId = p.ID, PositionName = p.Name, Main = p.ID == user.MainPositionId }).ToList();
+        }
+
+        public IList<PositionImportInfo> ImportPositions(string operatorId, IList<PositionImportInfo> positions)
+        {
+            foreach (PositionImportInfo row in positions)
+            {
+                try
+                {
+                    PositionInfo parent = string.IsNullOrEmpty(row.ParentCode) ? GetTopPosition() : GetPositionByCode(row.ParentCode);
+                    if (parent == null)
+                    {
+                        throw new OrganizationException("ex_positionNotFound", "The parent position does not exist.");
+                    }
+                    PositionInfo position = GetPositionByCode(row.PositionCode);
+                    if (position == null)
+                    {
+                        Create(operatorId, new PositionCreateInfo { ParentId = parent.ID, Name = row.PositionName, Code = row.PositionCode, Remark = row.Remark });
+                    }
+                    else
+                    {
+                        ChangeInfo(position.ID, row.PositionName, row.PositionCode, row.Remark, position.LevelId);
+                    }
+                    row.Result = ImportExportResult.Succeed;
+                }
+                catch (OrganizationException ex)
+                {
+                    row.Result = ImportExportResult.Failed;
+                    row.Message = ex.Message;
+                }
+            }
+            return positions;
+        }
     }
 }

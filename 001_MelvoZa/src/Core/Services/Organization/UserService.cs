@@ -295,6 +295,13 @@ namespace MelvoZa.Core.Services.Organization
             model.MainPositionId = info.MainPositionId;
             model.Sort = info.Sort;
             OrgServiceMgr.DataProviderManager.UserDataProvider.Update(model);
+            if (info.UserPositions != null)
+            {
+                foreach (UserPositionDto position in info.UserPositions.Where(p => !string.IsNullOrEmpty(p.PositionId)))
+                {
+                    OrgServiceMgr.PositionService.AddUsersToPosition(position.PositionId, new[] { model.ID });
+                }
+            }
         }
 
         /// <summary>
@@ -587,6 +594,70 @@ namespace MelvoZa.Core.Services.Organization
         public BasicInfo GetBasicInfo(int identityId)
         {
             return GetUserByIdentityId(identityId);
+        }
+
+        public UserInfo GetUserByCode(string code)
+        {
+            return string.IsNullOrEmpty(code) ? null : Map(OrgServiceMgr.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.Code == code));
+        }
+
+        /// <summary>
+        /// Makes the users of an import, each on its own; the result names, by account, each user that was refused
+        /// (state 1 and the reason) or made (state 0).
+        /// </summary>
+        public Dictionary<string, ImportUserInfo> ImportUsers(string operatorId, List<UserCreateInfo> users)
+        {
+            var result = new Dictionary<string, ImportUserInfo>();
+            foreach (UserCreateInfo user in users)
+            {
+                try
+                {
+                    Create(operatorId, user);
+                    result[user.Account ?? string.Empty] = new ImportUserInfo();
+                }
+                catch (OrganizationException ex)
+                {
+                    result[user.Account ?? string.Empty] = new ImportUserInfo { state = 1, message = ex.Message };
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// One page of the users found, with what their personal space allows.
+        /// </summary>
+        public PageResult<IList<UserInfoStrategy>> GetStrategyUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize)
+        {
+            return PageAs(queryInfo, pageIndex, pageSize, (model, info) => new UserInfoStrategy { MaxFolderSzie = model.MaxFolderSzie });
+        }
+
+        /// <summary>
+        /// One page of the users found, with the name of their security level.
+        /// </summary>
+        public PageResult<IList<UserInfoExt>> GetSecLevelUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize)
+        {
+            List<MelvoZa.Document.SecLevel> levels = null;
+            Instance.DocumentManagement.GetSecLevelList(ref levels);
+            return PageAs(queryInfo, pageIndex, pageSize, (model, info) => new UserInfoExt
+            {
+                SecLevelName = (levels ?? new List<MelvoZa.Document.SecLevel>()).Where(l => l.SecLevelId == info.SecLevel).Select(l => l.SecLevelName).FirstOrDefault()
+            });
+        }
+
+        private PageResult<IList<T>> PageAs<T>(OrgQueryInfo queryInfo, int pageIndex, int pageSize, Func<UserModel, UserInfo, T> make) where T : UserInfo
+        {
+            PageResult<IList<UserInfo>> page = GetUserInfos(queryInfo, pageIndex, pageSize);
+            var rows = new List<T>();
+            foreach (UserInfo info in page.Info)
+            {
+                T row = make(GetModelById(info.ID), info);
+                foreach (System.Reflection.PropertyInfo property in typeof(UserInfo).GetProperties().Where(p => p.CanWrite && p.CanRead))
+                {
+                    property.SetValue(row, property.GetValue(info));
+                }
+                rows.Add(row);
+            }
+            return new PageResult<IList<T>> { Info = rows, Total = page.Total, PageSize = page.PageSize };
         }
     }
 }

@@ -10,6 +10,10 @@ namespace MelvoZa.Dto.Org.Exceptions
     {
         private readonly string defaultMessage;
 
+        public OrganizationException(string message) : this(message, message)
+        {
+        }
+
         public OrganizationException(string resourceName, string defaultMessage)
         {
             ResourceName = resourceName;
