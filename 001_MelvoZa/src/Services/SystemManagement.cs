@@ -189,14 +189,37 @@ namespace MelvoZa.Services
             return JsonConvert.SerializeObject(new { license?.InstanceName, license?.MachineCode });
         }
 
+        /// <summary>
+        /// Adds an upgrading strategy of the client kind (strategyType) for its released version.
+        /// </summary>
         public int AddUpgradingStrategy(string token, int distributionType, int strategyType, string versionNumber, string strategyContent, DateTime releaseTime, string remarks, int level)
         {
-            throw new NotImplementedException();
+            _instance.DataProviderManager.UpgradingStrategyDataProvider.Insert(new DmsUpgradingStrategyDataEntity
+            {
+                Strategyid = Guid.NewGuid().ToString("N"), DistributionType = distributionType, StrategyType = strategyType, Version = versionNumber,
+                StrategyContent = strategyContent, ReleaseTime = releaseTime, Remarks = remarks, Level = level
+            });
+            return (int)CommonRetCode.OK;
         }
 
+        /// <summary>
+        /// Changes how the strategy is pushed, its content, remarks and level; UNKNOWNERROR when there is none such.
+        /// </summary>
         public int UpdateUpgradingStrategy(string token, string strategyId, int distributionType, int strategyType, string strategyContent, string remarks, int level)
         {
-            throw new NotImplementedException();
+            var provider = _instance.DataProviderManager.UpgradingStrategyDataProvider;
+            DmsUpgradingStrategyDataEntity entity = provider.SelectByPrimaryKeys(strategyId);
+            if (entity == null)
+            {
+                return (int)CommonRetCode.UNKNOWNERROR;
+            }
+            entity.DistributionType = distributionType;
+            entity.StrategyType = strategyType;
+            entity.StrategyContent = strategyContent;
+            entity.Remarks = remarks;
+            entity.Level = level;
+            provider.Update(entity);
+            return (int)CommonRetCode.OK;
         }
 
         public int GetUpdatedVersionInfo(string token, int clientType, out EDoc2UpdatedVersionInfo version)
@@ -204,29 +227,52 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// One page of the released versions of every client kind.
+        /// </summary>
         public int GetUpdatedVersion(string token, int pageNum, int pageSize, out int totalCount, out List<EDoc2UpdatedVersion> versions)
         {
-            throw new NotImplementedException();
+            return GetUpdatedVersion(token, pageNum, pageSize, 0, out totalCount, out versions);
         }
 
+        /// <summary>
+        /// One page (pageNum from 1) of the released versions of the client kind (0: of every kind), the newest first.
+        /// </summary>
         public int GetUpdatedVersion(string token, int pageNum, int pageSize, int productType, out int totalCount, out List<EDoc2UpdatedVersion> versions)
         {
-            throw new NotImplementedException();
+            var found = _instance.DataProviderManager.UpdatedVersionDataProvider.Query(v => productType == 0 || v.ClientType == productType).OrderByDescending(v => v.ReleaseTime).ToList();
+            totalCount = found.Count;
+            versions = found.Skip((Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize)
+                .Select(v => new EDoc2UpdatedVersion { VersionId = v.VersionId, ClientType = v.ClientType, VersionNumber = v.VersionNumber, ReleaseTime = v.ReleaseTime, Remarks = v.Remarks, FileName = v.FileName })
+                .ToList();
+            return (int)CommonRetCode.OK;
         }
 
+        /// <summary>
+        /// Deletes the released version; UNKNOWNERROR when there is none such.
+        /// </summary>
         public int DeleteUpdatedVersionById(string token, string versionId, string version)
         {
-            throw new NotImplementedException();
+            return _instance.DataProviderManager.UpdatedVersionDataProvider.DeleteByPrimaryKeys(versionId) == 1 ? (int)CommonRetCode.OK : (int)CommonRetCode.UNKNOWNERROR;
         }
 
+        /// <summary>
+        /// Deletes the upgrading strategy; UNKNOWNERROR when there is none such.
+        /// </summary>
         public int DeleteUpgradingStrategyById(string token, string strategyId)
         {
-            throw new NotImplementedException();
+            return _instance.DataProviderManager.UpgradingStrategyDataProvider.DeleteByPrimaryKeys(strategyId) == 1 ? (int)CommonRetCode.OK : (int)CommonRetCode.UNKNOWNERROR;
         }
 
+        /// <summary>
+        /// One page (pageNum from 1) of the upgrading strategies of the client kind, the newest release first.
+        /// </summary>
         public int GetAllUpgradingStrategy(string token, int pageNum, int pageSize, int strategyType, out int totalCount, out List<EDoc2UpgradingStrategy> strategies)
         {
-            throw new NotImplementedException();
+            GetUpgradingStrategyByType(token, strategyType, out List<EDoc2UpgradingStrategy> all);
+            totalCount = all.Count;
+            strategies = all.OrderByDescending(st => st.ReleaseTime).Skip((Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize).ToList();
+            return (int)CommonRetCode.OK;
         }
 
         public int GetInstallationlogByStrategyId(string token, string ipAddress, string version, DateTime optTimeStart, DateTime optTimeEnd, string state, string userAccount, string strategyId, int vdType, int pageNum, int pageSize, out int totalCount, out List<EDoc2Installationlog> logs)

@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// The client versions released and their upgrading strategies (VersionManager).
+    /// </summary>
+    [Collection("server")]
+    public class ClientUpgradeTests
+    {
+        private readonly ServerFixture server;
+
+        public ClientUpgradeTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task StrategyOfAReleasedVersionIsListedChangedAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string remarks = "strategy " + Guid.NewGuid().ToString("N");
+            await CallAsync(token, "AddUpdatedVersion", ("productType", "2"), ("versionNumber", "9.8.7"), ("remarks", "released"));
+            Assert.Equal(0, (await CallAsync(token, "AddUpgradingStrategy", ("distributionType", "2"), ("strategyType", "2"), ("strategContent", ""), ("remarks", remarks), ("level", "1"))).GetProperty("result").GetInt32());
+
+            JsonElement strategy = await FindAsync(token, remarks);
+            Assert.Equal("9.8.7", strategy.GetProperty("Version").GetString());
+            string id = strategy.GetProperty("Strategyid").GetString();
+            await CallAsync(token, "UpdateUpgradingStrategy", ("strategyId", id), ("distributionType", "2"), ("strategyType", "2"), ("strategContent", ""), ("remarks", remarks), ("level", "5"));
+            Assert.Equal(5, (await FindAsync(token, remarks)).GetProperty("Level").GetInt32());
+
+            Assert.Equal(0, (await CallAsync(token, "DeleteUpgradingStrategyById", ("strategyId", id))).GetProperty("result").GetInt32());
+            Assert.Equal(1, (await CallAsync(token, "DeleteUpgradingStrategyById", ("strategyId", id))).GetProperty("result").GetInt32());
+            JsonElement versions = await CallAsync(token, "GetCurerentUpdateVersion", ("pageNum", "1"), ("pageSize", "50"), ("proType", "2"));
+            Assert.Contains(versions.GetProperty("updatedVersionList").EnumerateArray(), v => v.GetProperty("VersionNumber").GetString() == "9.8.7");
+        }
+
+        private async Task<JsonElement> FindAsync(string token, string remarks)
+        {
+            JsonElement list = await CallAsync(token, "GetAllUpgradingStrategy", ("pageNum", "1"), ("pageSize", "50"), ("strategyType", "2"));
+            return list.GetProperty("upgradingStrategyList").EnumerateArray().Single(s => s.GetProperty("Remarks").GetString() == remarks);
+        }
+
+        private Task<JsonElement> CallAsync(string token, string fun, params (string Name, string Value)[] fields)
+        {
+            return server.WebCoreAsync("VersionManager", fun, token, fields);
+        }
+    }
+}
