@@ -39,6 +39,27 @@ namespace MelvoZa.Tests
             Assert.Contains(versions.GetProperty("updatedVersionList").EnumerateArray(), v => v.GetProperty("VersionNumber").GetString() == "9.8.7");
         }
 
+        [Fact]
+        public async Task InstallationsOfAStrategyAreFoundByStateAndAccount()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string strategy = Guid.NewGuid().ToString("N");
+            await server.ExecuteAsync($"insert into Dms_installationLog (Installid, Strategyid, ProductType, User_account, IpAddress, UpdateTime, UpdateState, Remarks) values ('{Guid.NewGuid():N}', '{strategy}', 1, 'alice', '10.1.1.1', now(), 1, '')");
+            await server.ExecuteAsync($"insert into Dms_installationLog (Installid, Strategyid, ProductType, User_account, IpAddress, UpdateTime, UpdateState, Remarks) values ('{Guid.NewGuid():N}', '{strategy}', 1, 'bob', '10.1.1.2', now(), 0, '')");
+
+            JsonElement done = await LogsAsync(token, strategy, "1", "");
+            JsonElement bob = await LogsAsync(token, strategy, "", "bob");
+
+            Assert.Equal("alice", done.GetProperty("InstallationlogList").EnumerateArray().Single().GetProperty("User_account").GetString());
+            Assert.Equal(1, bob.GetProperty("totalCount").GetInt32());
+        }
+
+        private Task<JsonElement> LogsAsync(string token, string strategy, string state, string account)
+        {
+            return CallAsync(token, "GetInstallationlogByStrategyId", ("startegyId", strategy), ("pageNum", "1"), ("pageSize", "10"), ("IpAddress", ""), ("VdType", "1"),
+                ("UpdateState", state), ("User_account", account), ("optTimeStart", DateTime.Today.ToString("yyyy-MM-dd")), ("optTimeEnd", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd")), ("Version", ""));
+        }
+
         private async Task<JsonElement> FindAsync(string token, string remarks)
         {
             JsonElement list = await CallAsync(token, "GetAllUpgradingStrategy", ("pageNum", "1"), ("pageSize", "50"), ("strategyType", "2"));

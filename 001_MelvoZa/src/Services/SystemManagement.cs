@@ -275,14 +275,36 @@ namespace MelvoZa.Services
             return (int)CommonRetCode.OK;
         }
 
+        /// <summary>
+        /// One page (pageNum from 1) of the installations of the strategy's upgrade, newest first, by the client kind
+        /// (productType, 0 any), the address and account they hold, the state (empty any), the time and the version.
+        /// </summary>
+        private int GetInstallationlogs(string ipAddress, string version, DateTime optTimeStart, DateTime optTimeEnd, string state, string userAccount, string strategyId, int productType, int pageNum, int pageSize, out int totalCount, out List<EDoc2Installationlog> logs)
+        {
+            DmsUpgradingStrategyDataEntity strategy = _instance.DataProviderManager.UpgradingStrategyDataProvider.SelectByPrimaryKeys(strategyId ?? string.Empty);
+            bool anyState = !int.TryParse(state, out int updateState);
+            var found = _instance.DataProviderManager.Dms_installationLogDataProvider.Query(l => l.Strategyid == strategyId && l.UpdateTime >= optTimeStart && l.UpdateTime <= optTimeEnd)
+                .Where(l => (productType == 0 || l.ProductType == productType) && (anyState || l.UpdateState == updateState)
+                    && (l.IpAddress ?? string.Empty).Contains(ipAddress ?? string.Empty) && (l.User_account ?? string.Empty).Contains(userAccount ?? string.Empty)
+                    && (string.IsNullOrEmpty(version) || (strategy != null && strategy.Version == version)))
+                .OrderByDescending(l => l.UpdateTime).ToList();
+            totalCount = found.Count;
+            logs = found.Skip((Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize).Select(l => new EDoc2Installationlog
+            {
+                Installid = l.Installid, Strategyid = l.Strategyid, ProductType = l.ProductType, User_account = l.User_account, IpAddress = l.IpAddress,
+                UpdateTime = l.UpdateTime, UpdateState = l.UpdateState, Remarks = l.Remarks, Version = strategy?.Version
+            }).ToList();
+            return (int)CommonRetCode.OK;
+        }
+
         public int GetInstallationlogByStrategyId(string token, string ipAddress, string version, DateTime optTimeStart, DateTime optTimeEnd, string state, string userAccount, string strategyId, int vdType, int pageNum, int pageSize, out int totalCount, out List<EDoc2Installationlog> logs)
         {
-            throw new NotImplementedException();
+            return GetInstallationlogs(ipAddress, version, optTimeStart, optTimeEnd, state, userAccount, strategyId, vdType, pageNum, pageSize, out totalCount, out logs);
         }
 
         public int GetClientInstallationlog(string token, string ipAddress, string version, DateTime optTimeStart, DateTime optTimeEnd, string state, string userAccount, string strategyId, int type, int pageNum, int pageSize, out int totalCount, out List<EDoc2Installationlog> logs)
         {
-            throw new NotImplementedException();
+            return GetInstallationlogs(ipAddress, version, optTimeStart, optTimeEnd, state, userAccount, strategyId, type, pageNum, pageSize, out totalCount, out logs);
         }
     }
 }

@@ -41,5 +41,22 @@ namespace MelvoZa.Dto.Org
     /// </summary>
     public class EDoc2Installationlog
     {
+        public string Installid { get; set; }
+
+        public string Strategyid { get; set; }
+
+        public string Version { get; set; }
+
+        public int ProductType { get; set; }
+
+        public string User_account { get; set; }
+
+        public string IpAddress { get; set; }
+
+        public DateTime UpdateTime { get; set; }
+
+        public int UpdateState { get; set; }
+
+        public string Remarks { get; set; }
     }
 }
