@@ -30,7 +30,7 @@ namespace MelvoZa.Services
         /// </summary>
         public int FileSearch(string token, string searchString, string searchType, string argsXml, int docViewId, ref long endNum, ref IDocListInfo docListInfo, Dictionary<string, object> settings, int pageSize, int startNum)
         {
-            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo _);
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
@@ -101,7 +101,7 @@ namespace MelvoZa.Services
         /// </summary>
         public List<string> GetSuggestSearch(string token, string field, string keyword, int folderId)
         {
-            if (_instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user) != (int)EDocErrorCode.Success)
+            if (_instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo _) != (int)EDocErrorCode.Success)
             {
                 return new List<string>();
             }
