@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
 using MelvoZa.PermCtrl.DocPerm;
 using MelvoZa.Team;
@@ -20,7 +22,7 @@ namespace MelvoZa.Services
         public int GetSecurityLevel(int securityLevelId, out string levelName)
         {
             levelName = string.Empty;
-            return securityLevelId <= 0 ? (int)Common.EDocErrorCode.Success : (int)Common.EDocErrorCode.Unsuccessful;
+            return securityLevelId <= 0 ? (int)EDocErrorCode.Success : (int)EDocErrorCode.Unsuccessful;
         }
 
         public int GetFilePublishByCode(string code, out IEDoc2FilePublish publish)
@@ -33,21 +35,31 @@ namespace MelvoZa.Services
         /// </summary>
         public int SetFolderSize(int folderId, IFolderSizeChildCacheEntity folderSize)
         {
-            Data.DataEntities.DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
             if (folder == null)
             {
-                return Common.EDoc2WebCode.DS_FolderNotFound;
+                return EDoc2WebCode.DS_FolderNotFound;
             }
             folder.FolderSize = folderSize.FolderSize;
             folder.FolderChildFoldersCount = folderSize.ChildFolderCurr;
             folder.FolderChildFilesCount = folderSize.ChildFileCurr;
             _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
-            return (int)Common.EDocErrorCode.Success;
+            return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// Whether files of the folder are archived: it or a folder above it has an archive condition.
+        /// </summary>
         public int GetFolderIsArcFolder(string token, int folderId, ref bool isArcFolder)
         {
-            throw new NotImplementedException();
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return EDoc2WebCode.DS_FolderNotFound;
+            }
+            var configs = _instance.DataProviderManager.DmsFolderConfigDataProvider;
+            isArcFolder = folder.FolderPath.Split(PathSeparator).Any(id => !string.IsNullOrEmpty(configs.SelectByPrimaryKeys(int.Parse(id))?.ArchiveConditionXml));
+            return (int)EDocErrorCode.Success;
         }
 
         /// <summary>
@@ -58,12 +70,12 @@ namespace MelvoZa.Services
         {
             content = null;
             int result = CheckToken(token);
-            Data.DataEntities.DmsFileVerDataEntity version = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
-            if (result == (int)Common.EDocErrorCode.Success)
+            DmsFileVerDataEntity version = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            if (result == (int)EDocErrorCode.Success)
             {
-                content = version == null ? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById
-                    : FileVersionContentTypeCheck(version.FileVerExtName) != 0 ? "EX:" + (int)Common.EDocErrorCode.InvalidArgument
-                    : ((SearchManagement)_instance.SearchManagement).ReadText(fileVerId) ?? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById;
+                content = version == null ? "EX:" + EDoc2WebCode.DS_FileVersionNotFoundById
+                    : FileVersionContentTypeCheck(version.FileVerExtName) != 0 ? "EX:" + (int)EDocErrorCode.InvalidArgument
+                    : ((SearchManagement)_instance.SearchManagement).ReadText(fileVerId) ?? "EX:" + EDoc2WebCode.DS_FileVersionNotFoundById;
             }
             return result;
         }
@@ -106,16 +118,6 @@ namespace MelvoZa.Services
         }
 
         public int SetFilePermissions(string token, int fileId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetOfflineAllPerms(string token, string objectType, int objectId, out List<IEDoc2OfflinePerm> perms)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SetOfflinePerms(string token, string objectType, List<IEDoc2OfflinePerm> addPerms, List<IEDoc2OfflinePerm> deletePerms, List<IEDoc2OfflinePerm> updatePerms)
         {
             throw new NotImplementedException();
         }
