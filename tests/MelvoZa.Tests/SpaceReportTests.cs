@@ -95,5 +95,27 @@ namespace MelvoZa.Tests
             Assert.Equal("teamName:err_invalid", (await WebClientAsync(token, "SaveTeamEdit", ("teamName", "a#b"), ("folderId", "5"), ("teamId", "1"))).GetProperty("errormsg").GetString());
             Assert.Equal("teamFolderId:err_nodata", (await WebClientAsync(token, "SaveTeamEdit", ("teamName", "team"), ("folderId", "0"), ("teamId", "1"))).GetProperty("errormsg").GetString());
         }
+    
+
+        [Fact]
+        public async Task FolderBasicSettingsAreSavedButNotADuplicateNameOrAnUnknownUploadType()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "Basic " + Guid.NewGuid().ToString("N");
+            int folderId = (await WebClientAsync(token, "CreateFolder", ("parentFolderId", "1"), ("name", name))).GetProperty("folder").GetProperty("id").GetInt32();
+            string taken = "Taken " + Guid.NewGuid().ToString("N");
+            await WebClientAsync(token, "CreateFolder", ("parentFolderId", "1"), ("name", taken));
+            (string, string)[] settings = { ("folderId", folderId.ToString()), ("maxFolderSize", "0"), ("alertSize", "0"), ("maxFileSize", "100"), ("forbiddenFileExtensions", ".exe"), ("securityLevelId", "0"), ("repeatedFileNameForbidden", "true") };
+
+            JsonElement saved = await WebClientAsync(token, "FolderBasicSet", settings.Append(("folderName", name + " renamed")).Append(("uploadType", "0")).ToArray());
+            JsonElement duplicate = await WebClientAsync(token, "FolderBasicSet", settings.Append(("folderName", taken)).Append(("uploadType", "0")).ToArray());
+            JsonElement unknownType = await WebClientAsync(token, "FolderBasicSet", settings.Append(("folderName", name + " renamed")).Append(("uploadType", "9")).ToArray());
+
+            Assert.Equal(0, saved.GetProperty("result").GetInt32());
+            Assert.Equal(name + " renamed|.exe|100", await server.ExecuteScalarAsync($"select concat(FolderName, '|', FolderForbiddenFileExtensions, '|', FolderMaxFileSize) from DmsFolder where FolderId = {folderId}"));
+            Assert.Equal("True", await server.ExecuteScalarAsync($"select CfgValue from DmsFolderCfg where FolderId = {folderId} and CfgKind = 4"));
+            Assert.Equal(806, duplicate.GetProperty("result").GetInt32());
+            Assert.Equal(2, unknownType.GetProperty("result").GetInt32());
+        }
     }
 }

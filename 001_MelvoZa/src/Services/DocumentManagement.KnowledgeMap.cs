@@ -71,14 +71,48 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// The folder settings (table DmsFolderCfg) that say whether a folder forbids repeated file names, and which
+        /// upload type it prescribes.
+        /// </summary>
+        private const int RepeatedFileNameCfgKind = 4, UploadTypeCfgKind = 5;
+
         public int SetRepeatedFileNameForbidden(string token, int folderId, bool repeatedFileNameForbidden)
         {
-            throw new NotImplementedException();
+            return SetFolderCfg(token, folderId, RepeatedFileNameCfgKind, repeatedFileNameForbidden.ToString());
         }
 
+        /// <summary>
+        /// The folder prescribes an upload type (one of GetUploadTypes; InvalidArgument for another).
+        /// </summary>
         public int SetFolderUploadType(string token, int folderId, int uploadType)
         {
-            throw new NotImplementedException();
+            GetUploadTypes(out List<UploadType> uploadTypes);
+            return uploadTypes.Any(t => t.Id == uploadType) ? SetFolderCfg(token, folderId, UploadTypeCfgKind, uploadType.ToString()) : (int)EDocErrorCode.InvalidArgument;
+        }
+
+        private string FolderCfgValue(int folderId, int cfgKind)
+        {
+            return _instance.DataProviderManager.FolderCfgDataProvider.SelectFirstOrDefault(c => c.FolderId == folderId && c.CfgKind == cfgKind)?.CfgValue;
+        }
+
+        /// <summary>
+        /// The setting of the kind on the folder or the nearest folder above it that has one (setOn that folder; 0
+        /// and null when none has).
+        /// </summary>
+        private string NearestFolderCfg(int folderId, int cfgKind, out int setOn)
+        {
+            for (DmsFolderDataEntity folder = GetFolderEntity(folderId); folder != null; folder = folder.ParentFolderId == 0 ? null : GetFolderEntity(folder.ParentFolderId))
+            {
+                string value = FolderCfgValue(folder.FolderId, cfgKind);
+                if (value != null)
+                {
+                    setOn = folder.FolderId;
+                    return value;
+                }
+            }
+            setOn = 0;
+            return null;
         }
 
         /// <summary>

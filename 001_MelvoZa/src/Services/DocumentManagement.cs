@@ -258,14 +258,27 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// Whether the folder, or the nearest folder above it that says so, forbids files of a name already there
+        /// (folder setting RepeatedFileNameCfgKind); fileNameRepeatDealType 1 when it does.
+        /// </summary>
         public bool CheckRepeatedFileNameForbidden(string token, int folderId, bool value, ref int fileNameRepeatDealType)
         {
-            throw new NotImplementedException();
+            bool forbidden = NearestFolderCfg(folderId, RepeatedFileNameCfgKind, out int setOn) == bool.TrueString;
+            fileNameRepeatDealType = forbidden ? 1 : 0;
+            return forbidden;
         }
 
+        /// <summary>
+        /// The upload type the folder prescribes (folder setting UploadTypeCfgKind) or, when value is set, the nearest
+        /// folder above it that prescribes one; parentFolderId is the folder that does (0: none, the upload type None).
+        /// </summary>
         public int GetFolderUploadType(int folderId, bool value, ref UploadType uploadType, ref int parentFolderId)
         {
-            throw new NotImplementedException();
+            string typeId = value ? NearestFolderCfg(folderId, UploadTypeCfgKind, out parentFolderId) : FolderCfgValue(folderId, UploadTypeCfgKind);
+            GetUploadTypes(out List<UploadType> uploadTypes);
+            uploadType = uploadTypes.FirstOrDefault(t => t.Id.ToString() == (typeId ?? UploadType.None.ToString())) ?? uploadTypes[0];
+            return (int)EDocErrorCode.Success;
         }
 
         public bool IsSecurityFolder(string token, int folderId)
