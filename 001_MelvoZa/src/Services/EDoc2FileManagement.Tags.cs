@@ -22,14 +22,14 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Keeps of the file's tags those whose ids are given, and adds a tag of each name given.
+        /// Keeps of the file's tags those whose ids are given (all when none is), and adds a tag of each name given.
         /// </summary>
         public int UpdateFileTags(string token, int userId, int fileId, (string, int)[] tagNames, (string, int)[] tagIds)
         {
             var kept = tagIds.Select(t => t.Item1).ToList();
             foreach (DmsObjTagDataEntity tag in _instance.DataProviderManager.DmsObjTagDataProvider.Query(t => t.ObjId == fileId))
             {
-                if (!kept.Contains(tag.Id.ToString()))
+                if (kept.Count > 0 && !kept.Contains(tag.Id.ToString()))
                 {
                     _instance.DataProviderManager.DmsObjTagDataProvider.Delete(tag);
                 }
