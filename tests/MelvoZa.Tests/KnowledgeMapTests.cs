@@ -125,5 +125,24 @@ namespace MelvoZa.Tests
             Assert.False(missing.TryGetProperty("fvName", out _));
             await WebClientAsync(token, "DeleteFavoriteByUserId", ("id", fvId.ToString()));
         }
+    
+
+        [Fact]
+        public async Task FavoritesOfACategoryAreListedWithTheirPaths()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string category = "cat" + Guid.NewGuid().ToString("N");
+            await WebClientAsync(token, "AddFavoriteClassify", ("favName", category));
+            int fsId = Convert.ToInt32(await server.ExecuteScalarAsync($"select FsId from DmsFavoriteClassify where FsName = '{category}'"));
+            string name = $"kept{Guid.NewGuid():N}.txt";
+            int fileId = (await server.UploadAsync(token, 1, name, Encoding.UTF8.GetBytes("kept"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await WebClientAsync(token, "AddFavorite", ("type", "2"), ("fvData", fileId.ToString()), ("favName", name), ("fsId", fsId.ToString()));
+
+            JsonElement listed = await WebClientAsync(token, "GetFavoritesByParentId", ("mnParentId", fsId.ToString()), ("mnPermission", "0"), ("docViewId", "0"));
+
+            JsonElement file = listed.GetProperty("docListInfo").GetProperty("FilesInfo").EnumerateArray().Single();
+            Assert.Equal((name, "Company"), (file.GetProperty("name").GetString(), file.GetProperty("namePath").GetString()));
+            Assert.Empty(listed.GetProperty("docListInfo").GetProperty("FoldersInfo").EnumerateArray());
+        }
     }
 }
