@@ -73,9 +73,9 @@ namespace MelvoZa.Services
             DmsFileVerDataEntity version = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
             if (result == (int)EDocErrorCode.Success)
             {
-                content = version == null ? "EX:" + EDoc2WebCode.DS_FileVersionNotFoundById
-                    : FileVersionContentTypeCheck(version.FileVerExtName) != 0 ? "EX:" + (int)EDocErrorCode.InvalidArgument
-                    : ((SearchManagement)_instance.SearchManagement).ReadText(fileVerId) ?? "EX:" + EDoc2WebCode.DS_FileVersionNotFoundById;
+                content = version == null ? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById
+                    : FileVersionContentTypeCheck(version.FileVerExtName) != 0 ? "EX:" + (int)Common.EDocErrorCode.InvalidArgument
+                    : ReadText(fileVerId) ?? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById;
             }
             return result;
         }

@@ -452,6 +452,20 @@ namespace MelvoZa.Services
             if (!string.IsNullOrWhiteSpace(keyWord))
             {
                 Data.DmsMetaSearchDataProvider.Insert(new DmsMetaSearchDataEntity { UserId = userId, KeyWord = keyWord.Trim(), SearchTime = DateTime.Now });
+                _instance.SearchManagement.IndexHotWord(userId, keyWord.Trim(), Data.DmsMetaSearchDataProvider.QueryCount(s => s.UserId == userId && s.KeyWord == keyWord.Trim()));
+            }
+        }
+
+        /// <summary>
+        /// Forgets the words the user (by number) searched for.
+        /// </summary>
+        public void DelSearchData(string userId)
+        {
+            int id = Convert.ToInt32(userId);
+            foreach (DmsMetaSearchDataEntity search in Data.DmsMetaSearchDataProvider.Query(s => s.UserId == id))
+            {
+                _instance.SearchManagement.DeleteHotWord(id, search.KeyWord);
+                Data.DmsMetaSearchDataProvider.Delete(search);
             }
         }
 
@@ -522,6 +536,19 @@ namespace MelvoZa.Services
         {
             metaMaps = QueryMaps(entityId, entityType, null, metaStrategy.ToString());
             return Success;
+        }
+
+        /// <summary>
+        /// The maps of an entity; the maps are kept per entity, so those of each of its versions are the same.
+        /// </summary>
+        public int GetEntityMetaMapByentityIdAndType(string entityId, string entityType, int metaStrategy, int fileVerId, out List<EDoc2Entitymetamap> metaMaps)
+        {
+            return GetEntityMetaMapByentityIdAndType(null, entityId, entityType, metaStrategy, out metaMaps);
+        }
+
+        public int InsertEntityMetaMap(string token, string id, int entityType, int entityId, string metaTypeId, string metaRecordId, int metaStrategy, int fileVerId)
+        {
+            return InsertEntityMetaMap(token, id, entityType, entityId, metaTypeId, metaRecordId, metaStrategy);
         }
 
         public int GetEntityMetaMapByTypeIdAndEntityId(string token, string entityId, string entityType, string typeId, out List<EDoc2Entitymetamap> metaMaps)
