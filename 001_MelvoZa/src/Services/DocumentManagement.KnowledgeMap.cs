@@ -188,9 +188,19 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Sets the size limit of the team's folder (0: none).
+        /// </summary>
         public int UpdateTeamFolderMaxSize(string token, int teamId, long maxSize, int folderId)
         {
-            throw new NotImplementedException();
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            int result = folder == null ? EDoc2WebCode.DS_FolderNotFound : CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                folder.FolderMaxFolderSize = maxSize;
+                _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+            }
+            return result;
         }
     }
 }
