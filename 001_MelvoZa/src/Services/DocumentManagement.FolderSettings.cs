@@ -22,7 +22,7 @@ namespace MelvoZa.Services
         public int GetSecurityLevel(int securityLevelId, out string levelName)
         {
             levelName = string.Empty;
-            return securityLevelId <= 0 ? (int)Common.EDocErrorCode.Success : (int)Common.EDocErrorCode.Unsuccessful;
+            return securityLevelId <= 0 ? (int)EDocErrorCode.Success : (int)EDocErrorCode.Unsuccessful;
         }
 
         public int GetFilePublishByCode(string code, out IEDoc2FilePublish publish)
@@ -35,16 +35,16 @@ namespace MelvoZa.Services
         /// </summary>
         public int SetFolderSize(int folderId, IFolderSizeChildCacheEntity folderSize)
         {
-            Data.DataEntities.DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
             if (folder == null)
             {
-                return Common.EDoc2WebCode.DS_FolderNotFound;
+                return EDoc2WebCode.DS_FolderNotFound;
             }
             folder.FolderSize = folderSize.FolderSize;
             folder.FolderChildFoldersCount = folderSize.ChildFolderCurr;
             folder.FolderChildFilesCount = folderSize.ChildFileCurr;
             _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
-            return (int)Common.EDocErrorCode.Success;
+            return (int)EDocErrorCode.Success;
         }
 
         /// <summary>
@@ -70,8 +70,8 @@ namespace MelvoZa.Services
         {
             content = null;
             int result = CheckToken(token);
-            Data.DataEntities.DmsFileVerDataEntity version = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
-            if (result == (int)Common.EDocErrorCode.Success)
+            DmsFileVerDataEntity version = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            if (result == (int)EDocErrorCode.Success)
             {
                 content = version == null ? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById
                     : FileVersionContentTypeCheck(version.FileVerExtName) != 0 ? "EX:" + (int)Common.EDocErrorCode.InvalidArgument
