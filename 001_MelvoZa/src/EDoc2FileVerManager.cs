@@ -15,6 +15,21 @@ namespace MelvoZa
             this.instance = instance;
         }
 
+        /// <summary>
+        /// The stored version (fileType names the kind of entry and is not read: every version is a file's).
+        /// </summary>
+        public int GetVersionByVerId(int fileVerId, int fileType, out DmsFileVerDataEntity fileVer)
+        {
+            fileVer = instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            return fileVer == null ? Common.EDoc2WebCode.DS_FileVersionNotFoundById : Common.EDoc2WebCode.OK;
+        }
+
+        public int UpdateFileVer(int fileVerId, int fileType, DmsFileVerDataEntity fileVer)
+        {
+            instance.DataProviderManager.DmsFileVerDataProvider.Update(fileVer);
+            return Common.EDoc2WebCode.OK;
+        }
+
         public int GetFileVerGuid(string convKey, out DmsFileVerGuidDataEntity fileVerGuid)
         {
             throw new NotImplementedException();

@@ -25,6 +25,11 @@ namespace System.DrawingCore
             get { return SkBitmap.Height; }
         }
 
+        public static Image FromFile(string filename)
+        {
+            return new Bitmap(filename);
+        }
+
         public void Save(Stream stream, ImageFormat format)
         {
             if (EncodedData != null && EncodedFormat == format.SkFormat)

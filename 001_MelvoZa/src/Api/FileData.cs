@@ -19,5 +19,11 @@ namespace MelvoZa.Api
         public DateTime FileModifyTime { get; set; }
         public bool IsDeleted { get; set; }
         public string FileContent { get; set; }
+        public int FileModifyOperator { get; set; }
+        public int SecurityLevelId { get; set; }
+        public string SecurityLevelName { get; set; }
+        public double FileNumStr { get; set; }
+        public string FileCode { get; set; }
+        public DateTime? FileExpirationTime { get; set; }
     }
 }

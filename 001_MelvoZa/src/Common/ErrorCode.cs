@@ -6,5 +6,13 @@ namespace MelvoZa.Common
     public static class ErrorCode
     {
         public const int Success = 0;
+        public const int Error_Success = 0;
+        public const int Error_AttributeValueNotVaild = 2;
+        public const int Error_PermDenied = 5;
+
+        /// <summary>
+        /// A version with the same content as the one made is already there (the version is made all the same).
+        /// </summary>
+        public const int Error_FileAlreadyExists = 620;
     }
 }

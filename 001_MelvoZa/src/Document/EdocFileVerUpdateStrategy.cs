@@ -8,10 +8,13 @@ namespace MelvoZa.Document
         NotSelectUpdateStrategy = 0,
         None = 0,
         OverlayLatestVersion = 1,
+        OverlayLatestFileVersion = 1,
         OverlayCurrentVersion = 1,
         OverLay = 1,
         MajorUpgrade = 2,
+        UpdateMajorFileVersion = 2,
         MinorUpgrade = 3,
+        UpdateMinorFileVersion = 3,
         PublishMajorVersion = 4,
         Publish = 4
     }

@@ -19,6 +19,8 @@ namespace MelvoZa.Document
 
         public int FileState { get; set; }
 
+        public int IndexState { get; set; }
+
         public long FileTotalSize { get; set; }
 
         public int FileCurVerId { get; set; }

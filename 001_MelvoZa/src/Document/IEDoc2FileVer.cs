@@ -40,5 +40,14 @@ namespace MelvoZa.Document
         /// The version's number as shown: "major.minor".
         /// </summary>
         public string File_VerCode { get; set; }
+
+        public int File_UpdateType { get; set; }
+
+        /// <summary>
+        /// Where the file agent stored the version's content (its name in the storage directory Dir_Id), when it says.
+        /// </summary>
+        public string FilePhyStorageName { get; set; }
+
+        public bool IsNewStorage { get; set; }
     }
 }

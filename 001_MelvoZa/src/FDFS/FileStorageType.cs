@@ -11,6 +11,7 @@ namespace MelvoZa.FDFS
         Normal = 1,
         NormalFile = 1,
         FDFSDisk = 1,
-        NormalConv = 2
+        NormalConv = 2,
+        WorkFile = 1
     }
 }

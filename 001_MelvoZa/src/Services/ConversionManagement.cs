@@ -40,6 +40,11 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        public string GetCalcOnlineEditingUrl(int fileId, int configId, int regionId)
+        {
+            throw new NotImplementedException();
+        }
+
         /// <summary>
         /// The conversion strategy of setting "ConversionStrategyConfig" (JSON), null when none is stored.
         /// </summary>

@@ -94,7 +94,7 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Renames the file, and sets its remark. The name is refused as an upload's is: empty, with
-        /// '\ / : * ? " &lt; &gt; |', or that of another file of its folder.
+        /// '\ / : * ? " &lt; &gt; |', or that of another file of its folder. A file another user has checked out is refused (708).
         /// </summary>
         public int RenameFile(string token, int fileId, string newName, string newRemark)
         {
@@ -108,6 +108,10 @@ namespace MelvoZa.Services
             if (file == null)
             {
                 return EDoc2WebCode.DS_FileNotFound;
+            }
+            if (IsCheckedOutByOther(file, user))
+            {
+                return EDoc2WebCode.DS_FileCheckedOut;
             }
             if (string.IsNullOrWhiteSpace(newName) || newName.IndexOfAny(InvalidNameChars) >= 0)
             {
@@ -148,7 +152,7 @@ namespace MelvoZa.Services
         /// <summary>
         /// Deletes the file: into the recycle bin (marked deleted, with the time and who did it), or for good with
         /// its versions and their content. Its folder's count and size go down, and the deletion is written to the
-        /// operation log.
+        /// operation log. A file another user has checked out is refused (708).
         /// </summary>
         public int DeleteFile(string token, int fileId, bool toRecycleBin, string reason, string remark)
         {
@@ -162,6 +166,10 @@ namespace MelvoZa.Services
             if (file == null)
             {
                 return EDoc2WebCode.DS_FileNotFound;
+            }
+            if (IsCheckedOutByOther(file, user))
+            {
+                return EDoc2WebCode.DS_FileCheckedOut;
             }
             if (toRecycleBin)
             {
@@ -182,6 +190,14 @@ namespace MelvoZa.Services
             AddToFolder(file.ParentFolderId, -1, -file.FileCurSize);
             _instance.LogManagement.InsertLogOperation(token, MelvoZa.Log.LogOperationType.FileDelete, file.FileId, file.FileName, file.ParentFolderId, GetFolderEntity(file.ParentFolderId)?.FolderName, null);
             return result;
+        }
+
+        /// <summary>
+        /// Whether another user than this one has the file checked out (locked): that user alone changes it.
+        /// </summary>
+        private static bool IsCheckedOutByOther(DmsFileDataEntity file, UserInfo user)
+        {
+            return file.FileState == (int)EDoc2FileStatus.CheckedOut && file.FileCurrentOperatorId != user.IdentityId;
         }
 
         private int MoveFiles(int[] fileIds, DmsFolderDataEntity target, int operatorId, string operatorName)
@@ -322,6 +338,8 @@ namespace MelvoZa.Services
             {
                 { "id", file.FileId },
                 { "name", file.FileName },
+                { "extName", file.FileExtName },
+                { "code", file.FileCurCode },
                 { "path", file.FilePath },
                 { "parentFolderId", file.ParentFolderId },
                 { "fileType", file.FileType },
@@ -336,8 +354,11 @@ namespace MelvoZa.Services
                 { "securityLevel", file.SecurityLevelId },
                 { "createTime", file.FileCreateTime },
                 { "creatorId", file.FileCreateOperator },
+                { "creatorName", file.FileCreateOperatorName },
                 { "modifyTime", file.FileModifyTime },
                 { "editorId", file.FileModifyOperator },
+                { "editorName", file.FileModifyOperatorName },
+                { "securityLevelName", file.SecurityLevelName },
                 { "currentOperatorId", entity.FileCurrentOperatorId }
             };
             if (file.FileType == (int)EDoc2File.FileTypeEnum.ShortCut)

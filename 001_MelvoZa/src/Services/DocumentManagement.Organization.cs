@@ -42,9 +42,13 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The names of the folders of the path of folder ids, joined by '\'.
+        /// </summary>
         public string GetActualFolderPath(string folderPath)
         {
-            throw new NotImplementedException();
+            _instance.EDoc2FolderManagement.GetFolderNamePath(folderPath, out string namePath);
+            return namePath;
         }
 
         public int UndoCreateInVerByfile(string token, int fileId)

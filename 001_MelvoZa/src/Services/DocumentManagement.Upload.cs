@@ -242,15 +242,25 @@ namespace MelvoZa.Services
             {
                 return EDoc2WebCode.DS_FileCheckedOut;
             }
-            DmsFileVerDataEntity last = _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == fileId && v.FileVerState == (int)EDoc2FileStatus.Normal)
+            int fileVerId = AddFileVer(regionId, file, fileName, fileExtName, length, minor, userId);
+            fileVerValueInfo = new FileVerValueInfo { FileId = fileId, FileVerId = fileVerId, FileName = fileName, FileSize = length };
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// A new version of the file, waiting for its content (the next major one, or minor: the next of the
+        /// last major), made by the user; it becomes the file's last version.
+        /// </summary>
+        internal int AddFileVer(int regionId, DmsFileDataEntity file, string fileName, string fileExtName, long length, bool minor, int userId)
+        {
+            DmsFileVerDataEntity last = _instance.DataProviderManager.DmsFileVerDataProvider.Query(v => v.FileId == file.FileId && v.FileVerState == (int)EDoc2FileStatus.Normal)
                 .OrderByDescending(v => v.FileVerNum).ThenByDescending(v => v.FileSubVerNum).FirstOrDefault();
             int verNum = last == null ? 1 : (minor ? last.FileVerNum : last.FileVerNum + 1);
             int subVerNum = last == null || !minor ? 0 : last.FileSubVerNum + 1;
-            int fileVerId = InsertFileVer(regionId, fileId, fileName, fileExtName, length, verNum, subVerNum, userId);
+            int fileVerId = InsertFileVer(regionId, file.FileId, fileName, fileExtName, length, verNum, subVerNum, userId);
             file.FileLastVerId = fileVerId;
             _instance.DataProviderManager.DmsFileDataProvider.Update(file);
-            fileVerValueInfo = new FileVerValueInfo { FileId = fileId, FileVerId = fileVerId, FileName = fileName, FileSize = length };
-            return (int)EDocErrorCode.Success;
+            return fileVerId;
         }
 
         private int InsertFileVer(int regionId, int fileId, string fileName, string fileExtName, long fileSize, int verNum, int subVerNum, int userId)
@@ -374,7 +384,10 @@ namespace MelvoZa.Services
                 File_Remark = entity.FileVerRemark,
                 File_CreateOperator = entity.FileVerCreateOperator,
                 File_CreateTime = entity.FileVerCreateTime,
-                File_VerCode = entity.FileVerNum + "." + entity.FileSubVerNum
+                File_VerCode = entity.FileVerNum + "." + entity.FileSubVerNum,
+                Dir_Id = entity.DirId,
+                File_CreateType = entity.FileVerCreateType,
+                FilePhyStorageName = entity.FilePhyStorageName
             };
         }
     }

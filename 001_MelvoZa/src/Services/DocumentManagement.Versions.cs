@@ -20,7 +20,7 @@ namespace MelvoZa.Services
             return GetFileVerById(fileVerId, out fileVer);
         }
 
-        public int CompleteFileverForStrategyUpdate(string token, int fileId, int fileVerId, long fileLength, EdocFileVerUpdateStrategy strategy, string fileMd5, string fileCode, string fileRemark, DateTime? modifyTime, int? sourceFileVerId)
+        public int CompleteFileverForStrategyUpdate(string token, int fileId, int fileVerId, long fileLength, EdocFileVerUpdateStrategy strategy, string fileMd5, string fileCode, string fileRemark, DateTime? modifyTime = null, int? sourceFileVerId = null)
         {
             return CompleteFileverForStrategyUpdate(token, fileId, fileVerId, fileLength, strategy, fileMd5, null, fileRemark, modifyTime ?? DateTime.Now);
         }

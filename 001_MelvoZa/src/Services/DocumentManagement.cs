@@ -53,7 +53,18 @@ namespace MelvoZa.Services
 
         public int UpdateFileVerFileCreateType(string token, int fileVerId, int fileCreateType)
         {
-            throw new NotImplementedException();
+            int result = CheckToken(token);
+            DmsFileVerDataEntity fileVer = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            if (result == (int)EDocErrorCode.Success && fileVer == null)
+            {
+                result = EDoc2WebCode.DS_FileVersionNotFoundById;
+            }
+            if (result == (int)EDocErrorCode.Success)
+            {
+                fileVer.FileVerCreateType = fileCreateType;
+                _instance.DataProviderManager.DmsFileVerDataProvider.Update(fileVer);
+            }
+            return result;
         }
 
         /// <summary>

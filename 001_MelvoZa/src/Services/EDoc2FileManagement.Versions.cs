@@ -132,9 +132,18 @@ namespace MelvoZa.Services
                 return result;
             }
             _instance.DocumentManagement.GetFileVerById(file.FileCurVerId, out IEDoc2FileVer current);
+            return CopyToNewVersion(token, file, current, EdocFileVerUpdateStrategy.PublishMajorVersion);
+        }
+
+        /// <summary>
+        /// Makes a new version of the file with the content of a version (of it or of another file), by the strategy.
+        /// </summary>
+        internal int CopyToNewVersion(string token, IEDoc2File file, IEDoc2FileVer current, EdocFileVerUpdateStrategy strategy)
+        {
+            int fileId = file.FileId;
             _instance.RuleStorageManagement.GetDownloadRuleResult(token, current.File_VerId, out RuleStorageService.RuleStorageResult readRule);
             _instance.RuleStorageManagement.GetUploadRuleResult(token, file.ParentFolderId, fileId, current.File_Size, true, 0, out RuleStorageService.RuleStorageResult writeRule);
-            result = _instance.DocumentManagement.CreateFileVersion(writeRule.RegionId, token, fileId, current.File_Size, current.File_VerName, current.File_VerExtName, 0, out FileVerValueInfo published);
+            int result = _instance.DocumentManagement.CreateFileVersion(writeRule.RegionId, token, fileId, current.File_Size, current.File_VerName, current.File_VerExtName, 0, out FileVerValueInfo published);
             if (result != EDoc2WebCode.OK)
             {
                 return result;
@@ -144,7 +153,7 @@ namespace MelvoZa.Services
             {
                 fileAgent.WriteFileAsync(token, writeRule.RegionId, new FAWriteFileInput(published.FileVerId, FDFS.FileStorageType.FILE_DATA, writeRule, "", "", current.File_Size), content).Wait();
             }
-            return _instance.DocumentManagement.CompleteFileverForStrategyUpdate(token, fileId, published.FileVerId, current.File_Size, EdocFileVerUpdateStrategy.PublishMajorVersion, null, null, null, DateTime.Now);
+            return _instance.DocumentManagement.CompleteFileverForStrategyUpdate(token, fileId, published.FileVerId, current.File_Size, strategy, null, null, null, DateTime.Now);
         }
 
         /// <summary>

@@ -14,17 +14,18 @@ namespace MelvoZa.Services
 
         public int SetFileState(string token, int fileVerId, int fileState)
         {
-            throw new NotImplementedException();
+            int result = _instance.DocumentManagement.GetFileByFileVerId(token, fileVerId, out IEDoc2File file);
+            return result == 0 ? SetFileStateByFileId(token, file.FileId, fileState) : result;
         }
 
         public int SetFileStateByFileId(string token, int fileId, int fileState)
         {
-            throw new NotImplementedException();
+            return SetFileStateOf(token, fileId, fileState);
         }
 
-        public int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy)
+        public int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy, int conflictFileId = 0)
         {
-            throw new NotImplementedException();
+            return CreateFileVersionAs(regionId, operatorId, file, fileLength, fileName, fileExtName, out fileVer, strategy);
         }
 
         public int CalculatePermission(string token, int fileId, out int currentPerm)

@@ -2,7 +2,7 @@ using System;
 
 namespace MelvoZa.Services
 {
-    public class EncryptionManagement : EDoc2ServiceBase, IEncryptionManagement, IBaseManagement
+    public partial class EncryptionManagement : EDoc2ServiceBase, IEncryptionManagement, IBaseManagement
     {
         public string GetDseSecKey()
         {

@@ -22,6 +22,8 @@ namespace MelvoZa.Services
 
         int GetOnlineEditingFileVer(int operatorId, IEDoc2File file, out IEDoc2FileVer fileVer);
 
+        string GetCalcOnlineEditingUrl(int fileId, int configId, int regionId);
+
         FileConversionStrategy ConversionStrategyConfig();
 
         List<PreviewSetting> GetPreviewSetting();

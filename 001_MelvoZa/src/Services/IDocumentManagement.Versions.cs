@@ -9,7 +9,7 @@ namespace MelvoZa.Services
     {
         int GetFileVerById(int fileVerId, int fileVerState, out IEDoc2FileVer fileVer);
 
-        int CompleteFileverForStrategyUpdate(string token, int fileId, int fileVerId, long fileLength, EdocFileVerUpdateStrategy strategy, string fileMd5, string fileCode, string fileRemark, DateTime? modifyTime, int? sourceFileVerId);
+        int CompleteFileverForStrategyUpdate(string token, int fileId, int fileVerId, long fileLength, EdocFileVerUpdateStrategy strategy, string fileMd5, string fileCode, string fileRemark, DateTime? modifyTime = null, int? sourceFileVerId = null);
 
         int CalculateFileVerPerm(string token, int fileId, out int permission);
 

@@ -26,7 +26,7 @@ namespace MelvoZa.Services
 
         int AdminUndoCheckedOutFileVersion(string token, int fileId);
 
-        int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy);
+        int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy, int conflictFileId = 0);
 
         int CalculatePermission(string token, int fileId, out int currentPerm);
 

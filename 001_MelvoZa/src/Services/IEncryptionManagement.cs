@@ -3,7 +3,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Encryption engines' keys and encrypted-file heads.
     /// </summary>
-    public interface IEncryptionManagement
+    public partial interface IEncryptionManagement
     {
         /// <summary>The key of the Dse encryption engine.</summary>
         string GetDseSecKey();

@@ -15,5 +15,7 @@ namespace MelvoZa.Services
         int ChangeTemplate(string token, int folderId, string category, string name, string lang, string content, string title);
 
         int DeleteTemplate(int folderId, string category, string name, string lang);
+
+        int GetSendFileAttachmentList(string token, string emailCode, out List<Mail.SendFileAttachment> fileAttachmentList);
     }
 }

@@ -42,6 +42,7 @@ namespace MelvoZa.Services
             {
                 return (int)EDocErrorCode.Unsuccessful;
             }
+            DmsFileVerDataEntity current = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(file.FileCurVerId);
             var data = new FileData
             {
                 FileId = file.FileId,
@@ -55,6 +56,10 @@ namespace MelvoZa.Services
                 FileCreateOperator = file.FileCreateOperator,
                 FileModifyTime = file.FileModifyTime,
                 IsDeleted = file.IsDeleted,
+                FileModifyOperator = file.FileModifyOperator,
+                SecurityLevelId = file.SecurityLevelId,
+                SecurityLevelName = SecurityLevelName(file.SecurityLevelId),
+                FileNumStr = current == null ? 0 : double.Parse(current.FileVerNum + "." + current.FileSubVerNum, System.Globalization.CultureInfo.InvariantCulture),
                 FileContent = TextExtensions.Contains((file.FileExtName ?? "").ToLowerInvariant()) ? ReadText(file.FileCurVerId) : null
             };
             return Index("file", data, f => f.FileId.ToString());
@@ -103,6 +108,12 @@ namespace MelvoZa.Services
                 MelvoZa.Package.Log.LogManager.Error($"Index {index} {getId(document)}: {ex}");
             }
             return (int)EDocErrorCode.Unsuccessful;
+        }
+
+        private string SecurityLevelName(int securityLevelId)
+        {
+            _instance.DocumentManagement.GetSecurityLevel(securityLevelId, out string levelName);
+            return levelName;
         }
 
         /// <summary>

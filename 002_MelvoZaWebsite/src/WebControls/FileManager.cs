@@ -1,20 +1,16 @@
-using MelvoZa.BPM.Activti.ApiClient.Model;
+using MelvoZa.Region;
+using MelvoZa.Common;
 using MelvoZa.Common.HttpRequest;
 using MelvoZa.Conversion;
 using MelvoZa.Core;
 using MelvoZa.Document;
 using MelvoZa.FDFS;
 using MelvoZa.FileAgent;
-using MelvoZa.config;
 using MelvoZa.ICore;
 using MelvoZa.Mail;
 using MelvoZa.Package.Log;
 using MelvoZa.RuleStorageService;
-using MelvoZa.VerCodeRule;
 using MelvoZa.Website.Core;
-using MelvoZa.Website.PageFramework;
-using MelvoZa.Website.PageInfos;
-using MelvoZa.Website.Resources;
 using MelvoZa.Website.Utils;
 using System;
 using System.Collections.Generic;
@@ -24,15 +20,11 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using MelvoZa.Website;
-using MelvoZa.BPM.Activti.ApiClient.Model.View;
-using MelvoZa.Website.Controllers;
 using System.Security.Cryptography;
-using MelvoZa.HMSignInterface;
 using MelvoZa.Services;
 using MelvoZa.FileConflict;
 using MelvoZa.Api.Region;
 using Newtonsoft.Json;
-using MelvoZa.config.Models;
 using MelvoZa.MetaData;
 
 namespace MelvoZa.Website.WebControls
@@ -1602,24 +1594,24 @@ namespace MelvoZa.Website.WebControls
             int nResult = 1;
             try
             {
-                MelvoZa.Api.Document.EdocFileVerUpdateStrategy strategyid;
+                EdocFileVerUpdateStrategy strategyid;
                 switch (p_strategy)
                 {
                     case "publishMajorVersion":
-                        strategyid = MelvoZa.Api.Document.EdocFileVerUpdateStrategy.PublishMajorVersion;
+                        strategyid = EdocFileVerUpdateStrategy.PublishMajorVersion;
                         break;
                     // 发布成新版本被弃用，改用覆盖最新版本处理
                     case "overlayLatestVersion":
-                        strategyid = MelvoZa.Api.Document.EdocFileVerUpdateStrategy.OverlayLatestFileVersion;
+                        strategyid = EdocFileVerUpdateStrategy.OverlayLatestFileVersion;
                         break;
                     case "minorUpgrade":
-                        strategyid = MelvoZa.Api.Document.EdocFileVerUpdateStrategy.UpdateMinorFileVersion;
+                        strategyid = EdocFileVerUpdateStrategy.UpdateMinorFileVersion;
                         break;
                     case "majorUpgrade":
-                        strategyid = MelvoZa.Api.Document.EdocFileVerUpdateStrategy.UpdateMajorFileVersion;
+                        strategyid = EdocFileVerUpdateStrategy.UpdateMajorFileVersion;
                         break;
                     default:
-                        strategyid = MelvoZa.Api.Document.EdocFileVerUpdateStrategy.None;
+                        strategyid = EdocFileVerUpdateStrategy.None;
                         break;
                 }
                 nResult = WebsiteUtility.Instance.DocumentManagement.CompleteFileverForStrategyUpdate(p_strSecureTicket, p_fileId, p_fileVerId, p_length, strategyid, p_optMsg, null, p_fileRemark);

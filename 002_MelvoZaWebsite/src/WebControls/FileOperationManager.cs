@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using MelvoZa.Website.Utils;
-using MelvoZa.Org;
 using MelvoZa.Dto.Org;
 using MelvoZa.Document;
 using MelvoZa.Api;
@@ -211,7 +210,7 @@ namespace MelvoZa.Website.WebControls
             int resultip;
             int totalCount;
             List<IEDoc2FileOptCount> eDoc2FileOptCountlist;
-            resultip = this.WebsiteUtility.Instance.DocumentManagement.GetFileOperationCount(WebsiteUtility.CurrentUserToken, sortField, sortDesc, pageNum, pageSize, searchString, folderIderf, (DateTime)startTime, (DateTime)endTime, out totalCount, out eDoc2FileOptCountlist);
+            resultip = WebsiteUtility.Instance.DocumentManagement.GetFileOperationCount(WebsiteUtility.CurrentUserToken, sortField, sortDesc, pageNum, pageSize, searchString, folderIderf, (DateTime)startTime, (DateTime)endTime, out totalCount, out eDoc2FileOptCountlist);
             if (resultip == 0)
             {
 
@@ -249,7 +248,7 @@ namespace MelvoZa.Website.WebControls
                 fc.ShareCount = f.ShareCount;
 
                 IEDoc2File file;
-                this.WebsiteUtility.Instance.DocumentManagement.GetFileById(f.FileId, out file);
+                WebsiteUtility.Instance.DocumentManagement.GetFileById(f.FileId, out file);
                 if (file != null)
                 {
                     fc.FileCreateTime = file.FileCreateTime;
@@ -380,7 +379,7 @@ namespace MelvoZa.Website.WebControls
                     securityLv = 0;
                 }
 
-                int resultip = this.WebsiteUtility.Instance.DocumentManagement.GetAllFileList(WebsiteUtility.CurrentUserToken, pageNum, pageSize, sortField, sortDesc,
+                int resultip = WebsiteUtility.Instance.DocumentManagement.GetAllFileList(WebsiteUtility.CurrentUserToken, pageNum, pageSize, sortField, sortDesc,
                     folderId, searchFilter["FileName"], searchFilter["FileVerCode"], creator, (DateTime)dtmStart,
                     (DateTime)dtmEnd, modifyor, (DateTime)dtmModifyef, (DateTime)dtmModifyee, securityLv,
                     searchFilter["FileCurVerNumStr"], searchFilter["FileExtName"], searchFilter["FileRemark"],
@@ -485,7 +484,7 @@ namespace MelvoZa.Website.WebControls
             if (bool.Parse(personalFolderHidden))
             {
                 IEDoc2Folder folder;
-                this.WebsiteUtility.Instance.DocumentManagement.GetFolderById(int.Parse(folderId), out folder);
+                WebsiteUtility.Instance.DocumentManagement.GetFolderById(int.Parse(folderId), out folder);
                 if (folder.FolderPath.StartsWith("2\\"))
                 {
                     folderId = "2";
@@ -731,7 +730,7 @@ namespace MelvoZa.Website.WebControls
                 resultip = WebsiteUtility.Instance.SearchManagement.FileSearch(searchString1, pageNum, pageSize, ref dataTotal, ref fileData);
 
                 decimal totalPageNum = Math.Ceiling(Convert.ToDecimal(dataTotal) / Convert.ToDecimal(pageSize));
-                for (int i = pageNum; i < totalPageNum;)
+                for (int i = pageNum + 1; i <= totalPageNum;)
                 {
                     resultip += WebsiteUtility.Instance.SearchManagement.FileSearch(searchString1, i++, pageSize, ref dataTotal, ref fileDatas);
                     if (fileDatas != null && fileDatas.Any() && fileData != null && fileData.Any())
@@ -787,7 +786,7 @@ namespace MelvoZa.Website.WebControls
                 foreach (var item in fileData.Where(x => x.SecurityLevelId > 0).Select(x => new { levelId = x.SecurityLevelId }).Distinct().ToArray())
                 {
                     sitem = new Dictionary<string, object>();
-                    WebsiteUtility.Instance.DocumentManagement.GetSecurityLevel(item.levelId, ref levelName);
+                    WebsiteUtility.Instance.DocumentManagement.GetSecurityLevel(item.levelId, out levelName);
                     sitem["id"] = item.levelId;
                     sitem["name"] = levelName;
                     securitylist.Add(sitem);
@@ -1083,6 +1082,7 @@ namespace MelvoZa.Website.WebControls
             string value1 = string.Empty;
             string value2 = string.Empty;
             string searchStr = string.Empty;
+            string searchString = string.Empty;
             string conditionXml = string.Empty;
 
             for (int i = 0; i < conditions.Count; i++)

@@ -34,5 +34,26 @@ namespace MelvoZa.Common.HttpRequest
                 }
             }
         }
+
+        /// <summary>
+        /// POSTs the JSON (in the encoding) within the timeout (milliseconds), with the user agent when not empty,
+        /// and reads the answer; throws as CreateGetHttpResponse.
+        /// </summary>
+        public static void CreatePostHttpResponseForJson(string url, string json, int timeout, string userAgent, Encoding encoding, ref string html)
+        {
+            using (var client = new HttpClient { Timeout = TimeSpan.FromMilliseconds(timeout) })
+            using (var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(json, encoding, "application/json") })
+            {
+                if (!string.IsNullOrEmpty(userAgent))
+                {
+                    request.Headers.UserAgent.ParseAdd(userAgent);
+                }
+                using (HttpResponseMessage response = client.Send(request))
+                {
+                    response.EnsureSuccessStatusCode();
+                    html = encoding.GetString(response.Content.ReadAsByteArrayAsync().Result);
+                }
+            }
+        }
     }
 }

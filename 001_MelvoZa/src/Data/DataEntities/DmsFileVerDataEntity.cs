@@ -33,5 +33,17 @@ namespace MelvoZa.Data.DataEntities
         public int FileVerCreateOperator { get; set; }
 
         public DateTime FileVerCreateTime { get; set; }
+
+        /// <summary>
+        /// How the version was made (EDoc2ApiConst.FileCreateType).
+        /// </summary>
+        public int FileVerCreateType { get; set; }
+
+        /// <summary>
+        /// The storage directory and the name the file agent gave the content, when it reports them.
+        /// </summary>
+        public int DirId { get; set; }
+
+        public string FilePhyStorageName { get; set; }
     }
 }

@@ -7,5 +7,7 @@ namespace MelvoZa.Api.Services.Organization
     public partial interface IUserService
     {
         ConcurrentDictionary<int, BasicInfo> GetBasicInfos(List<int> identityIds);
+
+        List<UserInfo> GetUsersByIds(List<int> identityIds);
     }
 }

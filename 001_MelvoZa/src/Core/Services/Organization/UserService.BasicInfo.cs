@@ -17,5 +17,13 @@ namespace MelvoZa.Core.Services.Organization
         {
             return new ConcurrentDictionary<int, BasicInfo>(identityIds.Distinct().Select(GetBasicInfo).Where(u => u != null).ToDictionary(u => u.IdentityId, u => u));
         }
+
+        /// <summary>
+        /// The users of the numbers that exist, each once.
+        /// </summary>
+        public List<UserInfo> GetUsersByIds(List<int> identityIds)
+        {
+            return identityIds.Distinct().Select(id => GetUserByIdentityId(id, true)).Where(u => u != null).ToList();
+        }
     }
 }

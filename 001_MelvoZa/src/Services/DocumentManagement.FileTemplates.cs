@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
+using MelvoZa.Document;
+using Newtonsoft.Json;
+
+namespace MelvoZa.Services
+{
+    /// <summary>
+    /// File templates (table DmsFileTemplate): a file of the store becomes one when its code rules are set.
+    /// </summary>
+    public partial class DocumentManagement
+    {
+        public int GetFileTemplates(string token, out List<IFileTemplate> fileTemplates)
+        {
+            return FileTemplates(token, t => true, out fileTemplates);
+        }
+
+        /// <summary>
+        /// The templates whose name holds the text.
+        /// </summary>
+        public int SearchFileTemplates(string token, string templateName, out List<IFileTemplate> fileTemplates)
+        {
+            return FileTemplates(token, t => t.TemplateName.Contains(templateName), out fileTemplates);
+        }
+
+        public int DeleteFileTemplate(string token, string templateName)
+        {
+            int result = CheckToken(token);
+            List<DmsFileTemplateDataEntity> templates = _instance.DataProviderManager.DmsFileTemplateDataProvider.Query(t => t.TemplateName == templateName).ToList();
+            if (result == (int)EDocErrorCode.Success && templates.Count == 0)
+            {
+                return EDoc2WebCode.DS_FileNotFound;
+            }
+            templates.ForEach(t => _instance.DataProviderManager.DmsFileTemplateDataProvider.Delete(t));
+            return result;
+        }
+
+        /// <summary>
+        /// The code rules of the file's template, as set (a JSON list), and read into a list; empty when it has none.
+        /// </summary>
+        public int GetFileTempCodeGenRulesById(string token, int fileId, out string strCodeRules, out List<Dictionary<string, object>> codeRules)
+        {
+            strCodeRules = null;
+            codeRules = new List<Dictionary<string, object>>();
+            int result = GetFileById(token, fileId, out IEDoc2File file);
+            DmsFileTemplateDataEntity template = _instance.DataProviderManager.DmsFileTemplateDataProvider.SelectFirstOrDefault(t => t.FileId == fileId);
+            if (result == (int)EDocErrorCode.Success && !string.IsNullOrEmpty(template?.TempCodeRules))
+            {
+                strCodeRules = template.TempCodeRules;
+                codeRules = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(strCodeRules);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Sets the code rules (a JSON list) of the file's template; the file becomes a template of its name.
+        /// </summary>
+        public int SetFileTemplateCodeGenRules(string token, int fileId, string tempCodeGenRules)
+        {
+            int result = GetFileById(token, fileId, out IEDoc2File file);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
+            DmsFileTemplateDataEntity template = _instance.DataProviderManager.DmsFileTemplateDataProvider.SelectFirstOrDefault(t => t.FileId == fileId)
+                ?? new DmsFileTemplateDataEntity { FileId = fileId, TemplateName = file.FileName, FileName = file.FileName };
+            template.TempCodeRules = tempCodeGenRules;
+            if (template.Id == 0)
+            {
+                _instance.DataProviderManager.DmsFileTemplateDataProvider.Insert(template);
+            }
+            else
+            {
+                _instance.DataProviderManager.DmsFileTemplateDataProvider.Update(template);
+            }
+            return result;
+        }
+
+        private int FileTemplates(string token, System.Linq.Expressions.Expression<System.Func<DmsFileTemplateDataEntity, bool>> which, out List<IFileTemplate> fileTemplates)
+        {
+            fileTemplates = null;
+            int result = CheckToken(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                fileTemplates = _instance.DataProviderManager.DmsFileTemplateDataProvider.Query(which).OrderBy(t => t.TemplateName)
+                    .Select(t => new IFileTemplate { TemplateName = t.TemplateName, FileName = t.FileName, IsSystem = t.IsSystem, TempCodeRules = t.TempCodeRules, CfgXml = t.CfgXml }).ToList();
+            }
+            return result;
+        }
+    }
+}

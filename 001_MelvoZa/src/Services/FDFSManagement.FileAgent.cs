@@ -1,0 +1,13 @@
+using System;
+using MelvoZa.FDFS;
+
+namespace MelvoZa.Services
+{
+    public partial class FDFSManagement
+    {
+        public FileAgentOperateData GetFileAgentOperateData_FA(FileAgentOperateParameter parameter)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
