@@ -32,6 +32,11 @@ namespace MelvoZa.Document
         /// </summary>
         public int Dir_Id { get; set; }
 
+        /// <summary>
+        /// The name of the version's content in a storage directory, where it has one.
+        /// </summary>
+        public string FilePhyStorageName { get; set; }
+
         public int File_CreateType { get; set; }
 
         public int FileVerCreateType { get; set; }
@@ -42,11 +47,6 @@ namespace MelvoZa.Document
         public string File_VerCode { get; set; }
 
         public int File_UpdateType { get; set; }
-
-        /// <summary>
-        /// Where the file agent stored the version's content (its name in the storage directory Dir_Id), when it says.
-        /// </summary>
-        public string FilePhyStorageName { get; set; }
 
         public bool IsNewStorage { get; set; }
     }

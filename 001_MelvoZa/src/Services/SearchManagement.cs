@@ -17,7 +17,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Indexing of files and folders in the search server's indexes "file" and "folder", and their searches.
     /// </summary>
-    public class SearchManagement : EDoc2ServiceBase, ISearchManagement, IBaseManagement
+    public partial class SearchManagement : EDoc2ServiceBase, ISearchManagement, IBaseManagement
     {
         /// <summary>
         /// The extensions of the files whose text is indexed as their content.
@@ -94,7 +94,16 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
-        private static int Index<T>(string index, T document, Func<T, string> getId) where T : class
+        /// <summary>
+        /// Runs the search request (JSON, with its aggregations) over the index; returnMesg is the server's answer.
+        /// </summary>
+        public int IndexAggsSearch(string index, string json, ref string returnMesg)
+        {
+            returnMesg = ESClientProvider.GetESSearchClient().Search(index, json);
+            return returnMesg == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
+        }
+
+        internal static int Index<T>(string index, T document, Func<T, string> getId) where T : class
         {
             try
             {

@@ -1,62 +1,15 @@
 using MelvoZa;
-using MelvoZa.ControlParameters;
-using MelvoZa.ControlParameters.Rule;
 using MelvoZa.Document;
-using MelvoZa.Document.Site;
-using MelvoZa.DRuleService;
 using MelvoZa.Dto;
-using MelvoZa.Dto.Doc;
-using MelvoZa.Dto.Search;
-using MelvoZa.Dto.Security;
-using MelvoZa.Enumerations;
-using MelvoZa.Exceptions;
 using MelvoZa.Form;
 using MelvoZa.Form.Data;
-using MelvoZa.Form.Data.Extend;
-using MelvoZa.Form.Library;
-using MelvoZa.Form.Library.Entities;
-using MelvoZa.Form.Library.Repository;
-using MelvoZa.Form.Log;
 using MelvoZa.IAppService;
-using MelvoZa.Manager;
-using MelvoZa.Manager.Sidebar;
-using MelvoZa.Manager.VersionFile;
-using MelvoZa.Notification;
-using MelvoZa.Org;
 using MelvoZa.Package;
-using MelvoZa.Package.Cache;
 using MelvoZa.Package.Log;
 using MelvoZa.PermCtrl;
 using MelvoZa.PermCtrl.DocPerm;
-using MelvoZa.PermCtrl.SharePerm;
-using MelvoZa.PermCtrl.Sids;
-using MelvoZa.PermCtrl.QuickAuth;
-using MelvoZa.PermCtrl.ModulePerm;
-using MelvoZa.PermCtrl.VersionPerm;
-using MelvoZa.Procedure;
-using MelvoZa.Procedure.Extend;
-using MelvoZa.Procedure.FlowFormHisOpinion;
-using MelvoZa.Procedure.Utility;
 using MelvoZa.Rule;
-using MelvoZa.ScriptingCmp;
-using MelvoZa.Search;
-using MelvoZa.Security;
-using MelvoZa.Server.Managers;
-using MelvoZa.Server.Search.Engine;
-using MelvoZa.Server.SimpleQueries;
-using MelvoZa.Sql;
-using MelvoZa.Task;
-using MelvoZa.Utility;
-using MelvoZa.Website.Application;
-using MelvoZa.Website.Utility;
-using MelvoZa.Website.WebControl;
-using MelvoZa.Website.WebForms;
-using MelvoZa.WebService;
-using MelvoZa.Workflow;
 using MelvoZa.Form.Core;
-using MelvoZa.Security.Web;
-using MelvoZa.Website.UpgradeForm.Utility;
-using MelvoZa.Website.WebControl.ControlParameters.Statistic;
 using MelvoZa.Website.WebControls;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
@@ -421,37 +374,6 @@ namespace MelvoZa.Website.WebControls
             }
 
         }
-        protected Dictionary<string, object> GetTemplatePermissionDic(IPermissionTemplate PermissionTemplate)
-        {
-            var templateDict = new Dictionary<string, object>();
-            templateDict["template_id"] = PermissionTemplate.TemplateId;
-            templateDict["template_name"] = PermissionTemplate.TemplateName;
-            templateDict["template_ownerType"] = PermissionTemplate.OwnerType;
-            templateDict["template_ownerId"] = PermissionTemplate.OwnerId;
-            templateDict["template_flag"] = 0;
-            templateDict["template_ownerType"] = PermissionTemplate.OwnerType;
-
-            return templateDict;
-        }
-
-        protected List<Dictionary<string, object>> GetTemplatePermission()
-        {
-            int folderId = PageHelper.GetQueryStringValue("folderId", 0);
-
-            List<IPermissionTemplate> PermissionTemplate;
-            WebsiteUtility.Instance.DocumentManagement.GetTemplatePermissionByOwnerId(folderId, out PermissionTemplate);
-
-
-            List<Dictionary<string, object>> templatePermissionDictList = new List<Dictionary<string, object>>();
-
-            foreach (IPermissionTemplate templateDetailSpun in PermissionTemplate)
-            {
-                templatePermissionDictList.Add(this.GetTemplatePermissionDic(templateDetailSpun));
-            }
-
-            return templatePermissionDictList;
-        }
-
         protected List<Dictionary<string, object>> GetTemplatePermissionNext()
         {
 

@@ -1,7 +1,9 @@
-namespace MelvoZa.FDFS
+using MelvoZa.FDFS;
+
+namespace MelvoZa.FileAgent
 {
     /// <summary>
-    /// A read or write the file agent is to do on a file version in a region, and the storage it is to use.
+    /// What a file agent is about to read or write: the version, its size, the region and the kind of file.
     /// </summary>
     public class FileAgentOperateParameter
     {
@@ -19,9 +21,9 @@ namespace MelvoZa.FDFS
     }
 
     /// <summary>
-    /// Where the file agent reads or writes the version (GetFileAgentOperateData_FA).
+    /// Where the file agent reads or writes the file.
     /// </summary>
-    public class FileAgentOperateData
+    public class FileAgentAuthData
     {
         public EDoc2FileStorageInfo FileStorageInfo { get; set; }
     }
