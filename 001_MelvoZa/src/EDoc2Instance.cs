@@ -38,6 +38,7 @@ namespace MelvoZa
             RuleStorageManagement = Create<RuleStorageManagement>();
             RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
+            AnnotationManagement = Create<AnnotationManagement>();
             SharedStorageProvider = Create<SharedStorageProvider>();
             StorageManagement = Create<StorageManagement>();
             SystemManagement = Create<SystemManagement>();
@@ -129,6 +130,8 @@ namespace MelvoZa
 
         public IShareManagement ShareManagement { get; private set; }
 
+        public IAnnotationManagement AnnotationManagement { get; private set; }
+
         public ISharedStorageProvider SharedStorageProvider { get; private set; }
 
         public IStorageManagement StorageManagement { get; private set; }
@@ -174,6 +177,11 @@ namespace MelvoZa
         public int TeamRootFolderId
         {
             get { return Services.DocumentManagement.TopTeamFolderId; }
+        }
+
+        public int TopPersonalFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
         }
     }
 }

@@ -170,6 +170,19 @@ namespace MelvoZa.Tests
             Assert.Equal(2, (await FileManagerAsync(admin, "ResetFileExtractContents")).GetProperty("count").GetInt32());
         }
 
+        [Fact]
+        public async Task EncryptionsOfTheRegionInTheStatesAreListedUpToTopNum()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await server.ExecuteAsync("insert into DmsEncryption (FileId, FileVerId, RegionId, FileState, EncryptState, CreateTime) values (1, 99001, 66, 0, 1, NOW()), (1, 99002, 66, 0, 1, NOW()), (1, 99003, 66, 0, 2, NOW())");
+
+            JsonElement top = await FileManagerAsync(admin, "SelectFileList", ("topNum", "1"), ("regionId", "66"), ("filestate", "0"), ("encryptstate", "1"));
+            JsonElement all = await FileManagerAsync(admin, "SelectFileList", ("topNum", "10"), ("regionId", "66"), ("filestate", "0"), ("encryptstate", "1"));
+
+            Assert.Equal(99001, top.GetProperty("data").EnumerateArray().Single().GetProperty("FileVerId").GetInt32());
+            Assert.Equal(new[] { 99001, 99002 }, all.GetProperty("data").EnumerateArray().Select(e => e.GetProperty("FileVerId").GetInt32()));
+        }
+
         private Task<JsonElement> FileManagerAsync(string token, string fun, params (string Name, string Value)[] fields)
         {
             return server.WebCoreAsync("FileManager", fun, token, fields);

@@ -78,17 +78,6 @@ namespace MelvoZa.Services
             return GetMapFiles(token, fileIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray(), viewId, argsXml, out docListInfo);
         }
 
-        public int GetMapFiles(string token, int[] fileIds, int viewId, string argsXml, out IDocListInfo docListInfo)
-        {
-            docListInfo = null;
-            int result = CheckToken(token);
-            if (result == (int)EDocErrorCode.Success)
-            {
-                docListInfo = new IDocListInfo { FoldersInfo = new List<Dictionary<string, object>>(), FilesInfo = fileIds.Select(GetFileEntity).Where(f => f != null).Select(ToFileDict).ToList(), InfoItems = ListColumns(), Settings = new Dictionary<string, object>() };
-            }
-            return result;
-        }
-
         /// <summary>
         /// The id of the file of the name in the folder (0 when there is none), and whether there is one.
         /// </summary>

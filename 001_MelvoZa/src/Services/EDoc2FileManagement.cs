@@ -1,15 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MelvoZa.Common;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
 {
     public partial class EDoc2FileManagement : EDoc2ServiceBase, IEDoc2FileManagement, IBaseManagement
     {
+        /// <summary>
+        /// The signed-in user's permission on the file (shareCode is not read: no share grants it).
+        /// </summary>
         public int CalculatePermission(string token, int fileId, out int currentPerm, string shareCode)
         {
-            throw new NotImplementedException();
+            return _instance.DocumentManagement.GetFileUserPermission(token, fileId, out currentPerm);
         }
 
         public int SetFileState(string token, int fileVerId, int fileState)
@@ -30,7 +34,7 @@ namespace MelvoZa.Services
 
         public int CalculatePermission(string token, int fileId, out int currentPerm)
         {
-            throw new NotImplementedException();
+            return _instance.DocumentManagement.GetFileUserPermission(token, fileId, out currentPerm);
         }
 
         /// <summary>

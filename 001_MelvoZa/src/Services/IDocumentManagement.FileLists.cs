@@ -16,7 +16,5 @@ namespace MelvoZa.Services
         int GetFileByFileIds(string token, string fileIds, int viewId, string argsXml, out IDocListInfo docListInfo);
 
         int ExistsFile(string token, int folderId, string fileName, out bool fileExists);
-
-        int GetMapFiles(string token, int[] fileIds, int viewId, string argsXml, out IDocListInfo docListInfo);
     }
 }

@@ -779,7 +779,7 @@ namespace MelvoZa.Website.WebControls
                 IEDoc2File file = null;
                 if (WebsiteUtility.Instance.DocumentManagement.GetFileById(GetTokenByCondition(), id, out file) == (int)Constants.ReturnValue.RETURN_OK)
                 {
-                    WebsiteUtility.Instance.EDoc2FileManagement.GetFileTags(id, out tagList);
+                    WebsiteUtility.Instance.EDoc2FileManagement.GetFileTags(id, ref tagList);
                 }
             }
             result["tags"] = tagList;
