@@ -30,14 +30,19 @@ namespace MelvoZa
             return Common.EDoc2WebCode.OK;
         }
 
+        /// <summary>
+        /// The stored file of the key; DS_FileNotFound when there is none.
+        /// </summary>
         public int GetFileVerGuid(string convKey, out DmsFileVerGuidDataEntity fileVerGuid)
         {
-            throw new NotImplementedException();
+            fileVerGuid = instance.DataProviderManager.DmsFileVerGuidDataProvider.SelectFirstOrDefault(g => g.ConvKey == convKey);
+            return fileVerGuid == null ? Common.EDoc2WebCode.DS_FileNotFound : Common.EDoc2WebCode.OK;
         }
 
         public int GetFileVerGuidByGuidAndFileVerId(int fileVerId, string convKey, out DmsFileVerGuidDataEntity fileVerGuid)
         {
-            throw new NotImplementedException();
+            fileVerGuid = instance.DataProviderManager.DmsFileVerGuidDataProvider.SelectFirstOrDefault(g => g.FileVerId == fileVerId && g.ConvKey == convKey);
+            return fileVerGuid == null ? Common.EDoc2WebCode.DS_FileNotFound : Common.EDoc2WebCode.OK;
         }
     }
 }

@@ -91,7 +91,7 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task VersionCreateTypeAndStorageNameAreKept()
+        public async Task VersionCreateTypeStorageNameAndConvertedFileAreKept()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             int fileId = await UploadAsync(admin, "kept");
@@ -100,11 +100,15 @@ namespace MelvoZa.Tests
             JsonElement createType = await FileManagerAsync(admin, "UpdateFileVerFileCreateType", ("fileVerId", fileVerId), ("fileCreateType", "1"));
             await FileManagerAsync(admin, "UpdateFileVerStorageInfo_FA", ("fileVerId", fileVerId), ("filePhyStorageName", "ab/cd.dat"), ("dirId", "3"));
             JsonElement version = (await FileManagerAsync(admin, "GetFileVerById", ("fileVerId", fileVerId))).GetProperty("fileVer");
+            await server.ExecuteAsync($"insert into DmsFileVerGuid (FileVerId, ConvKey, FileExtName) values ({fileVerId}, 'conv-{fileVerId}', '.pdf')");
+            JsonElement converted = await FileManagerAsync(admin, "GetFileVerGuid", ("convKey", "conv-" + fileVerId));
 
             Assert.Equal(0, createType.GetProperty("result").GetInt32());
             Assert.Equal(1, version.GetProperty("File_CreateType").GetInt32());
             Assert.Equal("ab/cd.dat", version.GetProperty("FilePhyStorageName").GetString());
             Assert.Equal(3, version.GetProperty("Dir_Id").GetInt32());
+            Assert.Equal(".pdf", JsonDocument.Parse(converted.GetProperty("data").GetString()).RootElement.GetProperty("FileExtName").GetString());
+            Assert.Equal(701, (await FileManagerAsync(admin, "GetFileVerGuid", ("convKey", "no-such"))).GetProperty("result").GetInt32());
         }
 
         [Fact]

@@ -9,5 +9,7 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsFileTemplateDataEntity> DmsFileTemplateDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileTemplateDataEntity>();
 
         public DataProviderBase<DataEntities.DmsEncryptionDataEntity> DmsEncryptionDataProvider { get; } = new DataProviderBase<DataEntities.DmsEncryptionDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsFileVerGuidDataEntity> DmsFileVerGuidDataProvider { get; } = new DataProviderBase<DataEntities.DmsFileVerGuidDataEntity>();
     }
 }
