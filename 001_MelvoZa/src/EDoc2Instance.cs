@@ -86,6 +86,11 @@ namespace MelvoZa
             get { return MelvoZa.Services.DocumentManagement.TopTeamFolderId; }
         }
 
+        public int TopPersonalFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
+        }
+
         public IAccessControlModule AccessControlModule { get; private set; }
 
         public IConversionManagement ConversionManagement { get; private set; }
@@ -167,6 +172,16 @@ namespace MelvoZa
 
         public IFileDecryptManagement FileDecryptManagement { get; private set; }
 
+        public int Success
+        {
+            get { return Common.ErrorCode.Success; }
+        }
+
+        public string SystemUserId
+        {
+            get { return Core.Services.Organization.OrganizationInitializer.SystemUserId; }
+        }
+
         private T Create<T>() where T : EDoc2ServiceBase, new()
         {
             var management = new T();
@@ -177,11 +192,6 @@ namespace MelvoZa
         public int TeamRootFolderId
         {
             get { return Services.DocumentManagement.TopTeamFolderId; }
-        }
-
-        public int TopPersonalFolderId
-        {
-            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
         }
     }
 }

@@ -14,5 +14,10 @@ namespace MelvoZa.Common
         /// A version with the same content as the one made is already there (the version is made all the same).
         /// </summary>
         public const int Error_FileAlreadyExists = 620;
+
+        /// <summary>
+        /// The call failed on an exception.
+        /// </summary>
+        public const int Exception = -1;
     }
 }

@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 using MelvoZa.Common;
 using MelvoZa.Package.ElasticSearch;
 using MelvoZa.MetaData;
+using MelvoZa.Form.Core.Api;
 using MelvoZa.Form.Core.Api.Model;
 using MelvoZa.FDFS;
 using System.Threading.Tasks;
@@ -285,7 +286,7 @@ namespace MelvoZa.Website.WebControls
         {
             Dictionary<string, object> dicFile = new Dictionary<string, object>();
             dicFile["dirId"] = fileVer.Dir_Id;
-            MelvoZa.Dto.Org.BasicInfo createoperator = this.OrgServiceFactory.UserService.GetBasicInfo(fileVer.File_CreateOperator);
+            MelvoZa.Dto.Org.BasicInfo createoperator = OrgServiceFactory.UserService.GetBasicInfo(fileVer.File_CreateOperator);
             if (createoperator != null)
                 dicFile["createOperator"] = createoperator.Name;
             else
@@ -410,7 +411,7 @@ namespace MelvoZa.Website.WebControls
                 int.TryParse(strFileId, out fileId);
             }
             FileData file = null;
-            int ret = WebsiteUtility.Instance.DocumentManagement.GetFileById(ref file, fileId);
+            int ret = WebsiteUtility.Instance.DocumentManagement.GetFileById(out file, fileId);
             if (file != null)
             {
                 result["file"] = JsonConvert.SerializeObject(file);
@@ -1076,7 +1077,7 @@ namespace MelvoZa.Website.WebControls
             string fileId = (String)PageHelper.GetFormValue("fileId", "");
             string fileType = (String)PageHelper.GetFormValue("fileType", "");
             List<EDoc2Entitymetamap> eDoc2Entitymetamaplist;
-            int ret = WebsiteUtility.Instance.MetaDataManagement.GetEntityMetaMapByentityIdAndType(fileId, fileType, 0, out eDoc2Entitymetamaplist);
+            int ret = WebsiteUtility.Instance.MetaDataManagement.GetEntityMetaMapByentityIdAndType(WebsiteUtility.CurrentUserToken, fileId, fileType, 0, out eDoc2Entitymetamaplist);
             if (eDoc2Entitymetamaplist!=null && eDoc2Entitymetamaplist.Count > 0)
             {
                 foreach (EDoc2Entitymetamap eDoc2Entitymetamap in eDoc2Entitymetamaplist)
@@ -1100,7 +1101,7 @@ namespace MelvoZa.Website.WebControls
                     {"CoreId",indexCore.CoreId},
                     {"CoreName",indexCore.CoreName},
                     {"CoreState",indexCore.CoreState},
-                    {"CoreMaxcount",indexCore.CoreMaxcount},
+                    {"CoreMaxcount",indexCore.CoreMaxCount},
                     {"SiteId",indexCore.SiteId},
                     
             };
@@ -1257,7 +1258,7 @@ namespace MelvoZa.Website.WebControls
             try
             {
                 FileData file = null;
-                if (WebsiteUtility.Instance.DocumentManagement.GetFileById(ref file, int.Parse(strFileId)) == 0 && file != null && file.IsDeleted == false)
+                if (WebsiteUtility.Instance.DocumentManagement.GetFileById(out file, int.Parse(strFileId)) == 0 && file != null && file.IsDeleted == false)
                 {
                     file.FileContent = Cryptography.DecodingFromBase64(strFileContent);
                     if (!string.IsNullOrWhiteSpace(ESClientProvider.GetESSearchClient().Index<FileData>("file", file, dt => dt.FileId.ToString(), true)))
