@@ -27,5 +27,10 @@ namespace MelvoZa.Api
         public double FileNumStr { get; set; }
         public string FileCode { get; set; }
         public DateTime? FileExpirationTime { get; set; }
+
+        /// <summary>
+        /// The name again, for the suggestions of names (field filename_suggest).
+        /// </summary>
+        public string FileName_Suggest { get; set; }
     }
 }

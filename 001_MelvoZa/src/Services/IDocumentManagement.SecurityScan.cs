@@ -1,4 +1,3 @@
-using MelvoZa.Api;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
