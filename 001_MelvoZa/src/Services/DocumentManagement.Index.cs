@@ -22,6 +22,7 @@ namespace MelvoZa.Services
         public int GetFileById(out FileData fileData, int fileId)
         {
             DmsFileDataEntity file = _instance.DataProviderManager.DmsFileDataProvider.SelectByPrimaryKeys(fileId);
+            DmsFileVerDataEntity current = file == null ? null : _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(file.FileCurVerId);
             fileData = file == null ? null : new FileData
             {
                 FileId = file.FileId,
@@ -37,6 +38,10 @@ namespace MelvoZa.Services
                 FileCreateOperator = file.FileCreateOperator,
                 FileModifyTime = file.FileModifyTime,
                 IsDeleted = file.IsDeleted,
+                FileModifyOperator = file.FileModifyOperator,
+                SecurityLevelId = file.SecurityLevelId,
+                SecurityLevelName = GetSecurityLevel(file.SecurityLevelId, out string levelName) == (int)EDocErrorCode.Success ? levelName : null,
+                FileNumStr = current == null ? 0 : double.Parse(current.FileVerNum + "." + current.FileSubVerNum, System.Globalization.CultureInfo.InvariantCulture),
                 FileContent = SearchManagement.TextExtensions.Contains((file.FileExtName ?? "").ToLowerInvariant()) ? ReadText(file.FileCurVerId) : null
             };
             return file == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
