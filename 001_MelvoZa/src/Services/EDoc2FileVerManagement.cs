@@ -42,9 +42,19 @@ namespace MelvoZa.Services
             return EDoc2WebCode.OK;
         }
 
+        /// <summary>
+        /// Ends the upload of a version: a new file's first version makes the file normal; another becomes the
+        /// file's current version with that size.
+        /// </summary>
         public int Complete(string token, bool isNewFile, long fileSize, int fileVerId, int regionId)
         {
-            throw new System.NotImplementedException();
+            DmsFileVerDataEntity fileVer = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            if (fileVer == null)
+            {
+                return EDoc2WebCode.DS_FileNotFound;
+            }
+            return isNewFile ? _instance.DocumentManagement.SetFileStateNormal(token, fileVer.FileId)
+                : _instance.DocumentManagement.CompleteFileverForStrategyUpdate(token, fileVer.FileId, fileVerId, fileSize, EdocFileVerUpdateStrategy.None);
         }
 
         /// <summary>
