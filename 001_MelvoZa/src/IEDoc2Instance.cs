@@ -25,6 +25,8 @@ namespace MelvoZa
 
         int TopTeamFolderId { get; }
 
+        int TopPersonalFolderId { get; }
+
         IAccessControlModule AccessControlModule { get; }
 
         IConversionManagement ConversionManagement { get; }
@@ -104,8 +106,6 @@ namespace MelvoZa
         /// The folder that holds the teams' folders.
         /// </summary>
         int TeamRootFolderId { get; }
-
-        int TopPersonalFolderId { get; }
 
         IAnnotationManagement AnnotationManagement { get; }
 

@@ -42,7 +42,7 @@ namespace MelvoZa.Services
         public int IndexFile(int fileId)
         {
             FileData data = null;
-            _instance.DocumentManagement.GetFileById(ref data, fileId);
+            _instance.DocumentManagement.GetFileById(out data, fileId);
             if (data == null)
             {
                 return (int)EDocErrorCode.Unsuccessful;

@@ -411,7 +411,7 @@ namespace MelvoZa.Website.WebControls
                 int.TryParse(strFileId, out fileId);
             }
             FileData file = null;
-            int ret = WebsiteUtility.Instance.DocumentManagement.GetFileById(ref file, fileId);
+            int ret = WebsiteUtility.Instance.DocumentManagement.GetFileById(out file, fileId);
             if (file != null)
             {
                 result["file"] = JsonConvert.SerializeObject(file);
@@ -1258,7 +1258,7 @@ namespace MelvoZa.Website.WebControls
             try
             {
                 FileData file = null;
-                if (WebsiteUtility.Instance.DocumentManagement.GetFileById(ref file, int.Parse(strFileId)) == 0 && file != null && file.IsDeleted == false)
+                if (WebsiteUtility.Instance.DocumentManagement.GetFileById(out file, int.Parse(strFileId)) == 0 && file != null && file.IsDeleted == false)
                 {
                     file.FileContent = Cryptography.DecodingFromBase64(strFileContent);
                     if (!string.IsNullOrWhiteSpace(ESClientProvider.GetESSearchClient().Index<FileData>("file", file, dt => dt.FileId.ToString(), true)))
