@@ -88,6 +88,17 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task AFileWithCodeRulesIsListedAmongTheFileTemplates()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "template.docx");
+            await server.WebCoreAsync("FileManager", "SetFileTemplateCodeGenRules", token, ("fileId", fileId.ToString()), ("tempCodeGenRules", "[{\"part\":\"DOC-\"}]"));
+            JsonElement templates = await server.WebCoreAsync("WebClient", "GetFileTemplateList", token);
+            Assert.Equal(0, templates.GetProperty("result").GetInt32());
+            Assert.Contains(templates.GetProperty("fileTemplate").EnumerateArray(), t => t.GetProperty("TemplateName").GetString().EndsWith("template.docx"));
+        }
+
+        [Fact]
         public async Task TheAdministratorIsCheckedAsAdministrator()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
