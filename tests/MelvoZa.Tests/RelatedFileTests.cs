@@ -132,5 +132,43 @@ namespace MelvoZa.Tests
             Assert.Equal(0, (await WebClientAsync(token, "FileVersionCompareTypeCheck", ("fileName", "notes.TXT"))).GetProperty("result").GetInt32());
             Assert.Equal(1, (await WebClientAsync(token, "FileVersionCompareTypeCheck", ("fileName", "movie.mp4"))).GetProperty("result").GetInt32());
         }
+    
+
+        [Fact]
+        public async Task TagsAreSetListedAndDeletedButNotPastTheLimit()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "tagged");
+
+            JsonElement set = await WebClientAsync(token, "SetFileTags", ("fileId", fileId.ToString()), ("insertData", "red, blue,red"), ("deleteData", ""));
+            JsonElement[] tags = (await WebClientAsync(token, "GetFileTags", ("fileId", fileId.ToString()))).GetProperty("tags").EnumerateArray().ToArray();
+            await WebClientAsync(token, "DeleteFileTags", ("fileId", fileId.ToString()), ("tagsId", tags[0].GetProperty("TagId").GetString()));
+            object limit = await server.ExecuteScalarAsync("select CfgValue from DmsInstanceCfg where CfgName = 'fileTagsLimit'");
+            string names = string.Join(",", Enumerable.Range(0, limit == null ? 5 : Convert.ToInt32(limit)).Select(i => "t" + i));
+            JsonElement tooMany = await WebClientAsync(token, "SetFileTags", ("fileId", fileId.ToString()), ("insertData", names), ("deleteData", ""));
+            JsonElement after = await WebClientAsync(token, "GetFileTags", ("fileId", fileId.ToString()));
+
+            Assert.Equal(0, set.GetProperty("result").GetInt32());
+            Assert.Equal(new[] { "red", "blue" }, tags.Select(t => t.GetProperty("TagName").GetString()));
+            Assert.True(tooMany.GetProperty("outlimit").GetBoolean());
+            Assert.Equal(new[] { "blue" }, after.GetProperty("tags").EnumerateArray().Select(t => t.GetProperty("TagName").GetString()));
+            Assert.Equal(5401, (await WebClientAsync(token, "SetFileTags", ("fileId", "999999"), ("insertData", "x"), ("deleteData", ""))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task CheckedOutFileIsPendingCheckInAndAnAttachmentIsListed()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "pending");
+            int attached = await UploadAsync(token, "appendix");
+            await server.WebCoreAsync("VersionManager", "CheckOutFile", token, ("fileId", fileId.ToString()));
+            await WebClientAsync(token, "CreateAttachFile", ("fileId", fileId.ToString()), ("attachFileId", attached.ToString()), ("attachType", "1"));
+
+            JsonElement pending = await WebClientAsync(token, "GetPendingCheckinFiles", ("sortField", "name"), ("sortDesc", "false"));
+            JsonElement attachments = await WebClientAsync(token, "GetAttachFile", ("fileId", fileId.ToString()), ("currentPage", "1"), ("pageSize", "10"));
+
+            Assert.Contains(fileId, pending.GetProperty("files").EnumerateArray().Select(f => f.GetProperty("id").GetInt32()));
+            Assert.Equal(attached, attachments.GetProperty("attachFile")[0].GetProperty("id").GetInt32());
+        }
     }
 }

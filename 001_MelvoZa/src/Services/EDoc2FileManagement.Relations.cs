@@ -154,12 +154,17 @@ namespace MelvoZa.Services
 
         public int CalculatePermission(int userId, IEDoc2File file, out int currentPerm)
         {
-            throw new NotImplementedException();
+            return CalculatePermission(userId, file, out currentPerm, string.Empty);
         }
 
+        /// <summary>
+        /// The user's permission on the file, as the permission module works it out (shareCode is not read: no share
+        /// grants it).
+        /// </summary>
         public int CalculatePermission(int userId, IEDoc2File file, out int currentPerm, string shareCode)
         {
-            throw new NotImplementedException();
+            currentPerm = _instance.PermModule.DocPermCalculator.CalculateFilePerm(file, userId);
+            return (int)EDocErrorCode.Success;
         }
     }
 }
