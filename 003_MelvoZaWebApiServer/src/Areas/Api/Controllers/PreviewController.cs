@@ -1,5 +1,4 @@
 using MelvoZa.Document;
-using MelvoZa.SearchEngine;
 using MelvoZa.WebApiServer.Controllers;
 using Microsoft.AspNetCore.Mvc;
 
