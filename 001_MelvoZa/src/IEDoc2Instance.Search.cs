@@ -5,5 +5,9 @@ namespace MelvoZa
     public partial interface IEDoc2Instance
     {
         IContentAnalyzerManagement ContentAnalyzerManagement { get; }
+
+        IOCRManagement OCRManagement { get; }
+
+        int TopAttachFolderId { get; }
     }
 }

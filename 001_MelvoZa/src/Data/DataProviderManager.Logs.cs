@@ -9,5 +9,11 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsFolderAnalyzerDataEntity> DmsFolderAnalyzerDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderAnalyzerDataEntity>();
 
         public DataProviderBase<DataEntities.DmsCAnalyzerStateDataEntity> DmsCAnalyzerStateDataProvider { get; } = new DataProviderBase<DataEntities.DmsCAnalyzerStateDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsOCRTypeDataEntity> DmsOCRTypeDataProvider { get; } = new DataProviderBase<DataEntities.DmsOCRTypeDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsOCRStrategyDataEntity> DmsOCRStrategyDataProvider { get; } = new DataProviderBase<DataEntities.DmsOCRStrategyDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsOCRTaskDataEntity> DmsOCRTaskDataProvider { get; } = new DataProviderBase<DataEntities.DmsOCRTaskDataEntity>();
     }
 }

@@ -13,6 +13,11 @@ namespace MelvoZa.Document
         MajorUpgrade = 2,
         MinorUpgrade = 3,
         PublishMajorVersion = 4,
-        Publish = 4
+        Publish = 4,
+
+        /// <summary>
+        /// The version made elsewhere (such as OCR's result) joins the file as its new current version.
+        /// </summary>
+        CopyToAnother = 5
     }
 }

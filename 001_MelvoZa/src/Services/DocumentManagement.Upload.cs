@@ -233,6 +233,16 @@ namespace MelvoZa.Services
             {
                 return EDoc2WebCode.DS_TokenInvalid;
             }
+            return CreateFileVerOf(regionId, userId, fileId, length, fileName, fileExtName, minor, out fileVerValueInfo);
+        }
+
+        /// <summary>
+        /// A new uploading version of the file made by the user (major, or minor when asked); DS_FileCheckedOut when
+        /// another user has the file checked out.
+        /// </summary>
+        internal int CreateFileVerOf(int regionId, int userId, int fileId, long length, string fileName, string fileExtName, bool minor, out FileVerValueInfo fileVerValueInfo)
+        {
+            fileVerValueInfo = null;
             DmsFileDataEntity file = GetFileEntity(fileId);
             if (file == null)
             {

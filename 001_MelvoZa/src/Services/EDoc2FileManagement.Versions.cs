@@ -165,6 +165,14 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// Checks the file out to the token's user (the operator named), as CheckOutFileVersion(token, fileId).
+        /// </summary>
+        public int CheckOutFileVersion(string token, int operatorId, string operatorName, IEDoc2File file)
+        {
+            return CheckOutFileVersion(token, file.FileId);
+        }
+
+        /// <summary>
         /// Checks the file in: the user's check-out ends, and the remark is set on the current version.
         /// </summary>
         public int CheckInFileVersion(string token, string remark, int fileId, DateTime? modifyTime)

@@ -22,9 +22,15 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy)
+        /// <summary>
+        /// A new major version of the file made by the operator, whatever the operator's permissions (the caller has
+        /// checked them or acts for the system); its name and extension are the ones given.
+        /// </summary>
+        public int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy = null)
         {
-            throw new NotImplementedException();
+            fileVer = null;
+            int result = ((DocumentManagement)_instance.DocumentManagement).CreateFileVerOf(regionId, operatorId, file.FileId, fileLength, fileName, fileExtName, false, out FileAgent.FileVerValueInfo created);
+            return result == (int)Common.EDocErrorCode.Success ? _instance.DocumentManagement.GetFileVerById(created.FileVerId, out fileVer) : result;
         }
 
         public int CalculatePermission(string token, int fileId, out int currentPerm)

@@ -24,9 +24,11 @@ namespace MelvoZa.Services
 
         int CheckOutFileVersion(string token, int fileId);
 
+        int CheckOutFileVersion(string token, int operatorId, string operatorName, IEDoc2File file);
+
         int AdminUndoCheckedOutFileVersion(string token, int fileId);
 
-        int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy);
+        int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy = null);
 
         int CalculatePermission(string token, int fileId, out int currentPerm);
 

@@ -366,7 +366,7 @@ namespace MelvoZa.Website.WebControls
             var token = OrgServiceFactory.AuthenticationService.SignIn(new MelvoZa.Dto.Org.AuthenticationInfo() { Account = account }, new MelvoZa.Dto.Org.AuthenticationClientInfo() { ClientType = Dto.Org.AuthenticationClientType.Other, IP = "127.0.0.1" });
             WebsiteUtility.Instance.DocumentManagement.GetFileVerById(fileverid2, 2, out IEDoc2FileVer ent);
             resultint = WebsiteUtility.Instance.DocumentManagement.CompleteFileverForStrategyUpdate(token, fileid, ent.File_VerId, ent.File_Size,
-                Api.Document.EdocFileVerUpdateStrategy.CopyToAnother, null, null, null, null, null);
+                EdocFileVerUpdateStrategy.CopyToAnother, null, null, null, null, null);
             result["result"] = resultint;
         }
 

@@ -1,0 +1,11 @@
+using MelvoZa.OCR;
+
+namespace MelvoZa.Data.DataEntities
+{
+    /// <summary>
+    /// The OCR types (table DmsOCRType).
+    /// </summary>
+    public class DmsOCRTypeDataEntity : EDoc2OCRType
+    {
+    }
+}
