@@ -8,6 +8,8 @@ namespace MelvoZa.Api
     public class FileData
     {
         public int FileId { get; set; }
+
+        public int FileVerId { get; set; }
         public string FileName { get; set; }
         public string FileExtName { get; set; }
         public string FilePath { get; set; }
@@ -19,5 +21,10 @@ namespace MelvoZa.Api
         public DateTime FileModifyTime { get; set; }
         public bool IsDeleted { get; set; }
         public string FileContent { get; set; }
+
+        /// <summary>
+        /// The name again, for the suggestions of names (field filename_suggest).
+        /// </summary>
+        public string FileName_Suggest { get; set; }
     }
 }

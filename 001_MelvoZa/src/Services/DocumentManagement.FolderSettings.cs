@@ -30,9 +30,21 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Keeps the counted size and the counts of the folders and files directly in it on the folder.
+        /// </summary>
         public int SetFolderSize(int folderId, IFolderSizeChildCacheEntity folderSize)
         {
-            throw new NotImplementedException();
+            Data.DataEntities.DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return Common.EDoc2WebCode.DS_FolderNotFound;
+            }
+            folder.FolderSize = folderSize.FolderSize;
+            folder.FolderChildFoldersCount = folderSize.ChildFolderCurr;
+            folder.FolderChildFilesCount = folderSize.ChildFileCurr;
+            _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+            return (int)Common.EDocErrorCode.Success;
         }
 
         /// <summary>
@@ -50,14 +62,30 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// The text of a version of a file whose kind is text (as the search index reads it); "EX:" and a code when
+        /// its kind isn't, or its content isn't stored.
+        /// </summary>
         public int GetFileVersionContent(string token, int fileVerId, out string content)
         {
-            throw new NotImplementedException();
+            content = null;
+            int result = CheckToken(token);
+            Data.DataEntities.DmsFileVerDataEntity version = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            if (result == (int)Common.EDocErrorCode.Success)
+            {
+                content = version == null ? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById
+                    : FileVersionContentTypeCheck(version.FileVerExtName) != 0 ? "EX:" + (int)Common.EDocErrorCode.InvalidArgument
+                    : ReadText(fileVerId) ?? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById;
+            }
+            return result;
         }
 
+        /// <summary>
+        /// 0 when versions of files of the extension (".txt") compare as text, else 1.
+        /// </summary>
         public int FileVersionContentTypeCheck(string extension)
         {
-            throw new NotImplementedException();
+            return SearchManagement.TextExtensions.Contains((extension ?? string.Empty).ToLowerInvariant()) ? 0 : 1;
         }
 
         public int GetDissolvedTeamFolderChildren(string token, int folderId, int docViewId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out List<DocView.DocViewInfo> docViewInfos, out IDocListInfo docList)
@@ -80,9 +108,13 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The size limit a new team folder gets (the instance's setting).
+        /// </summary>
         public int GetTeamFolderMaxSizeDefault(string token, ref long maxSize)
         {
-            throw new NotImplementedException();
+            maxSize = _instance.InstanceConfiguration.TeamContentLibDefaultSize;
+            return CheckToken(token);
         }
 
         public int SetFilePermissions(string token, int fileId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)

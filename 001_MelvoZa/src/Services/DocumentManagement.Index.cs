@@ -19,13 +19,15 @@ namespace MelvoZa.Services
         /// The file's record for the search index, with the text of its current version for a text file (null when
         /// there is no such file).
         /// </summary>
-        public int GetFileById(ref FileData fileData, int fileId)
+        public int GetFileById(out FileData fileData, int fileId)
         {
             DmsFileDataEntity file = _instance.DataProviderManager.DmsFileDataProvider.SelectByPrimaryKeys(fileId);
             fileData = file == null ? null : new FileData
             {
                 FileId = file.FileId,
+                FileVerId = file.FileCurVerId,
                 FileName = file.FileName,
+                FileName_Suggest = file.FileName,
                 FileExtName = file.FileExtName,
                 FilePath = file.FilePath,
                 ParentFolderId = file.ParentFolderId,

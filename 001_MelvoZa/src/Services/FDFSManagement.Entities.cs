@@ -157,15 +157,12 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The stored versions of the region whose data has the given MD5.
+        /// The stored files of the region that a version with data of the given MD5 could share: none, as each
+        /// version's data is a stored file of its own (no single-instance storage).
         /// </summary>
         public int GetFileEntityInfoByFileMd5AndAreaId(string fileMd5, int regionId, out List<EDoc2FileEntityInfo> fileEntityInfos)
         {
-            fileEntityInfos = _instance.DataProviderManager.RegionStorageDataProvider.Query(s => s.RegionId == regionId).OrderBy(s => s.StorageId)
-                .SelectMany(s => (Directory.Exists(Path.Combine(s.StoragePath, "files")) ? Directory.GetFiles(Path.Combine(s.StoragePath, "files")) : new string[0])
-                    .Where(f => string.Equals(Md5Of(f), fileMd5, System.StringComparison.OrdinalIgnoreCase))
-                    .Select(f => new EDoc2FileEntityInfo { FileEntityId = Path.GetRelativePath(s.StoragePath, f), StorageId = s.StorageId, FileSize = new FileInfo(f).Length }))
-                .ToList();
+            fileEntityInfos = new List<EDoc2FileEntityInfo>();
             return (int)EDocErrorCode.Success;
         }
 

@@ -4,7 +4,7 @@ namespace MelvoZa.Services
 {
     public partial interface IDocumentManagement
     {
-        int GetFileById(ref FileData fileData, int fileId);
+        int GetFileById(out FileData fileData, int fileId);
 
         int UpdateFileIndexState(int fileId, int indexState);
     }

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.KnowledgeMap;
@@ -6,6 +9,29 @@ namespace MelvoZa.Services
 {
     public partial class SystemManagement
     {
+        /// <summary>
+        /// A plan that runs by its periods from the time given, with no end.
+        /// </summary>
+        public int CreatePlan(string token, DateTime execTime, string planName, int planPeriods, ref int planId)
+        {
+            int result = CreatePlan(token, execTime, planName, planPeriods, 0, string.Empty, execTime, DateTime.MaxValue.Date, out int id);
+            planId = id;
+            return result;
+        }
+
+        /// <summary>
+        /// Changes the time, name and periods of the plan; it keeps its interval, configuration and dates.
+        /// </summary>
+        public int ChangePlan(string token, int planId, DateTime execTime, string planName, int planPeriods)
+        {
+            DmsPlanDataEntity plan = _instance.DataProviderManager.DmsPlanDataProvider.SelectByPrimaryKeys(planId);
+            if (plan == null)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            return ChangePlan(token, planId, execTime, planName, planPeriods, plan.PlanSpace, plan.PlanConfig, plan.StartDate, plan.EndDate);
+        }
+
         /// <summary>
         /// Deletes the tasks of that name.
         /// </summary>
@@ -20,13 +46,20 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The node of the knowledge map (table DmsMapNode); Unsuccessful when there is none.
+        /// The node of the knowledge map, with the token's user's permission on it as GetMapChildNodes works it out;
+        /// Unsuccessful when there is none.
         /// </summary>
         public int GetMapNodeById(string token, int mnId, out IMapNodeEntity map)
         {
             DmsMapNodeDataEntity e = _instance.DataProviderManager.DmsMapNodeDataProvider.SelectByPrimaryKeys(mnId);
-            map = e == null ? null : new IMapNodeEntity { MnId = e.MnId, MnName = e.MnName, MnType = e.MnType, MnData = e.MnData, MnParentId = e.MnParentId, UserId = e.UserId };
-            return e == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
+            map = null;
+            if (e == null)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            GetMapChildNodes(token, e.MnParentId, 0, out List<IMapNodeEntity> siblings);
+            map = siblings.First(n => n.MnId == mnId);
+            return (int)EDocErrorCode.Success;
         }
     }
 }
