@@ -20,13 +20,14 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task NewFilesChartCountsTodaysFilesAndTheirSizeAndCarriesThemForward()
+        public async Task NewFilesChartCountsTodaysFilesOfTheFolderTreeAndTheirSizeAndCarriesThemForward()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             JsonElement created = await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "chart " + Guid.NewGuid().ToString("N")));
             int folderId = created.GetProperty("folder").GetProperty("id").GetInt32();
             await server.UploadAsync(token, folderId, "c1.txt", new byte[11]);
-            await server.UploadAsync(token, folderId, "c2.txt", new byte[25]);
+            int subfolderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", folderId.ToString()), ("name", "sub"))).GetProperty("folder").GetProperty("id").GetInt32();
+            await server.UploadAsync(token, subfolderId, "c2.txt", new byte[25]);
             string tomorrow = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd");
 
             JsonElement week = await server.WebCoreAsync("RptfileChart", "NewFilesInFolderChart", token, ("folderId", folderId.ToString()), ("tNew", "1"), ("type", "1"));
@@ -42,6 +43,7 @@ namespace MelvoZa.Tests
             Assert.Equal(3, next.Length);
             Assert.All(next, d => Assert.Equal(2, d.GetProperty("FilePercent").GetInt32()));
             Assert.Equal(2, counts.GetProperty("fileListChart")[0].GetProperty("NewFileListCount").GetInt32());
+            Assert.Equal(2, counts.GetProperty("fileListChart")[0].GetProperty("FileCount").GetInt32());
         }
     }
 }

@@ -260,7 +260,7 @@ namespace MelvoZa.Services
                 return new List<DmsFileDataEntity>();
             }
             string path = folder.FolderPath, below = folder.FolderPath + "\\";
-            return _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading && (f.FilePath == path || f.FilePath.StartsWith(below))).ToList();
+            return _instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading).Where(f => f.FilePath == path || f.FilePath.StartsWith(below)).ToList();
         }
 
         private static Func<DmsFileDataEntity, bool> FileFilter(string field, string comparison, string value)
