@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -76,15 +77,52 @@ namespace MelvoZa.Tests
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string code = "I" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var workbook = new HSSFWorkbook();
-            ISheet sheet = workbook.CreateSheet("Departments");
-            string[][] rows =
-            {
+            string file = await UploadSheetAsync(token,
                 new[] { "Department name", "Department code", "Parent department code", "Manager position name", "Manager position code", "Remark" },
                 new[] { "Imported", code, "", "Imported manager", code + "M", "" },
                 new[] { "Imported child", code + "C", code, "", "", "" },
-                new[] { "Orphan", code + "O", "no-such-code", "", "", "" }
-            };
+                new[] { "Orphan", code + "O", "no-such-code", "", "", "" });
+
+            JsonElement imported = await AdminAsync(token, "ImportDepartment?tempFileName=" + file);
+            ISheet exported = await DownloadSheetAsync(token, "DownloadDepartmentImportFile?fill=1");
+            var exportedRows = Enumerable.Range(1, exported.LastRowNum).Select(exported.GetRow).ToList();
+
+            Assert.Equal(new[] { 1, 0, 0 }, imported.GetProperty("data").EnumerateArray().Select(r => r.GetProperty("importResult").GetInt32()));
+            IRow child = exportedRows.Single(r => r.GetCell(1).StringCellValue == code + "C");
+            Assert.Equal(code, child.GetCell(2).StringCellValue);
+            Assert.Equal("Imported manager", exportedRows.Single(r => r.GetCell(1).StringCellValue == code).GetCell(3).StringCellValue);
+        }
+
+        [Fact]
+        public async Task UserSheetIsImportedAndTheUsersOfItsPositionExported()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string code = "U" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var tree = new HttpRequestMessage(HttpMethod.Get, "/Admin/Position/OrgTree");
+            tree.Headers.Add("Cookie", "token=" + token);
+            string top = JsonDocument.Parse(await (await server.Client.SendAsync(tree)).Content.ReadAsStringAsync()).RootElement[0].GetProperty("id").GetString();
+            var create = new HttpRequestMessage(HttpMethod.Post, "/Admin/Position/Create") { Content = new FormUrlEncodedContent(new Dictionary<string, string> { ["json"] = "{\"name\":\"Importer\",\"code\":\"" + code + "\",\"parentId\":\"" + top + "\"}" }) };
+            create.Headers.Add("Cookie", "token=" + token);
+            await server.Client.SendAsync(create);
+            string file = await UploadSheetAsync(token,
+                new[] { "dept", "positionName", "positionCode", "name", "account", "code", "gender", "email", "telephone", "mobile", "birthday", "personFolderSize" },
+                new[] { "", "", code, "Ann", code + "a", code + "a", "F", "", "", "", "1990-01-02", "" },
+                new[] { "", "", code, "Bob", code + "b", code + "b", "M", "", "", "", "", "" },
+                new[] { "", "", code, "No account", "", code + "c", "", "", "", "", "", "" });
+            JsonElement imported = await AdminAsync(token, "ImportUsers?tempFileName=" + file);
+            string position = (string)await server.ExecuteScalarAsync($"SELECT ID FROM PositionModel WHERE Code = '{code}'");
+
+            ISheet exported = await DownloadSheetAsync(token, "ExportUsers?json=" + Uri.EscapeDataString("{\"orgId\":\"" + position + "\",\"orgType\":4}"));
+
+            Assert.Equal(new[] { 1, 0, 0 }, imported.GetProperty("data").EnumerateArray().Select(r => r.GetProperty("importResult").GetInt32()));
+            Assert.Equal(new[] { code + "a", code + "b" }, Enumerable.Range(1, exported.LastRowNum).Select(r => exported.GetRow(r).GetCell(4).StringCellValue).OrderBy(a => a));
+            Assert.Equal(code, exported.GetRow(1).GetCell(2).StringCellValue);
+        }
+
+        private async Task<string> UploadSheetAsync(string token, params string[][] rows)
+        {
+            var workbook = new HSSFWorkbook();
+            ISheet sheet = workbook.CreateSheet("Import");
             for (int r = 0; r < rows.Length; r++)
             {
                 IRow row = sheet.CreateRow(r);
@@ -95,21 +133,17 @@ namespace MelvoZa.Tests
             }
             var stream = new MemoryStream();
             workbook.Write(stream);
-            var upload = new HttpRequestMessage(HttpMethod.Post, "/Admin/Org/UploadImportFile") { Content = new MultipartFormDataContent { { new ByteArrayContent(stream.ToArray()), "txtUploadFileBox", "departments.xls" } } };
+            var upload = new HttpRequestMessage(HttpMethod.Post, "/Admin/Org/UploadImportFile") { Content = new MultipartFormDataContent { { new ByteArrayContent(stream.ToArray()), "txtUploadFileBox", "import.xls" } } };
             upload.Headers.Add("Cookie", "token=" + token);
             string location = (await server.Client.SendAsync(upload)).Headers.Location.ToString();
-            string file = location.Substring(location.IndexOf("tempFileName=") + 13);
+            return location.Substring(location.IndexOf("tempFileName=") + 13);
+        }
 
-            JsonElement imported = await AdminAsync(token, "ImportDepartment?tempFileName=" + file);
-            var export = new HttpRequestMessage(HttpMethod.Get, "/Admin/Org/DownloadDepartmentImportFile?fill=1");
-            export.Headers.Add("Cookie", "token=" + token);
-            ISheet exported = new HSSFWorkbook(await (await server.Client.SendAsync(export)).Content.ReadAsStreamAsync()).GetSheetAt(0);
-            var exportedRows = Enumerable.Range(1, exported.LastRowNum).Select(exported.GetRow).ToList();
-
-            Assert.Equal(new[] { 1, 0, 0 }, imported.GetProperty("data").EnumerateArray().Select(r => r.GetProperty("importResult").GetInt32()));
-            IRow child = exportedRows.Single(r => r.GetCell(1).StringCellValue == code + "C");
-            Assert.Equal(code, child.GetCell(2).StringCellValue);
-            Assert.Equal("Imported manager", exportedRows.Single(r => r.GetCell(1).StringCellValue == code).GetCell(3).StringCellValue);
+        private async Task<ISheet> DownloadSheetAsync(string token, string action)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, "/Admin/Org/" + action);
+            request.Headers.Add("Cookie", "token=" + token);
+            return new HSSFWorkbook(await (await server.Client.SendAsync(request)).Content.ReadAsStreamAsync()).GetSheetAt(0);
         }
 
         private async Task<JsonElement> AdminAsync(string token, string action, params (string Name, string Value)[] values)
