@@ -56,20 +56,23 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task UsersOfADepartmentAreListed()
+        public async Task UsersOfADepartmentAreListedInTheOrderAsked()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string name = "Listed" + Guid.NewGuid().ToString("N").Substring(0, 6);
             int department = (await server.WebCoreAsync("OrgnizationManager", "InsertDepartment", token, ("ParentDeptId", "1"), ("name", name), ("level", "0")))
                 .GetProperty("department").GetProperty("id").GetInt32();
             string account = "l" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            await server.ExecuteAsync($"INSERT INTO UserModel (ID, Account, Name, Status, Role, Gender, PasswordWrongCount, EnablePersonFolder, MaxFolderSzie, PasswordLastChangeTime, CreateTime, MainDepartmentId) "
-                + $"SELECT '{Guid.NewGuid():N}', '{account}', '{account}', 0, 0, 0, 0, 0, 0, NOW(), NOW(), ID FROM DepartmentModel WHERE IdentityId = {department}");
+            foreach (string suffix in new[] { "a", "b" })
+            {
+                await server.ExecuteAsync($"INSERT INTO UserModel (ID, Account, Name, Status, Role, Gender, PasswordWrongCount, EnablePersonFolder, MaxFolderSzie, PasswordLastChangeTime, CreateTime, MainDepartmentId) "
+                    + $"SELECT '{Guid.NewGuid():N}', '{account + suffix}', '{suffix + account}', 0, 0, 0, 0, 0, 0, NOW(), NOW(), ID FROM DepartmentModel WHERE IdentityId = {department}");
+            }
             string departmentId = (string)await server.ExecuteScalarAsync($"SELECT ID FROM DepartmentModel WHERE IdentityId = {department}");
 
-            JsonElement users = await AdminAsync(token, "GetUsers", ("orgId", departmentId), ("orgType", "2"), ("page", "1"), ("rows", "10"));
+            JsonElement users = await AdminAsync(token, "GetUsers", ("orgId", departmentId), ("orgType", "2"), ("page", "1"), ("rows", "10"), ("sort", "account"), ("order", "desc"));
 
-            Assert.Equal(account, Assert.Single(users.GetProperty("rows").EnumerateArray()).GetProperty("account").GetString());
+            Assert.Equal(new[] { account + "b", account + "a" }, users.GetProperty("rows").EnumerateArray().Select(u => u.GetProperty("account").GetString()));
         }
 
         [Fact]

@@ -377,8 +377,34 @@ namespace MelvoZa.Core.Services.Organization
         /// </summary>
         public PageResult<IList<UserInfo>> GetUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize)
         {
-            return Page(FindUsers(queryInfo), pageIndex, pageSize);
+            IEnumerable<UserModel> users = FindUsers(queryInfo);
+            Func<UserModel, object> key;
+            if (UserOrders.TryGetValue(queryInfo.OrderBy, out key))
+            {
+                users = queryInfo.Descending ? users.OrderByDescending(key) : users.OrderBy(key);
+            }
+            return Page(users, pageIndex, pageSize);
         }
+
+        /// <summary>
+        /// The column of the users that each order of a user list sorts by; the others keep the users' own order.
+        /// </summary>
+        private static readonly Dictionary<OrganizationOrder, Func<UserModel, object>> UserOrders = new Dictionary<OrganizationOrder, Func<UserModel, object>>
+        {
+            [OrganizationOrder.Name] = u => u.Name, [OrganizationOrder.UserNameAZAsc] = u => u.Name,
+            [OrganizationOrder.Account] = u => u.Account, [OrganizationOrder.UserAccountAZAsc] = u => u.Account,
+            [OrganizationOrder.Code] = u => u.Code, [OrganizationOrder.UserNumberAZAsc] = u => u.Code,
+            [OrganizationOrder.Email] = u => u.Email, [OrganizationOrder.UserEmailAZAsc] = u => u.Email,
+            [OrganizationOrder.Birthday] = u => u.Birthday, [OrganizationOrder.UserBirthday] = u => u.Birthday,
+            [OrganizationOrder.ExpirationTime] = u => u.ExpirationDate, [OrganizationOrder.UserEndTimeAZAsc] = u => u.ExpirationDate,
+            [OrganizationOrder.Fax] = u => u.Fax, [OrganizationOrder.UserFaxAZAsc] = u => u.Fax,
+            [OrganizationOrder.Gender] = u => u.Gender, [OrganizationOrder.UserGenderAZAsc] = u => u.Gender,
+            [OrganizationOrder.Mobile] = u => u.Mobile, [OrganizationOrder.UserMobileAZAsc] = u => u.Mobile,
+            [OrganizationOrder.Telephone] = u => u.Telephone, [OrganizationOrder.UserTelAZAsc] = u => u.Telephone,
+            [OrganizationOrder.Status] = u => u.Status, [OrganizationOrder.UserStatusAZAsc] = u => u.Status,
+            [OrganizationOrder.MainPositionId] = u => u.MainPositionId, [OrganizationOrder.UserUserPositionAZAsc] = u => u.MainPositionId,
+            [OrganizationOrder.UserDeptIdAZAsc] = u => u.MainDepartmentId, [OrganizationOrder.UserMaxFolderSizeAZAsc] = u => u.MaxFolderSzie
+        };
 
         /// <summary>
         /// All the users whose name or account holds the text, as one page.
