@@ -22,6 +22,49 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task AFileCommentIsRepliedToListedAndDeletedWithItsRepliesOnlyByItsAuthor()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "commented.txt");
+
+            JsonElement added = await server.WebCoreAsync("WebClient", "AddFileComment", token, ("fId", fileId.ToString()), ("entryType", "2"), ("commentContent", "<b>good</b>"), ("anonymous", "false"));
+            Assert.Equal(0, added.GetProperty("result").GetInt32());
+            int commentId = added.GetProperty("commentId").GetInt32();
+            JsonElement reply = await server.WebCoreAsync("WebClient", "AddFileCommentReply", token, ("entryId", fileId.ToString()), ("entryType", "2"), ("commentContent", "agreed"),
+                ("anonymous", "true"), ("commentParentId", commentId.ToString()));
+            Assert.Equal(0, reply.GetProperty("result").GetInt32());
+
+            JsonElement comments = (await ListAsync(token, fileId)).GetProperty("comments");
+            JsonElement comment = Assert.Single(comments.EnumerateArray());
+            Assert.Equal("&lt;b&gt;good&lt;/b&gt;", comment.GetProperty("Content").GetString());
+            Assert.Equal("admin", comment.GetProperty("CreatorName").GetString());
+            JsonElement answer = Assert.Single(comment.GetProperty("Replies").EnumerateArray());
+            Assert.Equal("", answer.GetProperty("CreatorName").GetString());
+
+            string other = await server.SignInNewUserAsync();
+            Assert.Equal(5, (await DeleteAsync(other, commentId)).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await DeleteAsync(token, commentId)).GetProperty("result").GetInt32());
+            Assert.Empty((await ListAsync(token, fileId)).GetProperty("comments").EnumerateArray());
+            Assert.Equal(0, (await ListAsync(token, fileId)).GetProperty("totalPageNum").GetInt32());
+        }
+
+        [Fact]
+        public async Task AFolderCommentIsAddedAndACommentOnAMissingFileOrAnEmptyOneIsRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await FolderAsync(token);
+            JsonElement added = await server.WebCoreAsync("WebClient", "AddFileComment", token, ("fId", folderId.ToString()), ("entryType", "1"), ("commentContent", "tidy"), ("anonymous", "false"));
+            Assert.Equal(0, added.GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("WebClient", "DelFileComment", token, ("commentId", added.GetProperty("commentId").GetInt32().ToString()), ("entryType", "1"))).GetProperty("result").GetInt32());
+
+            JsonElement missing = await server.WebCoreAsync("WebClient", "AddFileComment", token, ("fId", "987654"), ("entryType", "2"), ("commentContent", "x"), ("anonymous", "false"));
+            Assert.Equal(701, missing.GetProperty("result").GetInt32());
+            Assert.Equal(-1, missing.GetProperty("commentId").GetInt32());
+            JsonElement empty = await server.WebCoreAsync("WebClient", "AddFileComment", token, ("fId", folderId.ToString()), ("entryType", "1"), ("commentContent", " "), ("anonymous", "false"));
+            Assert.Equal(2, empty.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
         public async Task AUserGradesAFileOnceAndTheSumAndCountFollow()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
