@@ -84,6 +84,12 @@ namespace MelvoZa.Tests
             JsonElement withComments = await QueryAsync(token, "GetAnnotationsContainFileComments", fileId, verId, "-1");
             Assert.Equal(3, withComments.GetProperty("data")[0].GetProperty("Comments").GetArrayLength());
 
+            JsonElement plain = await server.WebCoreAsync("WebClient", "GetFileComment", token, ("fId", fileId.ToString()), ("entryType", "2"), ("pageNum", "1"), ("pageSize", "10"));
+            Assert.Empty(plain.GetProperty("comments").EnumerateArray());
+            JsonElement all = await server.WebCoreAsync("WebClient", "GetFileCommentContainsAnnotation", token, ("fId", fileId.ToString()), ("entryType", "2"), ("pageNum", "1"),
+                ("pageSize", "10"), ("curVerId", verId.ToString()));
+            Assert.Equal(2, Assert.Single(all.GetProperty("comments").EnumerateArray()).GetProperty("Replies").GetArrayLength());
+
             JsonElement deleted = await server.WebCoreAsync("WebClient", "DelAnnotationComment", token, ("commentId", first.ToString()));
             Assert.Equal((0, id), (deleted.GetProperty("result").GetInt32(), deleted.GetProperty("annotationId").GetInt32()));
             Assert.Equal(0, (await server.WebCoreAsync("WebClient", "GetAnnotationCommentListByAnnotationId", token, ("annotationId", id.ToString()))).GetProperty("commentList").GetArrayLength());

@@ -48,12 +48,13 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// One page (from 1) of the file's comments, newest first, each with its replies (oldest first) when asked,
+        /// One page (from 1) of the file's comments (those on its annotations left out), newest first, each with its
+        /// replies (oldest first) when asked,
         /// and how many pages they make.
         /// </summary>
         public int GetFileCommentListByFileId(string token, int fileId, int pageNum, int pageSize, ref List<IEDoc2FileComment> comments, ref int totalPageNum, bool withReplies)
         {
-            int result = CommentPage(token, FileEntry, fileId, c => true, pageNum, pageSize, out List<DmsCommentDataEntity> page, out List<DmsCommentDataEntity> replies, ref totalPageNum);
+            int result = CommentPage(token, FileEntry, fileId, c => c.AnnotationId == 0, pageNum, pageSize, out List<DmsCommentDataEntity> page, out List<DmsCommentDataEntity> replies, ref totalPageNum);
             comments = page?.Select(c => ToFileComment(c, withReplies ? replies : null)).ToList();
             return result;
         }
