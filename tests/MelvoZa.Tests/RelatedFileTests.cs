@@ -46,11 +46,14 @@ namespace MelvoZa.Tests
 
             JsonElement created = await WebClientAsync(token, "CreateRelationFile", ("fileId", master.ToString()), ("relatedFileIds", related.ToString()));
             int[] afterCreate = await RelatedAsync(token, master, related);
+            JsonElement exists = await WebClientAsync(token, "IsExistRelation", ("fileIds", $"{master},{related}"));
             await WebClientAsync(token, "DeleteRelationFile", ("fileId", master.ToString()), ("relatedFileId", related.ToString()));
 
             Assert.Equal(0, created.GetProperty("result").GetInt32());
             Assert.Equal(new[] { related }, afterCreate);
+            Assert.Equal(("true", master), (exists.GetProperty("result").GetString(), exists.GetProperty("file").GetProperty("id").GetInt32()));
             Assert.Empty(await RelatedAsync(token, master, related));
+            Assert.Equal("false", (await WebClientAsync(token, "IsExistRelation", ("fileIds", $"{master},{related}"))).GetProperty("result").GetString());
         }
 
         [Fact]

@@ -45,9 +45,18 @@ namespace MelvoZa.Services
             return _instance.EDoc2FolderManagement.GetFolderNamePath(filePath, out namePath);
         }
 
+        /// <summary>
+        /// The metadata type bound to the file version (the first one; 0 and empty for none) and its name.
+        /// </summary>
         public int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName)
         {
-            throw new NotImplementedException();
+            var types = new List<MelvoZa.MetaData.IEDoc2MetaObjType>();
+            int result = _instance.EDoc2MetaDataManagement.GetMetaObjTypes(FileVersionObjType, fileVerId, ref types);
+            string typeId = types?.FirstOrDefault()?.TypeId;
+            int.TryParse(typeId, out metaTypeId);
+            _instance.MetaDataManagement.GetMetaTypeById(string.Empty, typeId, out MelvoZa.MetaData.IEDoc2MetaType type);
+            metaTypeName = type?.TypeName ?? string.Empty;
+            return result;
         }
 
         public int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions)
