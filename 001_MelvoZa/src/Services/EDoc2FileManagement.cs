@@ -27,7 +27,7 @@ namespace MelvoZa.Services
             return SetFileStateOf(token, fileId, fileState);
         }
 
-        public int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy, int conflictFileId = 0)
+        public int CreateFileVersionPassPerm(int regionId, int operatorId, IEDoc2File file, long fileLength, string fileName, string fileExtName, out IEDoc2FileVer fileVer, string strategy = null, int conflictFileId = 0)
         {
             return CreateFileVersionAs(regionId, operatorId, file, fileLength, fileName, fileExtName, out fileVer, strategy);
         }
