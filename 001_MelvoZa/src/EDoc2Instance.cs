@@ -14,6 +14,7 @@ namespace MelvoZa
             Name = name;
             DataProviderManager = new DataProviderManager();
             EDoc2Managers = new EDoc2Managers(this);
+            PermModule = new PermCtrl.PermModule(this);
             AccessControlModule = Create<AccessControlModule>();
             ConversionManagement = Create<ConversionManagement>();
             DocumentManagement = Create<DocumentManagement>();
@@ -48,6 +49,7 @@ namespace MelvoZa
             SchedulerManagement = Create<SchedulerManagement>();
             FileIsolatedManagement = Create<FileIsolatedManagement>();
             SafetyScanManagement = Create<SafetyScanManagement>();
+            PermissionManagement = Create<PermissionManagement>();
         }
 
         public string Name { get; private set; }
@@ -143,7 +145,7 @@ namespace MelvoZa
 
         public ISensitiveWordFilterManagement SensitiveWordFilterManagement { get; private set; }
 
-        public PermCtrl.PermModule PermModule { get; } = new PermCtrl.PermModule();
+        public PermCtrl.PermModule PermModule { get; private set; }
 
         public IWatermarkManagement WatermarkManagement { get; private set; }
 
@@ -155,6 +157,8 @@ namespace MelvoZa
         public IFileIsolatedManagement FileIsolatedManagement { get; private set; }
 
         public ISafetyScanManagement SafetyScanManagement { get; private set; }
+
+        public IPermissionManagement PermissionManagement { get; private set; }
 
         public IFileDecryptManagement FileDecryptManagement
         {

@@ -21,7 +21,10 @@ namespace MelvoZa
 
             EDoc2FileOperationCountManager = new Core.Managers.Report.EDoc2FileOperationCountManager(instance);
             EDoc2FolderManager = new EDoc2FolderManager(instance);
+            EDoc2StringResourceManager = new EDoc2StringResourceManager(instance);
         }
+
+        public EDoc2StringResourceManager EDoc2StringResourceManager { get; private set; }
 
         public EDoc2FileVerManager EDoc2FileVerManager { get; private set; }
 

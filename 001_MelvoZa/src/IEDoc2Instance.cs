@@ -100,5 +100,7 @@ namespace MelvoZa
         IFileIsolatedManagement FileIsolatedManagement { get; }
 
         ISafetyScanManagement SafetyScanManagement { get; }
+
+        IPermissionManagement PermissionManagement { get; }
     }
 }

@@ -6,5 +6,7 @@ namespace MelvoZa.PermCtrl
     public interface IDocPermCalculator
     {
         int CalculateFolderPerm(int folderId, string folderPath, int folderCreateOperator, int userId);
+
+        int CalculateFilePerm(MelvoZa.Document.IEDoc2File file, int userId);
     }
 }

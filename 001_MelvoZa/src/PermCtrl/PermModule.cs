@@ -9,6 +9,11 @@ namespace MelvoZa.PermCtrl
     /// </summary>
     public class PermModule
     {
+        public PermModule(IEDoc2Instance instance)
+        {
+            DocPermCalculator = new DocPermCalculator(instance);
+        }
+
         /// <summary>
         /// The folders and files below the folder that the user has rights on, by id.
         /// </summary>
@@ -20,9 +25,6 @@ namespace MelvoZa.PermCtrl
         /// <summary>
         /// Works out the users' permissions on folders and files.
         /// </summary>
-        public IDocPermCalculator DocPermCalculator
-        {
-            get { throw new NotImplementedException(); }
-        }
+        public IDocPermCalculator DocPermCalculator { get; private set; }
     }
 }

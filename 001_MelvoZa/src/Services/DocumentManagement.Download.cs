@@ -13,8 +13,9 @@ namespace MelvoZa.Services
     public partial class DocumentManagement
     {
         /// <summary>
-        /// The version a download of the file sends, for a signed-in user: the version asked for (it must be
-        /// one of the file's when a file is named), else the file's current version.
+        /// The version a download of the file sends, for a signed-in user who holds the required permission bits on
+        /// the file: the version asked for (it must be one of the file's when a file is named), else the file's
+        /// current version.
         /// </summary>
         public int GetPhysicalFileVer(string token, int fileId, int fileVerId, int requiredPermission, out IEDoc2FileVer fileVer)
         {
@@ -38,6 +39,11 @@ namespace MelvoZa.Services
             {
                 fileVer = null;
                 result = EDoc2WebCode.DS_FileVersionNotFoundById;
+            }
+            if (result == (int)EDocErrorCode.Success && GetFileUserPermission(token, fileVer.File_Id, out int permission) == (int)EDocErrorCode.Success && (permission & requiredPermission) != requiredPermission)
+            {
+                fileVer = null;
+                result = EDoc2WebCode.DS_AccessDenyed;
             }
             return result;
         }

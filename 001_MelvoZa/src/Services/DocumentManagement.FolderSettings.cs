@@ -72,11 +72,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int SetFilePermissions(string token, int fileId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetOfflineAllPerms(string token, string objectType, int objectId, out List<IEDoc2OfflinePerm> perms)
         {
             throw new NotImplementedException();

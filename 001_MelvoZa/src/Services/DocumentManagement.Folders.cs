@@ -48,14 +48,14 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// One page of the folder's children (its folders first, then its files) as the lists show them; without a
+        /// One page of the folder's children that the user may list (its folders first, then its files) as the lists show them; without a
         /// page size (in the arguments or the instance's DocListPageSize) the page holds them all.
         /// argsXml: &lt;GetListArgs&gt;&lt;PageNum/&gt;&lt;PageSize/&gt;&lt;SortInfoName/&gt;&lt;SortDesc/&gt;&lt;/GetListArgs&gt;.
         /// </summary>
         public int GetFolderChildren(string token, int folderId, int docViewId, string argsXml, out IDocListInfo docList)
         {
             docList = null;
-            int result = CheckToken(token);
+            UserInfoOf(token, out int userId, out int result);
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
@@ -70,8 +70,8 @@ namespace MelvoZa.Services
             string sortName = ((string)args.Element("SortInfoName") ?? "basic:name").Split(':').Last();
             bool sortDesc = string.Equals((string)args.Element("SortDesc"), "true", StringComparison.OrdinalIgnoreCase);
 
-            List<Dictionary<string, object>> folders = SortChildren(GetChildFolderEntities(folderId).Select(ToFolderDict), sortName, sortDesc);
-            List<Dictionary<string, object>> files = SortChildren(ChildFileDicts(folderId), sortName, sortDesc);
+            List<Dictionary<string, object>> folders = SortChildren(GetChildFolderEntities(folderId).Where(f => CanList(userId, f)).Select(ToFolderDict), sortName, sortDesc);
+            List<Dictionary<string, object>> files = SortChildren(ChildFileDicts(folderId).Where(f => CanListFile(userId, f)), sortName, sortDesc);
             if (pageSize < 1)
             {
                 pageSize = Math.Max(1, folders.Count + files.Count);
@@ -94,7 +94,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The folder, its columns and one page of its children.
+        /// The folder, its columns (none when the user may not list it) and one page of its children.
         /// </summary>
         public int GetFolderChildren(string token, int folderId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out IDocListInfo docList, bool noCalcPerm)
         {
@@ -103,7 +103,8 @@ namespace MelvoZa.Services
             int result = GetFolderById(token, folderId, out folder);
             if (result == (int)EDocErrorCode.Success)
             {
-                thisFolder = ToFolderDict(GetFolderEntity(folderId));
+                UserInfoOf(token, out int userId, out result);
+                thisFolder = CanList(userId, GetFolderEntity(folderId)) ? ToFolderDict(GetFolderEntity(folderId)) : null;
                 result = GetFolderChildren(token, folderId, 0, argsXml, out docList);
             }
             return result;

@@ -22,21 +22,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetPermCategoryList(string token, int categoryType, string language, out List<PermCategory> permCategories)
-        {
-            throw new NotImplementedException();
-        }
-
-        public IDocPermissionEntry Init_DocPermissionEntry(int entryId, int memberType, int memberId, string memberName, int perm, int permFolders, int permFiles, DateTime startTime, DateTime endTime)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SetFolderPermissions(string token, int folderId, List<IDocPermissionEntry> entries, List<IDocPermissionEntry> changedEntries, List<IDocPermissionEntry> removedEntries, bool inherit)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetTeamChildrenById(int userId, int teamType, string sortField, bool sortDesc, int pageSize, int pageNum, out int totalCount, out List<TeamInfo> teams)
         {
             throw new NotImplementedException();

@@ -26,23 +26,11 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The signed-in user's permission on the file's versions. No permission entries are kept in this build,
-        /// so a signed-in user holds them all (every bit set).
+        /// The signed-in user's permission on the file's versions: that on the file.
         /// </summary>
         public int CalculateFileVerPerm(string token, int fileId, out int permission)
         {
             return GetFileUserPermission(token, fileId, out permission);
-        }
-
-        /// <summary>
-        /// The signed-in user's permission on the file: every bit, as no permission entries are kept in this
-        /// build; 0 and the code of the file or token check otherwise.
-        /// </summary>
-        public int GetFileUserPermission(string token, int fileId, out int permission)
-        {
-            int result = GetFileById(token, fileId, out IEDoc2File file);
-            permission = result == EDoc2WebCode.OK ? -1 : 0;
-            return result;
         }
 
         /// <summary>

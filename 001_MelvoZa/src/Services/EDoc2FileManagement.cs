@@ -1,15 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MelvoZa.Common;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
 {
     public partial class EDoc2FileManagement : EDoc2ServiceBase, IEDoc2FileManagement, IBaseManagement
     {
+        /// <summary>
+        /// The signed-in user's permission on the file (shareCode is not read: no share grants it).
+        /// </summary>
         public int CalculatePermission(string token, int fileId, out int currentPerm, string shareCode)
         {
-            throw new NotImplementedException();
+            return _instance.DocumentManagement.GetFileUserPermission(token, fileId, out currentPerm);
         }
 
         public int SetFileState(string token, int fileVerId, int fileState)
@@ -29,7 +33,7 @@ namespace MelvoZa.Services
 
         public int CalculatePermission(string token, int fileId, out int currentPerm)
         {
-            throw new NotImplementedException();
+            return _instance.DocumentManagement.GetFileUserPermission(token, fileId, out currentPerm);
         }
 
         /// <summary>
@@ -45,9 +49,18 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The permissions given on the file, and those it inherits from its folder and the folders above it.
+        /// </summary>
         public int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions)
         {
-            throw new NotImplementedException();
+            permissions = hiddenPermissions = null;
+            int result = _instance.DocumentManagement.GetFileById(token, fileId, out IEDoc2File file);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                ((DocumentManagement)_instance.DocumentManagement).GetAllPermissionEntryList(EDoc2AccessType.File, fileId, file.FilePath, out permissions, out hiddenPermissions);
+            }
+            return result;
         }
 
         /// <summary>

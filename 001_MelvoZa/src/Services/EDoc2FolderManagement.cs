@@ -36,7 +36,21 @@ namespace MelvoZa.Services
 
         public int CalculatePermission(string token, int folderId, out int permission)
         {
-            throw new NotImplementedException();
+            return _instance.DocumentManagement.GetFolderUserPermission(token, folderId, out permission);
+        }
+
+        /// <summary>
+        /// The permissions given on the folder, and those it inherits from the folders above it.
+        /// </summary>
+        public int GetAllPermissionEntryList(string token, int folderId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> inheritedPermissions)
+        {
+            permissions = inheritedPermissions = null;
+            int result = _instance.DocumentManagement.GetFolderById(token, folderId, out IEDoc2Folder folder);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                ((DocumentManagement)_instance.DocumentManagement).GetAllPermissionEntryList(EDoc2AccessType.Folder, folderId, folder.FolderPath, out permissions, out inheritedPermissions);
+            }
+            return result;
         }
 
         public int UpdateFolderOfflinePermission(string token, int folderId, int offlineState)

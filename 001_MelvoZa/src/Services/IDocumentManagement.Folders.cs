@@ -50,6 +50,8 @@ namespace MelvoZa.Services
 
         int GetFileUserPermission(string token, int fileId, out int permission);
 
+        int GetFolderUserPermission(string token, int folderId, out int permission);
+
         int MoveAsync(string token, int[] folderIds, int[] fileIds, int targetFolderId, bool ignorePermission, out string taskId);
 
         int MoveIgnorePermAsync(string token, int operatorId, string operatorName, int[] folderIds, int[] fileIds, int targetFolderId, bool keepPermission, out string taskId);

@@ -24,7 +24,7 @@ namespace MelvoZa.Services
 
         IDocPermissionEntry Init_DocPermissionEntry(int entryId, int memberType, int memberId, string memberName, int perm, int permFolders, int permFiles, DateTime startTime, DateTime endTime);
 
-        int SetFolderPermissions(string token, int folderId, List<IDocPermissionEntry> entries, List<IDocPermissionEntry> changedEntries, List<IDocPermissionEntry> removedEntries, bool inherit);
+        int SetFolderPermissions(string token, int folderId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive);
 
         int GetTeamChildrenById(int userId, int teamType, string sortField, bool sortDesc, int pageSize, int pageNum, out int totalCount, out List<TeamInfo> teams);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MelvoZa.Document;
 
 namespace MelvoZa.Services
@@ -14,6 +15,8 @@ namespace MelvoZa.Services
         int GetRelativePath(string folderPath, out string relativePath);
 
         int CalculatePermission(string token, int folderId, out int permission);
+
+        int GetAllPermissionEntryList(string token, int folderId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> inheritedPermissions);
 
         int UpdateFolderOfflinePermission(string token, int folderId, int offlineState);
     }

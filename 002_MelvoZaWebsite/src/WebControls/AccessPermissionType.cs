@@ -5,6 +5,6 @@ namespace MelvoZa.Website.WebControls
     /// </summary>
     public enum AccessPermissionType
     {
-        ModifyMetadataPerm = 8
+        ModifyMetadataPerm = 0x100
     }
 }

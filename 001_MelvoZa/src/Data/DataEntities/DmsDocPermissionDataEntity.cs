@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.DataAnnotations;
 
 namespace MelvoZa.Data.DataEntities
@@ -21,5 +22,20 @@ namespace MelvoZa.Data.DataEntities
         public int PermCateId { get; set; }
 
         public int Permission { get; set; }
+
+        public int PermFolders { get; set; }
+
+        public int PermFiles { get; set; }
+
+        public int PermFileVers { get; set; }
+
+        public int PermFileAttachs { get; set; }
+
+        /// <summary>
+        /// From when and until when the permission holds (DateTime.MinValue: no limit).
+        /// </summary>
+        public DateTime StartTime { get; set; }
+
+        public DateTime ExpiredTime { get; set; }
     }
 }

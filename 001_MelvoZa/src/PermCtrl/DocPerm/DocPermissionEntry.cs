@@ -1,3 +1,5 @@
+using System;
+
 namespace MelvoZa.PermCtrl.DocPerm
 {
     /// <summary>
@@ -5,9 +7,23 @@ namespace MelvoZa.PermCtrl.DocPerm
     /// </summary>
     public class DocPermissionEntry : IDocPermissionEntry
     {
+        public int EntryId { get; set; }
+
         public int MemberId { get; set; }
 
         public int MemberType { get; set; }
+
+        public string MemberName { get; set; }
+
+        public int Permission { get; set; }
+
+        public int PermFolders { get; set; }
+
+        public int PermFiles { get; set; }
+
+        public DateTime StartTime { get; set; }
+
+        public DateTime ExpiredTime { get; set; }
 
         public int PermCateId { get; set; }
 

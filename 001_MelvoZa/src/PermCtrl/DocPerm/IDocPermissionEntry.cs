@@ -1,3 +1,5 @@
+using System;
+
 namespace MelvoZa.PermCtrl.DocPerm
 {
     /// <summary>
@@ -5,9 +7,26 @@ namespace MelvoZa.PermCtrl.DocPerm
     /// </summary>
     public interface IDocPermissionEntry
     {
+        /// <summary>
+        /// The folder or file the permission is on.
+        /// </summary>
+        int EntryId { get; }
+
         int MemberId { get; }
 
         int MemberType { get; }
+
+        string MemberName { get; }
+
+        int Permission { get; }
+
+        int PermFolders { get; }
+
+        int PermFiles { get; }
+
+        DateTime StartTime { get; }
+
+        DateTime ExpiredTime { get; }
 
         int PermCateId { get; set; }
 

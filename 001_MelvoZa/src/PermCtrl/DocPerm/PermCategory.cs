@@ -8,6 +8,17 @@ namespace MelvoZa.PermCtrl.DocPerm
         public int CateId { get; set; }
 
         /// <summary>
+        /// 1: a set for folders, 2: for files.
+        /// </summary>
+        public int EntryType { get; set; }
+
+        public string Name { get; set; }
+
+        public string Summary { get; set; }
+
+        public string Language { get; set; }
+
+        /// <summary>
         /// The permission bits of the set.
         /// </summary>
         public int Perm { get; set; }

@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// F1: the permissions of members on folders and files, as listing, download, rename and setting them read them.
+    /// </summary>
+    [Collection("server")]
+    public class DocPermissionTests
+    {
+        private const int Read = 1 | 8 | 32;
+        private readonly ServerFixture server;
+
+        public DocPermissionTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task GrantedReadListsAndDownloadsButRenameIsRefusedUntilRevoked()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+
+            Assert.False(await ListsAsync(user, 1, folderId));
+            Assert.Equal(5, (await server.WebCoreAsync("WebClient", "GetFolderChildren", user, ("fid", folderId.ToString()))).GetProperty("result").GetInt32());
+
+            Assert.Equal(0, await SetAsync(admin, folderId, 1, userId, 1, Read, ""));
+
+            Assert.True(await ListsAsync(user, 1, folderId));
+            Assert.True(await ListsAsync(user, folderId, fileId));
+            Assert.Equal("inside", Encoding.UTF8.GetString(await server.DownloadAsync(user, fileId)));
+            Assert.Equal(5, (await server.WebCoreAsync("WebClient", "RenameFile", user, ("fileId", fileId.ToString()), ("newName", "renamed.txt"))).GetProperty("nResult").GetInt32());
+
+            Assert.Equal(0, await SetAsync(admin, folderId, 1, userId, 3, Read, ""));
+
+            Assert.False(await ListsAsync(user, 1, folderId));
+            Assert.Equal(5, await DownloadCheckAsync(user, fileId));
+        }
+
+        [Fact]
+        public async Task GroupGrantsReachMembersWithinTheirTimeAndOnlyFullHoldersSetThem()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            string groupId = Guid.NewGuid().ToString("N");
+            await server.ExecuteAsync($"INSERT INTO GroupModel (ID, Code, Name, GroupType, CreatorId, CreateTime) VALUES ('{groupId}', '{groupId}', 'f1group', 0, 'system', NOW())");
+            int group = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT IdentityId FROM GroupModel WHERE ID = '{groupId}'"));
+            (string member, int memberId) = await CreateUserAsync(groupId);
+            (string other, int otherId) = await CreateUserAsync(null);
+
+            Assert.Equal(0, await SetAsync(admin, folderId, 8, group, 1, Read, ""));
+            Assert.Equal(0, await SetAsync(admin, folderId, 1, otherId, 1, Read, DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd")));
+
+            Assert.True(await ListsAsync(member, folderId, fileId));
+            Assert.False(await ListsAsync(other, 1, folderId));
+            Assert.Equal(5, await SetAsync(member, folderId, 1, memberId, 1, -1, ""));
+        }
+
+        private async Task<(int, int)> FolderWithFileAsync(string admin)
+        {
+            JsonElement created = await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", "1"), ("name", "F1 " + Guid.NewGuid().ToString("N")));
+            int folderId = created.GetProperty("folder").GetProperty("id").GetInt32();
+            JsonElement uploaded = await server.UploadAsync(admin, folderId, "inside.txt", Encoding.UTF8.GetBytes("inside"));
+            return (folderId, uploaded.GetProperty("files")[0].GetProperty("fileId").GetInt32());
+        }
+
+        /// <summary>
+        /// Writes a user with the password "Pass@1234" (in the group, if any); signs it in and answers its number.
+        /// </summary>
+        private async Task<(string, int)> CreateUserAsync(string groupId)
+        {
+            string userId = Guid.NewGuid().ToString("N");
+            await server.ExecuteAsync("INSERT INTO UserModel (ID, Account, Name, Password, Status, Role, Gender, PasswordWrongCount, EnablePersonFolder, MaxFolderSzie, PasswordLastChangeTime, CreateTime) "
+                + $"VALUES ('{userId}', '{userId}', 'f1user', UPPER(MD5('Pass@1234')), 0, 0, 0, 0, 0, 0, NOW(), NOW())");
+            if (groupId != null)
+            {
+                await server.ExecuteAsync($"INSERT INTO GroupMemberModel (GroupId, UserId) VALUES ('{groupId}', '{userId}')");
+            }
+            int identityId = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT IdentityId FROM UserModel WHERE ID = '{userId}'"));
+            return (await server.SignInAsync(userId, "Pass@1234"), identityId);
+        }
+
+        /// <summary>
+        /// One line of the folder permission form: action 1 adds, 3 removes; an expiry date, if any.
+        /// </summary>
+        private async Task<int> SetAsync(string token, int folderId, int memberType, int memberId, int action, int permission, string expiry)
+        {
+            string line = $"{memberType},{memberId},{action},{permission},0,0,,,{expiry},0,0,0\n";
+            return (await server.WebCoreAsync("WebClient", "SetPermission", token, ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", line))).GetProperty("result").GetInt32();
+        }
+
+        private async Task<bool> ListsAsync(string token, int folderId, int childId)
+        {
+            JsonElement list = (await server.WebCoreAsync("WebClient", "GetFolderChildren", token, ("fid", folderId.ToString()))).GetProperty("docListInfo");
+            return list.GetProperty("FoldersInfo").EnumerateArray().Concat(list.GetProperty("FilesInfo").EnumerateArray()).Any(c => c.GetProperty("id").GetInt32() == childId);
+        }
+
+        private async Task<int> DownloadCheckAsync(string token, int fileId)
+        {
+            HttpResponseMessage check = await server.Client.PostAsync($"/DownLoad/DownLoadCheck?token={token}", new FormUrlEncodedContent(new Dictionary<string, string> { { "fileIds", fileId.ToString() } }));
+            return JsonDocument.Parse(await check.Content.ReadAsStringAsync()).RootElement.GetProperty("nResult").GetInt32();
+        }
+    }
+}
