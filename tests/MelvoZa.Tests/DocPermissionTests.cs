@@ -10,7 +10,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// F1: the permissions of members on folders and files, as listing, download, rename and setting them read them.
+    /// F1 and F2: the permissions of members on folders and files, as listing, download, rename and setting them read
+    /// them; the permission sets they are given as; the security levels that refuse them.
     /// </summary>
     [Collection("server")]
     public class DocPermissionTests
@@ -63,6 +64,55 @@ namespace MelvoZa.Tests
             Assert.True(await ListsAsync(member, folderId, fileId));
             Assert.False(await ListsAsync(other, 1, folderId));
             Assert.Equal(5, await SetAsync(member, folderId, 1, memberId, 1, -1, ""));
+        }
+
+        [Fact]
+        public async Task FolderAboveTheUsersSecurityLevelIsRefusedDespiteItsGrant()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            JsonElement created = await server.WebCoreAsync("DocPermissionManager", "CreateSecCate", admin, ("cateName", "F2 " + Guid.NewGuid().ToString("N")));
+            string cateId = created.GetProperty("cateId").GetInt32().ToString();
+            Assert.Equal(0, (await server.WebCoreAsync("DocPermissionManager", "SetSecMembersOfCate", admin, ("cateId", cateId), ("secMemberList", $"1,{userId},1"))).GetProperty("result").GetInt32());
+
+            Assert.Equal(0, await SecEntryAsync(admin, cateId, folderId, 1));
+            Assert.True(await ListsAsync(user, folderId, fileId));
+
+            Assert.Equal(0, await SecEntryAsync(admin, cateId, folderId, 2));
+            JsonElement entry = await server.WebCoreAsync("DocPermissionManager", "GetSecEntry", admin, ("entryType", "1"), ("entryId", folderId.ToString()));
+            Assert.Equal(2, entry.GetProperty("secEntry").GetProperty("EntryLevel").GetInt32());
+            Assert.False(await ListsAsync(user, 1, folderId));
+            Assert.Equal(5, await DownloadCheckAsync(user, fileId));
+            Assert.Equal(5, await SecEntryAsync(user, cateId, folderId, 0));
+            Assert.Equal(2, (await server.WebCoreAsync("DocPermissionManager", "CreateSecCate", admin, ("cateName", " "))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task PermissionSetsAreNamedOncePerTypeAndKeptWhileInUse()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "Reader " + Guid.NewGuid().ToString("N");
+            (string Name, string Value)[] fields = { ("entryType", "1"), ("perm", Read.ToString()), ("permFolders", "0"), ("permFiles", "0"), ("permFileVers", "0"), ("permFileAttachs", "0"), ("languageCode", "en"), ("permName", name), ("permSummary", "undefined"), ("strCategory", "") };
+            JsonElement created = await server.WebCoreAsync("DocPermissionManager", "CreatePermCategory", admin, fields);
+            int cateId = created.GetProperty("cateId").GetInt32();
+            JsonElement again = await server.WebCoreAsync("DocPermissionManager", "CreatePermCategory", admin, fields);
+            Assert.Equal((806, name), (again.GetProperty("result").GetInt32(), again.GetProperty("repeatName").GetString()));
+
+            JsonElement list = await server.WebCoreAsync("DocPermissionManager", "GetPermCategoryList", admin, ("language", "en"));
+            Assert.Contains(list.GetProperty("folderPermCategories").EnumerateArray(), c => c.GetProperty("Name").GetString() == name && c.GetProperty("CateId").GetInt32() == cateId);
+
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            (_, int userId) = await CreateUserAsync(null);
+            string line = $"1,{userId},1,{Read},0,0,,,,0,{cateId},0\n";
+            await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", line));
+            Assert.Equal(3802, (await server.WebCoreAsync("DocPermissionManager", "DeletePermCategory", admin, ("cateId", cateId.ToString()), ("languageCode", "en"))).GetProperty("result").GetInt32());
+        }
+
+        private async Task<int> SecEntryAsync(string token, string cateId, int folderId, int level)
+        {
+            return (await server.WebCoreAsync("DocPermissionManager", "SetSecEntry", token, ("entryType", "1"), ("entryId", folderId.ToString()), ("cateId", cateId), ("entryLevel", level.ToString()))).GetProperty("result").GetInt32();
         }
 
         private async Task<(int, int)> FolderWithFileAsync(string admin)
