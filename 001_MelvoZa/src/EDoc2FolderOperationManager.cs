@@ -42,6 +42,16 @@ namespace MelvoZa
         }
 
         /// <summary>
+        /// All the folders (not deleted) under the folder, down to depth levels (all for 0 or less), by name.
+        /// </summary>
+        public void GetFolderChildsByDepth(int folderId, int depth, out List<DmsFolderDataEntity> folderList)
+        {
+            int totalRecords = 0;
+            folderList = null;
+            GetFolderChildsByDepth(folderId, depth, DateTime.MinValue, DateTime.MaxValue, 0, 0, null, false, ref totalRecords, ref folderList);
+        }
+
+        /// <summary>
         /// As GetFolderChildsByDepth, under the personal folders' top folder.
         /// </summary>
         public void GetPersonalFolderChildsByDepth(int folderId, int depth, DateTime start, DateTime end, int pageIndex, int pageSize, string sortField, bool sortDesc, ref int totalRecords, ref List<DmsFolderDataEntity> folderList)

@@ -172,6 +172,11 @@ namespace MelvoZa
             return management;
         }
 
+        public int TemplateRootFolderId
+        {
+            get { throw new System.NotImplementedException(); }
+        }
+
         public int TeamRootFolderId
         {
             get { return Services.DocumentManagement.TopTeamFolderId; }

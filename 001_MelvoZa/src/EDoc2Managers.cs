@@ -22,7 +22,10 @@ namespace MelvoZa
             EDoc2FileOperationCountManager = new Core.Managers.Report.EDoc2FileOperationCountManager(instance);
             EDoc2FolderManager = new EDoc2FolderManager(instance);
             EDoc2StringResourceManager = new EDoc2StringResourceManager(instance);
+            ReportManagement = new Report.ReportManagement(instance);
         }
+
+        public Report.ReportManagement ReportManagement { get; private set; }
 
         public EDoc2StringResourceManager EDoc2StringResourceManager { get; private set; }
 

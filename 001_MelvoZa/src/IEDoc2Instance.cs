@@ -102,5 +102,7 @@ namespace MelvoZa
         ISafetyScanManagement SafetyScanManagement { get; }
 
         IPermissionManagement PermissionManagement { get; }
+
+        int TemplateRootFolderId { get; }
     }
 }

@@ -10,8 +10,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// F1 and F2: the permissions of members on folders and files, as listing, download, rename and setting them read
-    /// them; the permission sets they are given as; the security levels that refuse them.
+    /// F1 to F3: the permissions of members on folders and files, as listing, download, rename and setting them read
+    /// them; the permission sets they are given as; the security levels that refuse them; the reports that list them.
     /// </summary>
     [Collection("server")]
     public class DocPermissionTests
@@ -108,6 +108,26 @@ namespace MelvoZa.Tests
             string line = $"1,{userId},1,{Read},0,0,,,,0,{cateId},0\n";
             await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", line));
             Assert.Equal(3802, (await server.WebCoreAsync("DocPermissionManager", "DeletePermCategory", admin, ("cateId", cateId.ToString()), ("languageCode", "en"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task FolderPermissionReportListsTheGrantBelowTheFolderAsItsSet()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            JsonElement category = await server.WebCoreAsync("DocPermissionManager", "CreatePermCategory", admin, ("entryType", "1"), ("perm", Read.ToString()), ("permFolders", "0"), ("permFiles", "0"),
+                ("permFileVers", "0"), ("permFileAttachs", "0"), ("languageCode", "zh-cn"), ("permName", "F3 " + Guid.NewGuid().ToString("N")), ("permSummary", "undefined"), ("strCategory", ""));
+            int cateId = category.GetProperty("cateId").GetInt32();
+            (int parentId, _) = await FolderWithFileAsync(admin);
+            JsonElement child = await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", parentId.ToString()), ("name", "F3 child"));
+            (_, int userId) = await CreateUserAsync(null);
+            string line = $"1,{userId},1,{Read},0,0,,,2030-06-30,0,{cateId},0\n";
+            await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", child.GetProperty("folder").GetProperty("id").GetInt32().ToString()), ("permTemplate", "0"), ("permission", line));
+
+            JsonElement report = await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermission", admin, ("folderId", parentId.ToString()), ("recursiveId", "1"), ("premCateId", cateId.ToString()));
+
+            JsonElement row = Assert.Single(report.GetProperty("resultModel").EnumerateArray());
+            Assert.Equal(("..\\F3 child", "f1user", cateId, "2030-06-30"), (row.GetProperty("DirPath").GetString(), row.GetProperty("UserName").GetString(), row.GetProperty("PermisionId").GetInt32(), row.GetProperty("ExpiredTime").GetString()));
+            Assert.Equal(1, (await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, ("folderId", "999999"))).GetProperty("nresult").GetInt32());
         }
 
         private async Task<int> SecEntryAsync(string token, string cateId, int folderId, int level)

@@ -1,9 +1,7 @@
-using MelvoZa.Capability;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
 using MelvoZa.PermCtrl.DocPerm;
 using MelvoZa.Report.Executor;
-using MelvoZa.Website.Core.Resources;
 using MelvoZa.Website.Core.Utils;
 using System;
 using System.Collections.Generic;
@@ -198,7 +196,7 @@ namespace MelvoZa.Website.WebControls
                 folderMemberPerm.FolderPath = GetPathFolderNameByFolder(_folder, curFolder, topIdFromDirInfoFolder);
                 List<Dictionary<int, string>> dicList = new List<Dictionary<int, string>>();
 
-                WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, folder.FolderId, out var fold);
+                WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, folder.FolderId, out IEDoc2Folder fold);
 
                 WebsiteUtility.Instance.EDoc2FolderManagement.GetAllPermissionEntryList(WebsiteUtility.CurrentUserToken, folder.FolderId, out var basePermEntryList, out var inheritPermEntryList);
                 Dictionary<int, string> permInfo = new Dictionary<int, string>();
@@ -378,7 +376,7 @@ namespace MelvoZa.Website.WebControls
 
                 folderMemberPerm.FolderPath = item.FolderNamePath;
                 List<Dictionary<int, string>> dicList = new List<Dictionary<int, string>>();
-                WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, item.FolderId, out var fold);
+                WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, item.FolderId, out IEDoc2Folder fold);
                 WebsiteUtility.Instance.EDoc2FolderManagement.GetAllPermissionEntryList(WebsiteUtility.CurrentUserToken, item.FolderId, out var basePermEntryList, out var inheritPermEntryList);
                 Dictionary<int, string> permInfo = new Dictionary<int, string>();
                 foreach (PermCategory userPremCate in pList)
@@ -460,7 +458,7 @@ namespace MelvoZa.Website.WebControls
         #region 私有方法
         private IEDoc2Folder GetFolderById(int FolderId)
         {
-            WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, FolderId, out var folder);
+            WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, FolderId, out IEDoc2Folder folder);
             return folder;
         }
 
@@ -507,7 +505,7 @@ namespace MelvoZa.Website.WebControls
             List<RptFolderPermGetCurFolderPermissionResultViewModel> listUserDirPerm2 = new List<RptFolderPermGetCurFolderPermissionResultViewModel>();
             int folderId = _folderId;
             int result = 0;
-            result = WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, folderId, out var curFolder);
+            result = WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, folderId, out IEDoc2Folder curFolder);
 
             //递归文件夹并返回组装好的数据集
             List<Dictionary<string, object>> listDataSourceAll = new List<Dictionary<string, object>>();
@@ -646,7 +644,7 @@ namespace MelvoZa.Website.WebControls
             List<RptFolderPermGetCurFolderPermissionResultViewModel> listUserDirPerm2 = new List<RptFolderPermGetCurFolderPermissionResultViewModel>();
             int folderId = _folderId;
             int recursive = folderRecursive;
-            WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, folderId, out var curFolder);
+            WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, folderId, out IEDoc2Folder curFolder);
             WebsiteUtility.Instance.EDoc2FolderManagement.GetAllPermissionEntryList(WebsiteUtility.CurrentUserToken, curFolder.FolderId, out var basePermEntryList, out var inheritPermEntryList);
 
             //递归文件夹并返回组装好的数据集

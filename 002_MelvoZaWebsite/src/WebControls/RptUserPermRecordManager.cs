@@ -11,9 +11,7 @@ using System.Resources;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using MelvoZa.Document;
-using MelvoZa.Security;
 using MelvoZa.Website;
-using MelvoZa.File;
 using Newtonsoft.Json.Converters;
 
 namespace MelvoZa.Website.WebControls
@@ -121,14 +119,14 @@ namespace MelvoZa.Website.WebControls
             {
                 IEDoc2File file;
                 if (WebsiteUtility.Instance.DocumentManagement.GetFileById(WebsiteUtility.CurrentUserToken, record.Id, out file)
-                   == EDoc2Result.Success)
+                   == EDoc2ResultCode.Successful)
                 {
                     string filePath;
                     WebsiteUtility.Instance.EDoc2FileManagement.GetFileNamePath(file.FilePath, out filePath);
                     dict["path"] = Processingpath(filePath + "\\" + file.FileName);
                 }
                 //增加快捷方式的属性
-                if (file.FileType == (int)FileType.Shortcut)
+                if (file.FileType == (int)EDoc2File.FileTypeEnum.ShortCut)
                 {
                     Dictionary<string, object> dictIds = new Dictionary<string, object>();
 
@@ -140,10 +138,10 @@ namespace MelvoZa.Website.WebControls
             else
             {
                 IEDoc2Folder folder;
-                if (record.Type == (int)FolderType.Folder)
+                if (record.Type == (int)EDoc2AccessType.Folder)
                 {
                     if (WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, record.Id, out folder)
-                     == EDoc2Result.Success)
+                     == EDoc2ResultCode.Successful)
                     {
                         string filePath;
                         WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderNamePath(folder.FolderPath, out filePath);
