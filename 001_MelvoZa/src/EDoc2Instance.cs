@@ -49,7 +49,7 @@ namespace MelvoZa
             SchedulerManagement = Create<SchedulerManagement>();
             FileIsolatedManagement = Create<FileIsolatedManagement>();
             SafetyScanManagement = Create<SafetyScanManagement>();
-            PermissionManagement = Create<PermissionManagement>();
+            FileDecryptManagement = Create<FileDecryptManagement>();
         }
 
         public string Name { get; private set; }
@@ -79,6 +79,11 @@ namespace MelvoZa
         public int TopPublicFolderId
         {
             get { return MelvoZa.Services.DocumentManagement.TopPublicFolderId; }
+        }
+
+        public int TopTeamFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopTeamFolderId; }
         }
 
         public IAccessControlModule AccessControlModule { get; private set; }
@@ -158,12 +163,7 @@ namespace MelvoZa
 
         public ISafetyScanManagement SafetyScanManagement { get; private set; }
 
-        public IPermissionManagement PermissionManagement { get; private set; }
-
-        public IFileDecryptManagement FileDecryptManagement
-        {
-            get { throw new System.NotImplementedException(); }
-        }
+        public IFileDecryptManagement FileDecryptManagement { get; private set; }
 
         private T Create<T>() where T : EDoc2ServiceBase, new()
         {

@@ -23,6 +23,8 @@ namespace MelvoZa
 
         int TopPublicFolderId { get; }
 
+        int TopTeamFolderId { get; }
+
         IAccessControlModule AccessControlModule { get; }
 
         IConversionManagement ConversionManagement { get; }
@@ -100,8 +102,6 @@ namespace MelvoZa
         IFileIsolatedManagement FileIsolatedManagement { get; }
 
         ISafetyScanManagement SafetyScanManagement { get; }
-
-        IPermissionManagement PermissionManagement { get; }
 
         int TemplateRootFolderId { get; }
     }

@@ -10,9 +10,11 @@ namespace MelvoZa.Data
 
         public DataProviderBase<SecMember> SecMemberDataProvider { get; } = new DataProviderBase<SecMember>();
 
-        public DataProviderBase<SecEntry> SecEntryDataProvider { get; } = new DataProviderBase<SecEntry>();
-
         public DataProviderBase<DmsPermCategoryDataEntity> DmsPermCategoryDataProvider { get; } = new DataProviderBase<DmsPermCategoryDataEntity>();
+
+        public DataProviderBase<DmsFolderQyStrategyDataEntity> DmsFolderQyStrategyDataProvider { get; } = new DataProviderBase<DmsFolderQyStrategyDataEntity>();
+
+        public DataProviderBase<DmsQyConditionDataEntity> DmsQyConditionDataProvider { get; } = new DataProviderBase<DmsQyConditionDataEntity>();
 
         public DataProviderBase<DmsStringResourceDataEntity> DmsStringResourceDataProvider { get; } = new DataProviderBase<DmsStringResourceDataEntity>();
     }

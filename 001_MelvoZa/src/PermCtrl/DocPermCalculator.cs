@@ -59,7 +59,7 @@ namespace MelvoZa.PermCtrl
             int folderType = (int)EDoc2AccessType.Folder, fileType = (int)EDoc2AccessType.File;
             HashSet<string> members = MembersOf(user);
             DateTime now = DateTime.Now;
-            if (instance.DataProviderManager.SecEntryDataProvider.Query(e => (e.EntryType == folderType && folderIds.Contains(e.EntryId)) || (e.EntryType == fileType && e.EntryId == fileId))
+            if (instance.DataProviderManager.DmsSecEntryDataProvider.Query(e => (e.EntryType == folderType && folderIds.Contains(e.EntryId)) || (e.EntryType == fileType && e.EntryId == fileId))
                 .Any(e => e.EntryLevel > instance.DataProviderManager.SecMemberDataProvider.Query(m => m.CateId == e.CateId).Where(m => members.Contains(m.MemberType + ":" + m.MemberId)).Select(m => m.MemberLevel).DefaultIfEmpty(0).Max()))
             {
                 return 0;

@@ -156,6 +156,44 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// All the permissions on the folder: its own, then those it inherits from the folders above it.
+        /// </summary>
+        public int GetAllUserPermissionInFolder(string token, int folderId, out List<IDocPermissionEntry> permissions)
+        {
+            permissions = null;
+            int result = _instance.EDoc2FolderManagement.GetAllPermissionEntryList(token, folderId, out List<IDocPermissionEntry> own, out List<IDocPermissionEntry> inherited);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                permissions = own.Concat(inherited).ToList();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// All the permissions on the file: its own, then those it inherits from its folder and the folders above it.
+        /// </summary>
+        public int GetAllUserPermissionInFile(string token, int fileId, out List<IDocPermissionEntry> permissions)
+        {
+            permissions = null;
+            int result = _instance.EDoc2FileManagement.GetAllPermissionEntryList(token, fileId, out List<IDocPermissionEntry> own, out List<IDocPermissionEntry> inherited);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                permissions = own.Concat(inherited).ToList();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The user's permission on the folder (0 for a folder that is not there).
+        /// </summary>
+        public int GetFolderUserPermission(int userId, int folderId, ref int permission)
+        {
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            permission = folder == null ? 0 : _instance.PermModule.DocPermCalculator.CalculateFolderPerm(folderId, folder.FolderPath, folder.FolderCreateOperator, userId);
+            return folder == null ? EDoc2WebCode.DS_FolderNotFound : (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
         /// The signed-in user's permission on the folder: 0 and the bits, or the code of the token or folder check.
         /// </summary>
         public int GetFolderUserPermission(string token, int folderId, out int permission)

@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using MelvoZa.Data.DataEntities;
+using MelvoZa.PermCtrl;
 
 namespace MelvoZa.Services
 {
     /// <summary>
     /// The security categories: their levels' permissions, the members' levels and the folders' and files' levels.
     /// </summary>
-    public interface IPermissionManagement
+    public partial interface IPermissionManagement
     {
         int GetSecCateList(string token, out List<SecCate> cateList);
 

@@ -5,14 +5,15 @@ using MelvoZa.Common;
 using MelvoZa.Data;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Dto.Org;
+using MelvoZa.PermCtrl;
 
 namespace MelvoZa.Services
 {
     /// <summary>
-    /// The security categories, kept in tables SecCate, SecPerm, SecMember and SecEntry. Any signed-in user reads
+    /// The security categories, kept in tables SecCate, SecPerm, SecMember and DmsSecEntry. Any signed-in user reads
     /// them; only a system administrator changes them.
     /// </summary>
-    public class PermissionManagement : EDoc2ServiceBase, IPermissionManagement
+    public partial class PermissionManagement : EDoc2ServiceBase, IPermissionManagement, IBaseManagement
     {
         private DataProviderManager Data
         {
@@ -66,7 +67,7 @@ namespace MelvoZa.Services
             {
                 Data.SecPermDataProvider.Query(p => p.CateId == cateId).ToList().ForEach(p => Data.SecPermDataProvider.Delete(p));
                 Data.SecMemberDataProvider.Query(m => m.CateId == cateId).ToList().ForEach(m => Data.SecMemberDataProvider.Delete(m));
-                Data.SecEntryDataProvider.Query(e => e.CateId == cateId).ToList().ForEach(e => Data.SecEntryDataProvider.Delete(e));
+                Data.DmsSecEntryDataProvider.Query(e => e.CateId == cateId).ToList().ForEach(e => Data.DmsSecEntryDataProvider.Delete(e));
                 Data.SecCateDataProvider.DeleteByPrimaryKeys(cateId);
             }
             return result;
@@ -117,22 +118,23 @@ namespace MelvoZa.Services
         public int GetSecEntry(string token, int entryType, int entryId, out SecEntry entry)
         {
             int result = CheckUser(token, false);
-            entry = result == (int)EDocErrorCode.Success ? Data.SecEntryDataProvider.SelectFirstOrDefault(e => e.EntryType == entryType && e.EntryId == entryId) : null;
+            DmsSecEntryDataEntity stored = result == (int)EDocErrorCode.Success ? Data.DmsSecEntryDataProvider.SelectFirstOrDefault(e => e.EntryType == entryType && e.EntryId == entryId) : null;
+            entry = stored == null ? null : new SecEntry { EntryType = stored.EntryType, EntryId = stored.EntryId, CateId = stored.CateId, EntryLevel = stored.EntryLevel };
             return result;
         }
 
         /// <summary>
-        /// Sets the folder's or file's level in a category (category 0: it has none).
+        /// Sets (adds or replaces) the folder's or file's level in a category (category 0: it has none).
         /// </summary>
         public int SetSecEntry(string token, SecEntry entry)
         {
             int result = entry.CateId == 0 ? CheckUser(token, true) : CheckCate(token, entry.CateId);
             if (result == (int)EDocErrorCode.Success)
             {
-                Data.SecEntryDataProvider.Query(e => e.EntryType == entry.EntryType && e.EntryId == entry.EntryId).ToList().ForEach(e => Data.SecEntryDataProvider.Delete(e));
+                Data.DmsSecEntryDataProvider.Query(e => e.EntryType == entry.EntryType && e.EntryId == entry.EntryId).ToList().ForEach(e => Data.DmsSecEntryDataProvider.Delete(e));
                 if (entry.CateId != 0)
                 {
-                    Data.SecEntryDataProvider.Insert(entry);
+                    Data.DmsSecEntryDataProvider.Insert(new DmsSecEntryDataEntity { EntryType = entry.EntryType, EntryId = entry.EntryId, CateId = entry.CateId, EntryLevel = entry.EntryLevel });
                 }
             }
             return result;

@@ -52,21 +52,4 @@ namespace MelvoZa.Data.DataEntities
 
         public int MemberLevel { get; set; }
     }
-
-    /// <summary>
-    /// The level of a folder or file (EntryType, EntryId) in a security category.
-    /// </summary>
-    public class SecEntry
-    {
-        [Key]
-        public int Id { get; set; }
-
-        public int EntryType { get; set; }
-
-        public int EntryId { get; set; }
-
-        public int CateId { get; set; }
-
-        public int EntryLevel { get; set; }
-    }
 }

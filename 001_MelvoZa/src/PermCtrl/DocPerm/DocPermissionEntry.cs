@@ -1,5 +1,3 @@
-using System;
-
 namespace MelvoZa.PermCtrl.DocPerm
 {
     /// <summary>
@@ -7,11 +5,19 @@ namespace MelvoZa.PermCtrl.DocPerm
     /// </summary>
     public class DocPermissionEntry : IDocPermissionEntry
     {
-        public int EntryId { get; set; }
-
         public int MemberId { get; set; }
 
         public int MemberType { get; set; }
+
+        public int PermCateId { get; set; }
+
+        public int PermFileVers { get; set; }
+
+        public int PermFileAttachs { get; set; }
+
+        public int PermType { get; set; }
+
+        public int EntryId { get; set; }
 
         public string MemberName { get; set; }
 
@@ -21,16 +27,26 @@ namespace MelvoZa.PermCtrl.DocPerm
 
         public int PermFiles { get; set; }
 
-        public DateTime StartTime { get; set; }
+        public System.DateTime StartTime { get; set; }
 
-        public DateTime ExpiredTime { get; set; }
+        public System.DateTime ExpiredTime { get; set; }
 
-        public int PermCateId { get; set; }
+        public DocPermissionState State { get; set; }
 
-        public int PermFileVers { get; set; }
+        public int OriginalPermission { get; set; }
 
-        public int PermFileAttachs { get; set; }
+        public int OriginalPermFolders { get; set; }
 
-        public int PermType { get; set; }
+        public int OriginalPermFiles { get; set; }
+
+        public int OriginalPermFileVers { get; set; }
+
+        public int OriginalPermFileAttachs { get; set; }
+
+        public int OriginalPermCateId { get; set; }
+
+        public System.DateTime OriginalStartTime { get; set; }
+
+        public System.DateTime OriginalExpiredTime { get; set; }
     }
 }

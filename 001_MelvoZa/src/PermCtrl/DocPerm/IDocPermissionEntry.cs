@@ -1,5 +1,3 @@
-using System;
-
 namespace MelvoZa.PermCtrl.DocPerm
 {
     /// <summary>
@@ -7,26 +5,9 @@ namespace MelvoZa.PermCtrl.DocPerm
     /// </summary>
     public interface IDocPermissionEntry
     {
-        /// <summary>
-        /// The folder or file the permission is on.
-        /// </summary>
-        int EntryId { get; }
-
         int MemberId { get; }
 
         int MemberType { get; }
-
-        string MemberName { get; }
-
-        int Permission { get; }
-
-        int PermFolders { get; }
-
-        int PermFiles { get; }
-
-        DateTime StartTime { get; }
-
-        DateTime ExpiredTime { get; }
 
         int PermCateId { get; set; }
 
@@ -35,5 +16,37 @@ namespace MelvoZa.PermCtrl.DocPerm
         int PermFileAttachs { get; set; }
 
         int PermType { get; set; }
+
+        int EntryId { get; set; }
+
+        string MemberName { get; set; }
+
+        int Permission { get; set; }
+
+        int PermFolders { get; set; }
+
+        int PermFiles { get; set; }
+
+        System.DateTime StartTime { get; set; }
+
+        System.DateTime ExpiredTime { get; set; }
+
+        DocPermissionState State { get; set; }
+
+        int OriginalPermission { get; set; }
+
+        int OriginalPermFolders { get; set; }
+
+        int OriginalPermFiles { get; set; }
+
+        int OriginalPermFileVers { get; set; }
+
+        int OriginalPermFileAttachs { get; set; }
+
+        int OriginalPermCateId { get; set; }
+
+        System.DateTime OriginalStartTime { get; set; }
+
+        System.DateTime OriginalExpiredTime { get; set; }
     }
 }

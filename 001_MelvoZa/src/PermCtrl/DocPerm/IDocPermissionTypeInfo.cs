@@ -1,16 +1,16 @@
 namespace MelvoZa.PermCtrl.DocPerm
 {
     /// <summary>
-    /// A kind of document permission (a bit of the permissions), as the permission pages list them.
+    /// A permission type (read, write, manage ...) as the permission dialogs list it: its mask (Index), order and level.
     /// </summary>
-    public interface IDocPermissionTypeInfo
+    public class IDocPermissionTypeInfo
     {
-        int Index { get; }
+        public int Index { get; set; }
 
-        int SortOrder { get; }
+        public int SortOrder { get; set; }
 
-        string Name { get; }
+        public string Name { get; set; }
 
-        int Level { get; }
+        public int Level { get; set; }
     }
 }

@@ -7,12 +7,12 @@ namespace MelvoZa.PermCtrl.DocPerm
     {
         public int CateId { get; set; }
 
+        public string Name { get; set; }
+
         /// <summary>
         /// 1: a set for folders, 2: for files.
         /// </summary>
         public int EntryType { get; set; }
-
-        public string Name { get; set; }
 
         public string Summary { get; set; }
 
