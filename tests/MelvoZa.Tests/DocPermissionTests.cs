@@ -130,6 +130,27 @@ namespace MelvoZa.Tests
             Assert.Equal(1, (await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, ("folderId", "999999"))).GetProperty("nresult").GetInt32());
         }
 
+        [Fact]
+        public async Task ConditionalPermissionsAreReadWithMemberNamesAndGoWhenTurnedOff()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            string folder = folderId.ToString();
+            string members = $"<Members><Member><MemberId>{userId}</MemberId><MemberType>1</MemberType></Member></Members>";
+
+            Assert.Equal(0, (await server.WebCoreAsync("FolderSecurityManager", "SetFolderQySecurityStrategy", admin, ("folderId", folder), ("enabled", "true"))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("FolderSecurityManager", "SetQyCondition", admin, ("folderId", folder), ("ConditionName", "hours"), ("member", members), ("permission", Read.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(5, (await server.WebCoreAsync("FolderSecurityManager", "SetFolderQySecurityStrategy", user, ("folderId", folder), ("enabled", "false"))).GetProperty("result").GetInt32());
+
+            Assert.True((await server.WebCoreAsync("FolderSecurityManager", "GetFolderQySecurityStrategy", user, ("folderId", folder))).GetProperty("strategy").GetProperty("Enabled").GetBoolean());
+            JsonElement condition = Assert.Single((await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", user, ("folderId", folder))).GetProperty("conditionList").EnumerateArray());
+            Assert.Contains("<MemberName>f1user</MemberName>", condition.GetProperty("Member").GetString());
+
+            await server.WebCoreAsync("FolderSecurityManager", "SetFolderQySecurityStrategy", admin, ("folderId", folder), ("enabled", "false"));
+            Assert.Empty((await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", admin, ("folderId", folder))).GetProperty("conditionList").EnumerateArray());
+        }
+
         private async Task<int> SecEntryAsync(string token, string cateId, int folderId, int level)
         {
             return (await server.WebCoreAsync("DocPermissionManager", "SetSecEntry", token, ("entryType", "1"), ("entryId", folderId.ToString()), ("cateId", cateId), ("entryLevel", level.ToString()))).GetProperty("result").GetInt32();
