@@ -52,6 +52,29 @@ namespace MelvoZa
         }
 
         /// <summary>
+        /// The ids, comma-separated, of the folder and of the folders under it down to depth levels.
+        /// </summary>
+        public void GetFolderChildrenByDepth(int folderId, int depth, ref string folderIds)
+        {
+            GetFolderChildsByDepth(folderId, depth, out List<DmsFolderDataEntity> folders);
+            folderIds = string.Join(",", new[] { folderId }.Concat(folders.Select(f => f.FolderId)));
+        }
+
+        /// <summary>
+        /// One page of the permissions given on the folders of folderIds (comma-separated); total: how many there are.
+        /// Whose they are and their sets are sorted out by the caller (userId, permCateId).
+        /// </summary>
+        public void GetAllPermissionEntryListRecord(string sortField, int pageNum, int pageSize, int folderId, string folderIds, int userId, int permCateId, ref int total, out List<PermCtrl.DocPerm.DocPermissionEntry> entries)
+        {
+            entries = ((Services.DocumentManagement)instance.DocumentManagement).PermissionPage(Document.EDoc2AccessType.Folder, SplitIds(folderIds), pageNum, pageSize, ref total);
+        }
+
+        internal static IEnumerable<int> SplitIds(string ids)
+        {
+            return (ids ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse);
+        }
+
+        /// <summary>
         /// As GetFolderChildsByDepth, under the personal folders' top folder.
         /// </summary>
         public void GetPersonalFolderChildsByDepth(int folderId, int depth, DateTime start, DateTime end, int pageIndex, int pageSize, string sortField, bool sortDesc, ref int totalRecords, ref List<DmsFolderDataEntity> folderList)

@@ -11,7 +11,7 @@ namespace MelvoZa.Tests
 {
     /// <summary>
     /// F1 to F3: the permissions of members on folders and files, as listing, download, rename and setting them read
-    /// them; the permission sets they are given as; the security levels that refuse them; the reports that list them.
+    /// them; the permission sets they are given as; the security levels and conditions on folders; the reports.
     /// </summary>
     [Collection("server")]
     public class DocPermissionTests

@@ -55,19 +55,39 @@ namespace MelvoZa.PermCtrl
             {
                 return -1;
             }
-            List<int> folderIds = (folderPath ?? string.Empty).Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
+            List<int> folderIds = PathIds(folderPath);
             int folderType = (int)EDoc2AccessType.Folder, fileType = (int)EDoc2AccessType.File;
             HashSet<string> members = MembersOf(user);
-            DateTime now = DateTime.Now;
             if (instance.DataProviderManager.DmsSecEntryDataProvider.Query(e => (e.EntryType == folderType && folderIds.Contains(e.EntryId)) || (e.EntryType == fileType && e.EntryId == fileId))
                 .Any(e => e.EntryLevel > instance.DataProviderManager.SecMemberDataProvider.Query(m => m.CateId == e.CateId).Where(m => members.Contains(m.MemberType + ":" + m.MemberId)).Select(m => m.MemberLevel).DefaultIfEmpty(0).Max()))
             {
                 return 0;
             }
-            return owner ? -1 : instance.DataProviderManager.DmsDocPermissionDataProvider
+            return owner ? -1 : Entries(members, folderIds, fileId).Aggregate(0, (perm, p) => perm | p.Permission);
+        }
+
+        /// <summary>
+        /// The stored permissions that reach the user (by number) along the path of folder ids, and on the file (none
+        /// for 0), within their times.
+        /// </summary>
+        public List<DmsDocPermissionDataEntity> EntriesOf(int userId, string folderPath, int fileId)
+        {
+            UserInfo user = OrganizationServiceManager.GetInstance().UserService.GetUserByIdentityId(userId);
+            return user == null ? new List<DmsDocPermissionDataEntity>() : Entries(MembersOf(user), PathIds(folderPath), fileId);
+        }
+
+        private List<DmsDocPermissionDataEntity> Entries(HashSet<string> members, List<int> folderIds, int fileId)
+        {
+            int folderType = (int)EDoc2AccessType.Folder, fileType = (int)EDoc2AccessType.File;
+            DateTime now = DateTime.Now;
+            return instance.DataProviderManager.DmsDocPermissionDataProvider
                 .Query(p => (p.EntryType == folderType && folderIds.Contains(p.EntryId)) || (p.EntryType == fileType && p.EntryId == fileId))
-                .Where(p => members.Contains(p.MemberType + ":" + p.MemberId) && p.StartTime <= now && (p.ExpiredTime == DateTime.MinValue || p.ExpiredTime >= now))
-                .Aggregate(0, (perm, p) => perm | p.Permission);
+                .Where(p => members.Contains(p.MemberType + ":" + p.MemberId) && p.StartTime <= now && (p.ExpiredTime == DateTime.MinValue || p.ExpiredTime >= now)).ToList();
+        }
+
+        private static List<int> PathIds(string folderPath)
+        {
+            return (folderPath ?? string.Empty).Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
         }
 
         /// <summary>

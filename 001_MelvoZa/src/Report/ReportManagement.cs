@@ -23,5 +23,25 @@ namespace MelvoZa.Report
         {
             throw new NotImplementedException();
         }
+
+        public int UserMenuPermission(string token, int folderId, int deptId, int permCateId, int recursive, int[] userIds, out string data, string language)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetReportList(string token, int reportType, int status, int operationId, int pageSize, int pageIndex, out int totalNumber, out System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>> reports)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DeleteReport(string token, int reportId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetReportProgress(string token, string taskId, out string callBack)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

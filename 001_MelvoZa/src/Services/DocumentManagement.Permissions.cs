@@ -145,7 +145,65 @@ namespace MelvoZa.Services
                 .SelectMany(id => PermissionEntities(EDoc2AccessType.Folder, int.Parse(id)).Select(ToPermissionEntry)).ToList();
         }
 
-        private IDocPermissionEntry ToPermissionEntry(DmsDocPermissionDataEntity row)
+        /// <summary>
+        /// One page (pageNum from 1; all for a pageSize of 0 or less) of the permissions given on the folders or
+        /// files, by folder or file; total: how many there are.
+        /// </summary>
+        internal List<DocPermissionEntry> PermissionPage(EDoc2AccessType entryType, IEnumerable<int> entryIds, int pageNum, int pageSize, ref int total)
+        {
+            int type = (int)entryType;
+            List<int> ids = entryIds.ToList();
+            List<DmsDocPermissionDataEntity> rows = _instance.DataProviderManager.DmsDocPermissionDataProvider.Query(p => p.EntryType == type && ids.Contains(p.EntryId)).OrderBy(p => p.EntryId).ThenBy(p => p.Id).ToList();
+            total = rows.Count;
+            IEnumerable<DmsDocPermissionDataEntity> page = pageSize > 0 ? rows.Skip((Math.Max(1, pageNum) - 1) * pageSize).Take(pageSize) : rows;
+            return page.Select(r => (DocPermissionEntry)ToPermissionEntry(r)).ToList();
+        }
+
+        /// <summary>
+        /// The bits and times of the permissions that reach the user on the folder (its own and inherited ones, OR-ed
+        /// together): from the earliest start to the latest expiry; none for a folder that is not there.
+        /// </summary>
+        public int GetPermEntryInfoByUserId(string token, int folderId, int userId, out int perm, out int permFolders, out int permFiles, out int permFileVers, out DateTime beginDate, out DateTime endDate)
+        {
+            perm = permFolders = permFiles = permFileVers = 0;
+            beginDate = endDate = DateTime.MinValue;
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return EDoc2WebCode.DS_FolderNotFound;
+            }
+            List<DmsDocPermissionDataEntity> entries = ((DocPermCalculator)_instance.PermModule.DocPermCalculator).EntriesOf(userId, folder.FolderPath, 0);
+            foreach (DmsDocPermissionDataEntity entry in entries)
+            {
+                perm |= entry.Permission;
+                permFolders |= entry.PermFolders;
+                permFiles |= entry.PermFiles;
+                permFileVers |= entry.PermFileVers;
+            }
+            if (entries.Count > 0)
+            {
+                beginDate = entries.Min(e => e.StartTime);
+                endDate = entries.Any(e => e.ExpiredTime == DateTime.MinValue) ? DateTime.MinValue : entries.Max(e => e.ExpiredTime);
+            }
+            return (int)EDocErrorCode.Success;
+        }
+
+        public int GetPermEntryInfoByUserId(string token, int folderId, int userId, out int perm, out int permFolders, out int permFiles, out int permFileVers)
+        {
+            return GetPermEntryInfoByUserId(token, folderId, userId, out perm, out permFolders, out permFiles, out permFileVers, out DateTime beginDate, out DateTime endDate);
+        }
+
+        /// <summary>
+        /// The user's permission on the file (0 for a file that is not there).
+        /// </summary>
+        public int GetFileUserPermission(int userId, int fileId, ref int permission)
+        {
+            IEDoc2File file = ToFile(GetFileEntity(fileId));
+            permission = file == null ? 0 : _instance.PermModule.DocPermCalculator.CalculateFilePerm(file, userId);
+            return file == null ? EDoc2WebCode.DS_FileNotFound : (int)EDocErrorCode.Success;
+        }
+
+        internal IDocPermissionEntry ToPermissionEntry(DmsDocPermissionDataEntity row)
         {
             return new DocPermissionEntry
             {

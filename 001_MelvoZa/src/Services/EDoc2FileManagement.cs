@@ -31,6 +31,15 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The user's (by number) permission on the file.
+        /// </summary>
+        public int CalculatePermission(int userId, int fileId, out int currentPerm)
+        {
+            currentPerm = 0;
+            return _instance.DocumentManagement.GetFileUserPermission(userId, fileId, ref currentPerm);
+        }
+
         public int CalculatePermission(string token, int fileId, out int currentPerm)
         {
             return _instance.DocumentManagement.GetFileUserPermission(token, fileId, out currentPerm);

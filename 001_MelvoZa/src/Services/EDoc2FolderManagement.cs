@@ -40,6 +40,15 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// The user's (by number) permission on the folder (shareCode is not read: no share grants it).
+        /// </summary>
+        public int CalculatePermissionByUserId(string token, int folderId, int userId, out int permission, string shareCode)
+        {
+            permission = 0;
+            return _instance.DocumentManagement.GetFolderUserPermission(userId, folderId, ref permission);
+        }
+
+        /// <summary>
         /// The permissions given on the folder, and those it inherits from the folders above it.
         /// </summary>
         public int GetAllPermissionEntryList(string token, int folderId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> inheritedPermissions)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using MelvoZa.PermCtrl.DocPerm;
 
@@ -14,6 +15,12 @@ namespace MelvoZa.Services
         int DeletePermCategory(string token, int cateId, string languageCode);
 
         bool IsPermCateUsing(int cateId);
+
+        int GetPermEntryInfoByUserId(string token, int folderId, int userId, out int perm, out int permFolders, out int permFiles, out int permFileVers, out DateTime beginDate, out DateTime endDate);
+
+        int GetPermEntryInfoByUserId(string token, int folderId, int userId, out int perm, out int permFolders, out int permFiles, out int permFileVers);
+
+        int GetFileUserPermission(int userId, int fileId, ref int permission);
 
         int GetPermissionCateNameAndSummary(string token, int cateId, string language, out string permCateName, out string permCateSummary);
     }

@@ -30,6 +30,8 @@ namespace MelvoZa.Services
 
         int CalculatePermission(string token, int fileId, out int currentPerm);
 
+        int CalculatePermission(int userId, int fileId, out int currentPerm);
+
         int GetFileNamePath(string filePath, out string namePath);
 
         int GetFileMetaType(int fileVerId, int fileId, out int metaTypeId, out string metaTypeName);

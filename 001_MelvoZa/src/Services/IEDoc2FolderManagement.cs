@@ -16,6 +16,8 @@ namespace MelvoZa.Services
 
         int CalculatePermission(string token, int folderId, out int permission);
 
+        int CalculatePermissionByUserId(string token, int folderId, int userId, out int permission, string shareCode);
+
         int GetAllPermissionEntryList(string token, int folderId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> inheritedPermissions);
 
         int UpdateFolderOfflinePermission(string token, int folderId, int offlineState);

@@ -7,7 +7,6 @@ using System.Data;
 using MelvoZa.Common.Cache;
 using MelvoZa.Common.Cache.CacheDependency;
 using MelvoZa.Document;
-using MelvoZa.Document.Business;
 using MelvoZa.Dto.Org;
 using MelvoZa.Common;
 using MelvoZa.Api.Document;
@@ -1072,7 +1071,7 @@ namespace MelvoZa.Website.WebControls
             WebsiteUtility.Instance.EDoc2Managers.EDoc2FolderOperationManager.GetFolderChildrenByDepth(thisFolderId, recursive, ref folderids);
             if (pageNum < 1)
                 pageNum = 1;
-            List<MelvoZa.PermCtrl.DocPermissionEntry> dirPerms;
+            List<MelvoZa.PermCtrl.DocPerm.DocPermissionEntry> dirPerms;
             WebsiteUtility.Instance.EDoc2Managers.EDoc2FolderOperationManager.GetAllPermissionEntryListRecord(sortFolde,pageNum, pageSize, thisFolderId, folderids, userId, permCateId, ref toolCounet, out dirPerms);
 
             AddPermissionEntriesToDictionaryList(thisfolder, topfolderId, userId, false, dirPerms, listPerm);
@@ -1260,7 +1259,7 @@ namespace MelvoZa.Website.WebControls
             var folderids = "";
             Dictionary<string, object> folders = new Dictionary<string, object>();
             WebsiteUtility.Instance.EDoc2Managers.EDoc2FileOperationCountManager.GetFilesByFolderId(thisFolderId, recursive, ref folderids, ref folders);
-            List<MelvoZa.PermCtrl.DocPermissionEntry> files;
+            List<MelvoZa.PermCtrl.DocPerm.DocPermissionEntry> files;
             WebsiteUtility.Instance.EDoc2Managers.EDoc2FileOperationCountManager.GetAllPermissionEntryListRecord(sortFolde, sortDesc, pageNum, pageSize, thisFolderId, folderids, folders, userId, permCateId, ref toolCounet, out files);
             AddPermissionEntriesToDictionaryList(thisfolder, topfolderId, userId, true, files, listPerm);
             if (permCateId >= 0)
@@ -1567,7 +1566,7 @@ namespace MelvoZa.Website.WebControls
         /// <param name="IsFile">是不是文件</param>
         /// <param name="entries">权限列表</param>
         /// <param name="list">字典列表</param>
-        private void AddPermissionEntriesToDictionaryList(MelvoZa.Document.IEDoc2Folder thisFolder, int  topFolderId,int userId, bool IsFile, List<MelvoZa.PermCtrl.DocPermissionEntry> entries, List<Dictionary<string, object>> list)
+        private void AddPermissionEntriesToDictionaryList(MelvoZa.Document.IEDoc2Folder thisFolder, int  topFolderId,int userId, bool IsFile, List<MelvoZa.PermCtrl.DocPerm.DocPermissionEntry> entries, List<Dictionary<string, object>> list)
         {
             entries = entries.Where(w => w.State != DocPermissionState.Deleted).ToList();
             foreach (var entry in entries)
@@ -1632,7 +1631,7 @@ namespace MelvoZa.Website.WebControls
         WebsiteUtility.CurUserLanguage, out permListObject);
                     WebsiteUtility.Instance.DocumentManagement.GetFolderById(entry.EntryId, out folder);
                 }
-                var obj = folderPathCacheManager[folder.FolderId];
+                var obj = folderPathCacheManager[folder.FolderId.ToString()];
 
                 if (obj != null)
                 {

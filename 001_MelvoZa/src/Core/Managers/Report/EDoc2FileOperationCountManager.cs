@@ -34,5 +34,28 @@ namespace MelvoZa.Core.Managers.Report
                 && (f.ParentFolderId == folderId || (recursive == 1 && f.FilePath.StartsWith(below))));
             filesStr = string.Join(",", files.Select(f => f.FileId));
         }
+
+        /// <summary>
+        /// The ids, comma-separated, of the files in the folder (and with recursive 1 below it), and by file id the
+        /// folder each is in.
+        /// </summary>
+        public void GetFilesByFolderId(int folderId, int recursive, ref string filesStr, ref Dictionary<string, object> folders)
+        {
+            GetFilesByFolderId(folderId, recursive, ref filesStr);
+            foreach (int fileId in EDoc2FolderOperationManager.SplitIds(filesStr))
+            {
+                instance.DocumentManagement.GetFileById(fileId, out IEDoc2File file);
+                folders[fileId.ToString()] = file.ParentFolderId;
+            }
+        }
+
+        /// <summary>
+        /// One page of the permissions given on the files of filesStr (comma-separated); total: how many there are.
+        /// Whose they are and their sets are sorted out by the caller (userId, permCateId).
+        /// </summary>
+        public void GetAllPermissionEntryListRecord(string sortField, bool sortDesc, int pageNum, int pageSize, int folderId, string filesStr, Dictionary<string, object> folders, int userId, int permCateId, ref int total, out List<PermCtrl.DocPerm.DocPermissionEntry> entries)
+        {
+            entries = ((MelvoZa.Services.DocumentManagement)instance.DocumentManagement).PermissionPage(EDoc2AccessType.File, EDoc2FolderOperationManager.SplitIds(filesStr), pageNum, pageSize, ref total);
+        }
     }
 }
