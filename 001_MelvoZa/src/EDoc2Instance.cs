@@ -39,6 +39,7 @@ namespace MelvoZa
             RuleStorageManagement = Create<RuleStorageManagement>();
             RuleManagement = Create<RuleManagement>();
             ShareManagement = Create<ShareManagement>();
+            AnnotationManagement = Create<AnnotationManagement>();
             SharedStorageProvider = Create<SharedStorageProvider>();
             StorageManagement = Create<StorageManagement>();
             SystemManagement = Create<SystemManagement>();
@@ -86,6 +87,11 @@ namespace MelvoZa
             get { return MelvoZa.Services.DocumentManagement.TopTeamFolderId; }
         }
 
+        public int TopPersonalFolderId
+        {
+            get { return MelvoZa.Services.DocumentManagement.TopPersonalFolderId; }
+        }
+
         public IAccessControlModule AccessControlModule { get; private set; }
 
         public IConversionManagement ConversionManagement { get; private set; }
@@ -130,6 +136,8 @@ namespace MelvoZa
 
         public IShareManagement ShareManagement { get; private set; }
 
+        public IAnnotationManagement AnnotationManagement { get; private set; }
+
         public ISharedStorageProvider SharedStorageProvider { get; private set; }
 
         public IStorageManagement StorageManagement { get; private set; }
@@ -164,6 +172,16 @@ namespace MelvoZa
         public ISafetyScanManagement SafetyScanManagement { get; private set; }
 
         public IFileDecryptManagement FileDecryptManagement { get; private set; }
+
+        public int Success
+        {
+            get { return Common.ErrorCode.Success; }
+        }
+
+        public string SystemUserId
+        {
+            get { return Core.Services.Organization.OrganizationInitializer.SystemUserId; }
+        }
 
         private T Create<T>() where T : EDoc2ServiceBase, new()
         {

@@ -23,6 +23,7 @@ namespace MelvoZa
             EDoc2FolderManager = new EDoc2FolderManager(instance);
             EDoc2StringResourceManager = new EDoc2StringResourceManager(instance);
             ReportManagement = new Report.ReportManagement(instance);
+            MwProcessStrategyManager = new MwProcessStrategyManager(instance);
         }
 
         public Report.ReportManagement ReportManagement { get; private set; }
@@ -48,6 +49,8 @@ namespace MelvoZa
         public Core.Managers.Report.EDoc2FileOperationCountManager EDoc2FileOperationCountManager { get; private set; }
 
         public EDoc2FolderManager EDoc2FolderManager { get; private set; }
+
+        public MwProcessStrategyManager MwProcessStrategyManager { get; private set; }
 
         public Data.DataProviderManager DataProviderManager
         {

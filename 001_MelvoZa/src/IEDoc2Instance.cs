@@ -25,6 +25,8 @@ namespace MelvoZa
 
         int TopTeamFolderId { get; }
 
+        int TopPersonalFolderId { get; }
+
         IAccessControlModule AccessControlModule { get; }
 
         IConversionManagement ConversionManagement { get; }
@@ -91,9 +93,21 @@ namespace MelvoZa
         IFileDecryptManagement FileDecryptManagement { get; }
 
         /// <summary>
+        /// The result code of a call that succeeded.
+        /// </summary>
+        int Success { get; }
+
+        /// <summary>
+        /// The id of the system user, who acts for the server itself.
+        /// </summary>
+        string SystemUserId { get; }
+
+        /// <summary>
         /// The folder that holds the teams' folders.
         /// </summary>
         int TeamRootFolderId { get; }
+
+        IAnnotationManagement AnnotationManagement { get; }
 
         ICronTaskManagement CronTaskManagement { get; }
 

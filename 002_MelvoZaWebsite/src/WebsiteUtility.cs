@@ -25,7 +25,7 @@ namespace MelvoZa.Website
             return MelvoZa.Common.Cryptography.MD5Encode(text);
         }
 
-        internal static IEDoc2Instance _instance;
+        public static IEDoc2Instance _instance;
 
         /// <summary>
         /// The "default" document instance.
@@ -160,7 +160,8 @@ namespace MelvoZa.Website
         }
 
         /// <summary>
-        /// The language of the request: query "lang", cookie "lang", the user's, the instance's, else "zh-cn".
+        /// The language of the request: query "lang", cookie "lang", the user's, the instance's, else "zh-cn"; set, the
+        /// cookie "lang" of the answer.
         /// </summary>
         public static string CurUserLanguage
         {
@@ -181,6 +182,10 @@ namespace MelvoZa.Website
                 }
                 return string.IsNullOrEmpty(lang) ? "zh-cn" : lang.ToLower();
             }
+            set
+            {
+                Code_Expand.HttpContext.Current.Response.Cookies.Append("lang", value);
+            }
         }
 
         /// <summary>
@@ -188,20 +193,7 @@ namespace MelvoZa.Website
         /// </summary>
         public static string UserHostAddress
         {
-            get
-            {
-                string forwarded = Request.Headers["X-Forwarded-For"];
-                if (!string.IsNullOrEmpty(forwarded))
-                {
-                    return forwarded.Split(',')[0].Trim();
-                }
-                IPAddress address = Code_Expand.HttpContext.Current.Connection.RemoteIpAddress;
-                if (address == null)
-                {
-                    return string.Empty;
-                }
-                return address.IsIPv4MappedToIPv6 ? address.MapToIPv4().ToString() : address.ToString();
-            }
+            get { return Common.HttpRequest.HttpWebResponseUtility.GetRequestIP(); }
         }
 
         /// <summary>

@@ -45,5 +45,9 @@ namespace MelvoZa.Document
         /// The version's number as shown: "major.minor".
         /// </summary>
         public string File_VerCode { get; set; }
+
+        public int File_UpdateType { get; set; }
+
+        public bool IsNewStorage { get; set; }
     }
 }

@@ -8,11 +8,13 @@ namespace MelvoZa.FDFS
         FILE_DATA = 1,
         Document = 1,
         Default = 1,
+        WshSmartFtpSDK = 1,
         Download = 1,
         ConvertedFileStorage = 2,
         Normal = 1,
         NormalFile = 1,
         FDFSDisk = 1,
-        NormalConv = 2
+        NormalConv = 2,
+        WorkFile = 1
     }
 }

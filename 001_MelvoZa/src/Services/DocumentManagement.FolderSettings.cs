@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using MelvoZa.Common;
+using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
 using MelvoZa.PermCtrl.DocPerm;
 using MelvoZa.Team;
@@ -19,7 +22,7 @@ namespace MelvoZa.Services
         public int GetSecurityLevel(int securityLevelId, out string levelName)
         {
             levelName = string.Empty;
-            return securityLevelId <= 0 ? (int)Common.EDocErrorCode.Success : (int)Common.EDocErrorCode.Unsuccessful;
+            return securityLevelId <= 0 ? (int)EDocErrorCode.Success : (int)EDocErrorCode.Unsuccessful;
         }
 
         public int GetFilePublishByCode(string code, out IEDoc2FilePublish publish)
@@ -27,24 +30,62 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Keeps the counted size and the counts of the folders and files directly in it on the folder.
+        /// </summary>
         public int SetFolderSize(int folderId, IFolderSizeChildCacheEntity folderSize)
         {
-            throw new NotImplementedException();
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return EDoc2WebCode.DS_FolderNotFound;
+            }
+            folder.FolderSize = folderSize.FolderSize;
+            folder.FolderChildFoldersCount = folderSize.ChildFolderCurr;
+            folder.FolderChildFilesCount = folderSize.ChildFileCurr;
+            _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+            return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// Whether files of the folder are archived: it or a folder above it has an archive condition.
+        /// </summary>
         public int GetFolderIsArcFolder(string token, int folderId, ref bool isArcFolder)
         {
-            throw new NotImplementedException();
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            if (folder == null)
+            {
+                return EDoc2WebCode.DS_FolderNotFound;
+            }
+            var configs = _instance.DataProviderManager.DmsFolderConfigDataProvider;
+            isArcFolder = folder.FolderPath.Split(PathSeparator).Any(id => !string.IsNullOrEmpty(configs.SelectByPrimaryKeys(int.Parse(id))?.ArchiveConditionXml));
+            return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// The text of a version of a file whose kind is text (as the search index reads it); "EX:" and a code when
+        /// its kind isn't, or its content isn't stored.
+        /// </summary>
         public int GetFileVersionContent(string token, int fileVerId, out string content)
         {
-            throw new NotImplementedException();
+            content = null;
+            int result = CheckToken(token);
+            DmsFileVerDataEntity version = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                content = version == null ? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById
+                    : FileVersionContentTypeCheck(version.FileVerExtName) != 0 ? "EX:" + (int)Common.EDocErrorCode.InvalidArgument
+                    : ReadText(fileVerId) ?? "EX:" + Common.EDoc2WebCode.DS_FileVersionNotFoundById;
+            }
+            return result;
         }
 
+        /// <summary>
+        /// 0 when versions of files of the extension (".txt") compare as text, else 1.
+        /// </summary>
         public int FileVersionContentTypeCheck(string extension)
         {
-            throw new NotImplementedException();
+            return SearchManagement.TextExtensions.Contains((extension ?? string.Empty).ToLowerInvariant()) ? 0 : 1;
         }
 
         public int GetDissolvedTeamFolderChildren(string token, int folderId, int docViewId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out List<DocView.DocViewInfo> docViewInfos, out IDocListInfo docList)
@@ -67,19 +108,13 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The size limit a new team folder gets (the instance's setting).
+        /// </summary>
         public int GetTeamFolderMaxSizeDefault(string token, ref long maxSize)
         {
-            throw new NotImplementedException();
-        }
-
-        public int GetOfflineAllPerms(string token, string objectType, int objectId, out List<IEDoc2OfflinePerm> perms)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SetOfflinePerms(string token, string objectType, List<IEDoc2OfflinePerm> addPerms, List<IEDoc2OfflinePerm> deletePerms, List<IEDoc2OfflinePerm> updatePerms)
-        {
-            throw new NotImplementedException();
+            maxSize = _instance.InstanceConfiguration.TeamContentLibDefaultSize;
+            return CheckToken(token);
         }
 
         public int GetFolderOfflinePerm(string token, int folderId, out bool offlineEnable)

@@ -53,7 +53,18 @@ namespace MelvoZa.Services
 
         public int UpdateFileVerFileCreateType(string token, int fileVerId, int fileCreateType)
         {
-            throw new NotImplementedException();
+            int result = CheckToken(token);
+            DmsFileVerDataEntity fileVer = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            if (result == (int)EDocErrorCode.Success && fileVer == null)
+            {
+                result = EDoc2WebCode.DS_FileVersionNotFoundById;
+            }
+            if (result == (int)EDocErrorCode.Success)
+            {
+                fileVer.FileVerCreateType = fileCreateType;
+                _instance.DataProviderManager.DmsFileVerDataProvider.Update(fileVer);
+            }
+            return result;
         }
 
         /// <summary>
@@ -80,9 +91,16 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The files of the publication of files with that code, as they are now (deleted ones left out).
+        /// </summary>
         public int GetPublishFilesByCode(string code, out List<IEDoc2FilePublishDetail> files)
         {
-            throw new NotImplementedException();
+            files = _instance.DataProviderManager.DmsPublishFileDataProvider.Query(p => p.Publish_Code == code)
+                .Select(p => GetFileEntity(p.FileId)).Where(f => f != null)
+                .Select(f => new IEDoc2FilePublishDetail { FileId = f.FileId, FileName = f.FileName, FolderId = f.ParentFolderId, Publish_Code = code })
+                .ToList();
+            return (int)EDocErrorCode.Success;
         }
 
         public int GetAttachmentMasterFileId(int fileId, out int masterFileId)
@@ -258,14 +276,27 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// Whether the folder, or the nearest folder above it that says so, forbids files of a name already there
+        /// (folder setting RepeatedFileNameCfgKind); fileNameRepeatDealType 1 when it does.
+        /// </summary>
         public bool CheckRepeatedFileNameForbidden(string token, int folderId, bool value, ref int fileNameRepeatDealType)
         {
-            throw new NotImplementedException();
+            bool forbidden = NearestFolderCfg(folderId, RepeatedFileNameCfgKind, out int setOn) == bool.TrueString;
+            fileNameRepeatDealType = forbidden ? 1 : 0;
+            return forbidden;
         }
 
+        /// <summary>
+        /// The upload type the folder prescribes (folder setting UploadTypeCfgKind) or, when value is set, the nearest
+        /// folder above it that prescribes one; parentFolderId is the folder that does (0: none, the upload type None).
+        /// </summary>
         public int GetFolderUploadType(int folderId, bool value, ref UploadType uploadType, ref int parentFolderId)
         {
-            throw new NotImplementedException();
+            string typeId = value ? NearestFolderCfg(folderId, UploadTypeCfgKind, out parentFolderId) : FolderCfgValue(folderId, UploadTypeCfgKind);
+            GetUploadTypes(out List<UploadType> uploadTypes);
+            uploadType = uploadTypes.FirstOrDefault(t => t.Id.ToString() == (typeId ?? UploadType.None.ToString())) ?? uploadTypes[0];
+            return (int)EDocErrorCode.Success;
         }
 
         public bool IsSecurityFolder(string token, int folderId)

@@ -41,5 +41,30 @@ namespace MelvoZa.Services
             _instance.DataProviderManager.DmsFileVerDataProvider.Update(fileVer);
             return EDoc2WebCode.OK;
         }
+
+        /// <summary>
+        /// Ends the upload of a version: a new file's first version makes the file normal; another becomes the
+        /// file's current version with that size.
+        /// </summary>
+        public int Complete(string token, bool isNewFile, long fileSize, int fileVerId, int regionId)
+        {
+            DmsFileVerDataEntity fileVer = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            if (fileVer == null)
+            {
+                return EDoc2WebCode.DS_FileNotFound;
+            }
+            return isNewFile ? _instance.DocumentManagement.SetFileStateNormal(token, fileVer.FileId)
+                : _instance.DocumentManagement.CompleteFileverForStrategyUpdate(token, fileVer.FileId, fileVerId, fileSize, EdocFileVerUpdateStrategy.None);
+        }
+
+        /// <summary>
+        /// Gives the version a new name.
+        /// </summary>
+        public int ReName(string fileVerName, int fileVerId)
+        {
+            DmsFileVerDataEntity fileVer = _instance.DataProviderManager.DmsFileVerDataProvider.SelectByPrimaryKeys(fileVerId);
+            fileVer.FileVerName = fileVerName;
+            return _instance.DataProviderManager.DmsFileVerDataProvider.Update(fileVer) == 1 ? EDoc2WebCode.OK : (int)EDocErrorCode.Unsuccessful;
+        }
     }
 }

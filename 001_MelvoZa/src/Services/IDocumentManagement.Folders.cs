@@ -50,8 +50,6 @@ namespace MelvoZa.Services
 
         int GetFileUserPermission(string token, int fileId, out int permission);
 
-        int GetFolderUserPermission(string token, int folderId, out int permission);
-
         int MoveAsync(string token, int[] folderIds, int[] fileIds, int targetFolderId, bool ignorePermission, out string taskId);
 
         int MoveIgnorePermAsync(string token, int operatorId, string operatorName, int[] folderIds, int[] fileIds, int targetFolderId, bool keepPermission, out string taskId);
@@ -60,7 +58,7 @@ namespace MelvoZa.Services
 
         int DeleteAsync(string token, int[] folderIds, int[] fileIds, bool toRecycleBin, out string taskId);
 
-        int DeleteFile(string token, int fileId, bool toRecycleBin, string reason, string remark);
+        int DeleteFile(string token, int fileId, bool toRecycleBin, string reason = null, string remark = null);
 
         int GetSecurityLevel(int securityLevelId, out string levelName);
 

@@ -59,6 +59,8 @@ namespace MelvoZa.Services
 
         void SaveSearchData(int userId, string keyWord);
 
+        void DelSearchData(string userId);
+
         int GetMetaFolderListByTypeId(string typeId, string objType, int pageNum, int pageSize, string sortField, bool desc, out int totalCount, out List<IEDoc2MetaObjType> metaObjTypes);
 
         int InsertEntityMetaMap(string token, string id, int entityType, int entityId, string metaTypeId, string metaRecordId, int metaStrategy);
@@ -70,6 +72,10 @@ namespace MelvoZa.Services
         int DeleteEntityMetaMapById(string token, string id);
 
         int GetEntityMetaMapByentityIdAndType(string token, string entityId, string entityType, int metaStrategy, out List<EDoc2Entitymetamap> metaMaps);
+
+        int GetEntityMetaMapByentityIdAndType(string entityId, string entityType, int metaStrategy, int fileVerId, out List<EDoc2Entitymetamap> metaMaps);
+
+        int InsertEntityMetaMap(string token, string id, int entityType, int entityId, string metaTypeId, string metaRecordId, int metaStrategy, int fileVerId);
 
         int GetEntityMetaMapByByCondition(string token, string entityId, string entityType, string typeId, string metaStrategy, ref List<EDoc2Entitymetamap> metaMaps);
 

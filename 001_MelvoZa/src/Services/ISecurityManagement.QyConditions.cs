@@ -7,8 +7,6 @@ namespace MelvoZa.Services
     {
         int SetFolderQySecurityStrategy(string token, FolderQySecurityStrategy strategy);
 
-        int GetFolderQyStrategy(string token, int folderId, out FolderQySecurityStrategy strategy);
-
         int SetQyCondition(string token, SecQyCondition condition);
 
         int GetQyCondition(string token, int folderId, out List<SecQyCondition> conditions);

@@ -8,6 +8,10 @@ namespace MelvoZa.Dto.Org
         User = 0,
         SystemAdministrator = 1,
 
+        Administrator = SystemAdministrator,
+
+        Admin = SystemAdministrator,
+
         /// <summary>
         /// A user from outside the organisation.
         /// </summary>

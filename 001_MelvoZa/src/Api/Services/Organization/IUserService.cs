@@ -72,5 +72,15 @@ namespace MelvoZa.Api.Services.Organization
         void ChangePasswordForFex(string userId, string newPassword, string oldPassword);
 
         BasicInfo GetBasicInfo(int identityId);
+
+        BasicInfo GetBasicInfoByMobile(string mobile);
+
+        UserInfo GetUserByCode(string code);
+
+        Dictionary<string, ImportUserInfo> ImportUsers(string operatorId, List<UserCreateInfo> users);
+
+        PageResult<IList<UserInfoStrategy>> GetStrategyUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize);
+
+        PageResult<IList<UserInfoExt>> GetSecLevelUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize);
     }
 }
