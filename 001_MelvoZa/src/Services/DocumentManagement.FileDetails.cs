@@ -63,11 +63,6 @@ namespace MelvoZa.Services
             return CheckToken(token);
         }
 
-        public int GetFolderUserPermission(string token, int folderId, out int permission)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetTemplateFileVer(string fileType, ref IEDoc2FileVer fileVer)
         {
             throw new NotImplementedException();

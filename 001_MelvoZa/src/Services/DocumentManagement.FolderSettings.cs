@@ -117,11 +117,6 @@ namespace MelvoZa.Services
             return CheckToken(token);
         }
 
-        public int SetFilePermissions(string token, int fileId, List<IDocPermissionEntry> addEntries, List<IDocPermissionEntry> deleteEntries, List<IDocPermissionEntry> updateEntries, bool recursive)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetFolderOfflinePerm(string token, int folderId, out bool offlineEnable)
         {
             throw new NotImplementedException();

@@ -32,6 +32,15 @@ namespace MelvoZa.Services
             return CreateFileVersionAs(regionId, operatorId, file, fileLength, fileName, fileExtName, out fileVer, strategy);
         }
 
+        /// <summary>
+        /// The user's (by number) permission on the file.
+        /// </summary>
+        public int CalculatePermission(int userId, int fileId, out int currentPerm)
+        {
+            currentPerm = 0;
+            return _instance.DocumentManagement.GetFileUserPermission(userId, fileId, ref currentPerm);
+        }
+
         public int CalculatePermission(string token, int fileId, out int currentPerm)
         {
             return _instance.DocumentManagement.GetFileUserPermission(token, fileId, out currentPerm);
@@ -59,9 +68,18 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// The permissions given on the file, and those it inherits from its folder and the folders above it.
+        /// </summary>
         public int GetAllPermissionEntryList(string token, int fileId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> hiddenPermissions)
         {
-            throw new NotImplementedException();
+            permissions = hiddenPermissions = null;
+            int result = _instance.DocumentManagement.GetFileById(token, fileId, out IEDoc2File file);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                ((DocumentManagement)_instance.DocumentManagement).GetAllPermissionEntryList(EDoc2AccessType.File, fileId, file.FilePath, out permissions, out hiddenPermissions);
+            }
+            return result;
         }
 
         /// <summary>

@@ -36,7 +36,30 @@ namespace MelvoZa.Services
 
         public int CalculatePermission(string token, int folderId, out int permission)
         {
-            throw new NotImplementedException();
+            return _instance.DocumentManagement.GetFolderUserPermission(token, folderId, out permission);
+        }
+
+        /// <summary>
+        /// The user's (by number) permission on the folder (shareCode is not read: no share grants it).
+        /// </summary>
+        public int CalculatePermissionByUserId(string token, int folderId, int userId, out int permission, string shareCode)
+        {
+            permission = 0;
+            return _instance.DocumentManagement.GetFolderUserPermission(userId, folderId, ref permission);
+        }
+
+        /// <summary>
+        /// The permissions given on the folder, and those it inherits from the folders above it.
+        /// </summary>
+        public int GetAllPermissionEntryList(string token, int folderId, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> permissions, out List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> inheritedPermissions)
+        {
+            permissions = inheritedPermissions = null;
+            int result = _instance.DocumentManagement.GetFolderById(token, folderId, out IEDoc2Folder folder);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                ((DocumentManagement)_instance.DocumentManagement).GetAllPermissionEntryList(EDoc2AccessType.Folder, folderId, folder.FolderPath, out permissions, out inheritedPermissions);
+            }
+            return result;
         }
 
         public int UpdateFolderOfflinePermission(string token, int folderId, int offlineState)
