@@ -68,6 +68,11 @@ namespace MelvoZa.Tests
                 { "PolicyApiUrl", "http://127.0.0.1:18785/notify" },
                 { "StorageRoot", Path.Combine(work, "storage") },
             }, serverOutput);
+            Start("dotnet", Path.Combine(Root, "stubs", "Converter", "bin", configuration, "net10.0", "ConverterStandin.dll"), work, new Dictionary<string, string>
+            {
+                { "ConnectionStrings__MelvoZa", ConnectionString },
+                { "StorageRoot", Path.Combine(work, "storage") },
+            }, null);
 
             Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(60) };
             DateTime deadline = DateTime.Now.AddMinutes(4);

@@ -22,17 +22,28 @@ namespace MelvoZa.Services
 
         public int GetFileRegionIdByFileVerId(int fileVerId, out int regionId)
         {
-            throw new NotImplementedException();
+            _instance.FDFSManagement.GetFileStorageInfo(fileVerId, out IList<FDFS.EDoc2FileStorageInfo> storages);
+            regionId = storages.Count > 0 ? storages[0].RegionId : 0;
+            return (int)Common.EDocErrorCode.Success;
         }
 
         public int DeleteFileThumbnailByFileId(int instanceId, int fileId)
         {
-            throw new NotImplementedException();
+            foreach (var task in _instance.DataProviderManager.ThumbnailTaskDataProvider.Query(t => t.FileId == fileId))
+            {
+                _instance.DataProviderManager.ThumbnailTaskDataProvider.Delete(task);
+            }
+            return (int)Common.EDocErrorCode.Success;
         }
 
         public int ReAddThumbnailTask(int regionId, int fileId, int fileVerId, string fileExtName)
         {
-            throw new NotImplementedException();
+            var tasks = _instance.DataProviderManager.ThumbnailTaskDataProvider;
+            if (tasks.QueryCount(t => t.FileVerId == fileVerId && t.State == 0) == 0)
+            {
+                tasks.Insert(new Data.DataEntities.DmsThumbnailTaskDataEntity { FileId = fileId, FileVerId = fileVerId, RegionId = regionId, FileExtName = fileExtName });
+            }
+            return (int)Common.EDocErrorCode.Success;
         }
 
         public int GetOnlineEditingFileVer(int operatorId, IEDoc2File file, out IEDoc2FileVer fileVer)

@@ -19,7 +19,9 @@ namespace MelvoZa.Services
 
         public string GetFileThumbnailByFileId(int fileId)
         {
-            throw new NotImplementedException();
+            GetFileById(fileId, out IEDoc2File file);
+            var task = file == null ? null : _instance.DataProviderManager.ThumbnailTaskDataProvider.SelectFirstOrDefault(t => t.FileVerId == file.FileLastVerId && t.State == 1);
+            return task == null ? string.Empty : task.ThumbnailPath;
         }
 
         public int UndoCreateFileVer(string token, int fileVerId, int fileType)
