@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using MelvoZa.PermCtrl.DocPerm;
 using MelvoZa.Team;
@@ -25,6 +26,26 @@ namespace MelvoZa.Services
         public int GetTeamChildrenById(int userId, int teamType, string sortField, bool sortDesc, int pageSize, int pageNum, out int totalCount, out List<TeamInfo> teams)
         {
             throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Writes the user's new name where folders and files keep it as the name of their operator.
+        /// </summary>
+        public void UpdateAllFolderAndFileUserNameByUserId(int userIdentityId, string userName)
+        {
+            var columns = new[]
+            {
+                ("DmsFolderDataEntity", "FolderCreateOperator", "FolderCreateOperatorName"),
+                ("DmsFolderDataEntity", "FolderModifyOperator", "FolderModifyOperatorName"),
+                ("DmsFolderDataEntity", "FolderDeleteOperator", "FolderDeleteOperatorName"),
+                ("DmsFileDataEntity", "FileDeleteOperator", "FileDeleteOperatorName"),
+                ("DmsFileDataEntity", "FileCurrentOperatorId", "FileCurrentOperatorName")
+            };
+            foreach (var (entity, idColumn, nameColumn) in columns)
+            {
+                _instance.DataProviderManager.DmsFolderDataProvider.UpdateBYHQL("update " + entity + " set " + nameColumn + " = :name where " + idColumn + " = :id",
+                    new Hashtable { ["name"] = userName, ["id"] = userIdentityId });
+            }
         }
 
         /// <summary>

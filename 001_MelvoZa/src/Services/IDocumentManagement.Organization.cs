@@ -10,6 +10,8 @@ namespace MelvoZa.Services
     /// </summary>
     public partial interface IDocumentManagement
     {
+        void UpdateAllFolderAndFileUserNameByUserId(int userIdentityId, string userName);
+
         int GetUserObjPermByUserId(int userId);
 
         int GetFileAndFolderPermissionCount(int userId);

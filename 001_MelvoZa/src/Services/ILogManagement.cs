@@ -31,6 +31,8 @@ namespace MelvoZa.Services
 
         void InsertManagerOptLog(string token, string moduleName, string optType, string optDesc);
 
+        void InsertSystemLog(int userIdentityId, MelvoZa.Dto.Org.SystemLogOptModuelEnum module, MelvoZa.Dto.Org.SystemLogOptTypeEnum optType, object oldValue, object newValue);
+
         int GetManagerOptLogs(LogManagerOptDecSearchInfo searchInfo, out int searchTotalCount, out IList<LogManagerOptDesc> logs);
     }
 }

@@ -91,5 +91,11 @@ namespace MelvoZa.Services
         /// Makes or changes (by code) the positions of the sheet, each row on its own.
         /// </summary>
         IList<PositionImportInfo> ImportPositions(string operatorId, IList<PositionImportInfo> positions);
+
+        IList<UserPositionInfo> GetPositionsOfLogoffUser(string userId);
+
+        bool IsUserInPosition(string positionId, List<string> userIds, out List<string> errorUserIds);
+
+        void ChangeUserPosition(string operatorId, string positionId, string changePositionId, List<string> userIds);
     }
 }

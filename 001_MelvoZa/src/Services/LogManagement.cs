@@ -9,6 +9,7 @@ using MelvoZa.Data.DataEntities;
 using MelvoZa.Dto.Org;
 using MelvoZa.Log;
 using NHibernate;
+using Newtonsoft.Json;
 
 namespace MelvoZa.Services
 {
@@ -203,6 +204,23 @@ namespace MelvoZa.Services
                 Opt_Desc = optDesc,
                 Opt_Time = DateTime.Now,
                 User_Id = user == null ? 0 : user.IdentityId,
+                User_RealName = user?.Name
+            });
+        }
+
+        /// <summary>
+        /// Writes an administration operation of the user: the value before and after it.
+        /// </summary>
+        public void InsertSystemLog(int userIdentityId, SystemLogOptModuelEnum module, SystemLogOptTypeEnum optType, object oldValue, object newValue)
+        {
+            UserInfo user = OrganizationServiceManager.GetInstance().UserService.GetUserByIdentityId(userIdentityId);
+            _instance.DataProviderManager.LogManagerOptDescDataProvider.Insert(new LogManagerOptDescDataEntity
+            {
+                Moduel_Name = module.ToString(),
+                Opt_Type = optType.ToString(),
+                Opt_Desc = JsonConvert.SerializeObject(oldValue) + " -> " + JsonConvert.SerializeObject(newValue),
+                Opt_Time = DateTime.Now,
+                User_Id = userIdentityId,
                 User_RealName = user?.Name
             });
         }

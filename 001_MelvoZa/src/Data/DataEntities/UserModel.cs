@@ -69,6 +69,11 @@ namespace MelvoZa.Data.DataEntities
 
         public bool GAStatus { get; set; }
 
+        /// <summary>
+        /// The security level of the user (a SecLevelId of the security levels).
+        /// </summary>
+        public int SecLevel { get; set; }
+
         public int TopPersonalFolderId { get; set; }
 
         public string CreatorId { get; set; }

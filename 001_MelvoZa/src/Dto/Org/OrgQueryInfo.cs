@@ -1,3 +1,5 @@
+using System;
+
 namespace MelvoZa.Dto.Org
 {
     /// <summary>
@@ -42,5 +44,22 @@ namespace MelvoZa.Dto.Org
         /// Lists the users from outside the organisation too.
         /// </summary>
         public bool DisplayExternalUser { get; set; }
+
+        /// <summary>
+        /// Only the users whose account holds this text.
+        /// </summary>
+        public string Account { get; set; }
+
+        /// <summary>
+        /// Only the users whose name holds this text.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Only the users created in this time span.
+        /// </summary>
+        public DateTime? StartTime { get; set; }
+
+        public DateTime? EndTime { get; set; }
     }
 }

@@ -70,5 +70,10 @@ namespace MelvoZa.Dto.Org
         /// The positions the user holds besides those already held; null leaves them as they are.
         /// </summary>
         public List<UserPositionDto> UserPositions { get; set; }
+
+        /// <summary>
+        /// The ids of the groups the user is in (null leaves them as they are).
+        /// </summary>
+        public List<string> UserGroups { get; set; }
     }
 }

@@ -49,6 +49,11 @@ namespace MelvoZa.Dto.Org
         /// </summary>
         public List<string> UserPositions { get; set; }
 
+        /// <summary>
+        /// The ids of the groups the user is put in.
+        /// </summary>
+        public List<string> UserGroups { get; set; }
+
         public long MaxFolderSzie { get; set; }
     }
 }

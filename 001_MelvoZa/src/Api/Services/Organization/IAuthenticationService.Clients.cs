@@ -9,6 +9,8 @@ namespace MelvoZa.Api.Services.Organization
     /// </summary>
     public partial interface IAuthenticationService
     {
+        void LogoffOnlineUsers(string token, UserInfo operatorInfo);
+
         bool SignInNotToken(AuthenticationInfo authenticationInfo, AuthenticationClientInfo clientInfo);
 
         UserInfo AuthenticateToken(string token);

@@ -36,7 +36,7 @@ namespace MelvoZa.Api.Services.Organization
 
         UserInfo Create(string operatorId, UserCreateInfo info);
 
-        void ChangeInfo(string operatorId, UserChangeInfo info);
+        UserInfo ChangeInfo(string operatorId, UserChangeInfo info);
 
         void ChangeSecretKeyAndGaStatus(UserInfo user, bool gaStatus, string secretKey);
 

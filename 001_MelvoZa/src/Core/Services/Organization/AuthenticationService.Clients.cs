@@ -49,6 +49,14 @@ namespace MelvoZa.Core.Services.Organization
         /// When the token's sign-in ends: its sign-in time and the login strategy's session duration (minutes,
         /// given back in forceLogoffMinutes); DateTime.MinValue when it doesn't end or the token is not signed in.
         /// </summary>
+        /// <summary>
+        /// Signs out a session that the administrator picked from the list of signed-in users.
+        /// </summary>
+        public void LogoffOnlineUsers(string token, UserInfo operatorInfo)
+        {
+            SignOut(token);
+        }
+
         public DateTime GetExpiredTime(string token, ref int forceLogoffMinutes)
         {
             SignedInUserModel session = string.IsNullOrEmpty(token) ? null : OrgServiceMgr.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(token);

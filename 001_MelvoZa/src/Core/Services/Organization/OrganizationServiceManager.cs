@@ -1,5 +1,6 @@
 using MelvoZa.Api.Services.Organization;
 using MelvoZa.Data;
+using MelvoZa.Dto.Org;
 using MelvoZa.Services;
 
 namespace MelvoZa.Core.Services.Organization
@@ -78,6 +79,19 @@ namespace MelvoZa.Core.Services.Organization
         public IDepartmentService DepartmentService { get; private set; }
 
         public IPositionService PositionService { get; private set; }
+
+        /// <summary>
+        /// The password strategy that the system settings keep.
+        /// </summary>
+        public PasswordStrategy PasswordStrategy
+        {
+            get
+            {
+                PasswordStrategy strategy;
+                Instance.SystemManagement.GetPasswordStrategy(out strategy);
+                return strategy;
+            }
+        }
 
         /// <summary>
         /// Whether lists of users are limited to the departments the user may see (setting "EnabledDepartmentFilter").

@@ -378,6 +378,45 @@ namespace MelvoZa.Core.Services.Organization
             return position;
         }
 
+        /// <summary>
+        /// The positions a closed account still holds.
+        /// </summary>
+        public IList<UserPositionInfo> GetPositionsOfLogoffUser(string userId)
+        {
+            return GetUserPositionsOfUser(userId);
+        }
+
+        /// <summary>
+        /// Whether all the users hold the position; those who don't are handed back.
+        /// </summary>
+        public bool IsUserInPosition(string positionId, List<string> userIds, out List<string> errorUserIds)
+        {
+            List<string> holders = GetUserIdsInPosition(positionId);
+            errorUserIds = userIds.Except(holders).ToList();
+            return errorUserIds.Count == 0;
+        }
+
+        /// <summary>
+        /// Moves the users from the position to another one (their main position follows).
+        /// </summary>
+        public void ChangeUserPosition(string operatorId, string positionId, string changePositionId, List<string> userIds)
+        {
+            PositionInfo target = GetPositionById(changePositionId);
+            foreach (string userId in userIds)
+            {
+                bool main = OrgServiceMgr.DataProviderManager.UserDataProvider.QueryCount(u => u.ID == userId && u.MainPositionId == positionId) > 0;
+                RemoveUserFromPosition(positionId, userId);
+                AddUsersToPosition(changePositionId, new[] { userId });
+                if (main)
+                {
+                    UserModel user = OrgServiceMgr.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.ID == userId);
+                    user.MainPositionId = changePositionId;
+                    user.MainDepartmentId = target.DepartmentId;
+                    OrgServiceMgr.DataProviderManager.UserDataProvider.Update(user);
+                }
+            }
+        }
+
         public List<UserPositionInfo> GetUserPositionsOfUser(string userId)
         {
             UserInfo user = OrgServiceMgr.UserService.GetUserById(userId);

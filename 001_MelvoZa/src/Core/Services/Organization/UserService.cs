@@ -137,6 +137,7 @@ namespace MelvoZa.Core.Services.Organization
                     OrgServiceMgr.DataProviderManager.UserPositionDataProvider.Insert(new UserPositionModel { UserId = userId, PositionId = positionId });
                 }
             }
+            SetGroups(operatorId, userId, info.UserGroups);
             return GetUserById(userId);
         }
 
@@ -265,7 +266,7 @@ namespace MelvoZa.Core.Services.Organization
         /// Writes what the administrator changed of the user; the main department follows the main position
         /// when none is given.
         /// </summary>
-        public void ChangeInfo(string operatorId, UserChangeInfo info)
+        public UserInfo ChangeInfo(string operatorId, UserChangeInfo info)
         {
             UserModel model = GetModelById(info.ID);
             if (string.IsNullOrWhiteSpace(info.Name))
@@ -302,6 +303,8 @@ namespace MelvoZa.Core.Services.Organization
                     OrgServiceMgr.PositionService.AddUsersToPosition(position.PositionId, new[] { model.ID });
                 }
             }
+            SetGroups(operatorId, model.ID, info.UserGroups);
+            return GetUserById(model.ID);
         }
 
         /// <summary>
@@ -487,6 +490,18 @@ namespace MelvoZa.Core.Services.Organization
             {
                 users = users.Where(u => u.Role != (int)UserRole.SystemAdministrator && u.ID != OrganizationInitializer.SystemUserId);
             }
+            if (!string.IsNullOrEmpty(queryInfo.Account))
+            {
+                users = users.Where(u => Matches(u.Account, queryInfo.Account, false));
+            }
+            if (!string.IsNullOrEmpty(queryInfo.Name))
+            {
+                users = users.Where(u => Matches(u.Name, queryInfo.Name, false));
+            }
+            if (queryInfo.StartTime.HasValue || queryInfo.EndTime.HasValue)
+            {
+                users = users.Where(u => u.CreateTime >= (queryInfo.StartTime ?? DateTime.MinValue) && u.CreateTime <= (queryInfo.EndTime ?? DateTime.MaxValue));
+            }
             if (!string.IsNullOrEmpty(queryInfo.SearchContent))
             {
                 users = users.Where(u => Matches(u.Name, queryInfo.SearchContent, queryInfo.IsStartWith) || Matches(u.Account, queryInfo.SearchContent, queryInfo.IsStartWith));
@@ -589,6 +604,7 @@ namespace MelvoZa.Core.Services.Organization
                 Sort = model.Sort,
                 SecretKey = model.SecretKey,
                 GAStatus = model.GAStatus,
+                SecLevel = model.SecLevel,
                 TopPersonalFolderId = model.TopPersonalFolderId,
                 CreatorId = model.CreatorId,
                 CreateTime = model.CreateTime
