@@ -22,6 +22,50 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FolderAndFileAreReadByIdAndMissingOnesAreRefused()
+        {
+            string token = await SignInAsync();
+            int folder = await CreateFolderAsync(token, 1);
+            int file = await UploadAsync(token, folder, "byid.txt");
+
+            JsonElement readFolder = await CallAsync(token, "GetFolderById", ("folderId", folder.ToString()));
+            JsonElement readFile = await CallAsync(token, "GetFileById", ("fileId", file.ToString()));
+
+            Assert.Equal(folder, readFolder.GetProperty("folder").GetProperty("id").GetInt32());
+            Assert.Equal("1\\" + folder, readFolder.GetProperty("folder").GetProperty("path").GetString());
+            Assert.Equal("byid.txt", readFile.GetProperty("file").GetProperty("name").GetString());
+            Assert.False((await CallAsync(token, "GetFolderById", ("folderId", "999999"))).TryGetProperty("folder", out _));
+            Assert.Equal(701, (await CallAsync(token, "GetFileById", ("fileId", "999999"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task TopLevelFolderIsListedAndDeletedButAnotherFolderIsNot()
+        {
+            string token = await SignInAsync();
+            int top = await CreateFolderAsync(token, 1);
+            int inside = await CreateFolderAsync(token, top);
+            Assert.Contains((await CallAsync(token, "GetTopLevelFolderList")).GetProperty("topLevelFolderList").EnumerateArray(), f => f.GetProperty("id").GetInt32() == top);
+
+            Assert.Equal(1, (await CallAsync(token, "DeleteTopLevelFolder", ("folderId", inside.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await CallAsync(token, "DeleteTopLevelFolder", ("folderId", top.ToString()))).GetProperty("result").GetInt32());
+
+            Assert.DoesNotContain((await CallAsync(token, "GetTopLevelFolderList")).GetProperty("topLevelFolderList").EnumerateArray(), f => f.GetProperty("id").GetInt32() == top);
+        }
+
+        [Fact]
+        public async Task WhatTheUserCreatedIsListedByName()
+        {
+            string token = await SignInAsync();
+            string stamp = Guid.NewGuid().ToString("N");
+            await UploadAsync(token, 1, "own " + stamp + ".txt");
+
+            JsonElement own = await CallAsync(token, "GetCreateFiles", ("pageNum", "1"), ("pageSize", "10"), ("fileName", stamp), ("startTime", ""), ("endTime", ""));
+
+            Assert.Equal(1, own.GetProperty("totalCount").GetInt32());
+            Assert.Equal("own " + stamp + ".txt", own.GetProperty("files")[0].GetProperty("name").GetString());
+        }
+
+        [Fact]
         public async Task FolderConfigurationListsTheFolderAndTheFoldersAboveIt()
         {
             string token = await SignInAsync();
