@@ -49,13 +49,14 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task AFolderCommentIsAddedAndACommentOnAMissingFileOrAnEmptyOneIsRefused()
+        public async Task AFolderCommentIsListedAndACommentOnAMissingFileOrAnEmptyOneIsRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             int folderId = await FolderAsync(token);
             JsonElement added = await server.WebCoreAsync("WebClient", "AddFileComment", token, ("fId", folderId.ToString()), ("entryType", "1"), ("commentContent", "tidy"), ("anonymous", "false"));
             Assert.Equal(0, added.GetProperty("result").GetInt32());
-            Assert.Equal(0, (await server.WebCoreAsync("WebClient", "DelFileComment", token, ("commentId", added.GetProperty("commentId").GetInt32().ToString()), ("entryType", "1"))).GetProperty("result").GetInt32());
+            JsonElement list = await server.WebCoreAsync("WebClient", "GetFileComment", token, ("fId", folderId.ToString()), ("entryType", "1"), ("pageNum", "1"), ("pageSize", "10"));
+            Assert.Equal("tidy", Assert.Single(list.GetProperty("comments").EnumerateArray()).GetProperty("Content").GetString());
 
             JsonElement missing = await server.WebCoreAsync("WebClient", "AddFileComment", token, ("fId", "987654"), ("entryType", "2"), ("commentContent", "x"), ("anonymous", "false"));
             Assert.Equal(701, missing.GetProperty("result").GetInt32());
