@@ -22,6 +22,7 @@ namespace MelvoZa
             EDoc2FileOperationCountManager = new Core.Managers.Report.EDoc2FileOperationCountManager(instance);
             EDoc2FolderManager = new EDoc2FolderManager(instance);
             MwProcessStrategyManager = new MwProcessStrategyManager(instance);
+            EDoc2FileManager = new EDoc2FileManager(instance);
         }
 
         public EDoc2FileVerManager EDoc2FileVerManager { get; private set; }
@@ -45,6 +46,8 @@ namespace MelvoZa
         public EDoc2FolderManager EDoc2FolderManager { get; private set; }
 
         public MwProcessStrategyManager MwProcessStrategyManager { get; private set; }
+
+        public EDoc2FileManager EDoc2FileManager { get; private set; }
 
         public Data.DataProviderManager DataProviderManager
         {

@@ -31,6 +31,15 @@ namespace MelvoZa
 
         public int SmtpPort { get; set; }
 
+        /// <summary>
+        /// Whether expired publications are cleared, after how many days past their end, every week (0), month (1), quarter (2) or year (3).
+        /// </summary>
+        public bool ClearPublishEnable { get; set; }
+
+        public int ClearPublishExpireDay { get; set; }
+
+        public int ClearPublishCycle { get; set; }
+
         public bool SmtpUseSSL { get; set; }
 
         public bool SmtpUseAuthentication { get; set; }

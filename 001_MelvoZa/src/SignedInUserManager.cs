@@ -29,6 +29,15 @@ namespace MelvoZa
         }
 
         /// <summary>
+        /// The user the token stands for; null when no signed-in user has the token.
+        /// </summary>
+        public Dto.Org.UserInfo GetSignedInUser(string token)
+        {
+            int userId = GetSignedInUserId(token);
+            return userId == 0 ? null : OrgServiceFactory.UserService.GetUserByIdentityId(userId);
+        }
+
+        /// <summary>
         /// The account of the user the token stands for; empty when no signed-in user has the token.
         /// </summary>
         public string GetSignedInUserLoginName(string token)

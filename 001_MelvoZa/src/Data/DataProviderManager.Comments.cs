@@ -12,6 +12,8 @@ namespace MelvoZa.Data
 
         public DataProviderBase<DataEntities.DmsPublishFileDataEntity> DmsPublishFileDataProvider { get; } = new DataProviderBase<DataEntities.DmsPublishFileDataEntity>();
 
+        public DataProviderBase<DataEntities.DmsFolderMiniPublishDataEntity> DmsFolderMiniPublishDataProvider { get; } = new DataProviderBase<DataEntities.DmsFolderMiniPublishDataEntity>();
+
         public DataProviderBase<DataEntities.DmsAnnotationDataEntity> DmsAnnotationDataProvider { get; } = new DataProviderBase<DataEntities.DmsAnnotationDataEntity>();
 
         public DataProviderBase<DataEntities.DmsPermissionTemplatePermDataEntity> DmsPermissionTemplatePermDataProvider { get; } = new DataProviderBase<DataEntities.DmsPermissionTemplatePermDataEntity>();

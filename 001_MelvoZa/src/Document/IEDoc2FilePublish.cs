@@ -63,6 +63,11 @@ namespace MelvoZa.Document
         public int Publish_DownLoadTime { get; set; }
 
         public int Publish_PreviewTimes { get; set; }
+
+        /// <summary>
+        /// 0: open, else closed by its publisher (ChangeFolderPublish).
+        /// </summary>
+        public int Publish_State { get; set; }
     }
 }
 

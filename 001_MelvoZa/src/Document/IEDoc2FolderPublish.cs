@@ -42,5 +42,7 @@ namespace MelvoZa.Document
         public string Publish_RefuseFileIds { get; set; }
 
         public string Publish_Remark { get; set; }
+
+        public int Publish_State { get; set; }
     }
 }

@@ -15,6 +15,7 @@ namespace MelvoZa.FDFS
         NormalFile = 1,
         FDFSDisk = 1,
         NormalConv = 2,
-        WorkFile = 1
+        WorkFile = 1,
+        Generate = 1
     }
 }

@@ -25,11 +25,6 @@ namespace MelvoZa.Services
             return securityLevelId <= 0 ? (int)EDocErrorCode.Success : (int)EDocErrorCode.Unsuccessful;
         }
 
-        public int GetFilePublishByCode(string code, out IEDoc2FilePublish publish)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// Keeps the counted size and the counts of the folders and files directly in it on the folder.
         /// </summary>

@@ -81,16 +81,6 @@ namespace MelvoZa.Services
             return result;
         }
 
-        public int GetFolderPublisInfoByCode(string code, out IEDoc2FolderPublish publish)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFilePublisInfoByCode(string code, out IEDoc2FilePublish publish)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The files of the publication of files with that code, as they are now (deleted ones left out).
         /// </summary>
@@ -104,26 +94,6 @@ namespace MelvoZa.Services
         }
 
         public int GetAttachmentMasterFileId(int fileId, out int masterFileId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int ChangePublishFileDownloadTime(string token, string code, string type, int fileId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CheckPublishFileDownloadTimeBatch(string token, string code, string type, List<int> fileIds, ref List<int> enableDownLoadFileIds)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetPublishFewFileNames(int fileId, ref string fileNames)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int ChangePublishFileDownloadTimeBatch(string token, string code, string type, List<int> fileIds, ref List<int> enableDownLoadFileIds)
         {
             throw new NotImplementedException();
         }

@@ -17,5 +17,7 @@ namespace MelvoZa.Services
         int DeleteTemplate(int folderId, string category, string name, string lang);
 
         int GetSendFileAttachmentList(string token, string emailCode, out List<Mail.SendFileAttachment> fileAttachmentList);
+
+        int GetFileEmailInfoByCode(string token, string emailCode, out Mail.SendFileMailMessage fileInfo);
     }
 }

@@ -86,6 +86,11 @@ namespace MelvoZa.Services
             throw new System.NotImplementedException();
         }
 
+        public int GetFileEmailInfoByCode(string token, string emailCode, out Mail.SendFileMailMessage fileInfo)
+        {
+            throw new System.NotImplementedException();
+        }
+
         private DmsFolderMailTemplateDataEntity Find(int folderId, string category, string name, string lang)
         {
             return _instance.DataProviderManager.DmsFolderMailTemplateDataProvider.SelectFirstOrDefault(t => t.FolderId == folderId && t.TemplateCategory == category && t.TemplateName == name && t.LanguageCode == lang);

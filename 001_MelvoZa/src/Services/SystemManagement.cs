@@ -121,9 +121,12 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// What SetCacheObject keeps in the cache of that name under the key (null when it is missing or expired).
+        /// </summary>
         public object GetCacheObject(string cacheName, string key)
         {
-            throw new NotImplementedException();
+            return new Common.Cache.EDoc2CacheManager(cacheName, true)[key];
         }
 
         /// <summary>
@@ -176,7 +179,7 @@ namespace MelvoZa.Services
 
         public void SetCacheObject(string cacheName, string key, object value, TimeSpan expiration)
         {
-            throw new NotImplementedException();
+            new Common.Cache.EDoc2CacheManager(cacheName, true).Add(key, value, new Common.Cache.CacheDependency.ExpirationCacheDependency(DateTime.Now.Add(expiration)));
         }
 
         /// <summary>

@@ -6,5 +6,10 @@ namespace MelvoZa.Encryption
     public class EncryptInfo
     {
         public string Name { get; set; }
+
+        /// <summary>
+        /// The address of the engine's service (the DRM engine packs files there).
+        /// </summary>
+        public string Uri { get; set; }
     }
 }

@@ -7,5 +7,12 @@ namespace MelvoZa.Encryption
     public class EncryptedEngine
     {
         public EncryptInfo EncryptInfo { get; private set; }
+
+        /// <summary>
+        /// Starts the engine's library before it packs a file; with no engine there is nothing to start.
+        /// </summary>
+        public void CreateInstance()
+        {
+        }
     }
 }

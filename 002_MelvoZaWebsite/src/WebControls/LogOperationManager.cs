@@ -271,7 +271,7 @@ namespace MelvoZa.Website.WebControls
 
             //赋值
             result["config"] = config;
-            result["nextRunTime"] = GetNextHandleTime(config.ArchiveCycle);
+            result["nextRunTime"] = WebsiteUtility.GetNextHandleTime(config.ArchiveCycle);
         }
         /// <summary>
         /// 保存日志归档计划
@@ -349,31 +349,6 @@ namespace MelvoZa.Website.WebControls
             };
             var dbResult = WebsiteUtility.Instance.ArchiveRecordManagement.Insert(token, model);
             result.Add("result", dbResult);
-        }
-        /// <summary>
-        /// 获取下次执行时间
-        /// </summary>
-        /// <param name="clearcycle"></param>
-        /// <returns></returns>
-        private string GetNextHandleTime(int clearcycle)
-        {
-            string strCron = "";
-            switch (clearcycle)
-            {
-                case 0:
-                    strCron = "0 0 1 ? 1-12 2 *";//按周
-                    break;
-                case 1:
-                    strCron = "0 0 1 1 * ? *"; //按月
-                    break;
-                case 2:
-                    strCron = "0 0 1 1 1,4,7,10 ? *"; //季度
-                    break;
-                case 3:
-                    strCron = "0 0 1 1 1 ? *"; //按年
-                    break;
-            }
-            return new CronExpression(strCron).GetNextValidTimeAfter(DateTime.Now)?.AddHours(8).DateTime.ToString("yyyy-MM-dd") ?? "";
         }
         #endregion
         /// <summary>

@@ -49,6 +49,8 @@ namespace MelvoZa.Data.DataEntities
         public int Publish_DownLoadTime { get; set; }
 
         public int Publish_PreviewTimes { get; set; }
+
+        public int Publish_State { get; set; }
     }
 
     /// <summary>
@@ -62,5 +64,32 @@ namespace MelvoZa.Data.DataEntities
         public string Publish_Code { get; set; }
 
         public int FileId { get; set; }
+
+        /// <summary>
+        /// How often the file was downloaded through the publication (counted when it has a limit).
+        /// </summary>
+        public int DownloadCount { get; set; }
+    }
+}
+
+namespace MelvoZa.Data.DataEntities
+{
+    /// <summary>
+    /// How the page of a folder's publication shows it (default operation, list and view mode, page size).
+    /// </summary>
+    public class DmsFolderMiniPublishDataEntity
+    {
+        [Key]
+        public int MiniPublishId { get; set; }
+
+        public string PublishCode { get; set; }
+
+        public int PublishDefaultOperation { get; set; }
+
+        public string PublishListMode { get; set; }
+
+        public int PublishPageCount { get; set; }
+
+        public int PublishViewMode { get; set; }
     }
 }

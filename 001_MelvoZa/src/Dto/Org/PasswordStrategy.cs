@@ -20,6 +20,11 @@ namespace MelvoZa.Dto.Org
         /// </summary>
         public int AllowTryTimes { get; set; }
 
+        /// <summary>
+        /// How long a check is refused after AllowTryTimes wrong passwords.
+        /// </summary>
+        public int LockMinutes { get; set; }
+
         public string DefaultPassword { get; set; }
 
         public int InvalidNotifyDays { get; set; }

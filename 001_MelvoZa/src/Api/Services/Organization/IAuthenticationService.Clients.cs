@@ -13,6 +13,8 @@ namespace MelvoZa.Api.Services.Organization
 
         UserInfo AuthenticateToken(string token);
 
+        AuthenticationClientType GetClientType(string token);
+
         void SignOut(string token);
 
         DateTime GetExpiredTime(string token, ref int forceLogoffMinutes);

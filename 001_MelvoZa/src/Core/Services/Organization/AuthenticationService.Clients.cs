@@ -32,6 +32,15 @@ namespace MelvoZa.Core.Services.Organization
         /// <summary>
         /// The user the token stands for; throws InvalidTokenException when the token is not signed in.
         /// </summary>
+        /// <summary>
+        /// The kind of client the token was signed in with (the default when no one is signed in with it).
+        /// </summary>
+        public AuthenticationClientType GetClientType(string token)
+        {
+            SignedInUserModel session = string.IsNullOrEmpty(token) ? null : OrgServiceMgr.DataProviderManager.SignedInUserDataProvider.SelectByPrimaryKeys(token);
+            return session == null ? default(AuthenticationClientType) : (AuthenticationClientType)session.ClientType;
+        }
+
         public UserInfo AuthenticateToken(string token)
         {
             return GetAuthenticatedUser(token) ?? throw new InvalidTokenException();
