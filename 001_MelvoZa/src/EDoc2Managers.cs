@@ -21,9 +21,15 @@ namespace MelvoZa
 
             EDoc2FileOperationCountManager = new Core.Managers.Report.EDoc2FileOperationCountManager(instance);
             EDoc2FolderManager = new EDoc2FolderManager(instance);
+            EDoc2StringResourceManager = new EDoc2StringResourceManager(instance);
+            ReportManagement = new Report.ReportManagement(instance);
             MwProcessStrategyManager = new MwProcessStrategyManager(instance);
             EDoc2FileManager = new EDoc2FileManager(instance);
         }
+
+        public Report.ReportManagement ReportManagement { get; private set; }
+
+        public EDoc2StringResourceManager EDoc2StringResourceManager { get; private set; }
 
         public EDoc2FileVerManager EDoc2FileVerManager { get; private set; }
 

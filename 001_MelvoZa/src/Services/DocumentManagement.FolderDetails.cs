@@ -265,16 +265,6 @@ namespace MelvoZa.Services
             return CopyAsync(token, folderIds, fileIds, targetFolderId, copyMetadata, copyPermission, false, 0, out string taskId);
         }
 
-        public int GetAllUserPermissionInFolder(string token, int folderId, out List<IDocPermissionEntry> permissions)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetAllUserPermissionInFile(string token, int fileId, out List<IDocPermissionEntry> permissions)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The permission templates of the folder ownerId (0: those of the whole system), by name (table DmsPermissionTemplate).
         /// </summary>
