@@ -24,6 +24,7 @@ namespace MelvoZa
             EDoc2StringResourceManager = new EDoc2StringResourceManager(instance);
             ReportManagement = new Report.ReportManagement(instance);
             MwProcessStrategyManager = new MwProcessStrategyManager(instance);
+            EDoc2FileManager = new EDoc2FileManager(instance);
         }
 
         public Report.ReportManagement ReportManagement { get; private set; }
@@ -51,6 +52,8 @@ namespace MelvoZa
         public EDoc2FolderManager EDoc2FolderManager { get; private set; }
 
         public MwProcessStrategyManager MwProcessStrategyManager { get; private set; }
+
+        public EDoc2FileManager EDoc2FileManager { get; private set; }
 
         public Data.DataProviderManager DataProviderManager
         {
