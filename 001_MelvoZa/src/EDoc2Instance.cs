@@ -14,6 +14,7 @@ namespace MelvoZa
             Name = name;
             DataProviderManager = new DataProviderManager();
             EDoc2Managers = new EDoc2Managers(this);
+            PermModule = new PermCtrl.PermModule(this);
             AccessControlModule = Create<AccessControlModule>();
             ConversionManagement = Create<ConversionManagement>();
             DocumentManagement = Create<DocumentManagement>();
@@ -157,7 +158,7 @@ namespace MelvoZa
 
         public ISensitiveWordFilterManagement SensitiveWordFilterManagement { get; private set; }
 
-        public PermCtrl.PermModule PermModule { get; } = new PermCtrl.PermModule();
+        public PermCtrl.PermModule PermModule { get; private set; }
 
         public IWatermarkManagement WatermarkManagement { get; private set; }
 
@@ -187,6 +188,11 @@ namespace MelvoZa
             var management = new T();
             management.Initialize(this);
             return management;
+        }
+
+        public int TemplateRootFolderId
+        {
+            get { throw new System.NotImplementedException(); }
         }
 
         public int TeamRootFolderId

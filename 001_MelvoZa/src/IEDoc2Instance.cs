@@ -116,5 +116,7 @@ namespace MelvoZa
         IFileIsolatedManagement FileIsolatedManagement { get; }
 
         ISafetyScanManagement SafetyScanManagement { get; }
+
+        int TemplateRootFolderId { get; }
     }
 }

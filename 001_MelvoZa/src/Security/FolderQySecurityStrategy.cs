@@ -6,5 +6,10 @@ namespace MelvoZa.Security
     public class FolderQySecurityStrategy : SecurityStrategy
     {
         public int FolderId { get; set; }
+
+        /// <summary>
+        /// Whether the folder's conditional permissions hold for files uploaded to the server too.
+        /// </summary>
+        public bool EnabledupSvrFile { get; set; }
     }
 }

@@ -220,11 +220,6 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
-        public int GetFolderUserPermission(int userId, int folderId, ref int permission)
-        {
-            throw new NotImplementedException();
-        }
-
         private int PageOfFiles(IEnumerable<DmsFileDataEntity> selected, int pageNum, int pageSize, string fileName, ref int count, ref List<IEDoc2File> files)
         {
             List<DmsFileDataEntity> all = selected.Where(f => string.IsNullOrEmpty(fileName) || f.FileName.IndexOf(fileName, StringComparison.OrdinalIgnoreCase) >= 0).OrderBy(f => f.FileCreateTime).ToList();

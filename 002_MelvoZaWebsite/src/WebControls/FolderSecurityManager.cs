@@ -1,8 +1,6 @@
 using MelvoZa.Document;
-using MelvoZa.Membership;
 using MelvoZa.Security;
 using MelvoZa.Website.Core;
-using Jalravo.Portal.Platform.Core;
 using System;
 using System.Collections.Generic;
 using System.Xml;

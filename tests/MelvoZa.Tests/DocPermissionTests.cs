@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// F1 to F3: the permissions of members on folders and files, as listing, download, rename and setting them read
+    /// them; the permission sets they are given as; the security levels and conditions on folders; the reports.
+    /// </summary>
+    [Collection("server")]
+    public class DocPermissionTests
+    {
+        private const int Read = 1 | 8 | 32;
+        private readonly ServerFixture server;
+
+        public DocPermissionTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task GrantedReadListsAndDownloadsButRenameIsRefusedUntilRevoked()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+
+            Assert.False(await ListsAsync(user, 1, folderId));
+            Assert.Equal(5, (await server.WebCoreAsync("WebClient", "GetFolderChildren", user, ("fid", folderId.ToString()))).GetProperty("result").GetInt32());
+
+            Assert.Equal(0, await SetAsync(admin, folderId, 1, userId, 1, Read, ""));
+
+            Assert.True(await ListsAsync(user, 1, folderId));
+            Assert.True(await ListsAsync(user, folderId, fileId));
+            Assert.Equal("inside", Encoding.UTF8.GetString(await server.DownloadAsync(user, fileId)));
+            Assert.Equal(5, (await server.WebCoreAsync("WebClient", "RenameFile", user, ("fileId", fileId.ToString()), ("newName", "renamed.txt"))).GetProperty("nResult").GetInt32());
+
+            Assert.Equal(0, await SetAsync(admin, folderId, 1, userId, 3, Read, ""));
+
+            Assert.False(await ListsAsync(user, 1, folderId));
+            Assert.Equal(5, await DownloadCheckAsync(user, fileId));
+        }
+
+        [Fact]
+        public async Task GroupGrantsReachMembersWithinTheirTimeAndOnlyFullHoldersSetThem()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            string groupId = Guid.NewGuid().ToString("N");
+            await server.ExecuteAsync($"INSERT INTO GroupModel (ID, Code, Name, GroupType, CreatorId, CreateTime) VALUES ('{groupId}', '{groupId}', 'f1group', 0, 'system', NOW())");
+            int group = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT IdentityId FROM GroupModel WHERE ID = '{groupId}'"));
+            (string member, int memberId) = await CreateUserAsync(groupId);
+            (string other, int otherId) = await CreateUserAsync(null);
+
+            Assert.Equal(0, await SetAsync(admin, folderId, 8, group, 1, Read, ""));
+            Assert.Equal(0, await SetAsync(admin, folderId, 1, otherId, 1, Read, DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd")));
+
+            Assert.True(await ListsAsync(member, folderId, fileId));
+            Assert.False(await ListsAsync(other, 1, folderId));
+            Assert.Equal(5, await SetAsync(member, folderId, 1, memberId, 1, -1, ""));
+        }
+
+        [Fact]
+        public async Task FolderAboveTheUsersSecurityLevelIsRefusedDespiteItsGrant()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            JsonElement created = await server.WebCoreAsync("DocPermissionManager", "CreateSecCate", admin, ("cateName", "F2 " + Guid.NewGuid().ToString("N")));
+            string cateId = created.GetProperty("cateId").GetInt32().ToString();
+            Assert.Equal(0, (await server.WebCoreAsync("DocPermissionManager", "SetSecMembersOfCate", admin, ("cateId", cateId), ("secMemberList", $"1,{userId},1"))).GetProperty("result").GetInt32());
+
+            Assert.Equal(0, await SecEntryAsync(admin, cateId, folderId, 1));
+            Assert.True(await ListsAsync(user, folderId, fileId));
+
+            Assert.Equal(0, await SecEntryAsync(admin, cateId, folderId, 2));
+            JsonElement entry = await server.WebCoreAsync("DocPermissionManager", "GetSecEntry", admin, ("entryType", "1"), ("entryId", folderId.ToString()));
+            Assert.Equal(2, entry.GetProperty("secEntry").GetProperty("EntryLevel").GetInt32());
+            Assert.False(await ListsAsync(user, 1, folderId));
+            Assert.Equal(5, await DownloadCheckAsync(user, fileId));
+            Assert.Equal(5, await SecEntryAsync(user, cateId, folderId, 0));
+            Assert.Equal(2, (await server.WebCoreAsync("DocPermissionManager", "CreateSecCate", admin, ("cateName", " "))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task PermissionSetsAreNamedOncePerTypeAndKeptWhileInUse()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "Reader " + Guid.NewGuid().ToString("N");
+            (string Name, string Value)[] fields = { ("entryType", "1"), ("perm", Read.ToString()), ("permFolders", "0"), ("permFiles", "0"), ("permFileVers", "0"), ("permFileAttachs", "0"), ("languageCode", "en"), ("permName", name), ("permSummary", "undefined"), ("strCategory", "") };
+            JsonElement created = await server.WebCoreAsync("DocPermissionManager", "CreatePermCategory", admin, fields);
+            int cateId = created.GetProperty("cateId").GetInt32();
+            JsonElement again = await server.WebCoreAsync("DocPermissionManager", "CreatePermCategory", admin, fields);
+            Assert.Equal((806, name), (again.GetProperty("result").GetInt32(), again.GetProperty("repeatName").GetString()));
+
+            JsonElement list = await server.WebCoreAsync("DocPermissionManager", "GetPermCategoryList", admin, ("language", "en"));
+            Assert.Contains(list.GetProperty("folderPermCategories").EnumerateArray(), c => c.GetProperty("Name").GetString() == name && c.GetProperty("CateId").GetInt32() == cateId);
+
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            (_, int userId) = await CreateUserAsync(null);
+            string line = $"1,{userId},1,{Read},0,0,,,,0,{cateId},0\n";
+            await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", line));
+            Assert.Equal(3802, (await server.WebCoreAsync("DocPermissionManager", "DeletePermCategory", admin, ("cateId", cateId.ToString()), ("languageCode", "en"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task FolderPermissionReportListsTheGrantBelowTheFolderAsItsSet()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            JsonElement category = await server.WebCoreAsync("DocPermissionManager", "CreatePermCategory", admin, ("entryType", "1"), ("perm", Read.ToString()), ("permFolders", "0"), ("permFiles", "0"),
+                ("permFileVers", "0"), ("permFileAttachs", "0"), ("languageCode", "zh-cn"), ("permName", "F3 " + Guid.NewGuid().ToString("N")), ("permSummary", "undefined"), ("strCategory", ""));
+            int cateId = category.GetProperty("cateId").GetInt32();
+            (int parentId, _) = await FolderWithFileAsync(admin);
+            JsonElement child = await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", parentId.ToString()), ("name", "F3 child"));
+            (_, int userId) = await CreateUserAsync(null);
+            string line = $"1,{userId},1,{Read},0,0,,,2030-06-30,0,{cateId},0\n";
+            await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", child.GetProperty("folder").GetProperty("id").GetInt32().ToString()), ("permTemplate", "0"), ("permission", line));
+
+            JsonElement report = await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermission", admin, ("folderId", parentId.ToString()), ("recursiveId", "1"), ("premCateId", cateId.ToString()));
+
+            JsonElement row = Assert.Single(report.GetProperty("resultModel").EnumerateArray());
+            Assert.Equal(("..\\F3 child", "f1user", cateId, "2030-06-30"), (row.GetProperty("DirPath").GetString(), row.GetProperty("UserName").GetString(), row.GetProperty("PermisionId").GetInt32(), row.GetProperty("ExpiredTime").GetString()));
+            Assert.Equal(1, (await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, ("folderId", "999999"))).GetProperty("nresult").GetInt32());
+        }
+
+        [Fact]
+        public async Task ConditionalPermissionsAreReadWithMemberNamesAndGoWhenTurnedOff()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            string folder = folderId.ToString();
+            string members = $"<Members><Member><MemberId>{userId}</MemberId><MemberType>1</MemberType></Member></Members>";
+
+            Assert.Equal(0, (await server.WebCoreAsync("FolderSecurityManager", "SetFolderQySecurityStrategy", admin, ("folderId", folder), ("enabled", "true"))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("FolderSecurityManager", "SetQyCondition", admin, ("folderId", folder), ("ConditionName", "hours"), ("member", members), ("permission", Read.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(5, (await server.WebCoreAsync("FolderSecurityManager", "SetFolderQySecurityStrategy", user, ("folderId", folder), ("enabled", "false"))).GetProperty("result").GetInt32());
+
+            Assert.True((await server.WebCoreAsync("FolderSecurityManager", "GetFolderQySecurityStrategy", user, ("folderId", folder))).GetProperty("strategy").GetProperty("Enabled").GetBoolean());
+            JsonElement condition = Assert.Single((await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", user, ("folderId", folder))).GetProperty("conditionList").EnumerateArray());
+            Assert.Contains("<MemberName>f1user</MemberName>", condition.GetProperty("Member").GetString());
+
+            await server.WebCoreAsync("FolderSecurityManager", "SetFolderQySecurityStrategy", admin, ("folderId", folder), ("enabled", "false"));
+            Assert.Empty((await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", admin, ("folderId", folder))).GetProperty("conditionList").EnumerateArray());
+        }
+
+        private async Task<int> SecEntryAsync(string token, string cateId, int folderId, int level)
+        {
+            return (await server.WebCoreAsync("DocPermissionManager", "SetSecEntry", token, ("entryType", "1"), ("entryId", folderId.ToString()), ("cateId", cateId), ("entryLevel", level.ToString()))).GetProperty("result").GetInt32();
+        }
+
+        private async Task<(int, int)> FolderWithFileAsync(string admin)
+        {
+            JsonElement created = await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", "1"), ("name", "F1 " + Guid.NewGuid().ToString("N")));
+            int folderId = created.GetProperty("folder").GetProperty("id").GetInt32();
+            JsonElement uploaded = await server.UploadAsync(admin, folderId, "inside.txt", Encoding.UTF8.GetBytes("inside"));
+            return (folderId, uploaded.GetProperty("files")[0].GetProperty("fileId").GetInt32());
+        }
+
+        /// <summary>
+        /// Writes a user with the password "Pass@1234" (in the group, if any); signs it in and answers its number.
+        /// </summary>
+        private async Task<(string, int)> CreateUserAsync(string groupId)
+        {
+            string userId = Guid.NewGuid().ToString("N");
+            await server.ExecuteAsync("INSERT INTO UserModel (ID, Account, Name, Password, Status, Role, Gender, PasswordWrongCount, EnablePersonFolder, MaxFolderSzie, PasswordLastChangeTime, CreateTime) "
+                + $"VALUES ('{userId}', '{userId}', 'f1user', UPPER(MD5('Pass@1234')), 0, 0, 0, 0, 0, 0, NOW(), NOW())");
+            if (groupId != null)
+            {
+                await server.ExecuteAsync($"INSERT INTO GroupMemberModel (GroupId, UserId) VALUES ('{groupId}', '{userId}')");
+            }
+            int identityId = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT IdentityId FROM UserModel WHERE ID = '{userId}'"));
+            return (await server.SignInAsync(userId, "Pass@1234"), identityId);
+        }
+
+        /// <summary>
+        /// One line of the folder permission form: action 1 adds, 3 removes; an expiry date, if any.
+        /// </summary>
+        private async Task<int> SetAsync(string token, int folderId, int memberType, int memberId, int action, int permission, string expiry)
+        {
+            string line = $"{memberType},{memberId},{action},{permission},0,0,,,{expiry},0,0,0\n";
+            return (await server.WebCoreAsync("WebClient", "SetPermission", token, ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", line))).GetProperty("result").GetInt32();
+        }
+
+        private async Task<bool> ListsAsync(string token, int folderId, int childId)
+        {
+            JsonElement list = (await server.WebCoreAsync("WebClient", "GetFolderChildren", token, ("fid", folderId.ToString()))).GetProperty("docListInfo");
+            return list.GetProperty("FoldersInfo").EnumerateArray().Concat(list.GetProperty("FilesInfo").EnumerateArray()).Any(c => c.GetProperty("id").GetInt32() == childId);
+        }
+
+        private async Task<int> DownloadCheckAsync(string token, int fileId)
+        {
+            HttpResponseMessage check = await server.Client.PostAsync($"/DownLoad/DownLoadCheck?token={token}", new FormUrlEncodedContent(new Dictionary<string, string> { { "fileIds", fileId.ToString() } }));
+            return JsonDocument.Parse(await check.Content.ReadAsStringAsync()).RootElement.GetProperty("nResult").GetInt32();
+        }
+    }
+}
