@@ -32,6 +32,7 @@ namespace MelvoZa.Tests
 
             JsonElement week = await server.WebCoreAsync("RptfileChart", "NewFilesInFolderChart", token, ("folderId", folderId.ToString()), ("tNew", "1"), ("type", "1"));
             JsonElement later = await server.WebCoreAsync("RptfileChart", "NewFilesInFolderChart", token, ("folderId", folderId.ToString()), ("tNew", ""), ("startTime", tomorrow), ("endTime", DateTime.Now.AddDays(3).ToString("yyyy-MM-dd")), ("type", "1"));
+            JsonElement list = await server.WebCoreAsync("RptfileChart", "GetFileListOfFileChart", token, ("folderId", folderId.ToString()), ("startTime", DateTime.Now.ToString("yyyy-MM-dd")), ("endTime", tomorrow), ("pageIndex", "1"), ("pageSize", "1"));
             JsonElement counts = await server.WebCoreAsync("RptfileChart", "NewFilesInPubRootChart", token, ("IDS", folderId.ToString()), ("newType", "3"), ("optTimeEnd", ""), ("optTimeStart", ""));
 
             JsonElement[] days = week.GetProperty("fileListChart").EnumerateArray().ToArray();
@@ -44,6 +45,9 @@ namespace MelvoZa.Tests
             Assert.All(next, d => Assert.Equal(2, d.GetProperty("FilePercent").GetInt32()));
             Assert.Equal(2, counts.GetProperty("fileListChart")[0].GetProperty("NewFileListCount").GetInt32());
             Assert.Equal(2, counts.GetProperty("fileListChart")[0].GetProperty("FileCount").GetInt32());
+            Assert.Equal(2, list.GetProperty("totalCount").GetInt32());
+            Assert.Equal("c1.txt", list.GetProperty("fileList")[0].GetProperty("FileName").GetString());
+            Assert.NotEqual(0, list.GetProperty("fileList")[0].GetProperty("currentUserPerm").GetInt32());
         }
     }
 }
