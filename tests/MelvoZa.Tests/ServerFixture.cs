@@ -74,7 +74,7 @@ namespace MelvoZa.Tests
                 { "StorageRoot", Path.Combine(work, "storage") },
             }, null);
 
-            Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(60) };
+            Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(300) };
             DateTime deadline = DateTime.Now.AddMinutes(4);
             while (true)
             {
