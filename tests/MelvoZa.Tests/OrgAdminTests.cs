@@ -13,7 +13,7 @@ namespace MelvoZa.Tests
 {
     /// <summary>
     /// B1, B2: the organisation administration page /Admin/Org: the tree, the users of a node, moving and deleting
-    /// departments, and the department sheet imported and exported.
+    /// departments, the department sheet imported and exported, and the sign-in report.
     /// </summary>
     [Collection("server")]
     public class OrgAdminTests
@@ -120,6 +120,33 @@ namespace MelvoZa.Tests
             Assert.Equal(new[] { 1, 0, 0 }, imported.GetProperty("data").EnumerateArray().Select(r => r.GetProperty("importResult").GetInt32()));
             Assert.Equal(new[] { code + "a", code + "b" }, Enumerable.Range(1, exported.LastRowNum).Select(r => exported.GetRow(r).GetCell(4).StringCellValue).OrderBy(a => a));
             Assert.Equal(code, exported.GetRow(1).GetCell(2).StringCellValue);
+        }
+
+        [Fact]
+        public async Task LoginReportOfADepartmentSplitsWhoSignedInThatDayFromWhoDidNot()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "Login" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            int department = (await server.WebCoreAsync("OrgnizationManager", "InsertDepartment", token, ("ParentDeptId", "1"), ("name", name), ("level", "0")))
+                .GetProperty("department").GetProperty("id").GetInt32();
+            foreach (string account in new[] { name + "in", name + "out" })
+            {
+                await server.WebCoreAsync("OrgnizationManager", "InsertUser", token, ("departmentId", department.ToString()), ("loginName", account), ("userRealName", account), ("folderMaxSize", "0"));
+            }
+            await server.ExecuteAsync($"UPDATE UserModel SET Password = UPPER(MD5('Other@2026')) WHERE Account = '{name}in'");
+            await server.SignInAsync(name + "in", "Other@2026");
+            string departmentId = (string)await server.ExecuteScalarAsync("SELECT ID FROM DepartmentModel WHERE IdentityId = " + department);
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
+            string Report(int status) => $"ExportLogin?begTime={today}&endTime={today}&type=1&istype={status}&DepartmentIds={departmentId}";
+
+            ISheet signedIn = await DownloadSheetAsync(token, Report(0));
+            ISheet notSignedIn = await DownloadSheetAsync(token, Report(1));
+
+            Assert.Equal(1, signedIn.LastRowNum);
+            Assert.Equal(name + "in", signedIn.GetRow(1).GetCell(0).StringCellValue);
+            Assert.StartsWith(today, signedIn.GetRow(1).GetCell(4).StringCellValue);
+            Assert.Equal(1, notSignedIn.LastRowNum);
+            Assert.Equal(name + "out", notSignedIn.GetRow(1).GetCell(0).StringCellValue);
         }
 
         private async Task<string> UploadSheetAsync(string token, params string[][] rows)

@@ -166,6 +166,60 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task IntegratedSignInTestTakesOnlyTheAccountsPassword()
+        {
+            await SetDefaultPasswordAsync();
+            string account = Unique("i");
+            await CreateUserAsync(account);
+
+            JsonElement right = await CallAsync("TestIntegrateAuth", ("json", "{\"account\":\"" + account + "\",\"password\":\"Start@2026\",\"template\":\"ad\"}"));
+            JsonElement wrong = await CallAsync("TestIntegrateAuth", ("json", "{\"account\":\"" + account + "\",\"password\":\"Wrong@2026\",\"template\":\"ad\"}"));
+
+            Assert.Equal(0, right.GetProperty("result").GetInt32());
+            Assert.Equal(1, wrong.GetProperty("result").GetInt32());
+            Assert.Equal("0", wrong.GetProperty("wrongCount").GetString());
+        }
+
+        [Fact]
+        public async Task FolderPermissionsOfALeavingUserAreCountedAndHandedToAnother()
+        {
+            int leaving = await CreateUserAsync(Unique("l"));
+            int heir = await CreateUserAsync(Unique("h"));
+            string token = await AdminTokenAsync();
+            JsonElement folder = await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", Unique("Handover")));
+            string folderId = folder.GetProperty("folder").GetProperty("id").GetInt32().ToString();
+            await server.WebCoreAsync("WebClient", "SetPermission", token, ("folderId", folderId), ("permTemplate", "0"), ("permission", $"1,{leaving},1,1,0,0,,,,0,0,0\n"));
+
+            JsonElement before = await CallAsync("GetFileAndFolderPermissionCount", ("identity", leaving.ToString()));
+            JsonElement handed = await CallAsync("RemoveFunAndObjPermissionsByUserId", ("identity", leaving.ToString()), ("newidentity", heir.ToString()));
+            JsonElement after = await CallAsync("GetFileAndFolderPermissionCount", ("identity", leaving.ToString()));
+            JsonElement heirs = await CallAsync("GetFileAndFolderPermissionCount", ("identity", heir.ToString()));
+            JsonElement unknown = await CallAsync("GetFileAndFolderPermissionCount", ("identity", "999999"));
+
+            Assert.Equal(1, before.GetProperty("countnum").GetInt32());
+            Assert.Equal(0, handed.GetProperty("result").GetInt32());
+            Assert.Equal(0, after.GetProperty("countnum").GetInt32());
+            Assert.Equal(1, heirs.GetProperty("countnum").GetInt32());
+            Assert.Equal(203, unknown.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task FolderPermissionReportNamesThePositionAboveAPosition()
+        {
+            JsonElement created = await CallAsync("InsertPosition", ("parentPositionId", TopPositionId.ToString()), ("name", "Auditor"), ("remark", ""));
+            int position = created.GetProperty("position").GetProperty("id").GetInt32();
+            string token = await AdminTokenAsync();
+            JsonElement folder = await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", Unique("Audit")));
+            string folderId = folder.GetProperty("folder").GetProperty("id").GetInt32().ToString();
+            await server.WebCoreAsync("WebClient", "SetPermission", token, ("folderId", folderId), ("permTemplate", "0"), ("permission", $"4,{position},1,1,0,0,,,,0,0,0\n"));
+
+            JsonElement report = await server.WebCoreAsync("RptUserPermManager", "GetAllFolderPermission", token, ("folderId", folderId));
+
+            JsonElement entry = Assert.Single(report.GetProperty("permissions").EnumerateArray(), p => p.GetProperty("memberType").GetInt32() == 4 && p.GetProperty("memberId").GetInt32() == position);
+            Assert.Equal(TopPositionId, entry.GetProperty("parentId").GetInt32());
+        }
+
+        [Fact]
         public async Task ReadApiGivesTheChildDepartmentsAndPositions()
         {
             int department = await CreateDepartmentAsync(TopDepartmentId, "Read");

@@ -8,7 +8,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// B2: the users page /Admin/User: a user created there signs in with the default password; locked, it is refused.
+    /// B2: the users page /Admin/User: a user created there signs in with the default password; locked, it is refused;
+    /// sharing and sending out set there are listed with the user.
     /// </summary>
     [Collection("server")]
     public class UserAdminTests
@@ -43,9 +44,31 @@ namespace MelvoZa.Tests
             Assert.Equal("The account is locked.", refused);
         }
 
+        [Fact]
+        public async Task SharingAndSendingOutSetOnThePageAreListedWithTheUser()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "Space" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            int department = (await server.WebCoreAsync("OrgnizationManager", "InsertDepartment", token, ("ParentDeptId", "1"), ("name", name), ("level", "0")))
+                .GetProperty("department").GetProperty("id").GetInt32();
+            int user = (await server.WebCoreAsync("OrgnizationManager", "InsertUser", token, ("departmentId", department.ToString()), ("loginName", name.ToLowerInvariant()), ("userRealName", name), ("folderMaxSize", "0")))
+                .GetProperty("user").GetProperty("id").GetInt32();
+            string departmentId = (string)await server.ExecuteScalarAsync("SELECT ID FROM DepartmentModel WHERE IdentityId = " + department);
+
+            JsonElement share = await AdminAsync(token, "SetShare", ("userIds", user.ToString()), ("Type", "IsShare"), ("Share", "0"));
+            JsonElement unknownType = await AdminAsync(token, "SetOutgoning", ("UserIds", user.ToString()), ("Type", "IsPrint"), ("OutGoing", "0"));
+            JsonElement listed = await AdminAsync(token, "/Admin/Org/GetStrategyUsers", ("orgId", departmentId), ("orgType", "2"), ("page", "1"), ("rows", "10"), ("sort", "account"), ("order", "asc"));
+
+            Assert.Equal(0, share.GetProperty("result").GetInt32());
+            Assert.Equal(1, unknownType.GetProperty("result").GetInt32());
+            JsonElement row = Assert.Single(listed.GetProperty("rows").EnumerateArray());
+            Assert.False(row.GetProperty("IsShare").GetBoolean());
+            Assert.True(row.GetProperty("IsOutgoing").GetBoolean());
+        }
+
         private async Task<JsonElement> AdminAsync(string token, string action, params (string Name, string Value)[] values)
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, "/Admin/User/" + action)
+            var request = new HttpRequestMessage(HttpMethod.Post, action.StartsWith("/") ? action : "/Admin/User/" + action)
             {
                 Content = new FormUrlEncodedContent(values.ToDictionary(v => v.Name, v => v.Value))
             };

@@ -767,7 +767,7 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
-        private static DateTime NextPeriod(DateTime start, AggereateType type)
+        internal static DateTime NextPeriod(DateTime start, AggereateType type)
         {
             switch (type)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Dto.Org;
 using MelvoZa.Dto.Org.Exceptions;
@@ -168,9 +169,18 @@ namespace MelvoZa.Core.Services.Organization
             };
         }
 
+        /// <summary>
+        /// Tests a sign-in through an integration template. A plain stand-in for the outside sign-in service
+        /// (a directory server), which is not here: the account and password are checked against the users kept
+        /// here, with no sign-in made and no wrong password counted. Answers 0 when they match an account that
+        /// may sign in, 1 otherwise; wrongCount is the number of wrong passwords the account has given.
+        /// </summary>
         public int TestIntegrateAuth(string account, string password, string template, string ip, out string wrongCount)
         {
-            throw new NotImplementedException();
+            UserModel user = string.IsNullOrEmpty(account) ? null : OrgServiceMgr.DataProviderManager.UserDataProvider.SelectFirstOrDefault(u => u.Account == account);
+            wrongCount = (user?.PasswordWrongCount ?? 0).ToString();
+            bool right = user != null && user.Status == (int)UserStatus.Normal && UserService.IsPasswordRight(user, password);
+            return right ? (int)EDocErrorCode.Success : (int)EDocErrorCode.Unsuccessful;
         }
 
         /// <summary>

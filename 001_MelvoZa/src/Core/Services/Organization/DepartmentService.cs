@@ -241,9 +241,13 @@ namespace MelvoZa.Core.Services.Organization
             return info;
         }
 
+        /// <summary>
+        /// The department above the department; null for the top one or an unknown id.
+        /// </summary>
         public DepartmentInfo GetParentDepartmentByIdentityId(int identityId)
         {
-            throw new NotImplementedException();
+            DepartmentInfo department = GetDepartmentByIdentityId(identityId);
+            return string.IsNullOrEmpty(department?.ParentId) ? null : GetDepartmentById(department.ParentId);
         }
 
         public IList<DepartmentImportInfo> ExportDepartments(string departmentId)

@@ -1,5 +1,6 @@
 using MelvoZa.Data.DataEntities;
-using System;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using MelvoZa.Api.Services.Organization;
 using MelvoZa.Dto.Org;
 using MelvoZa.Services;
@@ -19,9 +20,34 @@ namespace MelvoZa.Core.Services.Organization
             Initialize(orgServiceMgr.Instance);
         }
 
+        /// <summary>
+        /// Keeps the named set among the object's attributes, in place of the set of that name it had.
+        /// </summary>
         public void SetMetadata(string operatorId, string objectId, MetadataType metadataType, string name, MetadataObject metadata)
         {
-            throw new NotImplementedException();
+            JObject attributes = GetAttributes(objectId, metadataType);
+            attributes[name] = ToJson(metadata);
+            SetMetadata(operatorId, objectId, metadataType, attributes.ToString(Formatting.None));
+        }
+
+        /// <summary>
+        /// The object's attributes: each named set an object of its values.
+        /// </summary>
+        internal JObject GetAttributes(string objectId, MetadataType metadataType)
+        {
+            int type = (int)metadataType;
+            OrgMetadataModel model = OrgServiceMgr.DataProviderManager.OrgMetadataDataProvider.SelectFirstOrDefault(m => m.ObjectId == objectId && m.MetadataType == type);
+            return string.IsNullOrEmpty(model?.Value) ? new JObject() : JObject.Parse(model.Value);
+        }
+
+        private static JObject ToJson(MetadataObject metadata)
+        {
+            var json = new JObject();
+            foreach (var item in metadata)
+            {
+                json[item.Key] = item.Value is MetadataObject set ? ToJson(set) : new JValue(((MetadataValue)item.Value).Value);
+            }
+            return json;
         }
 
         public void SetMetadata(string operatorId, string objectId, MetadataType metadataType, string json)

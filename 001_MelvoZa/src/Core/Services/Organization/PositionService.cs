@@ -339,9 +339,13 @@ namespace MelvoZa.Core.Services.Organization
             return info;
         }
 
+        /// <summary>
+        /// The position above the position; null for the top one or an unknown id.
+        /// </summary>
         public PositionInfo GetParentPositionByIdentityId(int identityId)
         {
-            throw new NotImplementedException();
+            PositionInfo position = GetPositionByIdentityId(identityId);
+            return string.IsNullOrEmpty(position?.ParentId) ? null : GetPositionById(position.ParentId);
         }
 
         public void DeletePositionById(string operatorId, string positionId)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Dto.Org;
+using Newtonsoft.Json.Linq;
 
 namespace MelvoZa.Core.Services.Organization
 {
@@ -57,9 +58,39 @@ namespace MelvoZa.Core.Services.Organization
             }
         }
 
+        /// <summary>
+        /// The set of the users' metadata that holds whether they may share (IsShare) and send out (IsOutgoing).
+        /// </summary>
+        private const string StrategyMetadata = "EDoc2Extension";
+
+        private static readonly string[] StrategyFlags = { "IsShare", "IsOutgoing" };
+
+        /// <summary>
+        /// Sets one flag of the users' personal-space strategy (type "IsShare" or "IsOutgoing") to the value
+        /// (ShareFolderEnum), keeping the other; a flag never set is enabled.
+        /// </summary>
         public int SetUserInfoStrategy(string operatorId, string[] userIds, string type, int value)
         {
-            throw new System.NotImplementedException();
+            if (!StrategyFlags.Contains(type))
+            {
+                return (int)EntityInfoServiceStatus.Failure;
+            }
+            foreach (UserModel model in userIds.Select(GetModelByAnyId))
+            {
+                var flags = new MetadataObject();
+                foreach (string flag in StrategyFlags)
+                {
+                    flags.Add(flag, new MetadataValue(flag == type ? value : GetStrategyFlag(model.ID, flag)));
+                }
+                OrgServiceMgr.MetadataService.SetMetadata(operatorId, model.ID, MetadataType.User, StrategyMetadata, flags);
+            }
+            return (int)EntityInfoServiceStatus.Success;
+        }
+
+        private int GetStrategyFlag(string userId, string flag)
+        {
+            JToken value = ((MetadataService)OrgServiceMgr.MetadataService).GetAttributes(userId, MetadataType.User)[StrategyMetadata]?[flag];
+            return value == null ? (int)ShareFolderEnum.Enable : value.Value<int>();
         }
 
         /// <summary>

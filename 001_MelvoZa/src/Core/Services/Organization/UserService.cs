@@ -670,7 +670,12 @@ namespace MelvoZa.Core.Services.Organization
         /// </summary>
         public PageResult<IList<UserInfoStrategy>> GetStrategyUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize)
         {
-            return PageAs(queryInfo, pageIndex, pageSize, (model, info) => new UserInfoStrategy { MaxFolderSzie = model.MaxFolderSzie });
+            return PageAs(queryInfo, pageIndex, pageSize, (model, info) => new UserInfoStrategy
+            {
+                MaxFolderSzie = model.MaxFolderSzie,
+                Share = GetStrategyFlag(model.ID, "IsShare") == (int)ShareFolderEnum.Enable,
+                outgoing = GetStrategyFlag(model.ID, "IsOutgoing") == (int)ShareFolderEnum.Enable
+            });
         }
 
         /// <summary>
