@@ -28,5 +28,14 @@ namespace MelvoZa.Document
         public bool MustOnline { get; set; }
 
         public bool SecurityEnable { get; set; }
+
+        /// <summary>
+        /// The folder's archiving strategy, its workflow process strategies and the outward policy of its encrypted files.
+        /// </summary>
+        public Dictionary<string, object> ArchiveStrategy { get; set; }
+
+        public List<Dictionary<string, object>> ProcessStrategy { get; set; }
+
+        public int CiphertextOutwardPolicy { get; set; }
     }
 }

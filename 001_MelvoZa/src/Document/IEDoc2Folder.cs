@@ -50,6 +50,17 @@ namespace MelvoZa.Document
 
         public int FolderChildFilesCount { get; set; }
 
+        /// <summary>
+        /// The order among its siblings, the locks on it and its archiving: kept by no folder record yet, so 0 and MinValue.
+        /// </summary>
+        public int FolderSortOrder { get; set; }
+
+        public int FolderLockCount { get; set; }
+
+        public DateTime FolderArchiveTime { get; set; }
+
+        public int FolderArchiveOperator { get; set; }
+
         public bool IsDeleted { get; set; }
 
         public string FolderRemark { get; set; }

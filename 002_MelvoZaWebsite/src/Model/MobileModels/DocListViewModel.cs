@@ -1,5 +1,3 @@
-using MelvoZa.Api.Models;
-using MelvoZa.Package.Watermark;
 using MelvoZa.Website.Models;
 using System;
 using System.Collections.Generic;

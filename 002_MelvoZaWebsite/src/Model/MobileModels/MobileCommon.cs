@@ -1,6 +1,4 @@
 using MelvoZa.Document;
-using MelvoZa.Preview;
-using MelvoZa.Website.Controllers.Authorize;
 using MelvoZa.Website.Core.Model.MobileModels;
 using System;
 using System.Collections.Concurrent;
@@ -227,7 +225,6 @@ namespace MelvoZa.Website.Model.MobileModels
             {
                 FileArchiveOperator = file.FileArchiveOperator,
                 FileArchiveTime = file.FileArchiveTime,
-                FileContentType = file.FileContentType,
                 FileCreateOperator = file.FileCreateOperator,
                 FileCreateOperatorName = file.FileCreateOperatorName,
                 FileCreateTime = file.FileCreateTime,
@@ -240,7 +237,6 @@ namespace MelvoZa.Website.Model.MobileModels
                 FileCurVerId = file.FileCurVerId,
                 FileCurVerNumStr = file.FileCurVerNumStr,
                 FileExtName = file.FileExtName,
-                FileGuid = file.FileGuid,
                 FileId = file.FileId,
                 FileLastCode = file.FileLastCode,
                 FileLastRemark = file.FileLastRemark,
@@ -391,7 +387,7 @@ namespace MelvoZa.Website.Model.MobileModels
             model.IsDeleted = folder.IsDeleted;
             if(folder.IsDeleted)
             {
-                model.FolderDeletedTime = folder.FolderDeleteTime;
+                model.FolderDeletedTime = folder.FolderDeleteTime.GetValueOrDefault();
                 model.FolderDeletedBy = folder.FolderDeleteOperatorName;
             }
             model.FolderCreateOperatorName = folder.FolderCreateOperatorName;
