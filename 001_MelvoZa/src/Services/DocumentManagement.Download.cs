@@ -97,5 +97,10 @@ namespace MelvoZa.Services
             }
             return result;
         }
+
+        public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize)
+        {
+            return GetFolderSizeChildCount(folderId, out folderSize, false);
+        }
     }
 }

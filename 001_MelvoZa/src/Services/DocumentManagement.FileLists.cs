@@ -110,5 +110,13 @@ namespace MelvoZa.Services
                 default: return f => f.FileId;
             }
         }
+
+        /// <summary>
+        /// The file of the name in the folder, in any state but deleted (0 and null when there is none).
+        /// </summary>
+        public int GetFileByName(string token, int folderId, string fileName, out IEDoc2File file)
+        {
+            return ExistsFile(token, folderId, fileName, false, out file);
+        }
     }
 }

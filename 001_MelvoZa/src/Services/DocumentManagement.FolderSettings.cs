@@ -83,26 +83,6 @@ namespace MelvoZa.Services
             return SearchManagement.TextExtensions.Contains((extension ?? string.Empty).ToLowerInvariant()) ? 0 : 1;
         }
 
-        public int GetDissolvedTeamFolderChildren(string token, int folderId, int docViewId, string argsXml, out IEDoc2Folder folder, out Dictionary<string, object> thisFolder, out List<DocView.DocViewInfo> docViewInfos, out IDocListInfo docList)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetTeamChildren(string token, int folderId, string sortName, bool sortDesc, int pageSize, int pageNum, out int total, out List<TeamInfo> teamList)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetNewTeamChildren(string token, int folderId, string sortName, bool sortDesc, int pageSize, int pageNum, out int total, out List<TeamInfo> teamList)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetTeamUserCount(string token, int teamId, out int writeCount, out int readCount)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The size limit a new team folder gets (the instance's setting).
         /// </summary>

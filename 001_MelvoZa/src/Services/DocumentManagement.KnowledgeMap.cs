@@ -178,16 +178,6 @@ namespace MelvoZa.Services
             return CheckToken(token);
         }
 
-        public int GetTeamSpaceListExceptQuited(string token, int pageNum, int pageSize, string sortField, bool sortDesc, string teamName, int ownerId, int userId, out int totalCount, out List<IRptTeamFolderAndUserCount> teams)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SearchTeamSpaceListExceptQuited(string token, int pageNum, int pageSize, string sortField, bool sortDesc, string teamName, string creatorIds, int userId, DateTime? createStart, DateTime? createEnd, long startSize, long endSize, int teamState, out int totalCount, out List<IRptTeamFolderAndUserCount> teams)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// Sets the size limit of the team's folder (0: none).
         /// </summary>

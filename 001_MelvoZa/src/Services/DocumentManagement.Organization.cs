@@ -23,11 +23,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetTeamChildrenById(int userId, int teamType, string sortField, bool sortDesc, int pageSize, int pageNum, out int totalCount, out List<TeamInfo> teams)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// Writes the user's new name where folders and files keep it as the name of their operator.
         /// </summary>

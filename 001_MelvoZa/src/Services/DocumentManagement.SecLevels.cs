@@ -63,5 +63,25 @@ namespace MelvoZa.Services
         {
             return _instance.DataProviderManager.DmsSecLevelDataProvider.DeleteByPrimaryKeys(secLevelId) == 1 ? (int)Common.EDocErrorCode.Success : (int)Common.EDocErrorCode.InvalidArgument;
         }
+
+        /// <summary>
+        /// The security level (InvalidArgument and null for none).
+        /// </summary>
+        public int GetSecLevelById(string token, int secLevelId, out SecLevel secLevel)
+        {
+            DmsSecLevelDataEntity level = _instance.DataProviderManager.DmsSecLevelDataProvider.SelectByPrimaryKeys(secLevelId);
+            secLevel = level == null ? null : new SecLevel { SecLevelId = level.SecLevelId, SecLevelName = level.SecLevelName, SecLevelDegree = level.SecLevelDegree };
+            return level == null ? (int)Common.EDocErrorCode.InvalidArgument : (int)Common.EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// Whether the folder is set to a security level (its own, or one of a security category).
+        /// </summary>
+        public bool IsSecurityFolder(string token, int folderId)
+        {
+            DmsFolderDataEntity folder = GetFolderEntity(folderId);
+            int folderType = (int)EDoc2AccessType.Folder;
+            return folder != null && (folder.SecurityLevelId > 0 || _instance.DataProviderManager.DmsSecEntryDataProvider.QueryCount(e => e.EntryType == folderType && e.EntryId == folderId && e.EntryLevel > 0) > 0);
+        }
     }
 }

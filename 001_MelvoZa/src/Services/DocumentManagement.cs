@@ -29,17 +29,7 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetFileByName(string token, int folderId, string fileName, out IEDoc2File file)
-        {
-            throw new NotImplementedException();
-        }
-
         public int SendSecpublishMessage(int fileId, bool isExpiredAt, string expiredAt)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetSecLevelById(string token, int secLevelId, out SecLevel secLevel)
         {
             throw new NotImplementedException();
         }
@@ -269,16 +259,6 @@ namespace MelvoZa.Services
             GetUploadTypes(out List<UploadType> uploadTypes);
             uploadType = uploadTypes.FirstOrDefault(t => t.Id.ToString() == (typeId ?? UploadType.None.ToString())) ?? uploadTypes[0];
             return (int)EDocErrorCode.Success;
-        }
-
-        public bool IsSecurityFolder(string token, int folderId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize)
-        {
-            throw new NotImplementedException();
         }
 
         /// <summary>

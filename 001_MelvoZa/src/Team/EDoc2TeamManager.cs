@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Data.DataEntities;
 
 namespace MelvoZa.Team
@@ -18,12 +19,12 @@ namespace MelvoZa.Team
 
         public void GetTeamCountByOwnerId(int userId, ref int count)
         {
-            throw new NotImplementedException();
+            instance.TeamManagement.GetTeamCountByOwnerId(userId, out count);
         }
 
         public void GetTeamListByOwnerId(int userId, out List<DmsTeamDataEntity> teams)
         {
-            throw new NotImplementedException();
+            teams = instance.DataProviderManager.DmsTeamDataProvider.Query(t => t.TeamOwner == userId).ToList();
         }
     }
 }
