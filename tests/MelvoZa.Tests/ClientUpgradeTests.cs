@@ -54,6 +54,23 @@ namespace MelvoZa.Tests
             Assert.Equal(1, bob.GetProperty("totalCount").GetInt32());
         }
 
+        [Fact]
+        public async Task AllVersionsCarryTheImageOfTheQrCodeVersion()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string fileName = Guid.NewGuid().ToString("N") + ".png";
+            string folder = System.IO.Path.Combine(server.ServerFolder, "wwwroot", "external", "QRcode");
+            System.IO.Directory.CreateDirectory(folder);
+            await System.IO.File.WriteAllBytesAsync(System.IO.Path.Combine(folder, fileName), new byte[] { 137, 80, 78, 71 });
+            await server.ExecuteAsync($"insert into DmsUpdatedVersion (VersionId, ClientType, VersionNumber, ReleaseTime, Remarks, FileName) values ('{Guid.NewGuid():N}', 5, '3.2.1', now(), '', '{fileName}')");
+
+            JsonElement all = await CallAsync(token, "GetAllUpadateVersion");
+
+            Assert.Equal(0, all.GetProperty("result5").GetInt32());
+            Assert.Equal("3.2.1", all.GetProperty("UpdatedVersionCode").GetProperty("VersionNumber").GetString());
+            Assert.Equal("data:image/png;base64,iVBORw==", all.GetProperty("Image").GetString());
+        }
+
         private Task<JsonElement> LogsAsync(string token, string strategy, string state, string account)
         {
             return CallAsync(token, "GetInstallationlogByStrategyId", ("startegyId", strategy), ("pageNum", "1"), ("pageSize", "10"), ("IpAddress", ""), ("VdType", "1"),

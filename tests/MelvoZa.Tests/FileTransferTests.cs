@@ -106,6 +106,20 @@ namespace MelvoZa.Tests
             Assert.Equal(701, check.GetProperty("nResult").GetInt32());
         }
 
+        [Fact]
+        public async Task AttachmentOfAMessageDownloadsForTheSignedInUserOnly()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = (await server.UploadAsync(token, 1, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("attached"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            JsonElement check = JsonDocument.Parse(await PostFormAsync($"/DownLoad/DownLoadCheck?token={token}&msgId=1&msgType=1", "fileIds", fileId.ToString())).RootElement;
+            JsonElement anonymous = JsonDocument.Parse(await PostFormAsync("/DownLoad/DownLoadCheck?msgId=1&msgType=1", "fileIds", fileId.ToString())).RootElement;
+
+            Assert.Equal(0, check.GetProperty("nResult").GetInt32());
+            Assert.Equal("attached", Encoding.UTF8.GetString(await server.Client.GetByteArrayAsync($"/DownLoad?regionHash={Uri.EscapeDataString(check.GetProperty("RegionHash").GetString())}&token={token}")));
+            Assert.Equal(5, anonymous.GetProperty("nResult").GetInt32());
+        }
+
         /// <summary>
         /// The check, the zip built in the background, then the zip once it is complete.
         /// </summary>

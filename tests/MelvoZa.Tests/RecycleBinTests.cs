@@ -104,6 +104,23 @@ namespace MelvoZa.Tests
             Assert.Equal(701, JsonDocument.Parse(await check.Content.ReadAsStringAsync()).RootElement.GetProperty("nResult").GetInt32());
         }
 
+        [Fact]
+        public async Task FolderRestoredIntoAnotherFolderTakesTheFilesOfItsSubfoldersAlong()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = (await CallAsync(token, "WebClient", "CreateFolder", ("parentFolderId", "1"), ("name", "Moved " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            int subfolderId = (await CallAsync(token, "WebClient", "CreateFolder", ("parentFolderId", folderId.ToString()), ("name", "sub"))).GetProperty("folder").GetProperty("id").GetInt32();
+            int targetId = (await CallAsync(token, "WebClient", "CreateFolder", ("parentFolderId", "1"), ("name", "Target " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = (await server.UploadAsync(token, subfolderId, "deep.txt", new byte[] { 6 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await CallAsync(token, "WebClient", "DeleteFolderFiles", ("folders", folderId.ToString()));
+
+            JsonElement restored = await CallAsync(token, "WebClient", "RestoreFolderFiles", ("folders", folderId.ToString()), ("destFolderId", targetId.ToString()));
+
+            Assert.Equal(0, restored.GetProperty("result").GetInt32());
+            Assert.Equal(await server.ExecuteScalarAsync($"select FolderPath from DmsFolder where FolderId = {subfolderId}"), await server.ExecuteScalarAsync($"select FilePath from DmsFile where FileId = {fileId}"));
+            Assert.Contains($"\\{targetId}\\{folderId}\\", (string)await server.ExecuteScalarAsync($"select FolderPath from DmsFolder where FolderId = {subfolderId}"));
+        }
+
         private async Task<JsonElement> CallAsync(string token, string module, string fun, params (string, string)[] values)
         {
             var form = new Dictionary<string, string> { { "module", module }, { "fun", fun }, { "token", token } };

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -34,6 +35,23 @@ namespace MelvoZa.Tests
             Assert.True((await server.WebCoreAsync("StorageManager", "CheckFileEntityExists", token, ("fileEntityId", "moved/" + verId))).GetProperty("exists").GetBoolean());
             Assert.Equal(0, (await server.WebCoreAsync("StorageManager", "DeleteFileEntityByEntityIds", token, ("entityIds", "moved/" + verId))).GetProperty("result").GetInt32());
             Assert.False((await server.WebCoreAsync("StorageManager", "CheckFileEntityExists", token, ("fileEntityId", "moved/" + verId))).GetProperty("exists").GetBoolean());
+        }
+
+        [Fact]
+        public async Task DecryptionReportOfTheEngineIsInItsListOfFilesByState()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string verId = (await server.UploadAsync(token, 1, "plain.txt", Encoding.UTF8.GetBytes("plain"))).GetProperty("files")[0].GetProperty("fileVerId").GetInt32().ToString();
+            (string, string)[] report = { ("fileVerId", verId), ("sourceRegionId", "1"), ("fileciphertext", "false"), ("isHistoryStorage", "false"), ("isCipher", "false") };
+
+            JsonElement done = await server.WebCoreAsync("StorageManager", "DecryptionToObjectStorageComplete", token, report.Append(("status", "0")).ToArray());
+            JsonElement doneList = await server.WebCoreAsync("FileManager", "SelectFileList", token, ("topNum", "1000"), ("regionId", "1"), ("filestate", "0"), ("encryptstate", "0"));
+            await server.WebCoreAsync("StorageManager", "DecryptionToObjectStorageComplete", token, report.Append(("status", "256")).ToArray());
+            JsonElement failedList = await server.WebCoreAsync("FileManager", "SelectFileList", token, ("topNum", "1000"), ("regionId", "1"), ("filestate", "0"), ("encryptstate", "256"));
+
+            Assert.Equal(0, done.GetProperty("result").GetInt32());
+            Assert.Contains(doneList.GetProperty("data").EnumerateArray(), e => e.GetProperty("FileVerId").GetInt32().ToString() == verId);
+            Assert.Contains(failedList.GetProperty("data").EnumerateArray(), e => e.GetProperty("FileVerId").GetInt32().ToString() == verId);
         }
 
         [Fact]

@@ -117,10 +117,42 @@ namespace MelvoZa.Tests
             Assert.Equal("draft 1.1", await DownloadAsync(token, fileId));
         }
 
-        private async Task<int> UploadAsync(string token, string content)
+        [Fact]
+        public async Task FolderMetadataIsAppliedAnewToItsFilesAndTakenOffThemAgain()
         {
-            JsonElement upload = await server.UploadAsync(token, 7, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes(content));
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "Meta " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            int[] files = { await UploadAsync(token, folderId, "a"), await UploadAsync(token, folderId, "b") };
+            string typeId = (await server.WebCoreAsync("MetaDataManager", "CreateMetaType", token, ("typeBaseId", "0"), ("typeName", "Applied " + Guid.NewGuid().ToString("N")), ("typeRemark", ""), ("metaRange", "128"), ("typeCode", ""))).GetProperty("typeId").GetString();
+
+            JsonElement applied = await WebCoreAsync(token, "AnewApplyFolderMetaData", $"fldId={folderId}&strMeta={typeId}\u0004\u0004\u00040&docType=4&blReplace=1&blUpdateStrategy=0");
+            JsonElement unknown = await WebCoreAsync(token, "AnewApplyFolderMetaData", $"fldId={folderId}&strMeta=no-such-type\u0004\u0004\u00040&docType=4&blReplace=1&blUpdateStrategy=0");
+
+            Assert.Equal(0, applied.GetProperty("result").GetInt32());
+            Assert.NotEqual(0, unknown.GetProperty("result").GetInt32());
+            foreach (int fileId in files)
+            {
+                Assert.Equal(new[] { typeId }, await FileMetaTypesAsync(token, fileId));
+            }
+            Assert.Equal(0, (await WebCoreAsync(token, "DeleteApplyFileMetaData", $"folderId={folderId}&typeIds={typeId};")).GetProperty("result").GetInt32());
+            Assert.Empty(await FileMetaTypesAsync(token, files[0]));
+        }
+
+        private async Task<string[]> FileMetaTypesAsync(string token, int fileId)
+        {
+            JsonElement types = await WebCoreAsync(token, "GetMetaTypesAndValues", $"fileId={fileId}");
+            return types.GetProperty("metaObjTypes").EnumerateArray().Select(t => t.GetProperty("typeId").GetString()).ToArray();
+        }
+
+        private async Task<int> UploadAsync(string token, int folderId, string content)
+        {
+            JsonElement upload = await server.UploadAsync(token, folderId, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes(content));
             return upload.GetProperty("files")[0].GetProperty("fileId").GetInt32();
+        }
+
+        private Task<int> UploadAsync(string token, string content)
+        {
+            return UploadAsync(token, 7, content);
         }
 
         private async Task NewVersionAsync(string token, int fileId, string content, string strategy = "")

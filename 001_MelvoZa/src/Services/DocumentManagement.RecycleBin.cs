@@ -213,6 +213,7 @@ namespace MelvoZa.Services
                     return EDoc2WebCode.DS_FileNameIsAlreadyExistsInThisFolder;
                 }
                 string oldPath = folder.FolderPath;
+                List<DmsFolderDataEntity> insideFolders = FolderTree(folder).Where(f => f.FolderId != folder.FolderId).ToList();
                 folder.IsDeleted = false;
                 folder.FolderDeleteTime = null;
                 folder.FolderDeleteOperator = null;
@@ -220,12 +221,12 @@ namespace MelvoZa.Services
                 folder.ParentFolderId = parent.FolderId;
                 folder.FolderPath = parent.FolderPath + "\\" + folder.FolderId;
                 _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
-                foreach (DmsFolderDataEntity inside in FolderTree(folder).Where(f => f.FolderId != folder.FolderId))
+                foreach (DmsFolderDataEntity inside in insideFolders)
                 {
                     inside.FolderPath = folder.FolderPath + inside.FolderPath.Substring(oldPath.Length);
                     _instance.DataProviderManager.DmsFolderDataProvider.Update(inside);
                 }
-                foreach (DmsFileDataEntity file in _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FilePath == oldPath || f.FilePath.StartsWith(oldPath + "\\")))
+                foreach (DmsFileDataEntity file in _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FilePath.Length >= oldPath.Length).Where(f => f.FilePath == oldPath || f.FilePath.StartsWith(oldPath + "\\")))
                 {
                     file.FilePath = folder.FolderPath + file.FilePath.Substring(oldPath.Length);
                     _instance.DataProviderManager.DmsFileDataProvider.Update(file);

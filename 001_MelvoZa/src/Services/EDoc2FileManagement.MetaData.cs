@@ -14,7 +14,7 @@ namespace MelvoZa.Services
     /// </summary>
     public partial class EDoc2FileManagement
     {
-        private const int FileVersionObjType = 3;
+        internal const int FileVersionObjType = 3;
 
         /// <summary>
         /// Binds to the file's latest version the types of the file's own metadata records, with their values.

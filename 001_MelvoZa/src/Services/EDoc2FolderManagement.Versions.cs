@@ -78,14 +78,43 @@ namespace MelvoZa.Services
             return EDoc2WebCode.OK;
         }
 
+        /// <summary>
+        /// Applies the folder's metadata types for its files anew to the files in it (allUpdate: in the folders below
+        /// it too), bound to each file's latest version: a file keeps its other types, and the values it holds of
+        /// these unless replace, which binds the types with the values given.
+        /// </summary>
         public int AnewApplyFolderMetaData(string token, int folderId, List<IEDoc2MetaObjType> metaObjTypes, int docType, bool replace, bool allUpdate)
         {
-            throw new NotImplementedException();
+            int result = _instance.DocumentManagement.GetChildFileList(token, folderId, int.MaxValue, null, false, allUpdate, out List<IEDoc2File> files);
+            foreach (IEDoc2File file in result == EDoc2WebCode.OK ? files : new List<IEDoc2File>())
+            {
+                var types = new List<IEDoc2MetaObjType>();
+                _instance.EDoc2MetaDataManagement.GetMetaObjTypes(EDoc2FileManagement.FileVersionObjType, file.FileLastVerId, ref types);
+                types.RemoveAll(t => replace && metaObjTypes.Any(m => m.TypeId == t.TypeId));
+                types.AddRange(metaObjTypes.Where(m => types.All(t => t.TypeId != m.TypeId)));
+                result = _instance.EDoc2MetaDataManagement.SetMetaObjTypes(EDoc2FileManagement.FileVersionObjType, file.FileLastVerId, types);
+                if (result != EDoc2WebCode.OK)
+                {
+                    break;
+                }
+            }
+            return result;
         }
 
+        /// <summary>
+        /// Takes the metadata types (null entries aside) off the files in the folder, with their values.
+        /// </summary>
         public int DeleteApplyFileMetaData(string token, int folderId, string[] typeIds)
         {
-            throw new NotImplementedException();
+            int result = _instance.DocumentManagement.GetChildFileList(token, folderId, out List<IEDoc2File> files);
+            foreach (IEDoc2File file in result == EDoc2WebCode.OK ? files : new List<IEDoc2File>())
+            {
+                foreach (string typeId in typeIds.Where(id => id != null))
+                {
+                    _instance.EDoc2MetaDataManagement.DeleteMetadata(token, EDoc2FileManagement.FileVersionObjType, file.FileLastVerId, typeId, default(MetaRange));
+                }
+            }
+            return result;
         }
 
         /// <summary>

@@ -4,14 +4,20 @@ namespace MelvoZa.Services
 {
     public partial class EncryptionManagement : EDoc2ServiceBase, IEncryptionManagement, IBaseManagement
     {
+        /// <summary>
+        /// The key of the Dse engine: none (null), as no such engine is installed on this server (see EncryptedEngine).
+        /// </summary>
         public string GetDseSecKey()
         {
-            throw new System.NotImplementedException();
+            return null;
         }
 
+        /// <summary>
+        /// The initialisation vector of the VtExt engine: none (null), as no such engine is installed on this server.
+        /// </summary>
         public string VtInit()
         {
-            throw new System.NotImplementedException();
+            return null;
         }
 
         /// <summary>

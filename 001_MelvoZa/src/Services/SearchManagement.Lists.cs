@@ -65,7 +65,7 @@ namespace MelvoZa.Services
             if (top != null)
             {
                 string below = top.FolderPath + "\\";
-                foreach (var folder in _instance.DataProviderManager.DmsFolderDataProvider.Query(f => !f.IsDeleted && (f.FolderId == topFolderId || f.FolderPath.StartsWith(below))))
+                foreach (var folder in _instance.DataProviderManager.DmsFolderDataProvider.Query(f => !f.IsDeleted).Where(f => f.FolderId == topFolderId || f.FolderPath.StartsWith(below)))
                 {
                     if ((_instance.PermModule.DocPermCalculator.CalculateFolderPerm(folder.FolderId, folder.FolderPath, folder.FolderCreateOperator, userId) & 1) != 0)
                     {

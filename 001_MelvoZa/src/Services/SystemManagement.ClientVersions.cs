@@ -20,10 +20,38 @@ namespace MelvoZa.Services
 
         public int GetUpdatedVersion(string token, int clientType, out EDoc2UpdatedVersion version)
         {
+            int result = GetUpdatedVersion(clientType, out EDoc2UpdatedVersionInfo latest);
+            version = latest;
+            return result;
+        }
+
+        /// <summary>
+        /// The latest released version of the client kind with its image: the bytes of its file in the QR code
+        /// folder of the shared storage (this node's copy first), none when it has no file there.
+        /// </summary>
+        public int GetUpdatedVersionInfo(string token, int clientType, out EDoc2UpdatedVersionInfo version)
+        {
+            int result = GetUpdatedVersion(clientType, out version);
+            if (version != null)
+            {
+                string filePath = System.IO.Path.Combine("external", "QRcode", version.FileName ?? string.Empty);
+                var storage = _instance.SharedStorageProvider;
+                using (System.IO.Stream stream = storage.ExistsLocalFile(filePath) ? System.IO.File.OpenRead(storage.GetDiskFilePath(filePath)) : storage.ReadFile(filePath, null, false))
+                using (var image = new System.IO.MemoryStream())
+                {
+                    stream?.CopyTo(image);
+                    version.Image = image.ToArray();
+                }
+            }
+            return result;
+        }
+
+        private int GetUpdatedVersion(int clientType, out EDoc2UpdatedVersionInfo version)
+        {
             DmsUpdatedVersionDataEntity entity = _instance.DataProviderManager.UpdatedVersionDataProvider.Query(v => v.ClientType == clientType)
                 .OrderByDescending(v => v.ReleaseTime)
                 .FirstOrDefault();
-            version = entity == null ? null : new EDoc2UpdatedVersion
+            version = entity == null ? null : new EDoc2UpdatedVersionInfo
             {
                 VersionId = entity.VersionId,
                 ClientType = entity.ClientType,

@@ -225,11 +225,6 @@ namespace MelvoZa.Services
             return (int)CommonRetCode.OK;
         }
 
-        public int GetUpdatedVersionInfo(string token, int clientType, out EDoc2UpdatedVersionInfo version)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// One page of the released versions of every client kind.
         /// </summary>

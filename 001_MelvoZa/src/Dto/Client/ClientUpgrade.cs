@@ -29,11 +29,10 @@ namespace MelvoZa.Dto.Org
     }
 
     /// <summary>
-    /// The code of a client package version.
+    /// A released client version with its image (of the kind whose package is an image, as the QR code).
     /// </summary>
-    public class EDoc2UpdatedVersionInfo
+    public class EDoc2UpdatedVersionInfo : EDoc2UpdatedVersion
     {
-        public byte[] Image { get; set; }
     }
 
     /// <summary>

@@ -1,5 +1,3 @@
-using System;
-
 namespace MelvoZa.Website.Download.Downloader
 {
     /// <summary>
@@ -7,9 +5,13 @@ namespace MelvoZa.Website.Download.Downloader
     /// </summary>
     public class AttachmentDownloaderCheck : DownloaderCheckBase
     {
+        /// <summary>
+        /// The attachments of the user's messages and of the attachment folder are downloaded as the signed-in user.
+        /// </summary>
         internal override int InitToken()
         {
-            throw new NotImplementedException();
+            Token = WebsiteUtility.CurrentUserToken;
+            return 0;
         }
     }
 }
