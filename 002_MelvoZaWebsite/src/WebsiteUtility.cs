@@ -290,11 +290,11 @@ namespace MelvoZa.Website
         }
 
         /// <summary>
-        /// The password the visitor gave for the publication of the code.
+        /// The MD5 of the password the visitor gave (request value "pwd") for the publication of the code.
         /// </summary>
         public static string CurrentPublishPwe(string code)
         {
-            throw new NotImplementedException();
+            return MelvoZa.Common.Cryptography.MD5Encode(PageHelper.GetRequestValue("pwd"));
         }
 
         /// <summary>

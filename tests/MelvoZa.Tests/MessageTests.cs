@@ -83,6 +83,18 @@ namespace MelvoZa.Tests
             Assert.Equal(2, (await server.WebCoreAsync("MessagesManager", "SetMessageForReaded", token, ("inceptMsgId", inceptId))).GetProperty("result").GetInt32());
         }
 
+        [Fact]
+        public async Task AFileSentAsASecuredPackageTellsItsCreatorUntilWhenAndAMissingFileIsRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = (await server.UploadAsync(token, 1, "sec" + System.Guid.NewGuid().ToString("N") + ".txt", System.Text.Encoding.UTF8.GetBytes("x"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            Assert.Equal(0, (await server.WebCoreAsync("MessagesManager", "SendFileSecPublishMessage", token, ("fileId", fileId.ToString()), ("isExpiredAt", "true"), ("expiredAt", "2030-01-31"))).GetProperty("result").GetInt32());
+            Assert.NotEqual(0, (await server.WebCoreAsync("MessagesManager", "SendFileSecPublishMessage", token, ("fileId", "99999999"), ("isExpiredAt", "false"), ("expiredAt", ""))).GetProperty("result").GetInt32());
+            JsonElement message = (await ListAsync(token, "GetMongoMsg", "0")).GetProperty("messages").EnumerateArray().Single(m => m.GetProperty("optSourceId").GetInt32() == fileId);
+            Assert.Contains("2030-01-31", message.GetProperty("optContent").GetString());
+        }
+
         private Task<JsonElement> SendAsync(string token, string title, string attachFiles)
         {
             return server.WebCoreAsync("MessagesManager", "SendMessage", token, ("msgTitle", title), ("msgContent", "At ten"), ("inceptManType", "1"), ("inceptMan", "2"), ("isUrgent", "false"), ("attachFiles", attachFiles));

@@ -9,7 +9,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I3: a share's link (its code) downloads its file without sign-in while the share runs.
+    /// I3: a share's link (its code) downloads its file without sign-in while the share runs; a link with a password
+    /// opens with it only.
     /// </summary>
     [Collection("server")]
     public class ShareTests
@@ -45,6 +46,22 @@ namespace MelvoZa.Tests
             Assert.Equal(5, (await CheckAsync(expired.ToString(), fileId)).GetProperty("nResult").GetInt32());
             Assert.Equal(5, (await CheckAsync(previewOnly.ToString(), fileId)).GetProperty("nResult").GetInt32());
             Assert.Equal(5, (await CheckAsync("abc", fileId)).GetProperty("nResult").GetInt32());
+        }
+
+        [Fact]
+        public async Task AFileSharedByLinkWithAPasswordOpensWithItsPasswordOnly()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = (await server.UploadAsync(token, 1, "link" + Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("by link"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            string code = (await server.WebCoreAsync("PublishManager", "CreateFilePublish", token, ("fileIdList", fileId.ToString()), ("endTime", DateTime.Now.AddDays(1).ToString("yyyy-MM-dd")),
+                ("outpublishName", "link"), ("outpublishPwd", "s3cret"), ("outpublishRemark", ""), ("outpublishAuthType", "2"), ("canDownload", "true"), ("canEdit", "false"),
+                ("canpreviewTime", "false"), ("canSetDownloadTime", "false"))).GetProperty("code").GetString();
+
+            Assert.Equal(5, (await server.WebCoreAsync("PublishManager", "GetFilePublish", "", ("code", code), ("pwd", "wrong"))).GetProperty("result").GetInt32());
+            string verify = (await server.WebCoreAsync("PublishManager", "GetFilePublish", "", ("code", code), ("pwd", "s3cret"))).GetProperty("filePublish").GetProperty("verifyCode").GetString();
+            HttpResponseMessage response = await server.Client.PostAsync("/DownLoad/DownLoadCheck?verify=" + verify, new FormUrlEncodedContent(new Dictionary<string, string> { { "code", code }, { "fileIds", fileId.ToString() } }));
+            string hash = Uri.EscapeDataString(JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.GetProperty("RegionHash").GetString());
+            Assert.Equal("by link", await server.Client.GetStringAsync($"/DownLoad?regionHash={hash}&code={code}"));
         }
 
         /// <summary>

@@ -105,6 +105,21 @@ namespace MelvoZa.Services
             return (int)EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// Tells the file's creator that it went out as a secured package, until expiredAt when isExpiredAt.
+        /// </summary>
+        public int SendSecpublishMessage(int fileId, bool isExpiredAt, string expiredAt)
+        {
+            DmsFileDataEntity file = GetFileEntity(fileId);
+            if (file == null)
+            {
+                return EDoc2WebCode.DS_FileNotFound;
+            }
+            AddMessageToMessageList(null, file.FileCreateOperator, file.FileCreateOperator, 0, (int)EDoc2MessageType.Custom, file.FileId, file.FileName, 0, null,
+                file.ParentFolderId, GetFolderEntity(file.ParentFolderId)?.FolderName, 0, isExpiredAt ? expiredAt : string.Empty);
+            return (int)EDocErrorCode.Success;
+        }
+
         private DmsMessageDataEntity OwnMessage(string token, int msgId)
         {
             int userId = _instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(token);

@@ -418,5 +418,14 @@ namespace MelvoZa.Services
             fileNames = GetFileEntity(fileId)?.FileName ?? string.Empty;
             return (int)EDocErrorCode.Success;
         }
+
+        /// <summary>
+        /// The file that the attachment belongs to (0 when it is no file's attachment).
+        /// </summary>
+        public int GetAttachmentMasterFileId(int fileId, out int masterFileId)
+        {
+            masterFileId = _instance.DataProviderManager.DmsFileAttachDataProvider.SelectFirstOrDefault(a => a.AttachFileId == fileId)?.FileId ?? 0;
+            return (int)EDocErrorCode.Success;
+        }
     }
 }

@@ -34,11 +34,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int SendSecpublishMessage(int fileId, bool isExpiredAt, string expiredAt)
-        {
-            throw new NotImplementedException();
-        }
-
         public int GetSecLevelById(string token, int secLevelId, out SecLevel secLevel)
         {
             throw new NotImplementedException();
@@ -93,11 +88,6 @@ namespace MelvoZa.Services
                 .Select(f => new IEDoc2FilePublishDetail { FileId = f.FileId, FileName = f.FileName, FolderId = f.ParentFolderId, Publish_Code = code })
                 .ToList();
             return (int)EDocErrorCode.Success;
-        }
-
-        public int GetAttachmentMasterFileId(int fileId, out int masterFileId)
-        {
-            throw new NotImplementedException();
         }
 
         /// <summary>

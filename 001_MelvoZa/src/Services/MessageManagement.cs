@@ -13,9 +13,15 @@ namespace MelvoZa.Services
     /// </summary>
     public class MessageManagement : EDoc2ServiceBase, IMessageManagement, IBaseManagement
     {
+        /// <summary>
+        /// Whether the file is attached to the sent message and the user sent or received it.
+        /// </summary>
         public bool CheckMsgAttachIsCanPreviewAndDownload(string token, int msgId, int userId, int attachId, int msgType)
         {
-            throw new NotImplementedException();
+            var data = _instance.DataProviderManager;
+            return data.DmsMessageAttachDataProvider.QueryCount(a => a.MsgSendId == msgId && a.MsgAttachFileId == attachId) > 0
+                && (data.DmsSendMessageDataProvider.QueryCount(m => m.MsgSendId == msgId && m.MsgSendManId == userId) > 0
+                    || data.DmsInceptMessageDataProvider.QueryCount(m => m.MsgSendId == msgId && m.MsgInceptUserId == userId) > 0);
         }
 
         /// <summary>
