@@ -29,11 +29,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int SendSecpublishMessage(int fileId, bool isExpiredAt, string expiredAt)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The folder (null when there is none or it is deleted).
         /// </summary>
@@ -83,11 +78,6 @@ namespace MelvoZa.Services
                 .Select(f => new IEDoc2FilePublishDetail { FileId = f.FileId, FileName = f.FileName, FolderId = f.ParentFolderId, Publish_Code = code })
                 .ToList();
             return (int)EDocErrorCode.Success;
-        }
-
-        public int GetAttachmentMasterFileId(int fileId, out int masterFileId)
-        {
-            throw new NotImplementedException();
         }
 
         /// <summary>
