@@ -340,6 +340,15 @@ namespace MelvoZa.WebApiServer
             
             app.UseApiPriv();
 
+            var options = new RewriteOptions()
+                .AddRewrite(@"^(?i)PublicRoot/(.*)", "s3/PublicRoot?objectKey=$1", skipRemainingRules: true)
+                .AddRewrite(@"^(?i)PersonalRoot/(.*)", "s3/PersonalRoot?objectKey=$1", skipRemainingRules: true)
+                .AddRewrite(@"^(?i)PublicRoot", "s3/PublicRoot", skipRemainingRules: true)
+                .AddRewrite(@"^(?i)PersonalRoot", "s3/PersonalRoot", skipRemainingRules: true)
+                .AddRewrite(@"^(?i)s3/PublicRoot/(.*)", "s3/PublicRoot?objectKey=$1", skipRemainingRules: true)
+                .AddRewrite(@"^(?i)s3/PersonalRoot/(.*)", "s3/PersonalRoot?objectKey=$1", skipRemainingRules: true);
+            app.UseRewriter(options); // before UseRouting, so that the rewritten path picks the endpoint
+
             //必须在UseMvc之前
             app.UseRouting();
 
@@ -351,14 +360,6 @@ namespace MelvoZa.WebApiServer
 
             app.MapWhen(context => context.Request.Path.ToString().Contains("Thumbnails/default"), appBranch => { appBranch.UseThumbnail(); });
 
-            var options = new RewriteOptions()
-                .AddRewrite(@"^(?i)PublicRoot/(.*)", "s3/PublicRoot?objectKey=$1", skipRemainingRules: true)
-                .AddRewrite(@"^(?i)PersonalRoot/(.*)", "s3/PersonalRoot?objectKey=$1", skipRemainingRules: true)
-                .AddRewrite(@"^(?i)PublicRoot", "s3/PublicRoot", skipRemainingRules: true)
-                .AddRewrite(@"^(?i)PersonalRoot", "s3/PersonalRoot", skipRemainingRules: true)
-                .AddRewrite(@"^(?i)s3/PublicRoot/(.*)", "s3/PublicRoot?objectKey=$1", skipRemainingRules: true)
-                .AddRewrite(@"^(?i)s3/PersonalRoot/(.*)", "s3/PersonalRoot?objectKey=$1", skipRemainingRules: true);
-            app.UseRewriter(options);
 
             app.UseCors(
                 builder =>

@@ -1,0 +1,70 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// N3: the S3 API over the company and personal folders (the PublicRoot/PersonalRoot paths Startup rewrites to
+    /// /s3/{bucket}), and its refusals.
+    /// </summary>
+    [Collection("server")]
+    public class S3Tests
+    {
+        private readonly ServerFixture server;
+
+        public S3Tests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task ObjectPutUnderPublicRootIsListedReadAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string folder = "s3-" + Guid.NewGuid().ToString("N");
+
+            Assert.Equal(HttpStatusCode.OK, (await SendAsync(HttpMethod.Put, $"/PublicRoot/{folder}/a.txt", token, "first content")).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await SendAsync(HttpMethod.Put, $"/PublicRoot/{folder}/b.txt", token, "second")).StatusCode);
+            string list = await (await SendAsync(HttpMethod.Get, $"/PublicRoot?prefix={folder}/&delimiter=/", token)).Content.ReadAsStringAsync();
+            Assert.Contains($"<Key>{folder}/a.txt</Key>", list);
+            Assert.Contains("<Size>6</Size>", list);
+            Assert.Equal("first content", await (await SendAsync(HttpMethod.Get, $"/PublicRoot/{folder}/a.txt", token)).Content.ReadAsStringAsync());
+
+            Assert.Equal(HttpStatusCode.OK, (await SendAsync(HttpMethod.Delete, $"/PublicRoot/{folder}/a.txt", token)).StatusCode);
+            HttpResponseMessage gone = await SendAsync(HttpMethod.Get, $"/PublicRoot/{folder}/a.txt", token);
+            Assert.Equal(HttpStatusCode.NotFound, gone.StatusCode);
+            Assert.Contains("<Code>NoSuchKey</Code>", await gone.Content.ReadAsStringAsync());
+            Assert.DoesNotContain("a.txt", await (await SendAsync(HttpMethod.Get, $"/PublicRoot?prefix={folder}/", token)).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task UnsignedRequestsOtherBucketsAndUnknownUploadsAreRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            HttpResponseMessage unsigned = await SendAsync(HttpMethod.Get, "/PublicRoot?prefix=", "wrong");
+            Assert.Equal(HttpStatusCode.Forbidden, unsigned.StatusCode);
+            Assert.Contains("<Code>AccessDenied</Code>", await unsigned.Content.ReadAsStringAsync());
+            HttpResponseMessage other = await SendAsync(HttpMethod.Get, "/s3/Other?prefix=", token);
+            Assert.Equal(HttpStatusCode.NotFound, other.StatusCode);
+            Assert.Contains("<Code>NoSuchBucket</Code>", await other.Content.ReadAsStringAsync());
+            HttpResponseMessage upload = await SendAsync(HttpMethod.Post, "/PublicRoot/x.txt?uploadId=none", token);
+            Assert.Contains("<Code>NoSuchUpload</Code>", await upload.Content.ReadAsStringAsync());
+        }
+
+        private Task<HttpResponseMessage> SendAsync(HttpMethod method, string path, string token, string content = null)
+        {
+            var request = new HttpRequestMessage(method, path);
+            request.Headers.Add("token", token);
+            if (content != null)
+            {
+                request.Content = new ByteArrayContent(Encoding.UTF8.GetBytes(content));
+            }
+            return server.Client.SendAsync(request);
+        }
+    }
+}
