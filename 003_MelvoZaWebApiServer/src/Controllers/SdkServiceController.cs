@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using MelvoZa.LogAnalysis;
 using MelvoZa.Website;
-using MelvoZa.Website.Controllers;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// N4: the SDK service dispatcher (SdkService/InvokeApi) calls a website handler by namespace, class and method and
+    /// answers its result as JSON or XML.
+    /// </summary>
+    [Collection("server")]
+    public class SdkServiceTests
+    {
+        private readonly ServerFixture server;
+
+        public SdkServiceTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task InvokeApiCallsTheHandlerAndAnswersJsonOrXml()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            Assert.Equal(0, JsonDocument.Parse(await InvokeAsync("json", token)).RootElement.GetProperty("result").GetInt32());
+            Assert.StartsWith("<root><result>0</result>", await InvokeAsync("xml", token));
+            Assert.Equal(4, JsonDocument.Parse(await InvokeAsync("json", "wrong")).RootElement.GetProperty("result").GetInt32());
+        }
+
+        private async Task<string> InvokeAsync(string outputType, string token)
+        {
+            var form = new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                { "outputType", outputType }, { "namespaceName", "MelvoZa.Website.WebControls" }, { "className", "WebClient" }, { "methodName", "GetUserByTokenInPreview" }, { "token", token },
+            });
+            return await (await server.Client.PostAsync("/SdkService/InvokeApi", form)).Content.ReadAsStringAsync();
+        }
+    }
+}
