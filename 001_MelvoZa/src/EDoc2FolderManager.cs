@@ -37,6 +37,18 @@ namespace MelvoZa
             return Page(f => f.FolderChildFoldersCount >= minChildFolder && (maxChildFolder == null || f.FolderChildFoldersCount < maxChildFolder), f => f.FolderChildFoldersCount, pageNum, pageSize, out totalCount);
         }
 
+        /// <summary>
+        /// One page (from 1) of the folders (not deleted) directly in the folder, by name, and how many there are.
+        /// </summary>
+        public int GetChildFolderListByPage(int folderId, int pageNum, int pageSize, ref List<Document.IEDoc2FolderSimple> folders, ref int totalCount)
+        {
+            List<DmsFolderDataEntity> children = instance.DataProviderManager.DmsFolderDataProvider.Query(f => f.ParentFolderId == folderId && !f.IsDeleted).OrderBy(f => f.FolderName).ToList();
+            totalCount = children.Count;
+            folders = children.Skip((System.Math.Max(pageNum, 1) - 1) * pageSize).Take(pageSize)
+                .Select(f => new Document.IEDoc2FolderSimple { FolderId = f.FolderId, FolderName = f.FolderName, FolderPath = f.FolderPath, FolderType = f.FolderType }).ToList();
+            return 0;
+        }
+
         private static List<DmsFolderDataEntity> Page(Expression<System.Func<DmsFolderDataEntity, bool>> range, Expression<System.Func<DmsFolderDataEntity, int>> order, int pageNum, int pageSize, out int totalCount)
         {
             using (ISession session = SessionManager.OpenSession())

@@ -25,6 +25,7 @@ namespace MelvoZa
             ReportManagement = new Report.ReportManagement(instance);
             MwProcessStrategyManager = new MwProcessStrategyManager(instance);
             EDoc2FileManager = new EDoc2FileManager(instance);
+            EDoc2DocViewManager = new EDoc2DocViewManager(instance);
         }
 
         public Report.ReportManagement ReportManagement { get; private set; }
@@ -54,6 +55,8 @@ namespace MelvoZa
         public MwProcessStrategyManager MwProcessStrategyManager { get; private set; }
 
         public EDoc2FileManager EDoc2FileManager { get; private set; }
+
+        public EDoc2DocViewManager EDoc2DocViewManager { get; private set; }
 
         public Data.DataProviderManager DataProviderManager
         {

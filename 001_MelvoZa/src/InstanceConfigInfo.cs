@@ -84,6 +84,11 @@ namespace MelvoZa
 
         public int DirectoryTreePageSize { get; set; }
 
+        /// <summary>
+        /// Whether the personal folder tree shows its folders with the permission worked out for the user (else with every permission, -1).
+        /// </summary>
+        public bool EnablePersonalSecStrategy { get; set; }
+
         public string DepartmentSortOrder { get; set; }
 
         public bool DepartmentSortDesc { get; set; }

@@ -38,6 +38,14 @@ namespace MelvoZa.Website
             return WebsiteUtility.Instance.OrgnizationManagement.Impersonate(share.UserId, ip, MelvoZa.Common.ImpersonateHelper.GetAccessToken(), out token);
         }
 
+        /// <summary>
+        /// A token of the user who sent the file by the mail of that code, and the file as the mail carries it.
+        /// </summary>
+        public static int ImpersonateMail(string code, int fileId, string ip, out string token, out MelvoZa.Mail.SendFileAttachment fileAttachment)
+        {
+            throw new NotImplementedException();
+        }
+
         public static int UndoImpersonate(string token)
         {
             return WebsiteUtility.Instance.OrgnizationManagement.UndoImpersonate(token);

@@ -19,5 +19,12 @@ namespace MelvoZa.Common
         /// The call failed on an exception.
         /// </summary>
         public const int Exception = -1;
+
+        /// <summary>
+        /// The same codes under the names the website's list handlers use: success, a missing or bad argument, an inner failure.
+        /// </summary>
+        public const int DErr_Ok = Success;
+        public const int DErr_InvalidArgs = (int)EDocErrorCode.InvalidArgument;
+        public const int DErr_Inner = Exception;
     }
 }

@@ -373,7 +373,7 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Creates, once, the top folders whose ids the program names: the company folder 1, the personal folders' 2, the attachments' 3,
-        /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is).
+        /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is), and the default list view.
         /// </summary>
         private void CreateTopFolders()
         {
@@ -392,6 +392,7 @@ namespace MelvoZa.Services
                 CreateTopFolder(TopAttachmentFolderId, "Attachment", 0);
                 CreateTopFolder(TopCompressedFolderId, "Compressed", 0);
                 CreateTopFolder(TopTeamFolderId, "Team", 0);
+                CreateDefaultDocView();
                 topFoldersCreated = true;
             }
         }

@@ -22,6 +22,7 @@ using MelvoZa.Form.Core;
 using MelvoZa.Dto.Org;
 using MelvoZa.Website.Model.MobileModels;
 using MelvoZa.ICore;
+using EDoc2Errors = MelvoZa.EDoc2ErrorCode;
 
 namespace MelvoZa.Website.WebControls
 {
@@ -128,12 +129,12 @@ namespace MelvoZa.Website.WebControls
                 }
                 else
                 {
-                    nRet = WebsiteUtility.Instance.DocumentManagement.GetChildFolderList(token, thisFolder, out folders);
+                    nRet = WebsiteUtility.Instance.DocumentManagement.GetChildFolderList(token, thisFolder.Id, out folders);
                 }
             }
             else
             {
-                nRet = WebsiteUtility.Instance.DocumentManagement.GetChildFolderList(token, thisFolder, out folders);
+                nRet = WebsiteUtility.Instance.DocumentManagement.GetChildFolderList(token, thisFolder.Id, out folders);
             }
 
             if (nRet == (int)EDoc2Errors.SUCCESS)
@@ -158,7 +159,7 @@ namespace MelvoZa.Website.WebControls
                     if (nRet == (int)EDoc2Errors.SUCCESS && team != null)
                     {
                         //输出的是文件夹关联图标
-                        if (team.TeamStatus == (int)TeamStatus.Normal)
+                        if (team.TeamStatus == (int)TeamStatusType.Normal)
                         {
                             SaveTeamIconToSharedStorage(team);
                         }

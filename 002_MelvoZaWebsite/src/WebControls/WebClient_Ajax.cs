@@ -85,7 +85,7 @@ namespace MelvoZa.Website.WebControls
             foreach (IDocPermissionEntry entry in entries)
             {
                 //跳过隐藏角色执行者
-                if (LoadType == (int)EDoc2LoadType.D_LT_DOC_LIST && entry.MemberId == 2 && entry.MemberType == (int)ARG.MemberType.USER)
+                if (LoadType == (int)EDoc2LoadType.D_LT_DOC_LIST && entry.MemberId == 2 && entry.MemberType == (int)MemberType.User)
                 {
                     continue;
                 }
@@ -98,7 +98,7 @@ namespace MelvoZa.Website.WebControls
 
                 int intParentId = 0;
                 string strParentName = "";
-                if (entry.MemberType == (int)ARG.MemberType.DEPARTMENT)
+                if (entry.MemberType == (int)MemberType.Department)
                 {
                     var parentDepartment = OrgServiceFactory.DepartmentService.GetParentDepartmentByIdentityId(entry.MemberId);
                     if (parentDepartment != null)
@@ -107,7 +107,7 @@ namespace MelvoZa.Website.WebControls
                         strParentName = parentDepartment.Name;
                     }
                 }
-                else if (entry.MemberType == (int)ARG.MemberType.POSITION)
+                else if (entry.MemberType == (int)MemberType.Position)
                 {
                     var parentPosition = OrgServiceFactory.PositionService.GetParentPositionByIdentityId(entry.MemberId);
                     if (parentPosition != null)
@@ -120,7 +120,7 @@ namespace MelvoZa.Website.WebControls
                 permDict["parentId"] = Convert.ToInt32(intParentId);
                 permDict["parentName"] = strParentName;
 
-                if (entry.MemberType == (int)ARG.MemberType.USER)
+                if (entry.MemberType == (int)MemberType.User)
                 {
                     var userInfo = OrgServiceFactory.UserService.GetBasicInfo(entry.MemberId);
                     if (userInfo != null)
@@ -400,8 +400,8 @@ namespace MelvoZa.Website.WebControls
                     item["permission"] = -1;
 
                     item["verifyCode"] = verifyCode;
-                    item["nowDownloadCount"] = MelvoZa.ESProvider.Log.FileLogProvider.GetPublishDownloadOrPreviewCount(Convert.ToInt32(item["id"]), strCode, (int)LogType.FLOG_PUBFILE_DOWNLOAD);
-                    item["nowPreviewCount"] = MelvoZa.ESProvider.Log.FileLogProvider.GetPublishDownloadOrPreviewCount(Convert.ToInt32(item["id"]), strCode, (int)LogType.FLOG_PUBFILE_PREVIEW);
+                    item["nowDownloadCount"] = WebsiteUtility.Instance.LogManagement.GetPublishFileDownloadCount(Convert.ToInt32(item["id"]), strCode);
+                    item["nowPreviewCount"] = WebsiteUtility.Instance.LogManagement.GetFilePublishPreviewCount(Convert.ToInt32(item["id"]), strCode);
                     item["isMorePreviewTimes"] = filePublish.Publish_PreviewTimes == -1 ? false : WebsiteUtility.Instance.DocumentManagement.MorePublishPreviewTime(strCode, Convert.ToInt32(item["id"]));
                 }
 
@@ -461,7 +461,7 @@ namespace MelvoZa.Website.WebControls
 
             if (string.IsNullOrEmpty(strFolderType))
             {
-                folderType = (int)MelvoZa.Document.FolderType.FYPE_COMMON;
+                folderType = (int)MelvoZa.Document.FolderType.Folder;
             }
             else if (!int.TryParse(strFolderType, out folderType))
             {
@@ -616,7 +616,7 @@ namespace MelvoZa.Website.WebControls
                 return;
             }
 
-            if (intFolderId == (int)EDoc2SpecialFolderId.PERSONAL_FOLDER_ID) //点击“我的文档”文件夹时改用个人顶层文件夹
+            if (intFolderId == WebsiteUtility.Instance.TopPersonalFolderId) //点击“我的文档”文件夹时改用个人顶层文件夹
             {
                 WebsiteUtility.Instance.DocumentManagement.GetTopPersonalFolderId(impersonateToken, out intFolderId);
             }
