@@ -45,6 +45,21 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task TheEnterpriseFacetSearchCountsTheFilesOfTheSubfoldersTheUserMayRead()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "Facets " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            string word = "e" + Guid.NewGuid().ToString("N");
+            await server.UploadAsync(token, folderId, word + "1.txt", Encoding.UTF8.GetBytes("a"));
+            await server.UploadAsync(token, folderId, word + "2.txt", Encoding.UTF8.GetBytes("b"));
+            string search = "{\"size\":0,\"query\":{\"query_string\":{\"query\":\"filename:" + word + "*\"}},\"aggs\":{\"fileextname\":{\"terms\":{\"field\":\"fileextname\"}}}}";
+
+            JsonElement facets = (await server.WebCoreAsync("WebClient", "GetFileFacetSearch", token, ("searchXml", search), ("facetType", "2"), ("facetLength", "2"), ("searchLocation", "enterprise"))).GetProperty("facetList");
+
+            Assert.Equal(".txt 2", Assert.Single(facets.GetProperty("fileextname").EnumerateArray().Select(f => $"{f.GetProperty("Name")} {f.GetProperty("Count")}")));
+        }
+
+        [Fact]
         public async Task TheSearchListTakesAQueryAndAMissingViewIdAnswersNothing()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
