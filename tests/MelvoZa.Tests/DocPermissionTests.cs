@@ -114,6 +114,57 @@ namespace MelvoZa.Tests
         public async Task FolderPermissionReportListsTheGrantBelowTheFolderAsItsSet()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int parentId, _, int cateId) = await GrantBelowAsync(admin);
+
+            JsonElement report = await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermission", admin, ("folderId", parentId.ToString()), ("recursiveId", "1"), ("premCateId", cateId.ToString()));
+
+            JsonElement row = Assert.Single(report.GetProperty("resultModel").EnumerateArray());
+            Assert.Equal(("..\\F3 child", "f1user", cateId, "2030-06-30"), (row.GetProperty("DirPath").GetString(), row.GetProperty("UserName").GetString(), row.GetProperty("PermisionId").GetInt32(), row.GetProperty("ExpiredTime").GetString()));
+            Assert.Equal(1, (await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, ("folderId", "999999"))).GetProperty("nresult").GetInt32());
+        }
+
+        [Fact]
+        public async Task ReportServiceListsTheGrantByFolderAndBySet()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int parentId, _, int cateId) = await GrantBelowAsync(admin);
+
+            JsonElement rows = await ReportAsync(admin, "RptFolderPerm", "GetCurFolderPermissionNew", ("folderId", parentId.ToString()), ("recursiveId", "1"), ("premCateId", cateId.ToString()));
+            JsonElement folders = await ReportAsync(admin, "RptFolderPerm", "GetCurFolderPermissionWithDetailNew", ("folderId", parentId.ToString()), ("recursiveId", "1"));
+
+            JsonElement row = Assert.Single(rows.EnumerateArray());
+            Assert.EndsWith("\\F3 child", row.GetProperty("DirPath").GetString());
+            Assert.Equal(("f1user", "2030-06-30"), (row.GetProperty("UserName").GetString(), row.GetProperty("ExpiredTime").GetString()));
+            JsonElement child = folders.EnumerateArray().Single(f => f.GetProperty("FolderPath").GetString().EndsWith("\\F3 child"));
+            Assert.Equal("f1user", child.GetProperty("FolderPagerModelList").EnumerateArray().Single(c => c.GetProperty("PerimCateId").GetInt32() == cateId).GetProperty("personNames").GetString());
+            Assert.Equal(JsonValueKind.Null, (await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionNew", admin, ("folderId", "999999"), ("recursiveId", "1"), ("premCateId", "0"))).GetProperty("result").ValueKind);
+        }
+
+        [Fact]
+        public async Task UserPermissionReportIsListedWithItsProgressUntilDeleted()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int parentId, int userId, _) = await GrantBelowAsync(admin);
+
+            JsonElement rows = await ReportAsync(admin, "RptUserPermManager", "GetCurFolderPermission", ("folderId", parentId.ToString()), ("deptId", "0"), ("premCateId", "0"), ("recursiveId", "1"), ("userIdArray", userId.ToString()));
+            JsonElement row = Assert.Single(rows.EnumerateArray());
+            Assert.Equal(("f1user", "2030-06-30"), (row.GetProperty("UserName").GetString(), row.GetProperty("ExpiredTime").GetString()));
+
+            (string Name, string Value)[] query = { ("reportType", "3"), ("status", "0"), ("operationId", "0"), ("pageSize", "1"), ("pageNum", "1") };
+            JsonElement report = (await server.WebCoreAsync("RptUserPermManager", "GetReportList", admin, query)).GetProperty("data")[0];
+            string progress = (await server.WebCoreAsync("RptUserPermManager", "GetReportProgress", admin, ("taskId", report.GetProperty("taskId").GetString()))).GetProperty("result").GetString();
+            Assert.Equal(rows.GetRawText(), JsonDocument.Parse(progress).RootElement.GetProperty("data").GetString());
+
+            await server.WebCoreAsync("RptUserPermManager", "DeleteReport", admin, ("reportId", report.GetProperty("reportId").GetInt32().ToString()));
+            JsonElement after = await server.WebCoreAsync("RptUserPermManager", "GetReportList", admin, query);
+            Assert.DoesNotContain(after.GetProperty("data").EnumerateArray(), r => r.GetProperty("reportId").GetInt32() == report.GetProperty("reportId").GetInt32());
+        }
+
+        /// <summary>
+        /// A new permission set, a folder, and a new user granted the set until 2030-06-30 on its subfolder "F3 child".
+        /// </summary>
+        private async Task<(int, int, int)> GrantBelowAsync(string admin)
+        {
             JsonElement category = await server.WebCoreAsync("DocPermissionManager", "CreatePermCategory", admin, ("entryType", "1"), ("perm", Read.ToString()), ("permFolders", "0"), ("permFiles", "0"),
                 ("permFileVers", "0"), ("permFileAttachs", "0"), ("languageCode", "zh-cn"), ("permName", "F3 " + Guid.NewGuid().ToString("N")), ("permSummary", "undefined"), ("strCategory", ""));
             int cateId = category.GetProperty("cateId").GetInt32();
@@ -122,12 +173,15 @@ namespace MelvoZa.Tests
             (_, int userId) = await CreateUserAsync(null);
             string line = $"1,{userId},1,{Read},0,0,,,2030-06-30,0,{cateId},0\n";
             await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", child.GetProperty("folder").GetProperty("id").GetInt32().ToString()), ("permTemplate", "0"), ("permission", line));
+            return (parentId, userId, cateId);
+        }
 
-            JsonElement report = await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermission", admin, ("folderId", parentId.ToString()), ("recursiveId", "1"), ("premCateId", cateId.ToString()));
-
-            JsonElement row = Assert.Single(report.GetProperty("resultModel").EnumerateArray());
-            Assert.Equal(("..\\F3 child", "f1user", cateId, "2030-06-30"), (row.GetProperty("DirPath").GetString(), row.GetProperty("UserName").GetString(), row.GetProperty("PermisionId").GetInt32(), row.GetProperty("ExpiredTime").GetString()));
-            Assert.Equal(1, (await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, ("folderId", "999999"))).GetProperty("nresult").GetInt32());
+        /// <summary>
+        /// The rows of a report that the report service builds, which the handler answers as JSON text.
+        /// </summary>
+        private async Task<JsonElement> ReportAsync(string token, string module, string fun, params (string Name, string Value)[] fields)
+        {
+            return JsonDocument.Parse((await server.WebCoreAsync(module, fun, token, fields)).GetProperty("result").GetString()).RootElement;
         }
 
         [Fact]

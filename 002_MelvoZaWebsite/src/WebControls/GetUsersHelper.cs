@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-using MelvoZa.Dto.Org;
 using MelvoZa.PermCtrl.DocPerm;
 
 namespace MelvoZa.Website.WebControls
@@ -16,24 +13,7 @@ namespace MelvoZa.Website.WebControls
         /// </summary>
         public string GetUsersStrListByMEMBER(string token, IDocPermissionEntry member)
         {
-            List<UserInfo> users = null;
-            switch ((OrgType)member.MemberType)
-            {
-                case OrgType.User:
-                    WebsiteUtility.Instance.OrgnizationManagement.GetUserByIdentityId(member.MemberId, out UserInfo user);
-                    users = user == null ? null : new List<UserInfo> { user };
-                    break;
-                case OrgType.Department:
-                    WebsiteUtility.Instance.OrgnizationManagement.GetChildUsersInDepartment(member.MemberId, true, out users);
-                    break;
-                case OrgType.Position:
-                    WebsiteUtility.Instance.OrgnizationManagement.GetChildUsersInPosition(member.MemberId, out users);
-                    break;
-                case OrgType.Group:
-                    WebsiteUtility.Instance.OrgnizationManagement.GetChildUsersInUserGroup(member.MemberId, out users);
-                    break;
-            }
-            return string.Join(",", (users ?? new List<UserInfo>()).Select(u => u.Name));
+            return WebsiteUtility.Instance.EDoc2Managers.ReportManagement.UserNamesOfMember(member.MemberType, member.MemberId);
         }
     }
 }
