@@ -31,6 +31,11 @@ namespace MelvoZa.Tests
 
         public string ServerFolder { get; private set; }
 
+        /// <summary>
+        /// The folder where the mail stand-in (127.0.0.1:12525) keeps the mails it accepts.
+        /// </summary>
+        public string MailFolder { get; private set; }
+
         public string ConnectionString
         {
             get { return $"Server=127.0.0.1;Port=3306;Database={TestDatabase};User ID=melvoza;Password=melvoza;"; }
@@ -73,6 +78,8 @@ namespace MelvoZa.Tests
                 { "ConnectionStrings__MelvoZa", ConnectionString },
                 { "StorageRoot", Path.Combine(work, "storage") },
             }, null);
+            MailFolder = Path.Combine(work, "mail");
+            Start("dotnet", Path.Combine(Root, "stubs", "Smtp", "bin", configuration, "net10.0", "SmtpStandin.dll") + " --Port 12525 --MailPath " + MailFolder, work, new Dictionary<string, string>(), null);
 
             Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(300) };
             DateTime deadline = DateTime.Now.AddMinutes(4);

@@ -29,5 +29,9 @@ namespace MelvoZa.Data
         public DataProviderBase<DataEntities.DmsInceptMessageDataEntity> DmsInceptMessageDataProvider { get; } = new DataProviderBase<DataEntities.DmsInceptMessageDataEntity>();
 
         public DataProviderBase<DataEntities.DmsMessageAttachDataEntity> DmsMessageAttachDataProvider { get; } = new DataProviderBase<DataEntities.DmsMessageAttachDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsSendFileMailDataEntity> DmsSendFileMailDataProvider { get; } = new DataProviderBase<DataEntities.DmsSendFileMailDataEntity>();
+
+        public DataProviderBase<DataEntities.DmsSendFileAttachmentDataEntity> DmsSendFileAttachmentDataProvider { get; } = new DataProviderBase<DataEntities.DmsSendFileAttachmentDataEntity>();
     }
 }

@@ -16,6 +16,7 @@ namespace MelvoZa.FDFS
         FDFSDisk = 1,
         NormalConv = 2,
         WorkFile = 1,
-        Generate = 1
+        Generate = 1,
+        Performance = 1
     }
 }

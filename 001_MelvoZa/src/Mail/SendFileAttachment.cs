@@ -16,6 +16,16 @@ namespace MelvoZa.Mail
     /// </summary>
     public class SendFileAttachment
     {
+        public SendFileAttachment()
+        {
+        }
+
+        public SendFileAttachment(int fileVersionId, SendFileAttachType attachType)
+        {
+            FileVersionId = fileVersionId;
+            AttachType = attachType;
+        }
+
         public SendFileAttachType AttachType { get; set; }
 
         public int FileId { get; set; }

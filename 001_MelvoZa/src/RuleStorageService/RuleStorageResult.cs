@@ -28,5 +28,7 @@ namespace MelvoZa.RuleStorageService
         public int StorageId { get; set; }
 
         public string StoragePath { get; set; }
+
+        public string ErrorMsg { get; set; }
     }
 }

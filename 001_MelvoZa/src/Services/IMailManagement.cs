@@ -15,9 +15,5 @@ namespace MelvoZa.Services
         int ChangeTemplate(string token, int folderId, string category, string name, string lang, string content, string title);
 
         int DeleteTemplate(int folderId, string category, string name, string lang);
-
-        int GetSendFileAttachmentList(string token, string emailCode, out List<Mail.SendFileAttachment> fileAttachmentList);
-
-        int GetFileEmailInfoByCode(string token, string emailCode, out Mail.SendFileMailMessage fileInfo);
     }
 }

@@ -77,20 +77,6 @@ namespace MelvoZa.Services
             return 0;
         }
 
-        /// <summary>
-        /// The files a sent mail carries, by the mail's code (the mails that send files are kept by the file-mail
-        /// handlers).
-        /// </summary>
-        public int GetSendFileAttachmentList(string token, string emailCode, out List<Mail.SendFileAttachment> fileAttachmentList)
-        {
-            throw new System.NotImplementedException();
-        }
-
-        public int GetFileEmailInfoByCode(string token, string emailCode, out Mail.SendFileMailMessage fileInfo)
-        {
-            throw new System.NotImplementedException();
-        }
-
         private DmsFolderMailTemplateDataEntity Find(int folderId, string category, string name, string lang)
         {
             return _instance.DataProviderManager.DmsFolderMailTemplateDataProvider.SelectFirstOrDefault(t => t.FolderId == folderId && t.TemplateCategory == category && t.TemplateName == name && t.LanguageCode == lang);

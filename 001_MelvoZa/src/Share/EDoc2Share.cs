@@ -60,4 +60,13 @@ namespace MelvoZa.Share
 
         public int MemberType { get; set; }
     }
+
+    /// <summary>
+    /// The kinds of EDoc2ShareDoc.EntryType.
+    /// </summary>
+    public enum EDoc2ShareDocEntryType
+    {
+        EDoc2Folder = 1,
+        EDoc2File = 2
+    }
 }

@@ -1,24 +1,8 @@
 using MelvoZa.Common;
-using MelvoZa.Common.Logging;
-using MelvoZa.Dto.Document;
-using MelvoZa.ICore.Constant;
 using MelvoZa.Mail;
-using MelvoZa.Mail3;
 using MelvoZa.Org;
-using MelvoZa.Package.Log;
 using MelvoZa.Service;
-using MelvoZa.Service.Template;
-using MelvoZa.ShareService;
-using Jalravo.BaseNStar.Platform.Common.Db;
-using Jalravo.BaseNStar.Platform.Common.Log;
-using Jalravo.BaseNStar.Platform.Service.Template;
-using Jalravo.BaseNStar.Platform.Service.Utility;
-using Jalravo.Portal.Platform.Api;
-using Jalravo.Portal.Platform.Core;
-using Jalravo.Portal.Platform.Dto;
-using Jalravo.Portal.Platform.Service;
-using Jalravo.Portal.Platform.Util;
-using Jalravo.Portal.Platform.WebForms;
+using MelvoZa.Package.Log;
 using Microsoft.AspNetCore.Http;
 using System;
 using System.Collections;
@@ -27,28 +11,23 @@ using System.Data;
 using System.IO;
 using System.Text;
 using System.Web;
-using Global = Jalravo.Portal.Platform.Core.Global;
 
 using MelvoZa.Document;
-using MelvoZa.Dto.Document;
-using MelvoZa.Dto.Mail;
 using MelvoZa.Dto.Org;
 using MelvoZa.FDFS;
 using MelvoZa.FileAgent;
 using MelvoZa.Security;
-using MelvoZa.Security.Model;
-using MelvoZa.User;
 using System.Linq;
 using System.Net.Mail;
 using Attachment = System.Net.Mail.Attachment;
 using AttachmentCollection = System.Net.Mail.AttachmentCollection;
+using MelvoZa.Region;
 using MelvoZa.RuleStorageService;
-using Jalravo.Portal.Platform.Util.Coder.Encoders;
 using MelvoZa.Share;
 
 namespace MelvoZa.Website.WebControls
 {
-    public class FileEmailManager : MelvoZa.Website.RichClientControl
+    public class FileEmailManager : RichClientControl
     {
         private const string FILEEMAILTEMPLATECATEGORY = "MailFile";
         private const string DOCLIFECYCLETEMPLATECATEGORY = "DocLifeCyc";
@@ -695,7 +674,7 @@ namespace MelvoZa.Website.WebControls
                             var fileCurVerId = file.FileCurVerId == 0 ? file.FileLastVerId : file.FileCurVerId;
 
                             //获取文件下载鉴权信息
-                            if (WebsiteUtility.Instance.RuleStorageManagement.GetDownloadRuleResult(WebsiteUtility.CurrentUserToken, fileCurVerId, RegionConfig.CurrentRegion.RegionId, ref rde) != 0 || rde.RuleStorageCode != RuleStorageCode.Success)
+                            if (WebsiteUtility.Instance.RuleStorageManagement.GetDownloadRuleResult(WebsiteUtility.CurrentUserToken, fileCurVerId, RegionConfig.CurrentRegion.RegionId, out rde) != 0 || rde.RuleStorageCode != RuleStorageCode.Success)
                             {
                                 throw new Exception(RuleStorageCode.Success.ToString());
                             }

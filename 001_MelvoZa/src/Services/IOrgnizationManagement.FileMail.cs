@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using MelvoZa.Dto.Org;
+
+namespace MelvoZa.Services
+{
+    public partial interface IOrgnizationManagement
+    {
+        int GetListUserByUserGroupId(string token, List<int> groupIds, out List<UserInfo> users);
+    }
+}
