@@ -29,16 +29,6 @@ namespace MelvoZa.Services
             throw new NotImplementedException();
         }
 
-        public int GetFileByName(string token, int folderId, string fileName, out IEDoc2File file)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetSecLevelById(string token, int secLevelId, out SecLevel secLevel)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The folder (null when there is none or it is deleted).
         /// </summary>
@@ -259,16 +249,6 @@ namespace MelvoZa.Services
             GetUploadTypes(out List<UploadType> uploadTypes);
             uploadType = uploadTypes.FirstOrDefault(t => t.Id.ToString() == (typeId ?? UploadType.None.ToString())) ?? uploadTypes[0];
             return (int)EDocErrorCode.Success;
-        }
-
-        public bool IsSecurityFolder(string token, int folderId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFolderSizeChildCount(int folderId, out IFolderSizeChildCacheEntity folderSize)
-        {
-            throw new NotImplementedException();
         }
 
         /// <summary>
