@@ -57,6 +57,13 @@ namespace MelvoZa.Tests
                 await command.ExecuteNonQueryAsync();
             }
 
+            // The thumbnails the server cached for the file ids of the database just dropped.
+            string thumbnailCache = Path.Combine(ServerFolder, "wwwroot", "external", "tempFileThumbnails");
+            if (Directory.Exists(thumbnailCache))
+            {
+                Directory.Delete(thumbnailCache, true);
+            }
+
             Start("dotnet", Path.Combine(Root, "stubs", "Elasticsearch", "bin", configuration, "net10.0", "ElasticsearchStandin.dll") + " --urls http://127.0.0.1:19200",
                 work, new Dictionary<string, string> { { "DataPath", Path.Combine(work, "search") } }, null);
             Start("dotnet", Path.Combine(Root, "stubs", "DatabaseInit", "bin", configuration, "net10.0", "DatabaseInitStandin.dll") + " --urls http://127.0.0.1:18785",

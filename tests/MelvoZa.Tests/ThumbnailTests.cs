@@ -37,6 +37,24 @@ namespace MelvoZa.Tests
             Assert.Empty(await ThumbnailAsync(fileId));
         }
 
+        [Fact]
+        public async Task DoneThumbnailIsFoundByTheMd5OfItsSource()
+        {
+            byte[] image = Bmp(40, 40);
+            image[60] = (byte)DateTime.Now.Ticks;
+            int fileId = await UploadAsync("found.bmp", image);
+            await ThumbnailAsync(fileId);
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(image));
+
+            JsonElement tasks = await server.WebCoreAsync("StorageManager", "GetThumbnailTaskByMD5", token, ("regionId", "1"), ("fileMd5", md5));
+            JsonElement stored = await server.WebCoreAsync("StorageManager", "GetThumConversionFileStorageInfo", token, ("regionId", "1"), ("fileMd5", md5));
+
+            Assert.Equal(fileId, JsonDocument.Parse(tasks.GetProperty("edoc2ThumbnailTasks").GetString()).RootElement[0].GetProperty("FileId").GetInt32());
+            Assert.Single(JsonDocument.Parse(stored.GetProperty("fileStorageInfos").GetString()).RootElement.EnumerateArray());
+            Assert.Equal("[]", (await server.WebCoreAsync("StorageManager", "GetThumbnailTaskByMD5", token, ("regionId", "1"), ("fileMd5", "00"))).GetProperty("edoc2ThumbnailTasks").GetString());
+        }
+
         private async Task<int> UploadAsync(string name, byte[] content)
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

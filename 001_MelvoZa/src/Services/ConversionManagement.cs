@@ -12,12 +12,16 @@ namespace MelvoZa.Services
     {
         public int GetConfigItem(string token, string type, out ConverterItem item)
         {
-            throw new NotImplementedException();
+            return GetConfigItem(type, out item);
         }
 
+        /// <summary>
+        /// The converter of the type (null when none is configured).
+        /// </summary>
         public int GetConfigItem(string type, out ConverterItem item)
         {
-            throw new NotImplementedException();
+            item = GetConfigurations().LookupItem(type);
+            return item == null ? (int)Common.EDocErrorCode.Unsuccessful : (int)Common.EDocErrorCode.Success;
         }
 
         public int GetFileRegionIdByFileVerId(int fileVerId, out int regionId)

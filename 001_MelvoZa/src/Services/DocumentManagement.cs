@@ -12,9 +12,24 @@ namespace MelvoZa.Services
 {
     public partial class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
     {
+        /// <summary>
+        /// The conversion of the version (of the file's current one when no version is named) for the platform, when
+        /// the user holds the required permission bits on the file.
+        /// </summary>
         public int GetFileConversion(string token, int fileId, int fileVerId, int atFileVerId, int requiredPerm, int browserPlatform, out IEDoc2FileConversion fileConversion)
         {
-            throw new NotImplementedException();
+            fileConversion = null;
+            if (fileId == 0 && GetFileVerById(fileVerId, out IEDoc2FileVer fileVer) == (int)EDocErrorCode.Success && fileVer != null)
+            {
+                fileId = fileVer.File_Id;
+            }
+            _instance.EDoc2FileManagement.CalculatePermission(token, fileId, out int permission);
+            if ((permission & requiredPerm) != requiredPerm)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            fileConversion = _instance.ConversionManagement.GetFileConversion(fileId, fileVerId, browserPlatform);
+            return (int)EDocErrorCode.Success;
         }
 
         public string GetFileThumbnailByFileId(int fileId)
