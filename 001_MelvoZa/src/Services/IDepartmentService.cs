@@ -35,6 +35,8 @@ namespace MelvoZa.Services
 
         List<DepartmentInfo> SearchByName(string name);
 
+        List<DepartmentInfo> SearchByName(string name, int count);
+
         /// <summary>
         /// Makes a department and its manager position.
         /// </summary>

@@ -28,6 +28,8 @@ namespace MelvoZa.Services
 
         List<PositionInfo> SearchByName(string name);
 
+        List<PositionInfo> SearchByName(string name, int count);
+
         /// <summary>
         /// Makes a position below the position info.ParentId names, in that position's department.
         /// </summary>

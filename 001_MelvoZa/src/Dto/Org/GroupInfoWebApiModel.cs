@@ -9,6 +9,10 @@ namespace MelvoZa.Dto.Org
 
         public string ParentId { get; set; }
 
+        public int ParentIdentityId { get; set; }
+
+        public string ParentName { get; set; }
+
         public string Remark { get; set; }
 
         public int GroupType { get; set; }

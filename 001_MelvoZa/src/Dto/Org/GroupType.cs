@@ -11,6 +11,11 @@ namespace MelvoZa.Dto.Org
         Function = 3,
         RoleArea = 4,
         WcmArea = 5,
-        Wcm_Manager = 6
+        Wcm_Manager = 6,
+
+        /// <summary>
+        /// The group that holds every user (Everyone).
+        /// </summary>
+        DuplicatedAll = 7
     }
 }

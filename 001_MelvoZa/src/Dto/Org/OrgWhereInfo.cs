@@ -39,5 +39,7 @@ namespace MelvoZa.Dto.Org
         public bool HideAdmin { get; set; }
 
         public bool DisplayExternalUser { get; set; }
+
+        public UserStatus? Status { get; set; }
     }
 }

@@ -19,6 +19,8 @@ namespace MelvoZa.Dto.Org
 
         ManagerPosition = PrincipalPosition,
 
+        MainPosition = PrincipalPosition,
+
         /// <summary>
         /// An ordinary position (not a department's manager position).
         /// </summary>

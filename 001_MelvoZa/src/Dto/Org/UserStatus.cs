@@ -40,6 +40,16 @@ namespace MelvoZa.Dto.Org
         /// <summary>
         /// A user whose account was cancelled (logged off for good).
         /// </summary>
-        Cancelled = Logoff
+        Cancelled = Logoff,
+
+        /// <summary>
+        /// A user not (or no longer) activated, as the organisation component's search names it.
+        /// </summary>
+        NotActivated = Inactivated,
+
+        /// <summary>
+        /// A user that left the company: its account is logged off.
+        /// </summary>
+        Resignation = Logoff
     }
 }

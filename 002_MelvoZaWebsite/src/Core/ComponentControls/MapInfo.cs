@@ -1,4 +1,3 @@
-using MelvoZa.Api.Model;
 using System;
 using System.Collections.Generic;
 using MelvoZa.Dto.Org;

@@ -24,6 +24,8 @@ namespace MelvoZa.Api.Services.Organization
         /// </summary>
         IList<GroupInfo> SearchByName(string name);
 
+        IList<GroupInfo> SearchByName(string name, int count);
+
         /// <summary>
         /// The groups that are members of the group.
         /// </summary>

@@ -90,6 +90,14 @@ namespace MelvoZa.Core.Services.Organization
         }
 
         /// <summary>
+        /// The first count of those SearchByName finds.
+        /// </summary>
+        public List<DepartmentInfo> SearchByName(string name, int count)
+        {
+            return SearchByName(name).Take(count).ToList();
+        }
+
+        /// <summary>
         /// Makes the department under the top department, and its manager position under the position
         /// ManagerPositionInfo.ParentId names.
         /// </summary>

@@ -49,6 +49,14 @@ namespace MelvoZa.Core.Services.Organization
         }
 
         /// <summary>
+        /// The first count of those SearchByName finds.
+        /// </summary>
+        public IList<GroupInfo> SearchByName(string name, int count)
+        {
+            return SearchByName(name).Take(count).ToList();
+        }
+
+        /// <summary>
         /// The groups the token's user made.
         /// </summary>
         public IList<GroupInfo> GetAllPersonalGroups(string token)

@@ -80,7 +80,7 @@ namespace MelvoZa.Core.Services.Organization
             groupService.AddUserToGroup(SystemUserId, SystemAdministratorGroupId, AdministratorId);
             if (dataProviders.GroupDataProvider.QueryCount(g => g.Code == "Everyone") == 0)
             {
-                groupService.CreateGroup(Guid.NewGuid().ToString("N"), SystemUserId, new GroupCreateInfo { Code = "Everyone", Name = "Everyone", Remark = "Every user" });
+                groupService.CreateGroup(Guid.NewGuid().ToString("N"), SystemUserId, new GroupCreateInfo { Code = "Everyone", Name = "Everyone", Remark = "Every user", GroupType = GroupType.DuplicatedAll });
             }
             ((FunctionService)manager.FunctionService).InitializeFunctions();
         }

@@ -58,6 +58,14 @@ namespace MelvoZa.Core.Services.Organization
             return OrgServiceMgr.DataProviderManager.PositionDataProvider.Query(p => p.Name.Contains(name)).Select(Map).ToList();
         }
 
+        /// <summary>
+        /// The first count of those SearchByName finds.
+        /// </summary>
+        public List<PositionInfo> SearchByName(string name, int count)
+        {
+            return SearchByName(name).Take(count).ToList();
+        }
+
         public PositionInfo Create(string operatorId, PositionCreateInfo info)
         {
             PositionModel parent = GetModel(info.ParentId);
