@@ -220,6 +220,26 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FilesAUserMadeAreFoundByNameAndThePersonalFoldersListed()
+        {
+            string token = await AdminTokenAsync();
+            string name = Unique("found");
+            await server.UploadAsync(token, 1, name + ".txt", System.Text.Encoding.UTF8.GetBytes("found"));
+            string admin = (await server.ExecuteScalarAsync("SELECT IdentityId FROM UserModel WHERE Account = 'admin'")).ToString();
+            string user = await server.SignInNewUserAsync();
+            await server.WebCoreAsync("WebClient", "GetUserByTokenInPreview", user);
+            string account = (string)await server.ExecuteScalarAsync($"SELECT u.Account FROM UserModel u JOIN SignedInUserModel s ON s.UserId = u.ID WHERE s.Token = '{user}'");
+
+            JsonElement found = await CallAsync("GetFileBySerach", ("userId", admin), ("filename", name), ("pageNum", "1"), ("pageSize", "10"), ("sortType", "fileName"), ("sortDesc", "false"));
+            JsonElement folders = await CallAsync("GetAllPersonFolder", ("pageIndex", "1"), ("pageLength", "10000"));
+            JsonElement badPage = await CallAsync("GetAllPersonFolder", ("pageIndex", "0"), ("pageLength", "10"));
+
+            Assert.Equal(name + ".txt", Assert.Single(found.GetProperty("data").EnumerateArray()).GetProperty("fileName").GetString());
+            Assert.Contains(folders.GetProperty("result").EnumerateArray(), f => f.GetProperty("FolderName").GetString() == account);
+            Assert.Equal(4505, badPage.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
         public async Task ReadApiGivesTheChildDepartmentsAndPositions()
         {
             int department = await CreateDepartmentAsync(TopDepartmentId, "Read");
@@ -235,6 +255,8 @@ namespace MelvoZa.Tests
             Assert.Equal(child, found.GetProperty("IdentityId").GetInt32());
             Assert.Equal("Read", found.GetProperty("ParentName").GetString());
             Assert.Contains(positions.EnumerateArray(), p => p.GetProperty("IdentityId").GetInt32() == position);
+            JsonElement ofSeveral = await GetAsync($"/Api/PositionRead/GetChildPositionListByIdentityIds?token={token}&positionIds={TopPositionId},x");
+            Assert.Contains(ofSeveral.EnumerateArray(), p => p.GetProperty("IdentityId").GetInt32() == position);
         }
 
         [Fact]

@@ -111,6 +111,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Organization.Position
             }
             return Content(JsonConvert.SerializeObject(results));
         }
+        [NonAction]
         public ActionResult GetChildPositionListByIdentityIds(string token, int positionId)
         {
             if (positionId <= 0)
