@@ -63,19 +63,5 @@ namespace MelvoZa.Services
             return CheckToken(token);
         }
 
-        public int GetTemplateFileVer(string fileType, ref IEDoc2FileVer fileVer)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int CreateFileFormTemplate(int regionId, string token, int folderId, int templateFileId, string codeFuncPara, string fileName, string fileRemark, string fileCode, string fileExtName, string contentType, int overlayStrategy, long fileSize, bool isSecurity, ref IEDoc2File file)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetFileTempCodeGenValue(string token, int templateFileId, int fileId, string fileName, string codeFuncPara, out string codeValue)
-        {
-            throw new NotImplementedException();
-        }
     }
 }

@@ -78,6 +78,38 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// The current version of the template whose file is of the type ("docx"), system templates first
+        /// (DS_FileNotFound when there is none).
+        /// </summary>
+        public int GetTemplateFileVer(string fileType, ref IEDoc2FileVer fileVer)
+        {
+            string extension = "." + (fileType ?? string.Empty).TrimStart('.');
+            DmsFileDataEntity file = _instance.DataProviderManager.DmsFileTemplateDataProvider.Select().OrderByDescending(t => t.IsSystem).Select(t => GetFileEntity(t.FileId))
+                .FirstOrDefault(f => f != null && string.Equals(f.FileExtName, extension, System.StringComparison.OrdinalIgnoreCase));
+            return file == null ? EDoc2WebCode.DS_FileNotFound : GetFileVerById(file.FileCurVerId, out fileVer);
+        }
+
+        /// <summary>
+        /// Creates the file that is made from the template in the folder, as CreateFile creates an uploaded one (its
+        /// security level: overlayStrategy); the caller gives its version the template's stored content.
+        /// </summary>
+        public int CreateFileFormTemplate(int regionId, string token, int folderId, int templateFileId, string codeFuncPara, string fileName, string fileRemark, string fileCode, string fileExtName, string contentType, int overlayStrategy, long fileSize, bool isSecurity, ref IEDoc2File file)
+        {
+            return CreateFile(regionId, token, folderId, fileName, fileRemark, fileCode, fileExtName, contentType, overlayStrategy, fileSize, isSecurity, null, null, out file);
+        }
+
+        /// <summary>
+        /// The code that the template's code rules give a file made from it: the parts of its rules, in order
+        /// (empty for a template without rules).
+        /// </summary>
+        public int GetFileTempCodeGenValue(string token, int templateFileId, int fileId, string fileName, string codeFuncPara, out string codeValue)
+        {
+            int result = GetFileTempCodeGenRulesById(token, templateFileId, out string strCodeRules, out List<Dictionary<string, object>> codeRules);
+            codeValue = string.Concat(codeRules.Select(rule => rule.TryGetValue("part", out object part) ? System.Convert.ToString(part) : string.Empty));
+            return result;
+        }
+
         private int FileTemplates(string token, System.Linq.Expressions.Expression<System.Func<DmsFileTemplateDataEntity, bool>> which, out List<IFileTemplate> fileTemplates)
         {
             fileTemplates = null;

@@ -1,4 +1,3 @@
-using System;
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
 
@@ -6,9 +5,12 @@ namespace MelvoZa.Services
 {
     public partial class EDoc2FileVerManagement
     {
+        /// <summary>
+        /// Ends the making of the file's last version, as Complete does.
+        /// </summary>
         public int NewComplete(string token, int regionId, bool isNewFile, long fileSize, IEDoc2File file, UserInfo user)
         {
-            throw new NotImplementedException();
+            return Complete(token, isNewFile, fileSize, file.FileLastVerId, regionId);
         }
     }
 }

@@ -12,13 +12,21 @@ namespace MelvoZa.Services
     {
         /// <summary>
         /// Takes note of a file the file agent wrote: successful when the region's storage holds it (its path, its
-        /// file entity or the version's own path).
+        /// file entity or the version's own path). A version given the stored file of another (a file made from a
+        /// template) gets a copy of it at its own path, as versions share none.
         /// </summary>
         public int CreateFileStorageInfo(EDoc2FileStorageInfo fileStorageInfo)
         {
-            string storagePath = fileStorageInfo.StoragePath ?? fileStorageInfo.FileEntityId
-                ?? FileAgentBase.GetStoragePath(fileStorageInfo.FileStorageType, fileStorageInfo.FileVerId, fileStorageInfo.FileName);
-            return FindStoredFile(fileStorageInfo.FileVerId, fileStorageInfo.RegionId, storagePath, out _);
+            string ownPath = FileAgentBase.GetStoragePath(fileStorageInfo.FileStorageType, fileStorageInfo.FileVerId, fileStorageInfo.FileName);
+            string storagePath = fileStorageInfo.StoragePath ?? fileStorageInfo.FileEntityId ?? ownPath;
+            int result = FindStoredFile(fileStorageInfo.FileVerId, fileStorageInfo.RegionId, storagePath, out EDoc2FileStorageInfo stored);
+            if (result == (int)EDocErrorCode.Success && storagePath != ownPath)
+            {
+                RegionStorageDataEntity storage = StorageOf(stored.StorageId);
+                Directory.CreateDirectory(Path.GetDirectoryName(EntityPath(storage, ownPath)));
+                File.Copy(EntityPath(storage, storagePath), EntityPath(storage, ownPath), true);
+            }
+            return result;
         }
 
         public int CreateFileStorageInfo(IList<EDoc2FileStorageInfo> fileStorageInfos)

@@ -31,6 +31,7 @@ namespace MelvoZa.Services
                 .Where(s => File.Exists(Path.Combine(s.StoragePath, storagePath)))
                 .Select(s => new EDoc2FileStorageInfo
                 {
+                    FileStorageType = FileStorageType.FILE_DATA,
                     FileVerId = fileVerId,
                     RegionId = s.RegionId,
                     StoragePlatform = (StoragePlatform)s.StoragePlatform,
