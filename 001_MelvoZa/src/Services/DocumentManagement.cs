@@ -12,9 +12,24 @@ namespace MelvoZa.Services
 {
     public partial class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
     {
+        /// <summary>
+        /// The conversion of the version (of the file's current one when no version is named) for the platform, when
+        /// the user holds the required permission bits on the file.
+        /// </summary>
         public int GetFileConversion(string token, int fileId, int fileVerId, int atFileVerId, int requiredPerm, int browserPlatform, out IEDoc2FileConversion fileConversion)
         {
-            throw new NotImplementedException();
+            fileConversion = null;
+            if (fileId == 0 && GetFileVerById(fileVerId, out IEDoc2FileVer fileVer) == (int)EDocErrorCode.Success && fileVer != null)
+            {
+                fileId = fileVer.File_Id;
+            }
+            _instance.EDoc2FileManagement.CalculatePermission(token, fileId, out int permission);
+            if ((permission & requiredPerm) != requiredPerm)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            fileConversion = _instance.ConversionManagement.GetFileConversion(fileId, fileVerId, browserPlatform);
+            return (int)EDocErrorCode.Success;
         }
 
         public string GetFileThumbnailByFileId(int fileId)
@@ -25,11 +40,6 @@ namespace MelvoZa.Services
         }
 
         public int UndoCreateFileVer(string token, int fileVerId, int fileType)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SendSecpublishMessage(int fileId, bool isExpiredAt, string expiredAt)
         {
             throw new NotImplementedException();
         }
@@ -83,11 +93,6 @@ namespace MelvoZa.Services
                 .Select(f => new IEDoc2FilePublishDetail { FileId = f.FileId, FileName = f.FileName, FolderId = f.ParentFolderId, Publish_Code = code })
                 .ToList();
             return (int)EDocErrorCode.Success;
-        }
-
-        public int GetAttachmentMasterFileId(int fileId, out int masterFileId)
-        {
-            throw new NotImplementedException();
         }
 
         /// <summary>
@@ -353,7 +358,7 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Creates, once, the top folders whose ids the program names: the company folder 1, the personal folders' 2, the attachments' 3,
-        /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is).
+        /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is), and the default list view.
         /// </summary>
         private void CreateTopFolders()
         {
@@ -372,6 +377,7 @@ namespace MelvoZa.Services
                 CreateTopFolder(TopAttachmentFolderId, "Attachment", 0);
                 CreateTopFolder(TopCompressedFolderId, "Compressed", 0);
                 CreateTopFolder(TopTeamFolderId, "Team", 0);
+                CreateDefaultDocView();
                 topFoldersCreated = true;
             }
         }

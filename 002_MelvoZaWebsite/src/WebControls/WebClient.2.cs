@@ -6,52 +6,23 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using MelvoZa.Document;
-using MelvoZa.Download;
 using MelvoZa.Team;
 using MelvoZa.Common;
-using MelvoZa.Dto.IUMService;
 using MelvoZa.Dto;
 using MelvoZa.Security;
 using System.Web;
 using MelvoZa.FileAgent;
 using NPOI.HSSF.UserModel;
-using MelvoZa.ICore.Mode.Http;
 using MelvoZa.Package.Log;
-using MelvoZa.Edoc.Extensions;
-using MelvoZa.OfficeConverter;
-using MelvoZa.Entity.Model;
-using MelvoZa.IUMClient.Response;
 using MelvoZa.Watermark;
-using MelvoZa.Ocr;
 using MelvoZa.Form;
-using MelvoZa.Form.ValueType;
-using MelvoZa.ContentSafe;
-using MelvoZa.ContentSafe.Interface;
-using MelvoZa.PdfpasswordConverter;
-using MelvoZa.Mobile.Interface;
 using MelvoZa.PermCtrl.DocPerm;
-using MelvoZa.Edoc.Dto;
-using MelvoZa.Edoc.Common;
-using MelvoZa.Mobile.Components;
-using Jalravo.Portal.Platform.Core;
 using MelvoZa.PermCtrl;
-using MelvoZa.Form.ItemTypes;
 using MelvoZa.Form.Core;
-using MelvoZa.Edoc.Core;
-using MelvoZa.Website.Cache;
 using MelvoZa.Dto.Org;
 using MelvoZa.Website.Model.MobileModels;
-using MelvoZa.Cache.CacheProvider;
-using MelvoZa.Cache.CacheModel;
-using MelvoZa.Questionnaire;
-using MelvoZa.DataExchange;
-using MelvoZa.Edoc.Cache;
-using MelvoZa.Document.Permission;
-using MelvoZa.Website.Packages.ShareProcess;
-using MelvoZa.Core.Interface.Networking;
-using MelvoZa.Core.Interface.Networking.IUM.Messages.User;
-using MelvoZa.Utilities;
 using MelvoZa.ICore;
+using EDoc2Errors = MelvoZa.EDoc2ErrorCode;
 
 namespace MelvoZa.Website.WebControls
 {
@@ -158,12 +129,12 @@ namespace MelvoZa.Website.WebControls
                 }
                 else
                 {
-                    nRet = WebsiteUtility.Instance.DocumentManagement.GetChildFolderList(token, thisFolder, out folders);
+                    nRet = WebsiteUtility.Instance.DocumentManagement.GetChildFolderList(token, thisFolder.Id, out folders);
                 }
             }
             else
             {
-                nRet = WebsiteUtility.Instance.DocumentManagement.GetChildFolderList(token, thisFolder, out folders);
+                nRet = WebsiteUtility.Instance.DocumentManagement.GetChildFolderList(token, thisFolder.Id, out folders);
             }
 
             if (nRet == (int)EDoc2Errors.SUCCESS)
@@ -188,7 +159,7 @@ namespace MelvoZa.Website.WebControls
                     if (nRet == (int)EDoc2Errors.SUCCESS && team != null)
                     {
                         //输出的是文件夹关联图标
-                        if (team.TeamStatus == (int)TeamStatus.Normal)
+                        if (team.TeamStatus == (int)TeamStatusType.Normal)
                         {
                             SaveTeamIconToSharedStorage(team);
                         }

@@ -90,6 +90,14 @@ namespace MelvoZa.Core.Services.Organization
         }
 
         /// <summary>
+        /// The first count of those SearchByName finds.
+        /// </summary>
+        public List<DepartmentInfo> SearchByName(string name, int count)
+        {
+            return SearchByName(name).Take(count).ToList();
+        }
+
+        /// <summary>
         /// Makes the department under the top department, and its manager position under the position
         /// ManagerPositionInfo.ParentId names.
         /// </summary>
@@ -241,9 +249,13 @@ namespace MelvoZa.Core.Services.Organization
             return info;
         }
 
+        /// <summary>
+        /// The department above the department; null for the top one or an unknown id.
+        /// </summary>
         public DepartmentInfo GetParentDepartmentByIdentityId(int identityId)
         {
-            throw new NotImplementedException();
+            DepartmentInfo department = GetDepartmentByIdentityId(identityId);
+            return string.IsNullOrEmpty(department?.ParentId) ? null : GetDepartmentById(department.ParentId);
         }
 
         public IList<DepartmentImportInfo> ExportDepartments(string departmentId)
