@@ -48,6 +48,8 @@ namespace MelvoZa.Tests
             Assert.Equal(2, seen.GetProperty("teamUserCount").GetInt32());
             Assert.Equal(3, seen.GetProperty("currentTeamUserType").GetInt32());
             Assert.Contains(await TeamsAsync(member, "GetMyTeamChildren"), t => t.GetProperty("teamId").GetInt32() == teamId);
+            JsonElement tree = await server.WebCoreAsync("WebClient", "LoadChildren", member, ("fId", "7"), ("loadType", "2"));
+            Assert.Contains(tree.GetProperty("folders").EnumerateArray(), f => f.GetProperty("id").GetInt32() == teamId && f.GetProperty("name").GetString() == name);
             JsonElement own = (await TeamsAsync(owner, "GetTeamChildren")).Single(t => t.GetProperty("teamId").GetInt32() == teamId);
             Assert.Equal(1, own.GetProperty("currentTeamUserType").GetInt32());
         }
