@@ -1,5 +1,3 @@
-using System;
-
 namespace MelvoZa.Api.Encryption
 {
     /// <summary>
@@ -14,11 +12,11 @@ namespace MelvoZa.Api.Encryption
         public static string VtInitKey { get; set; }
 
         /// <summary>
-        /// Sets up the Tipray engine and answers its key.
+        /// Sets up the Tipray engine and answers its key: none (null), as no such engine is installed on this server.
         /// </summary>
         public static string TiprayInit()
         {
-            throw new NotImplementedException();
+            return null;
         }
     }
 }
