@@ -160,6 +160,41 @@ namespace MelvoZa.Tests
             Assert.DoesNotContain(after.GetProperty("data").EnumerateArray(), r => r.GetProperty("reportId").GetInt32() == report.GetProperty("reportId").GetInt32());
         }
 
+        [Fact]
+        public async Task OfflineSwitchAndCreateRightOfAFolderAreRead()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            async Task<bool> offline() => (await server.WebCoreAsync("WebClient", "GetFolderOfflinePermission", admin, ("folderId", folderId.ToString()))).GetProperty("folderOfflinePerm").GetBoolean();
+            async Task<bool> mayCreate() => (await server.WebCoreAsync("FolderOperationManager", "HaveCreateFolderPerm", user, ("folderId", folderId.ToString()))).GetProperty("havePerm").GetBoolean();
+
+            await server.WebCoreAsync("WebClient", "SetOfflinePermission", admin, ("folderId", folderId.ToString()), ("offlinePerm", "true"));
+            Assert.True(await offline());
+            await server.WebCoreAsync("WebClient", "SetOfflinePermission", admin, ("folderId", folderId.ToString()), ("offlinePerm", "false"));
+            Assert.False(await offline());
+            Assert.Equal(1, (await server.WebCoreAsync("WebClient", "SetOfflinePermission", admin, ("folderId", "999999"), ("offlinePerm", "true"))).GetProperty("result").GetInt32());
+
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            Assert.False(await mayCreate());
+            await SetAsync(admin, folderId, 1, userId, 1, Read | 0x40, "");
+            Assert.True(await mayCreate());
+        }
+
+        [Fact]
+        public async Task PermissionTypesAreSetInTheirOrderAndResetByAnAdministratorOnly()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (string user, _) = await CreateUserAsync(null);
+
+            await server.WebCoreAsync("WebClient", "SetDocPermissionType", admin, ("permTypesStr", "1,41,2\n2,1,1"));
+            JsonElement types = (await server.WebCoreAsync("WebClient", "GetPermissionTypeInfo", admin)).GetProperty("permissionTypes");
+            Assert.Equal(new[] { (2, 1), (1, 41) }, types.EnumerateArray().Select(t => (t.GetProperty("Level").GetInt32(), t.GetProperty("Index").GetInt32())));
+
+            Assert.Equal(5, (await server.WebCoreAsync("WebClient", "ResetPermissionTypeInfoList", user)).GetProperty("result").GetInt32());
+            Assert.Empty((await server.WebCoreAsync("WebClient", "ResetPermissionTypeInfoList", admin)).GetProperty("defaultPermission").EnumerateArray());
+        }
+
         /// <summary>
         /// A new permission set, a folder, and a new user granted the set until 2030-06-30 on its subfolder "F3 child".
         /// </summary>

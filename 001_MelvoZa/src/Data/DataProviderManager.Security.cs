@@ -10,6 +10,8 @@ namespace MelvoZa.Data
 
         public DataProviderBase<SecMember> SecMemberDataProvider { get; } = new DataProviderBase<SecMember>();
 
+        public DataProviderBase<DmsDocPermissionTypeDataEntity> DmsDocPermissionTypeDataProvider { get; } = new DataProviderBase<DmsDocPermissionTypeDataEntity>();
+
         public DataProviderBase<DmsPermCategoryDataEntity> DmsPermCategoryDataProvider { get; } = new DataProviderBase<DmsPermCategoryDataEntity>();
 
         public DataProviderBase<DmsFolderQyStrategyDataEntity> DmsFolderQyStrategyDataProvider { get; } = new DataProviderBase<DmsFolderQyStrategyDataEntity>();

@@ -112,14 +112,24 @@ namespace MelvoZa.Services
             return CheckToken(token);
         }
 
+        /// <summary>
+        /// Whether the folder is kept offline (EDoc2FolderManagement.UpdateFolderOfflinePermission).
+        /// </summary>
         public int GetFolderOfflinePerm(string token, int folderId, out bool offlineEnable)
         {
-            throw new NotImplementedException();
+            int result = GetFolderById(token, folderId, out IEDoc2Folder folder);
+            offlineEnable = result == (int)EDocErrorCode.Success && GetFolderEntity(folderId).FolderOfflineState == 1;
+            return result;
         }
 
+        /// <summary>
+        /// Success when the user's permission on the folder holds every bit of permission, else access denied.
+        /// </summary>
         public int NewCheckFolderPermission(int userId, IEDoc2Folder folder, int permission)
         {
-            throw new NotImplementedException();
+            int held = 0;
+            GetFolderUserPermission(userId, folder.FolderId, ref held);
+            return (held & permission) == permission ? (int)EDocErrorCode.Success : EDoc2WebCode.DS_AccessDenyed;
         }
     }
 }

@@ -14,9 +14,15 @@ namespace MelvoZa.Services
     /// </summary>
     public partial class DocumentManagement
     {
+        /// <summary>
+        /// The permission types that are set (SetDocPermissionType), in their order: Index is the mask, Level the type.
+        /// </summary>
         public int GetDocPermissionTypes(string token, out List<IDocPermissionTypeInfo> permissionTypes)
         {
-            throw new NotImplementedException();
+            int result = CheckToken(token);
+            permissionTypes = result != (int)EDocErrorCode.Success ? new List<IDocPermissionTypeInfo>() : _instance.DataProviderManager.DmsDocPermissionTypeDataProvider.Select().OrderBy(t => t.DisplayOrder)
+                .Select(t => new IDocPermissionTypeInfo { Index = t.PermissionMask, SortOrder = t.DisplayOrder, Level = t.PermissionType }).ToList();
+            return result;
         }
 
         public int GetPermCategoryList(string token, int categoryType, string language, out List<PermCategory> permCategories)

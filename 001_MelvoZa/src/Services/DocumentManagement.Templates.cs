@@ -129,14 +129,32 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// Sets the mask and place of the permission type; only a system administrator may.
+        /// </summary>
         public int SetDocPermissionType(string token, int permissionType, int displayOrder, int permissionMask)
         {
-            throw new NotImplementedException();
+            int result = CheckAdministrator(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                var provider = _instance.DataProviderManager.DmsDocPermissionTypeDataProvider;
+                provider.DeleteByPrimaryKeys(permissionType);
+                provider.Insert(new DmsDocPermissionTypeDataEntity { PermissionType = permissionType, PermissionMask = permissionMask, DisplayOrder = displayOrder });
+            }
+            return result;
         }
 
+        /// <summary>
+        /// Drops the permission types that are set; only a system administrator may.
+        /// </summary>
         public int ResetDocPermissionTypes(string token)
         {
-            throw new NotImplementedException();
+            int result = CheckAdministrator(token);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                _instance.DataProviderManager.DmsDocPermissionTypeDataProvider.Select().ToList().ForEach(t => _instance.DataProviderManager.DmsDocPermissionTypeDataProvider.Delete(t));
+            }
+            return result;
         }
 
         private int CheckTemplateName(int templateId, string templateName, int ownerId)

@@ -418,9 +418,12 @@ namespace MelvoZa.Services
             }
         }
 
+        /// <summary>
+        /// Adds the members' permissions on the folder (as the six-argument SetFolderPermissions does).
+        /// </summary>
         public int SetFolderPermissions(string token, int folderId, List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> entries)
         {
-            throw new NotImplementedException();
+            return SetFolderPermissions(token, folderId, entries, null, null, false);
         }
 
 

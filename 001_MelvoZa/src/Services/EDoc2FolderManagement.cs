@@ -62,9 +62,19 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// Keeps the folder offline (1) or not (2).
+        /// </summary>
         public int UpdateFolderOfflinePermission(string token, int folderId, int offlineState)
         {
-            throw new NotImplementedException();
+            int result = _instance.DocumentManagement.GetFolderById(token, folderId, out IEDoc2Folder found);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                Data.DataEntities.DmsFolderDataEntity folder = _instance.DataProviderManager.DmsFolderDataProvider.SelectByPrimaryKeys(folderId);
+                folder.FolderOfflineState = offlineState;
+                _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+            }
+            return result;
         }
     }
 }

@@ -62,5 +62,10 @@ namespace MelvoZa.Data.DataEntities
         public int? FolderDeleteOperator { get; set; }
 
         public string FolderDeleteOperatorName { get; set; }
+
+        /// <summary>
+        /// 1: the folder is kept offline (under its offline permissions), 2 (or none): it is not.
+        /// </summary>
+        public int? FolderOfflineState { get; set; }
     }
 }
