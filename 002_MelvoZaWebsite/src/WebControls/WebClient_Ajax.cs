@@ -2,19 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using MelvoZa;
-using MelvoZa.Business.Interface;
 using MelvoZa.Document;
 using System.IO;
 using MelvoZa.Common;
 using MelvoZa.AppService;
 using System.Linq;
 using MelvoZa.Dto.Org;
-using static MelvoZa.AppService.OrgServiceFactory;
-using ZKWeb.System.Drawing;
-using MelvoZa.Document.DocView;
-using MelvoZa.Document.DocView.Standard;
+using static MelvoZa.Document.DocView;
 using static MelvoZa.ESProvider.Log.FileLogProvider;
-using MelvoZa.ESProvider.Core;
 using System.Diagnostics;
 using MelvoZa.ESProvider.Log;
 using MelvoZa.PermCtrl.DocPerm;
@@ -22,17 +17,9 @@ using MelvoZa.Website.WebControls;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using System.Net;
-using MelvoZa.Encrypt;
-using MelvoZa.Encrypt.Sealing;
-using MelvoZa.Encrypt.Sign;
-using MelvoZa.Encrypt.Stamp;
-using MelvoZa.Business;
 using System.Net.Http;
 using Newtonsoft.Json;
 using MelvoZa.ESProvider;
-using MelvoZa.Encrypt.Stamp.DH;
-using MelvoZa.Encrypt.Seal.Web;
-using SharpCompress.Archives;
 using System.Reflection.Emit;
 
 namespace MelvoZa.Website.WebControls
@@ -98,7 +85,7 @@ namespace MelvoZa.Website.WebControls
             foreach (IDocPermissionEntry entry in entries)
             {
                 //跳过隐藏角色执行者
-                if (LoadType == (int)EDoc2LoadType.D_LT_DOC_LIST && entry.MemberId == 2 && entry.MemberType == (int)ARG.MemberType.USER)
+                if (LoadType == (int)EDoc2LoadType.D_LT_DOC_LIST && entry.MemberId == 2 && entry.MemberType == (int)MemberType.User)
                 {
                     continue;
                 }
@@ -111,7 +98,7 @@ namespace MelvoZa.Website.WebControls
 
                 int intParentId = 0;
                 string strParentName = "";
-                if (entry.MemberType == (int)ARG.MemberType.DEPARTMENT)
+                if (entry.MemberType == (int)MemberType.Department)
                 {
                     var parentDepartment = OrgServiceFactory.DepartmentService.GetParentDepartmentByIdentityId(entry.MemberId);
                     if (parentDepartment != null)
@@ -120,7 +107,7 @@ namespace MelvoZa.Website.WebControls
                         strParentName = parentDepartment.Name;
                     }
                 }
-                else if (entry.MemberType == (int)ARG.MemberType.POSITION)
+                else if (entry.MemberType == (int)MemberType.Position)
                 {
                     var parentPosition = OrgServiceFactory.PositionService.GetParentPositionByIdentityId(entry.MemberId);
                     if (parentPosition != null)
@@ -133,7 +120,7 @@ namespace MelvoZa.Website.WebControls
                 permDict["parentId"] = Convert.ToInt32(intParentId);
                 permDict["parentName"] = strParentName;
 
-                if (entry.MemberType == (int)ARG.MemberType.USER)
+                if (entry.MemberType == (int)MemberType.User)
                 {
                     var userInfo = OrgServiceFactory.UserService.GetBasicInfo(entry.MemberId);
                     if (userInfo != null)
@@ -413,8 +400,8 @@ namespace MelvoZa.Website.WebControls
                     item["permission"] = -1;
 
                     item["verifyCode"] = verifyCode;
-                    item["nowDownloadCount"] = MelvoZa.ESProvider.Log.FileLogProvider.GetPublishDownloadOrPreviewCount(Convert.ToInt32(item["id"]), strCode, (int)LogType.FLOG_PUBFILE_DOWNLOAD);
-                    item["nowPreviewCount"] = MelvoZa.ESProvider.Log.FileLogProvider.GetPublishDownloadOrPreviewCount(Convert.ToInt32(item["id"]), strCode, (int)LogType.FLOG_PUBFILE_PREVIEW);
+                    item["nowDownloadCount"] = WebsiteUtility.Instance.LogManagement.GetPublishFileDownloadCount(Convert.ToInt32(item["id"]), strCode);
+                    item["nowPreviewCount"] = WebsiteUtility.Instance.LogManagement.GetFilePublishPreviewCount(Convert.ToInt32(item["id"]), strCode);
                     item["isMorePreviewTimes"] = filePublish.Publish_PreviewTimes == -1 ? false : WebsiteUtility.Instance.DocumentManagement.MorePublishPreviewTime(strCode, Convert.ToInt32(item["id"]));
                 }
 
@@ -474,7 +461,7 @@ namespace MelvoZa.Website.WebControls
 
             if (string.IsNullOrEmpty(strFolderType))
             {
-                folderType = (int)MelvoZa.Document.FolderType.FYPE_COMMON;
+                folderType = (int)MelvoZa.Document.FolderType.Folder;
             }
             else if (!int.TryParse(strFolderType, out folderType))
             {
@@ -629,7 +616,7 @@ namespace MelvoZa.Website.WebControls
                 return;
             }
 
-            if (intFolderId == (int)EDoc2SpecialFolderId.PERSONAL_FOLDER_ID) //点击“我的文档”文件夹时改用个人顶层文件夹
+            if (intFolderId == WebsiteUtility.Instance.TopPersonalFolderId) //点击“我的文档”文件夹时改用个人顶层文件夹
             {
                 WebsiteUtility.Instance.DocumentManagement.GetTopPersonalFolderId(impersonateToken, out intFolderId);
             }
