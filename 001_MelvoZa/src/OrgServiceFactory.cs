@@ -14,6 +14,11 @@ namespace MelvoZa
             get { return OrganizationServiceManager.GetInstance().UserService; }
         }
 
+        public static IMetadataService MetadataService
+        {
+            get { return OrganizationServiceManager.GetInstance().MetadataService; }
+        }
+
         public static IAuthenticationService AuthenticationService
         {
             get { return OrganizationServiceManager.GetInstance().AuthenticationService; }

@@ -36,6 +36,11 @@ namespace MelvoZa.Tests
         /// </summary>
         public string MailFolder { get; private set; }
 
+        /// <summary>
+        /// The folder where the push stand-in (GeTui, 127.0.0.1:18791) keeps the pushes it is sent.
+        /// </summary>
+        public string PushFolder { get; private set; }
+
         public string ConnectionString
         {
             get { return $"Server=127.0.0.1;Port=3306;Database={TestDatabase};User ID=melvoza;Password=melvoza;"; }
@@ -71,6 +76,7 @@ namespace MelvoZa.Tests
                 { "ConnectionStrings__MelvoZa", ConnectionString },
                 { "ElasticSearch__SearchUrl", "http://127.0.0.1:19200" },
                 { "PolicyApiUrl", "http://127.0.0.1:18785/notify" },
+                { "GeTuiUrl", "http://127.0.0.1:18791" },
                 { "StorageRoot", Path.Combine(work, "storage") },
             }, serverOutput);
             Start("dotnet", Path.Combine(Root, "stubs", "Converter", "bin", configuration, "net10.0", "ConverterStandin.dll"), work, new Dictionary<string, string>
@@ -80,6 +86,9 @@ namespace MelvoZa.Tests
             }, null);
             MailFolder = Path.Combine(work, "mail");
             Start("dotnet", Path.Combine(Root, "stubs", "Smtp", "bin", configuration, "net10.0", "SmtpStandin.dll") + " --Port 12525 --MailPath " + MailFolder, work, new Dictionary<string, string>(), null);
+            PushFolder = Path.Combine(work, "push");
+            Start("dotnet", Path.Combine(Root, "stubs", "GeTui", "bin", configuration, "net10.0", "GeTuiStandin.dll") + " --urls http://127.0.0.1:18791",
+                work, new Dictionary<string, string> { { "DataPath", PushFolder } }, null);
 
             Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(300) };
             DateTime deadline = DateTime.Now.AddMinutes(4);

@@ -44,9 +44,10 @@ namespace MelvoZa.Website.WebControls
             Appkey = PageHelper.GetConfigurationSettingsValue("APPKEY", Appkey);
             Mastersecret = PageHelper.GetConfigurationSettingsValue("MASTERSECRET", Mastersecret);
             // The URLs are rebuilt after Appid is read, because their initializers captured the
-            // Appid value from type initialization.
-            Auth_Sign_Url = $"https://restapi.getui.com/v1/{Appid}/auth_sign";
-            Auth_Push_Single_Url = $"https://restapi.getui.com/v1/{Appid}/push_single";
+            // Appid value from type initialization; the service's address is setting GeTuiUrl.
+            string host = PageHelper.GetConfigurationSettingsValue("GeTuiUrl", "https://restapi.getui.com");
+            Auth_Sign_Url = $"{host}/v1/{Appid}/auth_sign";
+            Auth_Push_Single_Url = $"{host}/v1/{Appid}/push_single";
         }
 
         /// <summary>

@@ -5,6 +5,10 @@ namespace MelvoZa.Dto.Org
     /// </summary>
     public class MetadataInfo
     {
+        public string ObjectId { get; set; }
+
+        public MetadataType Type { get; set; }
+
         public MetadataObject Value { get; set; }
     }
 }

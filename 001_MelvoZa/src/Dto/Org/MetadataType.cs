@@ -6,6 +6,7 @@ namespace MelvoZa.Dto.Org
     public enum MetadataType
     {
         User = 0,
-        Position = 1
+        Position = 1,
+        类型实例 = 2
     }
 }

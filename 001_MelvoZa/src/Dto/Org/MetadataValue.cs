@@ -3,7 +3,7 @@ namespace MelvoZa.Dto.Org
     /// <summary>
     /// One metadata value.
     /// </summary>
-    public class MetadataValue
+    public class MetadataValue : IMetadataValue
     {
         public MetadataValue(object value)
         {

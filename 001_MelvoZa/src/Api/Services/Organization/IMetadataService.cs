@@ -5,7 +5,7 @@ namespace MelvoZa.Api.Services.Organization
     /// <summary>
     /// Extra named values kept on organisation objects.
     /// </summary>
-    public interface IMetadataService
+    public partial interface IMetadataService
     {
         void SetMetadata(string operatorId, string objectId, MetadataType metadataType, string name, MetadataObject metadata);
 

@@ -29,6 +29,8 @@ namespace MelvoZa.Api.Services.Organization
 
         int GetCurrentUserIdentityId(string token);
 
+        UserBasicInfo GetCurrentUserBasicInfo(string token);
+
         /// <summary>
         /// The administrator (role SystemAdministrator, account from setting "Admin:Account").
         /// </summary>

@@ -9,7 +9,7 @@ namespace MelvoZa.Core.Services.Organization
     /// <summary>
     /// Extra named values kept on organisation objects.
     /// </summary>
-    public class MetadataService : EDoc2ServiceBase, IMetadataService, IBaseService
+    public partial class MetadataService : EDoc2ServiceBase, IMetadataService, IBaseService
     {
         private OrganizationServiceManager OrgServiceMgr;
 

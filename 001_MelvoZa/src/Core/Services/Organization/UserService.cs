@@ -263,6 +263,15 @@ namespace MelvoZa.Core.Services.Organization
         }
 
         /// <summary>
+        /// The user the token stands for; null when no user has signed in with it.
+        /// </summary>
+        public UserBasicInfo GetCurrentUserBasicInfo(string token)
+        {
+            int identityId = GetCurrentUserIdentityId(token);
+            return identityId == 0 ? null : GetUserBasicInfoByIdentityId(identityId);
+        }
+
+        /// <summary>
         /// Writes what the administrator changed of the user; the main department follows the main position
         /// when none is given.
         /// </summary>
