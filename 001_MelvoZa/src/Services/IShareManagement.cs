@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MelvoZa.Share;
 
 namespace MelvoZa.Services
@@ -10,5 +11,9 @@ namespace MelvoZa.Services
         int GetShareById(string token, int shareId, out EDoc2Share share);
 
         int HashSharePermission(string token, int shareId, int permission, int fileId, out bool result);
+
+        int GetShareToMyList(string token, out List<EDoc2Share> shares);
+
+        int DeleteShare(string token, int shareId);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
@@ -60,6 +61,44 @@ namespace MelvoZa.Services
             }
             string[] folderIds = file.FilePath.Split('\\');
             result = share.EDoc2ShareDocList.Any(d => d.EntryType == 1 ? folderIds.Contains(d.EntryId.ToString()) : d.EntryId == fileId);
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// The shares given to the signed-in user, as a user or through a department, position or group, newest first.
+        /// </summary>
+        public int GetShareToMyList(string token, out List<EDoc2Share> shares)
+        {
+            int userId = _instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(token);
+            var documents = (DocumentManagement)_instance.DocumentManagement;
+            shares = new List<EDoc2Share>();
+            foreach (DmsShareDataEntity entity in _instance.DataProviderManager.DmsShareDataProvider.Select().OrderByDescending(s => s.ShareTime))
+            {
+                GetShareById(token, entity.ShareId, out EDoc2Share share);
+                string members = string.Join(";", share.EDoc2ShareMemberList.Select(m => m.MemberId + "," + m.MemberType));
+                if (documents.MemberUsers(members).Any(u => u.IdentityId == userId))
+                {
+                    shares.Add(share);
+                }
+            }
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// Cancels the share with its files, folders and members; InvalidArgument when the signed-in user did not make it.
+        /// </summary>
+        public int DeleteShare(string token, int shareId)
+        {
+            int userId = _instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(token);
+            var data = _instance.DataProviderManager;
+            DmsShareDataEntity share = data.DmsShareDataProvider.SelectFirstOrDefault(s => s.ShareId == shareId && s.UserId == userId);
+            if (share == null)
+            {
+                return (int)EDocErrorCode.InvalidArgument;
+            }
+            data.DmsShareDocDataProvider.Query(d => d.ShareId == shareId).ToList().ForEach(d => data.DmsShareDocDataProvider.Delete(d));
+            data.DmsShareMemberDataProvider.Query(m => m.ShareId == shareId).ToList().ForEach(m => data.DmsShareMemberDataProvider.Delete(m));
+            data.DmsShareDataProvider.Delete(share);
             return (int)EDocErrorCode.Success;
         }
     }
