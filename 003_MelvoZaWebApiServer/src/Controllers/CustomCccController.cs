@@ -5,11 +5,8 @@ using System.Text;
 using MelvoZa.Api.Document;
 using MelvoZa.Website;
 using static MelvoZa.Website.WebsiteUtility;
-using MelvoZa.WebApiServer.Code;
 using Microsoft.AspNetCore.Http;
-using Jalravo.Core;
 using MelvoZa.Dto;
-using Jalravo.Collection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace MelvoZa.WebApiServer.Controllers
@@ -78,7 +75,7 @@ namespace MelvoZa.WebApiServer.Controllers
 
 		public ContentResult RightCss()
 		{
-			var webTokenService = Instance.SystemManagement.GetAllRightSidePanelList(out List<EDoc2RightSidePanel> list, out int total);
+			var webTokenService = Instance.SystemManagement.GetRightSidePanelList(out List<EDoc2RightSidePanel> list, out int total);
 
 			StringBuilder sb = new StringBuilder();
 			if (webTokenService == 0)
