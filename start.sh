@@ -8,6 +8,9 @@ ROOT=$(pwd)
 DATA=${MELVOZA_DATA:-$ROOT/.run}
 mkdir -p "$DATA"
 
+if ! command -v soffice >/dev/null 2>&1; then
+  DEBIAN_FRONTEND=noninteractive apt-get install -y -qq --no-install-recommends libreoffice-writer-nogui >/dev/null
+fi
 service mariadb start >/dev/null
 mysql -e "CREATE DATABASE IF NOT EXISTS melvoza CHARACTER SET utf8mb4;
   CREATE USER IF NOT EXISTS 'melvoza'@'127.0.0.1' IDENTIFIED BY 'melvoza';

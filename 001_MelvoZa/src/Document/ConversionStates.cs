@@ -62,4 +62,20 @@ namespace MelvoZa.Document
         DECRYPT_FREEZE = 5,
         DECRYPT_APPLIED = 6
     }
+
+    /// <summary>
+    /// The results of the document operations.
+    /// </summary>
+    public static class OperatingResult
+    {
+        public const int OperateSuccess = 0;
+    }
+
+    /// <summary>
+    /// The states of a version's decryption (FileDecryptInfo.DecryptState): started at 5100, done at 5200.
+    /// </summary>
+    public static class fileDecryptState
+    {
+        public const int Success = 5200;
+    }
 }

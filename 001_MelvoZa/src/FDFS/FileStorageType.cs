@@ -16,6 +16,14 @@ namespace MelvoZa.FDFS
         FDFSDisk = 1,
         NormalConv = 2,
         WorkFile = 1,
-        Generate = 1
+        Generate = 1,
+        Original = 1,
+        Source = 1,
+        Local = 1,
+        FDFS = 1,
+        AttachMent = 1,
+        Conv = 2,
+        ConvStor = 2,
+        Conversion = 2
     }
 }

@@ -16,6 +16,11 @@ namespace MelvoZa.FileAgent
             FileName = fileName;
         }
 
+        public FAInput(int fileVerId, FileStorageType fileStorageType, RuleStorageResult ruleStorageResult)
+            : this(fileVerId, fileStorageType, ruleStorageResult, null)
+        {
+        }
+
         public FAInput(int fileVerId, FileStorageType fileStorageType, RuleStorageResult ruleStorageResult, string fileName, bool fileCipherText, bool isHistoryStorage)
             : this(fileVerId, fileStorageType, ruleStorageResult, fileName)
         {

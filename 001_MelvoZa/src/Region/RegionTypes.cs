@@ -16,6 +16,8 @@ namespace MelvoZa.Region
         REMOTE = 2,
         Local = 3,
         LocalAgent = 3,
-        DocumentStoreServer = 3
+        DocumentStoreServer = 3,
+        本地 = 3,
+        三方互联域 = 4
     }
 }

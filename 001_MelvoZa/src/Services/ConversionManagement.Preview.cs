@@ -171,6 +171,42 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
+        /// The images beside the file in its folder that the user may preview (the file and up to leftSize before it,
+        /// or up to rightSize after it when isRightScroll), by id: their ids, versions, names, thumbnail and image addresses.
+        /// </summary>
+        public int GetPreviewAndThumbailData(string token, string previewToken, int fileId, int fileVerId, int requiredPerm, int leftSize, int rightSize,
+            bool isPublish, string publishCode, int shareCode, int sharePerm, int browserPlatform, out List<int> imageIdList, out List<int> imageFileVerIdList,
+            out List<string> imageNames, out List<string> thumbnailData, out List<string> previewData, bool isRightScroll = false)
+        {
+            imageIdList = new List<int>();
+            imageFileVerIdList = new List<int>();
+            imageNames = new List<string>();
+            thumbnailData = new List<string>();
+            previewData = new List<string>();
+            if (_instance.DocumentManagement.GetFileById(fileId, out IEDoc2File file) != (int)EDocErrorCode.Success || file == null)
+            {
+                return (int)EDocErrorCode.InvalidArgument;
+            }
+            GetConfigItem("ImageConverter", out ConverterItem images);
+            string imageExts = "," + (images == null ? string.Empty : images.SupportExts) + ",";
+            var siblings = _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.ParentFolderId == file.ParentFolderId && !f.IsDeleted)
+                .Where(f => (isRightScroll ? f.FileId > fileId : f.FileId <= fileId) && imageExts.IndexOf("," + f.FileExtName + ",", StringComparison.OrdinalIgnoreCase) >= 0)
+                .Where(f => _instance.EDoc2FileManagement.CalculatePermission(token, f.FileId, out int permission) == (int)EDocErrorCode.Success && (permission & requiredPerm) == requiredPerm)
+                .OrderBy(f => f.FileId).ToList();
+            siblings = isRightScroll ? siblings.Take(rightSize).ToList() : siblings.Skip(Math.Max(0, siblings.Count - leftSize - 1)).ToList();
+            foreach (var image in siblings)
+            {
+                int verId = image.FileId == fileId && fileVerId > 0 ? fileVerId : image.FileCurVerId > 0 ? image.FileCurVerId : image.FileLastVerId;
+                imageIdList.Add(image.FileId);
+                imageFileVerIdList.Add(verId);
+                imageNames.Add(image.FileName);
+                thumbnailData.Add("/Thumbnails/default/" + image.FileId + ".jpg");
+                previewData.Add("/Preview/GetImageFile?x=" + image.FileId + "," + verId + "," + previewToken + "&browserPlatform=" + browserPlatform);
+            }
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
         /// Queues the version's thumbnail task and its content extraction.
         /// </summary>
         public int AddThumbnailAndExtractInfo(int regionId, int fileId, int fileVerId, string fileExtName, bool isForce)

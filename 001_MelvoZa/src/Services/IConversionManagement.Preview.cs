@@ -30,6 +30,10 @@ namespace MelvoZa.Services
 
         bool ConversionStrategyConfigExistRule(string fileExtName, long fileSize, string filePath, bool isThumbnail);
 
+        int GetPreviewAndThumbailData(string token, string previewToken, int fileId, int fileVerId, int requiredPerm, int leftSize, int rightSize,
+            bool isPublish, string publishCode, int shareCode, int sharePerm, int browserPlatform, out List<int> imageIdList, out List<int> imageFileVerIdList,
+            out List<string> imageNames, out List<string> thumbnailData, out List<string> previewData, bool isRightScroll = false);
+
         int AddThumbnailAndExtractInfo(int regionId, int fileId, int fileVerId, string fileExtName, bool isForce);
     }
 }

@@ -5,7 +5,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Shares of files and folders.
     /// </summary>
-    public interface IShareManagement
+    public partial interface IShareManagement
     {
         int GetShareById(string token, int shareId, out EDoc2Share share);
 

@@ -10,7 +10,7 @@ namespace MelvoZa.Services
     /// <summary>
     /// Shares of files and folders (tables DmsShare, DmsShareDoc, DmsShareMember).
     /// </summary>
-    public class ShareManagement : EDoc2ServiceBase, IShareManagement, IBaseManagement
+    public partial class ShareManagement : EDoc2ServiceBase, IShareManagement, IBaseManagement
     {
         /// <summary>
         /// The share with its files, folders and members; InvalidArgument and null when there is none.

@@ -69,6 +69,15 @@ namespace MelvoZa.Website
             return value ?? string.Empty;
         }
 
+        /// <summary>
+        /// A value of the query string, the posted form, the cookies or the headers, in this order (empty when none has it).
+        /// </summary>
+        public static string GetRequestValueExA(string name)
+        {
+            string value = GetRequestValue(name);
+            return value.Length > 0 || Request == null ? value : Request.Headers[name].ToString();
+        }
+
         public static T GetRequestValue<T>(string name, T defaultValue)
         {
             return GetStringValue(GetRequestValue(name), defaultValue);

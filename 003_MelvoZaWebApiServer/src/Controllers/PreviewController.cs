@@ -1,14 +1,9 @@
 using MelvoZa.Common.Cache;
 using MelvoZa.Common.Cache.CacheDependency;
-using MelvoZa.Common.Cache.CachePolicy;
 using MelvoZa.Document;
-using MelvoZa.DownloadConfigService;
 using MelvoZa.FDFS;
 using MelvoZa.FileAgent;
-using MelvoZa.FileAgent.Core;
-using MelvoZa.IO;
 using MelvoZa.Package.Log;
-using MelvoZa.Projects;
 using MelvoZa.Region;
 using MelvoZa.RuleStorageService;
 using MelvoZa.Website;

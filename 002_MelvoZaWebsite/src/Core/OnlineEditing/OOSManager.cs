@@ -1,6 +1,5 @@
 namespace MelvoZa.Website.Core.OnlineEditing
 {
-    using MelvoZa.Website.Core.Models;
     using MelvoZa.Website.Core.OnlineEditing.Models;
     using MelvoZa.Website.Core.Model;
     using MelvoZa.FileAgent;
@@ -15,21 +14,17 @@ namespace MelvoZa.Website.Core.OnlineEditing
     using System.Web;
     using System.Collections.Concurrent;
     using Newtonsoft.Json;
-    using Jalravo.Portal.Platform.Core;
     using MelvoZa.Api.Region;
     using MelvoZa.Common.Cache;
     using MelvoZa.Common.Cache.CacheDependency;
-    using MelvoZa.BasicData;
     using MelvoZa.Document;
+    using MelvoZa.Dto.Common;
     using MelvoZa.Dto.Org;
     using MelvoZa.Package.Log;
     using MelvoZa.Conversion;
-    using MelvoZa.ConvertertService;
     using MelvoZa.ICore;
     using MelvoZa.Region;
     using MelvoZa.RuleStorageService;
-    using MelvoZa.Service.Account;
-    using MelvoZa.Service.BasicData;
 
     /// <summary>
     /// OOS预览管理

@@ -1,3 +1,4 @@
+using MelvoZa.Message;
 using MelvoZa.Package.Log;
 using System;
 

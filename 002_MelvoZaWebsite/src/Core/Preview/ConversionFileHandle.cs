@@ -112,7 +112,7 @@ namespace MelvoZa.Website.Core.Preview
                 {
                     RegionId = RegionConfig.CurrentRegion.RegionId,
                     RegionType = RegionConfig.CurrentRegion.RegionType,
-                    StoragePlatform = storageInfo?.StoragePlatform ?? Document.StoragePlatform.LocalStorage,
+                    StoragePlatform = storageInfo?.StoragePlatform ?? FDFS.StoragePlatform.LocalStorage,
                     StorageId = storageInfo?.StorageId ?? 1,
                     RegionUrl = region.TSAP
                 };

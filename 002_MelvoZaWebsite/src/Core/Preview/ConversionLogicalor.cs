@@ -4,6 +4,7 @@ using MelvoZa.Conversion;
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
 using MelvoZa.Package.Log;
+using MelvoZa.Region;
 using MelvoZa.Website.Core.OnlineEditing;
 using MelvoZa.Website.Core.Preview;
 using System;

@@ -27,6 +27,14 @@ namespace MelvoZa.Dto.Common
         /// <summary>
         /// The code the handlers answer without a signed-in user.
         /// </summary>
-        NotLogIn = 4
+        NotLogIn = 4,
+
+        /// <summary>
+        /// The codes of the online-editing and preview data calls.
+        /// </summary>
+        Unknown = 13,
+        NotSupportPreview = 14,
+        FileExtNameDenyEdit = 15,
+        FileToobigDenyEdit = 16
     }
 }

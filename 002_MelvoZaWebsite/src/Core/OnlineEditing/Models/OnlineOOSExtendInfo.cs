@@ -2,7 +2,6 @@ namespace MelvoZa.Website.Core.OnlineEditing.Models
 {
     using MelvoZa.Dto.Org;
     using MelvoZa.Region;
-    using MelvoZa.BasicData;
     using System;
 
     /// <summary>

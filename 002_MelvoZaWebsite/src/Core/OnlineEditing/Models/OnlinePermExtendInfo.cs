@@ -2,7 +2,7 @@ namespace MelvoZa.Website.Core.OnlineEditing.Models
 {
     using MelvoZa.Dto.Org;
     using MelvoZa.Region;
-    using MelvoZa.BasicData;
+    using MelvoZa.FDFS;
     using System;
 
     /// <summary>
