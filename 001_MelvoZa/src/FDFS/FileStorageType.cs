@@ -17,6 +17,14 @@ namespace MelvoZa.FDFS
         NormalConv = 2,
         WorkFile = 1,
         Generate = 1,
-        Performance = 1
+        Performance = 1,
+        Original = 1,
+        Source = 1,
+        Local = 1,
+        FDFS = 1,
+        AttachMent = 1,
+        Conv = 2,
+        ConvStor = 2,
+        Conversion = 2
     }
 }
