@@ -27,14 +27,5 @@ namespace MelvoZa.Services
             return GetMapFiles(token, files.Select(f => f.FileId).ToArray(), 0, argsXml, out docListInfo);
         }
 
-        /// <summary>
-        /// Whether the file has been previewed through the publication of that code as often as the publication allows
-        /// (Publish_PreviewTimes; never when it sets no limit, -1, or there is no such publication).
-        /// </summary>
-        public bool MorePublishPreviewTime(string code, int fileId)
-        {
-            GetFilePublisInfoByCode(code, out IEDoc2FilePublish publish);
-            return publish != null && publish.Publish_PreviewTimes >= 0 && _instance.LogManagement.GetFilePublishPreviewCount(fileId, code) >= publish.Publish_PreviewTimes;
-        }
     }
 }

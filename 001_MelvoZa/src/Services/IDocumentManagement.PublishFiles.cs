@@ -9,6 +9,5 @@ namespace MelvoZa.Services
     {
         int GetFilePublisInfoByCode(string token, string code, string argsXml, out IEDoc2FilePublish publish, out IDocListInfo docListInfo);
 
-        bool MorePublishPreviewTime(string code, int fileId);
     }
 }
