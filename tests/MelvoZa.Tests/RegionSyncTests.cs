@@ -61,5 +61,18 @@ namespace MelvoZa.Tests
             Assert.Equal(0, (await server.WebCoreAsync("RegionSyncManager", "RemoveRegionSyncPlan", token, ("planId", planId))).GetProperty("result").GetInt32());
             Assert.Equal(1, (await server.WebCoreAsync("RegionSyncManager", "RemoveRegionSyncPlan", token, ("planId", planId))).GetProperty("result").GetInt32());
         }
+
+        [Fact]
+        public async Task TheMainSiteAnswersABranchSitesLookups()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string verId = (await server.UploadAsync(token, 1, "branch.txt", Encoding.UTF8.GetBytes("branch"))).GetProperty("files")[0].GetProperty("fileVerId").GetInt32().ToString();
+
+            JsonElement region = await server.WebCoreAsync("ConversionManager", "GetFileRegionIdByFileVerId", token, ("fileVerId", verId));
+            JsonElement decryption = await server.WebCoreAsync("DecryptManager", "IsEnableDecryption", token);
+
+            Assert.Equal(1, region.GetProperty("data").GetInt32());
+            Assert.Equal("False", decryption.GetProperty("data").GetString());
+        }
     }
 }
