@@ -10,7 +10,7 @@ namespace MelvoZa.Tests
     /// <summary>
     /// D1: the folder tree and the folder lists page by page (WebClient.2 and WebClient_Ajax): the tree's children and
     /// a folder's files, the lists of given folders and files, folders found by name, the personal tree, the
-    /// permission templates folders and files take, and the files of a publication.
+    /// teams' tree, the permission templates folders and files take, and the files of a publication.
     /// </summary>
     [Collection("server")]
     public class FolderListTests
@@ -88,6 +88,17 @@ namespace MelvoZa.Tests
 
             JsonElement tree = await WebClientAsync(token, "LoadPersonChildren", ("fId", personal.ToString()), ("pageNum", "1"));
             Assert.Contains(tree.GetProperty("folders").EnumerateArray(), f => f.GetProperty("FolderId").GetInt32() == folder);
+        }
+
+        [Fact]
+        public async Task TheTeamsTreeListsTheTeamsOfTheUserOnly()
+        {
+            string owner = await server.SignInNewUserAsync();
+            int team = (await WebClientAsync(owner, "CreateFolder", ("parentFolderId", "7"), ("name", "Team " + Guid.NewGuid().ToString("N")))).GetProperty("teamId").GetInt32();
+
+            JsonElement tree = await WebClientAsync(owner, "LoadChildren", ("fId", "7"), ("loadType", "2"));
+            Assert.Equal(team, Assert.Single(tree.GetProperty("folders").EnumerateArray()).GetProperty("id").GetInt32());
+            Assert.Empty((await WebClientAsync(await server.SignInNewUserAsync(), "LoadChildren", ("fId", "7"), ("loadType", "2"))).GetProperty("folders").EnumerateArray());
         }
 
         [Fact]
