@@ -31,6 +31,16 @@ namespace MelvoZa.Tests
 
         public string ServerFolder { get; private set; }
 
+        /// <summary>
+        /// The folder where the mail stand-in (127.0.0.1:12525) keeps the mails it accepts.
+        /// </summary>
+        public string MailFolder { get; private set; }
+
+        /// <summary>
+        /// The folder where the push stand-in (GeTui, 127.0.0.1:18791) keeps the pushes it is sent.
+        /// </summary>
+        public string PushFolder { get; private set; }
+
         public string ConnectionString
         {
             get { return $"Server=127.0.0.1;Port=3306;Database={TestDatabase};User ID=melvoza;Password=melvoza;"; }
@@ -57,6 +67,13 @@ namespace MelvoZa.Tests
                 await command.ExecuteNonQueryAsync();
             }
 
+            // The thumbnails the server cached for the file ids of the database just dropped.
+            string thumbnailCache = Path.Combine(ServerFolder, "wwwroot", "external", "tempFileThumbnails");
+            if (Directory.Exists(thumbnailCache))
+            {
+                Directory.Delete(thumbnailCache, true);
+            }
+
             Start("dotnet", Path.Combine(Root, "stubs", "Elasticsearch", "bin", configuration, "net10.0", "ElasticsearchStandin.dll") + " --urls http://127.0.0.1:19200",
                 work, new Dictionary<string, string> { { "DataPath", Path.Combine(work, "search") } }, null);
             Start("dotnet", Path.Combine(Root, "stubs", "DatabaseInit", "bin", configuration, "net10.0", "DatabaseInitStandin.dll") + " --urls http://127.0.0.1:18785",
@@ -66,6 +83,7 @@ namespace MelvoZa.Tests
                 { "ConnectionStrings__MelvoZa", ConnectionString },
                 { "ElasticSearch__SearchUrl", "http://127.0.0.1:19200" },
                 { "PolicyApiUrl", "http://127.0.0.1:18785/notify" },
+                { "GeTuiUrl", "http://127.0.0.1:18791" },
                 { "StorageRoot", Path.Combine(work, "storage") },
             }, serverOutput);
             Start("dotnet", Path.Combine(Root, "stubs", "Converter", "bin", configuration, "net10.0", "ConverterStandin.dll"), work, new Dictionary<string, string>
@@ -73,6 +91,11 @@ namespace MelvoZa.Tests
                 { "ConnectionStrings__MelvoZa", ConnectionString },
                 { "StorageRoot", Path.Combine(work, "storage") },
             }, null);
+            MailFolder = Path.Combine(work, "mail");
+            Start("dotnet", Path.Combine(Root, "stubs", "Smtp", "bin", configuration, "net10.0", "SmtpStandin.dll") + " --Port 12525 --MailPath " + MailFolder, work, new Dictionary<string, string>(), null);
+            PushFolder = Path.Combine(work, "push");
+            Start("dotnet", Path.Combine(Root, "stubs", "GeTui", "bin", configuration, "net10.0", "GeTuiStandin.dll") + " --urls http://127.0.0.1:18791",
+                work, new Dictionary<string, string> { { "DataPath", PushFolder } }, null);
 
             Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(300) };
             DateTime deadline = DateTime.Now.AddMinutes(4);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MelvoZa.Share;
 
 namespace MelvoZa.Services
@@ -5,10 +6,14 @@ namespace MelvoZa.Services
     /// <summary>
     /// Shares of files and folders.
     /// </summary>
-    public interface IShareManagement
+    public partial interface IShareManagement
     {
         int GetShareById(string token, int shareId, out EDoc2Share share);
 
         int HashSharePermission(string token, int shareId, int permission, int fileId, out bool result);
+
+        int GetShareToMyList(string token, out List<EDoc2Share> shares);
+
+        int DeleteShare(string token, int shareId);
     }
 }
