@@ -118,10 +118,5 @@ namespace MelvoZa.Services
             _instance.EDoc2FolderManagement.GetFolderNamePath(folderPath, out string namePath);
             return namePath;
         }
-
-        public int UndoCreateInVerByfile(string token, int fileId)
-        {
-            throw new NotImplementedException();
-        }
     }
 }

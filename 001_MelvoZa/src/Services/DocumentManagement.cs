@@ -39,11 +39,6 @@ namespace MelvoZa.Services
             return task == null ? string.Empty : task.ThumbnailPath;
         }
 
-        public int UndoCreateFileVer(string token, int fileVerId, int fileType)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The folder (null when there is none or it is deleted).
         /// </summary>
