@@ -7,8 +7,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// D1: team folders: a folder made in the teams' top folder is a team of its creator; its members see it in
-    /// their team lists, counted with its owner.
+    /// D1: team folders: a folder made in the teams' top folder is a team of its creator; the user a leaving owner's
+    /// teams are handed to sees them in the team lists and the tree.
     /// </summary>
     [Collection("server")]
     public class TeamTests
@@ -27,8 +27,13 @@ namespace MelvoZa.Tests
             return list.GetProperty("teamList").EnumerateArray().ToArray();
         }
 
+        private async Task<int> IdentityOfAsync(string token)
+        {
+            return Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT UserIdentityId FROM SignedInUserModel WHERE Token = '{token}'"));
+        }
+
         [Fact]
-        public async Task TeamMadeInTheTeamsFolderIsSeenByItsMembersOnly()
+        public async Task TeamMadeInTheTeamsFolderIsSeenByTheUserItIsHandedTo()
         {
             string owner = await server.SignInNewUserAsync();
             string name = "Team " + Guid.NewGuid().ToString("N");
@@ -36,22 +41,25 @@ namespace MelvoZa.Tests
             Assert.Equal(0, created.GetProperty("result").GetInt32());
             int teamId = created.GetProperty("teamId").GetInt32();
             Assert.Equal(created.GetProperty("folder").GetProperty("id").GetInt32(), teamId);
-
-            string member = await server.SignInNewUserAsync();
-            Assert.DoesNotContain(await TeamsAsync(member, "GetMyTeamChildren"), t => t.GetProperty("teamId").GetInt32() == teamId);
-            int memberId = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT UserIdentityId FROM SignedInUserModel WHERE Token = '{member}'"));
-            await server.ExecuteAsync($"INSERT INTO DmsTeamUser (TeamId, UserId, UserType, UserStatus, JoinTime) VALUES ({teamId}, {memberId}, 3, 1, NOW())");
-
-            JsonElement seen = (await TeamsAsync(member, "GetTeamChildren")).Single(t => t.GetProperty("teamId").GetInt32() == teamId);
-            Assert.Equal(name, seen.GetProperty("teamName").GetString());
-            Assert.Equal("ours", seen.GetProperty("teamRemark").GetString());
-            Assert.Equal(2, seen.GetProperty("teamUserCount").GetInt32());
-            Assert.Equal(3, seen.GetProperty("currentTeamUserType").GetInt32());
-            Assert.Contains(await TeamsAsync(member, "GetMyTeamChildren"), t => t.GetProperty("teamId").GetInt32() == teamId);
-            JsonElement tree = await server.WebCoreAsync("WebClient", "LoadChildren", member, ("fId", "7"), ("loadType", "2"));
-            Assert.Contains(tree.GetProperty("folders").EnumerateArray(), f => f.GetProperty("id").GetInt32() == teamId && f.GetProperty("name").GetString() == name);
             JsonElement own = (await TeamsAsync(owner, "GetTeamChildren")).Single(t => t.GetProperty("teamId").GetInt32() == teamId);
             Assert.Equal(1, own.GetProperty("currentTeamUserType").GetInt32());
+            Assert.Equal(1, own.GetProperty("teamUserCount").GetInt32());
+
+            string heir = await server.SignInNewUserAsync();
+            Assert.DoesNotContain(await TeamsAsync(heir, "GetMyTeamChildren"), t => t.GetProperty("teamId").GetInt32() == teamId);
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            JsonElement handed = await server.WebCoreAsync("OrgnizationManager", "UserAssignment", admin, ("leavingUserId", (await IdentityOfAsync(owner)).ToString()),
+                ("ndUserId", (await IdentityOfAsync(heir)).ToString()), ("FolderId", "1"), ("isDelete", "true"));
+            Assert.Equal(0, handed.GetProperty("Result").GetInt32());
+
+            JsonElement seen = (await TeamsAsync(heir, "GetTeamChildren")).Single(t => t.GetProperty("teamId").GetInt32() == teamId);
+            Assert.Equal(name, seen.GetProperty("teamName").GetString());
+            Assert.Equal("ours", seen.GetProperty("teamRemark").GetString());
+            Assert.Equal(1, seen.GetProperty("currentTeamUserType").GetInt32());
+            Assert.Equal(await IdentityOfAsync(heir), seen.GetProperty("teamOwner").GetInt32());
+            Assert.Contains(await TeamsAsync(heir, "GetMyTeamChildren"), t => t.GetProperty("teamId").GetInt32() == teamId);
+            JsonElement tree = await server.WebCoreAsync("WebClient", "LoadChildren", heir, ("fId", "7"), ("loadType", "2"));
+            Assert.Contains(tree.GetProperty("folders").EnumerateArray(), f => f.GetProperty("id").GetInt32() == teamId && f.GetProperty("name").GetString() == name);
         }
     }
 }
