@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts MelvoZa with its database and stand-ins: MariaDB (database "melvoza", user "melvoza"), the search
-# stand-in (127.0.0.1:9200), the database-init stand-in (127.0.0.1:8785), the licence-server stand-in (127.0.0.1:8790), the converter stand-in, then the server on ports 80 and 5002.
+# stand-in (127.0.0.1:9200), the database-init stand-in (127.0.0.1:8785), the licence-server stand-in (127.0.0.1:8790), the WeChat/DingTalk sign-in stand-in (127.0.0.1:8791), the converter stand-in, then the server on ports 80 and 5002.
 # Settings: 003_MelvoZaWebApiServer/appsettings.json (environment variables override, e.g. ConnectionStrings__MelvoZa).
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -18,6 +18,7 @@ dotnet build MelvoZa.sln -c Release -v q -nologo
 DataPath="$DATA/search" nohup dotnet stubs/Elasticsearch/bin/Release/net10.0/ElasticsearchStandin.dll --urls http://127.0.0.1:9200 > "$DATA/search.log" 2>&1 &
 nohup dotnet stubs/DatabaseInit/bin/Release/net10.0/DatabaseInitStandin.dll --urls http://127.0.0.1:8785 > "$DATA/dbinit.log" 2>&1 &
 nohup dotnet stubs/LicenseServer/bin/Release/net10.0/LicenseServerStandin.dll --urls http://127.0.0.1:8790 > "$DATA/license.log" 2>&1 &
+nohup dotnet stubs/WeChat/bin/Release/net10.0/WeChatStandin.dll --urls http://127.0.0.1:8791 > "$DATA/wechat.log" 2>&1 &
 ConnectionStrings__MelvoZa=${ConnectionStrings__MelvoZa:-"Server=127.0.0.1;Port=3306;Database=melvoza;User ID=melvoza;Password=melvoza;"} StorageRoot=${StorageRoot:-$DATA/storage} \
   nohup dotnet stubs/Converter/bin/Release/net10.0/ConverterStandin.dll > "$DATA/converter.log" 2>&1 &
 trap 'kill $(jobs -p) 2>/dev/null' EXIT

@@ -21,6 +21,7 @@ namespace MelvoZa.Tests
         public const string BaseUrl = "http://127.0.0.1:80";
         public const string AdminAccount = "admin";
         public const string AdminPassword = "MelvoZa@2026";
+        public const string WeChatUrl = "http://127.0.0.1:18791";
         private static readonly string TestDatabase = Environment.GetEnvironmentVariable("MELVOZA_TEST_DATABASE") ?? "melvoza_test";
         private readonly List<Process> processes = new List<Process>();
         private readonly StringBuilder serverOutput = new StringBuilder();
@@ -61,8 +62,12 @@ namespace MelvoZa.Tests
                 work, new Dictionary<string, string> { { "DataPath", Path.Combine(work, "search") } }, null);
             Start("dotnet", Path.Combine(Root, "stubs", "DatabaseInit", "bin", configuration, "net10.0", "DatabaseInitStandin.dll") + " --urls http://127.0.0.1:18785",
                 work, new Dictionary<string, string>(), null);
+            Start("dotnet", Path.Combine(Root, "stubs", "WeChat", "bin", configuration, "net10.0", "WeChatStandin.dll") + " --urls " + WeChatUrl,
+                work, new Dictionary<string, string>(), null);
             Start("dotnet", Path.Combine(ServerFolder, "MelvoZa.WebApiServer.dll"), ServerFolder, new Dictionary<string, string>
             {
+                { "WeChat__ApiUrl", WeChatUrl },
+                { "DingTalk__ApiUrl", WeChatUrl },
                 { "ConnectionStrings__MelvoZa", ConnectionString },
                 { "ElasticSearch__SearchUrl", "http://127.0.0.1:19200" },
                 { "PolicyApiUrl", "http://127.0.0.1:18785/notify" },
@@ -83,7 +88,7 @@ namespace MelvoZa.Tests
                     await Client.GetAsync("/");
                     return;
                 }
-                catch (HttpRequestException) when (DateTime.Now < deadline && !processes[2].HasExited)
+                catch (HttpRequestException) when (DateTime.Now < deadline && !processes[3].HasExited)
                 {
                     await Task.Delay(1000);
                 }

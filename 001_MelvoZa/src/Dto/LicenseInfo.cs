@@ -19,6 +19,14 @@ namespace MelvoZa.Dto
 
         public string ProductSeries { get; set; }
 
+        /// <summary>
+        /// The licence is of an S product series (S1010, S1020 ...).
+        /// </summary>
+        public bool IsSProductSeries
+        {
+            get { return ProductSeries != null && ProductSeries.StartsWith("S"); }
+        }
+
         public string ProductType { get; set; }
 
         public int MaxRegionServers { get; set; }

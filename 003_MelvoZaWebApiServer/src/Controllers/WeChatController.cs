@@ -1,5 +1,7 @@
+using MelvoZa.Dto;
 using MelvoZa.Dto.Org;
 using MelvoZa.InBiz.Grpc;
+using MelvoZa.InBizGrpcClient;
 using MelvoZa.Website;
 using MelvoZa.Website.WebControls;
 using System;
@@ -10,8 +12,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System.Text;
 using System.Web;
-using Senparc.Weixin.MP.Helpers;
-using MelvoZa.WebApiServer.Common.WebUtilities;
+using static MelvoZa.WebApiServer.Common.WebUtilities;
 using MelvoZa.WebApiServer.DingModel;
 using MelvoZa.WebApiServer.DingModel.Models;
 
