@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Document;
 
 namespace MelvoZa.Website
@@ -43,7 +45,21 @@ namespace MelvoZa.Website
         /// </summary>
         public static int ImpersonateMail(string code, int fileId, string ip, out string token, out MelvoZa.Mail.SendFileAttachment fileAttachment)
         {
-            throw new NotImplementedException();
+            token = string.Empty;
+            fileAttachment = null;
+            int result = WebsiteUtility.Instance.MailManagement.GetFileEmailInfoByCode(null, code, out MelvoZa.Mail.SendFileMailMessage mail);
+            if (mail == null)
+            {
+                return result;
+            }
+            WebsiteUtility.Instance.MailManagement.GetSendFileAttachmentList(null, code, out List<MelvoZa.Mail.SendFileAttachment> attachments);
+            fileAttachment = attachments.FirstOrDefault(a => a.FileId == fileId);
+            // Its links open until the end of the mail's expiry day, for the files it sent.
+            if (fileAttachment == null || mail.ExpiredTime.Date < DateTime.Today)
+            {
+                return MelvoZa.Common.ErrorCode.Error_PermDenied;
+            }
+            return WebsiteUtility.Instance.OrgnizationManagement.Impersonate(mail.UserId, ip, MelvoZa.Common.ImpersonateHelper.GetAccessToken(), out token);
         }
 
         public static int UndoImpersonate(string token)

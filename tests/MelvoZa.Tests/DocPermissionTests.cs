@@ -48,6 +48,22 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task GrantRemovedRecursivelyLeavesTheSubFoldersToo()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int _) = await FolderWithFileAsync(admin);
+            int subFolderId = (await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", folderId.ToString()), ("name", "sub"))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = (await server.UploadAsync(admin, subFolderId, "below.txt", Encoding.UTF8.GetBytes("below"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            (string user, int userId) = await CreateUserAsync(null);
+            Assert.Equal(0, await SetAsync(admin, subFolderId, 1, userId, 1, Read, ""));
+            Assert.True(await ListsAsync(user, subFolderId, fileId));
+
+            await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", $"1,{userId},3,{Read},0,0,,,,0,0,0\n"), ("recursive", "1"));
+
+            Assert.False(await ListsAsync(user, subFolderId, fileId));
+        }
+
+        [Fact]
         public async Task GroupGrantsReachMembersWithinTheirTimeAndOnlyFullHoldersSetThem()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -14,7 +14,7 @@ namespace MelvoZa.Tests
 {
     /// <summary>
     /// E1: a file uploaded through the temp-file upload becomes a file of its folder under the folder's rules;
-    /// E2: the download sends one file as it is stored, several as one zip.
+    /// E2: the download sends one file as it is stored, several as one zip, a mailed file to whoever has the mail's code.
     /// </summary>
     [Collection("server")]
     public class FileTransferTests
@@ -118,6 +118,25 @@ namespace MelvoZa.Tests
             Assert.Equal(0, check.GetProperty("nResult").GetInt32());
             Assert.Equal("attached", Encoding.UTF8.GetString(await server.Client.GetByteArrayAsync($"/DownLoad?regionHash={Uri.EscapeDataString(check.GetProperty("RegionHash").GetString())}&token={token}")));
             Assert.Equal(5, anonymous.GetProperty("nResult").GetInt32());
+        }
+
+        [Fact]
+        public async Task AFileSentByMailDownloadsWithTheMailCodeAloneAndNoOtherFile()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int sent = (await server.UploadAsync(token, 1, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("mailed"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            int other = (await server.UploadAsync(token, 1, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("kept"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            string subject = Guid.NewGuid().ToString("N");
+            await server.WebCoreAsync("FileEmailManager", "SendFileEmail", token, ("recipients", "reader@example.com"), ("attachments", $"a.txt,6,0,{sent}"), ("expiredTime", ""),
+                ("securityLevel", "2"), ("subject", subject), ("content", ""), ("templateName", ""), ("mailSendWay", "2"), ("enabledPassword", "false"));
+            string code = (string)await server.ExecuteScalarAsync($"SELECT EmailCode FROM DmsSendFileMail WHERE Subject = '{subject}'");
+
+            JsonElement check = JsonDocument.Parse(await PostFormAsync($"/DownLoad/DownLoadCheck?mailCode={code}&file_id={sent}", "x", "")).RootElement;
+
+            Assert.Equal(0, check.GetProperty("nResult").GetInt32());
+            Assert.Equal("mailed", await server.Client.GetStringAsync($"/DownLoad?regionHash={Uri.EscapeDataString(check.GetProperty("RegionHash").GetString())}&mailCode={code}"));
+            Assert.Equal(5, JsonDocument.Parse(await PostFormAsync($"/DownLoad/DownLoadCheck?mailCode={code}&file_id={other}", "x", "")).RootElement.GetProperty("nResult").GetInt32());
+            Assert.Equal(2, JsonDocument.Parse(await PostFormAsync($"/DownLoad/DownLoadCheck?mailCode=nosuchcode&file_id={sent}", "x", "")).RootElement.GetProperty("nResult").GetInt32());
         }
 
         /// <summary>

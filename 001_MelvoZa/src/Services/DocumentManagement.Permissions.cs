@@ -55,7 +55,7 @@ namespace MelvoZa.Services
             if (recursive)
             {
                 string below = GetFolderEntity(folderId).FolderPath + PathSeparator;
-                folderIds.AddRange(_instance.DataProviderManager.DmsFolderDataProvider.Query(f => !f.IsDeleted && f.FolderPath.StartsWith(below)).Select(f => f.FolderId));
+                folderIds.AddRange(_instance.DataProviderManager.DmsFolderDataProvider.Query(f => !f.IsDeleted).Where(f => f.FolderPath.StartsWith(below)).Select(f => f.FolderId));
             }
             foreach (int id in folderIds)
             {
