@@ -82,6 +82,20 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task UpdateReportOfAFolderWithItsSubFoldersCountsTheFilesBelow()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "rpt " + System.Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            int subFolderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", folderId.ToString()), ("name", "sub"))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = (await server.UploadAsync(token, subFolderId, "rptbelow.txt", new byte[5])).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await server.Client.PostAsync($"/upload/tempfile?token={token}&fileId={fileId}&strategy=minorUpgrade&fileName=rptbelow.txt", new ByteArrayContent(new byte[6]));
+
+            JsonElement report = await server.WebCoreAsync("RptFileUpdate", "GetAllRptFileOperationCount", token, ("folderId", folderId.ToString()), ("recursive", "1"), ("searchString", "rptbelow"));
+
+            Assert.Equal(1, Assert.Single(report.GetProperty("resultModel").EnumerateArray()).GetProperty("UpdateCount").GetInt32());
+        }
+
+        [Fact]
         public async Task StatisticsCountTheUploadedFilesByTypeFolderAndDay()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -30,8 +30,8 @@ namespace MelvoZa.Core.Managers.Report
                 return;
             }
             string below = folder.FolderPath + "\\";
-            IList<DmsFileDataEntity> files = instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading
-                && (f.ParentFolderId == folderId || (recursive == 1 && f.FilePath.StartsWith(below))));
+            IList<DmsFileDataEntity> files = instance.DataProviderManager.DmsFileDataProvider.Query(f => !f.IsDeleted && f.FileState != (int)EDoc2FileStatus.Uploading)
+                .Where(f => f.ParentFolderId == folderId || (recursive == 1 && f.FilePath.StartsWith(below))).ToList();
             filesStr = string.Join(",", files.Select(f => f.FileId));
         }
 
