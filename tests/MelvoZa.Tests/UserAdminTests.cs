@@ -39,6 +39,7 @@ namespace MelvoZa.Tests
 
             Assert.Equal(1, emptyName.GetProperty("result").GetInt32());
             Assert.Equal(0, created.GetProperty("result").GetInt32());
+            Assert.NotNull(created.GetProperty("data").GetProperty("mainDepartmentName").GetString());
             Assert.Equal(32, userToken.Length);
             Assert.Equal(0, locked.GetProperty("result").GetInt32());
             Assert.Equal("The account is locked.", refused);

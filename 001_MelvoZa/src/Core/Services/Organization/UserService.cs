@@ -93,7 +93,8 @@ namespace MelvoZa.Core.Services.Organization
         }
 
         /// <summary>
-        /// Writes the user with the given id and role, and the positions it holds.
+        /// Writes the user with the given id and role, and the positions it holds; without a main department, the
+        /// department of its main position is its main department.
         /// </summary>
         internal UserInfo CreateUser(string userId, UserRole role, string operatorId, UserCreateInfo info)
         {
@@ -124,7 +125,7 @@ namespace MelvoZa.Core.Services.Organization
                 PasswordLastChangeTime = DateTime.Now,
                 EnablePersonFolder = info.EnablePersonFolder,
                 MaxFolderSzie = info.MaxFolderSzie,
-                MainDepartmentId = info.MainDid,
+                MainDepartmentId = info.MainDid ?? (string.IsNullOrEmpty(info.MainPositionId) ? null : OrgServiceMgr.PositionService.GetPositionById(info.MainPositionId)?.DepartmentId),
                 MainPositionId = info.MainPositionId,
                 CreatorId = operatorId,
                 CreateTime = DateTime.Now
