@@ -21,6 +21,7 @@ namespace MelvoZa.Tests
         public const string BaseUrl = "http://127.0.0.1:80";
         public const string AdminAccount = "admin";
         public const string AdminPassword = "MelvoZa@2026";
+        public const string WeChatUrl = "http://127.0.0.1:18792";
         private static readonly string TestDatabase = Environment.GetEnvironmentVariable("MELVOZA_TEST_DATABASE") ?? "melvoza_test";
         private readonly List<Process> processes = new List<Process>();
         private readonly StringBuilder serverOutput = new StringBuilder();
@@ -30,6 +31,16 @@ namespace MelvoZa.Tests
         public string Root { get; private set; }
 
         public string ServerFolder { get; private set; }
+
+        /// <summary>
+        /// The folder where the mail stand-in (127.0.0.1:12525) keeps the mails it accepts.
+        /// </summary>
+        public string MailFolder { get; private set; }
+
+        /// <summary>
+        /// The folder where the push stand-in (GeTui, 127.0.0.1:18791) keeps the pushes it is sent.
+        /// </summary>
+        public string PushFolder { get; private set; }
 
         public string ConnectionString
         {
@@ -57,15 +68,27 @@ namespace MelvoZa.Tests
                 await command.ExecuteNonQueryAsync();
             }
 
+            // The thumbnails the server cached for the file ids of the database just dropped.
+            string thumbnailCache = Path.Combine(ServerFolder, "wwwroot", "external", "tempFileThumbnails");
+            if (Directory.Exists(thumbnailCache))
+            {
+                Directory.Delete(thumbnailCache, true);
+            }
+
             Start("dotnet", Path.Combine(Root, "stubs", "Elasticsearch", "bin", configuration, "net10.0", "ElasticsearchStandin.dll") + " --urls http://127.0.0.1:19200",
                 work, new Dictionary<string, string> { { "DataPath", Path.Combine(work, "search") } }, null);
             Start("dotnet", Path.Combine(Root, "stubs", "DatabaseInit", "bin", configuration, "net10.0", "DatabaseInitStandin.dll") + " --urls http://127.0.0.1:18785",
                 work, new Dictionary<string, string>(), null);
+            Start("dotnet", Path.Combine(Root, "stubs", "WeChat", "bin", configuration, "net10.0", "WeChatStandin.dll") + " --urls " + WeChatUrl,
+                work, new Dictionary<string, string>(), null);
             Start("dotnet", Path.Combine(ServerFolder, "MelvoZa.WebApiServer.dll"), ServerFolder, new Dictionary<string, string>
             {
+                { "WeChat__ApiUrl", WeChatUrl },
+                { "DingTalk__ApiUrl", WeChatUrl },
                 { "ConnectionStrings__MelvoZa", ConnectionString },
                 { "ElasticSearch__SearchUrl", "http://127.0.0.1:19200" },
                 { "PolicyApiUrl", "http://127.0.0.1:18785/notify" },
+                { "GeTuiUrl", "http://127.0.0.1:18791" },
                 { "StorageRoot", Path.Combine(work, "storage") },
             }, serverOutput);
             Start("dotnet", Path.Combine(Root, "stubs", "Converter", "bin", configuration, "net10.0", "ConverterStandin.dll"), work, new Dictionary<string, string>
@@ -73,6 +96,11 @@ namespace MelvoZa.Tests
                 { "ConnectionStrings__MelvoZa", ConnectionString },
                 { "StorageRoot", Path.Combine(work, "storage") },
             }, null);
+            MailFolder = Path.Combine(work, "mail");
+            Start("dotnet", Path.Combine(Root, "stubs", "Smtp", "bin", configuration, "net10.0", "SmtpStandin.dll") + " --Port 12525 --MailPath " + MailFolder, work, new Dictionary<string, string>(), null);
+            PushFolder = Path.Combine(work, "push");
+            Start("dotnet", Path.Combine(Root, "stubs", "GeTui", "bin", configuration, "net10.0", "GeTuiStandin.dll") + " --urls http://127.0.0.1:18791",
+                work, new Dictionary<string, string> { { "DataPath", PushFolder } }, null);
 
             Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(300) };
             DateTime deadline = DateTime.Now.AddMinutes(4);
@@ -83,7 +111,7 @@ namespace MelvoZa.Tests
                     await Client.GetAsync("/");
                     return;
                 }
-                catch (HttpRequestException) when (DateTime.Now < deadline && !processes[2].HasExited)
+                catch (HttpRequestException) when (DateTime.Now < deadline && !processes[3].HasExited)
                 {
                     await Task.Delay(1000);
                 }

@@ -12,9 +12,24 @@ namespace MelvoZa.Services
 {
     public partial class DocumentManagement : EDoc2ServiceBase, IDocumentManagement, IBaseManagement
     {
+        /// <summary>
+        /// The conversion of the version (of the file's current one when no version is named) for the platform, when
+        /// the user holds the required permission bits on the file.
+        /// </summary>
         public int GetFileConversion(string token, int fileId, int fileVerId, int atFileVerId, int requiredPerm, int browserPlatform, out IEDoc2FileConversion fileConversion)
         {
-            throw new NotImplementedException();
+            fileConversion = null;
+            if (fileId == 0 && GetFileVerById(fileVerId, out IEDoc2FileVer fileVer) == (int)EDocErrorCode.Success && fileVer != null)
+            {
+                fileId = fileVer.File_Id;
+            }
+            _instance.EDoc2FileManagement.CalculatePermission(token, fileId, out int permission);
+            if ((permission & requiredPerm) != requiredPerm)
+            {
+                return (int)EDocErrorCode.Unsuccessful;
+            }
+            fileConversion = _instance.ConversionManagement.GetFileConversion(fileId, fileVerId, browserPlatform);
+            return (int)EDocErrorCode.Success;
         }
 
         public string GetFileThumbnailByFileId(int fileId)
@@ -22,11 +37,6 @@ namespace MelvoZa.Services
             GetFileById(fileId, out IEDoc2File file);
             var task = file == null ? null : _instance.DataProviderManager.ThumbnailTaskDataProvider.SelectFirstOrDefault(t => t.FileVerId == file.FileLastVerId && t.State == 1);
             return task == null ? string.Empty : task.ThumbnailPath;
-        }
-
-        public int UndoCreateFileVer(string token, int fileVerId, int fileType)
-        {
-            throw new NotImplementedException();
         }
 
         /// <summary>
@@ -343,7 +353,7 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Creates, once, the top folders whose ids the program names: the company folder 1, the personal folders' 2, the attachments' 3,
-        /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is).
+        /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is), and the default list view.
         /// </summary>
         private void CreateTopFolders()
         {
@@ -362,6 +372,7 @@ namespace MelvoZa.Services
                 CreateTopFolder(TopAttachmentFolderId, "Attachment", 0);
                 CreateTopFolder(TopCompressedFolderId, "Compressed", 0);
                 CreateTopFolder(TopTeamFolderId, "Team", 0);
+                CreateDefaultDocView();
                 topFoldersCreated = true;
             }
         }
@@ -388,9 +399,12 @@ namespace MelvoZa.Services
             }
         }
 
+        /// <summary>
+        /// Adds the members' permissions on the folder (as the six-argument SetFolderPermissions does).
+        /// </summary>
         public int SetFolderPermissions(string token, int folderId, List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> entries)
         {
-            throw new NotImplementedException();
+            return SetFolderPermissions(token, folderId, entries, null, null, false);
         }
 
 
