@@ -9,5 +9,10 @@ namespace MelvoZa.WebApiServer.Common
         {
             return !string.IsNullOrEmpty(value);
         }
+
+        public static bool IsNullOrEmpty(this string value)
+        {
+            return string.IsNullOrEmpty(value);
+        }
     }
 }

@@ -1,23 +1,14 @@
 using log4net.Util;
 using MelvoZa.Api;
 using MelvoZa.Api.Document;
-using MelvoZa.Approval;
-using MelvoZa.Bpm;
 using MelvoZa.Common;
 using MelvoZa.Document;
-using MelvoZa.Distribute;
-using MelvoZa.Liteflow;
+using MelvoZa.Dto.Org;
 using MelvoZa.Mail;
 using MelvoZa.Organization;
 using MelvoZa.Package.Log;
-using MelvoZa.Schedule;
-using MelvoZa.Sms;
-using MelvoZa.System;
 using MelvoZa.Website;
-using MelvoZa.Website.app.controllers;
-using MelvoZa.Website.Core.TreeViews;
 using MelvoZa.Website.Core.Utils;
-using MelvoZa.Website.Core.IinkEditing;
 using MelvoZa.Website.Core.OnlineEditing;
 using MelvoZa.Website.Core.OnlineEditing.Models;
 using Microsoft.AspNetCore.Http;
@@ -26,7 +17,6 @@ using System;
 using System.IO;
 using System.Text.RegularExpressions;
 
-using MelvoZa.Website.Core.Controller;
 
 namespace MelvoZa.WebApiServer.Controllers
 {
