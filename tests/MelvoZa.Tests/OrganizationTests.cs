@@ -166,6 +166,80 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task IntegratedSignInTestTakesOnlyTheAccountsPassword()
+        {
+            await SetDefaultPasswordAsync();
+            string account = Unique("i");
+            await CreateUserAsync(account);
+
+            JsonElement right = await CallAsync("TestIntegrateAuth", ("json", "{\"account\":\"" + account + "\",\"password\":\"Start@2026\",\"template\":\"ad\"}"));
+            JsonElement wrong = await CallAsync("TestIntegrateAuth", ("json", "{\"account\":\"" + account + "\",\"password\":\"Wrong@2026\",\"template\":\"ad\"}"));
+
+            Assert.Equal(0, right.GetProperty("result").GetInt32());
+            Assert.Equal(1, wrong.GetProperty("result").GetInt32());
+            Assert.Equal("0", wrong.GetProperty("wrongCount").GetString());
+        }
+
+        [Fact]
+        public async Task FolderPermissionsOfALeavingUserAreCountedAndHandedToAnother()
+        {
+            int leaving = await CreateUserAsync(Unique("l"));
+            int heir = await CreateUserAsync(Unique("h"));
+            string token = await AdminTokenAsync();
+            JsonElement folder = await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", Unique("Handover")));
+            string folderId = folder.GetProperty("folder").GetProperty("id").GetInt32().ToString();
+            await server.WebCoreAsync("WebClient", "SetPermission", token, ("folderId", folderId), ("permTemplate", "0"), ("permission", $"1,{leaving},1,1,0,0,,,,0,0,0\n"));
+
+            JsonElement before = await CallAsync("GetFileAndFolderPermissionCount", ("identity", leaving.ToString()));
+            JsonElement handed = await CallAsync("RemoveFunAndObjPermissionsByUserId", ("identity", leaving.ToString()), ("newidentity", heir.ToString()));
+            JsonElement after = await CallAsync("GetFileAndFolderPermissionCount", ("identity", leaving.ToString()));
+            JsonElement heirs = await CallAsync("GetFileAndFolderPermissionCount", ("identity", heir.ToString()));
+            JsonElement unknown = await CallAsync("GetFileAndFolderPermissionCount", ("identity", "999999"));
+
+            Assert.Equal(1, before.GetProperty("countnum").GetInt32());
+            Assert.Equal(0, handed.GetProperty("result").GetInt32());
+            Assert.Equal(0, after.GetProperty("countnum").GetInt32());
+            Assert.Equal(1, heirs.GetProperty("countnum").GetInt32());
+            Assert.Equal(203, unknown.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task FolderPermissionReportNamesThePositionAboveAPosition()
+        {
+            JsonElement created = await CallAsync("InsertPosition", ("parentPositionId", TopPositionId.ToString()), ("name", "Auditor"), ("remark", ""));
+            int position = created.GetProperty("position").GetProperty("id").GetInt32();
+            string token = await AdminTokenAsync();
+            JsonElement folder = await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", Unique("Audit")));
+            string folderId = folder.GetProperty("folder").GetProperty("id").GetInt32().ToString();
+            await server.WebCoreAsync("WebClient", "SetPermission", token, ("folderId", folderId), ("permTemplate", "0"), ("permission", $"4,{position},1,1,0,0,,,,0,0,0\n"));
+
+            JsonElement report = await server.WebCoreAsync("RptUserPermManager", "GetAllFolderPermission", token, ("folderId", folderId));
+
+            JsonElement entry = Assert.Single(report.GetProperty("permissions").EnumerateArray(), p => p.GetProperty("memberType").GetInt32() == 4 && p.GetProperty("memberId").GetInt32() == position);
+            Assert.Equal(TopPositionId, entry.GetProperty("parentId").GetInt32());
+        }
+
+        [Fact]
+        public async Task FilesAUserMadeAreFoundByNameAndThePersonalFoldersListed()
+        {
+            string token = await AdminTokenAsync();
+            string name = Unique("found");
+            await server.UploadAsync(token, 1, name + ".txt", System.Text.Encoding.UTF8.GetBytes("found"));
+            string admin = (await server.ExecuteScalarAsync("SELECT IdentityId FROM UserModel WHERE Account = 'admin'")).ToString();
+            string user = await server.SignInNewUserAsync();
+            await server.WebCoreAsync("WebClient", "GetUserByTokenInPreview", user);
+            string account = (string)await server.ExecuteScalarAsync($"SELECT u.Account FROM UserModel u JOIN SignedInUserModel s ON s.UserId = u.ID WHERE s.Token = '{user}'");
+
+            JsonElement found = await CallAsync("GetFileBySerach", ("userId", admin), ("filename", name), ("pageNum", "1"), ("pageSize", "10"), ("sortType", "fileName"), ("sortDesc", "false"));
+            JsonElement folders = await CallAsync("GetAllPersonFolder", ("pageIndex", "1"), ("pageLength", "10000"));
+            JsonElement badPage = await CallAsync("GetAllPersonFolder", ("pageIndex", "0"), ("pageLength", "10"));
+
+            Assert.Equal(name + ".txt", Assert.Single(found.GetProperty("data").EnumerateArray()).GetProperty("fileName").GetString());
+            Assert.Contains(folders.GetProperty("result").EnumerateArray(), f => f.GetProperty("FolderName").GetString() == account);
+            Assert.Equal(4505, badPage.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
         public async Task ReadApiGivesTheChildDepartmentsAndPositions()
         {
             int department = await CreateDepartmentAsync(TopDepartmentId, "Read");
@@ -181,6 +255,8 @@ namespace MelvoZa.Tests
             Assert.Equal(child, found.GetProperty("IdentityId").GetInt32());
             Assert.Equal("Read", found.GetProperty("ParentName").GetString());
             Assert.Contains(positions.EnumerateArray(), p => p.GetProperty("IdentityId").GetInt32() == position);
+            JsonElement ofSeveral = await GetAsync($"/Api/PositionRead/GetChildPositionListByIdentityIds?token={token}&positionIds={TopPositionId},x");
+            Assert.Contains(ofSeveral.EnumerateArray(), p => p.GetProperty("IdentityId").GetInt32() == position);
         }
 
         [Fact]

@@ -17,6 +17,7 @@ namespace MelvoZa.FDFS
         NormalConv = 2,
         WorkFile = 1,
         Generate = 1,
+        Performance = 1,
         Original = 1,
         Source = 1,
         Local = 1,

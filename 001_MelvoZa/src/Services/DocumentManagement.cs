@@ -39,11 +39,6 @@ namespace MelvoZa.Services
             return task == null ? string.Empty : task.ThumbnailPath;
         }
 
-        public int UndoCreateFileVer(string token, int fileVerId, int fileType)
-        {
-            throw new NotImplementedException();
-        }
-
         /// <summary>
         /// The folder (null when there is none or it is deleted).
         /// </summary>
@@ -358,7 +353,7 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Creates, once, the top folders whose ids the program names: the company folder 1, the personal folders' 2, the attachments' 3,
-        /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is).
+        /// the decompressed archives' 6 and the teams' 7 (a folder that exists already is left as it is), and the default list view.
         /// </summary>
         private void CreateTopFolders()
         {
@@ -377,6 +372,7 @@ namespace MelvoZa.Services
                 CreateTopFolder(TopAttachmentFolderId, "Attachment", 0);
                 CreateTopFolder(TopCompressedFolderId, "Compressed", 0);
                 CreateTopFolder(TopTeamFolderId, "Team", 0);
+                CreateDefaultDocView();
                 topFoldersCreated = true;
             }
         }
@@ -403,9 +399,12 @@ namespace MelvoZa.Services
             }
         }
 
+        /// <summary>
+        /// Adds the members' permissions on the folder (as the six-argument SetFolderPermissions does).
+        /// </summary>
         public int SetFolderPermissions(string token, int folderId, List<MelvoZa.PermCtrl.DocPerm.IDocPermissionEntry> entries)
         {
-            throw new NotImplementedException();
+            return SetFolderPermissions(token, folderId, entries, null, null, false);
         }
 
 

@@ -58,6 +58,14 @@ namespace MelvoZa.Core.Services.Organization
             return OrgServiceMgr.DataProviderManager.PositionDataProvider.Query(p => p.Name.Contains(name)).Select(Map).ToList();
         }
 
+        /// <summary>
+        /// The first count of those SearchByName finds.
+        /// </summary>
+        public List<PositionInfo> SearchByName(string name, int count)
+        {
+            return SearchByName(name).Take(count).ToList();
+        }
+
         public PositionInfo Create(string operatorId, PositionCreateInfo info)
         {
             PositionModel parent = GetModel(info.ParentId);
@@ -339,9 +347,13 @@ namespace MelvoZa.Core.Services.Organization
             return info;
         }
 
+        /// <summary>
+        /// The position above the position; null for the top one or an unknown id.
+        /// </summary>
         public PositionInfo GetParentPositionByIdentityId(int identityId)
         {
-            throw new NotImplementedException();
+            PositionInfo position = GetPositionByIdentityId(identityId);
+            return string.IsNullOrEmpty(position?.ParentId) ? null : GetPositionById(position.ParentId);
         }
 
         public void DeletePositionById(string operatorId, string positionId)

@@ -263,6 +263,15 @@ namespace MelvoZa.Core.Services.Organization
         }
 
         /// <summary>
+        /// The user the token stands for; null when no user has signed in with it.
+        /// </summary>
+        public UserBasicInfo GetCurrentUserBasicInfo(string token)
+        {
+            int identityId = GetCurrentUserIdentityId(token);
+            return identityId == 0 ? null : GetUserBasicInfoByIdentityId(identityId);
+        }
+
+        /// <summary>
         /// Writes what the administrator changed of the user; the main department follows the main position
         /// when none is given.
         /// </summary>
@@ -670,7 +679,12 @@ namespace MelvoZa.Core.Services.Organization
         /// </summary>
         public PageResult<IList<UserInfoStrategy>> GetStrategyUserInfos(OrgQueryInfo queryInfo, int pageIndex, int pageSize)
         {
-            return PageAs(queryInfo, pageIndex, pageSize, (model, info) => new UserInfoStrategy { MaxFolderSzie = model.MaxFolderSzie });
+            return PageAs(queryInfo, pageIndex, pageSize, (model, info) => new UserInfoStrategy
+            {
+                MaxFolderSzie = model.MaxFolderSzie,
+                Share = GetStrategyFlag(model.ID, "IsShare") == (int)ShareFolderEnum.Enable,
+                outgoing = GetStrategyFlag(model.ID, "IsOutgoing") == (int)ShareFolderEnum.Enable
+            });
         }
 
         /// <summary>
