@@ -1,4 +1,3 @@
-using MelvoZa.SSO.Provider;
 using MelvoZa.Package.Log;
 using MelvoZa.Common;
 using MelvoZa.Api.Region;
@@ -13,8 +12,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using MelvoZa.Website.Core.Config;
-using MelvoZa.Website.Core.Controller;
 using MelvoZa.Website.Core.Utils;
 using MelvoZa.Swagger.Extensions;
 
