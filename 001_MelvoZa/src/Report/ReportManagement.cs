@@ -37,7 +37,7 @@ namespace MelvoZa.Report
         public int FolderPermission1(string token, int folderId, int permCateId, int recursive, string language, out string data)
         {
             data = null;
-            int result = Folders(token, folderId, recursive, false, out IEDoc2Folder top, out List<Tuple<int, string>> folders);
+            int result = Folders(token, folderId, recursive, false, out List<Tuple<int, string>> folders);
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
@@ -70,7 +70,7 @@ namespace MelvoZa.Report
         public int FolderPermission2(string token, int folderId, int recursive, string language, out string data)
         {
             data = null;
-            int result = Folders(token, folderId, recursive, true, out IEDoc2Folder top, out List<Tuple<int, string>> folders);
+            int result = Folders(token, folderId, recursive, true, out List<Tuple<int, string>> folders);
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
@@ -101,7 +101,7 @@ namespace MelvoZa.Report
         public int UserMenuPermission(string token, int folderId, int deptId, int permCateId, int recursive, int[] userIds, out string data, string language)
         {
             data = null;
-            int result = Folders(token, folderId, recursive, true, out IEDoc2Folder top, out List<Tuple<int, string>> folders);
+            int result = Folders(token, folderId, recursive, true, out List<Tuple<int, string>> folders);
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
@@ -200,10 +200,10 @@ namespace MelvoZa.Report
         /// The folder (if withTop) and the folders below it down to recursive levels, each with its path from the folder:
         /// "..\" and the folder's name, then the names below it.
         /// </summary>
-        private int Folders(string token, int folderId, int recursive, bool withTop, out IEDoc2Folder top, out List<Tuple<int, string>> folders)
+        private int Folders(string token, int folderId, int recursive, bool withTop, out List<Tuple<int, string>> folders)
         {
             folders = new List<Tuple<int, string>>();
-            int result = instance.DocumentManagement.GetFolderById(token, folderId, out top);
+            int result = instance.DocumentManagement.GetFolderById(token, folderId, out IEDoc2Folder top);
             if (result != (int)EDocErrorCode.Success || top == null)
             {
                 return result == (int)EDocErrorCode.Success ? EDoc2WebCode.DS_FolderNotFound : result;
@@ -214,7 +214,7 @@ namespace MelvoZa.Report
             {
                 folders.Add(Tuple.Create(top.FolderId, prefix));
             }
-            instance.EDoc2Managers.EDoc2FolderOperationManager.GetFolderChildsByDepth(folderId, Math.Max(1, recursive), out List<DmsFolderDataEntity> children);
+            instance.EDoc2Managers.EDoc2FolderOperationManager.GetFolderChildsByDepth(folderId, recursive, out List<DmsFolderDataEntity> children);
             foreach (DmsFolderDataEntity child in children)
             {
                 instance.EDoc2FolderManagement.GetFolderNamePath(child.FolderPath, out string path);
