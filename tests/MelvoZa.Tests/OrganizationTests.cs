@@ -204,6 +204,28 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task ALeavingUsersFolderPermissionGoesToWhoTakesOverAndTheAccountIsClosed()
+        {
+            int leaving = await CreateUserAsync(Unique("l"));
+            int heir = await CreateUserAsync(Unique("h"));
+            string token = await AdminTokenAsync();
+            await server.WebCoreAsync("DocPermissionManager", "CreatePermCategory", token, ("entryType", "1"), ("perm", "3"), ("permFolders", "3"), ("permFiles", "3"), ("permFileVers", "0"),
+                ("permFileAttachs", "0"), ("languageCode", "zh-cn"), ("permName", Unique("Editor")), ("permSummary", "undefined"), ("strCategory", ""));
+            JsonElement folder = await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", Unique("Leaving")));
+            string folderId = folder.GetProperty("folder").GetProperty("id").GetInt32().ToString();
+            await server.WebCoreAsync("WebClient", "SetPermission", token, ("folderId", folderId), ("permTemplate", "0"), ("permission", $"1,{leaving},1,1,0,0,,,,0,0,0\n"));
+
+            JsonElement information = await CallAsync("GetLogoutUserInformation", ("userId", leaving.ToString()));
+            JsonElement assigned = await CallAsync("UserAssignment", ("leavingUserId", leaving.ToString()), ("ndUserId", heir.ToString()), ("FolderId", folderId), ("isDelete", "false"));
+            JsonElement heirs = await CallAsync("GetFileAndFolderPermissionCount", ("identity", heir.ToString()));
+
+            Assert.Equal(1, information.GetProperty("documentCount").GetInt32());
+            Assert.Equal(0, assigned.GetProperty("Result").GetInt32());
+            Assert.Equal(1, heirs.GetProperty("countnum").GetInt32());
+            Assert.Equal(2, Convert.ToInt32(await server.ExecuteScalarAsync("SELECT Status FROM UserModel WHERE IdentityId = " + leaving)));
+        }
+
+        [Fact]
         public async Task FolderPermissionReportNamesThePositionAboveAPosition()
         {
             JsonElement created = await CallAsync("InsertPosition", ("parentPositionId", TopPositionId.ToString()), ("name", "Auditor"), ("remark", ""));
