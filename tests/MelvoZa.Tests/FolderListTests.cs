@@ -55,6 +55,23 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task TheTreeAndTheFileListAFoldersPermissionsWithTheUsersAccount()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folder, int[] files) = await FolderWithFilesAsync(admin, "Shared");
+            string other = await server.SignInNewUserAsync();
+            int userId = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT UserIdentityId FROM SignedInUserModel WHERE Token = '{other}'"));
+            await WebClientAsync(admin, "SetPermission", ("folderId", folder.ToString()), ("permTemplate", "0"), ("permission", $"1,{userId},1,{1 | 8 | 32},0,0,,,,0,0,0\n"));
+
+            JsonElement tree = await WebClientAsync(admin, "LoadChildren", ("fId", folder.ToString()), ("loadType", "8"));
+            JsonElement entry = Assert.Single(tree.GetProperty("permissions").EnumerateArray());
+            Assert.Equal((userId, 41), (entry.GetProperty("memberId").GetInt32(), entry.GetProperty("perm").GetInt32()));
+            Assert.EndsWith(")", entry.GetProperty("memberName").GetString());
+            JsonElement ofFile = await WebClientAsync(admin, "LoadFilePermission", ("fId", files[0].ToString()), ("loadType", "4"));
+            Assert.Contains(ofFile.GetProperty("hiddenPermissions").EnumerateArray().Concat(ofFile.GetProperty("filepermissions").EnumerateArray()), e => e.GetProperty("memberId").GetInt32() == userId);
+        }
+
+        [Fact]
         public async Task TheListOfGivenFoldersAndFilesFillsItsPageWithFoldersFirst()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
