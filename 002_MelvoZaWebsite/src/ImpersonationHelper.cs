@@ -39,11 +39,25 @@ namespace MelvoZa.Website
         }
 
         /// <summary>
-        /// A token of the user who sent the file by the mail of that code, and the file as the mail carries it.
+        /// A token of the user who sent the file by the mail of that code, and the file as the mail carries it (empty
+        /// when the mail has no such file or its links ran out).
         /// </summary>
         public static int ImpersonateMail(string code, int fileId, string ip, out string token, out MelvoZa.Mail.SendFileAttachment fileAttachment)
         {
-            throw new NotImplementedException();
+            token = string.Empty;
+            fileAttachment = null;
+            int result = WebsiteUtility.Instance.MailManagement.GetFileEmailInfoByCode(null, code, out MelvoZa.Mail.SendFileMailMessage mail);
+            if (mail == null || DateTime.Now.Date > mail.ExpiredTime.Date)
+            {
+                return mail == null ? result : (int)MelvoZa.Common.EDocErrorCode.InvalidArgument;
+            }
+            WebsiteUtility.Instance.MailManagement.GetSendFileAttachmentList(null, code, out System.Collections.Generic.List<MelvoZa.Mail.SendFileAttachment> attachments);
+            fileAttachment = attachments.Find(a => a.FileId == fileId);
+            if (fileAttachment == null)
+            {
+                return (int)MelvoZa.Common.EDocErrorCode.InvalidArgument;
+            }
+            return WebsiteUtility.Instance.OrgnizationManagement.Impersonate(mail.UserId, ip, MelvoZa.Common.ImpersonateHelper.GetAccessToken(), out token);
         }
 
         public static int UndoImpersonate(string token)

@@ -49,7 +49,7 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task AFileSentByLinkOpensWithTheMailedPasswordOnly()
+        public async Task AFileSentByLinkOpensWithTheMailedPasswordOnlyAndItsCodeOpensOnlyItsFile()
         {
             string token = await UseMailStandInAsync();
             int fileId = (await server.UploadAsync(token, 1, "link" + Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("x"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
@@ -64,6 +64,8 @@ namespace MelvoZa.Tests
             string password = Regex.Match(body, @":(\d{6})</div>").Groups[1].Value;
             Assert.Equal(1, (await CheckPasswordAsync(code, "000000" == password ? "111111" : "000000")).GetProperty("result").GetInt32());
             Assert.Equal(0, (await CheckPasswordAsync(code, password)).GetProperty("result").GetInt32());
+            Assert.Equal(fileId, (await server.WebCoreAsync("WebClient", "LoadMailFile", "", ("mailCode", code), ("fileId", fileId.ToString()))).GetProperty("file").GetProperty("id").GetInt32());
+            Assert.NotEqual(0, (await server.WebCoreAsync("WebClient", "LoadMailFile", "", ("mailCode", code), ("fileId", "99999999"))).GetProperty("result").GetInt32());
         }
 
         /// <summary>
