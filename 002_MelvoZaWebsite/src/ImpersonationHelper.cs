@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Document;
 
 namespace MelvoZa.Website
@@ -39,23 +41,23 @@ namespace MelvoZa.Website
         }
 
         /// <summary>
-        /// A token of the user who sent the file by the mail of that code, and the file as the mail carries it (empty
-        /// when the mail has no such file or its links ran out).
+        /// A token of the user who sent the file by the mail of that code, and the file as the mail carries it.
         /// </summary>
         public static int ImpersonateMail(string code, int fileId, string ip, out string token, out MelvoZa.Mail.SendFileAttachment fileAttachment)
         {
             token = string.Empty;
             fileAttachment = null;
             int result = WebsiteUtility.Instance.MailManagement.GetFileEmailInfoByCode(null, code, out MelvoZa.Mail.SendFileMailMessage mail);
-            if (mail == null || DateTime.Now.Date > mail.ExpiredTime.Date)
+            if (mail == null)
             {
-                return mail == null ? result : (int)MelvoZa.Common.EDocErrorCode.InvalidArgument;
+                return result;
             }
-            WebsiteUtility.Instance.MailManagement.GetSendFileAttachmentList(null, code, out System.Collections.Generic.List<MelvoZa.Mail.SendFileAttachment> attachments);
-            fileAttachment = attachments.Find(a => a.FileId == fileId);
-            if (fileAttachment == null)
+            WebsiteUtility.Instance.MailManagement.GetSendFileAttachmentList(null, code, out List<MelvoZa.Mail.SendFileAttachment> attachments);
+            fileAttachment = attachments.FirstOrDefault(a => a.FileId == fileId);
+            // Its links open until the end of the mail's expiry day, for the files it sent.
+            if (fileAttachment == null || mail.ExpiredTime.Date < DateTime.Today)
             {
-                return (int)MelvoZa.Common.EDocErrorCode.InvalidArgument;
+                return MelvoZa.Common.ErrorCode.Error_PermDenied;
             }
             return WebsiteUtility.Instance.OrgnizationManagement.Impersonate(mail.UserId, ip, MelvoZa.Common.ImpersonateHelper.GetAccessToken(), out token);
         }
