@@ -9,6 +9,6 @@ namespace MelvoZa.Website
 
         public const int PlatformPnone = 2;
 
-        public const int PlatformH5 = 3;
+        public const int PlatformH5 = 4;
     }
 }

@@ -229,7 +229,7 @@ namespace MelvoZa.Services
             {
                 case 1: return (int)ClientDevice.PC;
                 case 2: return (int)ClientDevice.Phone;
-                case 3: return (int)ClientDevice.H5;
+                case 4: return (int)ClientDevice.H5;
                 default: return 0;
             }
         }

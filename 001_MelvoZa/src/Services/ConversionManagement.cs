@@ -50,14 +50,21 @@ namespace MelvoZa.Services
             return (int)Common.EDocErrorCode.Success;
         }
 
+        /// <summary>
+        /// The version being edited online: the file's last one.
+        /// </summary>
         public int GetOnlineEditingFileVer(int operatorId, IEDoc2File file, out IEDoc2FileVer fileVer)
         {
-            throw new NotImplementedException();
+            return _instance.DocumentManagement.GetFileVerById(file.FileLastVerId, out fileVer);
         }
 
+        /// <summary>
+        /// The address of the region's editing server of the converter setting (null when the region has none).
+        /// </summary>
         public string GetCalcOnlineEditingUrl(int fileId, int configId, int regionId)
         {
-            throw new NotImplementedException();
+            return _instance.DataProviderManager.ConverterRegionPreviewUrlDataProvider
+                .SelectFirstOrDefault(u => u.RegionId == regionId && u.ConfigId == configId)?.PreviewerUrl;
         }
 
         /// <summary>

@@ -215,7 +215,7 @@ namespace MelvoZa.WebApiServer.Controllers
                     if (isExitsTempFile)
                     {
                         byte[] bytes = null;
-                        TempFileUtils.GetTempFileBytes(oosExtendInfo.Token, EDoc2EditType.DocOffice, currentFileVerId, ref bytes);
+                        TempFileUtils.GetTempFileBytes(oosExtendInfo.Token, EDoc2EditType.DocOffice, currentFileVerId, out bytes);
                         stream = new MemoryStream(bytes);
                     }
                     else

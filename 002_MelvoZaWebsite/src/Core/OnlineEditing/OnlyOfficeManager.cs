@@ -24,7 +24,7 @@ namespace MelvoZa.Website.Core.OnlineEditing
     /// <summary>
     /// OnlyOffice转换器
     /// </summary>
-    public class OnlyOfficeManager : OnlineManager
+    public partial class OnlyOfficeManager : OnlineManager
     {
         private const int CreateTypeOnlineEditing = 4;
         private const int CreateTypeOnlineEditingTimedTask = 5;
