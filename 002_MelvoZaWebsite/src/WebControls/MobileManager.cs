@@ -1,9 +1,3 @@
-using Jalravo.Portal.Platform.Core;
-using Jalravo.Portal.Platform.Core.Data;
-using Jalravo.Portal.Platform.Core.Data.Sql;
-using Jalravo.Portal.Platform.Core.Security.Cryptography;
-using Jalravo.Portal.Platform.Core.Web.Controls;
-using Jalravo.Portal.Platform.Core.Web.UI;
 using System;
 using System.IO;
 using System.Collections.Generic;
