@@ -1,14 +1,15 @@
 using System.Collections.Generic;
-using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Document;
+using MelvoZa.Team;
 
 namespace MelvoZa.Services
 {
     public partial class TeamManagement
     {
         /// <summary>
-        /// The folders of the teams in the folder (the teams' top folder) that the token's user is in, newest first.
+        /// The folders of the teams in a normal state directly in the folder (the teams' folder) that the token's user is
+        /// in, by team name, as the folder views show them, each with the user's permission on it.
         /// </summary>
         public int GetChildFolderList(string token, int folderId, out List<EDoc2FolderInfo> folders)
         {
@@ -16,9 +17,15 @@ namespace MelvoZa.Services
             int result = CurrentUserId(token, out int userId);
             if (result == (int)EDocErrorCode.Success)
             {
-                folders = TeamsOfUser(_instance, userId, folderId, null, true, 0, 1, out int total)
-                    .Select(t => _instance.DocumentManagement.GetFolderById(token, t.FolderId, out EDoc2FolderInfo folder) == (int)EDocErrorCode.Success ? folder : null)
-                    .Where(f => f != null).ToList();
+                folders = new List<EDoc2FolderInfo>();
+                foreach (TeamInfo team in TeamsOfUser(_instance, userId, folderId, "teamName", false, 0, 1, out int total))
+                {
+                    if (_instance.DocumentManagement.GetFolderById(token, team.FolderId, out EDoc2FolderInfo folder) == (int)EDocErrorCode.Success)
+                    {
+                        folder.Permission = team.Permission;
+                        folders.Add(folder);
+                    }
+                }
             }
             return result;
         }
