@@ -1,4 +1,3 @@
-using MelvoZa.SSO.Provider;
 using MelvoZa.Package.Log;
 using MelvoZa.Common;
 using MelvoZa.Api.Region;
@@ -13,8 +12,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using MelvoZa.Website.Core.Config;
-using MelvoZa.Website.Core.Controller;
 using MelvoZa.Website.Core.Utils;
 using MelvoZa.Swagger.Extensions;
 
@@ -218,7 +215,7 @@ namespace MelvoZa.WebApiServer.Controllers
                     if (isExitsTempFile)
                     {
                         byte[] bytes = null;
-                        TempFileUtils.GetTempFileBytes(oosExtendInfo.Token, EDoc2EditType.DocOffice, currentFileVerId, ref bytes);
+                        TempFileUtils.GetTempFileBytes(oosExtendInfo.Token, EDoc2EditType.DocOffice, currentFileVerId, out bytes);
                         stream = new MemoryStream(bytes);
                     }
                     else
