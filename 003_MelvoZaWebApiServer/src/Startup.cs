@@ -265,7 +265,7 @@ namespace MelvoZa.WebApiServer
 
                 //SDK文档需要授权SDK模块
                 bool issdk = (reqPath == "/doc" || reqPath == "/doc/");
-                bool issdkswagger = reqPath.Contains("/swagger");
+                bool issdkswagger = reqPath.Contains("/swagger", StringComparison.OrdinalIgnoreCase); // the Swaggers controller's routes too (routing ignores case)
 
                 if (!issdk && !issdkswagger && reqPath != "/doc/index.html" && reqPath != "/docs/index.html")
                 {

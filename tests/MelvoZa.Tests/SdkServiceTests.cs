@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -8,7 +9,7 @@ namespace MelvoZa.Tests
 {
     /// <summary>
     /// N4: the SDK service dispatcher (SdkService/InvokeApi) calls a website handler by namespace, class and method and
-    /// answers its result as JSON or XML.
+    /// answers its result as JSON or XML; the Swagger export of the SDK documentation needs the SDK licence.
     /// </summary>
     [Collection("server")]
     public class SdkServiceTests
@@ -28,6 +29,25 @@ namespace MelvoZa.Tests
             Assert.Equal(0, JsonDocument.Parse(await InvokeAsync("json", token)).RootElement.GetProperty("result").GetInt32());
             Assert.StartsWith("<root><result>0</result>", await InvokeAsync("xml", token));
             Assert.Equal(4, JsonDocument.Parse(await InvokeAsync("json", "wrong")).RootElement.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task SwaggerExportSendsOthersToSignInAndAnswersTheAdministratorUnlicensed()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            foreach (string path in new[] { "/Swaggers/Export?type=.docx&version=v1", "/Swaggers/ExportPage?version=v1" })
+            {
+                HttpResponseMessage anonymous = await server.Client.GetAsync(path);
+                Assert.Equal(HttpStatusCode.Redirect, anonymous.StatusCode);
+                Assert.Equal("/index.html", anonymous.Headers.Location.OriginalString);
+
+                var request = new HttpRequestMessage(HttpMethod.Get, path);
+                request.Headers.Add("Cookie", "token=" + token);
+                HttpResponseMessage admin = await server.Client.SendAsync(request);
+                Assert.Equal("text/html", admin.Content.Headers.ContentType.MediaType);
+                Assert.StartsWith("<script>window.location.href=", await admin.Content.ReadAsStringAsync());
+            }
         }
 
         private async Task<string> InvokeAsync(string outputType, string token)

@@ -3,7 +3,7 @@ namespace MelvoZa.AppService
     /// <summary>
     /// The file service of the SDK API, served as a controller by the dynamic modelling (api/services/File/...).
     /// </summary>
-    public class FileAppService
+    public class FileAppService : MelvoZa.ServiceProxy.IApplicationService
     {
     }
 }

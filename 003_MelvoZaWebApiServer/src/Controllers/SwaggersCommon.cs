@@ -6,7 +6,6 @@ using MelvoZa.DynamicService.Swagger;
 using MelvoZa.DynamicService.Swagger.Model;
 using MelvoZa.ServiceProxy.Files;
 using MelvoZa.Website;
-using MelvoZa.Website.Controllers;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;

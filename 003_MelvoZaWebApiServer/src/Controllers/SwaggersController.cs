@@ -14,7 +14,6 @@ using Swashbuckle.AspNetCore.SwaggerGen;
 using MelvoZa.AppService.Attr;
 using MelvoZa.AppService;
 using MelvoZa.ServiceProxy.Files;
-using MelvoZa.WebApiServerApi.Controllers;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using System.Net.Http;
 using MelvoZa.DynamicService.Swagger.Model;
