@@ -22,7 +22,7 @@ namespace MelvoZa.Website
         public static bool CanDisplayInList(this IDocPermCalculator calculator, int folderId, int userId, string folderPath)
         {
             string below = folderPath + "\\";
-            return Instance.DataProviderManager.DmsFolderDataProvider.Query(f => !f.IsDeleted && f.FolderPath.StartsWith(below))
+            return Instance.DataProviderManager.DmsFolderDataProvider.Query(f => !f.IsDeleted).Where(f => f.FolderPath.StartsWith(below))
                 .Any(f => (calculator.CalculateFolderPerm(f.FolderId, f.FolderPath, f.FolderCreateOperator, userId) & (int)DocPermission.PERM_DOC_READ) != 0);
         }
     }
