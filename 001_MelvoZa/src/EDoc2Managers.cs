@@ -3,7 +3,7 @@ namespace MelvoZa
     /// <summary>
     /// The lower-level managers that the managements share.
     /// </summary>
-    public class EDoc2Managers
+    public partial class EDoc2Managers
     {
         private readonly IEDoc2Instance instance;
 

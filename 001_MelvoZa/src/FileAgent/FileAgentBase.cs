@@ -52,6 +52,15 @@ namespace MelvoZa.FileAgent
             return Task.FromResult(stream);
         }
 
+        public Task<Stream> OpenWriteAsync(int storageId, string storagePath, long length)
+        {
+            string path = GetFullPath(storageId, storagePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            Stream stream = File.Create(path);
+            stream.SetLength(length);
+            return Task.FromResult(stream);
+        }
+
         public Task<bool> ExistsFileAsync(int storageId, string storagePath)
         {
             return Task.FromResult(File.Exists(GetFullPath(storageId, storagePath)));

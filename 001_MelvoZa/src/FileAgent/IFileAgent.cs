@@ -23,6 +23,11 @@ namespace MelvoZa.FileAgent
         /// </summary>
         Task<Stream> OpenWriteAsync(FAInput input);
 
+        /// <summary>
+        /// Creates (or replaces) a file of a storage by its path inside the storage, of the given length.
+        /// </summary>
+        Task<Stream> OpenWriteAsync(int storageId, string storagePath, long length);
+
         Task<bool> ExistsFileAsync(int storageId, string storagePath);
 
         Task<bool> DeleteFileAsync(int storageId, string storagePath);

@@ -1,4 +1,3 @@
-using MelvoZa.Api.Asynchronous;
 using MelvoZa.Api.Region;
 using MelvoZa.ESProvider.Dto;
 using MelvoZa.ESProvider.InWriter;
@@ -18,7 +17,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using MelvoZa.Aspose.Extract;
 using MelvoZa.FileAgent;
-using MelvoZa.Package.Cache.CacheItem;
 
 namespace MelvoZa.WebApiServer.Controllers
 {
@@ -199,15 +197,15 @@ namespace MelvoZa.WebApiServer.Controllers
                         .InWriterFavoriteChapterManager.GetByChapterId(chapterId);
                     if (iwFavoriteChapterDataEntity != null)
                     {
-                        fileVer = int.Parse(iwFileChapterDto.FileVerId);
-                        sort = iwFileChapterDto.Sort;
+                        fileVer = int.Parse(iwFavoriteChapterDataEntity.FileVerId);
+                        sort = iwFavoriteChapterDataEntity.Sort;
                     }
                 }
 
-                var fileStream = IwFileManager.Instance.GetFileStream(int.Parse(iwFileChapterDto.FileVerId));
+                var fileStream = IwFileManager.Instance.GetFileStream(fileVer);
                 fileStream.Position = 0;
                 var memoryStream =
-                    Aspose.Extract.IwAsposeUtil.GetPptByPageNum(fileStream, iwFileChapterDto.Sort, extname);
+                    Aspose.Extract.IwAsposeUtil.GetPptByPageNum(fileStream, sort, extname);
                 memoryStream.Position = 0;
                 using (Stream stream = fileAgent.OpenWriteAsync(0, fileName, memoryStream.Length).Result)
                 {
@@ -285,7 +283,7 @@ namespace MelvoZa.WebApiServer.Controllers
             string storageFileName = Path.Combine("external", "InWriterwindows", Path.GetFileName(filename));
             Stream knowledgeFileStream = null;
             long size = 0;
-            if (WebsiteUtility.Instance.SharedStorageProvider.ExistsStorgeFile(
+            if (WebsiteUtility.Instance.SharedStorageProvider.Exists(
                 storageFileName, Int64.Parse(timestamp)))
             {
                 knowledgeFileStream = WebsiteUtility.Instance.SharedStorageProvider.ReadFile(storageFileName,
