@@ -80,13 +80,21 @@ namespace MelvoZa.Services
         internal int GetPagedChildren(string token, int folderId, int childType, int pageNum, string sortField, bool sortDesc, int pageSize, ref int newPageSize, ref int pageCount, ref int totalCount, ref List<IEDoc2Folder> folders, ref List<IEDoc2File> files)
         {
             UserInfoOf(token, out int userId, out int result);
-            if (result == (int)EDocErrorCode.Success && GetFolderEntity(folderId) == null)
-            {
-                result = EDoc2WebCode.DS_FolderNotFound;
-            }
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
+            }
+            return GetPagedChildren(userId, folderId, childType, pageNum, sortField, sortDesc, pageSize, ref newPageSize, ref pageCount, ref totalCount, ref folders, ref files);
+        }
+
+        /// <summary>
+        /// As GetPagedChildren, for the user userId.
+        /// </summary>
+        internal int GetPagedChildren(int userId, int folderId, int childType, int pageNum, string sortField, bool sortDesc, int pageSize, ref int newPageSize, ref int pageCount, ref int totalCount, ref List<IEDoc2Folder> folders, ref List<IEDoc2File> files)
+        {
+            if (GetFolderEntity(folderId) == null)
+            {
+                return EDoc2WebCode.DS_FolderNotFound;
             }
             string sortName = (sortField ?? "name").Split(':').Last();
             List<Dictionary<string, object>> childFolders = childType == (int)ChildType.OnlyFile ? new List<Dictionary<string, object>>()
@@ -99,7 +107,7 @@ namespace MelvoZa.Services
             List<Dictionary<string, object>> page = Page(childFolders.Concat(childFiles).ToList(), pageNum, newPageSize);
             folders = page.Where(childFolders.Contains).Select(c => ToFolder(GetFolderEntity((int)c["id"]))).ToList();
             files = page.Where(childFiles.Contains).Select(c => ToFile(GetFileEntity((int)c["id"]))).ToList();
-            return result;
+            return (int)EDocErrorCode.Success;
         }
 
         /// <summary>

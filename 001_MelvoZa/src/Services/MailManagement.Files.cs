@@ -111,15 +111,24 @@ namespace MelvoZa.Services
             string body = "<p>" + WebUtility.HtmlEncode(remark) + "</p><p><a href='" + WebUtility.HtmlEncode(url) + "'>" + WebUtility.HtmlEncode(names) + "</a></p>"
                 + (authType == "2" ? "<p>" + WebUtility.HtmlEncode(password) + "</p>" : string.Empty)
                 + "<p>" + beginTime.ToString("yyyy-MM-dd HH:mm") + (endTime == DateTime.MinValue.Date ? string.Empty : " - " + endTime.ToString("yyyy-MM-dd HH:mm")) + "</p>";
+            return SendHtmlMail(sender.Name, (mailList ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries), sender.Name + ": " + names, body);
+        }
+
+        /// <summary>
+        /// Mails the HTML body to the addresses from the instance's mail server under the sender's name; Unsuccessful
+        /// when the mail can't be sent.
+        /// </summary>
+        private int SendHtmlMail(string senderName, IEnumerable<string> to, string subject, string body)
+        {
             InstanceConfigInfo config = _instance.InstanceConfiguration;
             var mail = new CommonMailSender(config.SendMailServerType, config.SmtpPort)
             {
                 Server = config.SmtpServer, UserName = config.SmtpUserName, Password = config.SmtpPassword, IsSSL = config.SmtpUseSSL, IsAuthentication = config.SmtpUseAuthentication,
-                From = new MailAddress(config.SmtpEmail.Trim(), sender.Name), Subject = sender.Name + ": " + names, IsBodyHtml = true, Body = body
+                From = new MailAddress(config.SmtpEmail.Trim(), senderName), Subject = subject, IsBodyHtml = true, Body = body
             };
-            foreach (string to in (mailList ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries))
+            foreach (string address in to)
             {
-                mail.To.Add(to);
+                mail.To.Add(address);
             }
             try
             {
@@ -127,7 +136,7 @@ namespace MelvoZa.Services
             }
             catch (Exception ex)
             {
-                LogManager.Error("SendLinkMail", ex.Message);
+                LogManager.Error("SendHtmlMail", ex.Message);
                 return (int)EDocErrorCode.Unsuccessful;
             }
             return (int)EDocErrorCode.Success;

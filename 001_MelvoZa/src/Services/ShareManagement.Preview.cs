@@ -1,4 +1,5 @@
-using System;
+using MelvoZa.Document;
+using MelvoZa.Dto.Org;
 
 namespace MelvoZa.Services
 {
@@ -14,9 +15,24 @@ namespace MelvoZa.Services
             return result;
         }
 
+        /// <summary>
+        /// Whether the signed-in user's security level reaches the file's (securityLevelId): its degree is as high or
+        /// higher. A file without a level matches; a user without one stands at degree 0.
+        /// </summary>
         public bool IsMatchSecStrategy(int securityLevelId, string token)
         {
-            throw new NotImplementedException();
+            _instance.DocumentManagement.GetSecLevelById(token, securityLevelId, out SecLevel fileLevel);
+            if (fileLevel == null)
+            {
+                return true;
+            }
+            _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
+            SecLevel userLevel = null;
+            if (user != null)
+            {
+                _instance.DocumentManagement.GetSecLevelById(token, user.SecLevel, out userLevel);
+            }
+            return (userLevel == null ? 0 : userLevel.SecLevelDegree) >= fileLevel.SecLevelDegree;
         }
     }
 }

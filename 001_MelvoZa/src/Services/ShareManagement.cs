@@ -96,8 +96,7 @@ namespace MelvoZa.Services
             {
                 return (int)EDocErrorCode.InvalidArgument;
             }
-            data.DmsShareDocDataProvider.Query(d => d.ShareId == shareId).ToList().ForEach(d => data.DmsShareDocDataProvider.Delete(d));
-            data.DmsShareMemberDataProvider.Query(m => m.ShareId == shareId).ToList().ForEach(m => data.DmsShareMemberDataProvider.Delete(m));
+            DeleteDocsAndMembers(shareId);
             data.DmsShareDataProvider.Delete(share);
             return (int)EDocErrorCode.Success;
         }
