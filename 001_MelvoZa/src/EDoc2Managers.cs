@@ -26,6 +26,7 @@ namespace MelvoZa
             MwProcessStrategyManager = new MwProcessStrategyManager(instance);
             EDoc2FileManager = new EDoc2FileManager(instance);
             EDoc2DocViewManager = new EDoc2DocViewManager(instance);
+            EDoc2FavoriteManager = new Favor.EDoc2FavoriteManager(instance);
         }
 
         public Report.ReportManagement ReportManagement { get; private set; }
@@ -57,6 +58,8 @@ namespace MelvoZa
         public EDoc2FileManager EDoc2FileManager { get; private set; }
 
         public EDoc2DocViewManager EDoc2DocViewManager { get; private set; }
+
+        public Favor.EDoc2FavoriteManager EDoc2FavoriteManager { get; private set; }
 
         public Data.DataProviderManager DataProviderManager
         {

@@ -9,7 +9,7 @@ namespace MelvoZa.Website
     /// Encryption of the values that preview addresses carry: DES (CBC, the key's first 8 bytes as key and IV),
     /// Base64 text.
     /// </summary>
-    public static class ConvertUtils
+    public static partial class ConvertUtils
     {
         public static string Encrypt(this string text, string key)
         {

@@ -352,6 +352,7 @@ namespace MelvoZa.Services
                 { "lastVerNumStr", file.FileLastVerNumStr },
                 { "remark", file.FileRemark },
                 { "securityLevel", file.SecurityLevelId },
+                { "securityLevelId", file.SecurityLevelId },
                 { "createTime", file.FileCreateTime },
                 { "creatorId", file.FileCreateOperator },
                 { "creatorName", file.FileCreateOperatorName },

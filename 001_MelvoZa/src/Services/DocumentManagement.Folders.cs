@@ -535,6 +535,7 @@ namespace MelvoZa.Services
                 { "maxFileSize", folder.FolderMaxFileSize },
                 { "forbiddenFileExtensions", folder.FolderForbiddenFileExtensions },
                 { "securityLevel", folder.SecurityLevelId },
+                { "securityLevelId", folder.SecurityLevelId },
                 { "childFolderCount", folder.FolderChildFoldersCount },
                 { "childFileCount", folder.FolderChildFilesCount },
                 { "createTime", folder.FolderCreateTime },

@@ -139,7 +139,8 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// One page of the folder's children (as GetFolderChildren) with the folder's security strategy: whether it is on,
-        /// whether its files open online only, and the outward policy of its encrypted files.
+        /// whether its files open online only, and the outward policy of its encrypted files; each child with the signed-in
+        /// user's permission on it ("permission") unless noCalcPerm asks not to work it out.
         /// </summary>
         public int GetFolderChildren(string token, int folderId, int docViewId, string argsXml, out IDocListInfo docList, bool noCalcPerm)
         {
@@ -150,6 +151,19 @@ namespace MelvoZa.Services
                 docList.SecurityEnable = strategy.Enabled;
                 docList.MustOnline = strategy.MustOnline;
                 docList.CiphertextOutwardPolicy = strategy.CiphertextOutwardPolicy;
+                foreach (Dictionary<string, object> child in docList.FoldersInfo.Concat(docList.FilesInfo).Where(c => !noCalcPerm))
+                {
+                    int permission;
+                    if (child.ContainsKey("fileType"))
+                    {
+                        GetFileUserPermission(token, (int)child["id"], out permission);
+                    }
+                    else
+                    {
+                        GetFolderUserPermission(token, (int)child["id"], out permission);
+                    }
+                    child["permission"] = permission;
+                }
             }
             return result;
         }

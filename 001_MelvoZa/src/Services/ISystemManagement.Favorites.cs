@@ -9,6 +9,8 @@ namespace MelvoZa.Services
 
         int GetFavoritesByParentId(string token, int fsId, int fvPermission, out List<IFavoriteEntity> favorites);
 
+        bool ExistFileFavor(string token, string fileId);
+
         bool ExistFileFavor(string token, string fileId, int parentId);
 
         bool ExistFolderFavor(string token, string folderId, int parentId);

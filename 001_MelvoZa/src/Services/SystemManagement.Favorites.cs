@@ -94,6 +94,11 @@ namespace MelvoZa.Services
             return ExistFavorite(token, EDoc2FavorateType.OpenBox, folderId, null);
         }
 
+        public bool ExistFileFavor(string token, string fileId)
+        {
+            return ExistFavorite(token, EDoc2FavorateType.OpenFile, fileId, null);
+        }
+
         public bool ExistFileFavor(string token, string fileId, int parentId)
         {
             return ExistFavorite(token, EDoc2FavorateType.OpenFile, fileId, parentId);

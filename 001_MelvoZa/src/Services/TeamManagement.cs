@@ -193,7 +193,7 @@ namespace MelvoZa.Services
         /// <summary>
         /// The state of a member who is in the team (TeamUserInfo.UserStatus); a member who left it has state 3.
         /// </summary>
-        private const int TeamUserInTeam = 1;
+        private const int TeamUserInTeam = (int)Team.TeamUserState.Enable;
 
         private DmsTeamUserDataEntity Member(int teamId, int userId)
         {

@@ -4,7 +4,6 @@ using System.Data;
 using System.Web;
 using MelvoZa;
 using MelvoZa.Dto.Org;
-using ZKWeb.System.Drawing;
 using Microsoft.AspNetCore.Http;
 using MelvoZa.Document;
 using MelvoZa.Share;
@@ -17,16 +16,8 @@ using MelvoZa.PermCtrl.DocPerm;
 using System.Collections;
 using System.Linq;
 using System.IO;
-using MelvoZa.Agent;
-using MelvoZa.IO;
-using MelvoZa.ShortUrl;
-using MelvoZa.Common.RabbitMQ;
-using MelvoZa.Agent.Enums;
 using MelvoZa.Team;
-using MelvoZa.Website.Utilities;
-using MelvoZa.Cache;
 using MelvoZa.Package.Log;
-using MelvoZa.Agent.ApiClass;
 
 #pragma warning disable 618 // Disable "obsolete" warnings
 
@@ -97,33 +88,33 @@ namespace MelvoZa.Website.WebControls
         {
             WebsiteUtility.Instance.EDoc2FolderManagement.CalculatePermission(token, folder.FolderId, out permissionValue);
             PermissionModel model = new PermissionModel();
-            if ((permissionValue & (int)DocPermissionMask.Share) == (int)DocPermissionMask.Share ||
-                (permissionValue & (int)DocPermissionMask.OutgoingPublish) == (int)DocPermissionMask.OutgoingPublish)
+            if ((permissionValue & (int)DocPermMask.Share) == (int)DocPermMask.Share ||
+                (permissionValue & (int)DocPermMask.OutgoingPublish) == (int)DocPermMask.OutgoingPublish)
             {
                 model.PermShare = true;
             }
 
-            if ((permissionValue & (int)DocPermissionMask.DownloadFile) == (int)DocPermissionMask.DownloadFile)
+            if ((permissionValue & (int)DocPermMask.DownloadFile) == (int)DocPermMask.DownloadFile)
             {
                 model.PermDownload = true;
             }
-            if ((permissionValue & (int)DocPermissionMask.DeleteComment) == (int)DocPermissionMask.DeleteComment)
+            if ((permissionValue & (int)DocPermMask.DeleteComment) == (int)DocPermMask.DeleteComment)
             {
                 model.PermDelComment = true;
             }
-            if ((permissionValue & (int)DocPermissionMask.UpdateFolder) == (int)DocPermissionMask.UpdateFolder)
+            if ((permissionValue & (int)DocPermMask.UpdateFolder) == (int)DocPermMask.UpdateFolder)
             {
                 model.PermUpdate = true;
             }
-            if ((permissionValue & (int)DocPermissionMask.DeleteFolder) == (int)DocPermissionMask.DeleteFolder)
+            if ((permissionValue & (int)DocPermMask.DeleteFolder) == (int)DocPermMask.DeleteFolder)
             {
                 model.PermDelete = true;
             }
-            if ((permissionValue & (int)DocPermissionMask.AddChildFolder) == (int)DocPermissionMask.AddChildFolder)
+            if ((permissionValue & (int)DocPermMask.AddChildFolder) == (int)DocPermMask.AddChildFolder)
             {
                 model.CreateFolder = true;
             }
-            if ((permissionValue & (int)DocPermissionMask.UpdateFolder) == (int)DocPermissionMask.UpdateFolder)
+            if ((permissionValue & (int)DocPermMask.UpdateFolder) == (int)DocPermMask.UpdateFolder)
             {
                 model.PermUploadFile = true;
             }
@@ -244,9 +235,9 @@ namespace MelvoZa.Website.WebControls
                     int favorType = ConvertUtils.ConvertObjectToInte32(arrTemp[1], 0);
 
                     if (favorType == 1)
-                        favorType = (int)FavorType.Folder;
+                        favorType = (int)EDoc2FavorateType.OpenBox;
                     else if (favorType == 2 || favorType == 32)
-                        favorType = (int)FavorType.File;
+                        favorType = (int)EDoc2FavorateType.OpenFile;
 
                     int fvId = 0;
                     int nResult = WebsiteUtility.Instance.SystemManagement.AddFavorite(WebsiteUtility.CurrentUserToken, arrTemp[2], favorType, arrTemp[0], out fvId);
@@ -273,7 +264,7 @@ namespace MelvoZa.Website.WebControls
             {
                 int memberId = int.Parse(p.Split(',').First());
                 int memberType = int.Parse(p.Split(',').Last());
-                string memberName = WebsiteUtility.Instance.OrgnizationManagement.GetMemberName(memberType, memberId);
+                string memberName = WebsiteUtility.Instance.OrgnizationManagement.GetMemberName(memberType, memberId, false);
                 members.Add(new EDoc2ShareMember() { MemberType = memberType, MemberId = memberId, MemberName = memberName });
             });
             return members;
@@ -460,7 +451,7 @@ namespace MelvoZa.Website.WebControls
                     else
                     if (state == 5)
                     {
-                        result["data"] = JsonHelper.SerializeObject(new KeyValuePair<int, string>(num, ids1));
+                        result["data"] = JsonHelper.JsonSerialize(new KeyValuePair<int, string>(num, ids1));
                     }
                 }
                 else
@@ -540,15 +531,15 @@ namespace MelvoZa.Website.WebControls
             List<EDoc2ShareDoc> docs = ToShareDoc(cObj.opfile);//共享对象
             string message = "";
             string publishPw = cObj.password;
-            int permDownload = (int)FilePublishPermission.Preview;
-            int permAccess = (int)FilePublishAccess.Anonymity;
+            int permDownload = (int)EnumPermission.Preview;
+            int permAccess = (int)PublishFileAuthType.DOC_PUBFILE_AUTHTYPE_NONE;
             if (cObj.password.Length > 0)
             {
-                permAccess = (int)FilePublishAccess.Password;
+                permAccess = (int)PublishFileAuthType.DOC_PUBFILE_AUTHTYPE_VERIRY_CODE;
             }
             if (cObj.permDownload)
             {
-                permDownload = (int)FilePublishPermission.Download;
+                permDownload = (int)EnumPermission.DownLoad;
             }
             //IIS应用程序根地址
             string strAppRootAddr = string.Empty;
@@ -558,7 +549,7 @@ namespace MelvoZa.Website.WebControls
             int expireType = 0;//日期类型
             string strShortUrl = "";
             List<int> entryIds = new List<int>();
-            int entryType = (int)DocumentEntryType.File;
+            int entryType = (int)EDoc2File.FileTypeEnum.File;
             if (docs[0].EntryType == 1)
             {
                 entryType = 1;
@@ -581,14 +572,14 @@ namespace MelvoZa.Website.WebControls
                 expireType = 0;//天数
                 if (entryType == 2)
                 {
-                    state = WebsiteUtility.Instance.DocumentManagement.CreateFilePublish(WebsiteUtility.CurrentUserToken, entryIds, cObj.time, message, publishPw, permDownload, permAccess, expireType, strAppRootAddr, ref strShortUrl);
+                    state = WebsiteUtility.Instance.DocumentManagement.CreateFilePublish(WebsiteUtility.CurrentUserToken, entryIds, cObj.time, message, publishPw, permDownload, permAccess, expireType, strAppRootAddr, -1, -1, out strShortUrl);
                 }
                 else
                 {
-                    state = WebsiteUtility.Instance.DocumentManagement.CreateFolderPublish(WebsiteUtility.CurrentUserToken, entryIds[0], cObj.time, message, publishPw, permDownload, needMail, account, accountPwd, permAccess, expireType, ref strShortUrl);
+                    state = WebsiteUtility.Instance.DocumentManagement.CreateFolderPublish(WebsiteUtility.CurrentUserToken, entryIds[0], cObj.time, message, publishPw, permDownload, needMail, account, accountPwd, permAccess, expireType, strAppRootAddr, -1, out strShortUrl);
                 }
                 string serverAddr;
-                WebsiteUtility.Instance.SystemManagement.RequireWebServerAddress(WebsiteUtility.CurrentUserToken, out serverAddr);
+                WebsiteUtility.Instance.SystemManagement.RequireDownloadServerAddress(WebsiteUtility.CurrentUserToken, out serverAddr);
                 if (serverAddr == null)
                 {
                     serverAddr = "";
@@ -635,21 +626,21 @@ namespace MelvoZa.Website.WebControls
                 {
                     int teamFolderId = int.Parse(curFolder.FolderPath.Split('\\')[1]);
                     TeamInfo teamInfo;
-                    int state = WebsiteUtility.Instance.TeamManagement.GetTeamInfoByFolderId(identityId, teamFolderId, out teamInfo);
+                    int state = WebsiteUtility.Instance.TeamManagement.GetTeamInfoByFolderId(teamFolderId, out teamInfo);
                     if (state != 0)
                     {
                         result["errorCode"] = state;
                         result["result"] = docModel;
                         return;
                     }
-                    if (teamInfo.TeamStatus != (int)TeamState.Enable)
+                    if (teamInfo.TeamStatus != (int)TeamStatusType.Normal)
                     {
                         result["errorCode"] = 4011;
                         result["result"] = docModel;
                         return;
                     }
                     TeamUserInfo teamUserInfo;
-                    WebsiteUtility.Instance.TeamManagement.GetTeamUserInfo(token, teamInfo.TeamId, identityId, out teamUserInfo);
+                    WebsiteUtility.Instance.TeamManagement.GetTeamUserInfo(token, identityId, teamInfo.TeamId, out teamUserInfo);
                     if (teamUserInfo == null || teamUserInfo.UserStatus != (int)TeamUserState.Enable)
                     {
                         result["errorCode"] = 4011;
@@ -673,7 +664,7 @@ namespace MelvoZa.Website.WebControls
                     CreateOperatorName = curFolder.FolderCreateOperatorName,
                     CreateTime = curFolder.FolderCreateTime,
                     CurSize = curFolder.FolderSize,
-                    Type = (int)FolderType.Normall,
+                    Type = (int)FolderType.Folder,
                     Path = curFolder.FolderPath,
                     NamePath = curFolderNamePath,
                     CanUpload = GetPermissionForFolder(token, curFolder, out permissionValue).PermUploadFile,
@@ -750,8 +741,8 @@ namespace MelvoZa.Website.WebControls
                     if (item.EDoc2ShareDocList != null && item.EDoc2ShareDocList.Count > 0)
                     {
                         int itemType = item.EDoc2ShareDocList[0].EntryType;
-                        if (itemType == (int)DocumentEntryType.Folder ||
-                            itemType == (int)DocumentEntryType.File)
+                        if (itemType == (int)EDoc2ShareDocEntryType.EDoc2Folder ||
+                            itemType == (int)EDoc2File.FileTypeEnum.File)
                         {
                             temp.FirstDocModel = CreateItemModel(
                                 token,
@@ -813,7 +804,7 @@ namespace MelvoZa.Website.WebControls
                                 if (shareManageModel.ItemsList.Count >= pageSize)
                                     break;//退出
                                 EDoc2ShareDoc doc = share.EDoc2ShareDocList[i];
-                                if (doc.EntryType == (int)DocumentEntryType.File)
+                                if (doc.EntryType == (int)EDoc2File.FileTypeEnum.File)
                                 {
                                     IEDoc2File file = null;
                                     WebsiteUtility.Instance.DocumentManagement.GetFileById(token, doc.EntryId, out file);
@@ -869,7 +860,7 @@ namespace MelvoZa.Website.WebControls
                     CreateOperatorName = edoc2Folder.FolderCreateOperatorName,
                     CreateTime = edoc2Folder.FolderCreateTime,
                     CurSize = edoc2Folder.FolderSize,
-                    Type = (int)FolderType.Normall,
+                    Type = (int)FolderType.Folder,
                     Path = edoc2Folder.FolderPath,
                     NamePath = currFolderName,
                 };
@@ -890,7 +881,7 @@ namespace MelvoZa.Website.WebControls
                 foreach (var folder in folderList)
                 {
                     int folderType = (int)folder.FolderType;
-                    if (folderType == (int)DocumentEntryType.Folder)
+                    if (folderType == (int)EDoc2ShareDocEntryType.EDoc2Folder)
                     {
                         var folderItemModel = CreateItemModel(
                             WebsiteUtility.CurrentUserToken,
@@ -916,8 +907,8 @@ namespace MelvoZa.Website.WebControls
                 foreach (var file in fileList)
                 {
                     int recFileType = (int)file.FileType;
-                    if (recFileType == (int)DocumentEntryType.File ||
-                        recFileType == (int)DocumentEntryType.FileSoftLink)
+                    if (recFileType == (int)EDoc2File.FileTypeEnum.File ||
+                        recFileType == (int)EDoc2File.FileTypeEnum.ShortCut)
                     {
                         var fileItemMddel = CreateItemModel(
                             WebsiteUtility.CurrentUserToken,
@@ -973,9 +964,9 @@ namespace MelvoZa.Website.WebControls
                     string[] arrTemp = item.Split(',');
                     int type = int.Parse(arrTemp[1]);
                     if (type == 1)
-                        type = (int)FavorType.Folder;
+                        type = (int)EDoc2FavorateType.OpenBox;
                     else if (type == 2 || type == 32)
-                        type = (int)FavorType.File;
+                        type = (int)EDoc2FavorateType.OpenFile;
                     WebsiteUtility.Instance.SystemManagement.DeleteFavoriteByIdType(strTokne, arrTemp[0], type.ToString());
                 }
                 result["result"] = 0;
@@ -1001,7 +992,7 @@ namespace MelvoZa.Website.WebControls
                 Type = nType,
                 IsDeleted = isDeleted
             };
-            if (item.Type == (int)DocumentEntryType.File && nCurVerId == 0)
+            if (item.Type == (int)EDoc2File.FileTypeEnum.File && nCurVerId == 0)
                 item.CurSize = lLastSize;
             if (objModifyTime != null && !string.IsNullOrEmpty(Convert.ToString(objModifyTime)))
             {
@@ -1018,28 +1009,28 @@ namespace MelvoZa.Website.WebControls
                 if (user != null)
                     item.ModifyOperatorName = user.Name;
             }
-            if (item.Type == (int)DocumentEntryType.FileSoftLink)
+            if (item.Type == (int)EDoc2File.FileTypeEnum.ShortCut)
             {
                 Dictionary<string, object> resutltDic = new Dictionary<string, object>();
                 WebsiteUtility.Instance.DocumentManagement.GetShortcut(item.Id, out resutltDic);
                 if (resutltDic["shortcut"] != null && resutltDic["shortcut"] is Dictionary<string, object>)
                 {
                     Dictionary<string, object> shortcut = resutltDic["shortcut"] as Dictionary<string, object>;
-                    if (Convert.ToString(shortcut["entryType"]) == ((int)DocumentEntryType.Folder).ToString())
+                    if (Convert.ToString(shortcut["entryType"]) == ((int)EDoc2ShareDocEntryType.EDoc2Folder).ToString())
                         item.ExtName = ".link_folder";
-                    else if (Convert.ToString(shortcut["entryType"]) == ((int)DocumentEntryType.File).ToString())
+                    else if (Convert.ToString(shortcut["entryType"]) == ((int)EDoc2File.FileTypeEnum.File).ToString())
                         item.ExtName = ".link_file";
                     item.ShortcutToId = Convert.ToInt32(shortcut["entryId"]);
                 }
             }
             int permissionValue = 0;
             bool isExistFavorite = false;
-            if (item.Type == (int)DocumentEntryType.File || item.Type == (int)DocumentEntryType.FileSoftLink)
+            if (item.Type == (int)EDoc2File.FileTypeEnum.File || item.Type == (int)EDoc2File.FileTypeEnum.ShortCut)
             {
                 WebsiteUtility.Instance.EDoc2FileManagement.CalculatePermission(strToken, item.Id, out permissionValue);
                 WebsiteUtility.Instance.EDoc2Managers.EDoc2FavoriteManager.ExistFileFavorite(WebsiteUtility.CurrentUser.IdentityId, item.Id, out isExistFavorite);
             }
-            else if (item.Type == (int)DocumentEntryType.Folder)
+            else if (item.Type == (int)EDoc2ShareDocEntryType.EDoc2Folder)
             {
                 WebsiteUtility.Instance.EDoc2FolderManagement.CalculatePermission(strToken, item.Id, out permissionValue);
                 WebsiteUtility.Instance.EDoc2Managers.EDoc2FavoriteManager.ExistFolderFavorite(WebsiteUtility.CurrentUser.IdentityId, item.Id, out isExistFavorite);
@@ -1057,12 +1048,12 @@ namespace MelvoZa.Website.WebControls
             {
                 return null;
             }
-            if (nType == (int)FavorType.Folder)
+            if (nType == (int)EDoc2FavorateType.OpenBox)
             {
                 IEDoc2Folder folder = null;
                 WebsiteUtility.Instance.DocumentManagement.GetFolderById(strToken, nId, out folder);
                 if (folder != null &&
-                    folder.FolderType == (int)DocumentEntryType.Folder)
+                    folder.FolderType == (int)EDoc2ShareDocEntryType.EDoc2Folder)
                 {
                     model = CreateItemsModel(strToken, folder.FolderId, folder.FolderName, folder.FolderModifyOperator,
                         "", folder.FolderModifyTime, -1, -1, -1, "",
@@ -1072,14 +1063,14 @@ namespace MelvoZa.Website.WebControls
                     model.Path = folder.FolderPath;
                 }
             }
-            else if (nType == (int)FavorType.File)
+            else if (nType == (int)EDoc2FavorateType.OpenFile)
             {
                 IEDoc2File file = null;
                 WebsiteUtility.Instance.DocumentManagement.GetFileById(strToken, nId, out file);
                 if (file != null)
                 {
-                    if (file.FileType == (int)DocumentEntryType.File ||
-                        file.FileType == (int)DocumentEntryType.FileSoftLink)
+                    if (file.FileType == (int)EDoc2File.FileTypeEnum.File ||
+                        file.FileType == (int)EDoc2File.FileTypeEnum.ShortCut)
                     {
                         model = CreateItemsModel(strToken, file.FileId, file.FileName,
                             file.FileModifyOperator, "", file.FileModifyTime, file.FileCurVerId,
@@ -1111,10 +1102,10 @@ namespace MelvoZa.Website.WebControls
                         WebsiteUtility.Instance.SystemManagement.GetTopFavorites(strToken, out listDic);
                         //img item
                         foreach (var fcdItem in from fcdItem in listDic
-                                                where Convert.ToString(fcdItem["fvType"]) == ((int)DocumentEntryType.Folder).ToString()
+                                                where Convert.ToString(fcdItem["fvType"]) == ((int)EDoc2ShareDocEntryType.EDoc2Folder).ToString()
                                                 select fcdItem)
                         {
-                            IFavoriteEntity result_ = new FavoriteEntity()
+                            IFavoriteEntity result_ = new MelvoZa.Data.DataEntities.DmsFavoriteDataEntity()
                             {
                                 FvData = Convert.ToString(fcdItem["fvData"]),
                                 FvName = Convert.ToString(fcdItem["fvName"]),
@@ -1125,15 +1116,15 @@ namespace MelvoZa.Website.WebControls
                         }
                         //file and folder
                         var list = from fcdItem in listDic
-                                   where Convert.ToString(fcdItem["fvType"]) != ((int)DocumentEntryType.Folder).ToString()
+                                   where Convert.ToString(fcdItem["fvType"]) != ((int)EDoc2ShareDocEntryType.EDoc2Folder).ToString()
                                    orderby fcdItem["fvType"] descending
                                    select fcdItem;
                         DateTime nowDate = DateTime.Now;
                         foreach (var fcdItem in list)
                         {
                             var fvType = (int)fcdItem["fvType"];
-                            if (fvType == (int)FavorType.File ||
-                                fvType == (int)FavorType.Folder)
+                            if (fvType == (int)EDoc2FavorateType.OpenFile ||
+                                fvType == (int)EDoc2FavorateType.OpenBox)
                             {
                                 ItemsModel itemModel = GetItemsModelById(strToken,
                             int.Parse(fcdItem["fvData"].ToString()), fvType, nowDate);
@@ -1242,7 +1233,7 @@ namespace MelvoZa.Website.WebControls
                     CreateOperatorName = curFolder.FolderCreateOperatorName,
                     CreateTime = curFolder.FolderCreateTime,
                     CurSize = curFolder.FolderSize,
-                    Type = (int)FolderType.Normall,
+                    Type = (int)FolderType.Folder,
                     Path = curFolder.FolderPath,
                     NamePath = curFolderNamePath
                 };
@@ -1260,7 +1251,7 @@ namespace MelvoZa.Website.WebControls
                 foreach (IDictionary<string, object> fcdItem in folderDocListInfo.FoldersInfo)
                 {
                     int itemType = Convert.ToInt32(fcdItem["folderType"]);
-                    if (itemType == (int)DocumentEntryType.Folder)
+                    if (itemType == (int)EDoc2ShareDocEntryType.EDoc2Folder)
                     {
                         int folderId = Convert.ToInt32(fcdItem["id"]);
                         string folderName = Convert.ToString(fcdItem["name"]);
@@ -1279,8 +1270,8 @@ namespace MelvoZa.Website.WebControls
                 foreach (IDictionary<string, object> fcdItem in folderDocListInfo.FilesInfo)
                 {
                     int fileType = Convert.ToInt32(fcdItem["fileType"]);
-                    if (fileType == (int)DocumentEntryType.File ||
-                            fileType == (int)DocumentEntryType.FileSoftLink)
+                    if (fileType == (int)EDoc2File.FileTypeEnum.File ||
+                            fileType == (int)EDoc2File.FileTypeEnum.ShortCut)
                     {
                         int fileID = Convert.ToInt32(fcdItem["id"]);
                         string fileName = Convert.ToString(fcdItem["name"]);
@@ -1338,11 +1329,11 @@ namespace MelvoZa.Website.WebControls
         {
             List<PermCategory> permCategories;
             string lang = WebsiteUtility.CurUserLanguage;
-            int code = WebsiteUtility.Instance.DocumentManagement.GetPermCategoryList(WebsiteUtility.CurrentUserToken, (int)DocumentEntryType.Folder, lang, out permCategories);
-            if (code == (int)ResultCode.Successful)
+            int code = WebsiteUtility.Instance.DocumentManagement.GetPermCategoryList(WebsiteUtility.CurrentUserToken, (int)EDoc2ShareDocEntryType.EDoc2Folder, lang, out permCategories);
+            if (code == (int)EDocErrorCode.Success)
                 result["folderPermCategories"] = permCategories;
-            code = WebsiteUtility.Instance.DocumentManagement.GetPermCategoryList(WebsiteUtility.CurrentUserToken, (int)DocumentEntryType.File, lang, out permCategories);
-            if (code == (int)ResultCode.Successful)
+            code = WebsiteUtility.Instance.DocumentManagement.GetPermCategoryList(WebsiteUtility.CurrentUserToken, (int)EDoc2File.FileTypeEnum.File, lang, out permCategories);
+            if (code == (int)EDocErrorCode.Success)
                 result["filePermCategories"] = permCategories;
             result["result"] = code;
         }
@@ -1393,7 +1384,7 @@ namespace MelvoZa.Website.WebControls
                 {
                     Dictionary<string, object> dicItem = item as Dictionary<string, object>;
                     int docType = System.Convert.ToInt32(dicItem["DocType"]);
-                    if (docType == (int)DocumentEntryType.File || docType == (int)DocumentEntryType.FileSoftLink)
+                    if (docType == (int)EDoc2File.FileTypeEnum.File || docType == (int)EDoc2File.FileTypeEnum.ShortCut)
                     {//文件
                         var model = CreateItemModel(strToken,
                             System.Convert.ToInt32(dicItem["Id"]),
@@ -1454,7 +1445,7 @@ namespace MelvoZa.Website.WebControls
             int resultCode = 0;
             strCondition = GetCondition(searchArea, searchField, blLike, strSearchFolderId, keyWord);
             IDocListInfo outDocListInfo = null;
-            resultCode = WebsiteUtility.Instance.SearchManagement.FileSearch(WebsiteUtility.CurrentUserToken, strCondition, searchType, strGetListArgs, startNum, resultCount, out realEnd, out outDocListInfo, "File");
+            resultCode = WebsiteUtility.Instance.SearchManagement.FileSearch(WebsiteUtility.CurrentUserToken, strCondition, searchType, strGetListArgs, startNum, resultCount, ref realEnd, ref outDocListInfo, "File");
             if (outDocListInfo != null && outDocListInfo.Settings != null && ((Dictionary<string, object>)outDocListInfo.Settings).ContainsKey("endNum"))
             {
                 realEnd = int.Parse(((Dictionary<string, object>)outDocListInfo.Settings)["endNum"].ToString());
@@ -1625,7 +1616,7 @@ namespace MelvoZa.Website.WebControls
                     foreach (var fcdItem in outDocListInfo.FoldersInfo)
                     {
                         int itemType = System.Convert.ToInt32(fcdItem["folderType"]);
-                        if (System.Convert.ToInt32(fcdItem["folderType"]) == (int)DocumentEntryType.Folder)
+                        if (System.Convert.ToInt32(fcdItem["folderType"]) == (int)EDoc2ShareDocEntryType.EDoc2Folder)
                         {
                             var model = CreateItemModel(WebsiteUtility.CurrentUserToken,
                                 System.Convert.ToInt32(fcdItem["id"]),
@@ -1658,7 +1649,7 @@ namespace MelvoZa.Website.WebControls
                     foreach (var fcdItem in outDocListInfo.FilesInfo)
                     {
                         int nFileType = System.Convert.ToInt32(fcdItem["fileType"]);
-                        if (nFileType == (int)DocumentEntryType.File || nFileType == (int)DocumentEntryType.FileSoftLink)
+                        if (nFileType == (int)EDoc2File.FileTypeEnum.File || nFileType == (int)EDoc2File.FileTypeEnum.ShortCut)
                         {
                             var model = CreateItemModel(WebsiteUtility.CurrentUserToken,
                                 System.Convert.ToInt32(fcdItem["id"]),
@@ -1682,7 +1673,7 @@ namespace MelvoZa.Website.WebControls
                             model.IsFavour = isExistFavorite;
 
                             //update: 查询共享权限
-                            if (nFileType == (int)DocumentEntryType.FileSoftLink)
+                            if (nFileType == (int)EDoc2File.FileTypeEnum.ShortCut)
                             {
                                 int entryPermission = 0;
                                 object objShortcut;
@@ -1736,25 +1727,25 @@ namespace MelvoZa.Website.WebControls
             var isCanChain = false;
             var isCanOutpublish = false;
 
-            if ((perm & (int)DocumentPermission.ModifyProperty).Equals((int)DocumentPermission.ModifyProperty) ||
-                (perm & (int)DocumentPermission.ViewEntry).Equals((int)DocumentPermission.ViewEntry))
+            if ((perm & (int)DocPermission.ModifyProperty).Equals((int)DocPermission.ModifyProperty) ||
+                (perm & (int)DocPermission.ViewEntry).Equals((int)DocPermission.ViewEntry))
             {
                 isAddFavorite = true;
             }
 
-            if ((perm & (int)DocumentPermission.ModifyProperty).Equals((int)DocumentPermission.ModifyProperty) ||
-                (perm & (int)DocumentPermission.ViewEntry).Equals((int)DocumentPermission.ViewEntry))
+            if ((perm & (int)DocPermission.ModifyProperty).Equals((int)DocPermission.ModifyProperty) ||
+                (perm & (int)DocPermission.ViewEntry).Equals((int)DocPermission.ViewEntry))
             {
                 isCanChain = true;
             }
 
-            if ((perm & (int)DocumentPermission.Share).Equals((int)DocumentPermission.Share))
+            if ((perm & (int)DocPermission.Share).Equals((int)DocPermission.Share))
             {
                 isCanShare = true;
             }
 
-            if ((perm & (int)DocPermissionMask.Share).Equals((int)DocPermissionMask.Share) ||
-                (perm & (int)DocPermissionMask.OutgoingPublish).Equals((int)DocPermissionMask.OutgoingPublish))
+            if ((perm & (int)DocPermMask.Share).Equals((int)DocPermMask.Share) ||
+                (perm & (int)DocPermMask.OutgoingPublish).Equals((int)DocPermMask.OutgoingPublish))
             {
                 isCanOutpublish = true;
             }
@@ -1795,28 +1786,28 @@ namespace MelvoZa.Website.WebControls
                     model.ModifyOperatorName = user.Name;
             }
 
-            if (model.Type == (int)DocumentEntryType.File && nCurVerId == 0)
+            if (model.Type == (int)EDoc2File.FileTypeEnum.File && nCurVerId == 0)
                 model.CurSize = lLastSize;
             if (objModifyTime != null && !string.IsNullOrEmpty(Convert.ToString(objModifyTime)))
             {
                 model.ModifyTime = Convert.ToDateTime(objModifyTime);
                 if (dtmNowDate != null)
-                    model.ModifyInterval = MelvoZa.Common.ConvertUtils.GetDateInterval(model.ModifyTime, (DateTime)dtmNowDate);
+                    model.ModifyInterval = ConvertUtils.GetDateInterval(model.ModifyTime, (DateTime)dtmNowDate);
             }
-            model.CurSizeStr = ConvertUtils.GetFileSizeByBSize(model.CurSize);
-            if (!string.IsNullOrEmpty(model.Name) && model.Type == (int)DocumentEntryType.File && model.Name.LastIndexOf('.') > 0)
+            model.CurSizeStr = CommonFunctions.DisposeFileSize(model.CurSize);
+            if (!string.IsNullOrEmpty(model.Name) && model.Type == (int)EDoc2File.FileTypeEnum.File && model.Name.LastIndexOf('.') > 0)
                 model.ExtName = System.IO.Path.GetExtension(model.Name).ToLower();
 
-            if (model.Type == (int)DocumentEntryType.FileSoftLink)
+            if (model.Type == (int)EDoc2File.FileTypeEnum.ShortCut)
             {
                 Dictionary<string, object> resutltDic = new System.Collections.Generic.Dictionary<string, object>();
                 WebsiteUtility.Instance.DocumentManagement.GetShortcut(model.Id, out resutltDic);
                 if (resutltDic["shortcut"] != null && resutltDic["shortcut"] is Dictionary<string, object>)
                 {
                     Dictionary<string, object> shortcut = resutltDic["shortcut"] as Dictionary<string, object>;
-                    if (Convert.ToString(shortcut["entryType"]) == ((int)DocumentEntryType.Folder).ToString())
+                    if (Convert.ToString(shortcut["entryType"]) == ((int)EDoc2ShareDocEntryType.EDoc2Folder).ToString())
                         model.ExtName = ".link_folder";
-                    else if (Convert.ToString(shortcut["entryType"]) == ((int)DocumentEntryType.File).ToString())
+                    else if (Convert.ToString(shortcut["entryType"]) == ((int)EDoc2File.FileTypeEnum.File).ToString())
                         model.ExtName = ".link_file";
                     model.ShortcutToId = Convert.ToInt32(shortcut["entryId"]);
                 }
@@ -1828,7 +1819,7 @@ namespace MelvoZa.Website.WebControls
         protected void GetFileById(Dictionary<string, object> result)
         {
             ItemModel modelReturn = null;
-            int fileId = ConvertUtils.ConvertObjectToInte32(this.PageHelper.GetRequestValue("fileId"), -1);
+            int fileId = ConvertUtils.ConvertObjectToInte32(PageHelper.GetRequestValue("fileId"), -1);
             if (fileId < 0)
             {
                 result["errorCode"] = 1;
