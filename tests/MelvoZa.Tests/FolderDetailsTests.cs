@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
@@ -8,8 +10,9 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// The folder and file details handlers (WebClient.10, WebClient_MelvoZa_Document): folder settings, security
-    /// strategies, expirations, archive conditions, shortcuts, inner links, index sites, the user operation report.
+    /// The folder and file details handlers (WebClient.10, WebClient_MelvoZa_Document, WebClient.Form): folder settings,
+    /// security strategies, expirations, archive conditions, shortcuts, inner links, index sites, the user operation
+    /// report, PDF attachments, the file-exchange agent's zip packages.
     /// </summary>
     [Collection("server")]
     public class FolderDetailsTests
@@ -276,6 +279,47 @@ namespace MelvoZa.Tests
 
             await CallAsync(token, "DeleteFileTagByTagName", ("tagName", tag));
             Assert.DoesNotContain(tag, (await CallAsync(token, "GetCurrentUserTagList")).GetProperty("tags").EnumerateArray().Select(t => t.GetString()));
+        }
+
+        [Fact]
+        public async Task PdfOfAFileIsAttachedToItAndAMissingFileIsRefused()
+        {
+            string token = await SignInAsync();
+            int file = (await server.UploadAsync(token, await CreateFolderAsync(token, 1), "minutes.rtf", Encoding.ASCII.GetBytes(@"{\rtf1\ansi Minutes of the meeting\par}")))
+                .GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            Assert.Equal(0, (await CallAsync(token, "GeneratePdfAttachment", ("fileId", file.ToString()))).GetProperty("result").GetInt32());
+
+            JsonElement attached = (await CallAsync(token, "GetAttachFile", ("fileId", file.ToString()), ("currentPage", "1"), ("pageSize", "10"))).GetProperty("attachFile").EnumerateArray().Single();
+            Assert.Equal("minutes.pdf", attached.GetProperty("name").GetString());
+            Assert.Equal("%PDF", Encoding.ASCII.GetString(await server.DownloadAsync(token, attached.GetProperty("id").GetInt32()), 0, 4));
+            Assert.Equal(701, (await CallAsync(token, "GeneratePdfAttachment", ("fileId", "999999"))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task ZipPackageOfFilesAndFoldersIsPutInTheAgentsFolderAndAMissingFileMakesNone()
+        {
+            string token = await SignInAsync();
+            string agentFolder = Path.Combine(Path.GetTempPath(), "fex-" + Guid.NewGuid().ToString("N"));
+            int folder = await CreateFolderAsync(token, 1);
+            int inner = await CreateFolderAsync(token, folder);
+            await UploadAsync(token, inner, "inner.txt");
+            int file = await UploadAsync(token, 1, "outer " + Guid.NewGuid().ToString("N") + ".txt");
+            Assert.Equal(0, (await CallAsync(token, "FexAgentFileSave", ("path", agentFolder))).GetProperty("result").GetInt32());
+
+            JsonElement zipped = await CallAsync(token, "ZipFileOrFolder", ("strJson", $"{{\"FileIds\":[{file}],\"FolderIds\":[{folder}],\"ZipName\":\"package.zip\"}}"));
+            JsonElement missing = await CallAsync(token, "ZipFileOrFolder", ("strJson", "{\"FileIds\":[999999],\"ZipName\":\"missing.zip\"}"));
+
+            Assert.Equal(0, zipped.GetProperty("result").GetInt32());
+            using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(agentFolder, "package.zip")))
+            {
+                ZipArchiveEntry innerEntry = zip.Entries.Single(e => e.FullName.EndsWith("/inner.txt"));
+                Assert.Equal(3, innerEntry.FullName.Split('/').Length);
+                Assert.Equal("inner.txt", new StreamReader(innerEntry.Open()).ReadToEnd());
+                Assert.Contains(zip.Entries, e => e.FullName.StartsWith("outer "));
+            }
+            Assert.Equal(701, missing.GetProperty("result").GetInt32());
+            Assert.False(File.Exists(Path.Combine(agentFolder, "missing.zip")));
         }
 
         private async Task<int> AdminRowAsync(string token, string column)

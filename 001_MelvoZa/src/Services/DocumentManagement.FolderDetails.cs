@@ -300,10 +300,5 @@ namespace MelvoZa.Services
             }
             return (int)EDocErrorCode.Unsuccessful;
         }
-
-        public int GeneratePdfAttachment(string token, int fileId)
-        {
-            throw new NotImplementedException();
-        }
     }
 }

@@ -406,17 +406,5 @@ namespace MelvoZa.Services
         {
             return SetFolderPermissions(token, folderId, entries, null, null, false);
         }
-
-
-
-        public int ZipFileOrFolder(string token, string strJson, FexAgentInfo fexAgentInfo)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int FexAgentFileSave(string path)
-        {
-            throw new NotImplementedException();
-        }
     }
 }
