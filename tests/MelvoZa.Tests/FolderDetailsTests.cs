@@ -297,13 +297,14 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task ZipPackageOfFilesAndFoldersIsPutInTheAgentsFolderAndAMissingFileMakesNone()
+        public async Task ZipPackageOfFilesAndFoldersButNotShortcutsIsPutInTheAgentsFolderAndAMissingFileMakesNone()
         {
             string token = await SignInAsync();
             string agentFolder = Path.Combine(Path.GetTempPath(), "fex-" + Guid.NewGuid().ToString("N"));
             int folder = await CreateFolderAsync(token, 1);
             int inner = await CreateFolderAsync(token, folder);
             await UploadAsync(token, inner, "inner.txt");
+            await CallAsync(token, "CreateShortcut", ("parentId", inner.ToString()), ("name", "to company"), ("entryId", "1"), ("entryType", "1"));
             int file = await UploadAsync(token, 1, "outer " + Guid.NewGuid().ToString("N") + ".txt");
             Assert.Equal(0, (await CallAsync(token, "FexAgentFileSave", ("path", agentFolder))).GetProperty("result").GetInt32());
 
@@ -317,6 +318,7 @@ namespace MelvoZa.Tests
                 Assert.Equal(3, innerEntry.FullName.Split('/').Length);
                 Assert.Equal("inner.txt", new StreamReader(innerEntry.Open()).ReadToEnd());
                 Assert.Contains(zip.Entries, e => e.FullName.StartsWith("outer "));
+                Assert.DoesNotContain(zip.Entries, e => e.FullName.EndsWith(".link"));
             }
             Assert.Equal(701, missing.GetProperty("result").GetInt32());
             Assert.False(File.Exists(Path.Combine(agentFolder, "missing.zip")));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Document;
 using MelvoZa.FDFS;
@@ -20,8 +21,8 @@ namespace MelvoZa.Services
         private const string FexAgentFilePathSetting = "FexAgentFilePath";
 
         /// <summary>
-        /// Packs the files and the folders (with all below them, each folder a folder of the zip) into the zip package
-        /// ZipName (a new name when none is given) in the agent's folder.
+        /// Packs the files and the folders (with all below them but their shortcuts, which hold no content, each folder a
+        /// folder of the zip) into the zip package ZipName (a new name when none is given) in the agent's folder.
         /// </summary>
         public int ZipFileOrFolder(string token, string strJson, FexAgentInfo fexAgentInfo)
         {
@@ -82,7 +83,7 @@ namespace MelvoZa.Services
             string path = zipFolder + folder.FolderName + "/";
             zip.CreateEntry(path);
             GetChildFileList(token, folder.FolderId, out List<IEDoc2File> files);
-            foreach (IEDoc2File file in files)
+            foreach (IEDoc2File file in files.Where(f => f.FileType != (int)EDoc2File.FileTypeEnum.ShortCut))
             {
                 int result = ZipFile(token, zip, file, path);
                 if (result != (int)EDocErrorCode.Success)
