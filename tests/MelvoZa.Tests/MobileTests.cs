@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Xunit;
@@ -6,7 +8,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// N1: the mobile handlers (MobileManager): the users' pictures as data addresses.
+    /// N1: the mobile handlers: the users' pictures as data addresses (MobileManager); the document lists, favorites,
+    /// shares and search of the mobile app (DocMobileManager).
     /// </summary>
     [Collection("server")]
     public class MobileTests
@@ -28,6 +31,87 @@ namespace MelvoZa.Tests
             JsonElement icons = (await server.WebCoreAsync("MobileManager", "GetIconList", token, ("userIdList", "2,999999"))).GetProperty("iconList");
             Assert.Equal("data:image/png;base64," + picture, icons.GetProperty("2").GetString());
             Assert.Equal(JsonValueKind.Null, icons.GetProperty("999999").ValueKind);
+        }
+
+        [Fact]
+        public async Task FolderListListsItsFilesAndABadFolderIdAnswersError()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await FolderWithFilesAsync(token, "a.txt", "b.txt");
+
+            JsonElement list = await MobileAsync(token, "GetFolderSubItems", ("folderId", folderId.ToString()));
+            Assert.Equal(2, list.GetProperty("totalCount").GetInt32());
+            Assert.Equal(new[] { "a.txt", "b.txt" }, list.GetProperty("result").GetProperty("ItemsList").EnumerateArray().Select(i => i.GetProperty("Name").GetString()));
+
+            JsonElement missing = await MobileAsync(token, "GetFolderSubItems", ("folderId", "999999"));
+            Assert.Equal(1, missing.GetProperty("errorCode").GetInt32());
+            Assert.Empty(missing.GetProperty("result").GetProperty("ItemsList").EnumerateArray());
+        }
+
+        [Fact]
+        public async Task AFavoriteIsMarkedInTheListCannotBeAddedTwiceAndIsCancelled()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await FolderWithFilesAsync(token, "fav.txt");
+            JsonElement file = (await MobileAsync(token, "GetFolderSubItems", ("folderId", folderId.ToString()))).GetProperty("result").GetProperty("ItemsList")[0];
+            string favorite = file.GetProperty("Id").GetInt32() + ",2";
+
+            Assert.True((await MobileAsync(token, "AddFavoriteByIds", ("Params", favorite + ",fav.txt"))).GetProperty("Success").GetBoolean());
+            Assert.True(await IsFavourAsync(token, folderId));
+            Assert.False((await MobileAsync(token, "AddFavoriteByIds", ("Params", favorite + ",fav.txt"))).TryGetProperty("Success", out _));
+
+            Assert.True((await MobileAsync(token, "CancelFavoriteByIds", ("Params", favorite))).GetProperty("Success").GetBoolean());
+            Assert.False(await IsFavourAsync(token, folderId));
+        }
+
+        [Fact]
+        public async Task AShareReachesTheRecipientsShareListAndAMemberOutsideTheOrganisationIsRefused()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string recipient = await server.SignInNewUserAsync();
+            int recipientId = Convert.ToInt32(await server.ExecuteScalarAsync("SELECT MAX(IdentityId) FROM UserModel"));
+            int folderId = await FolderWithFilesAsync(admin, "shared.txt");
+            string ShareData(string member) => $"{{\"OpFile\":\"{folderId},1\",\"Recipient\":\"{member},1\",\"PermDownload\":true,\"Message\":\"mobile\",\"Time\":\"2099-01-01T00:00:00\"}}";
+
+            Assert.Equal(0, (await MobileAsync(admin, "SaveShare", ("data", ShareData(recipientId.ToString())))).GetProperty("result").GetInt32());
+            JsonElement shares = (await MobileAsync(recipient, "GetShareRecordList")).GetProperty("shareManageModel").GetProperty("ShareInfoList");
+            Assert.Contains(shares.EnumerateArray(), s => s.GetProperty("ShareName").GetString() == "mobile" && s.GetProperty("FirstDocModel").GetProperty("Id").GetInt32() == folderId);
+
+            Assert.Equal(6002, (await MobileAsync(admin, "SaveShare", ("data", ShareData("999999")))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task SearchInTheCurrentFolderCountsTheFilesWhoseNameMatches()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "m" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int folderId = await FolderWithFilesAsync(token, name + ".txt", "other.txt");
+
+            JsonElement found = await MobileAsync(token, "GetSearchResultListByMobile", ("searchFolderId", folderId.ToString()), ("searchKey", name + ".txt"), ("searchArea", "CUR"));
+            Assert.Equal(0, found.GetProperty("result").GetInt32());
+            Assert.Equal(1, found.GetProperty("endNum").GetInt32());
+        }
+
+        private async Task<int> FolderWithFilesAsync(string token, params string[] fileNames)
+        {
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "Mobile " + Guid.NewGuid().ToString("N"))))
+                .GetProperty("folder").GetProperty("id").GetInt32();
+            foreach (string fileName in fileNames)
+            {
+                await server.UploadAsync(token, folderId, fileName, Encoding.UTF8.GetBytes("content of " + fileName));
+            }
+            return folderId;
+        }
+
+        private async Task<bool> IsFavourAsync(string token, int folderId)
+        {
+            JsonElement list = await MobileAsync(token, "GetFolderSubItems", ("folderId", folderId.ToString()));
+            return list.GetProperty("result").GetProperty("ItemsList")[0].GetProperty("IsFavour").GetBoolean();
+        }
+
+        private Task<JsonElement> MobileAsync(string token, string fun, params (string Name, string Value)[] fields)
+        {
+            return server.WebCoreAsync("DocMobileManager", fun, token, fields);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using MelvoZa.Common;
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
@@ -161,10 +162,15 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// A search body as JSON: the one given, or a query_string query of the text (every word required).
+        /// A search body as JSON: the one given, or a query_string query of the text (every word required), or of the
+        /// SearchString of a search condition given as XML (&lt;Search&gt;&lt;SearchCondition&gt;&lt;SearchString&gt;).
         /// </summary>
         private static JObject QueryBody(string query)
         {
+            if (!string.IsNullOrWhiteSpace(query) && query.TrimStart().StartsWith("<"))
+            {
+                query = (string)XDocument.Parse(query).Root.Element("SearchCondition")?.Element("SearchString");
+            }
             if (!string.IsNullOrWhiteSpace(query) && query.TrimStart().StartsWith("{"))
             {
                 return JObject.Parse(query);
