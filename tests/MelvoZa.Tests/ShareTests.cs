@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
@@ -9,8 +10,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I3: a share's link (its code) downloads its file without sign-in while the share runs; a link with a password
-    /// opens with it only.
+    /// I3: a file or folder shared with a user is listed for it, and the share's link (its code) downloads the file
+    /// without sign-in while the share runs and allows download; a link sent with a password opens with it only.
     /// </summary>
     [Collection("server")]
     public class ShareTests
@@ -23,39 +24,63 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task AShareLinkDownloadsItsFileWithoutSignIn()
+        public async Task AFileSharedWithAUserIsListedForItAndItsShareLinkDownloadsItWithoutSignIn()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = (await server.UploadAsync(token, 1, "share" + Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("shared content"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
-            long shareId = await ShareAsync(fileId, 3, "now() + interval 1 day");
+            int fileId = await UploadAsync(token, 1, "shared content");
+            (string user, int userId) = await UserAsync();
 
-            JsonElement check = await CheckAsync(shareId.ToString(), fileId);
+            JsonElement saved = await ShareAsync(token, fileId + ",2", userId, true, DateTime.Today.AddDays(1));
+            Assert.True(saved.GetProperty("Success").GetBoolean());
+            JsonElement share = (await server.WebCoreAsync("DocMobileManager", "GetShareRecordList", user)).GetProperty("shareManageModel").GetProperty("ShareInfoList").EnumerateArray().Single();
+            Assert.Equal((3, 1), (share.GetProperty("SharePermission").GetInt32(), share.GetProperty("ShareCount").GetInt32()));
+
+            JsonElement check = await CheckAsync(share.GetProperty("ShareId").GetInt32().ToString(), fileId);
             Assert.Equal(0, check.GetProperty("nResult").GetInt32());
             string hash = Uri.EscapeDataString(check.GetProperty("RegionHash").GetString());
-            Assert.Equal("shared content", await server.Client.GetStringAsync($"/DownLoad?regionHash={hash}&shareCode={shareId}"));
+            Assert.Equal("shared content", await server.Client.GetStringAsync($"/DownLoad?regionHash={hash}&shareCode={share.GetProperty("ShareId").GetInt32()}"));
         }
 
         [Fact]
         public async Task AnExpiredShareAShareWithoutDownloadAndABadCodeAreRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = (await server.UploadAsync(token, 1, "share" + Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("x"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
-            long expired = await ShareAsync(fileId, 3, "now() - interval 1 hour");
-            long previewOnly = await ShareAsync(fileId, 1, "now() + interval 1 day");
+            int fileId = await UploadAsync(token, 1, "x");
+            (string user, int userId) = await UserAsync();
+            await ShareAsync(token, fileId + ",2", userId, true, DateTime.Today.AddDays(-2));
+            await ShareAsync(token, fileId + ",2", userId, false, DateTime.Today.AddDays(1));
 
-            Assert.Equal(5, (await CheckAsync(expired.ToString(), fileId)).GetProperty("nResult").GetInt32());
-            Assert.Equal(5, (await CheckAsync(previewOnly.ToString(), fileId)).GetProperty("nResult").GetInt32());
+            foreach (JsonElement share in (await server.WebCoreAsync("DocMobileManager", "GetShareRecordList", user)).GetProperty("shareManageModel").GetProperty("ShareInfoList").EnumerateArray())
+            {
+                Assert.Equal(5, (await CheckAsync(share.GetProperty("ShareId").GetInt32().ToString(), fileId)).GetProperty("nResult").GetInt32());
+            }
             Assert.Equal(5, (await CheckAsync("abc", fileId)).GetProperty("nResult").GetInt32());
         }
 
         [Fact]
-        public async Task AFileSharedByLinkWithAPasswordOpensWithItsPasswordOnly()
+        public async Task AnEntryTheUserMayNotShareIsRefusedAndASharedFolderListsItsChildrenToItsMembersOnly()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = (await server.UploadAsync(token, 1, "link" + Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("by link"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
-            string code = (await server.WebCoreAsync("PublishManager", "CreateFilePublish", token, ("fileIdList", fileId.ToString()), ("endTime", DateTime.Now.AddDays(1).ToString("yyyy-MM-dd")),
-                ("outpublishName", "link"), ("outpublishPwd", "s3cret"), ("outpublishRemark", ""), ("outpublishAuthType", "2"), ("canDownload", "true"), ("canEdit", "false"),
-                ("canpreviewTime", "false"), ("canSetDownloadTime", "false"))).GetProperty("code").GetString();
+            (string user, int userId) = await UserAsync();
+            (string other, int otherId) = await UserAsync();
+            JsonElement refused = await ShareAsync(token, "99999999,2", userId, true, DateTime.Today.AddDays(1));
+            Assert.Equal((5, "{\"Key\":1,\"Value\":\"99999999\"}"), (refused.GetProperty("result").GetInt32(), refused.GetProperty("data").GetString()));
+
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "share " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = await UploadAsync(token, folderId, "in folder");
+            await ShareAsync(token, folderId + ",1", userId, false, DateTime.Today.AddDays(1));
+            Assert.Equal(new[] { fileId }, await SharedChildrenAsync(user, folderId));
+            Assert.Empty(await SharedChildrenAsync(other, folderId));
+        }
+
+        [Fact]
+        public async Task AFileSentByLinkWithAPasswordOpensWithItsPasswordOnly()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, 1, "by link");
+            string data = $"{{\"opfile\":\"{fileId},2\",\"password\":\"s3cret\",\"permDownload\":true,\"time\":\"{DateTime.Today.AddDays(1):yyyy-MM-dd}\"}}";
+            string link = (await server.WebCoreAsync("DocMobileManager", "SendOutGoing", token, ("data", data))).GetProperty("OtherData").GetString();
+            string code = link.Substring(link.IndexOf("code=") + 5);
 
             Assert.Equal(5, (await server.WebCoreAsync("PublishManager", "GetFilePublish", "", ("code", code), ("pwd", "wrong"))).GetProperty("result").GetInt32());
             string verify = (await server.WebCoreAsync("PublishManager", "GetFilePublish", "", ("code", code), ("pwd", "s3cret"))).GetProperty("filePublish").GetProperty("verifyCode").GetString();
@@ -65,14 +90,30 @@ namespace MelvoZa.Tests
         }
 
         /// <summary>
-        /// A share of the file by the administrator with the permission bits, ending at the given SQL time; its id.
+        /// Shares the entries ("id,type;...", type 1 a folder) with the user until the end of the day given, with or
+        /// without download, through the mobile handler.
         /// </summary>
-        private async Task<long> ShareAsync(int fileId, int permission, string end)
+        private Task<JsonElement> ShareAsync(string token, string entries, int userId, bool download, DateTime until)
         {
-            long shareId = Convert.ToInt64(await server.ExecuteScalarAsync("insert into DmsShare (UserId, UserName, ShareName, SharePermission, ShareBeginTime, ShareEndTime, ShareTime) " +
-                $"values (2, 'admin', 'link', {permission}, now() - interval 1 day, {end}, now()); select last_insert_id();"));
-            await server.ExecuteScalarAsync($"insert into DmsShareDoc (ShareId, EntryId, EntryName, EntryType) values ({shareId}, {fileId}, 'file', 2)");
-            return shareId;
+            string data = $"{{\"OpFile\":\"{entries}\",\"Recipient\":\"{userId},1\",\"PermDownload\":{(download ? "true" : "false")},\"Time\":\"{until:yyyy-MM-dd}\",\"Message\":\"see\"}}";
+            return server.WebCoreAsync("DocMobileManager", "SaveShare", token, ("data", data));
+        }
+
+        private async Task<int> UploadAsync(string token, int folderId, string content)
+        {
+            return (await server.UploadAsync(token, folderId, "share" + Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes(content))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+        }
+
+        private async Task<(string, int)> UserAsync()
+        {
+            string token = await server.SignInNewUserAsync();
+            return (token, Convert.ToInt32(await server.ExecuteScalarAsync($"select UserIdentityId from SignedInUserModel where Token = '{token}'")));
+        }
+
+        private async Task<int[]> SharedChildrenAsync(string token, int folderId)
+        {
+            JsonElement list = (await server.WebCoreAsync("DocMobileManager", "GetShareMeSubItems", token, ("folderId", folderId.ToString()))).GetProperty("list");
+            return list.GetProperty("ItemsList").EnumerateArray().Select(i => i.GetProperty("Id").GetInt32()).ToArray();
         }
 
         private async Task<JsonElement> CheckAsync(string shareCode, int fileId)

@@ -22,7 +22,7 @@ namespace MelvoZa.Services
         /// <summary>
         /// Shares the files and folders of the share with its members from ShareBeginTime to ShareEndTime, as the
         /// signed-in user; each user of the members gets a message with messageContext. Refused (Error_PermDenied) when
-        /// the user can't read some of the entries: ids then lists them (comma-separated) and num counts them.
+        /// the user may not share some of the entries (DocPermission.Share): ids then lists them (comma-separated) and num counts them.
         /// </summary>
         public int AddShare(string token, EDoc2Share share, ref int shareId, string messageContext, ref string ids, ref int num)
         {
@@ -31,7 +31,7 @@ namespace MelvoZa.Services
             {
                 return result;
             }
-            List<EDoc2ShareDoc> refused = share.EDoc2ShareDocList.Where(d => !CanRead(user.IdentityId, d)).ToList();
+            List<EDoc2ShareDoc> refused = share.EDoc2ShareDocList.Where(d => !CanShare(user.IdentityId, d)).ToList();
             if (refused.Count > 0)
             {
                 ids = string.Join(",", refused.Select(d => d.EntryId));
@@ -109,7 +109,7 @@ namespace MelvoZa.Services
                 ref pageSize, ref pageCount, ref itemCount, ref folderList, ref fileList);
         }
 
-        private bool CanRead(int userId, EDoc2ShareDoc doc)
+        private bool CanShare(int userId, EDoc2ShareDoc doc)
         {
             int permission = 0;
             if (doc.EntryType == (int)EDoc2ShareDocEntryType.EDoc2Folder)
@@ -120,7 +120,7 @@ namespace MelvoZa.Services
             {
                 _instance.DocumentManagement.GetFileUserPermission(userId, doc.EntryId, ref permission);
             }
-            return (permission & (int)DocPermission.PERM_DOC_READ) != 0;
+            return (permission & (int)DocPermission.Share) != 0;
         }
 
         /// <summary>

@@ -586,7 +586,7 @@ namespace MelvoZa.Website.WebControls
                 }
                 if (!serverAddr.EndsWith("/"))
                     serverAddr += "/";
-                result["OtherData"] += serverAddr + "MobilePublish/MobileFolderPublish.aspx?code=" + strShortUrl;
+                result["OtherData"] = serverAddr + "MobilePublish/MobileFolderPublish.aspx?code=" + strShortUrl;
             }
             catch (Exception ex)
             {
