@@ -1,4 +1,4 @@
-// Stand-in for System.DrawingCore.Bitmap (ZKWeb.System.Drawing): a bitmap read from an image file with SkiaSharp.
+// Stand-in for System.DrawingCore.Bitmap (ZKWeb.System.Drawing): a bitmap read from an image file or stream with SkiaSharp.
 using SkiaSharp;
 using System.IO;
 
@@ -7,13 +7,32 @@ namespace System.DrawingCore
     public sealed class Bitmap : Image
     {
         public Bitmap(string filename)
+            : this(File.ReadAllBytes(filename), nameof(filename))
         {
-            byte[] data = File.ReadAllBytes(filename);
+        }
+
+        /// <summary>
+        /// Reads the image from the stream's current position.
+        /// </summary>
+        public Bitmap(Stream stream)
+            : this(ReadAll(stream), nameof(stream))
+        {
+        }
+
+        private static byte[] ReadAll(Stream stream)
+        {
+            var data = new MemoryStream();
+            stream.CopyTo(data);
+            return data.ToArray();
+        }
+
+        private Bitmap(byte[] data, string parameter)
+        {
             using (var codec = SKCodec.Create(new MemoryStream(data)))
             {
                 if (codec == null)
                 {
-                    throw new ArgumentException("Parameter is not valid.", nameof(filename));
+                    throw new ArgumentException("Parameter is not valid.", parameter);
                 }
                 EncodedFormat = codec.EncodedFormat;
             }

@@ -30,6 +30,14 @@ namespace System.DrawingCore
             return new Bitmap(filename);
         }
 
+        /// <summary>
+        /// Reads an image from the stream's current position.
+        /// </summary>
+        public static Image FromStream(Stream stream)
+        {
+            return new Bitmap(stream);
+        }
+
         public void Save(Stream stream, ImageFormat format)
         {
             if (EncodedData != null && EncodedFormat == format.SkFormat)

@@ -19,6 +19,7 @@ namespace MelvoZa.FDFS
         Generate = 1,
         Performance = 1,
         Original = 1,
+        Origin = 1,
         Source = 1,
         Local = 1,
         FDFS = 1,

@@ -14,51 +14,39 @@ using System.Web;
 using CsQuery;
 using ICSharpCode.SharpZipLib.Encryption;
 using MelvoZa.Api.Region;
-using MelvoZa.ApplicationServices;
 using MelvoZa.Document;
 using MelvoZa.Dto;
 using MelvoZa.Dto.Org;
 using MelvoZa.Form.Core;
 using MelvoZa.Form.Core.Api.Model;
 using MelvoZa.Form.Core.Helper;
-using MelvoZa.Form.Core.MetaAttrFormat;
-using MelvoZa.Form.Core.Model;
 using MelvoZa.Form.Core.Service;
-using MelvoZa.Form.Core.Setting;
 using MelvoZa.Form.Data;
 using MelvoZa.Log;
 using MelvoZa.MetaData;
-using MelvoZa.Package.Cache;
 using MelvoZa.Package.Log;
-using MelvoZa.Preview.Document_Interpreter.Word;
-using MelvoZa.Preview.PreviewInfo;
-using MelvoZa.Utility;
 using MelvoZa.Website.Core;
 using MelvoZa.Website.Core.Preview;
 using MelvoZa.Website.Download;
 using MelvoZa.Website.Utils;
 using System.Linq;
 using System.IO.Pipes;
-using MelvoZa.Document.Compare;
 using MelvoZa.FileAgent;
 using MelvoZa.FDFS;
 using MelvoZa.Form.Core.Utility;
-using MelvoZa.FormData;
-using MelvoZa.FormData.Enums;
 using MelvoZa.Watermark;
-using MelvoZa.WebControls.Preview;
 using Newtonsoft.Json;
 using ICSharpCode.SharpZipLib.GZip;
-using Unity;
 using MelvoZa.Api;
-using Jalravo.MelvoZa.Dto;
 using MelvoZa.Website.Core.OnlineEditing;
 using MelvoZa.Website.Core.OnlineEditing.Models;
-using MelvoZa.Website.Cookie;
 using MelvoZa.Watermark.WaterLocalCache;
 using System.Net;
 using MelvoZa.ICore;
 using MelvoZa.RuleStorageService;
+using MelvoZa.Region;
+using MelvoZa.Website.Core.Preview.WaterMarker;
+using WaterMarker = MelvoZa.Website.Core.Preview.WaterMarker;
 
 namespace MelvoZa.Website.WebControls
 {
@@ -643,7 +631,7 @@ namespace MelvoZa.Website.WebControls
                             foreach (var info in _watermarkCore.GetWaterMarkInfos())
                             {
                                 var watermarkInfo = info;
-                                if (info.WatermarkType == WatermarkTypeEnum.TEXT)
+                                if (info.WatermarkType == WatermarkTypeEnum.Text)
                                 {
                                     watermarkInfo.Text = filter.RepalceText(info.Text, file, fileVer);
                                 }

@@ -15,5 +15,7 @@ namespace System.DrawingCore.Imaging
         public static ImageFormat Jpeg { get; } = new ImageFormat(SKEncodedImageFormat.Jpeg);
 
         public static ImageFormat Gif { get; } = new ImageFormat(SKEncodedImageFormat.Gif);
+
+        public static ImageFormat Png { get; } = new ImageFormat(SKEncodedImageFormat.Png);
     }
 }

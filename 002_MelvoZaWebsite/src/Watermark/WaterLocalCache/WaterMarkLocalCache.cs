@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 
 namespace MelvoZa.Watermark.WaterLocalCache
@@ -18,6 +19,16 @@ namespace MelvoZa.Watermark.WaterLocalCache
         /// True when pictures of the last run were found and deleted.
         /// </summary>
         public static bool IsDelete { get; } = DeleteLocalCache();
+
+        /// <summary>
+        /// The file versions whose watermark a user's page reported it could not show, by the user's token.
+        /// </summary>
+        public static readonly ConcurrentDictionary<string, ConcurrentDictionary<string, DateTime>> ErrorFileVerIds = new ConcurrentDictionary<string, ConcurrentDictionary<string, DateTime>>();
+
+        public static void AddErrorFileVerId(string token, string fileVerId)
+        {
+            ErrorFileVerIds.GetOrAdd(token ?? "", _ => new ConcurrentDictionary<string, DateTime>())[fileVerId] = DateTime.Now;
+        }
 
         private static bool DeleteLocalCache()
         {

@@ -1,7 +1,10 @@
+using MelvoZa.Website.WebControls;
+
 namespace MelvoZa.Website.Core.Preview.WaterMarker
 {
     /// <summary>
-    /// One watermark to draw: a text, or a picture (a stored file's id, or an address).
+    /// One watermark to draw: a text, or a picture (a stored file's id, or an address), with the settings it is
+    /// drawn with.
     /// </summary>
     public class WaterMarkInfo
     {
@@ -12,5 +15,7 @@ namespace MelvoZa.Website.Core.Preview.WaterMarker
         public string Picture { get; set; }
 
         public string PictureUrl { get; set; }
+
+        public WatermarkCfg Cfg { get; set; }
     }
 }
