@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MelvoZa.Website.WebControls;
@@ -68,28 +69,30 @@ namespace MelvoZa.Website.Core.Preview.WaterMarker
         }
 
         /// <summary>
-        /// Draws the mark on a page of the size: tiled over it (the default), or once at its position (words of top,
-        /// bottom, left and right; else the middle), moved by translateX and translateY.
+        /// Where the mark goes on a page of the size: tiled over it (the default), or once at its position (words of
+        /// top, bottom, left and right; else the middle); moved by translateX and translateY.
         /// </summary>
-        internal static void DrawMark(SKCanvas canvas, int width, int height, SKBitmap mark, WatermarkCfg cfg)
+        internal static List<SKPoint> Places(float width, float height, int markWidth, int markHeight, WatermarkCfg cfg)
         {
             int moveX = ToInt(cfg.translateX, 0), moveY = ToInt(cfg.translateY, 0);
+            var places = new List<SKPoint>();
             if ((cfg.tiled ?? "1") == "1")
             {
-                int stepX = mark.Width + Math.Max(mark.Width / 2, 20), stepY = mark.Height + Math.Max(mark.Height / 2, 20);
+                int stepX = markWidth + Math.Max(markWidth / 2, 20), stepY = markHeight + Math.Max(markHeight / 2, 20);
                 for (int y = moveY % stepY - stepY; y < height; y += stepY)
                 {
                     for (int x = moveX % stepX - stepX; x < width; x += stepX)
                     {
-                        canvas.DrawBitmap(mark, x, y);
+                        places.Add(new SKPoint(x, y));
                     }
                 }
-                return;
+                return places;
             }
             string position = (cfg.position ?? "").ToLower();
-            float left = position.Contains("left") ? 0 : position.Contains("right") ? width - mark.Width : (width - mark.Width) / 2f;
-            float top = position.Contains("top") ? 0 : position.Contains("bottom") ? height - mark.Height : (height - mark.Height) / 2f;
-            canvas.DrawBitmap(mark, left + moveX, top + moveY);
+            float left = position.Contains("left") ? 0 : position.Contains("right") ? width - markWidth : (width - markWidth) / 2f;
+            float top = position.Contains("top") ? 0 : position.Contains("bottom") ? height - markHeight : (height - markHeight) / 2f;
+            places.Add(new SKPoint(left + moveX, top + moveY));
+            return places;
         }
 
         internal static int ToInt(string value, int otherwise)

@@ -3,14 +3,17 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 using SkiaSharp;
 
 namespace MelvoZa.Website.Core.Preview.WaterMarker
 {
     /// <summary>
     /// Runs one watermarking: draws the marks on a picture (saved again in its format, PNG where SkiaSharp writes
-    /// no such format), or puts them after the body of an HTML page, the page's own content kept in the body's
-    /// first div; a stream of another kind comes back as it is.
+    /// no such format) or on the pages of a PDF document (with PDFsharp), or puts them after the body of an HTML
+    /// page, the page's own content kept in the body's first div; a stream of another kind comes back as it is.
     /// </summary>
     public class WatermarkStart
     {
@@ -36,6 +39,10 @@ namespace MelvoZa.Website.Core.Preview.WaterMarker
                         return MarkPicture(bytes, codec.EncodedFormat, marks);
                     }
                 }
+                if (bytes.Length > 4 && Encoding.ASCII.GetString(bytes, 0, 4) == "%PDF")
+                {
+                    return MarkPdf(bytes, marks);
+                }
                 string text = Encoding.UTF8.GetString(bytes);
                 if (config.FileSuffix == ".html" || text.IndexOf("<body", StringComparison.OrdinalIgnoreCase) > -1)
                 {
@@ -58,7 +65,7 @@ namespace MelvoZa.Website.Core.Preview.WaterMarker
                 {
                     foreach (var (info, mark) in marks)
                     {
-                        WatermarkSkia.DrawMark(canvas, bitmap.Width, bitmap.Height, mark, info.Cfg);
+                        WatermarkSkia.Places(bitmap.Width, bitmap.Height, mark.Width, mark.Height, info.Cfg).ForEach(place => canvas.DrawBitmap(mark, place));
                     }
                 }
                 var written = format == SKEncodedImageFormat.Jpeg || format == SKEncodedImageFormat.Webp ? format : SKEncodedImageFormat.Png;
@@ -67,6 +74,34 @@ namespace MelvoZa.Website.Core.Preview.WaterMarker
                 {
                     return new MemoryStream(encoded.ToArray());
                 }
+            }
+        }
+
+        /// <summary>
+        /// Draws the marks over every page of a PDF document (a mark's pixel is a point of the page).
+        /// </summary>
+        private static Stream MarkPdf(byte[] bytes, List<(WaterMarkInfo info, SKBitmap mark)> marks)
+        {
+            using (var document = PdfReader.Open(new MemoryStream(bytes), PdfDocumentOpenMode.Modify))
+            {
+                var images = marks.Select(m => (m.info, m.mark, image: XImage.FromStream(new MemoryStream(SKImage.FromBitmap(m.mark).Encode(SKEncodedImageFormat.Png, 100).ToArray())))).ToList();
+                foreach (PdfPage page in document.Pages)
+                {
+                    using (var graphics = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Append))
+                    {
+                        foreach (var (info, mark, image) in images)
+                        {
+                            foreach (var place in WatermarkSkia.Places((float)page.Width.Point, (float)page.Height.Point, mark.Width, mark.Height, info.Cfg))
+                            {
+                                graphics.DrawImage(image, place.X, place.Y, mark.Width, mark.Height);
+                            }
+                        }
+                    }
+                }
+                var marked = new MemoryStream();
+                document.Save(marked, false);
+                marked.Position = 0;
+                return marked;
             }
         }
 
