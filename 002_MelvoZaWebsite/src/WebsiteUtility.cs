@@ -60,9 +60,12 @@ namespace MelvoZa.Website
         /// </summary>
         public static IWebHostEnvironment AppEnvironment { get; set; }
 
+        /// <summary>
+        /// The web root folder, ending with a separator (callers add a relative path to it).
+        /// </summary>
         public static string WebRootPath
         {
-            get { return AppEnvironment.WebRootPath; }
+            get { return AppEnvironment.WebRootPath.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar; }
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
-// Stand-in for System.DrawingCore.Bitmap (ZKWeb.System.Drawing): a bitmap read from an image file with SkiaSharp.
+// Stand-in for System.DrawingCore.Bitmap (ZKWeb.System.Drawing): a bitmap read from an image file or stream, or made
+// blank, with SkiaSharp.
 using SkiaSharp;
+using System.DrawingCore.Imaging;
 using System.IO;
 
 namespace System.DrawingCore
@@ -8,12 +10,37 @@ namespace System.DrawingCore
     {
         public Bitmap(string filename)
         {
-            byte[] data = File.ReadAllBytes(filename);
+            Load(File.ReadAllBytes(filename), nameof(filename));
+        }
+
+        /// <summary>
+        /// Reads the image from the stream's current position.
+        /// </summary>
+        public Bitmap(Stream stream)
+        {
+            var data = new MemoryStream();
+            stream.CopyTo(data);
+            Load(data.ToArray(), nameof(stream));
+        }
+
+        public Bitmap(int width, int height, PixelFormat format)
+        {
+            SkBitmap = new SKBitmap(width, height, SKColorType.Rgba8888,
+                format == PixelFormat.Format24bppRgb ? SKAlphaType.Opaque : SKAlphaType.Premul);
+        }
+
+        public void SetResolution(float xDpi, float yDpi)
+        {
+            VerticalResolution = yDpi;
+        }
+
+        private void Load(byte[] data, string parameter)
+        {
             using (var codec = SKCodec.Create(new MemoryStream(data)))
             {
                 if (codec == null)
                 {
-                    throw new ArgumentException("Parameter is not valid.", nameof(filename));
+                    throw new ArgumentException("Parameter is not valid.", parameter);
                 }
                 EncodedFormat = codec.EncodedFormat;
             }

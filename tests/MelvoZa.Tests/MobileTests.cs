@@ -19,7 +19,7 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task IconListGivesEachUserPictureAndNothingForAUserWithout()
+        public async Task IconListGivesEachUserPictureAndTheDefaultPictureForAUserWithout()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string picture = Convert.ToBase64String(new byte[] { 137, 80, 78, 71, 1, 2, 3 });
@@ -27,7 +27,7 @@ namespace MelvoZa.Tests
 
             JsonElement icons = (await server.WebCoreAsync("MobileManager", "GetIconList", token, ("userIdList", "2,999999"))).GetProperty("iconList");
             Assert.Equal("data:image/png;base64," + picture, icons.GetProperty("2").GetString());
-            Assert.Equal(JsonValueKind.Null, icons.GetProperty("999999").ValueKind);
+            Assert.StartsWith("data:image/gif;base64,R0lGOD", icons.GetProperty("999999").GetString());
         }
     }
 }

@@ -76,7 +76,7 @@ namespace MelvoZa.Tests
         /// <summary>
         /// A black 24-bit BMP image (its rows of a width that is a multiple of 4 need no padding).
         /// </summary>
-        private static byte[] Bmp(int width, int height)
+        internal static byte[] Bmp(int width, int height)
         {
             byte[] bmp = new byte[54 + width * height * 3];
             bmp[0] = (byte)'B';
@@ -91,7 +91,7 @@ namespace MelvoZa.Tests
             return bmp;
         }
 
-        private static (int, int) JpegSize(byte[] jpeg)
+        internal static (int, int) JpegSize(byte[] jpeg)
         {
             int i = 2;
             while (jpeg[i + 1] != 0xC0 && jpeg[i + 1] != 0xC2)

@@ -71,6 +71,8 @@ namespace MelvoZa.Services
 
         int ChangeUserFace(string token, int userId, byte[] image, string extension);
 
+        void SetAvatar(string operatorId, string userId, byte[] image, string extension);
+
         int CreateUser(string token, int departmentId, string loginName, string password, string realName, string userCode, DateTime expiredTime, string email, int gender, DateTime birthday, string telephone, string mobile, string secuQuestion, string secuAnswer, long maxFolderSize, out int userId);
 
         int AdminChangeUserInfo(string token, int userId, string realName, string userCode, DateTime expiredTime, string email, int gender, DateTime birthday, string telephone, string mobile, int sortOrder, long maxFolderSize);

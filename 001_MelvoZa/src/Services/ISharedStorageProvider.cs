@@ -20,8 +20,10 @@ namespace MelvoZa.Services
 
         void CreateFile(string filePath, Stream stream);
 
-        void CreateFile(string filePath, Stream stream, long? timestamp, bool saveLocal, bool overwrite);
+        void CreateFile(string filePath, Stream stream, long? timestamp, bool saveLocal, bool overwrite = true);
 
         void DeleteFile(string filePath);
+
+        void DeleteFile(string filePath, long? timestamp, bool deleteLocal);
     }
 }

@@ -366,11 +366,12 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The user's picture and its extension; null when the user has none.
+        /// The user's picture and its extension; null, with the extension of the default picture (noavatar.gif),
+        /// when the user has none.
         /// </summary>
         public byte[] GetUserFace(string token, int userId, out string extension)
         {
-            extension = null;
+            extension = ".gif";
             UserInfo user = Org.UserService.GetUserByIdentityId(userId);
             UserFaceModel face = user == null ? null : _instance.DataProviderManager.UserFaceDataProvider.SelectByPrimaryKeys(user.ID);
             if (face == null)
@@ -383,22 +384,15 @@ namespace MelvoZa.Services
 
         public int ChangeUserFace(string token, int userId, byte[] image, string extension)
         {
-            return Change(token, user =>
-            {
-                string id = GetUser(userId).ID;
-                var provider = _instance.DataProviderManager.UserFaceDataProvider;
-                UserFaceModel face = provider.SelectByPrimaryKeys(id);
-                if (face == null)
-                {
-                    provider.Insert(new UserFaceModel { UserId = id, Data = Convert.ToBase64String(image), Extension = extension });
-                }
-                else
-                {
-                    face.Data = Convert.ToBase64String(image);
-                    face.Extension = extension;
-                    provider.Update(face);
-                }
-            });
+            return Change(token, user => SetAvatar(user.ID, GetUser(userId).ID, image, extension));
+        }
+
+        /// <summary>
+        /// Sets the picture of the user (by ID), as the operator (by ID).
+        /// </summary>
+        public void SetAvatar(string operatorId, string userId, byte[] image, string extension)
+        {
+            Org.UserService.SetAvatar(operatorId, userId, image, extension);
         }
 
         /// <summary>

@@ -110,7 +110,7 @@ namespace MelvoZa.Services
         /// Writes the stream as the file (of that timestamp) of the shared storage, unless one is there and
         /// overwrite is false; with saveLocal it is also kept as this node's local copy.
         /// </summary>
-        public void CreateFile(string filePath, Stream stream, long? timestamp, bool saveLocal, bool overwrite)
+        public void CreateFile(string filePath, Stream stream, long? timestamp, bool saveLocal, bool overwrite = true)
         {
             string relativePath = SharedStorageHelper.ResolveFilePath(filePath, timestamp);
             string storagePath = Path.Combine(StorageRoot, relativePath);
@@ -136,9 +136,21 @@ namespace MelvoZa.Services
         /// </summary>
         public void DeleteFile(string filePath)
         {
-            string relativePath = SharedStorageHelper.ResolveFilePath(filePath, null);
+            DeleteFile(filePath, null, true);
+        }
+
+        /// <summary>
+        /// Deletes the file (of that timestamp) from the shared storage, and this node's local copy too when
+        /// deleteLocal.
+        /// </summary>
+        public void DeleteFile(string filePath, long? timestamp, bool deleteLocal)
+        {
+            string relativePath = SharedStorageHelper.ResolveFilePath(filePath, timestamp);
             File.Delete(Path.Combine(StorageRoot, relativePath));
-            File.Delete(Path.Combine(LocalRoot, relativePath));
+            if (deleteLocal)
+            {
+                File.Delete(Path.Combine(LocalRoot, relativePath));
+            }
         }
     }
 }

@@ -121,6 +121,7 @@ namespace MelvoZa.WebApiServer.Controllers
                 {
                     // 保存对应32的图标
                     WebsiteUtility.Instance.SharedStorageProvider.CreateFile(filePath32, iconTypeFile32Stream, modifiedTimestamp,true);
+                    iconTypeFile32Stream.Position = 0;
 
                     // 页面需要展示的图片
                     WebsiteUtility.Instance.SharedStorageProvider.CreateFile(cfilePath32, iconTypeFile32Stream, null, true);
@@ -223,18 +224,18 @@ namespace MelvoZa.WebApiServer.Controllers
                     {
                         string fileName = CheckInFolder(Path.GetDirectoryName(path1), path1 + teamId + ".jpg");
                         Image imge = System.DrawingCore.Image.FromStream(ms);
-                        if (File.Exists(fileName))
+                        if (System.IO.File.Exists(fileName))
                         {
-                            File.Delete(fileName);
+                            System.IO.File.Delete(fileName);
                         }
                         imge.Save(fileName);
                         Team.TeamInfo teaninfo = null;
-                        int flag = WebsiteUtility.Instance.TeamManagement.GetTeamInfoByTeamId(WebsiteUtility.CurrentUserToken, Convert.ToInt32(teamId), ref teaninfo);
+                        int flag = WebsiteUtility.Instance.TeamManagement.GetTeamInfoByTeamId(WebsiteUtility.CurrentUserToken, Convert.ToInt32(teamId), out teaninfo);
                         if (flag != 0 || teaninfo == null)
                         {
                             dic.Add("result", -1);
                             dic.Add("msg", @"保存失败!");
-                            File.Delete(fileName);
+                            System.IO.File.Delete(fileName);
                             return Json(dic);
                         }
                         flag = WebsiteUtility.Instance.TeamManagement.EditTeam(WebsiteUtility.CurrentUserToken, teaninfo.TeamId,
@@ -243,7 +244,7 @@ namespace MelvoZa.WebApiServer.Controllers
                         {
                             dic.Add("result", -1);
                             dic.Add("msg", @"保存失败!");
-                            File.Delete(fileName);
+                            System.IO.File.Delete(fileName);
                             return Json(dic);
                         }
                     }
@@ -384,11 +385,11 @@ namespace MelvoZa.WebApiServer.Controllers
         /// <returns>保存成功返回路径，否则返回错误原因</returns>
         public JsonResult HeadUpload()
         {
-            Helper.FileHelper fileHelper = new Helper.FileHelper(WebsiteUtility.CombinPathStorage("tmp-usericon"), HeadImgSetting.HeadImgSize, string.Empty, false, WebsiteUtility.CombinePath("tmp-usericon"));
+            WebApiServer.Helper.FileHelper fileHelper = new WebApiServer.Helper.FileHelper(WebsiteUtility.CombinPathStorage("tmp-usericon"), HeadImgSetting.HeadImgSize, string.Empty, false, WebsiteUtility.CombinePath("tmp-usericon"));
             string outMsg = string.Empty;
 
             //默认等比缩放
-            Helper.ZoomModel zm = new Helper.ZoomModel();
+            WebApiServer.Helper.ZoomModel zm = new WebApiServer.Helper.ZoomModel();
             zm.MaxHeight = 300; zm.MaxWidth = 300;
 
             if (Request.Form.Files.Count > 0)
@@ -447,8 +448,8 @@ namespace MelvoZa.WebApiServer.Controllers
             string outMsg = string.Empty;
             try
             {
-                Helper.FileHelper fileHelper = new Helper.FileHelper(HeadImgSetting.HeadPath, HeadImgSetting.HeadImgSize);
-                Helper.ZoomModel zm = new Helper.ZoomModel();
+                WebApiServer.Helper.FileHelper fileHelper = new WebApiServer.Helper.FileHelper(HeadImgSetting.HeadPath, HeadImgSetting.HeadImgSize);
+                WebApiServer.Helper.ZoomModel zm = new WebApiServer.Helper.ZoomModel();
                 zm.MaxHeight = 300; zm.MaxWidth = 300;
 
                 IFormFile upFile = Request.Form.Files[0];
@@ -461,7 +462,7 @@ namespace MelvoZa.WebApiServer.Controllers
                 {
                     using (System.IO.Stream stream = upFile.OpenReadStream())
                     {
-                        resultStarem = Helper.ImgHelper.GetZoomByWidthAndHeight(stream, (int)zm.MaxWidth, (int)zm.MaxHeight);
+                        resultStarem = WebApiServer.Helper.ImgHelper.GetZoomByWidthAndHeight(stream, (int)zm.MaxWidth, (int)zm.MaxHeight);
                     }
                 }
                 resultBase64 = System.Convert.ToBase64String(resultStarem);
@@ -491,7 +492,7 @@ namespace MelvoZa.WebApiServer.Controllers
                 string imgExt = ".jpg";
 
                 //截取得到的新的图片
-                byte[] newImgPath = Helper.ImgHelper.CutImgs(GetClearBase64(imgPath), width, height, x, y);
+                byte[] newImgPath = WebApiServer.Helper.ImgHelper.CutImgs(GetClearBase64(imgPath), width, height, x, y);
                 if (newImgPath == null) return Json(new { result = false, msg = "" });
 
                 //设置图片
@@ -913,7 +914,7 @@ namespace MelvoZa.WebApiServer.Controllers
             string outMsg = string.Empty;
             try
             {
-                Helper.FileHelper fileHelper = new Helper.FileHelper(HeadImgSetting.HeadPath, 100);
+                WebApiServer.Helper.FileHelper fileHelper = new WebApiServer.Helper.FileHelper(HeadImgSetting.HeadPath, 100);
 
                 IFormFile upFile = Request.Form.Files[0];
                 byte[] the_byte = null;

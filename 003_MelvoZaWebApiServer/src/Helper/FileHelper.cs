@@ -43,7 +43,7 @@ namespace MelvoZa.WebApiServer.Helper {
         /// <param name="fileDirectory">文件根目录</param>
         /// <param name="fileMaxSize">可上传的文件大小M</param>
         /// <param name="fileType">上传文件的类型</param>
-        public FileHelper(string fileDirectory, int fileMaxSize, string fileType) {
+        public FileHelper(string fileDirectory, int fileMaxSize, string fileType = "") {
             // Each argument overrides its default only when it is non-empty or positive; zero or
             // negative sizes keep the 5 MB default.
             if (!string.IsNullOrEmpty(fileType)) {

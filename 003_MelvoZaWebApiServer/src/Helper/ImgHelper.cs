@@ -95,7 +95,6 @@ namespace MelvoZa.WebApiServer.Helper
                 // Re-encoding as JPEG drops transparency before cropping.
                 bitmap.Save(ms, ImageFormat.Jpeg);
                 bitmap.Dispose();
-                // CutZoomImgs reads ms from its current position, which is the end after Save.
                 return CutZoomImgs(ms, targerModel, imgModel);
             }
         }
@@ -202,6 +201,7 @@ namespace MelvoZa.WebApiServer.Helper
             }
             try
             {
+                fromFile.Position = 0;
                 using (Bitmap thumbnailBitmap = new Bitmap(fromFile))
                 {
                     // Fractional sizes are truncated by the casts, for example 99.9 becomes 99.
@@ -267,8 +267,9 @@ namespace MelvoZa.WebApiServer.Helper
                 Directory.CreateDirectory(dir);
             }
 
-            // The stream must be positioned at the image start; the library may leave it at any
+            // The image is read from the stream's start; the library may leave the stream at any
             // position afterwards.
+            fromFile.Position = 0;
             Image oldImg = Image.FromStream(fromFile, true);
             int oldWidth = oldImg.Width;
             int oldHeight = oldImg.Height;
@@ -308,6 +309,7 @@ namespace MelvoZa.WebApiServer.Helper
         {
             // Same as the saving overload but without writing any file; null means no resize was
             // needed.
+            fromFile.Position = 0;
             Image oldImg = Image.FromStream(fromFile, true);
             int oldWidth = oldImg.Width;
             int oldHeight = oldImg.Height;
@@ -350,6 +352,7 @@ namespace MelvoZa.WebApiServer.Helper
             }
             // Uses the Bitmap constructor instead of FromStream; otherwise it matches the saving
             // ZoomAuto.
+            fromFile.Position = 0;
             Bitmap oldImg = new Bitmap(fromFile);
             int oldWidth = oldImg.Width;
             int oldHeight = oldImg.Height;

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.DataAnnotations;
 using MelvoZa.Document;
 
@@ -10,5 +11,7 @@ namespace MelvoZa.Data.DataEntities
     {
         [Key]
         public string Name { get; set; }
+
+        public DateTime ModifiedTime { get; set; }
     }
 }

@@ -12,5 +12,7 @@ namespace MelvoZa.Api.Services.Organization
         void UpdateSecLevel(string operatorId, List<string> userIds, int secLevel);
 
         int SetUserInfoStrategy(string operatorId, string[] userIds, string type, int value);
+
+        void SetAvatar(string operatorId, string userId, byte[] image, string extension);
     }
 }
