@@ -150,6 +150,14 @@ namespace MelvoZa
             get { return (IEDoc2StorageServerManagement)StorageManagement; }
         }
 
+        /// <summary>
+        /// The servers of the storage directories, which the storage management keeps.
+        /// </summary>
+        public IEDoc2StorageDirectoryManagement EDoc2StorageDirectoryManagement
+        {
+            get { return (IEDoc2StorageDirectoryManagement)StorageManagement; }
+        }
+
         public ISystemManagement SystemManagement { get; private set; }
 
         public ITeamManagement TeamManagement { get; private set; }

@@ -77,6 +77,8 @@ namespace MelvoZa
 
         IEDoc2StorageServerManagement EDoc2StorageServerManagement { get; }
 
+        IEDoc2StorageDirectoryManagement EDoc2StorageDirectoryManagement { get; }
+
         ISystemManagement SystemManagement { get; }
 
         ITeamManagement TeamManagement { get; }

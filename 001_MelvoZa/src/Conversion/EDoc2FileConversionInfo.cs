@@ -1,13 +1,11 @@
-using System;
 using MelvoZa.Document;
 
 namespace MelvoZa.Conversion
 {
     /// <summary>
-    /// A conversion of a file version to queue or to store, with its time.
+    /// A conversion of a file version to queue or to store.
     /// </summary>
     public class EDoc2FileConversionInfo : IEDoc2FileConversion
     {
-        public DateTime ConversionTime { get; set; }
     }
 }

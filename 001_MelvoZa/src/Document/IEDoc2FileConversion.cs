@@ -3,7 +3,7 @@ namespace MelvoZa.Document
     /// <summary>
     /// The conversion (preview) state of a file version.
     /// </summary>
-    public class IEDoc2FileConversion
+    public partial class IEDoc2FileConversion
     {
         public int FileId { get; set; }
 

@@ -95,9 +95,25 @@ namespace MelvoZa.Services
             }).ToList();
         }
 
+        /// <summary>
+        /// Stores whether the setting of the preview page is shown, and its value (a setting not kept yet is added).
+        /// </summary>
         public int EditPreviewSetting(PreviewSetting setting, string token)
         {
-            throw new NotImplementedException();
+            var settings = _instance.DataProviderManager.PreviewSettingDataProvider;
+            Data.DataEntities.PreviewSettingDataEntity entity = settings.SelectByPrimaryKeys(setting.SettingId);
+            if (entity == null)
+            {
+                settings.Insert(new Data.DataEntities.PreviewSettingDataEntity
+                {
+                    SettingId = setting.SettingId, SettingKey = setting.SettingKey, SettingValue = setting.SettingValue, SettingType = setting.SettingType, IsShow = setting.IsShow
+                });
+                return (int)Common.EDocErrorCode.Success;
+            }
+            entity.IsShow = setting.IsShow;
+            entity.SettingValue = setting.SettingValue;
+            settings.Update(entity);
+            return (int)Common.EDocErrorCode.Success;
         }
     }
 }

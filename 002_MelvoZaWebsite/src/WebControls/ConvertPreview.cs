@@ -1,14 +1,7 @@
-using MelvoZa.Configuration;
 using MelvoZa.Conversion;
 using MelvoZa.Data;
 using MelvoZa.Document;
-using MelvoZa.Engine;
 using MelvoZa.Package.Log;
-using MelvoZa.SearchEngine;
-using MelvoZa.SearchEngine.Category;
-using MelvoZa.SearchEngine.Document;
-using MelvoZa.SearchEngine.Service;
-using MelvoZa.Service.ContextInterface;
 using MelvoZa.Storage;
 using MelvoZa.Watermark;
 using Microsoft.AspNetCore.Http;

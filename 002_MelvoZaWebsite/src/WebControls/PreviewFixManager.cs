@@ -4,7 +4,6 @@ namespace MelvoZa.Website.WebControls
     using MelvoZa.Conversion;
     using MelvoZa.Package.Log;
     using MelvoZa.Security;
-    using MelvoZa.Utility;
     using Newtonsoft.Json;
     using System;
     using System.Collections.Generic;

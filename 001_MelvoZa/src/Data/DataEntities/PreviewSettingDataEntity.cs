@@ -1,13 +1,14 @@
 using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace MelvoZa.Data.DataEntities
 {
     /// <summary>
-    /// A setting of the preview page (its buttons and menu).
+    /// A setting of the preview page (its buttons and menu), by the fixed id the program names it with.
     /// </summary>
     public class PreviewSettingDataEntity
     {
-        [Key]
+        [Key, DatabaseGenerated(DatabaseGeneratedOption.None)]
         public int SettingId { get; set; }
 
         public string SettingKey { get; set; }
