@@ -49,6 +49,21 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task ATeamFolderIsListedForItsMemberAndRefusedToAnother()
+        {
+            string owner = await server.SignInNewUserAsync();
+            int teamId = (await server.WebCoreAsync("WebClient", "CreateFolder", owner, ("name", "Team " + Guid.NewGuid().ToString("N")), ("parentFolderId", "7")))
+                .GetProperty("teamId").GetInt32();
+
+            JsonElement own = await MobileAsync(owner, "GetFolderSubItems", ("folderId", teamId.ToString()));
+            Assert.False(own.TryGetProperty("errorCode", out _));
+            Assert.Equal(teamId, own.GetProperty("result").GetProperty("CurrentFolder").GetProperty("Id").GetInt32());
+
+            JsonElement other = await MobileAsync(await server.SignInNewUserAsync(), "GetFolderSubItems", ("folderId", teamId.ToString()));
+            Assert.Equal(4011, other.GetProperty("errorCode").GetInt32());
+        }
+
+        [Fact]
         public async Task AFavoriteIsMarkedInTheListCannotBeAddedTwiceAndIsCancelled()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
