@@ -7,6 +7,33 @@ namespace MelvoZa.Dto
     {
         public string InstanceName { get; set; }
 
+        public string CustomerName { get; set; }
+
+        /// <summary>
+        /// The licence's serial number.
+        /// </summary>
+        public string Sn { get; set; }
+
+        /// <summary>
+        /// When the licence ends (DateTime.MinValue without one).
+        /// </summary>
+        public System.DateTime ExpiredTime { get; set; }
+
+        public int MaxUsers { get; set; }
+
+        public int MaxSignedInUsers { get; set; }
+
+        /// <summary>
+        /// One account may be signed in on several clients at once.
+        /// </summary>
+        public bool AllowSimulSignIn { get; set; }
+
+        public long MaxFileSize { get; set; }
+
+        public long MaxSpaces { get; set; }
+
+        public bool IsFree { get; set; }
+
         /// <summary>
         /// The accessory products the licence adds (empty without one).
         /// </summary>

@@ -16,5 +16,11 @@ namespace MelvoZa.PermCtrl
         public string ObjectType { get; set; }
 
         public int PermissionValue { get; set; }
+
+        /// <summary>
+        /// The values of a permission that holds more than a number, as JSON (a speed limit's DownloadLimitVal and
+        /// UploadLimitVal).
+        /// </summary>
+        public string PermissionStr { get; set; }
     }
 }

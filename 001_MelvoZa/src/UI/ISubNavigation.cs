@@ -10,6 +10,14 @@ namespace MelvoZa.UI
 
         public string className { get; set; }
 
+        /// <summary>
+        /// The module the entry opens, as the virtual-drive client names it: its class name.
+        /// </summary>
+        public string moduleId
+        {
+            get { return className; }
+        }
+
         public int navType { get; set; }
 
         public string title { get; set; }

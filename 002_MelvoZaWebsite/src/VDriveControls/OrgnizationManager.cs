@@ -11,14 +11,13 @@ using MelvoZa.Website.Core.Model.VDriveModels.Orgnization;
 using MelvoZa.Website.Core.Model.VDriveModels.Version;
 using MelvoZa.Website.WebControls;
 using Newtonsoft.Json;
-using Jalravo.Common;
 using MelvoZa.Website.Core.Model.VDriveModels.Document;
-using MelvoZa.Api.Document.UploadDownload;
 using Nest;
 using MelvoZa.Website.Core.Utils.VDriveUtils;
 using MelvoZa.Common.Cache;
 using MelvoZa.Share;
 using MelvoZa.AppService;
+using MelvoZa.Dto;
 
 namespace MelvoZa.Website.VDriveControls
 {
@@ -234,7 +233,7 @@ namespace MelvoZa.Website.VDriveControls
                     result["LockMinutes"] = 0;
                     EDoc2CacheManager cacheManager = new EDoc2CacheManager(new CacheConfig { CacheName = "lockUserCacheManager", Appendonly = true });
                     //通过账户获取id
-                    var userBasic = WebsiteUtility.Instance.OrgnizationManagement.GetUserBasicInfoByAccount(userName);
+                    var userBasic = OrgServiceFactory.UserService.GetUserByAccount(userName);
                     // The lock cache is keyed by user ID, and the value is the time the lock ends.
                     var lockTime = cacheManager.Get(userBasic.ID);
                     if (lockTime != null)
@@ -303,7 +302,7 @@ namespace MelvoZa.Website.VDriveControls
             // ID 0 or less).
             int resultCode = 1;
             string token = PageHelper.GetRequestValue("token");
-            int userIdentityId = MelvoZa.AppService.OrgServiceFactory.UserService.GetCurrentUserIdentityId(token);
+            int userIdentityId = OrgServiceFactory.UserService.GetCurrentUserIdentityId(token);
             string extension = "";
             byte[] face = null;
             if (userIdentityId > 0)
@@ -338,7 +337,7 @@ namespace MelvoZa.Website.VDriveControls
             string token = PageHelper.GetRequestValue("token");
             string faceData = PageHelper.GetRequestValue("userFaceData");
             string extension = PageHelper.GetRequestValue("extension");
-            int userIdentityId = MelvoZa.AppService.OrgServiceFactory.UserService.GetCurrentUserIdentityId(token);
+            int userIdentityId = OrgServiceFactory.UserService.GetCurrentUserIdentityId(token);
             // Spaces are turned back into '+' because form/URL decoding turns a literal '+' in
             // Base64 into a space. The data must otherwise be valid Base64, or FromBase64String
             // throws.
@@ -564,7 +563,7 @@ namespace MelvoZa.Website.VDriveControls
         {
             var token = PageHelper.GetRequestValue("token");
             // The attached token is made from the caller's token. The result flag is always 0.
-            result["data"] = WebsiteUtility.Instance.OrgnizationManagement.GenerateVdAttachedToken(token);
+            result["data"] = WebsiteUtility.Instance.OrgnizationManagement.GenerateAttachedToken(token);
             result["result"] = 0;
         }
 

@@ -7,6 +7,11 @@ namespace MelvoZa.Dto.Org
     {
         Web = 0,
         Server = 1,
-        Other = 2
+        Other = 2,
+
+        /// <summary>
+        /// The virtual-drive client (the client type its sign-in sends by default).
+        /// </summary>
+        VDrive = 128
     }
 }
