@@ -9,7 +9,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// J3: watermarks set on a folder or on the system, and drawn on the preview of the files under them.
+    /// J3: watermarks set on a folder or on the system, and drawn on the preview (pictures, PDF pages) or the download of
+    /// the files under them, as their action says.
     /// </summary>
     [Collection("server")]
     public class WatermarkTests
@@ -27,9 +28,7 @@ namespace MelvoZa.Tests
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             int folderId = await CreateFolderAsync(token, 1);
             await SetAsync(token, folderId, "marked", true, ".png", "<content><text>SECRET /{CA}</text><size>24</size><color>#000000</color><position>center</position><rotate>0</rotate><translateX>0</translateX><translateY>0</translateY><clarity>10</clarity><tiled>0</tiled></content>");
-            using var white = new SKBitmap(200, 120);
-            white.Erase(SKColors.White);
-            byte[] original = SKImage.FromBitmap(white).Encode(SKEncodedImageFormat.Png, 100).ToArray();
+            byte[] original = WhitePng();
             int fileId = (await server.UploadAsync(token, folderId, Guid.NewGuid().ToString("N") + ".png", original)).GetProperty("files")[0].GetProperty("fileId").GetInt32();
 
             using SKBitmap preview = SKBitmap.Decode(await PreviewAsync(token, fileId));
@@ -37,6 +36,40 @@ namespace MelvoZa.Tests
             Assert.Equal((200, 120), (preview.Width, preview.Height));
             Assert.All(Enumerable.Range(0, 200), x => Assert.True(preview.GetPixel(x, 5).Red > 200));
             Assert.Contains(Enumerable.Range(0, 200), x => preview.GetPixel(x, 60).Red < 100);
+        }
+
+        [Fact]
+        public async Task DownloadWatermarkMarksTheDownloadAndNotThePreview()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await CreateFolderAsync(token, 1);
+            await SetAsync(token, folderId, "download", true, ".png", Cfg("download"), "2");
+            byte[] original = WhitePng();
+            JsonElement file = (await server.UploadAsync(token, folderId, Guid.NewGuid().ToString("N") + ".png", original)).GetProperty("files")[0];
+            int fileId = file.GetProperty("fileId").GetInt32();
+
+            byte[] downloaded = await server.DownloadAsync(token, fileId);
+            var request = new HttpRequestMessage(HttpMethod.Get, $"/Preview/GetOriginFile?x={fileId},{file.GetProperty("fileVerId").GetInt32()},{token}");
+            request.Headers.Referrer = new Uri(server.Client.BaseAddress, "/preview.html");
+            byte[] previewed = await (await server.Client.SendAsync(request)).Content.ReadAsByteArrayAsync();
+
+            Assert.NotEqual(original, downloaded);
+            Assert.NotNull(SKBitmap.Decode(downloaded));
+            Assert.Equal(original, previewed);
+        }
+
+        [Fact]
+        public async Task WatermarkIsDrawnOnThePdfPreviewOfAnOfficeDocument()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await CreateFolderAsync(token, 1);
+            await SetAsync(token, folderId, "office", true, ".rtf", Cfg("office"));
+            int fileId = (await server.UploadAsync(token, folderId, Guid.NewGuid().ToString("N") + ".rtf", System.Text.Encoding.ASCII.GetBytes("{\\rtf1 marked document}"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            string pdf = System.Text.Encoding.Latin1.GetString(await PreviewAsync(token, fileId));
+
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("/Subtype/Image", pdf);
         }
 
         [Fact]
@@ -91,6 +124,13 @@ namespace MelvoZa.Tests
             Assert.Empty(await IdsAsync(token, folderId));
         }
 
+        private static byte[] WhitePng()
+        {
+            using var white = new SKBitmap(200, 120);
+            white.Erase(SKColors.White);
+            return SKImage.FromBitmap(white).Encode(SKEncodedImageFormat.Png, 100).ToArray();
+        }
+
         private static string Cfg(string text)
         {
             return $"<content><text>text {text}</text><size>20</size><color>#FF0000</color><rotate>30</rotate><translateX>0</translateX><translateY>0</translateY></content>";
@@ -102,10 +142,10 @@ namespace MelvoZa.Tests
             return created.GetProperty("folder").GetProperty("id").GetInt32();
         }
 
-        private async Task SetAsync(string token, int folderId, string name, bool inherit, string fileTypes, string cfg)
+        private async Task SetAsync(string token, int folderId, string name, bool inherit, string fileTypes, string cfg, string action = "1")
         {
             JsonElement set = await server.WebCoreAsync("WatermarkManager", "SetWatermark", token, ("folderId", folderId.ToString()), ("watermarkName", name),
-                ("inherit", inherit.ToString()), ("watermarkFiletype", fileTypes), ("watermarkAction", "1"), ("watermarkType", "0"), ("watermarkCfg", cfg));
+                ("inherit", inherit.ToString()), ("watermarkFiletype", fileTypes), ("watermarkAction", action), ("watermarkType", "0"), ("watermarkCfg", cfg));
             Assert.Equal(0, set.GetProperty("result").GetInt32());
         }
 
