@@ -1,5 +1,7 @@
-// Stand-in for System.DrawingCore.Bitmap (ZKWeb.System.Drawing): a bitmap read from an image file or stream with SkiaSharp.
+// Stand-in for System.DrawingCore.Bitmap (ZKWeb.System.Drawing): a bitmap read from an image file or stream, or made
+// blank, with SkiaSharp.
 using SkiaSharp;
+using System.DrawingCore.Imaging;
 using System.IO;
 
 namespace System.DrawingCore
@@ -24,6 +26,17 @@ namespace System.DrawingCore
             var data = new MemoryStream();
             stream.CopyTo(data);
             return data.ToArray();
+        }
+
+        public Bitmap(int width, int height, PixelFormat format)
+        {
+            SkBitmap = new SKBitmap(width, height, SKColorType.Rgba8888,
+                format == PixelFormat.Format24bppRgb ? SKAlphaType.Opaque : SKAlphaType.Premul);
+        }
+
+        public void SetResolution(float xDpi, float yDpi)
+        {
+            VerticalResolution = yDpi;
         }
 
         private Bitmap(byte[] data, string parameter)

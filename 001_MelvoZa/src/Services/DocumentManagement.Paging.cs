@@ -80,13 +80,21 @@ namespace MelvoZa.Services
         internal int GetPagedChildren(string token, int folderId, int childType, int pageNum, string sortField, bool sortDesc, int pageSize, ref int newPageSize, ref int pageCount, ref int totalCount, ref List<IEDoc2Folder> folders, ref List<IEDoc2File> files)
         {
             UserInfoOf(token, out int userId, out int result);
-            if (result == (int)EDocErrorCode.Success && GetFolderEntity(folderId) == null)
-            {
-                result = EDoc2WebCode.DS_FolderNotFound;
-            }
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
+            }
+            return GetPagedChildren(userId, folderId, childType, pageNum, sortField, sortDesc, pageSize, ref newPageSize, ref pageCount, ref totalCount, ref folders, ref files);
+        }
+
+        /// <summary>
+        /// As GetPagedChildren, for the user userId.
+        /// </summary>
+        internal int GetPagedChildren(int userId, int folderId, int childType, int pageNum, string sortField, bool sortDesc, int pageSize, ref int newPageSize, ref int pageCount, ref int totalCount, ref List<IEDoc2Folder> folders, ref List<IEDoc2File> files)
+        {
+            if (GetFolderEntity(folderId) == null)
+            {
+                return EDoc2WebCode.DS_FolderNotFound;
             }
             string sortName = (sortField ?? "name").Split(':').Last();
             List<Dictionary<string, object>> childFolders = childType == (int)ChildType.OnlyFile ? new List<Dictionary<string, object>>()
@@ -99,7 +107,7 @@ namespace MelvoZa.Services
             List<Dictionary<string, object>> page = Page(childFolders.Concat(childFiles).ToList(), pageNum, newPageSize);
             folders = page.Where(childFolders.Contains).Select(c => ToFolder(GetFolderEntity((int)c["id"]))).ToList();
             files = page.Where(childFiles.Contains).Select(c => ToFile(GetFileEntity((int)c["id"]))).ToList();
-            return result;
+            return (int)EDocErrorCode.Success;
         }
 
         /// <summary>
@@ -131,7 +139,8 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// One page of the folder's children (as GetFolderChildren) with the folder's security strategy: whether it is on,
-        /// whether its files open online only, and the outward policy of its encrypted files.
+        /// whether its files open online only, and the outward policy of its encrypted files; each child with the signed-in
+        /// user's permission on it ("permission") unless noCalcPerm asks not to work it out.
         /// </summary>
         public int GetFolderChildren(string token, int folderId, int docViewId, string argsXml, out IDocListInfo docList, bool noCalcPerm)
         {
@@ -142,6 +151,19 @@ namespace MelvoZa.Services
                 docList.SecurityEnable = strategy.Enabled;
                 docList.MustOnline = strategy.MustOnline;
                 docList.CiphertextOutwardPolicy = strategy.CiphertextOutwardPolicy;
+                foreach (Dictionary<string, object> child in docList.FoldersInfo.Concat(docList.FilesInfo).Where(c => !noCalcPerm))
+                {
+                    int permission;
+                    if (child.ContainsKey("fileType"))
+                    {
+                        GetFileUserPermission(token, (int)child["id"], out permission);
+                    }
+                    else
+                    {
+                        GetFolderUserPermission(token, (int)child["id"], out permission);
+                    }
+                    child["permission"] = permission;
+                }
             }
             return result;
         }
