@@ -73,6 +73,26 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task PageWatermarkDataIsGivenForAMarkedFileAndNoneForAnUnmarkedOne()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await CreateFolderAsync(token, 1);
+            await SetAsync(token, folderId, "page", true, ".png", Cfg("page"));
+            int marked = (await server.UploadAsync(token, folderId, Guid.NewGuid().ToString("N") + ".png", WhitePng())).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            int unmarked = (await server.UploadAsync(token, await CreateFolderAsync(token, 1), Guid.NewGuid().ToString("N") + ".png", WhitePng())).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            JsonElement json = await server.WebCoreAsync("WatermarkManager", "GetWatermarkToJson", token, ("fileId", marked.ToString()));
+            JsonElement noJson = await server.WebCoreAsync("WatermarkManager", "GetWatermarkToJson", token, ("fileId", unmarked.ToString()));
+            JsonElement html = await WatermarkHtmlAsync(token, marked);
+            JsonElement noHtml = await WatermarkHtmlAsync(token, unmarked);
+
+            Assert.StartsWith("data:image/png;base64,", json.GetProperty("water")[0].GetProperty("picture").GetString());
+            Assert.Empty(noJson.GetProperty("water").EnumerateArray());
+            Assert.Contains("data:image/png;base64,", html.GetProperty("html").GetString());
+            Assert.Equal(9, noHtml.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
         public async Task FolderTakesItsOwnOrTheNearestInheritedWatermarkAboveItOrTheSystems()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -133,7 +153,7 @@ namespace MelvoZa.Tests
 
         private static string Cfg(string text)
         {
-            return $"<content><text>text {text}</text><size>20</size><color>#FF0000</color><rotate>30</rotate><translateX>0</translateX><translateY>0</translateY></content>";
+            return $"<content><text>text {text}</text><size>20</size><color>#FF0000</color><position>center</position><rotate>30</rotate><translateX>0</translateX><translateY>0</translateY></content>";
         }
 
         private async Task<int> CreateFolderAsync(string token, int parentFolderId)
@@ -162,6 +182,17 @@ namespace MelvoZa.Tests
         private async Task<int[]> IdsAsync(string token, int folderId)
         {
             return (await ListAsync(token, folderId)).EnumerateArray().Select(w => w.GetProperty("WatermarkId").GetInt32()).ToArray();
+        }
+
+        /// <summary>
+        /// The watermark HTML of a page, asked as a signed-in browser does (its token in the cookie).
+        /// </summary>
+        private async Task<JsonElement> WatermarkHtmlAsync(string token, int fileId)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "/WebCore") { Content = new FormUrlEncodedContent(new[] {
+                new System.Collections.Generic.KeyValuePair<string, string>("module", "WatermarkManager"), new("fun", "GetWatermarkHtml"), new("fileId", fileId.ToString()) }) };
+            request.Headers.Add("Cookie", "token=" + token);
+            return JsonDocument.Parse(await (await server.Client.SendAsync(request)).Content.ReadAsStringAsync()).RootElement;
         }
 
         /// <summary>
