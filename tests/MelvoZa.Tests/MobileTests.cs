@@ -96,7 +96,7 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task SearchInTheCurrentFolderCountsTheFilesWhoseNameMatches()
+        public async Task SearchInTheCurrentFolderFindsTheFileWhoseNameMatches()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string name = "m" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -105,6 +105,7 @@ namespace MelvoZa.Tests
             JsonElement found = await MobileAsync(token, "GetSearchResultListByMobile", ("searchFolderId", folderId.ToString()), ("searchKey", name + ".txt"), ("searchArea", "CUR"));
             Assert.Equal(0, found.GetProperty("result").GetInt32());
             Assert.Equal(1, found.GetProperty("endNum").GetInt32());
+            Assert.Equal(name + ".txt", Assert.Single(found.GetProperty("docListInfo").GetProperty("FilesInfo").EnumerateArray()).GetProperty("name").GetString());
         }
 
         private async Task<int> FolderWithFilesAsync(string token, params string[] fileNames)

@@ -1424,7 +1424,7 @@ namespace MelvoZa.Website.WebControls
             string strGetListArgs = string.Format("<GetListArgs><PageNum>{0}</PageNum><PageSize>{1}</PageSize></GetListArgs>", PageHelper.GetFormValue("pageIndex", 1), PageHelper.GetFormValue("par_pageSize", 10));
             if (strGetListArgs == null)
                 strGetListArgs = "";
-            string lang = "1";
+            string lang = "0";
 
             bool blLike;
             if (!bool.TryParse(strLike, out blLike))
