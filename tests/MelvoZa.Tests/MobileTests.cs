@@ -96,7 +96,7 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task SearchInTheCurrentFolderFindsTheFileWhoseNameMatches()
+        public async Task SearchFindsTheFileWhoseNameMatchesAndNamesTheCompanyRoot()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string name = "m" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -106,6 +106,9 @@ namespace MelvoZa.Tests
             Assert.Equal(0, found.GetProperty("result").GetInt32());
             Assert.Equal(1, found.GetProperty("endNum").GetInt32());
             Assert.Equal(name + ".txt", Assert.Single(found.GetProperty("docListInfo").GetProperty("FilesInfo").EnumerateArray()).GetProperty("name").GetString());
+
+            JsonElement everywhere = await MobileAsync(token, "GetSearchResultListByMobile", ("searchFolderId", folderId.ToString()), ("searchKey", name + ".txt"), ("searchArea", "ALL"));
+            Assert.StartsWith("企业文档\\", everywhere.GetProperty("docListInfo").GetProperty("FilesInfo")[0].GetProperty("relativePath").GetString());
         }
 
         private async Task<int> FolderWithFilesAsync(string token, params string[] fileNames)
