@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -74,6 +75,39 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task AShareWithMailReachesTheAddressOfItsMember()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            await server.WebCoreAsync("SystemManager", "UpdateInstanceConfiger", token, ("sendMailServerType", "0"), ("smtpEmail", "melvoza@example.com"), ("smtpPassword", ""),
+                ("smtpUserName", ""), ("smtpServer", "127.0.0.1"), ("smtpPort", "12525"), ("smtpUseSSL", "false"), ("smtpUseAuthentication", "false"), ("mailSendWay", "0"));
+            int fileId = await UploadAsync(token, 1, "x");
+            (string user, int userId) = await UserAsync();
+            string address = "m" + userId + "@example.com";
+            await server.ExecuteAsync($"update UserModel set Email = '{address}' where IdentityId = {userId}");
+            string data = $"{{\"OpFile\":\"{fileId},2\",\"Recipient\":\"{userId},1\",\"EmailMsg\":true,\"Time\":\"{DateTime.Today.AddDays(1):yyyy-MM-dd}\",\"Message\":\"mailed share\"}}";
+
+            Assert.True((await server.WebCoreAsync("DocMobileManager", "SaveShare", token, ("data", data))).GetProperty("Success").GetBoolean());
+            Assert.Contains(Directory.GetFiles(server.MailFolder, "*.eml").Select(File.ReadAllText), m => m.Contains("To: " + address) && m.Contains("<p>mailed share</p>"));
+        }
+
+        [Fact]
+        public async Task AFileAboveTheUsersSecurityLevelIsNotPreviewedThroughAShare()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int plain = await UploadAsync(token, 1, "plain");
+            int secret = await UploadAsync(token, 1, "secret");
+            int levelId = (await server.WebCoreAsync("WebClient", "CreateSecLevel", token, ("secLevelName", "Secret " + Guid.NewGuid().ToString("N")), ("secLevelDegree", "5"))).GetProperty("secLevelId").GetInt32();
+            await server.ExecuteAsync($"update DmsFile set SecurityLevelId = {levelId} where FileId = {secret}");
+            int adminId = Convert.ToInt32(await server.ExecuteScalarAsync($"select UserIdentityId from SignedInUserModel where Token = '{token}'"));
+            string data = $"{{\"OpFile\":\"{plain},2;{secret},2\",\"Recipient\":\"{adminId},1\",\"PermEdit\":true,\"Time\":\"{DateTime.Today.AddDays(1):yyyy-MM-dd}\",\"Message\":\"levels\"}}";
+            await server.WebCoreAsync("DocMobileManager", "SaveShare", token, ("data", data));
+            int shareId = Convert.ToInt32(await server.ExecuteScalarAsync("select max(ShareId) from DmsShare"));
+
+            Assert.True(await PreviewsAsync(token, plain, shareId));
+            Assert.False(await PreviewsAsync(token, secret, shareId));
+        }
+
+        [Fact]
         public async Task AFileSentByLinkWithAPasswordOpensWithItsPasswordOnly()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -97,6 +131,12 @@ namespace MelvoZa.Tests
         {
             string data = $"{{\"OpFile\":\"{entries}\",\"Recipient\":\"{userId},1\",\"PermDownload\":{(download ? "true" : "false")},\"Time\":\"{until:yyyy-MM-dd}\",\"Message\":\"see\"}}";
             return server.WebCoreAsync("DocMobileManager", "SaveShare", token, ("data", data));
+        }
+
+        private async Task<bool> PreviewsAsync(string token, int fileId, int shareId)
+        {
+            string answer = await server.Client.GetStringAsync($"/Preview/GetPreviewPara?fileId={fileId}&token={token}&shareCode={shareId}");
+            return JsonDocument.Parse(answer).RootElement.GetProperty("data").GetProperty("canPreview").GetBoolean();
         }
 
         private async Task<int> UploadAsync(string token, int folderId, string content)
