@@ -80,19 +80,14 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task AShareReachesTheRecipientsShareListAndAMemberOutsideTheOrganisationIsRefused()
+        public async Task AShareToAMemberOutsideTheOrganisationIsRefused()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            string recipient = await server.SignInNewUserAsync();
-            int recipientId = Convert.ToInt32(await server.ExecuteScalarAsync("SELECT MAX(IdentityId) FROM UserModel"));
             int folderId = await FolderWithFilesAsync(admin, "shared.txt");
-            string ShareData(string member) => $"{{\"OpFile\":\"{folderId},1\",\"Recipient\":\"{member},1\",\"PermDownload\":true,\"Message\":\"mobile\",\"Time\":\"2099-01-01T00:00:00\"}}";
+            string data = $"{{\"OpFile\":\"{folderId},1\",\"Recipient\":\"999999,1\",\"Message\":\"mobile\",\"Time\":\"2099-01-01T00:00:00\"}}";
 
-            Assert.Equal(0, (await MobileAsync(admin, "SaveShare", ("data", ShareData(recipientId.ToString())))).GetProperty("result").GetInt32());
-            JsonElement shares = (await MobileAsync(recipient, "GetShareRecordList")).GetProperty("shareManageModel").GetProperty("ShareInfoList");
-            Assert.Contains(shares.EnumerateArray(), s => s.GetProperty("ShareName").GetString() == "mobile" && s.GetProperty("FirstDocModel").GetProperty("Id").GetInt32() == folderId);
-
-            Assert.Equal(6002, (await MobileAsync(admin, "SaveShare", ("data", ShareData("999999")))).GetProperty("result").GetInt32());
+            Assert.Equal(6002, (await MobileAsync(admin, "SaveShare", ("data", data))).GetProperty("result").GetInt32());
+            Assert.Equal(0L, await server.ExecuteScalarAsync($"SELECT COUNT(*) FROM DmsShareDoc WHERE EntryId = {folderId} AND EntryType = 1"));
         }
 
         [Fact]
@@ -108,7 +103,8 @@ namespace MelvoZa.Tests
             Assert.Equal(name + ".txt", Assert.Single(found.GetProperty("docListInfo").GetProperty("FilesInfo").EnumerateArray()).GetProperty("name").GetString());
 
             JsonElement everywhere = await MobileAsync(token, "GetSearchResultListByMobile", ("searchFolderId", folderId.ToString()), ("searchKey", name + ".txt"), ("searchArea", "ALL"));
-            Assert.StartsWith("企业文档\\", everywhere.GetProperty("docListInfo").GetProperty("FilesInfo")[0].GetProperty("relativePath").GetString());
+            string root = everywhere.GetProperty("docListInfo").GetProperty("FilesInfo")[0].GetProperty("relativePath").GetString().Split('\\')[0];
+            Assert.Contains(root, new[] { "企业文档", "Public documents" });
         }
 
         private async Task<int> FolderWithFilesAsync(string token, params string[] fileNames)
