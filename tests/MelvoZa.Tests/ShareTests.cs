@@ -99,7 +99,7 @@ namespace MelvoZa.Tests
             int levelId = (await server.WebCoreAsync("WebClient", "CreateSecLevel", token, ("secLevelName", "Secret " + Guid.NewGuid().ToString("N")), ("secLevelDegree", "5"))).GetProperty("secLevelId").GetInt32();
             await server.ExecuteAsync($"update DmsFile set SecurityLevelId = {levelId} where FileId = {secret}");
             int adminId = Convert.ToInt32(await server.ExecuteScalarAsync($"select UserIdentityId from SignedInUserModel where Token = '{token}'"));
-            string data = $"{{\"OpFile\":\"{plain},2;{secret},2\",\"Recipient\":\"{adminId},1\",\"PermEdit\":true,\"Time\":\"{DateTime.Today.AddDays(1):yyyy-MM-dd}\",\"Message\":\"levels\"}}";
+            string data = $"{{\"OpFile\":\"{plain},2;{secret},2\",\"Recipient\":\"{adminId},1\",\"Time\":\"{DateTime.Today.AddDays(1):yyyy-MM-dd}\",\"Message\":\"levels\"}}";
             await server.WebCoreAsync("DocMobileManager", "SaveShare", token, ("data", data));
             int shareId = Convert.ToInt32(await server.ExecuteScalarAsync("select max(ShareId) from DmsShare"));
 

@@ -1,5 +1,6 @@
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
+using MelvoZa.Share;
 
 namespace MelvoZa.Services
 {
@@ -11,7 +12,7 @@ namespace MelvoZa.Services
         public bool IsMatchSharePermission(int fileId, string shareCode, string token)
         {
             int.TryParse(shareCode, out int shareId);
-            HashSharePermission(token, shareId, 8, fileId, out bool result);
+            HashSharePermission(token, shareId, (int)ShareOptionMask.AccessShareDetail, fileId, out bool result);
             return result;
         }
 
