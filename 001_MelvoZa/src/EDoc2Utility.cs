@@ -72,12 +72,13 @@ namespace MelvoZa
 
         /// <summary>
         /// The folder of the temp copies that an editor saves for file versions: wwwroot/external/edit, with one
-        /// sub-folder per editor other than the local opening.
+        /// sub-folder per editor other than the local opening; the online Office editing (DocOffice) reads the copies
+        /// it autosaves through the Word editor's folder (TempFileUtils.SaveTempFileStreamByVerId), so it shares it.
         /// </summary>
         public static string GetTempFileRootPath(EDoc2EditType editType)
         {
             string root = Path.Combine(AppContext.BaseDirectory, "wwwroot", "external", "edit");
-            return editType == EDoc2EditType.OpenLocal ? root : Path.Combine(root, editType.ToString());
+            return editType == EDoc2EditType.OpenLocal ? root : Path.Combine(root, (editType == EDoc2EditType.DocOffice ? EDoc2EditType.Word : editType).ToString());
         }
 
         /// <summary>

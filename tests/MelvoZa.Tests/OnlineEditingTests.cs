@@ -42,6 +42,7 @@ namespace MelvoZa.Tests
             // The put keeps the content as the edit's temporary file; the unlock that ends the edit stores it as a new version.
             Assert.Equal(HttpStatusCode.OK, await WopiAsync($"/wopi/files/{fileId}", "LOCK", accessToken, ""));
             Assert.Equal(HttpStatusCode.OK, await WopiAsync($"/wopi/files/{fileId}/contents", "PUT", accessToken, "edited text"));
+            Assert.Equal("edited text", await server.Client.GetStringAsync($"/wopi/files/{fileId}/contents?access_token={accessToken}"));
             Assert.Equal(HttpStatusCode.Conflict, await WopiAsync($"/wopi/files/{fileId}", "UNLOCK", accessToken, "", "another lock"));
             Assert.Equal(HttpStatusCode.OK, await WopiAsync($"/wopi/files/{fileId}", "UNLOCK", accessToken, ""));
             Assert.NotEqual(verId, Convert.ToInt32(await server.ExecuteScalarAsync($"select FileLastVerId from DmsFile where FileId = {fileId}")));
@@ -93,14 +94,14 @@ namespace MelvoZa.Tests
         }
 
         /// <summary>
-        /// The access token the preview hands an editing server: the edit's values as JSON, DES encrypted with the
+        /// The access token the preview hands an editing server (for the file being edited online, state 7): the edit's values as JSON, DES encrypted with the
         /// preview key, in Base64 twice.
         /// </summary>
         private static string AccessToken(string token, int fileId, int verId)
         {
             return Uri.EscapeDataString(Encrypt(JsonSerializer.Serialize(new
             {
-                Token = token, FileId = fileId, CurrentFileVerId = verId, CanPreview = true, CanEdit = true, CanPrint = true,
+                Token = token, FileId = fileId, CurrentFileVerId = verId, CanPreview = true, CanEdit = true, CanPrint = true, FileState = 7,
                 VerifyTime = DateTime.Now, UserAccount = ServerFixture.AdminAccount, RegionId = 1, StorageId = 1, RegionType = 1, StoragePlatform = 1
             })));
         }
