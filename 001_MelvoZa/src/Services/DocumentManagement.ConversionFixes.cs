@@ -74,8 +74,8 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// A page (pageIndex from 1) of the thumbnail tasks in the states of convStateList, of extension extName, whose
-        /// file name holds fileName and whose error holds convError (empty: any), with their files.
+        /// A page (pageIndex from 1) of the thumbnail tasks in the states of convStateList, of extension extName and whose
+        /// file name holds fileName (empty: any), with their files; a task keeps no error text, so none holds a convError.
         /// </summary>
         public int GetAllFileThumConvErrorEntity(string token, string extName, string convError, string fileName, int pageIndex, int pageSize, List<ConversionState> convStateList,
             out int recordCount, out List<IEDoc2ThumbnailTask> thumbnailTasks)
