@@ -74,6 +74,26 @@ namespace MelvoZa.Tests
             Assert.True(none.TryGetProperty("IsCountZeroMessage", out _));
         }
 
+        [Fact]
+        public async Task RenamedMovedAndCopiedFilesAreFoundInTheSearchIndexByTheirNewNamesAndFolders()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string stamp = Guid.NewGuid().ToString("N");
+            int fileId = await UploadAsync(token, stamp + "-a.txt");
+            int target = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "Moved " + stamp))).GetProperty("folder").GetProperty("id").GetInt32();
+            int other = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "Copied " + stamp))).GetProperty("folder").GetProperty("id").GetInt32();
+
+            await server.WebCoreAsync("WebClient", "RenameFile", token, ("fileId", fileId.ToString()), ("newName", stamp + "-renamed.txt"));
+            await server.WebCoreAsync("WebClient", "MoveFolderFiles", token, ("files", fileId.ToString()), ("destFolderId", target.ToString()));
+            await server.WebCoreAsync("WebClient", "CopyFolderFiles", token, ("files", fileId.ToString()), ("destFolderId", other.ToString()));
+
+            JsonElement moved = Assert.Single((await CallAsync(token, "GetAllFileList", ("folderId", target.ToString()), ("fileName", stamp))).GetProperty("fileList").EnumerateArray());
+            JsonElement copied = Assert.Single((await CallAsync(token, "GetAllFileList", ("folderId", other.ToString()), ("fileName", stamp))).GetProperty("fileList").EnumerateArray());
+            Assert.Equal((fileId, stamp + "-renamed.txt"), (moved.GetProperty("fileId").GetInt32(), moved.GetProperty("fileName").GetString().Split('\\').Last()));
+            Assert.NotEqual(fileId, copied.GetProperty("fileId").GetInt32());
+            Assert.EndsWith(stamp + "-renamed.txt", copied.GetProperty("fileName").GetString());
+        }
+
         private Task<JsonElement> CallAsync(string token, string fun, params (string Name, string Value)[] fields)
         {
             return server.WebCoreAsync("FileOperationManager", fun, token, fields);

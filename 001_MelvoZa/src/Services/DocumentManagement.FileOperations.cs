@@ -127,6 +127,7 @@ namespace MelvoZa.Services
             file.FileModifyTime = DateTime.Now;
             file.FileModifyOperator = user.IdentityId;
             _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+            _instance.SearchManagement.IndexFile(fileId);
             return (int)EDocErrorCode.Success;
         }
 
@@ -216,6 +217,7 @@ namespace MelvoZa.Services
                 file.FileModifyTime = DateTime.Now;
                 file.FileModifyOperator = operatorId;
                 _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+                _instance.SearchManagement.IndexFile(file.FileId);
                 AddToFolder(target.FolderId, 1, file.FileCurSize);
             }
             return result;
@@ -265,6 +267,7 @@ namespace MelvoZa.Services
                     _instance.DataProviderManager.DmsFileDataProvider.Update(copy);
                 }
                 AddToFolder(target.FolderId, 1, copy.FileCurSize);
+                _instance.SearchManagement.IndexFile(copy.FileId);
             }
             return result;
         }

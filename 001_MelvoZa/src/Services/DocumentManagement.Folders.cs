@@ -362,11 +362,13 @@ namespace MelvoZa.Services
                 {
                     inside.FolderPath = newPath + inside.FolderPath.Substring(oldPath.Length);
                     _instance.DataProviderManager.DmsFolderDataProvider.Update(inside);
+                    _instance.SearchManagement.IndexFolder(ToFolder(inside));
                 }
                 foreach (DmsFileDataEntity file in _instance.DataProviderManager.DmsFileDataProvider.Query(f => f.FilePath.Length >= oldPath.Length).Where(f => f.FilePath == oldPath || f.FilePath.StartsWith(oldPath + PathSeparator)))
                 {
                     file.FilePath = newPath + file.FilePath.Substring(oldPath.Length);
                     _instance.DataProviderManager.DmsFileDataProvider.Update(file);
+                    _instance.SearchManagement.IndexFile(file.FileId);
                 }
                 AddChildFolders(folder.ParentFolderId, -1);
                 AddChildFolders(target.FolderId, 1);
@@ -375,6 +377,7 @@ namespace MelvoZa.Services
                 folder.FolderModifyOperator = operatorId;
                 folder.FolderModifyOperatorName = operatorName;
                 _instance.DataProviderManager.DmsFolderDataProvider.Update(folder);
+                _instance.SearchManagement.IndexFolder(ToFolder(folder));
             }
             return MoveFiles(fileIds, target, operatorId, operatorName);
         }
@@ -414,6 +417,7 @@ namespace MelvoZa.Services
                 entity.FolderExtensionVerifyType = folder.FolderExtensionVerifyType;
                 entity.SecurityLevelId = folder.SecurityLevelId;
             });
+            _instance.SearchManagement.IndexFolder(ToFolder(copy));
             foreach (DmsFolderDataEntity child in GetChildFolderEntities(folder.FolderId))
             {
                 CopyFolder(child, copy, user);
