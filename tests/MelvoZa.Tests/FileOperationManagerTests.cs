@@ -75,7 +75,7 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task RenamedMovedAndCopiedFilesAreFoundInTheSearchIndexByTheirNewNamesAndFolders()
+        public async Task RenamedMovedAndCopiedFilesAreFoundInTheSearchIndexByTheirNewNamesAndFoldersButNotOnceTheFolderIsDeleted()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string stamp = Guid.NewGuid().ToString("N");
@@ -92,6 +92,9 @@ namespace MelvoZa.Tests
             Assert.Equal((fileId, stamp + "-renamed.txt"), (moved.GetProperty("fileId").GetInt32(), moved.GetProperty("fileName").GetString().Split('\\').Last()));
             Assert.NotEqual(fileId, copied.GetProperty("fileId").GetInt32());
             Assert.EndsWith(stamp + "-renamed.txt", copied.GetProperty("fileName").GetString());
+
+            await server.WebCoreAsync("WebClient", "DeleteFolderFiles", token, ("folders", target.ToString()));
+            Assert.Empty((await CallAsync(token, "GetAllFileList", ("folderId", target.ToString()), ("fileName", stamp))).GetProperty("fileList").EnumerateArray());
         }
 
         private Task<JsonElement> CallAsync(string token, string fun, params (string Name, string Value)[] fields)

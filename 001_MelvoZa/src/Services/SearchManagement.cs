@@ -74,13 +74,22 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// The files that the query (Lucene syntax over the file index's fields) finds, a page of them (pageNum from 1);
-        /// those deleted since they were indexed are left out.
+        /// those deleted since they were indexed, or in a folder deleted since, are left out.
         /// </summary>
         public int FileSearch(string searchString, int pageNum, int pageSize, ref long dataTotal, ref IList<FileData> fileDatas)
         {
             fileDatas = ESClientProvider.GetESSearchClient().SearchByQueryString<FileData>("file", searchString, Math.Max(pageNum - 1, 0) * pageSize, pageSize, out dataTotal)
-                .Where(f => _instance.DataProviderManager.DmsFileDataProvider.SelectByPrimaryKeys(f.FileId) is DmsFileDataEntity file && !file.IsDeleted).ToList();
+                .Where(f => _instance.DataProviderManager.DmsFileDataProvider.SelectByPrimaryKeys(f.FileId) is DmsFileDataEntity file && !file.IsDeleted && !InDeletedFolder(file)).ToList();
             return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// Whether a folder on the file's path is in the recycle bin.
+        /// </summary>
+        private bool InDeletedFolder(DmsFileDataEntity file)
+        {
+            int[] folderIds = (file.FilePath ?? string.Empty).Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+            return _instance.DataProviderManager.DmsFolderDataProvider.QueryCount(f => folderIds.Contains(f.FolderId) && f.IsDeleted) > 0;
         }
 
         /// <summary>
