@@ -5,7 +5,7 @@ namespace MelvoZa.Document
     /// <summary>
     /// A folder of the document store.
     /// </summary>
-    public class IEDoc2Folder
+    public partial class IEDoc2Folder
     {
         public int FolderId { get; set; }
 

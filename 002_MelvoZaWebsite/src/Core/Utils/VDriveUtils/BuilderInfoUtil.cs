@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using MelvoZa.Document;
-using MelvoZa.Warning;
 using MelvoZa.Website.Core.Model.VDriveModels.Document;
-using MelvoZa.Website.Core.Model.VDriveModels.SecurityLevel;
-using MelvoZa.Website.Core.VDriveCore;
-using MelvoZa.Website.Core.Model.VDriveModels.VDiskModels.VDisk;
-using MelvoZa.Website.Core.VDriveCore.Document.FileMan.Extend;
+using FileType = MelvoZa.Website.Core.Model.VDriveModels.Document.FileType;
 
 namespace MelvoZa.Website.Core.Utils.VDriveUtils
 {
@@ -68,13 +64,13 @@ namespace MelvoZa.Website.Core.Utils.VDriveUtils
             // FolderDeleteOperator throws, FolderDeleteOperatorName is not read.
             try
             {
-                info.FolderDeleteOperator = folder.FolderDeleteOperator;
+                info.FolderDeleteOperator = folder.FolderDeleteOperator.Value;
                 info.FolderDeleteOperatorName = folder.FolderDeleteOperatorName;
             }
             catch { }
             try
             {
-                info.FolderDeleteTime = folder.FolderDeleteTime;
+                info.FolderDeleteTime = folder.FolderDeleteTime.Value;
             }
             catch { }
             info.FolderForbiddenFileExtensions = folder.FolderForbiddenFileExtensions;
@@ -632,13 +628,13 @@ namespace MelvoZa.Website.Core.Utils.VDriveUtils
             // and does not stop the copy.
             try
             {
-                info.FolderDeleteOperator = folder.FolderDeleteOperator;
+                info.FolderDeleteOperator = folder.FolderDeleteOperator.Value;
                 info.FolderDeleteOperatorName = folder.FolderDeleteOperatorName;
             }
             catch { }
             try
             {
-                info.FolderDeleteTime = folder.FolderDeleteTime;
+                info.FolderDeleteTime = folder.FolderDeleteTime.Value;
             }
             catch { }
             info.FolderForbiddenFileExtensions = folder.FolderForbiddenFileExtensions;
@@ -803,7 +799,7 @@ namespace MelvoZa.Website.Core.Utils.VDriveUtils
                 ExtensionName = fileType.ExtensionName,
                 IconType = fileType.IconType,
                 Remark = fileType.Remark,
-                State = fileType.State
+                State = (FileTypeState)fileType.State
             };
             return fileTypeInfo;
         }

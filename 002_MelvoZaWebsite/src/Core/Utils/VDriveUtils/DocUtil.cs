@@ -87,7 +87,7 @@ namespace MelvoZa.Website.Core.Utils.VDriveUtils
         }
 
         /// <summary>
-        /// obj must match dc.DocType: an EDoc2File for files, an IEDoc2Folder for folders, or the
+        /// obj must match dc.DocType: an IEDoc2File for files, an IEDoc2Folder for folders, or the
         /// cast throws.
         /// </summary>
         public static void FillPermission(string token, DocumentInfo dc, object obj)
@@ -98,7 +98,7 @@ namespace MelvoZa.Website.Core.Utils.VDriveUtils
             {
                 case (int)DocType.File:
                     {
-                        var file = (EDoc2File)obj;
+                        var file = (IEDoc2File)obj;
                         int permission;
                         WebsiteUtility.Instance.EDoc2FileManagement.CalculatePermission(token, file.FileId, out permission, "");
                         dc.Permission = permission;

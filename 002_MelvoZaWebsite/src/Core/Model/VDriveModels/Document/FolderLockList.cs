@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using MelvoZa.Document;
+using MelvoZa.Core.Document;
 
 
 namespace MelvoZa.Website.Core.Model.VDriveModels.Document

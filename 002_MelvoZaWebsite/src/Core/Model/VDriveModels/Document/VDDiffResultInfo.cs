@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using MelvoZa.Data.Entity;
+using MelvoZa.Data.DataEntities;
 
 namespace MelvoZa.Website.Core.Model.VDriveModels.Document
 {
