@@ -7,8 +7,18 @@ namespace MelvoZa.Document
     public enum FileState
     {
         FILE_STATE_NORM = 0,
+
+        /// <summary>
+        /// Locked: checked out by a user (EDoc2FileStatus.CheckedOut).
+        /// </summary>
+        Lock = 2,
         FILE_STATE_RECYCLE = 4,
-        FILE_STATE_CAPTURE_DRAFT = 5
+        FILE_STATE_CAPTURE_DRAFT = 5,
+
+        /// <summary>
+        /// Archived by a workflow (state 16, that the virtual drive's rename refuses too).
+        /// </summary>
+        Electricity = 16
     }
 
     /// <summary>

@@ -5,6 +5,12 @@ namespace MelvoZa.Document
     /// </summary>
     public enum FolderType
     {
-        Folder = 1
+        Folder = 1,
+
+        /// <summary>
+        /// A form's folder and a workflow's folder (folder types 4 and 8, which the favorites leave out).
+        /// </summary>
+        FORM = 4,
+        WORKFLOW = 8
     }
 }

@@ -10,6 +10,7 @@ namespace MelvoZa.FDFS
         Default = 1,
         WshSmartFtpSDK = 1,
         Download = 1,
+        Upload = 1,
         ConvertedFileStorage = 2,
         Normal = 1,
         NormalFile = 1,

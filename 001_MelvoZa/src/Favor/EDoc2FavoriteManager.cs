@@ -5,7 +5,7 @@ namespace MelvoZa.Favor
     /// <summary>
     /// Whether a user (by number) has a folder or a file among the favorites, in any category (table DmsFavorite).
     /// </summary>
-    public class EDoc2FavoriteManager
+    public partial class EDoc2FavoriteManager
     {
         private readonly IEDoc2Instance instance;
 

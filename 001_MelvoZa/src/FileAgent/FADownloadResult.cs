@@ -1,7 +1,7 @@
 namespace MelvoZa.FileAgent
 {
     /// <summary>
-    /// Outcome of copying a stored file out.
+    /// Outcome of copying a stored file out (or of measuring its MD5).
     /// </summary>
     public class FADownloadResult
     {
@@ -10,5 +10,10 @@ namespace MelvoZa.FileAgent
         public string Reason { get; set; }
 
         public int EDoc2ErrorCode { get; set; }
+
+        /// <summary>
+        /// The MD5 of the stored file, in lower-case hex (GetMd5CodeAsync).
+        /// </summary>
+        public string MD5Code { get; set; }
     }
 }

@@ -91,6 +91,21 @@ namespace MelvoZa.FileAgent
             return new FADownloadResult { IsSuccess = true, Reason = string.Empty, EDoc2ErrorCode = 0 };
         }
 
+        public async Task<FADownloadResult> GetMd5CodeAsync(FAInput input)
+        {
+            string path = GetFullPath(input);
+            if (!File.Exists(path))
+            {
+                return new FADownloadResult { IsSuccess = false, Reason = "file not found: " + input.FileVerId, EDoc2ErrorCode = 601 };
+            }
+            using (Stream stream = File.OpenRead(path))
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                byte[] hash = await md5.ComputeHashAsync(stream);
+                return new FADownloadResult { IsSuccess = true, Reason = string.Empty, MD5Code = System.Convert.ToHexString(hash).ToLowerInvariant() };
+            }
+        }
+
         public async Task<FADownloadResult> WriteFileAsync(string token, int regionId, FAInput input, Stream inputStream)
         {
             using (Stream stream = await OpenWriteAsync(input))

@@ -56,5 +56,10 @@ namespace MelvoZa.FileAgent
         /// Copies the content of a version to the target version of a FACopyFileInput.
         /// </summary>
         Task<FADownloadResult> CopyFileAsync(FAInput input);
+
+        /// <summary>
+        /// The MD5 of the stored file an input names.
+        /// </summary>
+        Task<FADownloadResult> GetMd5CodeAsync(FAInput input);
     }
 }

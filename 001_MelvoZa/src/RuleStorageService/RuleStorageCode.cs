@@ -6,6 +6,7 @@ namespace MelvoZa.RuleStorageService
     public enum RuleStorageCode
     {
         Success = 0,
+        Sucess = 0,
         Ok = 0,
         Pass = 0,
         DmsError = 1,

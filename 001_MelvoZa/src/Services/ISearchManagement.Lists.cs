@@ -15,6 +15,8 @@ namespace MelvoZa.Services
 
         List<string> GetSuggestSearch(string token, string field, string keyword, int folderId);
 
+        string AutoCompleteSearch(string token, string fileName, string keyWord, string preTag, string postTag, string lang);
+
         int IndexHotWord(int userId, string keyWord, int searchCount);
 
         int DeleteHotWord(int userId, string keyWord);

@@ -8,12 +8,13 @@ using MelvoZa.Website.Core.Model;
 using MelvoZa.Website.Core.Model.VDriveModels;
 using MelvoZa.Website.Core.Model.VDriveModels.Document;
 using MelvoZa.Website.Core.Utils.VDriveUtils;
+using DocListInfo = MelvoZa.Website.Core.Model.VDriveModels.Document.DocListInfo;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using VDrive.Common;
+//TMP using VDrive.Common;
 
 namespace MelvoZa.Website.VDriveControls
 {
@@ -161,13 +162,13 @@ namespace MelvoZa.Website.VDriveControls
 
                 //获取文件夹信息的List集合
                 builderInfoUtil.DictListToDocumentList(
-                    (int)DocumentType.Folder
+                    (int)DocType.Folder
                     , docListInfo.FoldersInfo
                     , resultInfo.DocumentList);
 
                 //获取文件信息的List集合
                 builderInfoUtil.DictListToDocumentList(
-                    (int)DocumentType.File
+                    (int)DocType.File
                     , docListInfo.FilesInfo
                     , resultInfo.DocumentList);
 
@@ -316,7 +317,7 @@ namespace MelvoZa.Website.VDriveControls
                         //获取文件夹信息的List集合
                         builderInfoUtil.DictListToDocumentList(
                             folder
-                            , (int)DocumentType.Folder
+                            , (int)DocType.Folder
                             , docListInfo.FoldersInfo
                             , resultInfo.DocumentList);
                     }
@@ -325,7 +326,7 @@ namespace MelvoZa.Website.VDriveControls
                         //获取文件信息的List集合
                         builderInfoUtil.DictListToDocumentList(
                             folder
-                            , (int)DocumentType.File
+                            , (int)DocType.File
                             , docListInfo.FilesInfo
                             , resultInfo.DocumentList);
                     }
@@ -361,11 +362,11 @@ namespace MelvoZa.Website.VDriveControls
             int docType = PageHelper.GetFormValue("docType", 0);
             int returnPerm = 1;
             int resultCode = (int)EDoc2ResultCode.Success;
-            if (docType == (int)DocumentType.File)
+            if (docType == (int)DocType.File)
             {
                 resultCode = WebsiteUtility.Instance.EDoc2FileManagement.CalculatePermission(token, docId, out returnPerm);
             }
-            else if (docType == (int)DocumentType.Folder)
+            else if (docType == (int)DocType.Folder)
             {
                 resultCode = WebsiteUtility.Instance.EDoc2FolderManagement.CalculatePermission(token, docId, out returnPerm);
             }
@@ -406,7 +407,7 @@ namespace MelvoZa.Website.VDriveControls
                         if (orderFolder != null)
                         {
                             //加载收藏信息
-                            MelvoZa.Data.DataEntities.DmsFavorDataEntity dmsFavorDataEntity;
+                            MelvoZa.Data.DataEntities.DmsFavoriteDataEntity dmsFavorDataEntity;
                             WebsiteUtility.Instance.EDoc2Managers.EDoc2FavoriteManager.GetFavorFolderNodeByData(userId, orderFolder.FolderId.ToString(), out dmsFavorDataEntity);
                             folderResultInfo = builderInfoUtil.FolderToResultInfo(orderFolder, folderResultInfo, token);
                             folderResultInfo.FolderCreateOperatorName = orderFolder.FolderCreateOperatorName;
@@ -441,7 +442,7 @@ namespace MelvoZa.Website.VDriveControls
                             return;
                         }
                         //加载收藏信息
-                        MelvoZa.Data.DataEntities.DmsFavorDataEntity dmsFavorDataEntity1;
+                        MelvoZa.Data.DataEntities.DmsFavoriteDataEntity dmsFavorDataEntity1;
                         WebsiteUtility.Instance.EDoc2Managers.EDoc2FavoriteManager.GetFavorFileNodeByData(userId, orderFile.FileId.ToString(), out dmsFavorDataEntity1);
                         if (orderFile != null)
                         {
@@ -585,7 +586,7 @@ namespace MelvoZa.Website.VDriveControls
                 }
             }
             string resultValue;
-            resultCode = WebsiteUtility.Instance.DocumentManagement.DeleteAsync(token, fldIds, fileDocIds, fldPaths, fileDocPaths, true, out resultValue);
+            resultCode = WebsiteUtility.Instance.DocumentManagement.DeleteAsync(token, fldIds, fileDocIds, true, out resultValue);
             ResultString resultString = new ResultString();
             resultString.Result = resultCode;
             resultString.ResultValue = resultValue;
@@ -665,8 +666,8 @@ namespace MelvoZa.Website.VDriveControls
                 fileDocPaths = objectUtil.PathListStringToList(filePaths, ",").ToArray();
             }
             string resultValue;
-            int resultCode = WebsiteUtility.Instance.DocumentManagement.CopyAsync(token, fldIds, fileDocIds, fldPaths, fileDocPaths,
-                targetFolderId, true, true, shareUserId, out resultValue);
+            int resultCode = WebsiteUtility.Instance.DocumentManagement.CopyAsync(token, fldIds, fileDocIds,
+                targetFolderId, true, true, false, shareUserId, out resultValue);
             ResultString resultString = new ResultString();
             resultString.Result = resultCode;
             resultString.ResultValue = resultValue;
@@ -770,8 +771,6 @@ namespace MelvoZa.Website.VDriveControls
             resultCode = WebsiteUtility.Instance.DocumentManagement.MoveAsync(token,
                 fldIds,
                 fileDocIds,
-                fldPaths,
-                fileDocPaths,
                 targetFolderId,
                 false,
                 out resultValue);
@@ -886,7 +885,7 @@ namespace MelvoZa.Website.VDriveControls
                     int userId = OrgServiceFactory.UserService.GetCurrentUserIdentityId(token);
                     if (userId > 0)
                     {
-                        MelvoZa.Data.DataEntities.DmsFavorDataEntity dmsFavorDataEntity;
+                        MelvoZa.Data.DataEntities.DmsFavoriteDataEntity dmsFavorDataEntity;
                         WebsiteUtility.Instance.EDoc2Managers.EDoc2FavoriteManager.GetFavorFolderNodeByData(userId, folder.FolderId.ToString(), out dmsFavorDataEntity);
                         if (dmsFavorDataEntity != null && dmsFavorDataEntity.FvType == 4)
                         {

@@ -1,22 +1,21 @@
-using Melvoza.Core.SignalrService;
-using Melvoza.Data;
-using Melvoza.Data.DataEntities;
-using Melvoza.Dto;
-using Melvoza.Dto.Constants;
-using Melvoza.Website.Core.Model.VDriveModels.Document;
-using Melvoza.Website.Core.Model.VDriveModels.Version;
-using Melvoza.Website.Core.Utils.VDriveUtils;
-using FDFSFileStorageInfo = Melvoza.FDFS.PriroRo2FileStorageInfo;
+using MelvoZa.Core.SignalrService;
+using MelvoZa.Data;
+using MelvoZa.Data.DataEntities;
+using MelvoZa.Dto;
+using MelvoZa.Dto.Constants;
+using MelvoZa.Website.Core.Model.VDriveModels.Document;
+using MelvoZa.Website.Core.Model.VDriveModels.Version;
+using MelvoZa.Website.Core.Utils.VDriveUtils;
+using FDFSFileStorageInfo = MelvoZa.FDFS.EDoc2FileStorageInfo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.IO;
 using System.Threading.Tasks;
-using Melvoza.Core.Model;
-using Melvoza.Package.Log;
+using MelvoZa.Package.Log;
 
-namespace Melvoza.Website.VDriveControls
+namespace MelvoZa.Website.VDriveControls
 {
     public class FileManager : RichClientControl
     {
@@ -32,7 +31,7 @@ namespace Melvoza.Website.VDriveControls
             try
             {
                 var manager = WebsiteUtility.Instance.DocumentManagement;
-                Melvoza.Document.IEDoc2File file;
+                MelvoZa.Document.IEDoc2File file;
                 resultCode = WebsiteUtility.Instance.DocumentManagement.GetFileById(token, fileId, out file);
                 // 同层级重名检查
                 if (resultCode == BusinessDataConsts.SUCCESS && file != null)
@@ -83,7 +82,7 @@ namespace Melvoza.Website.VDriveControls
             int resultCode = BusinessDataConsts.ERROR;
             try
             {
-                Melvoza.Document.IEDoc2File file;
+                MelvoZa.Document.IEDoc2File file;
                 //调用获取文件对象的方法//最终获取文件关联流程状态等信息
                 resultCode = WebsiteUtility.Instance.DocumentManagement.GetFileById(token, fileId, out file);
                 if (file == null)
@@ -108,8 +107,8 @@ namespace Melvoza.Website.VDriveControls
                 if (userId > 0)
                 {
                     //3、根据文件id获取收藏的文件中是否包含当前文件（这里只考虑了文件没有考虑文件夹）
-                    Melvoza.Data.DataEntities.DmsFavorDataEntity de;
-                    resultCode = WebsiteUtility.Instance.PriroRo2Managers.PriroRo2FavoriteManager.GetFavorFileNodeByData(userId
+                    MelvoZa.Data.DataEntities.DmsFavoriteDataEntity de;
+                    resultCode = WebsiteUtility.Instance.EDoc2Managers.EDoc2FavoriteManager.GetFavorFileNodeByData(userId
                         , vdriveFile.FileId.ToString(), out de);
                     if (de != null && de.FvType == 2 && resultCode == BusinessDataConsts.SUCCESS)
                     {
@@ -135,7 +134,7 @@ namespace Melvoza.Website.VDriveControls
             {
                 if (vdriveFile.FileId > 0)
                 {
-                    var protectedFileObject = new Melvoza.Document.PriroRo2File
+                    var protectedFileObject = new MelvoZa.Document.IEDoc2File
                     {
                         FileId = vdriveFile.FileId,
                         ParentFolderId = vdriveFile.ParentFolderId,
@@ -158,10 +157,10 @@ namespace Melvoza.Website.VDriveControls
         {
             int fileId = Convert.ToInt32(Context.Request.Form["fileId"]);
             var token = WebsiteUtility.CurrentUserToken;
-            var userId = WebsiteUtility.Instance.PriroRo2Managers.SignedInUserManager.GetSignedInUserId(token);
-            var userName = WebsiteUtility.Instance.PriroRo2Managers.SignedInUserManager.GetSignedInUserLoginName(token);
+            var userId = WebsiteUtility.Instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(token);
+            var userName = WebsiteUtility.Instance.EDoc2Managers.SignedInUserManager.GetSignedInUserLoginName(token);
             int resultCode;
-            Melvoza.Document.IEDoc2File file;
+            MelvoZa.Document.IEDoc2File file;
             resultCode = WebsiteUtility.Instance.DocumentManagement.GetFileById(token, fileId, out file);
             if (resultCode != BusinessDataConsts.SUCCESS)
             {
@@ -177,10 +176,10 @@ namespace Melvoza.Website.VDriveControls
             WebsiteUtility.Instance.DocumentManagement.GetShortcutByScObjId(file.FileId, out shortcutList);
             foreach (var shotcut in shortcutList)
             {
-                WebsiteUtility.Instance.PriroRo2FileManagement.CheckOutFileVersion(token, int.Parse(shotcut["fileId"].ToString()));
+                WebsiteUtility.Instance.EDoc2FileManagement.CheckOutFileVersion(token, int.Parse(shotcut["fileId"].ToString()));
             }
-            resultCode = WebsiteUtility.Instance.PriroRo2FileManagement.CheckOutFileVersion(token, fileId);
-            result["file"] = Melvoza.AppService.Core.Common.FileUtils.MapPriroro2File2DictForFileVersion(token, fileId);
+            resultCode = WebsiteUtility.Instance.EDoc2FileManagement.CheckOutFileVersion(token, fileId);
+            result["file"] = MelvoZa.AppService.Core.Common.FileUtils.MapEdoc2File2DictForFileVersion(token, fileId);
             result["result"] = resultCode;
         }
 
@@ -191,14 +190,14 @@ namespace Melvoza.Website.VDriveControls
             //从表单中获取fileId
             var fileId = PageHelper.GetFormValue("fileId", 0);
             //检入备注
-            var checkInRemark = Melvoza.Common.Cryptography.DecodingFromBase64(PageHelper.GetRequestValue("remark"));
+            var checkInRemark = MelvoZa.Common.Cryptography.DecodingFromBase64(PageHelper.GetRequestValue("remark"));
 
             Core.Model.VDriveModels.ResultInfo vdriveFile = new Core.Model.VDriveModels.ResultInfo();
             vdriveFile.Message = string.Empty;
             int resultCode = BusinessDataConsts.ERROR;
             try
             {
-                Melvoza.Document.IEDoc2File file = null;
+                MelvoZa.Document.IEDoc2File file = null;
                 resultCode = WebsiteUtility.Instance.DocumentManagement.GetFileById(token, fileId, out file);//个人云盘文件检出状态检查
                 if (resultCode == BusinessDataConsts.SUCCESS)
                 {
@@ -206,10 +205,10 @@ namespace Melvoza.Website.VDriveControls
                     WebsiteUtility.Instance.DocumentManagement.GetShortcutByScObjId(file.FileId, out shortcutList);
                     foreach (var shotcut in shortcutList)
                     {
-                        WebsiteUtility.Instance.PriroRo2FileManagement.CheckInFile(token, int.Parse(shotcut["fileId"].ToString()));
+                        WebsiteUtility.Instance.EDoc2FileManagement.CheckInFileVersion(token, checkInRemark, int.Parse(shotcut["fileId"].ToString()));
                     }
 
-                    resultCode = WebsiteUtility.Instance.PriroRo2FileManagement.CheckInFile(token, fileId);
+                    resultCode = WebsiteUtility.Instance.EDoc2FileManagement.CheckInFileVersion(token, checkInRemark, fileId);
                 }
             }
             catch (Exception e)
@@ -221,7 +220,7 @@ namespace Melvoza.Website.VDriveControls
             {
                 vdriveFile.ResultCode = resultCode;
             }
-            result["file"] = Melvoza.AppService.Core.Common.FileUtils.MapPriroro2File2DictForFileVersion(token, fileId);
+            result["file"] = MelvoZa.AppService.Core.Common.FileUtils.MapEdoc2File2DictForFileVersion(token, fileId);
 
             result["Result"] = Newtonsoft.Json.JsonConvert.SerializeObject(vdriveFile);
         }
@@ -251,7 +250,7 @@ namespace Melvoza.Website.VDriveControls
                 {
                     try
                     {
-                        Melvoza.Document.IEDoc2File file = null;
+                        MelvoZa.Document.IEDoc2File file = null;
                         //个人云盘文件检出状态检查
                         if (WebsiteUtility.Instance.DocumentManagement.GetFileById(token, fileId, out file) ==
                             BusinessDataConsts.SUCCESS)
@@ -260,9 +259,9 @@ namespace Melvoza.Website.VDriveControls
                             WebsiteUtility.Instance.DocumentManagement.GetShortcutByScObjId(file.FileId,out shortcutList);
                             foreach (var shotcut in shortcutList)
                             {
-                                WebsiteUtility.Instance.PriroRo2FileManagement.CheckInFile(token,int.Parse(shotcut["fileId"].ToString()));
+                                WebsiteUtility.Instance.EDoc2FileManagement.CheckInFileVersion(token, string.Empty, int.Parse(shotcut["fileId"].ToString()));
                             }
-                            WebsiteUtility.Instance.PriroRo2FileManagement.CheckInFile(token, fileId);
+                            WebsiteUtility.Instance.EDoc2FileManagement.CheckInFileVersion(token, string.Empty, fileId);
                         }
                     }
                     catch(Exception ex)
@@ -420,13 +419,13 @@ namespace Melvoza.Website.VDriveControls
             try
             {
                 BuilderInfoUtil bu = new BuilderInfoUtil();
-                Melvoza.Document.IEDoc2File file;
+                MelvoZa.Document.IEDoc2File file;
                 resultCode = WebsiteUtility.Instance.DocumentManagement.GetFileByName(token, folderId, fileName, out file);
                 if (file != null && resultCode == BusinessDataConsts.SUCCESS)
                 {
                     bu.FileToResultInfo(file, vdriveFile, token);
                     int permission;
-                    WebsiteUtility.Instance.PriroRo2FileManagement.CalculatePermission(token, file.FileId, out permission);
+                    WebsiteUtility.Instance.EDoc2FileManagement.CalculatePermission(token, file.FileId, out permission);
                     vdriveFile.Permission = permission;
                     vdriveFile.FileModifyOperatorName = vdriveFile.FileModifyOperatorName;
                     vdriveFile.FileCreateOperatorName = vdriveFile.FileCreateOperatorName;
@@ -452,7 +451,7 @@ namespace Melvoza.Website.VDriveControls
             var token = PageHelper.GetRequestValue("token");
             //从请求中获取fileId
             var fileId = PageHelper.GetRequestValue("fileId");
-            Melvoza.Document.IEDoc2File file;
+            MelvoZa.Document.IEDoc2File file;
             WebsiteUtility.Instance.DocumentManagement.GetFileById(int.Parse(fileId), out file);
             result["Result"] = BusinessDataConsts.SUCCESS;
            int fileVersionId=0;
@@ -461,7 +460,7 @@ namespace Melvoza.Website.VDriveControls
                 try
                 {
                     fileVersionId=file.FileLastVerId;
-                    Melvoza.Document.IEDoc2FileVer fileVersion;
+                    MelvoZa.Document.IEDoc2FileVer fileVersion;
                     var code1 = WebsiteUtility.Instance.DocumentManagement.GetFileVerById(fileVersionId, out fileVersion);
                     if (code1 != BusinessDataConsts.SUCCESS)
                     {
@@ -492,11 +491,11 @@ namespace Melvoza.Website.VDriveControls
                     }
                     #endregion
 
-                    var fileAgent = Melvoza.FileAgent.FileAgentBase.Create(Melvoza.FileAgent.FA.FAInstance,
+                    var fileAgent = MelvoZa.FileAgent.FileAgentBase.Create(MelvoZa.FileAgent.FA.FAInstance,
                      WebsiteUtility.Instance);
-                    Melvoza.RuleStorageService.RuleStorageResult downloadRuleResult;
+                    MelvoZa.RuleStorageService.RuleStorageResult downloadRuleResult;
                     WebsiteUtility.Instance.RuleStorageManagement.GetDownloadRuleResult(token, fileVersionId, out downloadRuleResult);
-                    if (downloadRuleResult.RuleStorageCode != Melvoza.RuleStorageService.RuleStorageCode.Sucess)
+                    if (downloadRuleResult.RuleStorageCode != MelvoZa.RuleStorageService.RuleStorageCode.Sucess)
                     {
                         if (downloadRuleResult.DmsErrorCode != 0)
                         {
@@ -509,8 +508,8 @@ namespace Melvoza.Website.VDriveControls
                         }
                         return;
                     }
-                    Melvoza.FDFS.FileStorageType type = Melvoza.FDFS.FileStorageType.Upload;
-                    var input = new Melvoza.FileAgent.FAInput(fileVersionId, type, downloadRuleResult, fileVersion.File_VerName);
+                    MelvoZa.FDFS.FileStorageType type = MelvoZa.FDFS.FileStorageType.Upload;
+                    var input = new MelvoZa.FileAgent.FAInput(fileVersionId, type, downloadRuleResult, fileVersion.File_VerName);
                     var agentResult = fileAgent.GetMd5CodeAsync(input).Result;
                     if (agentResult.IsSuccess)
                     {
@@ -547,7 +546,7 @@ namespace Melvoza.Website.VDriveControls
             {
                 ObjectUtil ou = new ObjectUtil();
                 var idStringList = ou.IdListStringToList(ids, ",");
-                List<Melvoza.Document.IEDoc2File> fileList;
+                List<MelvoZa.Document.IEDoc2File> fileList;
 
                 resultCode = WebsiteUtility.Instance.DocumentManagement.GetFilesByIds(token, idStringList, out fileList);
                 if (resultCode == BusinessDataConsts.SUCCESS)
@@ -570,12 +569,12 @@ namespace Melvoza.Website.VDriveControls
             var fileId = PageHelper.GetFormValue("fileId", 0);
             VersionStrategyResult versionStrategyResult = new VersionStrategyResult();
 
-            Melvoza.Document.IEDoc2File file;
+            MelvoZa.Document.IEDoc2File file;
             var resultCode = WebsiteUtility.Instance.DocumentManagement.GetFileById(token, fileId, out file);
 
             if (resultCode == BusinessDataConsts.SUCCESS)
             {
-                Melvoza.Document.IVersionStrategy versionStrategy = WebsiteUtility.Instance.PriroRo2FileManagement.GetVersionStrategy(file.ParentFolderId);
+                MelvoZa.Document.IVersionStrategy versionStrategy = WebsiteUtility.Instance.EDoc2FileManagement.GetVersionStrategy(file.ParentFolderId);
 
                 FileVersionStrategy fileVersionStrategy = new FileVersionStrategy()
                 {
@@ -614,7 +613,7 @@ namespace Melvoza.Website.VDriveControls
                 var token = PageHelper.GetRequestValue("token");
                 var fileVerId = Convert.ToInt32(PageHelper.GetRequestValue("fileVerId").ToString());
                 //通过fileVerId获取文件版本
-                Melvoza.Document.IEDoc2FileVer fileVersion;
+                MelvoZa.Document.IEDoc2FileVer fileVersion;
                 var operateCode = WebsiteUtility.Instance.DocumentManagement.GetFileVerById(fileVerId, out fileVersion);
 
                 if (operateCode != BusinessDataConsts.SUCCESS)
@@ -624,26 +623,21 @@ namespace Melvoza.Website.VDriveControls
                 }
 
                 //如果该文件的MD5值已存在数据库直接从数据库中获取
-                IList<Data.DataEntities.DmsFileStorageInfoDataEntity> fileStorageInfo;
-                WebsiteUtility.Instance.PriroRo2Managers.PriroRo2FileStorageInfoManager.GetFileStorageInfoByFileVerId(fileVerId, out fileStorageInfo);
+                IList<FDFSFileStorageInfo> fileStorageInfo;
+                WebsiteUtility.Instance.FDFSManagement.GetFileStorageInfo(fileVerId, out fileStorageInfo);
                 var firstStorageInfo = fileStorageInfo.FirstOrDefault();
-                if (firstStorageInfo != null)
+                if (firstStorageInfo != null && (!string.IsNullOrEmpty(firstStorageInfo.FileMd5)))
                 {
-                    Data.DataEntities.DmsFileEntityInfoDataEntity fileEntity;
-                    WebsiteUtility.Instance.PriroRo2Managers.PriroRo2FileEntityInfoManager.GetByFileEntityId(firstStorageInfo.FileEntityId, out fileEntity);
-                    if (fileEntity != null && (!string.IsNullOrEmpty(fileEntity.FileMD5)))
-                    {
-                        result["features"] = fileEntity.FileMD5.ToUpper();
-                        return;
-                    }
+                    result["features"] = firstStorageInfo.FileMd5.ToUpper();
+                    return;
                 }
 
-                var fileAgent = Melvoza.FileAgent.FileAgentBase.Create(Melvoza.FileAgent.FA.FAInstance, WebsiteUtility.Instance);
-                Melvoza.RuleStorageService.RuleStorageResult downloadRuleResult;
+                var fileAgent = MelvoZa.FileAgent.FileAgentBase.Create(MelvoZa.FileAgent.FA.FAInstance, WebsiteUtility.Instance);
+                MelvoZa.RuleStorageService.RuleStorageResult downloadRuleResult;
 
                 WebsiteUtility.Instance.RuleStorageManagement.GetDownloadRuleResult(token, fileVerId, out downloadRuleResult);
 
-                if (downloadRuleResult.RuleStorageCode != Melvoza.RuleStorageService.RuleStorageCode.Sucess)
+                if (downloadRuleResult.RuleStorageCode != MelvoZa.RuleStorageService.RuleStorageCode.Sucess)
                 {
                     if (downloadRuleResult.DmsErrorCode != 0)
                     {
@@ -657,8 +651,8 @@ namespace Melvoza.Website.VDriveControls
                     return;
                 }
 
-                Melvoza.FDFS.FileStorageType type = Melvoza.FDFS.FileStorageType.Upload;
-                var input = new Melvoza.FileAgent.FAInput(fileVerId, type, downloadRuleResult, fileVersion.File_VerName);
+                MelvoZa.FDFS.FileStorageType type = MelvoZa.FDFS.FileStorageType.Upload;
+                var input = new MelvoZa.FileAgent.FAInput(fileVerId, type, downloadRuleResult, fileVersion.File_VerName);
                 var agentResult = fileAgent.GetMd5CodeAsync(input).Result;
 
                 string res = agentResult.MD5Code ?? "";
