@@ -9,7 +9,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// J3: watermarks set on a folder or on the system, and drawn on the preview of the files under them.
+    /// J3: watermarks set on a folder or on the system, and drawn on the preview (pictures, PDF pages) or the download of
+    /// the files under them, as their action says.
     /// </summary>
     [Collection("server")]
     public class WatermarkTests
@@ -27,9 +28,7 @@ namespace MelvoZa.Tests
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             int folderId = await CreateFolderAsync(token, 1);
             await SetAsync(token, folderId, "marked", true, ".png", "<content><text>SECRET /{CA}</text><size>24</size><color>#000000</color><position>center</position><rotate>0</rotate><translateX>0</translateX><translateY>0</translateY><clarity>10</clarity><tiled>0</tiled></content>");
-            using var white = new SKBitmap(200, 120);
-            white.Erase(SKColors.White);
-            byte[] original = SKImage.FromBitmap(white).Encode(SKEncodedImageFormat.Png, 100).ToArray();
+            byte[] original = WhitePng();
             int fileId = (await server.UploadAsync(token, folderId, Guid.NewGuid().ToString("N") + ".png", original)).GetProperty("files")[0].GetProperty("fileId").GetInt32();
 
             using SKBitmap preview = SKBitmap.Decode(await PreviewAsync(token, fileId));
@@ -37,6 +36,60 @@ namespace MelvoZa.Tests
             Assert.Equal((200, 120), (preview.Width, preview.Height));
             Assert.All(Enumerable.Range(0, 200), x => Assert.True(preview.GetPixel(x, 5).Red > 200));
             Assert.Contains(Enumerable.Range(0, 200), x => preview.GetPixel(x, 60).Red < 100);
+        }
+
+        [Fact]
+        public async Task DownloadWatermarkMarksTheDownloadAndNotThePreview()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await CreateFolderAsync(token, 1);
+            await SetAsync(token, folderId, "download", true, ".png", Cfg("download"), "2");
+            byte[] original = WhitePng();
+            JsonElement file = (await server.UploadAsync(token, folderId, Guid.NewGuid().ToString("N") + ".png", original)).GetProperty("files")[0];
+            int fileId = file.GetProperty("fileId").GetInt32();
+
+            byte[] downloaded = await server.DownloadAsync(token, fileId);
+            var request = new HttpRequestMessage(HttpMethod.Get, $"/Preview/GetOriginFile?x={fileId},{file.GetProperty("fileVerId").GetInt32()},{token}");
+            request.Headers.Referrer = new Uri(server.Client.BaseAddress, "/preview.html");
+            byte[] previewed = await (await server.Client.SendAsync(request)).Content.ReadAsByteArrayAsync();
+
+            Assert.NotEqual(original, downloaded);
+            Assert.NotNull(SKBitmap.Decode(downloaded));
+            Assert.Equal(original, previewed);
+        }
+
+        [Fact]
+        public async Task WatermarkIsDrawnOnThePdfPreviewOfAnOfficeDocument()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await CreateFolderAsync(token, 1);
+            await SetAsync(token, folderId, "office", true, ".rtf", Cfg("office"));
+            int fileId = (await server.UploadAsync(token, folderId, Guid.NewGuid().ToString("N") + ".rtf", System.Text.Encoding.ASCII.GetBytes("{\\rtf1 marked document}"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            string pdf = System.Text.Encoding.Latin1.GetString(await PreviewAsync(token, fileId));
+
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("/Subtype/Image", pdf);
+        }
+
+        [Fact]
+        public async Task PageWatermarkDataIsGivenForAMarkedFileAndNoneForAnUnmarkedOne()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = await CreateFolderAsync(token, 1);
+            await SetAsync(token, folderId, "page", true, ".png", Cfg("page"));
+            int marked = (await server.UploadAsync(token, folderId, Guid.NewGuid().ToString("N") + ".png", WhitePng())).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            int unmarked = (await server.UploadAsync(token, await CreateFolderAsync(token, 1), Guid.NewGuid().ToString("N") + ".png", WhitePng())).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            JsonElement json = await server.WebCoreAsync("WatermarkManager", "GetWatermarkToJson", token, ("fileId", marked.ToString()));
+            JsonElement noJson = await server.WebCoreAsync("WatermarkManager", "GetWatermarkToJson", token, ("fileId", unmarked.ToString()));
+            JsonElement html = await WatermarkHtmlAsync(token, marked);
+            JsonElement noHtml = await WatermarkHtmlAsync(token, unmarked);
+
+            Assert.StartsWith("data:image/png;base64,", json.GetProperty("water")[0].GetProperty("picture").GetString());
+            Assert.Empty(noJson.GetProperty("water").EnumerateArray());
+            Assert.Contains("data:image/png;base64,", html.GetProperty("html").GetString());
+            Assert.Equal(9, noHtml.GetProperty("result").GetInt32());
         }
 
         [Fact]
@@ -91,9 +144,16 @@ namespace MelvoZa.Tests
             Assert.Empty(await IdsAsync(token, folderId));
         }
 
+        private static byte[] WhitePng()
+        {
+            using var white = new SKBitmap(200, 120);
+            white.Erase(SKColors.White);
+            return SKImage.FromBitmap(white).Encode(SKEncodedImageFormat.Png, 100).ToArray();
+        }
+
         private static string Cfg(string text)
         {
-            return $"<content><text>text {text}</text><size>20</size><color>#FF0000</color><rotate>30</rotate><translateX>0</translateX><translateY>0</translateY></content>";
+            return $"<content><text>text {text}</text><size>20</size><color>#FF0000</color><position>center</position><rotate>30</rotate><translateX>0</translateX><translateY>0</translateY></content>";
         }
 
         private async Task<int> CreateFolderAsync(string token, int parentFolderId)
@@ -102,10 +162,10 @@ namespace MelvoZa.Tests
             return created.GetProperty("folder").GetProperty("id").GetInt32();
         }
 
-        private async Task SetAsync(string token, int folderId, string name, bool inherit, string fileTypes, string cfg)
+        private async Task SetAsync(string token, int folderId, string name, bool inherit, string fileTypes, string cfg, string action = "1")
         {
             JsonElement set = await server.WebCoreAsync("WatermarkManager", "SetWatermark", token, ("folderId", folderId.ToString()), ("watermarkName", name),
-                ("inherit", inherit.ToString()), ("watermarkFiletype", fileTypes), ("watermarkAction", "1"), ("watermarkType", "0"), ("watermarkCfg", cfg));
+                ("inherit", inherit.ToString()), ("watermarkFiletype", fileTypes), ("watermarkAction", action), ("watermarkType", "0"), ("watermarkCfg", cfg));
             Assert.Equal(0, set.GetProperty("result").GetInt32());
         }
 
@@ -122,6 +182,17 @@ namespace MelvoZa.Tests
         private async Task<int[]> IdsAsync(string token, int folderId)
         {
             return (await ListAsync(token, folderId)).EnumerateArray().Select(w => w.GetProperty("WatermarkId").GetInt32()).ToArray();
+        }
+
+        /// <summary>
+        /// The watermark HTML of a page, asked as a signed-in browser does (its token in the cookie).
+        /// </summary>
+        private async Task<JsonElement> WatermarkHtmlAsync(string token, int fileId)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "/WebCore") { Content = new FormUrlEncodedContent(new[] {
+                new System.Collections.Generic.KeyValuePair<string, string>("module", "WatermarkManager"), new("fun", "GetWatermarkHtml"), new("fileId", fileId.ToString()) }) };
+            request.Headers.Add("Cookie", "token=" + token);
+            return JsonDocument.Parse(await (await server.Client.SendAsync(request)).Content.ReadAsStringAsync()).RootElement;
         }
 
         /// <summary>
