@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace MelvoZa.Tests
+{
+    /// <summary>
+    /// The virtual-drive client's handlers, reached through SdkService/InvokeApi: its favorites.
+    /// </summary>
+    [Collection("server")]
+    public class VDriveTests
+    {
+        private readonly ServerFixture server;
+
+        public VDriveTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public async Task TwoFavoritesAreAddedListedAndOneIsRemoved()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "VDrive favorite " + Guid.NewGuid().ToString("N");
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", name))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = (await server.UploadAsync(token, folderId, name + ".txt", Encoding.UTF8.GetBytes("x"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            JsonElement added = await FavoriteAsync("AddFavoritesNew", token, ("FsTypes", "1,2"), ("FvIds", folderId + "," + fileId));
+            Assert.Equal(new[] { 0, 0 }, added.EnumerateArray().Select(a => a.GetProperty("ResultCode").GetInt32()));
+            Assert.Equal(-2, (await FavoriteAsync("AddFavoritesNew", token, ("FsTypes", "2"), ("FvIds", fileId.ToString())))[0].GetProperty("ResultCode").GetInt32());
+            Assert.Equal(new[] { name, name + ".txt" }, await NamesAsync(token, name));
+
+            Assert.Equal(0, (await FavoriteAsync("DeleteFavorite", token, ("fvIds", added[1].GetProperty("Content").GetInt32().ToString()))).GetProperty("ResultCode").GetInt32());
+            Assert.Equal(new[] { name }, await NamesAsync(token, name));
+            await FavoriteAsync("DeleteFavorite", token, ("fvIds", added[0].GetProperty("Content").GetInt32().ToString()));
+        }
+
+        private async Task<string[]> NamesAsync(string token, string prefix)
+        {
+            JsonElement list = await FavoriteAsync("GetFavoritesByParentIdIncludeDoc", token);
+            Assert.Equal(0, list.GetProperty("ResultCode").GetInt32());
+            return list.GetProperty("FavorNodeList").EnumerateArray()
+                .Where(f => f.GetProperty("FvName").GetString().StartsWith(prefix))
+                .Select(f => f.GetProperty("DocumentInfo").GetProperty("Name").GetString()).OrderBy(n => n).ToArray();
+        }
+
+        private async Task<JsonElement> FavoriteAsync(string method, string token, params (string Name, string Value)[] fields)
+        {
+            return JsonDocument.Parse((await InvokeAsync("FavoriteManager", method, token, fields)).GetProperty("Result").GetString()).RootElement;
+        }
+
+        private async Task<JsonElement> InvokeAsync(string className, string method, string token, params (string Name, string Value)[] fields)
+        {
+            var form = new Dictionary<string, string>
+            {
+                { "outputType", "json" }, { "namespaceName", "MelvoZa.Website.VDriveControls" }, { "className", className }, { "methodName", method }, { "token", token ?? string.Empty },
+            };
+            foreach (var field in fields)
+            {
+                form[field.Name] = field.Value;
+            }
+            HttpResponseMessage response = await server.Client.PostAsync("/SdkService/InvokeApi", new FormUrlEncodedContent(form));
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        }
+    }
+}
