@@ -119,7 +119,7 @@ namespace MelvoZa.Services
         /// Creates a folder in the parent folder. An empty name, a name with \ / : * ? " &lt; &gt; |, or a missing
         /// parent are refused; a name that a folder of the parent already has (in any case) answers DuplicatedObject.
         /// </summary>
-        public int CreateFolder(string token, int parentFolderId, string folderName, string folderCode, long maxFolderSize, long alertSize, long maxFileSize, string folderRemark, string forbiddenFileExtensions, int securityLevelId, out IEDoc2Folder folder, string userDefined = "")
+        public int CreateFolder(string token, int parentFolderId, string folderName, string folderCode, long maxFolderSize, long maxFileSize, long alertSize, string folderRemark, string forbiddenFileExtensions, int securityLevelId, out IEDoc2Folder folder, string userDefined = "")
         {
             folder = null;
             UserInfo user;

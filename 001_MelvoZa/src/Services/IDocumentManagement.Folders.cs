@@ -38,7 +38,7 @@ namespace MelvoZa.Services
 
         int ExistsFileForLike(string token, int folderId, string fileName, bool recursive, string onlyShowFileType, bool onlyFiles, int pageSize, int pageNum, ref int totalCount, ref List<IEDoc2File> files, bool likeName, string showFileTypes);
 
-        int CreateFolder(string token, int parentFolderId, string folderName, string folderCode, long maxFolderSize, long alertSize, long maxFileSize, string folderRemark, string forbiddenFileExtensions, int securityLevelId, out IEDoc2Folder folder, string userDefined = "");
+        int CreateFolder(string token, int parentFolderId, string folderName, string folderCode, long maxFolderSize, long maxFileSize, long alertSize, string folderRemark, string forbiddenFileExtensions, int securityLevelId, out IEDoc2Folder folder, string userDefined = "");
 
         int CreateRootFolder(string token, string folderName, string folderCode, string folderRemark);
 

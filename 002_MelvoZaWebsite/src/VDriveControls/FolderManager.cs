@@ -163,7 +163,11 @@ namespace MelvoZa.Website.VDriveControls
                     bool isRarSaveFile = false;
                     var overlayStrategy = PageHelper.GetFormValue("overlayStrategy", 1);
                     bool isDocxConvertPdf = false;
-                    WebsiteUtility.Instance.EDoc2FolderManagement.SetVersionStrategy(token, resultInfo.FolderId, isOwn, versionCount, versionDays, versionSize, isOpenIncrementFile, isSymbolicUpdate, isDocDocxConvertHtml, isZipFileRecursion, isRarFileRecursion, isZipSaveFile, isRarSaveFile, overlayStrategy, isDocxConvertPdf);
+                    // The folder's own strategy in this program's form (needApprove, versionType, main and sub version counts,
+                    // meta versions, check-out, four auto-deletes and publishes, overlay, sub versions): versionCount major
+                    // versions, the overlay strategy asked for; the days, size, increment, conversion and archive options
+                    // have no place in it.
+                    WebsiteUtility.Instance.EDoc2FolderManagement.SetVersionStrategy(token, resultInfo.FolderId, false, (int)MELVOZA_VERSIONTYPE.MAJORVERSION, versionCount, -1, false, false, false, false, false, false, overlayStrategy, false);
                 }
                 else if (resultCode == 806)
                 {
