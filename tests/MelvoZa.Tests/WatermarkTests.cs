@@ -28,6 +28,7 @@ namespace MelvoZa.Tests
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             int folderId = await CreateFolderAsync(token, 1);
             await SetAsync(token, folderId, "marked", true, ".png", "<content><text>SECRET /{CA}</text><size>24</size><color>#000000</color><position>center</position><rotate>0</rotate><translateX>0</translateX><translateY>0</translateY><clarity>10</clarity><tiled>0</tiled></content>");
+            await SetAsync(token, folderId, "", true, ".png", "");
             byte[] original = WhitePng();
             int fileId = (await server.UploadAsync(token, folderId, Guid.NewGuid().ToString("N") + ".png", original)).GetProperty("files")[0].GetProperty("fileId").GetInt32();
 

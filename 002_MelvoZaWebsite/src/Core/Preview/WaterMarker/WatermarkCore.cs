@@ -92,11 +92,11 @@ namespace MelvoZa.Website.Core.Preview.WaterMarker
         }
 
         /// <summary>
-        /// The watermarks to draw, read from their settings (text watermarks have type 0).
+        /// The watermarks to draw, read from their settings (text watermarks have type 0); one without settings draws nothing.
         /// </summary>
         public List<WaterMarkInfo> GetWaterMarkInfos()
         {
-            return fileWatermarks.Select(w =>
+            return fileWatermarks.Where(w => !string.IsNullOrWhiteSpace(w.WatermarkCfg)).Select(w =>
             {
                 var cfg = ReadCfg(w.WatermarkCfg);
                 return new WaterMarkInfo
