@@ -34,8 +34,7 @@ namespace MelvoZa.Services
         /// </summary>
         public int CopyCheck(string token, int[] folderIds, int[] fileIds, int targetFolderId, bool copyMetadata, bool copyPermission, bool copyCustomEvents)
         {
-            int result = CheckToken(token);
-            return result == (int)EDocErrorCode.Success ? CheckTarget(GetFolderEntity(targetFolderId), (folderIds ?? new int[0]).Select(GetFolderEntity).ToList(), true) : result;
+            return CheckTargetOf(token, folderIds, fileIds, targetFolderId, true);
         }
 
         /// <summary>
@@ -43,13 +42,18 @@ namespace MelvoZa.Services
         /// </summary>
         public int MoveCheck(string token, int[] folderIds, int[] fileIds, int targetFolderId, bool ignorePermission)
         {
+            return CheckTargetOf(token, folderIds, fileIds, targetFolderId, false);
+        }
+
+        private int CheckTargetOf(string token, int[] folderIds, int[] fileIds, int targetFolderId, bool copying)
+        {
             int result = CheckToken(token);
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
             }
             DmsFolderDataEntity target = GetFolderEntity(targetFolderId);
-            result = CheckTarget(target, (folderIds ?? new int[0]).Select(GetFolderEntity).ToList());
+            result = CheckTarget(target, (folderIds ?? new int[0]).Select(GetFolderEntity).ToList(), copying);
             List<DmsFileDataEntity> files = (fileIds ?? new int[0]).Select(GetFileEntity).ToList();
             return result == (int)EDocErrorCode.Success ? CheckFileTarget(files.Where(f => f == null || f.ParentFolderId != target.FolderId).ToList(), target) : result;
         }
