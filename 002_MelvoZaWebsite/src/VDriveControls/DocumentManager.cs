@@ -14,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-//TMP using VDrive.Common;
 
 namespace MelvoZa.Website.VDriveControls
 {
