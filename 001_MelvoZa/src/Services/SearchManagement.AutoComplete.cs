@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Dto.Org;
 using MelvoZa.Package.ElasticSearch;
