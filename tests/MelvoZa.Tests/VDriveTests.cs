@@ -10,7 +10,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// The virtual-drive client's handlers, reached through SdkService/InvokeApi: its favorites.
+    /// The virtual-drive client's handlers, reached through SdkService/InvokeApi: its organisation calls (the
+    /// signed-in user, the sign-in behind the licence, the wrong-password count, sign-out) and its favorites.
     /// </summary>
     [Collection("server")]
     public class VDriveTests
@@ -20,6 +21,27 @@ namespace MelvoZa.Tests
         public VDriveTests(ServerFixture server)
         {
             this.server = server;
+        }
+
+        [Fact]
+        public async Task TheClientReadsItsUserAndCountsAWrongPasswordWhileItsOwnSignInStaysUnlicensed()
+        {
+            string token = await server.SignInNewUserAsync();
+            JsonElement current = await InvokeAsync("OrgnizationManager", "GetCurrentUserInfo", token);
+            Assert.Equal(0, current.GetProperty("ResultCode").GetInt32());
+            string account = JsonDocument.Parse(current.GetProperty("UserInfo").GetString()).RootElement.GetProperty("Account").GetString();
+
+            JsonElement signIn = await InvokeAsync("OrgnizationManager", "LoginDomainByVDrive", null, ("UserName", account), ("Password", "Other@2026"));
+            Assert.Equal(16, signIn.GetProperty("ResultCode").GetInt32());
+            Assert.False(signIn.TryGetProperty("Token", out _));
+
+            Assert.Equal("The account or password is wrong.", await server.SignInAsync(account, "not-the-password"));
+            Assert.Equal(1, (await ResultAsync("GetUserWrongCountByLoginName", null, ("loginName", account))).GetProperty("Content").GetInt32());
+            Assert.Equal(3, (await ResultAsync("GetUserWrongCountByLoginName", null, ("loginName", "nobody"))).GetProperty("ResultCode").GetInt32());
+
+            Assert.Equal(0, (await ResultAsync("LinkTest", token, ("checkLogin", "true"))).GetProperty("Content").GetInt32());
+            Assert.Equal(0, (await ResultAsync("Logout", token)).GetProperty("ResultCode").GetInt32());
+            Assert.Equal(1, (await ResultAsync("LinkTest", token, ("checkLogin", "true"))).GetProperty("Content").GetInt32());
         }
 
         [Fact]
@@ -52,6 +74,11 @@ namespace MelvoZa.Tests
         private async Task<JsonElement> FavoriteAsync(string method, string token, params (string Name, string Value)[] fields)
         {
             return JsonDocument.Parse((await InvokeAsync("FavoriteManager", method, token, fields)).GetProperty("Result").GetString()).RootElement;
+        }
+
+        private async Task<JsonElement> ResultAsync(string method, string token, params (string Name, string Value)[] fields)
+        {
+            return JsonDocument.Parse((await InvokeAsync("OrgnizationManager", method, token, fields)).GetProperty("Result").GetString()).RootElement;
         }
 
         private async Task<JsonElement> InvokeAsync(string className, string method, string token, params (string Name, string Value)[] fields)
