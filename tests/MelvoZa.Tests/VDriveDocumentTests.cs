@@ -63,7 +63,7 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task FileCheckedOutRefusesRenameMoveAndDelete()
+        public async Task CheckedOutFileAnswersLockedToRenameMoveAndDelete()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             int folderId = await CreateFolderAsync(admin);
