@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -102,16 +101,7 @@ namespace MelvoZa.Tests
         /// </summary>
         private async Task<JsonElement> InvokeAsync(string className, string methodName, string token, params (string Name, string Value)[] fields)
         {
-            var form = new Dictionary<string, string>
-            {
-                { "outputType", "json" }, { "namespaceName", "MelvoZa.Website.VDriveControls" }, { "className", className }, { "methodName", methodName }, { "token", token },
-            };
-            foreach ((string name, string value) in fields)
-            {
-                form[name] = value;
-            }
-            string answer = await (await server.Client.PostAsync("/SdkService/InvokeApi", new FormUrlEncodedContent(form))).Content.ReadAsStringAsync();
-            JsonElement root = JsonDocument.Parse(answer).RootElement;
+            JsonElement root = await server.VDriveAsync(className, methodName, token, fields);
             return root.TryGetProperty("Result", out JsonElement result) && result.ValueKind == JsonValueKind.String ? JsonDocument.Parse(result.GetString()).RootElement : root;
         }
     }

@@ -1,6 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Net.Http;
+using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Xunit;
@@ -82,20 +81,7 @@ namespace MelvoZa.Tests
         /// </summary>
         private async Task<string> InvokeRawAsync(string token, string method, (string Name, string Value)[] defaults, (string Name, string Value)[] fields)
         {
-            var form = new Dictionary<string, string>
-            {
-                { "namespaceName", "MelvoZa.Website.VDriveControls" }, { "className", "FolderManager" }, { "methodName", method }, { "token", token }, { "outputType", "json" },
-            };
-            foreach (var field in defaults)
-            {
-                form[field.Name] = field.Value;
-            }
-            foreach (var field in fields)
-            {
-                form[field.Name] = field.Value;
-            }
-            HttpResponseMessage response = await server.Client.PostAsync("/SdkService/InvokeApi", new FormUrlEncodedContent(form));
-            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.GetProperty("Result").GetString();
+            return (await server.VDriveAsync("FolderManager", method, token, defaults.Concat(fields).ToArray())).GetProperty("Result").GetString();
         }
     }
 }

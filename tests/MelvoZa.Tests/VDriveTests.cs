@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -27,11 +25,11 @@ namespace MelvoZa.Tests
         public async Task TheClientReadsItsUserAndCountsAWrongPasswordWhileItsOwnSignInStaysUnlicensed()
         {
             string token = await server.SignInNewUserAsync();
-            JsonElement current = await InvokeAsync("OrgnizationManager", "GetCurrentUserInfo", token);
+            JsonElement current = await server.VDriveAsync("OrgnizationManager", "GetCurrentUserInfo", token);
             Assert.Equal(0, current.GetProperty("ResultCode").GetInt32());
             string account = JsonDocument.Parse(current.GetProperty("UserInfo").GetString()).RootElement.GetProperty("Account").GetString();
 
-            JsonElement signIn = await InvokeAsync("OrgnizationManager", "LoginDomainByVDrive", null, ("UserName", account), ("Password", "Other@2026"));
+            JsonElement signIn = await server.VDriveAsync("OrgnizationManager", "LoginDomainByVDrive", null, ("UserName", account), ("Password", "Other@2026"));
             Assert.Equal(16, signIn.GetProperty("ResultCode").GetInt32());
             Assert.False(signIn.TryGetProperty("Token", out _));
 
@@ -73,26 +71,13 @@ namespace MelvoZa.Tests
 
         private async Task<JsonElement> FavoriteAsync(string method, string token, params (string Name, string Value)[] fields)
         {
-            return JsonDocument.Parse((await InvokeAsync("FavoriteManager", method, token, fields)).GetProperty("Result").GetString()).RootElement;
+            return JsonDocument.Parse((await server.VDriveAsync("FavoriteManager", method, token, fields)).GetProperty("Result").GetString()).RootElement;
         }
 
         private async Task<JsonElement> ResultAsync(string method, string token, params (string Name, string Value)[] fields)
         {
-            return JsonDocument.Parse((await InvokeAsync("OrgnizationManager", method, token, fields)).GetProperty("Result").GetString()).RootElement;
+            return JsonDocument.Parse((await server.VDriveAsync("OrgnizationManager", method, token, fields)).GetProperty("Result").GetString()).RootElement;
         }
 
-        private async Task<JsonElement> InvokeAsync(string className, string method, string token, params (string Name, string Value)[] fields)
-        {
-            var form = new Dictionary<string, string>
-            {
-                { "outputType", "json" }, { "namespaceName", "MelvoZa.Website.VDriveControls" }, { "className", className }, { "methodName", method }, { "token", token ?? string.Empty },
-            };
-            foreach (var field in fields)
-            {
-                form[field.Name] = field.Value;
-            }
-            HttpResponseMessage response = await server.Client.PostAsync("/SdkService/InvokeApi", new FormUrlEncodedContent(form));
-            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
-        }
     }
 }
