@@ -97,6 +97,88 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FolderRulesAreInheritedAnAllowListAndTheFolderSpaceApply()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int parent = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "Rules " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            int child = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", parent.ToString()), ("name", "child"))).GetProperty("folder").GetProperty("id").GetInt32();
+            await ExecuteAsync($"update DmsFolder set FolderForbiddenFileExtensions = 'txt;md', FolderExtensionVerifyType = 1 where FolderId = {parent}; update DmsFolder set FolderMaxFolderSize = 10 where FolderId = {child}");
+
+            JsonElement notAllowed = await server.UploadAsync(token, child, "setup.exe", new byte[] { 1 });
+            JsonElement allowed = await server.UploadAsync(token, child, "notes.md", new byte[6]);
+            JsonElement noSpace = await server.UploadAsync(token, child, "more.txt", new byte[6]);
+            JsonElement badName = await server.UploadAsync(token, child, "a*b.txt", new byte[1]);
+
+            Assert.Equal(611, notAllowed.GetProperty("result").GetInt32());
+            Assert.Equal(0, allowed.GetProperty("result").GetInt32());
+            Assert.Equal(618, noSpace.GetProperty("result").GetInt32());
+            Assert.Equal(7, badName.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task OldVersionDownloadsByItsIdAndTheDiffCheckNamesTheVersionItComparesWith()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            JsonElement file = (await server.UploadAsync(token, 1, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("version one"))).GetProperty("files")[0];
+            int fileId = file.GetProperty("fileId").GetInt32();
+            int first = file.GetProperty("fileVerId").GetInt32();
+            int second = (await PostPartAsync($"token={token}&fileId={fileId}", Encoding.UTF8.GetBytes("version two"))).GetProperty("files")[0].GetProperty("fileVerId").GetInt32();
+
+            JsonElement old = JsonDocument.Parse(await PostFormAsync($"/DownLoad/DownLoadCheck?token={token}&ver_id={first}", "fileIds", fileId.ToString())).RootElement;
+            JsonElement diff = JsonDocument.Parse(await PostFormAsync($"/DownLoad/DownLoadCheck?token={token}&sourceFileVerId={first}&fileIds={fileId}", "x", "")).RootElement;
+            JsonElement noSource = JsonDocument.Parse(await PostFormAsync($"/DownLoad/DownLoadCheck?token={token}&sourceFileVerId=99999&fileIds={fileId}", "x", "")).RootElement;
+
+            Assert.Equal("version one", await server.Client.GetStringAsync($"/DownLoad?regionHash={Uri.EscapeDataString(old.GetProperty("RegionHash").GetString())}&token={token}&ver_id={first}"));
+            Assert.Equal(second, diff.GetProperty("FileVerId").GetInt32());
+            Assert.Equal("version two", await server.Client.GetStringAsync($"/DownLoad?regionHash={Uri.EscapeDataString(diff.GetProperty("RegionHash").GetString())}&token={token}"));
+            Assert.Equal(701, noSource.GetProperty("nResult").GetInt32());
+        }
+
+        [Fact]
+        public async Task MergeCheckGivesEachFileItsOwnDownload()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int first = (await server.UploadAsync(token, 1, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("first"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            int second = (await server.UploadAsync(token, 1, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("second"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            HttpResponseMessage response = await server.Client.PostAsync($"/DownLoad/DownLoadCheck?token={token}", new FormUrlEncodedContent(new Dictionary<string, string> { { "merge", "true" }, { "fileIds", $"{first},{second}" } }));
+            JsonElement[] files = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.GetProperty("Files").EnumerateArray().ToArray();
+            HttpResponseMessage missing = await server.Client.PostAsync($"/DownLoad/DownLoadCheck?token={token}", new FormUrlEncodedContent(new Dictionary<string, string> { { "merge", "true" }, { "fileIds", "99999" } }));
+
+            Assert.Equal(new[] { first, second }, files.Select(f => f.GetProperty("FileId").GetInt32()));
+            Assert.Equal("second", await server.Client.GetStringAsync($"/DownLoad?regionHash={Uri.EscapeDataString(files[1].GetProperty("RegionHash").GetString())}&token={token}"));
+            Assert.Equal(701, JsonDocument.Parse(await missing.Content.ReadAsStringAsync()).RootElement.GetProperty("nResult").GetInt32());
+        }
+
+        [Fact]
+        public async Task DownloadWithoutACheckChecksAndSendsInOneRequest()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = (await server.UploadAsync(token, 1, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("at once"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            HttpResponseMessage missing = await server.Client.GetAsync($"/DownLoad?token={token}&fileIds=99999");
+
+            Assert.Equal("at once", await server.Client.GetStringAsync($"/DownLoad?token={token}&fileIds={fileId}"));
+            Assert.Equal(System.Net.HttpStatusCode.Created, missing.StatusCode);
+            Assert.Equal(701, JsonDocument.Parse(await missing.Content.ReadAsStringAsync()).RootElement.GetProperty("nResult").GetInt32());
+        }
+
+        [Fact]
+        public async Task FileOfTheSharedStorageDownloadsByItsKeyForASignedInUser()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string key = "archive/" + Guid.NewGuid().ToString("N") + ".log";
+            Directory.CreateDirectory(Path.Combine(server.StorageFolder, "shared", "archive"));
+            await File.WriteAllTextAsync(Path.Combine(server.StorageFolder, "shared", key), "archived log");
+
+            HttpResponseMessage response = await server.Client.GetAsync($"/DownLoad/DownLoadSharedStorage?regionId=1&key={key}&fileName=logs&token={token}");
+
+            Assert.Equal("archived log", await response.Content.ReadAsStringAsync());
+            Assert.Equal("logs.log", response.Content.Headers.ContentDisposition.FileName);
+            Assert.Contains("2", await server.Client.GetStringAsync($"/DownLoad/DownLoadSharedStorage?regionId=1&key={key}&fileName=logs&token=notatoken"));
+        }
+
+        [Fact]
         public async Task DownloadCheckOfAMissingFileAnswers701()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

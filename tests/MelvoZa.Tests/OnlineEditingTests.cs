@@ -43,6 +43,7 @@ namespace MelvoZa.Tests
             Assert.Equal(HttpStatusCode.OK, await WopiAsync($"/wopi/files/{fileId}", "LOCK", accessToken, ""));
             Assert.Equal(HttpStatusCode.OK, await WopiAsync($"/wopi/files/{fileId}/contents", "PUT", accessToken, "edited text"));
             Assert.Equal("edited text", await server.Client.GetStringAsync($"/wopi/files/{fileId}/contents?access_token={accessToken}"));
+            Assert.Equal("edited text", await server.Client.GetStringAsync($"/DownLoad/DownloadTempFile?token={token}&fileVerId={verId}&EDoc2EditType=Word"));
             Assert.Equal(HttpStatusCode.Conflict, await WopiAsync($"/wopi/files/{fileId}", "UNLOCK", accessToken, "", "another lock"));
             Assert.Equal(HttpStatusCode.OK, await WopiAsync($"/wopi/files/{fileId}", "UNLOCK", accessToken, ""));
             Assert.NotEqual(verId, Convert.ToInt32(await server.ExecuteScalarAsync($"select FileLastVerId from DmsFile where FileId = {fileId}")));

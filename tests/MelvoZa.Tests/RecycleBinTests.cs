@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -28,7 +29,9 @@ namespace MelvoZa.Tests
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string name = Guid.NewGuid().ToString("N") + ".txt";
-            int fileId = (await server.UploadAsync(token, 1, name, Encoding.UTF8.GetBytes("binned"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            JsonElement uploaded = (await server.UploadAsync(token, 1, name, Encoding.UTF8.GetBytes("binned"))).GetProperty("files")[0];
+            int fileId = uploaded.GetProperty("fileId").GetInt32();
+            string content = Path.Combine(server.StorageFolder, "files", uploaded.GetProperty("fileVerId").GetInt32().ToString());
 
             await CallAsync(token, "WebClient", "DeleteFileById", ("fileid", fileId.ToString()), ("intorecycle", "1"));
             JsonElement bin = await CallAsync(token, "WebClient", "LoadPagedDocRecycle", ("pageNum", "1"), ("pageSize", "100"));
@@ -39,11 +42,13 @@ namespace MelvoZa.Tests
             Assert.Equal("binned", Encoding.UTF8.GetString(await server.DownloadAsync(token, fileId)));
 
             await CallAsync(token, "WebClient", "DeleteFileById", ("fileid", fileId.ToString()), ("intorecycle", "1"));
+            Assert.True(File.Exists(content));
             JsonElement purged = await CallAsync(token, "WebClient", "ClearRecycleBin1", ("files", fileId.ToString()));
             JsonElement again = await CallAsync(token, "WebClient", "RestoreFolderFiles", ("files", fileId.ToString()));
 
             Assert.Equal(0, purged.GetProperty("result").GetInt32());
             Assert.Equal(701, again.GetProperty("result").GetInt32());
+            Assert.False(File.Exists(content));
             Assert.DoesNotContain((await CallAsync(token, "WebClient", "LoadPagedDocRecycle", ("pageNum", "1"), ("pageSize", "100"))).GetProperty("files").EnumerateArray(), f => f.GetProperty("id").GetInt32() == fileId);
         }
 

@@ -42,6 +42,11 @@ namespace MelvoZa.Tests
         /// </summary>
         public string PushFolder { get; private set; }
 
+        /// <summary>
+        /// The server's storage root: file content under "files", the shared storage under "shared".
+        /// </summary>
+        public string StorageFolder { get; private set; }
+
         public string ConnectionString
         {
             get { return $"Server=127.0.0.1;Port=3306;Database={TestDatabase};User ID=melvoza;Password=melvoza;"; }
@@ -59,6 +64,7 @@ namespace MelvoZa.Tests
             ServerFolder = Path.Combine(Root, "003_MelvoZaWebApiServer", "bin", configuration, "net10.0");
             string work = Path.Combine(Path.GetTempPath(), "melvoza-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(work);
+            StorageFolder = Path.Combine(work, "storage");
 
             using (var connection = new MySqlConnection($"Server=127.0.0.1;Port=3306;User ID=melvoza;Password=melvoza;"))
             {
@@ -89,12 +95,12 @@ namespace MelvoZa.Tests
                 { "ElasticSearch__SearchUrl", "http://127.0.0.1:19200" },
                 { "PolicyApiUrl", "http://127.0.0.1:18785/notify" },
                 { "GeTuiUrl", "http://127.0.0.1:18791" },
-                { "StorageRoot", Path.Combine(work, "storage") },
+                { "StorageRoot", StorageFolder },
             }, serverOutput);
             Start("dotnet", Path.Combine(Root, "stubs", "Converter", "bin", configuration, "net10.0", "ConverterStandin.dll"), work, new Dictionary<string, string>
             {
                 { "ConnectionStrings__MelvoZa", ConnectionString },
-                { "StorageRoot", Path.Combine(work, "storage") },
+                { "StorageRoot", StorageFolder },
             }, null);
             MailFolder = Path.Combine(work, "mail");
             Start("dotnet", Path.Combine(Root, "stubs", "Smtp", "bin", configuration, "net10.0", "SmtpStandin.dll") + " --Port 12525 --MailPath " + MailFolder, work, new Dictionary<string, string>(), null);

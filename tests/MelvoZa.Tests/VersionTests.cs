@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
-using MySqlConnector;
 using Xunit;
 
 namespace MelvoZa.Tests
@@ -61,27 +60,29 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task StrategyKeepsTheNewestMajorVersionsAndOverlayReplacesTheLatest()
+        public async Task StrategySetOnTheFolderKeepsTheNewestVersionsAndOverlayReplacesTheLatest()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await UploadAsync(token, "1");
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "Kept " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = await UploadAsync(token, folderId, "1");
             await NewVersionAsync(token, fileId, "2");
             await NewVersionAsync(token, fileId, "3");
             await NewVersionAsync(token, fileId, "3 again", "overlayLatestVersion");
             await NewVersionAsync(token, fileId, "3.1", "minorUpgrade");
-            using (var connection = new MySqlConnection(server.ConnectionString))
-            {
-                await connection.OpenAsync();
-                var command = connection.CreateCommand();
-                command.CommandText = "delete from DmsVersionStrategy where FolderId = 7; insert into DmsVersionStrategy (FolderId, VersionType, MainVersionCount, SubVersionCount, NeedApprove, StrategyEnableMetaVer, VerStrategyCheckOut, AutoDelSubVer, AutoDelVer, AutoPubNewFile, AutoDelOldVers, OverlayStrategy, EnbleSubVer) values (7, 1, 2, -1, 0, 0, 0, 0, 0, 0, 0, 1, 1)";
-                await command.ExecuteNonQueryAsync();
-            }
+            await NewVersionAsync(token, fileId, "3.2", "minorUpgrade");
+            JsonElement set = await server.WebCoreAsync("WebClient", "SetFolderPropertyVerStrategy", token, ("folderId", folderId.ToString()), ("folderProperty_VerStrategyIsAuditing", "0"),
+                ("folderProperty_StrategyEnableMetaVer", "0"), ("folderProperty_VerStrategyType", "1"), ("folderProperty_PrimaryVerNum", "2"), ("folderProperty_SecondaryVerNum", "1"),
+                ("folderProperty_VerStrategyIsCheckOut", "0"), ("folderProperty_AutoDelVer", "true"), ("folderProperty_StrategyAutoDelOldVers", "false"), ("planId", "0"));
+            Assert.Equal(0, set.GetProperty("result").GetInt32());
 
-            JsonElement kept = await WebCoreAsync(token, "DeleteFileLongTimeVersion", $"fileId={fileId}");
+            JsonElement strategy = (await WebCoreAsync(token, "GetVersionStrategy", $"fileId={fileId}")).GetProperty("verStrategy");
+            JsonElement major = await WebCoreAsync(token, "DeleteFileLongTimeVersion", $"fileId={fileId}");
+            JsonElement minor = await WebCoreAsync(token, "DeleteFileLongTimeSubVersion", $"fileId={fileId}");
 
-            Assert.Equal(0, kept.GetProperty("result").GetInt32());
-            Assert.Equal(new[] { "3.1", "3.0", "2.0" }, (await VersionsAsync(token, fileId)).Select(v => v.GetProperty("verCode").GetString()));
-            Assert.Equal("3.1", await DownloadAsync(token, fileId));
+            Assert.Equal((2, 1), (strategy.GetProperty("mainVersionCount").GetInt32(), strategy.GetProperty("subVersionCount").GetInt32()));
+            Assert.Equal((0, 0), (major.GetProperty("result").GetInt32(), minor.GetProperty("result").GetInt32()));
+            Assert.Equal(new[] { "3.2", "3.0", "2.0" }, (await VersionsAsync(token, fileId)).Select(v => v.GetProperty("verCode").GetString()));
+            Assert.Equal("3.2", await DownloadAsync(token, fileId));
         }
 
         [Fact]
