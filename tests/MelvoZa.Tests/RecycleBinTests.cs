@@ -31,7 +31,9 @@ namespace MelvoZa.Tests
             string name = Guid.NewGuid().ToString("N") + ".txt";
             JsonElement uploaded = (await server.UploadAsync(token, 1, name, Encoding.UTF8.GetBytes("binned"))).GetProperty("files")[0];
             int fileId = uploaded.GetProperty("fileId").GetInt32();
-            string content = Path.Combine(server.StorageFolder, "files", uploaded.GetProperty("fileVerId").GetInt32().ToString());
+            // The content is in whichever storage of the region the upload's rule chose.
+            string storages = (string)await server.ExecuteScalarAsync("select group_concat(StoragePath separator '|') from RegionStorage");
+            string[] content = storages.Split('|').Select(storage => Path.Combine(storage, "files", uploaded.GetProperty("fileVerId").GetInt32().ToString())).ToArray();
 
             await CallAsync(token, "WebClient", "DeleteFileById", ("fileid", fileId.ToString()), ("intorecycle", "1"));
             JsonElement bin = await CallAsync(token, "WebClient", "LoadPagedDocRecycle", ("pageNum", "1"), ("pageSize", "100"));
@@ -42,13 +44,13 @@ namespace MelvoZa.Tests
             Assert.Equal("binned", Encoding.UTF8.GetString(await server.DownloadAsync(token, fileId)));
 
             await CallAsync(token, "WebClient", "DeleteFileById", ("fileid", fileId.ToString()), ("intorecycle", "1"));
-            Assert.True(File.Exists(content));
+            Assert.Contains(content, File.Exists);
             JsonElement purged = await CallAsync(token, "WebClient", "ClearRecycleBin1", ("files", fileId.ToString()));
             JsonElement again = await CallAsync(token, "WebClient", "RestoreFolderFiles", ("files", fileId.ToString()));
 
             Assert.Equal(0, purged.GetProperty("result").GetInt32());
             Assert.Equal(701, again.GetProperty("result").GetInt32());
-            Assert.False(File.Exists(content));
+            Assert.DoesNotContain(content, File.Exists);
             Assert.DoesNotContain((await CallAsync(token, "WebClient", "LoadPagedDocRecycle", ("pageNum", "1"), ("pageSize", "100"))).GetProperty("files").EnumerateArray(), f => f.GetProperty("id").GetInt32() == fileId);
         }
 
