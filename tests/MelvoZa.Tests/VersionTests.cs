@@ -105,6 +105,57 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task CheckOutIsUndoneByItsUserOrThroughTheAdministratorsList()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string other = await server.SignInNewUserAsync();
+            int fileId = await UploadAsync(token, "held");
+            await WebCoreAsync(token, "CheckOutFile", $"fileId={fileId}");
+
+            JsonElement notTheirs = await WebCoreAsync(other, "UserUndoCheckedOut", $"strFileIds={fileId}");
+            JsonElement notAdministrator = await WebCoreAsync(other, "AdminUndoCheckedOut", $"strFileIds={fileId}");
+            JsonElement undone = await WebCoreAsync(token, "AdminUndoCheckedOut", $"strFileIds={fileId}");
+
+            Assert.Equal(708, notTheirs.GetProperty("result").GetInt32());
+            Assert.Equal(5, notAdministrator.GetProperty("result").GetInt32());
+            Assert.Equal(0, undone.GetProperty("result").GetInt32());
+            Assert.Equal(0L, Convert.ToInt64(await server.ExecuteScalarAsync($"select FileState from DmsFile where FileId = {fileId}")));
+        }
+
+        [Fact]
+        public async Task VersionMadeForTheClientIsCompletedByItsCheckIn()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "one");
+
+            JsonElement badRegion = await WebCoreAsync(token, "CreateFileVersion", $"fileId={fileId}&regionId=-1");
+            JsonElement created = await WebCoreAsync(token, "CreateFileVersion", $"fileId={fileId}&regionId=1");
+            int submitted = Convert.ToInt32(await server.ExecuteScalarAsync($"select max(FileVerId) from DmsFileVer where FileId = {fileId} and FileVerState = 1"));
+            JsonElement noVersion = await WebCoreAsync(token, "ChekInFileByDlog", $"fileId={fileId}&fileVerId=0");
+            JsonElement checkedIn = await WebCoreAsync(token, "ChekInFileByDlog", $"fileId={fileId}&fileVerId={submitted}&fileStrategy=0&remark=client");
+
+            Assert.Equal((3001, 0, 601), (badRegion.GetProperty("result").GetInt32(), created.GetProperty("result").GetInt32(), noVersion.GetProperty("result").GetInt32()));
+            Assert.Equal(0, checkedIn.GetProperty("result").GetInt32());
+            Assert.Equal(submitted, checkedIn.GetProperty("lastVer").GetProperty("fileVerId").GetInt32());
+            Assert.Equal(new[] { "2.0", "1.0" }, (await VersionsAsync(token, fileId)).Select(v => v.GetProperty("verCode").GetString()));
+        }
+
+        [Fact]
+        public async Task CurrentVersionIsRenumberedButNotOntoAnotherVersionsNumber()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "one");
+            await NewVersionAsync(token, fileId, "two");
+
+            JsonElement taken = await WebCoreAsync(token, "CustomVersionNumber", $"fileId={fileId}&verNum=1&subVerNum=0");
+            JsonElement invalid = await WebCoreAsync(token, "CustomVersionNumber", $"fileId={fileId}&verNum=0&subVerNum=0");
+            JsonElement renumbered = await WebCoreAsync(token, "CustomVersionNumber", $"fileId={fileId}&verNum=5&subVerNum=1");
+
+            Assert.Equal((1, 7, 0), (taken.GetProperty("result").GetInt32(), invalid.GetProperty("result").GetInt32(), renumbered.GetProperty("result").GetInt32()));
+            Assert.Equal(new[] { "5.1", "1.0" }, (await VersionsAsync(token, fileId)).Select(v => v.GetProperty("verCode").GetString()));
+        }
+
+        [Fact]
         public async Task PublishedMinorVersionIsTheNextMajorOne()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
