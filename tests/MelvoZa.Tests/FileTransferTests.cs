@@ -55,6 +55,7 @@ namespace MelvoZa.Tests
             JsonElement noFolder = await server.UploadAsync(token, 99999, "notes.txt", new byte[] { 2 });
 
             Assert.Equal(611, forbidden.GetProperty("result").GetInt32());
+            Assert.False(File.Exists(Path.Combine(server.StorageFolder, "tempfiles", forbidden.GetProperty("files")[0].GetProperty("id").GetString())));
             Assert.Equal(619, tooLarge.GetProperty("result").GetInt32());
             Assert.Equal(0, allowed.GetProperty("result").GetInt32());
             Assert.Equal(610, taken.GetProperty("result").GetInt32());

@@ -22,7 +22,8 @@ namespace MelvoZa.UploadTempFileMiddleware
     /// a "folderId" (or a "fileId") ends the upload: the whole temp file becomes a new file of that folder (or a
     /// new version of that file, by "strategy": majorUpgrade, minorUpgrade or overlayLatestVersion), its content
     /// written to the storage by the file agent; the answer then also tells "fileId" and "fileVerId", and its
-    /// result is the document code of a refusal (such as 611 for an extension the folder forbids).
+    /// result is the document code of a refusal (such as 611 for an extension the folder forbids). Either way the
+    /// temp file is removed.
     /// </summary>
     public class TempFileUploadMiddleware
     {
@@ -79,6 +80,8 @@ namespace MelvoZa.UploadTempFileMiddleware
                             break;
                         }
                     }
+                    // A refused ending part ends the upload too: its temp files are of no further use.
+                    files.FindAll(file => !file.ContainsKey("fileId")).ForEach(Discard);
                 }
             }
             catch (Exception ex)
@@ -195,11 +198,16 @@ namespace MelvoZa.UploadTempFileMiddleware
         /// </summary>
         private static void Finish(Dictionary<string, object> temp, int fileId, int fileVerId)
         {
+            Discard(temp);
+            temp["fileId"] = fileId;
+            temp["fileVerId"] = fileVerId;
+        }
+
+        private static void Discard(Dictionary<string, object> temp)
+        {
             string path = (string)temp["path"];
             File.Delete(path);
             File.Delete(path + ".name");
-            temp["fileId"] = fileId;
-            temp["fileVerId"] = fileVerId;
         }
     }
 }
