@@ -64,6 +64,79 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FileGrantReachesThatFileOnlyUntilRemoved()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            int otherId = (await server.UploadAsync(admin, folderId, "other.txt", Encoding.UTF8.GetBytes("other"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            (string user, int userId) = await CreateUserAsync(null);
+            async Task<int> setFile(int action) => (await server.WebCoreAsync("WebClient", "SetFilePermission", admin, ("fileId", fileId.ToString()), ("permTemplate", "0"), ("permission", $"1,{userId},{action},{Read},,,0,0,0\n"))).GetProperty("result").GetInt32();
+            async Task<int> userPerm(int id) => (await server.WebCoreAsync("RptUserPermManager", "GetSelectUserFilePermission", admin, ("fileId", id.ToString()), ("userId", userId.ToString()))).GetProperty("filePerm").GetInt32();
+
+            Assert.Equal(0, await setFile(1));
+
+            Assert.Equal("inside", Encoding.UTF8.GetString(await server.DownloadAsync(user, fileId)));
+            Assert.Equal(5, await DownloadCheckAsync(user, otherId));
+            Assert.Equal((Read, 0), (await userPerm(fileId), await userPerm(otherId)));
+            JsonElement entry = Assert.Single((await server.WebCoreAsync("RptUserPermManager", "GetAllFilePermission", admin, ("fileId", fileId.ToString()))).GetProperty("filepermissions").EnumerateArray());
+            Assert.Equal((userId, Read), (entry.GetProperty("memberId").GetInt32(), entry.GetProperty("perm").GetInt32()));
+
+            Assert.Equal(0, await setFile(3));
+            Assert.Equal(5, await DownloadCheckAsync(user, fileId));
+        }
+
+        [Fact]
+        public async Task DepartmentAndPositionGrantsReachTheirUsersInTheFoldersBelow()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            int subId = (await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", folderId.ToString()), ("name", "sub"))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = (await server.UploadAsync(admin, subId, "below.txt", Encoding.UTF8.GetBytes("below"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            string org = Guid.NewGuid().ToString("N");
+            await server.ExecuteAsync($"INSERT INTO DepartmentModel (ID, Code, Name, CreatorId, CreateTime) VALUES ('{org}', '{org}', 'f1dept', 'system', NOW())");
+            await server.ExecuteAsync($"INSERT INTO PositionModel (ID, Code, Name, CreatorId, CreateTime) VALUES ('{org}', '{org}', 'f1position', 'system', NOW())");
+            int department = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT IdentityId FROM DepartmentModel WHERE ID = '{org}'"));
+            int position = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT IdentityId FROM PositionModel WHERE ID = '{org}'"));
+            (string inDepartment, int inDepartmentId) = await CreateUserAsync(null, $"MainDepartmentId = '{org}'");
+            (string inPosition, _) = await CreateUserAsync(null, $"MainPositionId = '{org}'");
+
+            Assert.Equal(0, await SetAsync(admin, folderId, 2, department, 1, Read, ""));
+            Assert.True(await ListsAsync(inDepartment, subId, fileId));
+            Assert.Equal("below", Encoding.UTF8.GetString(await server.DownloadAsync(inDepartment, fileId)));
+            Assert.False(await ListsAsync(inPosition, 1, folderId));
+            Assert.Equal(Read, (await server.WebCoreAsync("RptUserPermManager", "GetSelectUserFolderPermission", admin, ("folderId", subId.ToString()), ("userId", inDepartmentId.ToString()))).GetProperty("perm").GetInt32());
+
+            Assert.Equal(0, await SetAsync(admin, folderId, 4, position, 1, Read, ""));
+            Assert.True(await ListsAsync(inPosition, subId, fileId));
+            JsonElement entries = (await server.WebCoreAsync("RptUserPermManager", "GetAllFolderPermission", admin, ("folderId", folderId.ToString()))).GetProperty("permissions");
+            Assert.Equal(new[] { (2, department), (4, position) }, entries.EnumerateArray().Select(e => (e.GetProperty("memberType").GetInt32(), e.GetProperty("memberId").GetInt32())).OrderBy(e => e));
+        }
+
+        [Fact]
+        public async Task RenameAndDeleteAreRefusedWithoutTheirRightsButNotToTheAdministrator()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            async Task<int> renameFolder(string token) => (await server.WebCoreAsync("WebClient", "RenameFolder", token, ("folderId", folderId.ToString()), ("newName", "F1 " + Guid.NewGuid().ToString("N")))).GetProperty("result").GetInt32();
+            async Task<int> deleteFolder(string token) => (await server.WebCoreAsync("WebClient", "DeleteFolderFiles", token, ("folders", folderId.ToString()))).GetProperty("result").GetInt32();
+
+            Assert.Equal(5, await renameFolder(user));
+            Assert.False((await server.WebCoreAsync("WebClient", "DeleteFileById", user, ("fileid", fileId.ToString()), ("intorecycle", "1"))).TryGetProperty("result", out _));
+            Assert.Equal(5, await deleteFolder(user));
+            Assert.True(await ListsAsync(user, folderId, fileId));
+
+            await SetAsync(admin, folderId, 1, userId, 2, Read | 512 | 2048, "");
+            Assert.Equal(0, await renameFolder(user));
+            Assert.Equal(0, (await server.WebCoreAsync("WebClient", "DeleteFileById", user, ("fileid", fileId.ToString()), ("intorecycle", "1"))).GetProperty("result").GetInt32());
+            await SetAsync(admin, folderId, 1, userId, 2, Read | 512, "");
+            Assert.Equal(5, await deleteFolder(user));
+            Assert.Equal(0, await renameFolder(admin));
+            Assert.Equal(0, await deleteFolder(admin));
+        }
+
+        [Fact]
         public async Task GroupGrantsReachMembersWithinTheirTimeAndOnlyFullHoldersSetThem()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -137,6 +210,12 @@ namespace MelvoZa.Tests
             JsonElement row = Assert.Single(report.GetProperty("resultModel").EnumerateArray());
             Assert.Equal(("..\\F3 child", "f1user", cateId, "2030-06-30"), (row.GetProperty("DirPath").GetString(), row.GetProperty("UserName").GetString(), row.GetProperty("PermisionId").GetInt32(), row.GetProperty("ExpiredTime").GetString()));
             Assert.Equal(1, (await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, ("folderId", "999999"))).GetProperty("nresult").GetInt32());
+
+            (string Name, string Value)[] folder = { ("folderId", parentId.ToString()), ("recursiveId", "1") };
+            string holders(JsonElement matrix) => matrix.GetProperty("FolderPagerModelList").EnumerateArray().Single(f => f.GetProperty("FolderPath").GetString().EndsWith("F3 child"))
+                .GetProperty("FolderPagerModelList").EnumerateArray().Single(c => c.GetProperty("PerimCateId").GetInt32() == cateId).GetProperty("personNames").GetString();
+            Assert.Equal("1|f1user", holders(await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, folder)));
+            Assert.Equal("f1user", holders(await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetailExcel", admin, folder)));
         }
 
         [Fact]
@@ -270,9 +349,10 @@ namespace MelvoZa.Tests
         }
 
         /// <summary>
-        /// Writes a user with the password "Pass@1234" (in the group, if any); signs it in and answers its number.
+        /// Writes a user with the password "Pass@1234" (in the group, if any; with the columns set, if any); signs it in
+        /// and answers its number.
         /// </summary>
-        private async Task<(string, int)> CreateUserAsync(string groupId)
+        private async Task<(string, int)> CreateUserAsync(string groupId, string columns = null)
         {
             string userId = Guid.NewGuid().ToString("N");
             await server.ExecuteAsync("INSERT INTO UserModel (ID, Account, Name, Password, Status, Role, Gender, PasswordWrongCount, EnablePersonFolder, MaxFolderSzie, PasswordLastChangeTime, CreateTime) "
@@ -280,6 +360,10 @@ namespace MelvoZa.Tests
             if (groupId != null)
             {
                 await server.ExecuteAsync($"INSERT INTO GroupMemberModel (GroupId, UserId) VALUES ('{groupId}', '{userId}')");
+            }
+            if (columns != null)
+            {
+                await server.ExecuteAsync($"UPDATE UserModel SET {columns} WHERE ID = '{userId}'");
             }
             int identityId = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT IdentityId FROM UserModel WHERE ID = '{userId}'"));
             return (await server.SignInAsync(userId, "Pass@1234"), identityId);

@@ -8,6 +8,7 @@ using MelvoZa.Document;
 using MelvoZa.Dto.Org;
 using MelvoZa.FDFS;
 using MelvoZa.FileAgent;
+using MelvoZa.PermCtrl.DocPerm;
 using MelvoZa.RuleStorageService;
 
 namespace MelvoZa.Services
@@ -153,7 +154,8 @@ namespace MelvoZa.Services
         /// <summary>
         /// Deletes the file: into the recycle bin (marked deleted, with the time and who did it), or for good with
         /// its versions and their content. Its folder's count and size go down, and the deletion is written to the
-        /// operation log. A file another user has checked out is refused (708).
+        /// operation log. A file another user has checked out is refused (708), and so is a user without the delete
+        /// permission on it (DS_AccessDenyed).
         /// </summary>
         public int DeleteFile(string token, int fileId, bool toRecycleBin, string reason, string remark)
         {
@@ -171,6 +173,11 @@ namespace MelvoZa.Services
             if (IsCheckedOutByOther(file, user))
             {
                 return EDoc2WebCode.DS_FileCheckedOut;
+            }
+            result = CheckPermission(user, (int)DocPermMask.DeleteFolder, new DmsFolderDataEntity[0], new[] { file });
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
             }
             if (toRecycleBin)
             {

@@ -183,7 +183,8 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Renames the folder; the top folders keep their names. Refuses as CreateFolder does.
+        /// Renames the folder; the top folders keep their names. Refuses a user without the edit permission on it
+        /// (DS_AccessDenyed), and a name as CreateFolder does.
         /// </summary>
         public int RenameFolder(string token, int folderId, string newName)
         {
@@ -198,7 +199,11 @@ namespace MelvoZa.Services
             {
                 return (int)EDocErrorCode.Unsuccessful;
             }
-            result = CheckNewName(GetFolderEntity(folder.ParentFolderId), newName, folderId);
+            result = CheckPermission(user, (int)DocPermMask.UpdateFolder, new[] { folder }, new DmsFileDataEntity[0]);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                result = CheckNewName(GetFolderEntity(folder.ParentFolderId), newName, folderId);
+            }
             if (result == (int)EDocErrorCode.Success)
             {
                 folder.FolderName = newName.Trim();
@@ -261,7 +266,8 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Deletes the folders and files: into the recycle bin (marked deleted, with the time and who did it), or
-        /// for good with all they hold. The top folders are not deleted.
+        /// for good with all they hold. The top folders are not deleted, nor anything when the user lacks the delete
+        /// permission on one of them (DS_AccessDenyed).
         /// </summary>
         public int DeleteAsync(string token, int[] folderIds, int[] fileIds, bool toRecycleBin, out string taskId)
         {
@@ -276,6 +282,11 @@ namespace MelvoZa.Services
             if (folders.Any(f => f == null || TopFolderIds.Contains(f.FolderId)))
             {
                 return (int)EDocErrorCode.Unsuccessful;
+            }
+            result = CheckPermission(user, (int)DocPermMask.DeleteFolder, folders, (fileIds ?? new int[0]).Select(GetFileEntity).Where(f => f != null));
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
             }
             foreach (DmsFolderDataEntity folder in folders)
             {

@@ -31,6 +31,16 @@ namespace MelvoZa.Services
             return (_instance.PermModule.DocPermCalculator.CalculateFilePerm(ToFile(GetFileEntity((int)file["id"])), userId) & ListPermission) != 0;
         }
 
+        /// <summary>
+        /// Success when the user holds the bit (DocPermMask) on every folder and file, else access denied.
+        /// </summary>
+        private int CheckPermission(UserInfo user, int bit, IEnumerable<DmsFolderDataEntity> folders, IEnumerable<DmsFileDataEntity> files)
+        {
+            bool held = folders.All(f => (_instance.PermModule.DocPermCalculator.CalculateFolderPerm(f.FolderId, f.FolderPath, f.FolderCreateOperator, user.IdentityId) & bit) == bit)
+                && files.All(f => (_instance.PermModule.DocPermCalculator.CalculateFilePerm(ToFile(f), user.IdentityId) & bit) == bit);
+            return held ? (int)EDocErrorCode.Success : EDoc2WebCode.DS_AccessDenyed;
+        }
+
         public IDocPermissionEntry Init_DocPermissionEntry(int entryId, int memberType, int memberId, string memberName, int perm, int permFolders, int permFiles, DateTime startTime, DateTime endTime)
         {
             return new DocPermissionEntry { EntryId = entryId, MemberType = memberType, MemberId = memberId, MemberName = memberName, Permission = perm, PermFolders = permFolders, PermFiles = permFiles, StartTime = startTime, ExpiredTime = endTime };
