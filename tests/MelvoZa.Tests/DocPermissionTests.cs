@@ -179,6 +179,30 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task SecurityCategoriesAreRenamedGivenLevelsAndDeletedWithTheirLevels()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (string user, _) = await CreateUserAsync(null);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            string cateId = (await server.WebCoreAsync("DocPermissionManager", "CreateSecCate", admin, ("cateName", "F2 " + Guid.NewGuid().ToString("N")))).GetProperty("cateId").GetInt32().ToString();
+            string name = "F2 " + Guid.NewGuid().ToString("N");
+            async Task<bool> listed(string cateName) => (await server.WebCoreAsync("DocPermissionManager", "GetSecCateList", admin)).GetProperty("secCateList").EnumerateArray().Any(c => c.GetProperty("CateName").GetString() == cateName);
+
+            Assert.Equal(5, (await server.WebCoreAsync("DocPermissionManager", "ChangeSecCate", user, ("cateId", cateId), ("cateName", name))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("DocPermissionManager", "ChangeSecCate", admin, ("cateId", cateId), ("cateName", name))).GetProperty("result").GetInt32());
+            Assert.True(await listed(name));
+
+            await server.WebCoreAsync("DocPermissionManager", "SetSecPermsOfCate", admin, ("cateId", cateId), ("permListSet", "2,-1,-1,-1,-1,7;1,41,41,41,41;"));
+            JsonElement levels = (await server.WebCoreAsync("DocPermissionManager", "GetSecPermListOfCate", user, ("cateId", cateId))).GetProperty("secPermList");
+            Assert.Equal(new[] { (1, 41, 0), (2, -1, 7) }, levels.EnumerateArray().Select(l => (l.GetProperty("PermLevel").GetInt32(), l.GetProperty("PermFolder").GetInt32(), l.GetProperty("PermCateId").GetInt32())));
+
+            await SecEntryAsync(admin, cateId, folderId, 1);
+            Assert.Equal(0, (await server.WebCoreAsync("DocPermissionManager", "DeleteSecCate", admin, ("cateId", cateId))).GetProperty("result").GetInt32());
+            Assert.False(await listed(name));
+            Assert.Equal(JsonValueKind.Null, (await server.WebCoreAsync("DocPermissionManager", "GetSecEntry", admin, ("entryType", "1"), ("entryId", folderId.ToString()))).GetProperty("secEntry").ValueKind);
+        }
+
+        [Fact]
         public async Task PermissionSetsAreNamedOncePerTypeAndKeptWhileInUse()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -197,6 +221,16 @@ namespace MelvoZa.Tests
             string line = $"1,{userId},1,{Read},0,0,,,,0,{cateId},0\n";
             await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", line));
             Assert.Equal(3802, (await server.WebCoreAsync("DocPermissionManager", "DeletePermCategory", admin, ("cateId", cateId.ToString()), ("languageCode", "en"))).GetProperty("result").GetInt32());
+
+            string renamed = "Reader " + Guid.NewGuid().ToString("N");
+            JsonElement instance = created.GetProperty("instanceId");
+            await server.WebCoreAsync("DocPermissionManager", "ChangePermCategory", admin, fields.Where(f => f.Name != "permName" && f.Name != "permSummary")
+                .Concat(new[] { ("instanceId", instance.GetInt32().ToString()), ("cateId", cateId.ToString()), ("permName", renamed), ("permSummary", "may read") }).ToArray());
+            JsonElement named = await server.WebCoreAsync("DocPermissionManager", "GetPermissionCateNameAndSummary", admin, ("cateId", cateId.ToString()), ("language", "en"));
+            Assert.Equal((renamed, "may read"), (named.GetProperty("permCateName").GetString(), named.GetProperty("permCateSummary").GetString()));
+            JsonElement languages = (await server.WebCoreAsync("DocPermissionManager", "GetPermissionCateInfoById", admin, ("cateId", cateId.ToString()), ("instanceId", instance.GetInt32().ToString()))).GetProperty("cateList");
+            Assert.Equal(new[] { "en", null, null, null }, languages.EnumerateArray().Select(l => l.GetProperty("language").GetString()));
+            Assert.Equal(renamed, languages[0].GetProperty("permCateName").GetString());
         }
 
         [Fact]
@@ -330,6 +364,11 @@ namespace MelvoZa.Tests
             Assert.True((await server.WebCoreAsync("FolderSecurityManager", "GetFolderQySecurityStrategy", user, ("folderId", folder))).GetProperty("strategy").GetProperty("Enabled").GetBoolean());
             JsonElement condition = Assert.Single((await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", user, ("folderId", folder))).GetProperty("conditionList").EnumerateArray());
             Assert.Contains("<MemberName>f1user</MemberName>", condition.GetProperty("Member").GetString());
+
+            Assert.Equal(0, (await server.WebCoreAsync("FolderSecurityManager", "SetQyCondition", admin, ("folderId", folder), ("ConditionName", "days"), ("member", members), ("permission", "1"))).GetProperty("result").GetInt32());
+            JsonElement days = (await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", admin, ("folderId", folder))).GetProperty("conditionList").EnumerateArray().Single(c => c.GetProperty("ConditionName").GetString() == "days");
+            await server.WebCoreAsync("FolderSecurityManager", "DeleteQyCondition", admin, ("conditionId", days.GetProperty("ConditionId").GetInt32().ToString()));
+            Assert.Equal(new[] { "hours" }, (await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", admin, ("folderId", folder))).GetProperty("conditionList").EnumerateArray().Select(c => c.GetProperty("ConditionName").GetString()));
 
             await server.WebCoreAsync("FolderSecurityManager", "SetFolderQySecurityStrategy", admin, ("folderId", folder), ("enabled", "false"));
             Assert.Empty((await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", admin, ("folderId", folder))).GetProperty("conditionList").EnumerateArray());
