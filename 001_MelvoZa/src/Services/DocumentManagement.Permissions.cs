@@ -32,12 +32,14 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Success when the user holds the bit (DocPermMask) on every folder and file, else access denied.
+        /// Success when the user holds the bit (DocPermMask) on every folder and file, else access denied. The files in the
+        /// attachments' folder stand outside the folder permissions (their download check lets them through, and the
+        /// messages let their creator delete them).
         /// </summary>
         private int CheckPermission(UserInfo user, int bit, IEnumerable<DmsFolderDataEntity> folders, IEnumerable<DmsFileDataEntity> files)
         {
             bool held = folders.All(f => (_instance.PermModule.DocPermCalculator.CalculateFolderPerm(f.FolderId, f.FolderPath, f.FolderCreateOperator, user.IdentityId) & bit) == bit)
-                && files.All(f => (_instance.PermModule.DocPermCalculator.CalculateFilePerm(ToFile(f), user.IdentityId) & bit) == bit);
+                && files.All(f => f.ParentFolderId == TopAttachmentFolderId || (_instance.PermModule.DocPermCalculator.CalculateFilePerm(ToFile(f), user.IdentityId) & bit) == bit);
             return held ? (int)EDocErrorCode.Success : EDoc2WebCode.DS_AccessDenyed;
         }
 
