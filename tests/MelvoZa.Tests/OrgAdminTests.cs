@@ -12,8 +12,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// B1, B2: the organisation administration page /Admin/Org: the tree, the users of a node, moving and deleting
-    /// departments, the department sheet imported and exported, and the sign-in report.
+    /// B1-B4: the organisation administration page /Admin/Org: the tree, the users of a node, moving and deleting
+    /// departments, the department, user, position and group sheets imported and exported, and the sign-in report.
     /// </summary>
     [Collection("server")]
     public class OrgAdminTests
@@ -123,6 +123,33 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task PositionAndGroupSheetsAreImportedAndExported()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string code = "Q" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string positions = await UploadSheetAsync(token,
+                new[] { "positionName", "positionCode", "parentPositionCode", "remark" },
+                new[] { "Planner", code, "", "" },
+                new[] { "Junior planner", code + "J", code, "" });
+            string groups = await UploadSheetAsync(token,
+                new[] { "userGroupName", "userGroupCode", "remark" },
+                new[] { "Planners " + code, code, "imported" },
+                new[] { "Everyone again", "Everyone", "" });
+
+            JsonElement importedPositions = await AdminAsync(token, "ImportPosition?tempFileName=" + positions);
+            JsonElement importedGroups = await AdminAsync(token, "ImportGroup?tempFileName=" + groups);
+            string top = (string)await server.ExecuteScalarAsync("SELECT ID FROM PositionModel WHERE IdentityId = 1");
+            ISheet exportedPositions = await DownloadSheetAsync(token, "/Admin/Position/ExportPosition?id=" + top);
+            ISheet exportedGroups = await DownloadSheetAsync(token, "/Admin/Group/ExprotGroups?name=Planners " + code);
+
+            Assert.Equal(new[] { 0, 0 }, importedPositions.GetProperty("data").EnumerateArray().Select(r => r.GetProperty("importResult").GetInt32()));
+            Assert.Equal(code, Enumerable.Range(1, exportedPositions.LastRowNum).Select(exportedPositions.GetRow).Single(r => r.GetCell(1).StringCellValue == code + "J").GetCell(2).StringCellValue);
+            Assert.Equal(new[] { 1, 0 }, importedGroups.GetProperty("data").EnumerateArray().Select(r => r.GetProperty("importResult").GetInt32()));
+            Assert.Equal(1, exportedGroups.LastRowNum);
+            Assert.Equal(code, exportedGroups.GetRow(1).GetCell(1).StringCellValue);
+        }
+
+        [Fact]
         public async Task LoginReportOfADepartmentSplitsWhoSignedInThatDayFromWhoDidNot()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -171,7 +198,7 @@ namespace MelvoZa.Tests
 
         private async Task<ISheet> DownloadSheetAsync(string token, string action)
         {
-            var request = new HttpRequestMessage(HttpMethod.Get, "/Admin/Org/" + action);
+            var request = new HttpRequestMessage(HttpMethod.Get, action.StartsWith("/") ? action : "/Admin/Org/" + action);
             request.Headers.Add("Cookie", "token=" + token);
             return new HSSFWorkbook(await (await server.Client.SendAsync(request)).Content.ReadAsStreamAsync()).GetSheetAt(0);
         }

@@ -51,6 +51,9 @@ namespace MelvoZa.Tests
             JsonElement emptyName = await CallAsync("InsertDepartment", ("ParentDeptId", "1"), ("name", ""), ("level", "0"));
             JsonElement underOwnChild = await CallAsync("ChangeParentDepartment", ("departmentId", parent.ToString()), ("newParentDepartmentId", child.ToString()));
             JsonElement notEmpty = await CallAsync("DeleteDepartment", ("deptId", parent.ToString()));
+            int staffed = await CreateDepartmentAsync(TopDepartmentId, "Staffed");
+            await CallAsync("InsertUser", ("departmentId", staffed.ToString()), ("loginName", Unique("m")), ("userRealName", "Member"), ("folderMaxSize", "0"));
+            JsonElement withMember = await CallAsync("DeleteDepartment", ("deptId", staffed.ToString()));
             JsonElement empty = await CallAsync("DeleteDepartment", ("deptId", child.ToString()));
             JsonElement unknown = await CallAsync("DeleteDepartment", ("deptId", "999999"));
 
@@ -58,6 +61,7 @@ namespace MelvoZa.Tests
             Assert.Equal(1, emptyName.GetProperty("result").GetInt32());
             Assert.Equal(1, underOwnChild.GetProperty("result").GetInt32());
             Assert.Equal(1, notEmpty.GetProperty("result").GetInt32());
+            Assert.Equal(1, withMember.GetProperty("result").GetInt32());
             Assert.Equal(0, empty.GetProperty("result").GetInt32());
             Assert.Equal(301, unknown.GetProperty("result").GetInt32());
         }
@@ -79,6 +83,28 @@ namespace MelvoZa.Tests
             Assert.DoesNotMatch("^[0-9a-f]{32}$", refused);
             Assert.Equal(0, enabled.GetProperty("result").GetInt32());
             Assert.Matches("^[0-9a-f]{32}$", await server.SignInAsync(account, "Start@2026"));
+        }
+
+        [Fact]
+        public async Task ResetPasswordsTakeTheDefaultPasswordOfTheStrategy()
+        {
+            await SetDefaultPasswordAsync();
+            string account = Unique("r"), other = Unique("r");
+            int user = await CreateUserAsync(account);
+            int second = await CreateUserAsync(other);
+            await server.ExecuteAsync($"UPDATE UserModel SET Password = UPPER(MD5('Other@2026')) WHERE Account IN ('{account}', '{other}')");
+            string secondId = (await CallAsync("LoadUser", ("userId", second.ToString()))).GetProperty("user").GetProperty("guid").GetString();
+
+            JsonElement reset = await CallAsync("ResetUserPassword", ("userIds", user + ",x"));
+            JsonElement resetOnPage = await AdminPostAsync("/Admin/User/ResetPassword", ("userIds", secondId));
+            JsonElement strategy = JsonDocument.Parse((await server.VDriveAsync("OrgnizationManager", "GetUserPwdStrategy", await AdminTokenAsync())).GetProperty("Result").GetString()).RootElement;
+
+            Assert.Equal(0, reset.GetProperty("result").GetInt32());
+            Assert.Contains("Start@2026", resetOnPage.GetProperty("message").GetString());
+            Assert.DoesNotMatch("^[0-9a-f]{32}$", await server.SignInAsync(account, "Other@2026"));
+            Assert.Matches("^[0-9a-f]{32}$", await server.SignInAsync(account, "Start@2026"));
+            Assert.Matches("^[0-9a-f]{32}$", await server.SignInAsync(other, "Start@2026"));
+            Assert.Equal("Start@2026", strategy.GetProperty("UserPwdStrategy").GetProperty("PwdDefaultValue").GetString());
         }
 
         [Fact]
