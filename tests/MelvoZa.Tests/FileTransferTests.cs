@@ -242,6 +242,9 @@ namespace MelvoZa.Tests
                 await Task.Delay(500);
             }
             Assert.Equal("Complete", progress.GetProperty("status").GetString());
+            // The page asks the transport service, which hands on to the same progress.
+            JsonElement asked = await server.WebCoreAsync("WebClient", "GetZipProgress", token, ("pTaskId", taskId));
+            Assert.Equal(progress.GetProperty("zipName").GetString(), asked.GetProperty("zipName").GetString());
             return await server.Client.GetByteArrayAsync($"/DownLoad/GetFile?fileName={progress.GetProperty("zipName").GetString()}");
         }
 

@@ -85,6 +85,8 @@ namespace MelvoZa.Tests
                 work, new Dictionary<string, string> { { "DataPath", Path.Combine(work, "search") } }, null);
             Start("dotnet", Path.Combine(Root, "stubs", "DatabaseInit", "bin", configuration, "net10.0", "DatabaseInitStandin.dll") + " --urls http://127.0.0.1:18785",
                 work, new Dictionary<string, string>(), null);
+            Start("dotnet", Path.Combine(Root, "stubs", "Transport", "bin", configuration, "net10.0", "TransportStandin.dll") + " --urls http://127.0.0.1:16261",
+                work, new Dictionary<string, string>(), null);
             Start("dotnet", Path.Combine(Root, "stubs", "WeChat", "bin", configuration, "net10.0", "WeChatStandin.dll") + " --urls " + WeChatUrl,
                 work, new Dictionary<string, string>(), null);
             Start("dotnet", Path.Combine(ServerFolder, "MelvoZa.WebApiServer.dll"), ServerFolder, new Dictionary<string, string>
@@ -95,6 +97,7 @@ namespace MelvoZa.Tests
                 { "ElasticSearch__SearchUrl", "http://127.0.0.1:19200" },
                 { "PolicyApiUrl", "http://127.0.0.1:18785/notify" },
                 { "GeTuiUrl", "http://127.0.0.1:18791" },
+                { "TransportUrl", "http://127.0.0.1:16261" },
                 { "StorageRoot", StorageFolder },
             }, serverOutput);
             Start("dotnet", Path.Combine(Root, "stubs", "Converter", "bin", configuration, "net10.0", "ConverterStandin.dll"), work, new Dictionary<string, string>

@@ -541,7 +541,7 @@ namespace MelvoZa.Website.WebControls
             param.Add("module", "WebClient");
             param.Add("fun", "GetUpdateProgress");
             param.Add("upload", upload);
-            string requestApi = $"http://transport:6261";
+            string requestApi = PageHelper.GetConfigurationSettingsValue("TransportUrl", "http://transport:6261");
             ApiResult ret = ApiRequest.Post(requestApi, "WebCore", param, true);
             if ((Dictionary<string, object>)ret.Dict == null)
             {

@@ -47,7 +47,7 @@ namespace MelvoZa.Website.WebControls
             argms.Add("module", "WebClient");
             argms.Add("fun", "GetZipProgress");
             argms.Add("pTaskId", taskId);
-            var url = "http://transport:6261";
+            var url = PageHelper.GetConfigurationSettingsValue("TransportUrl", "http://transport:6261");
             var apiResult = ApiRequest.Post(url, "WebCore", argms, true);
             // A reply that cannot be parsed into a dictionary gives -1, and its raw text is
             // logged.
@@ -120,7 +120,7 @@ namespace MelvoZa.Website.WebControls
             argms.Add("module", "WebClient");
             argms.Add("fun", "GetDiffFileProgress");
             argms.Add("pTaskId", taskId);
-            var url = "http://transport:6261";
+            var url = PageHelper.GetConfigurationSettingsValue("TransportUrl", "http://transport:6261");
             var apiResult = ApiRequest.Post(url, "WebCore", argms, true);
             if (apiResult.Dict == null)
             {
