@@ -59,7 +59,7 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task ClientAddressSegmentsOfARegionAreKeptAndMalformedOnesRefused()
+        public async Task ClientAddressSegmentOfARegionGivesAClientThereThatRegionAndMalformedOnesAreRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
 
@@ -67,6 +67,8 @@ namespace MelvoZa.Tests
             Assert.Equal(0, created.GetProperty("result").GetInt32());
             JsonElement segments = (await WebCoreAsync(token, "RegionIpSegmentManager", "GetRegionIpSegmentByRegionId", ("regionId", "1"))).GetProperty("regionIpSegmentList");
             Assert.Contains(segments.EnumerateArray(), s => s.GetProperty("IPSegment").GetString() == "127.0.0.0/8");
+            JsonElement uploadRule = (await WebCoreAsync(token, "StorageManager", "GetUploadRuleResult", ("folderId", "1"), ("fileSize", "10"))).GetProperty("RuleStorageResult");
+            Assert.Equal(1, uploadRule.GetProperty("RegionId").GetInt32());
             Assert.Equal(7, (await WebCoreAsync(token, "RegionIpSegmentManager", "CreateRegionIpSegment", ("regionId", "1"), ("ipSegment", "10.0.0.9-10.0.0.1"))).GetProperty("result").GetInt32());
             Assert.Equal(3001, (await WebCoreAsync(token, "RegionIpSegmentManager", "CreateRegionIpSegment", ("regionId", "999"), ("ipSegment", "10.0.0.1"))).GetProperty("result").GetInt32());
         }
@@ -95,15 +97,24 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task ClientPackagePlacedInTheClientFolderDownloadsAndNoPathLeavesIt()
+        public async Task ClientPackagePlacedInTheClientFolderIsListedAndDownloadsAndNoPathLeavesIt()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string package = Path.Combine(server.ServerFolder, "wwwroot", "client", "VBoxMac.dmg");
             File.WriteAllText(package, "mac package");
+            string released = Path.Combine(server.ServerFolder, "wwwroot", "external", "client", "MacClient-VBoxMac_9.9.9.dmg");
+            Directory.CreateDirectory(Path.GetDirectoryName(released));
+            File.WriteAllText(released, "released mac package");
             try
             {
                 HttpResponseMessage download = await server.Client.GetAsync("/Client/Download?type=3&token=" + token);
                 Assert.Equal("mac package", await download.Content.ReadAsStringAsync());
+                await server.ExecuteAsync($"insert into DmsUpdatedVersion (VersionId, ClientType, VersionNumber, ReleaseTime, Remarks, FileName) values ('{Guid.NewGuid():N}', 3, '9.9.9', now(), '', 'MacClient-VBoxMac_9.9.9.dmg')");
+                JsonElement listed = JsonDocument.Parse(await server.Client.GetStringAsync("/Client/GetServerVersion?startegyType=3&packageType=2&token=" + token)).RootElement;
+                Assert.Equal("MacClient-VBoxMac_9.9.9.dmg", listed.GetProperty("Data").GetProperty("FileName").GetString());
+                download = await server.Client.GetAsync("/Client/Download?type=3&token=" + token);
+                Assert.Equal("released mac package", await download.Content.ReadAsStringAsync());
+                Assert.Equal("VBoxMac_9.9.9.dmg", download.Content.Headers.ContentDisposition.FileName);
                 Assert.Equal("mac package", await server.Client.GetStringAsync("/Client/DownloadPack?fileName=VBoxMac.dmg"));
                 Assert.Equal("{\"Result\":1}", await server.Client.GetStringAsync("/Client/DownloadPack?fileName=../appsettings.json"));
                 JsonElement newVersion = JsonDocument.Parse(await server.Client.GetStringAsync("/Client/GetNewVersion?type=3&version=1.0.0.0&token=" + token)).RootElement;
@@ -112,6 +123,7 @@ namespace MelvoZa.Tests
             finally
             {
                 File.Delete(package);
+                File.Delete(released);
             }
         }
 
