@@ -8,7 +8,7 @@ namespace MelvoZa.Tests
 {
     /// <summary>
     /// K1: the storage handlers the file agents call: where a version is stored, its stored file (file entity)
-    /// moved and deleted, and their refusals.
+    /// moved and deleted, and their refusals; storage servers with their areas and directories.
     /// </summary>
     [Collection("server")]
     public class StorageManagerTests
@@ -35,6 +35,26 @@ namespace MelvoZa.Tests
             Assert.True((await server.WebCoreAsync("StorageManager", "CheckFileEntityExists", token, ("fileEntityId", "moved/" + verId))).GetProperty("exists").GetBoolean());
             Assert.Equal(0, (await server.WebCoreAsync("StorageManager", "DeleteFileEntityByEntityIds", token, ("entityIds", "moved/" + verId))).GetProperty("result").GetInt32());
             Assert.False((await server.WebCoreAsync("StorageManager", "CheckFileEntityExists", token, ("fileEntityId", "moved/" + verId))).GetProperty("exists").GetBoolean());
+        }
+
+        [Fact]
+        public async Task StorageServersWithAnAreaAndTheirDirectoriesAreSavedListedAndDeletedTogether()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = System.Guid.NewGuid().ToString("N");
+            (string, string)[] serverFields = { ("stSvrType", "0"), ("regionId", "1"), ("stSvrAddr", "127.0.0.1"), ("stSvrPort", "0"), ("stSvrUserName", ""), ("stSvrPwd", "") };
+            string first = (await server.WebCoreAsync("StorageManager", "SaveStorageServer", token, serverFields.Append(("stSvrName", "a" + name)).ToArray())).GetProperty("newStrgServerId").GetInt32().ToString();
+            string second = (await server.WebCoreAsync("StorageManager", "SaveStorageServer", token, serverFields.Append(("stSvrName", "b" + name)).ToArray())).GetProperty("newStrgServerId").GetInt32().ToString();
+            string area = (await server.WebCoreAsync("StorageManager", "SaveStorageArea", token, ("strgAreaId", "0"), ("strgAreaName", name), ("strgAreaType", "0"), ("strgAreaAsignModel", "0"), ("regionId", "1"))).GetProperty("newAreaId").GetInt32().ToString();
+            await server.WebCoreAsync("StorageManager", "SaveStorageDirectory", token, ("strgAreaId", area), ("strgDirId", ","), ("strgDirPath", "/tmp/" + name + "/a,/tmp/" + name + "/b"), ("strgDirSortOrder", "1,2"), ("strgDirMaxSize", "100,200"), ("strgServerId", first + "," + second), ("strgUserName", ","), ("strgUserPwd", ","), ("stSvrdirType", "0,0"));
+
+            JsonElement directories = (await server.WebCoreAsync("StorageManager", "LoadDirectoryByAreaId", token, ("areaId", area))).GetProperty("directoryList");
+            Assert.Equal(new[] { first, second }, directories.EnumerateArray().Select(d => d.GetProperty("ServerId").GetInt32().ToString()));
+            string dirIds = string.Join(",", directories.EnumerateArray().Select(d => d.GetProperty("DirId").GetInt32()));
+            Assert.Equal(0, (await server.WebCoreAsync("StorageManager", "DeleteStorageDirs", token, ("strgDirIds", dirIds), ("areaId", area))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("StorageManager", "DeleteStorageAreas", token, ("strgAreaIds", area))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("StorageManager", "DeleteStorageServers", token, ("strgServerId", first + "," + second))).GetProperty("result").GetInt32());
+            Assert.DoesNotContain(name, (await server.WebCoreAsync("StorageManager", "GetServersByRegionId", token, ("regionId", "1"))).ToString());
         }
 
         [Fact]

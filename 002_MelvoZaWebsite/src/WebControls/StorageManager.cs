@@ -141,7 +141,7 @@ namespace MelvoZa.Website.WebControls
 				var flag = 0;
 				for (var i = 0; i < idstr.Length; i++) {
 					IEDoc2StorageServer storageServer = null;
-					flag = WebsiteUtility.Instance.StorageManagement.GetStorageServer(WebsiteUtility.CurrentUserToken, int.Parse(idstr[0]), out storageServer);
+					flag = WebsiteUtility.Instance.StorageManagement.GetStorageServer(WebsiteUtility.CurrentUserToken, int.Parse(idstr[i]), out storageServer);
 					if (regionId == 0 && flag == 0) {
 						regionId = storageServer.RegionId;
 					}
