@@ -48,6 +48,52 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task RuleOfTwoConditionsSendsOnlyTheUploadsMeetingBothToItsStorage()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string path = Path.Combine(Path.GetTempPath(), "melvoza-storage-" + Guid.NewGuid().ToString("N"));
+            string storageId = (await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "1"), ("storagePath", path), ("storageName", "Large"), ("storagePlatform", "1"))).GetProperty("storageId").GetInt32().ToString();
+            string ruleId = (await WebCoreAsync(token, "RegionStorageManager", "GetStorageRuleByStorageId", ("storageId", storageId))).GetProperty("rule").GetProperty("RuleId").GetInt32().ToString();
+            string folderId = (await WebCoreAsync(token, "WebClient", "CreateFolder", ("parentFolderId", "1"), ("name", "Large " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32().ToString();
+            await WebCoreAsync(token, "RuleManagements", "CreateRuleConditionGroup", ("RuleId", ruleId), ("GroupId", "0"), ("GroupName", "large files of the folder"), ("andIsOr", "0"));
+            string groupId = (await WebCoreAsync(token, "RuleManagements", "GetRuleConditionGroupByRuleId", ("ruleId", ruleId))).GetProperty("result")[0].GetProperty("GroupId").GetInt32().ToString();
+            await WebCoreAsync(token, "RuleManagements", "CreateRuleCondition", ("ruleData", "{\"GroupId\":" + groupId + ",\"InputObject\":\"FolderInput\",\"CompareAttr\":\"FolderId\",\"CompareValue\":\"" + folderId + "\",\"MemberType\":0,\"RuleCondintionComparator\":0}"));
+            await WebCoreAsync(token, "RuleManagements", "CreateRuleCondition", ("ruleData", "{\"GroupId\":" + groupId + ",\"InputObject\":\"FileInput\",\"CompareAttr\":\"FileSize\",\"CompareValue\":\"10\",\"MemberType\":0,\"RuleCondintionComparator\":2,\"RuleConditionAndOr\":0}"));
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "ApplyRule", ("ruleId", ruleId), ("storageRuleType", "4"))).GetProperty("result").GetInt32());
+
+            await UploadAsync(token, folderId, "s.txt");
+            int large = await UploadAsync(token, folderId, "a-much-longer-name.txt");
+            await UploadAsync(token, "1", "another-long-name.txt");
+
+            Assert.Equal(new[] { large.ToString() }, Directory.GetFiles(Path.Combine(path, "files")).Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public async Task RuleOfANewCatalogBesideTheStorageRulesOneAndItsScopeStorageRuleAreKeptChangedAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = Guid.NewGuid().ToString("N");
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "CreateRuleCatalog", ("CatalogName", name))).GetProperty("result").GetInt32());
+            JsonElement catalogs = (await WebCoreAsync(token, "RuleManagements", "GetAllRuleCatalog")).GetProperty("result");
+            Assert.Equal("Storage", catalogs.EnumerateArray().Single(c => c.GetProperty("CatalogId").GetInt32() == 1).GetProperty("CatalogName").GetString());
+            string catalogId = catalogs.EnumerateArray().Single(c => c.GetProperty("CatalogName").GetString() == name).GetProperty("CatalogId").GetInt32().ToString();
+            (string, string)[] rule = { ("RuleId", "0"), ("CatalogId", catalogId), ("RuleName", "scope " + name), ("RuleContent", ""), ("RuleDescription", ""), ("RuleValue", "1") };
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "CreateRule", rule.Append(("IsCustomRule", "0")).ToArray())).GetProperty("result").GetInt32());
+            string ruleId = (await WebCoreAsync(token, "RuleManagements", "GetRuleByRuleCatalogId", ("RuleCatalogId", catalogId))).GetProperty("result")[0].GetProperty("RuleId").GetInt32().ToString();
+            await WebCoreAsync(token, "RuleManagements", "UpdateRule", rule.Skip(1).Append(("RuleId", ruleId)).Append(("IsCustomRule", "1")).ToArray());
+            Assert.Equal(1, (await WebCoreAsync(token, "RuleManagements", "GetRuleByRuleId", ("RuleId", ruleId))).GetProperty("result").GetProperty("RuleType").GetInt32());
+
+            Assert.Equal(1, (await WebCoreAsync(token, "StorageRules", "CreateStorageRule", ("RuleId", ruleId), ("RuleSort", "1"), ("StorageRuleType", "0"))).GetProperty("result").GetInt32());
+            JsonElement scope = (await WebCoreAsync(token, "StorageRules", "GetStorageRuleByStorageRuleType", ("storageRuleType", "0"))).GetProperty("result").EnumerateArray().Single(r => r.GetProperty("RuleId").GetInt32().ToString() == ruleId);
+            Assert.Equal("scope " + name, scope.GetProperty("Rule").GetProperty("RuleName").GetString());
+            string storageRuleId = scope.GetProperty("StorageRuleId").GetInt32().ToString();
+            Assert.Equal(1, (await WebCoreAsync(token, "StorageRules", "DeleteStorageRule", ("storageRuleId", storageRuleId))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await WebCoreAsync(token, "StorageRules", "DeleteStorageRule", ("storageRuleId", storageRuleId))).GetProperty("result").GetInt32());
+            Assert.Equal(1, (await WebCoreAsync(token, "StorageRules", "GetStorageRuleByStorageRuleType", ("storageRuleType", "4"))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "DeleteRuleCatalogByCatalogId", ("CatalogId", catalogId))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
         public async Task StorageWithoutPathOrRegionAndRuleWithoutTypeOrIdAreRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

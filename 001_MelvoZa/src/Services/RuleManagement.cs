@@ -9,6 +9,7 @@ using MelvoZa.Rule;
 using MelvoZa.Rule.Parser.Expression;
 using MelvoZa.Rule.Parser.Expression.Evaluator;
 using MelvoZa.Rule.Parser.FuntionDescribe;
+using NHibernate;
 using Newtonsoft.Json;
 
 namespace MelvoZa.Services
@@ -31,6 +32,32 @@ namespace MelvoZa.Services
         private Data.DataProviderManager Data
         {
             get { return _instance.DataProviderManager; }
+        }
+
+        /// <summary>
+        /// The catalog that the rules of the storages and of the regions' uploads are made in.
+        /// </summary>
+        private const int StorageRuleCatalogId = 1;
+
+        /// <summary>
+        /// The instance creates its managements when the program starts: the catalog of the storage rules is made then, once.
+        /// </summary>
+        public override void Initialize(IEDoc2Instance instance)
+        {
+            base.Initialize(instance);
+            if (Data.RuleCatalogDataProvider.QueryCount(c => c.CatalogId == StorageRuleCatalogId) > 0)
+            {
+                return;
+            }
+            using (ISession session = MelvoZa.Data.SessionManager.OpenSession())
+            using (ITransaction transaction = session.BeginTransaction())
+            {
+                session.CreateSQLQuery("insert into DmsRuleCatalog (CatalogId, CatalogName) values (:catalogId, :catalogName)")
+                    .SetParameter("catalogId", StorageRuleCatalogId)
+                    .SetParameter("catalogName", "Storage")
+                    .ExecuteUpdate();
+                transaction.Commit();
+            }
         }
 
         public int CreateRuleCatalog(string token, string catalogName, out EDoc2RuleCatalog ruleCatalog)
