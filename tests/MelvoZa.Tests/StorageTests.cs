@@ -94,6 +94,33 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task StorageIsRenamedAndDeletedOnceAndItsRuleWithIt()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string path = Path.Combine(Path.GetTempPath(), "melvoza-storage-" + Guid.NewGuid().ToString("N"));
+            string storageId = (await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "1"), ("storagePath", path), ("storageName", "Old"), ("storagePlatform", "1"))).GetProperty("storageId").GetInt32().ToString();
+            await WebCoreAsync(token, "RegionStorageManager", "GetStorageRuleByStorageId", ("storageId", storageId));
+
+            Assert.Equal(0, (await WebCoreAsync(token, "RegionStorageManager", "UpdateRegionStorage", ("storageId", storageId), ("storageName", "New"))).GetProperty("result").GetInt32());
+            Assert.Equal("New", (await WebCoreAsync(token, "RegionStorageManager", "GetRegionStorageById", ("storageId", storageId))).GetProperty("RegionStorageInfo").GetProperty("StorageName").GetString());
+            Assert.Equal(0, (await WebCoreAsync(token, "RegionStorageManager", "DeleteRegionStorageById", ("storageId", storageId))).GetProperty("result").GetInt32());
+            Assert.Equal(902, (await WebCoreAsync(token, "RegionStorageManager", "DeleteRegionStorageById", ("storageId", storageId))).GetProperty("result").GetInt32());
+            Assert.DoesNotContain((await WebCoreAsync(token, "RuleManagements", "GetRuleByRuleCatalogId", ("RuleCatalogId", "1"))).GetProperty("result").EnumerateArray(), r => r.GetProperty("RuleValue").GetString() == storageId);
+        }
+
+        [Fact]
+        public async Task StorageSyncSettingOfAFolderIsSavedReadAndRemovedWhenEmpty()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string folderId = (await WebCoreAsync(token, "WebClient", "CreateFolder", ("parentFolderId", "1"), ("name", "Sync " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32().ToString();
+
+            Assert.Equal(0, (await WebCoreAsync(token, "StorageSyncManager", "ChangeStorageSyncCfg", ("folderId", folderId), ("storageSyncCfg", "{\"regionIds\":[1]}"))).GetProperty("result").GetInt32());
+            Assert.Equal("{\"regionIds\":[1]}", (await WebCoreAsync(token, "StorageSyncManager", "GetFolderCfg", ("folderId", folderId))).GetProperty("storageSyncCfg").GetString());
+            Assert.Equal(0, (await WebCoreAsync(token, "StorageSyncManager", "ChangeStorageSyncCfg", ("folderId", folderId), ("storageSyncCfg", ""))).GetProperty("result").GetInt32());
+            Assert.False((await WebCoreAsync(token, "StorageSyncManager", "GetFolderCfg", ("folderId", folderId))).TryGetProperty("storageSyncCfg", out _));
+        }
+
+        [Fact]
         public async Task StorageWithoutPathOrRegionAndRuleWithoutTypeOrIdAreRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
