@@ -48,6 +48,79 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task RuleOfTwoConditionsSendsOnlyTheUploadsMeetingBothToItsStorage()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string path = Path.Combine(Path.GetTempPath(), "melvoza-storage-" + Guid.NewGuid().ToString("N"));
+            string storageId = (await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "1"), ("storagePath", path), ("storageName", "Large"), ("storagePlatform", "1"))).GetProperty("storageId").GetInt32().ToString();
+            string ruleId = (await WebCoreAsync(token, "RegionStorageManager", "GetStorageRuleByStorageId", ("storageId", storageId))).GetProperty("rule").GetProperty("RuleId").GetInt32().ToString();
+            string folderId = (await WebCoreAsync(token, "WebClient", "CreateFolder", ("parentFolderId", "1"), ("name", "Large " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32().ToString();
+            await WebCoreAsync(token, "RuleManagements", "CreateRuleConditionGroup", ("RuleId", ruleId), ("GroupId", "0"), ("GroupName", "large files of the folder"), ("andIsOr", "0"));
+            string groupId = (await WebCoreAsync(token, "RuleManagements", "GetRuleConditionGroupByRuleId", ("ruleId", ruleId))).GetProperty("result")[0].GetProperty("GroupId").GetInt32().ToString();
+            await WebCoreAsync(token, "RuleManagements", "CreateRuleCondition", ("ruleData", "{\"GroupId\":" + groupId + ",\"InputObject\":\"FolderInput\",\"CompareAttr\":\"FolderId\",\"CompareValue\":\"" + folderId + "\",\"MemberType\":0,\"RuleCondintionComparator\":0}"));
+            await WebCoreAsync(token, "RuleManagements", "CreateRuleCondition", ("ruleData", "{\"GroupId\":" + groupId + ",\"InputObject\":\"FileInput\",\"CompareAttr\":\"FileSize\",\"CompareValue\":\"10\",\"MemberType\":0,\"RuleCondintionComparator\":2,\"RuleConditionAndOr\":0}"));
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "ApplyRule", ("ruleId", ruleId), ("storageRuleType", "4"))).GetProperty("result").GetInt32());
+
+            await UploadAsync(token, folderId, "s.txt");
+            int large = await UploadAsync(token, folderId, "a-much-longer-name.txt");
+            await UploadAsync(token, "1", "another-long-name.txt");
+
+            Assert.Equal(new[] { large.ToString() }, Directory.GetFiles(Path.Combine(path, "files")).Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public async Task RuleOfANewCatalogBesideTheStorageRulesOneAndItsScopeStorageRuleAreKeptChangedAndDeleted()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = Guid.NewGuid().ToString("N");
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "CreateRuleCatalog", ("CatalogName", name))).GetProperty("result").GetInt32());
+            JsonElement catalogs = (await WebCoreAsync(token, "RuleManagements", "GetAllRuleCatalog")).GetProperty("result");
+            Assert.Equal("Storage", catalogs.EnumerateArray().Single(c => c.GetProperty("CatalogId").GetInt32() == 1).GetProperty("CatalogName").GetString());
+            string catalogId = catalogs.EnumerateArray().Single(c => c.GetProperty("CatalogName").GetString() == name).GetProperty("CatalogId").GetInt32().ToString();
+            (string, string)[] rule = { ("RuleId", "0"), ("CatalogId", catalogId), ("RuleName", "scope " + name), ("RuleContent", ""), ("RuleDescription", ""), ("RuleValue", "1") };
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "CreateRule", rule.Append(("IsCustomRule", "0")).ToArray())).GetProperty("result").GetInt32());
+            string ruleId = (await WebCoreAsync(token, "RuleManagements", "GetRuleByRuleCatalogId", ("RuleCatalogId", catalogId))).GetProperty("result")[0].GetProperty("RuleId").GetInt32().ToString();
+            await WebCoreAsync(token, "RuleManagements", "UpdateRule", rule.Skip(1).Append(("RuleId", ruleId)).Append(("IsCustomRule", "1")).ToArray());
+            Assert.Equal(1, (await WebCoreAsync(token, "RuleManagements", "GetRuleByRuleId", ("RuleId", ruleId))).GetProperty("result").GetProperty("RuleType").GetInt32());
+
+            Assert.Equal(1, (await WebCoreAsync(token, "StorageRules", "CreateStorageRule", ("RuleId", ruleId), ("RuleSort", "1"), ("StorageRuleType", "0"))).GetProperty("result").GetInt32());
+            JsonElement scope = (await WebCoreAsync(token, "StorageRules", "GetStorageRuleByStorageRuleType", ("storageRuleType", "0"))).GetProperty("result").EnumerateArray().Single(r => r.GetProperty("RuleId").GetInt32().ToString() == ruleId);
+            Assert.Equal("scope " + name, scope.GetProperty("Rule").GetProperty("RuleName").GetString());
+            string storageRuleId = scope.GetProperty("StorageRuleId").GetInt32().ToString();
+            Assert.Equal(1, (await WebCoreAsync(token, "StorageRules", "DeleteStorageRule", ("storageRuleId", storageRuleId))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await WebCoreAsync(token, "StorageRules", "DeleteStorageRule", ("storageRuleId", storageRuleId))).GetProperty("result").GetInt32());
+            Assert.Equal(1, (await WebCoreAsync(token, "StorageRules", "GetStorageRuleByStorageRuleType", ("storageRuleType", "4"))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await WebCoreAsync(token, "RuleManagements", "DeleteRuleCatalogByCatalogId", ("CatalogId", catalogId))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task StorageIsRenamedAndDeletedOnceAndItsRuleWithIt()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string path = Path.Combine(Path.GetTempPath(), "melvoza-storage-" + Guid.NewGuid().ToString("N"));
+            string storageId = (await WebCoreAsync(token, "RegionStorageManager", "CreateRegionStorage", ("regionId", "1"), ("storagePath", path), ("storageName", "Old"), ("storagePlatform", "1"))).GetProperty("storageId").GetInt32().ToString();
+            await WebCoreAsync(token, "RegionStorageManager", "GetStorageRuleByStorageId", ("storageId", storageId));
+
+            Assert.Equal(0, (await WebCoreAsync(token, "RegionStorageManager", "UpdateRegionStorage", ("storageId", storageId), ("storageName", "New"))).GetProperty("result").GetInt32());
+            Assert.Equal("New", (await WebCoreAsync(token, "RegionStorageManager", "GetRegionStorageById", ("storageId", storageId))).GetProperty("RegionStorageInfo").GetProperty("StorageName").GetString());
+            Assert.Equal(0, (await WebCoreAsync(token, "RegionStorageManager", "DeleteRegionStorageById", ("storageId", storageId))).GetProperty("result").GetInt32());
+            Assert.Equal(902, (await WebCoreAsync(token, "RegionStorageManager", "DeleteRegionStorageById", ("storageId", storageId))).GetProperty("result").GetInt32());
+            Assert.DoesNotContain((await WebCoreAsync(token, "RuleManagements", "GetRuleByRuleCatalogId", ("RuleCatalogId", "1"))).GetProperty("result").EnumerateArray(), r => r.GetProperty("RuleValue").GetString() == storageId);
+        }
+
+        [Fact]
+        public async Task StorageSyncSettingOfAFolderIsSavedReadAndRemovedWhenEmpty()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string folderId = (await WebCoreAsync(token, "WebClient", "CreateFolder", ("parentFolderId", "1"), ("name", "Sync " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32().ToString();
+
+            Assert.Equal(0, (await WebCoreAsync(token, "StorageSyncManager", "ChangeStorageSyncCfg", ("folderId", folderId), ("storageSyncCfg", "{\"regionIds\":[1]}"))).GetProperty("result").GetInt32());
+            Assert.Equal("{\"regionIds\":[1]}", (await WebCoreAsync(token, "StorageSyncManager", "GetFolderCfg", ("folderId", folderId))).GetProperty("storageSyncCfg").GetString());
+            Assert.Equal(0, (await WebCoreAsync(token, "StorageSyncManager", "ChangeStorageSyncCfg", ("folderId", folderId), ("storageSyncCfg", ""))).GetProperty("result").GetInt32());
+            Assert.False((await WebCoreAsync(token, "StorageSyncManager", "GetFolderCfg", ("folderId", folderId))).TryGetProperty("storageSyncCfg", out _));
+        }
+
+        [Fact]
         public async Task StorageWithoutPathOrRegionAndRuleWithoutTypeOrIdAreRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -59,7 +132,7 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task ClientAddressSegmentsOfARegionAreKeptAndMalformedOnesRefused()
+        public async Task ClientAddressSegmentOfARegionGivesAClientThereThatRegionAndMalformedOnesAreRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
 
@@ -67,6 +140,8 @@ namespace MelvoZa.Tests
             Assert.Equal(0, created.GetProperty("result").GetInt32());
             JsonElement segments = (await WebCoreAsync(token, "RegionIpSegmentManager", "GetRegionIpSegmentByRegionId", ("regionId", "1"))).GetProperty("regionIpSegmentList");
             Assert.Contains(segments.EnumerateArray(), s => s.GetProperty("IPSegment").GetString() == "127.0.0.0/8");
+            JsonElement uploadRule = (await WebCoreAsync(token, "StorageManager", "GetUploadRuleResult", ("folderId", "1"), ("fileSize", "10"))).GetProperty("RuleStorageResult");
+            Assert.Equal(1, uploadRule.GetProperty("RegionId").GetInt32());
             Assert.Equal(7, (await WebCoreAsync(token, "RegionIpSegmentManager", "CreateRegionIpSegment", ("regionId", "1"), ("ipSegment", "10.0.0.9-10.0.0.1"))).GetProperty("result").GetInt32());
             Assert.Equal(3001, (await WebCoreAsync(token, "RegionIpSegmentManager", "CreateRegionIpSegment", ("regionId", "999"), ("ipSegment", "10.0.0.1"))).GetProperty("result").GetInt32());
         }
@@ -95,15 +170,24 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task ClientPackagePlacedInTheClientFolderDownloadsAndNoPathLeavesIt()
+        public async Task ClientPackagePlacedInTheClientFolderIsListedAndDownloadsAndNoPathLeavesIt()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string package = Path.Combine(server.ServerFolder, "wwwroot", "client", "VBoxMac.dmg");
             File.WriteAllText(package, "mac package");
+            string released = Path.Combine(server.ServerFolder, "wwwroot", "external", "client", "MacClient-VBoxMac_9.9.9.dmg");
+            Directory.CreateDirectory(Path.GetDirectoryName(released));
+            File.WriteAllText(released, "released mac package");
             try
             {
                 HttpResponseMessage download = await server.Client.GetAsync("/Client/Download?type=3&token=" + token);
                 Assert.Equal("mac package", await download.Content.ReadAsStringAsync());
+                await server.ExecuteAsync($"insert into DmsUpdatedVersion (VersionId, ClientType, VersionNumber, ReleaseTime, Remarks, FileName) values ('{Guid.NewGuid():N}', 3, '9.9.9', now(), '', 'MacClient-VBoxMac_9.9.9.dmg')");
+                JsonElement listed = JsonDocument.Parse(await server.Client.GetStringAsync("/Client/GetServerVersion?startegyType=3&packageType=2&token=" + token)).RootElement;
+                Assert.Equal("MacClient-VBoxMac_9.9.9.dmg", listed.GetProperty("Data").GetProperty("FileName").GetString());
+                download = await server.Client.GetAsync("/Client/Download?type=3&token=" + token);
+                Assert.Equal("released mac package", await download.Content.ReadAsStringAsync());
+                Assert.Equal("VBoxMac_9.9.9.dmg", download.Content.Headers.ContentDisposition.FileName);
                 Assert.Equal("mac package", await server.Client.GetStringAsync("/Client/DownloadPack?fileName=VBoxMac.dmg"));
                 Assert.Equal("{\"Result\":1}", await server.Client.GetStringAsync("/Client/DownloadPack?fileName=../appsettings.json"));
                 JsonElement newVersion = JsonDocument.Parse(await server.Client.GetStringAsync("/Client/GetNewVersion?type=3&version=1.0.0.0&token=" + token)).RootElement;
@@ -112,6 +196,7 @@ namespace MelvoZa.Tests
             finally
             {
                 File.Delete(package);
+                File.Delete(released);
             }
         }
 
