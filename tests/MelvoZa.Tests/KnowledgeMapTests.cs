@@ -141,7 +141,7 @@ namespace MelvoZa.Tests
             JsonElement listed = await WebClientAsync(token, "GetFavoritesByParentId", ("mnParentId", fsId.ToString()), ("mnPermission", "0"), ("docViewId", "0"));
 
             JsonElement file = listed.GetProperty("docListInfo").GetProperty("FilesInfo").EnumerateArray().Single();
-            Assert.Equal((name, "Company"), (file.GetProperty("name").GetString(), file.GetProperty("namePath").GetString()));
+            Assert.Equal((name, "PublicRoot"), (file.GetProperty("name").GetString(), file.GetProperty("namePath").GetString()));
             Assert.Empty(listed.GetProperty("docListInfo").GetProperty("FoldersInfo").EnumerateArray());
         }
     }

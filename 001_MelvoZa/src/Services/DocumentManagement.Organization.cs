@@ -115,8 +115,7 @@ namespace MelvoZa.Services
         /// </summary>
         public string GetActualFolderPath(string folderPath)
         {
-            _instance.EDoc2FolderManagement.GetFolderNamePath(folderPath, out string namePath);
-            return namePath;
+            return ((EDoc2FolderManagement)_instance.EDoc2FolderManagement).NamePath(folderPath, false);
         }
     }
 }

@@ -20,6 +20,16 @@ namespace MelvoZa.Services
 
         public int GetFolderNamePath(string folderPath, out string namePath)
         {
+            namePath = NamePath(folderPath, true);
+            return (int)EDocErrorCode.Success;
+        }
+
+        /// <summary>
+        /// The names of the folders of the path; with topKeys the top folders go by the keys that the website's
+        /// callers read and show by name (PublicRoot, PersonalRoot, Team).
+        /// </summary>
+        internal string NamePath(string folderPath, bool topKeys)
+        {
             var names = new List<string>();
             foreach (string id in folderPath.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
             {
@@ -27,11 +37,10 @@ namespace MelvoZa.Services
                 _instance.DocumentManagement.GetFolderById(Convert.ToInt32(id), out folder);
                 if (folder != null)
                 {
-                    names.Add(folder.FolderName);
+                    names.Add(!topKeys ? folder.FolderName : folder.FolderId == DocumentManagement.TopPublicFolderId ? "PublicRoot" : folder.FolderId == DocumentManagement.TopPersonalFolderId ? "PersonalRoot" : folder.FolderId == DocumentManagement.TopTeamFolderId ? "Team" : folder.FolderName);
                 }
             }
-            namePath = string.Join("\\", names);
-            return (int)EDocErrorCode.Success;
+            return string.Join("\\", names);
         }
 
         public int CalculatePermission(string token, int folderId, out int permission)
