@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Xunit;
@@ -7,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// M4: the IP limits of folders and the isolation area that scan results fill.
+    /// M4: the IP limits of folders and of sign-in, and the isolation area that scan results fill.
     /// </summary>
     [Collection("server")]
     public class IsolationTests
@@ -36,6 +38,29 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task SignInFromAnAddressTheLoginStrategyExcludesIsRefusedUntilTheRuleIsRemoved()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string refused, denied, passes;
+            try
+            {
+                await SetLoginIpFilterAsync(token, "10.0.0.0/8", "");
+                refused = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+                await SetLoginIpFilterAsync(token, "", "127.0.0.1-127.0.0.9");
+                denied = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            }
+            finally
+            {
+                await SetLoginIpFilterAsync(token, null, null);
+            }
+            passes = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            Assert.Equal("Sign-in from this address is denied.", refused);
+            Assert.Equal("Sign-in from this address is denied.", denied);
+            Assert.Matches("^[0-9a-f]{32}$", passes);
+        }
+
+        [Fact]
         public async Task InfectedFileIsIsolatedUntilRestored()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -60,6 +85,21 @@ namespace MelvoZa.Tests
         {
             JsonElement uploaded = await server.UploadAsync(token, 1, Guid.NewGuid().ToString("N") + ".txt", System.Text.Encoding.UTF8.GetBytes("scanned"));
             return uploaded.GetProperty("files")[0].GetProperty("fileId").GetInt32();
+        }
+
+        /// <summary>
+        /// Sets the login strategy's IP filter as the administration page does (Admin/Setup/SetLoginStrategy); with no
+        /// ranges it turns the filter off.
+        /// </summary>
+        private async Task SetLoginIpFilterAsync(string token, string allowIpRange, string denyIpRange)
+        {
+            string json = JsonSerializer.Serialize(new { enableIpFilter = allowIpRange != null, allowIpRange, denyIpRange });
+            var request = new HttpRequestMessage(HttpMethod.Post, "/Admin/Setup/SetLoginStrategy")
+            {
+                Content = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("json", json) })
+            };
+            request.Headers.Add("Cookie", "token=" + token);
+            (await server.Client.SendAsync(request)).EnsureSuccessStatusCode();
         }
 
         private async Task<int[]> IsolatedFileIdsAsync(string token)

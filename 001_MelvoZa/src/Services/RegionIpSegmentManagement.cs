@@ -96,7 +96,7 @@ namespace MelvoZa.Services
         /// <summary>
         /// The first and last address of "a.b.c.d", "a.b.c.d-e.f.g.h" or "a.b.c.d/bits".
         /// </summary>
-        private static bool TryParseSegment(string segment, out long first, out long last)
+        internal static bool TryParseSegment(string segment, out long first, out long last)
         {
             first = last = 0;
             string[] range = (segment ?? string.Empty).Split('-');
@@ -120,7 +120,7 @@ namespace MelvoZa.Services
             return true;
         }
 
-        private static bool TryParse(string ip, out long address)
+        internal static bool TryParse(string ip, out long address)
         {
             address = 0;
             IPAddress parsed;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using MelvoZa.Api.Services.Organization;
 using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
@@ -26,6 +28,8 @@ namespace MelvoZa.Core.Services.Organization
         /// <summary>
         /// Signs the account in and returns its token. A sign-in that gives a password or a DomainIp (a sign-in
         /// form) must give the account's password; server code signing in on behalf of an account gives neither.
+        /// A sign-in form from an address that the login strategy's IP filter denies (in a deny range, or in none of
+        /// the allow ranges when there are any) is refused with IPDenyExpcetion.
         /// Throws AccountNotFoundException, AccountLockedException, AccountLogoffException or PasswordWrongException.
         /// A wrong password counts against the account, which is locked when the password strategy's
         /// AllowTryTimes is reached.
@@ -47,6 +51,14 @@ namespace MelvoZa.Core.Services.Organization
             }
             if (authenticationInfo.Password != null || authenticationInfo.DomainIp != null)
             {
+                LoginStrategyInfo loginStrategy;
+                Instance.SystemManagement.GetLoginStrategy(out loginStrategy);
+                string ip = clientInfo?.IP;
+                if (loginStrategy.EnableIpFilter && (InAnyRange(ip, loginStrategy.DenyIpRanges)
+                    || (loginStrategy.AllowIpRanges != null && loginStrategy.AllowIpRanges.Any(r => !string.IsNullOrWhiteSpace(r)) && !InAnyRange(ip, loginStrategy.AllowIpRanges))))
+                {
+                    throw new IPDenyExpcetion();
+                }
                 if (!UserService.IsPasswordRight(user, authenticationInfo.Password))
                 {
                     PasswordStrategy strategy;
@@ -83,6 +95,17 @@ namespace MelvoZa.Core.Services.Organization
                 Instance.LogManagement.InsertLogOperation(signedInUser.Token, LogOperationType.Login, 0, user.Account, 0, null, null);
             }
             return signedInUser.Token;
+        }
+
+        /// <summary>
+        /// Whether the address lies in one of the ranges ("a.b.c.d", "a.b.c.d-e.f.g.h" or "a.b.c.d/bits"; empty ones
+        /// match nothing).
+        /// </summary>
+        private static bool InAnyRange(string ip, List<string> ranges)
+        {
+            long address, first, last;
+            return ranges != null && RegionIpSegmentManagement.TryParse(ip, out address)
+                && ranges.Any(r => RegionIpSegmentManagement.TryParseSegment(r.Trim(), out first, out last) && address >= first && address <= last);
         }
 
         public UserInfo GetAuthenticatedUser(string token)
