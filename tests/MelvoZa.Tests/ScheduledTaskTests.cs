@@ -19,13 +19,18 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task DisabledPlanIsListedDisabled()
+        public async Task TaskThatARegionSyncPlanRegistersIsListedAndOnceDisabledListedDisabled()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int jobId = (await AddPlanAsync(token, "Nightly clean")).GetProperty("jobId").GetInt32();
+            JsonElement added = await WebCore.PostAsync(server, token, "module", "RegionSyncManager", "fun", "AddRegionSyncPlan", "jsonRegionSyncPlan", "{\"PlanName\":\"Copy\",\"SourceRegionId\":1,\"TargetRegionId\":1}");
+            int jobId = added.GetProperty("jobId").GetInt32();
 
+            await WebCore.PostAsync(server, token, "module", "CronTaskManager", "fun", "EnabledScheduler", "jobId", jobId.ToString(), "isEnabled", "true");
+            JsonElement enabled = await PlanAsync(token, jobId);
             JsonElement disabled = await WebCore.PostAsync(server, token, "module", "CronTaskManager", "fun", "EnabledScheduler", "jobId", jobId.ToString(), "isEnabled", "false");
 
+            Assert.Equal("RegionSync " + added.GetProperty("planId").GetInt32(), enabled.GetProperty("PlanName").GetString());
+            Assert.True(enabled.GetProperty("IsEnabled").GetBoolean());
             Assert.Equal(0, disabled.GetProperty("result").GetInt32());
             Assert.False((await PlanAsync(token, jobId)).GetProperty("IsEnabled").GetBoolean());
         }
