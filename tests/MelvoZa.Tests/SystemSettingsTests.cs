@@ -46,6 +46,22 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task ClientSettingsWithTheEscAutoLoginOfTheLoginStrategyAreSavedAndReadBack()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            JsonElement saved = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "virtualDiskSet", "CacheDefaultPath", "/tmp/cache", "CacheMaxDisk", "false",
+                "CachePathChange", "false", "IsHashCheck", "false", "IsIncrement", "false", "IsRevitPlugIn", "false", "IsSynChro", "true", "enableEscAutoLogin", "true",
+                "escAutoLoginPwd", "Esc@2026", "fileModifiedFrom", "1", "prohibitCopy", "false:false");
+            JsonElement read = await WebCore.PostAsync(server, token, "module", "SystemManager", "fun", "GetVirtualDiskSet");
+
+            Assert.Equal(0, saved.GetProperty("result").GetInt32());
+            Assert.True(read.GetProperty("IsSynChro").GetBoolean());
+            Assert.True(read.GetProperty("enableEscAutoLogin").GetBoolean());
+            Assert.Equal("Esc@2026", read.GetProperty("escAutoLoginPwd").GetString());
+        }
+
+        [Fact]
         public async Task TemplatesAreCreatedChangedAndRefusedTwice()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -15,12 +15,13 @@ namespace MelvoZa.Services
     /// <summary>
     /// System settings, strategies and navigation. The settings of the instance are name/value rows of table
     /// DmsInstanceCfg; the password and login strategies are kept there as JSON (names "passwordStrategy" and
-    /// "loginStrategy").
+    /// "LoginStrategyInfo": not "loginStrategy", which the settings' own LoginStrategy would overwrite when they are
+    /// saved, the names being compared without case).
     /// </summary>
     public partial class SystemManagement : EDoc2ServiceBase, ISystemManagement, IBaseManagement
     {
         private const string PasswordStrategyName = "passwordStrategy";
-        private const string LoginStrategyName = "loginStrategy";
+        private const string LoginStrategyName = "LoginStrategyInfo";
 
         /// <summary>
         /// The setting converted to T; defaultValue when it is missing or empty.
