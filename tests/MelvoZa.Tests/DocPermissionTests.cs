@@ -64,6 +64,79 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FileGrantReachesThatFileOnlyUntilRemoved()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            int otherId = (await server.UploadAsync(admin, folderId, "other.txt", Encoding.UTF8.GetBytes("other"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            (string user, int userId) = await CreateUserAsync(null);
+            async Task<int> setFile(int action) => (await server.WebCoreAsync("WebClient", "SetFilePermission", admin, ("fileId", fileId.ToString()), ("permTemplate", "0"), ("permission", $"1,{userId},{action},{Read},,,0,0,0\n"))).GetProperty("result").GetInt32();
+            async Task<int> userPerm(int id) => (await server.WebCoreAsync("RptUserPermManager", "GetSelectUserFilePermission", admin, ("fileId", id.ToString()), ("userId", userId.ToString()))).GetProperty("filePerm").GetInt32();
+
+            Assert.Equal(0, await setFile(1));
+
+            Assert.Equal("inside", Encoding.UTF8.GetString(await server.DownloadAsync(user, fileId)));
+            Assert.Equal(5, await DownloadCheckAsync(user, otherId));
+            Assert.Equal((Read, 0), (await userPerm(fileId), await userPerm(otherId)));
+            JsonElement entry = Assert.Single((await server.WebCoreAsync("RptUserPermManager", "GetAllFilePermission", admin, ("fileId", fileId.ToString()))).GetProperty("filepermissions").EnumerateArray());
+            Assert.Equal((userId, Read), (entry.GetProperty("memberId").GetInt32(), entry.GetProperty("perm").GetInt32()));
+
+            Assert.Equal(0, await setFile(3));
+            Assert.Equal(5, await DownloadCheckAsync(user, fileId));
+        }
+
+        [Fact]
+        public async Task DepartmentAndPositionGrantsReachTheirUsersInTheFoldersBelow()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            int subId = (await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", folderId.ToString()), ("name", "sub"))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = (await server.UploadAsync(admin, subId, "below.txt", Encoding.UTF8.GetBytes("below"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            string org = Guid.NewGuid().ToString("N");
+            await server.ExecuteAsync($"INSERT INTO DepartmentModel (ID, Code, Name, CreatorId, CreateTime) VALUES ('{org}', '{org}', 'f1dept', 'system', NOW())");
+            await server.ExecuteAsync($"INSERT INTO PositionModel (ID, Code, Name, CreatorId, CreateTime) VALUES ('{org}', '{org}', 'f1position', 'system', NOW())");
+            int department = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT IdentityId FROM DepartmentModel WHERE ID = '{org}'"));
+            int position = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT IdentityId FROM PositionModel WHERE ID = '{org}'"));
+            (string inDepartment, int inDepartmentId) = await CreateUserAsync(null, $"MainDepartmentId = '{org}'");
+            (string inPosition, _) = await CreateUserAsync(null, $"MainPositionId = '{org}'");
+
+            Assert.Equal(0, await SetAsync(admin, folderId, 2, department, 1, Read, ""));
+            Assert.True(await ListsAsync(inDepartment, subId, fileId));
+            Assert.Equal("below", Encoding.UTF8.GetString(await server.DownloadAsync(inDepartment, fileId)));
+            Assert.False(await ListsAsync(inPosition, 1, folderId));
+            Assert.Equal(Read, (await server.WebCoreAsync("RptUserPermManager", "GetSelectUserFolderPermission", admin, ("folderId", subId.ToString()), ("userId", inDepartmentId.ToString()))).GetProperty("perm").GetInt32());
+
+            Assert.Equal(0, await SetAsync(admin, folderId, 4, position, 1, Read, ""));
+            Assert.True(await ListsAsync(inPosition, subId, fileId));
+            JsonElement entries = (await server.WebCoreAsync("RptUserPermManager", "GetAllFolderPermission", admin, ("folderId", folderId.ToString()))).GetProperty("permissions");
+            Assert.Equal(new[] { (2, department), (4, position) }, entries.EnumerateArray().Select(e => (e.GetProperty("memberType").GetInt32(), e.GetProperty("memberId").GetInt32())).OrderBy(e => e));
+        }
+
+        [Fact]
+        public async Task RenameAndDeleteAreRefusedWithoutTheirRightsButNotToTheAdministrator()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            async Task<int> renameFolder(string token) => (await server.WebCoreAsync("WebClient", "RenameFolder", token, ("folderId", folderId.ToString()), ("newName", "F1 " + Guid.NewGuid().ToString("N")))).GetProperty("result").GetInt32();
+            async Task<int> deleteFolder(string token) => (await server.WebCoreAsync("WebClient", "DeleteFolderFiles", token, ("folders", folderId.ToString()))).GetProperty("result").GetInt32();
+
+            Assert.Equal(5, await renameFolder(user));
+            Assert.False((await server.WebCoreAsync("WebClient", "DeleteFileById", user, ("fileid", fileId.ToString()), ("intorecycle", "1"))).TryGetProperty("result", out _));
+            Assert.Equal(5, await deleteFolder(user));
+            Assert.True(await ListsAsync(user, folderId, fileId));
+
+            await SetAsync(admin, folderId, 1, userId, 2, Read | 512 | 2048, "");
+            Assert.Equal(0, await renameFolder(user));
+            Assert.Equal(0, (await server.WebCoreAsync("WebClient", "DeleteFileById", user, ("fileid", fileId.ToString()), ("intorecycle", "1"))).GetProperty("result").GetInt32());
+            await SetAsync(admin, folderId, 1, userId, 2, Read | 512, "");
+            Assert.Equal(5, await deleteFolder(user));
+            Assert.Equal(0, await renameFolder(admin));
+            Assert.Equal(0, await deleteFolder(admin));
+        }
+
+        [Fact]
         public async Task GroupGrantsReachMembersWithinTheirTimeAndOnlyFullHoldersSetThem()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -106,6 +179,30 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task SecurityCategoriesAreRenamedGivenLevelsAndDeletedWithTheirLevels()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (string user, _) = await CreateUserAsync(null);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            string cateId = (await server.WebCoreAsync("DocPermissionManager", "CreateSecCate", admin, ("cateName", "F2 " + Guid.NewGuid().ToString("N")))).GetProperty("cateId").GetInt32().ToString();
+            string name = "F2 " + Guid.NewGuid().ToString("N");
+            async Task<bool> listed(string cateName) => (await server.WebCoreAsync("DocPermissionManager", "GetSecCateList", admin)).GetProperty("secCateList").EnumerateArray().Any(c => c.GetProperty("CateName").GetString() == cateName);
+
+            Assert.Equal(5, (await server.WebCoreAsync("DocPermissionManager", "ChangeSecCate", user, ("cateId", cateId), ("cateName", name))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("DocPermissionManager", "ChangeSecCate", admin, ("cateId", cateId), ("cateName", name))).GetProperty("result").GetInt32());
+            Assert.True(await listed(name));
+
+            await server.WebCoreAsync("DocPermissionManager", "SetSecPermsOfCate", admin, ("cateId", cateId), ("permListSet", "2,-1,-1,-1,-1,7;1,41,41,41,41;"));
+            JsonElement levels = (await server.WebCoreAsync("DocPermissionManager", "GetSecPermListOfCate", user, ("cateId", cateId))).GetProperty("secPermList");
+            Assert.Equal(new[] { (1, 41, 0), (2, -1, 7) }, levels.EnumerateArray().Select(l => (l.GetProperty("PermLevel").GetInt32(), l.GetProperty("PermFolder").GetInt32(), l.GetProperty("PermCateId").GetInt32())));
+
+            await SecEntryAsync(admin, cateId, folderId, 1);
+            Assert.Equal(0, (await server.WebCoreAsync("DocPermissionManager", "DeleteSecCate", admin, ("cateId", cateId))).GetProperty("result").GetInt32());
+            Assert.False(await listed(name));
+            Assert.Equal(JsonValueKind.Null, (await server.WebCoreAsync("DocPermissionManager", "GetSecEntry", admin, ("entryType", "1"), ("entryId", folderId.ToString()))).GetProperty("secEntry").ValueKind);
+        }
+
+        [Fact]
         public async Task PermissionSetsAreNamedOncePerTypeAndKeptWhileInUse()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -124,6 +221,16 @@ namespace MelvoZa.Tests
             string line = $"1,{userId},1,{Read},0,0,,,,0,{cateId},0\n";
             await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", line));
             Assert.Equal(3802, (await server.WebCoreAsync("DocPermissionManager", "DeletePermCategory", admin, ("cateId", cateId.ToString()), ("languageCode", "en"))).GetProperty("result").GetInt32());
+
+            string renamed = "Reader " + Guid.NewGuid().ToString("N");
+            JsonElement instance = created.GetProperty("instanceId");
+            await server.WebCoreAsync("DocPermissionManager", "ChangePermCategory", admin, fields.Where(f => f.Name != "permName" && f.Name != "permSummary")
+                .Concat(new[] { ("instanceId", instance.GetInt32().ToString()), ("cateId", cateId.ToString()), ("permName", renamed), ("permSummary", "may read") }).ToArray());
+            JsonElement named = await server.WebCoreAsync("DocPermissionManager", "GetPermissionCateNameAndSummary", admin, ("cateId", cateId.ToString()), ("language", "en"));
+            Assert.Equal((renamed, "may read"), (named.GetProperty("permCateName").GetString(), named.GetProperty("permCateSummary").GetString()));
+            JsonElement languages = (await server.WebCoreAsync("DocPermissionManager", "GetPermissionCateInfoById", admin, ("cateId", cateId.ToString()), ("instanceId", instance.GetInt32().ToString()))).GetProperty("cateList");
+            Assert.Equal(new[] { "en", null, null, null }, languages.EnumerateArray().Select(l => l.GetProperty("language").GetString()));
+            Assert.Equal(renamed, languages[0].GetProperty("permCateName").GetString());
         }
 
         [Fact]
@@ -137,6 +244,12 @@ namespace MelvoZa.Tests
             JsonElement row = Assert.Single(report.GetProperty("resultModel").EnumerateArray());
             Assert.Equal(("..\\F3 child", "f1user", cateId, "2030-06-30"), (row.GetProperty("DirPath").GetString(), row.GetProperty("UserName").GetString(), row.GetProperty("PermisionId").GetInt32(), row.GetProperty("ExpiredTime").GetString()));
             Assert.Equal(1, (await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, ("folderId", "999999"))).GetProperty("nresult").GetInt32());
+
+            (string Name, string Value)[] folder = { ("folderId", parentId.ToString()), ("recursiveId", "1") };
+            string holders(JsonElement matrix) => matrix.GetProperty("FolderPagerModelList").EnumerateArray().Single(f => f.GetProperty("FolderPath").GetString().EndsWith("F3 child"))
+                .GetProperty("FolderPagerModelList").EnumerateArray().Single(c => c.GetProperty("PerimCateId").GetInt32() == cateId).GetProperty("personNames").GetString();
+            Assert.Equal("1|f1user", holders(await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, folder)));
+            Assert.Equal("f1user", holders(await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetailExcel", admin, folder)));
         }
 
         [Fact]
@@ -252,6 +365,11 @@ namespace MelvoZa.Tests
             JsonElement condition = Assert.Single((await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", user, ("folderId", folder))).GetProperty("conditionList").EnumerateArray());
             Assert.Contains("<MemberName>f1user</MemberName>", condition.GetProperty("Member").GetString());
 
+            Assert.Equal(0, (await server.WebCoreAsync("FolderSecurityManager", "SetQyCondition", admin, ("folderId", folder), ("ConditionName", "days"), ("member", members), ("permission", "1"))).GetProperty("result").GetInt32());
+            JsonElement days = (await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", admin, ("folderId", folder))).GetProperty("conditionList").EnumerateArray().Single(c => c.GetProperty("ConditionName").GetString() == "days");
+            await server.WebCoreAsync("FolderSecurityManager", "DeleteQyCondition", admin, ("conditionId", days.GetProperty("ConditionId").GetInt32().ToString()));
+            Assert.Equal(new[] { "hours" }, (await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", admin, ("folderId", folder))).GetProperty("conditionList").EnumerateArray().Select(c => c.GetProperty("ConditionName").GetString()));
+
             await server.WebCoreAsync("FolderSecurityManager", "SetFolderQySecurityStrategy", admin, ("folderId", folder), ("enabled", "false"));
             Assert.Empty((await server.WebCoreAsync("FolderSecurityManager", "GetQyCondition", admin, ("folderId", folder))).GetProperty("conditionList").EnumerateArray());
         }
@@ -270,9 +388,10 @@ namespace MelvoZa.Tests
         }
 
         /// <summary>
-        /// Writes a user with the password "Pass@1234" (in the group, if any); signs it in and answers its number.
+        /// Writes a user with the password "Pass@1234" (in the group, if any; with the columns set, if any); signs it in
+        /// and answers its number.
         /// </summary>
-        private async Task<(string, int)> CreateUserAsync(string groupId)
+        private async Task<(string, int)> CreateUserAsync(string groupId, string columns = null)
         {
             string userId = Guid.NewGuid().ToString("N");
             await server.ExecuteAsync("INSERT INTO UserModel (ID, Account, Name, Password, Status, Role, Gender, PasswordWrongCount, EnablePersonFolder, MaxFolderSzie, PasswordLastChangeTime, CreateTime) "
@@ -280,6 +399,10 @@ namespace MelvoZa.Tests
             if (groupId != null)
             {
                 await server.ExecuteAsync($"INSERT INTO GroupMemberModel (GroupId, UserId) VALUES ('{groupId}', '{userId}')");
+            }
+            if (columns != null)
+            {
+                await server.ExecuteAsync($"UPDATE UserModel SET {columns} WHERE ID = '{userId}'");
             }
             int identityId = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT IdentityId FROM UserModel WHERE ID = '{userId}'"));
             return (await server.SignInAsync(userId, "Pass@1234"), identityId);
