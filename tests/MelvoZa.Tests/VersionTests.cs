@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
-using MySqlConnector;
 using Xunit;
 
 namespace MelvoZa.Tests
@@ -61,27 +60,29 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task StrategyKeepsTheNewestMajorVersionsAndOverlayReplacesTheLatest()
+        public async Task StrategySetOnTheFolderKeepsTheNewestVersionsAndOverlayReplacesTheLatest()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await UploadAsync(token, "1");
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "Kept " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = await UploadAsync(token, folderId, "1");
             await NewVersionAsync(token, fileId, "2");
             await NewVersionAsync(token, fileId, "3");
             await NewVersionAsync(token, fileId, "3 again", "overlayLatestVersion");
             await NewVersionAsync(token, fileId, "3.1", "minorUpgrade");
-            using (var connection = new MySqlConnection(server.ConnectionString))
-            {
-                await connection.OpenAsync();
-                var command = connection.CreateCommand();
-                command.CommandText = "delete from DmsVersionStrategy where FolderId = 7; insert into DmsVersionStrategy (FolderId, VersionType, MainVersionCount, SubVersionCount, NeedApprove, StrategyEnableMetaVer, VerStrategyCheckOut, AutoDelSubVer, AutoDelVer, AutoPubNewFile, AutoDelOldVers, OverlayStrategy, EnbleSubVer) values (7, 1, 2, -1, 0, 0, 0, 0, 0, 0, 0, 1, 1)";
-                await command.ExecuteNonQueryAsync();
-            }
+            await NewVersionAsync(token, fileId, "3.2", "minorUpgrade");
+            JsonElement set = await server.WebCoreAsync("WebClient", "SetFolderPropertyVerStrategy", token, ("folderId", folderId.ToString()), ("folderProperty_VerStrategyIsAuditing", "0"),
+                ("folderProperty_StrategyEnableMetaVer", "0"), ("folderProperty_VerStrategyType", "1"), ("folderProperty_PrimaryVerNum", "2"), ("folderProperty_SecondaryVerNum", "1"),
+                ("folderProperty_VerStrategyIsCheckOut", "0"), ("folderProperty_AutoDelVer", "true"), ("folderProperty_StrategyAutoDelOldVers", "false"), ("planId", "0"));
+            Assert.Equal(0, set.GetProperty("result").GetInt32());
 
-            JsonElement kept = await WebCoreAsync(token, "DeleteFileLongTimeVersion", $"fileId={fileId}");
+            JsonElement strategy = (await WebCoreAsync(token, "GetVersionStrategy", $"fileId={fileId}")).GetProperty("verStrategy");
+            JsonElement major = await WebCoreAsync(token, "DeleteFileLongTimeVersion", $"fileId={fileId}");
+            JsonElement minor = await WebCoreAsync(token, "DeleteFileLongTimeSubVersion", $"fileId={fileId}");
 
-            Assert.Equal(0, kept.GetProperty("result").GetInt32());
-            Assert.Equal(new[] { "3.1", "3.0", "2.0" }, (await VersionsAsync(token, fileId)).Select(v => v.GetProperty("verCode").GetString()));
-            Assert.Equal("3.1", await DownloadAsync(token, fileId));
+            Assert.Equal((2, 1), (strategy.GetProperty("mainVersionCount").GetInt32(), strategy.GetProperty("subVersionCount").GetInt32()));
+            Assert.Equal((0, 0), (major.GetProperty("result").GetInt32(), minor.GetProperty("result").GetInt32()));
+            Assert.Equal(new[] { "3.2", "3.0", "2.0" }, (await VersionsAsync(token, fileId)).Select(v => v.GetProperty("verCode").GetString()));
+            Assert.Equal("3.2", await DownloadAsync(token, fileId));
         }
 
         [Fact]
@@ -101,6 +102,57 @@ namespace MelvoZa.Tests
             Assert.Equal(0, checkedIn.GetProperty("file").GetProperty("state").GetInt32());
             Assert.Equal("reviewed", (await VersionsAsync(token, fileId))[0].GetProperty("remark").GetString());
             Assert.Equal(0, (await WebCoreAsync(token, "SetCurrentFileVersion", $"fileId={fileId}&fileVerId={first}")).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task CheckOutIsUndoneByItsUserOrThroughTheAdministratorsList()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string other = await server.SignInNewUserAsync();
+            int fileId = await UploadAsync(token, "held");
+            await WebCoreAsync(token, "CheckOutFile", $"fileId={fileId}");
+
+            JsonElement notTheirs = await WebCoreAsync(other, "UserUndoCheckedOut", $"strFileIds={fileId}");
+            JsonElement notAdministrator = await WebCoreAsync(other, "AdminUndoCheckedOut", $"strFileIds={fileId}");
+            JsonElement undone = await WebCoreAsync(token, "AdminUndoCheckedOut", $"strFileIds={fileId}");
+
+            Assert.Equal(708, notTheirs.GetProperty("result").GetInt32());
+            Assert.Equal(5, notAdministrator.GetProperty("result").GetInt32());
+            Assert.Equal(0, undone.GetProperty("result").GetInt32());
+            Assert.Equal(0L, Convert.ToInt64(await server.ExecuteScalarAsync($"select FileState from DmsFile where FileId = {fileId}")));
+        }
+
+        [Fact]
+        public async Task VersionMadeForTheClientIsCompletedByItsCheckIn()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "one");
+
+            JsonElement badRegion = await WebCoreAsync(token, "CreateFileVersion", $"fileId={fileId}&regionId=-1");
+            JsonElement created = await WebCoreAsync(token, "CreateFileVersion", $"fileId={fileId}&regionId=1");
+            int submitted = Convert.ToInt32(await server.ExecuteScalarAsync($"select max(FileVerId) from DmsFileVer where FileId = {fileId} and FileVerState = 1"));
+            JsonElement noVersion = await WebCoreAsync(token, "ChekInFileByDlog", $"fileId={fileId}&fileVerId=0");
+            JsonElement checkedIn = await WebCoreAsync(token, "ChekInFileByDlog", $"fileId={fileId}&fileVerId={submitted}&fileStrategy=0&remark=client");
+
+            Assert.Equal((3001, 0, 601), (badRegion.GetProperty("result").GetInt32(), created.GetProperty("result").GetInt32(), noVersion.GetProperty("result").GetInt32()));
+            Assert.Equal(0, checkedIn.GetProperty("result").GetInt32());
+            Assert.Equal(submitted, checkedIn.GetProperty("lastVer").GetProperty("fileVerId").GetInt32());
+            Assert.Equal(new[] { "2.0", "1.0" }, (await VersionsAsync(token, fileId)).Select(v => v.GetProperty("verCode").GetString()));
+        }
+
+        [Fact]
+        public async Task CurrentVersionIsRenumberedButNotOntoAnotherVersionsNumber()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "one");
+            await NewVersionAsync(token, fileId, "two");
+
+            JsonElement taken = await WebCoreAsync(token, "CustomVersionNumber", $"fileId={fileId}&verNum=1&subVerNum=0");
+            JsonElement invalid = await WebCoreAsync(token, "CustomVersionNumber", $"fileId={fileId}&verNum=0&subVerNum=0");
+            JsonElement renumbered = await WebCoreAsync(token, "CustomVersionNumber", $"fileId={fileId}&verNum=5&subVerNum=1");
+
+            Assert.Equal((1, 7, 0), (taken.GetProperty("result").GetInt32(), invalid.GetProperty("result").GetInt32(), renumbered.GetProperty("result").GetInt32()));
+            Assert.Equal(new[] { "5.1", "1.0" }, (await VersionsAsync(token, fileId)).Select(v => v.GetProperty("verCode").GetString()));
         }
 
         [Fact]
