@@ -76,8 +76,9 @@ namespace MelvoZa.Tests
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string stamp = Guid.NewGuid().ToString("N");
-            int fileId = (await server.UploadAsync(token, 1, stamp + ".txt", new byte[] { 3 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
-            await server.UploadAsync(token, 1, "other" + stamp.Substring(1) + ".txt", new byte[] { 4 });
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "bin" + stamp))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = (await server.UploadAsync(token, folderId, stamp + ".txt", new byte[] { 3 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await server.UploadAsync(token, folderId, "other" + stamp.Substring(1) + ".txt", new byte[] { 4 });
             await CallAsync(token, "WebClient", "DeleteFileById", ("fileid", fileId.ToString()), ("intorecycle", "1"));
 
             JsonElement purge = await CallAsync(token, "PurgeManager", "LoadPurgeByCondition", ("pageNum", "1"), ("pageSize", "10"), ("optObjectNames", stamp), ("orderDesc", "true"));
@@ -85,6 +86,7 @@ namespace MelvoZa.Tests
 
             Assert.Equal(1, purge.GetProperty("totalCount").GetInt32());
             Assert.Equal(fileId, purge.GetProperty("purge")[0].GetProperty("ExtImg").GetInt32());
+            Assert.EndsWith("\\bin" + stamp, purge.GetProperty("purge")[0].GetProperty("ObjPath").GetString());
             Assert.Equal(0, restored.GetProperty("result").GetInt32());
             Assert.Equal(new byte[] { 3 }, await server.DownloadAsync(token, fileId));
         }
