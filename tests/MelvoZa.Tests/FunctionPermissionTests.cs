@@ -48,6 +48,31 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task ActionOfAFunctionNotHeldAnswersTheRedirectAndDoesNothing()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string user = await CreateUserAsync("p1user", null);
+            string positionId = (string)await ScalarAsync("SELECT MainPositionId FROM UserModel WHERE Account = @p0", ServerFixture.AdminAccount);
+            Func<string, Task<HttpResponseMessage>> create = account => server.Client.SendAsync(new HttpRequestMessage(HttpMethod.Post, "/Admin/User/Create")
+            {
+                Content = new FormUrlEncodedContent(new Dictionary<string, string> { { "json", "{\"name\":\"" + account + "\",\"account\":\"" + account + "\",\"positions\":[{\"positionId\":\"" + positionId + "\",\"main\":true}]}" } }),
+                Headers = { { "Cookie", "token=" + user } },
+            });
+
+            HttpResponseMessage refused = await create("p1refused");
+
+            Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
+            Assert.Equal("~/Admin/Error?error=1", refused.Headers.Location.OriginalString);
+            Assert.Empty(await refused.Content.ReadAsStringAsync());
+            Assert.Null(await UserIdAsync("p1refused"));
+
+            await PostAsync("/Admin/Function/Permissions", admin, ("functionId", "3001"), ("permsJson", "[{\"memberId\":\"" + await UserIdAsync("p1user") + "\",\"memberType\":1,\"permValue\":1}]"));
+
+            Assert.Equal(HttpStatusCode.OK, (await create("p1granted")).StatusCode);
+            Assert.NotNull(await UserIdAsync("p1granted"));
+        }
+
+        [Fact]
         public async Task AddedMembersHoldNothingUntilGivenARightAndEveryoneReachesAll()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

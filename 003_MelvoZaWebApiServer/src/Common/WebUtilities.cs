@@ -201,6 +201,7 @@ namespace MelvoZa.WebApiServer.Common
                 if (userInfo.Role != UserRole.SystemAdministrator && !FunctionService.HasPermission(userInfo.ID, functionCode))
                 {
                     Code_Expand.HttpContext.Current.Response.Redirect("~/Admin/Error?error=1");
+                    throw new UnauthorizedAccessException(functionCode); // ends the action; AuthActionFilter keeps the redirect
                 }
             }
         }

@@ -35,8 +35,16 @@ namespace MelvoZa.WebApiServer.Filters
             }
         }
 
+        /// <summary>
+        /// An action that WebUtilities.ValidateFunctionPermission ended answers the redirect it set, and nothing else.
+        /// </summary>
         public void OnActionExecuted(ActionExecutedContext context)
         {
+            if (context.Exception is System.UnauthorizedAccessException && context.HttpContext.Response.StatusCode == 302)
+            {
+                context.ExceptionHandled = true;
+                context.Result = new EmptyResult();
+            }
         }
     }
 }
