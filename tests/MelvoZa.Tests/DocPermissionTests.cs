@@ -311,6 +311,26 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task TreeListsOnlyTheFoldersTheUserMayReadWithHisPermission()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            async Task<int?> inTree(string token)
+            {
+                var form = new Dictionary<string, string> { { "token", token }, { "fId", "1" }, { "loadType", "2" }, { "folderType", "2" } };
+                JsonElement tree = JsonDocument.Parse(await (await server.Client.PostAsync("/WebCore/LoadChildren", new FormUrlEncodedContent(form))).Content.ReadAsStringAsync()).RootElement;
+                return tree.GetProperty("folders").EnumerateArray().Where(f => f.GetProperty("Id").GetInt32() == folderId).Select(f => (int?)f.GetProperty("Permission").GetInt32()).FirstOrDefault();
+            }
+
+            Assert.Null(await inTree(user));
+
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            Assert.Equal(Read, await inTree(user));
+            Assert.Equal(-1, await inTree(admin));
+        }
+
+        [Fact]
         public async Task PermissionTypesAreSetInTheirOrderAndResetByAnAdministratorOnly()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -219,12 +219,13 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The folders directly in the folder, by name, as the folder tree lists them, for a signed-in user.
+        /// The folders directly in the folder that the signed-in user may list, by name, as the folder tree lists them,
+        /// each with the user's permission on it.
         /// </summary>
         public int GetChildFolderList(string token, int folderId, out List<EDoc2FolderInfoLeft> folderList)
         {
             folderList = null;
-            int result = CheckToken(token);
+            UserInfoOf(token, out int userId, out int result);
             if (result == (int)EDocErrorCode.Success)
             {
                 folderList = GetChildFolderEntities(folderId).Select(f => new EDoc2FolderInfoLeft
@@ -232,8 +233,9 @@ namespace MelvoZa.Services
                     Id = f.FolderId,
                     Name = f.FolderName,
                     Path = f.FolderPath,
+                    Permission = _instance.PermModule.DocPermCalculator.CalculateFolderPerm(f.FolderId, f.FolderPath, f.FolderCreateOperator, userId),
                     FolderType = f.FolderType
-                }).ToList();
+                }).Where(f => (f.Permission & ListPermission) != 0).ToList();
             }
             return result;
         }
