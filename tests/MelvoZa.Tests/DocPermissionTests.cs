@@ -331,6 +331,33 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FolderIsCreatedOrMovedOnlyWithTheCreateRightOnTheTargetAndTheDeleteRightOnTheFolder()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            int subId = (await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", folderId.ToString()), ("name", "sub"))).GetProperty("folder").GetProperty("id").GetInt32();
+            (string user, int userId) = await CreateUserAsync(null);
+            int personal = await PersonalFolderAsync(user);
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            Task<JsonElement> create() => server.WebCoreAsync("WebClient", "CreateFolder", user, ("parentFolderId", folderId.ToString()), ("name", "D2 " + Guid.NewGuid().ToString("N")));
+            async Task<int> move(int id, int targetId) => (await server.WebCoreAsync("WebClient", "MoveFolderFiles", user, ("folders", id.ToString()), ("destFolderId", targetId.ToString()))).GetProperty("result").GetInt32();
+
+            Assert.Equal(5, (await create()).GetProperty("result").GetInt32());
+            Assert.Equal(5, await move(subId, personal));
+
+            await SetAsync(admin, folderId, 1, userId, 2, Read | 0x40 | 2048, "");
+            int mine = (await create()).GetProperty("folder").GetProperty("id").GetInt32();
+            Assert.Equal(5, await move(mine, 1));
+            Assert.Equal(0, await move(subId, personal));
+            Assert.True(await ListsAsync(admin, personal, subId));
+        }
+
+        private async Task<int> PersonalFolderAsync(string token)
+        {
+            return (await server.WebCoreAsync("WebClient", "LoadPersonChildren", token, ("fId", "2"), ("pageNum", "1"))).GetProperty("thisFolder").GetProperty("id").GetInt32();
+        }
+
+        [Fact]
         public async Task PermissionTypesAreSetInTheirOrderAndResetByAnAdministratorOnly()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -24,6 +24,11 @@ namespace MelvoZa.Services
         private static readonly int[] TopFolderIds = { TopPublicFolderId, TopPersonalFolderId, TopAttachmentFolderId, TopCompressedFolderId, TopTeamFolderId };
 
         /// <summary>
+        /// The bit that lets a user create a folder in a folder (as FolderOperationManager.HaveCreateFolderPerm reads it).
+        /// </summary>
+        private const int CreateFolderPermission = 0x40;
+
+        /// <summary>
         /// The personal folder of the user, made under the personal folders' top folder the first time it is asked for.
         /// </summary>
         public int GetTopPersonalFolderId(UserInfo user, out int personalFolderId)
@@ -117,7 +122,9 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Creates a folder in the parent folder. An empty name, a name with \ / : * ? " &lt; &gt; |, or a missing
-        /// parent are refused; a name that a folder of the parent already has (in any case) answers DuplicatedObject.
+        /// parent are refused; a name that a folder of the parent already has (in any case) answers DuplicatedObject;
+        /// a user without the create-folder permission on the parent, DS_AccessDenyed (but in the teams' folder,
+        /// where every user makes his teams).
         /// </summary>
         public int CreateFolder(string token, int parentFolderId, string folderName, string folderCode, long maxFolderSize, long maxFileSize, long alertSize, string folderRemark, string forbiddenFileExtensions, int securityLevelId, out IEDoc2Folder folder, string userDefined = "")
         {
@@ -130,6 +137,10 @@ namespace MelvoZa.Services
             }
             DmsFolderDataEntity parent = GetFolderEntity(parentFolderId);
             result = CheckNewName(parent, folderName, 0);
+            if (result == (int)EDocErrorCode.Success && parentFolderId != TopTeamFolderId)
+            {
+                result = CheckPermission(user, CreateFolderPermission, new[] { parent }, new DmsFileDataEntity[0]);
+            }
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
@@ -217,7 +228,9 @@ namespace MelvoZa.Services
         /// <summary>
         /// Moves the folders (with all they hold) and the files into the target folder. A folder can't go into
         /// itself or one of its subfolders (InvalidTargetFolder), nor beside a folder of its name (DuplicatedObject).
-        /// The move is done when the call returns; taskId names it.
+        /// Unless ignorePermission, a user needs the delete permission on what leaves its folder, and on the target
+        /// the create-folder permission for folders and the upload permission (UpdateFolder, as the mobile upload
+        /// reads it) for files (else DS_AccessDenyed). The move is done when the call returns; taskId names it.
         /// </summary>
         public int MoveAsync(string token, int[] folderIds, int[] fileIds, int targetFolderId, bool ignorePermission, out string taskId)
         {
@@ -228,7 +241,18 @@ namespace MelvoZa.Services
             {
                 return result;
             }
-            return MoveFolders(folderIds, fileIds, targetFolderId, user.IdentityId, user.Name);
+            if (!ignorePermission)
+            {
+                List<DmsFolderDataEntity> folders = (folderIds ?? new int[0]).Select(GetFolderEntity).Where(f => f != null).ToList();
+                List<DmsFileDataEntity> files = (fileIds ?? new int[0]).Select(GetFileEntity).Where(f => f != null).ToList();
+                DmsFolderDataEntity target = GetFolderEntity(targetFolderId);
+                result = CheckPermission(user, (int)DocPermMask.DeleteFolder, folders, files);
+                if (result == (int)EDocErrorCode.Success && target != null)
+                {
+                    result = CheckPermission(user, (folders.Count > 0 ? CreateFolderPermission : 0) | (files.Count > 0 ? (int)DocPermMask.UpdateFolder : 0), new[] { target }, new DmsFileDataEntity[0]);
+                }
+            }
+            return result == (int)EDocErrorCode.Success ? MoveFolders(folderIds, fileIds, targetFolderId, user.IdentityId, user.Name) : result;
         }
 
         public int MoveIgnorePermAsync(string token, int operatorId, string operatorName, int[] folderIds, int[] fileIds, int targetFolderId, bool keepPermission, out string taskId)
