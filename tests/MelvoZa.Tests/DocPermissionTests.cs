@@ -352,6 +352,29 @@ namespace MelvoZa.Tests
             Assert.True(await ListsAsync(admin, personal, subId));
         }
 
+        [Fact]
+        public async Task FileIsReadByIdListedAndCopiedOnlyWithItsRights()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            int personal = await PersonalFolderAsync(user);
+            async Task<(int, int, int, int)> reads()
+            {
+                JsonElement byId = await server.WebCoreAsync("WebClient", "GetFileById", user, ("fileId", fileId.ToString()));
+                JsonElement vdrive = JsonDocument.Parse((await server.VDriveAsync("FileManager", "GetFileById", user, ("fileId", fileId.ToString()))).GetProperty("Result").GetString()).RootElement;
+                var form = new Dictionary<string, string> { { "token", user }, { "folderId", folderId.ToString() }, { "pageSize", "10" }, { "pageNum", "1" } };
+                JsonElement page = JsonDocument.Parse(await (await server.Client.PostAsync("/Api/FileRead/GetChildFileListPageByFolderId", new FormUrlEncodedContent(form))).Content.ReadAsStringAsync()).RootElement;
+                JsonElement copy = await server.WebCoreAsync("WebClient", "CopyFolderFiles", user, ("files", fileId.ToString()), ("destFolderId", personal.ToString()));
+                return (byId.GetProperty("result").GetInt32(), vdrive.GetProperty("ResultCode").GetInt32(), page.GetProperty("Total").GetInt32(), copy.GetProperty("result").GetInt32());
+            }
+
+            Assert.Equal((5, 5, 0, 5), await reads());
+
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            Assert.Equal((0, 0, 1, 0), await reads());
+        }
+
         private async Task<int> PersonalFolderAsync(string token)
         {
             return (await server.WebCoreAsync("WebClient", "LoadPersonChildren", token, ("fId", "2"), ("pageNum", "1"))).GetProperty("thisFolder").GetProperty("id").GetInt32();

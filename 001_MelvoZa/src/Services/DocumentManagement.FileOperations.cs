@@ -42,15 +42,16 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// One page of the files directly in the folder, of the extensions listed (",docx,pdf", all for none), sorted
-        /// by a column of the file (its name when there is no such column).
+        /// One page of the files directly in the folder that the signed-in user may list, of the extensions listed
+        /// (",docx,pdf", all for none), sorted by a column of the file (its name when there is no such column).
         /// </summary>
         public int GetChildFileList(string token, int userId, int folderId, string onlyShowFileType, int pageNum, int pageSize, string sortField, bool sortDesc, ref int totalCount, ref List<IEDoc2File> files)
         {
-            int result = CheckToken(token);
+            UserInfoOf(token, out int tokenUserId, out int result);
             if (result == (int)EDocErrorCode.Success)
             {
-                files = PageOf(ChildFileEntities(folderId), onlyShowFileType, pageNum, pageSize, sortField, sortDesc, out totalCount);
+                IEnumerable<DmsFileDataEntity> listed = ChildFileEntities(folderId).Where(f => (_instance.PermModule.DocPermCalculator.CalculateFilePerm(ToFile(f), tokenUserId) & ListPermission) != 0);
+                files = PageOf(listed, onlyShowFileType, pageNum, pageSize, sortField, sortDesc, out totalCount);
             }
             return result;
         }

@@ -263,7 +263,8 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Copies the folders (with their subfolders) and the files into the target folder; refuses as MoveAsync.
+        /// Copies the folders (with their subfolders) and the files into the target folder; refuses a target and names as
+        /// MoveAsync does, and a user without the download permission on the folders and files (DS_AccessDenyed).
         /// </summary>
         public int CopyAsync(string token, int[] folderIds, int[] fileIds, int targetFolderId, bool copyMetadata, bool copyPermission, bool copyCustomEvents, int shareId, out string taskId)
         {
@@ -277,6 +278,10 @@ namespace MelvoZa.Services
             DmsFolderDataEntity target = GetFolderEntity(targetFolderId);
             List<DmsFolderDataEntity> folders = (folderIds ?? new int[0]).Select(GetFolderEntity).ToList();
             result = CheckTarget(target, folders, true);
+            if (result == (int)EDocErrorCode.Success)
+            {
+                result = CheckPermission(user, (int)DocPermMask.DownloadFile, folders, (fileIds ?? new int[0]).Select(GetFileEntity).Where(f => f != null));
+            }
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;

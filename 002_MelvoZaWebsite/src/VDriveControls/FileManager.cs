@@ -14,6 +14,8 @@ using System.Web;
 using System.IO;
 using System.Threading.Tasks;
 using MelvoZa.Package.Log;
+using MelvoZa.Common;
+using MelvoZa.PermCtrl.DocPerm;
 
 namespace MelvoZa.Website.VDriveControls
 {
@@ -85,9 +87,9 @@ namespace MelvoZa.Website.VDriveControls
                 MelvoZa.Document.IEDoc2File file;
                 //调用获取文件对象的方法//最终获取文件关联流程状态等信息
                 resultCode = WebsiteUtility.Instance.DocumentManagement.GetFileById(token, fileId, out file);
-                if (file == null)
+                if (file == null || WebsiteUtility.Instance.DocumentManagement.GetFileUserPermission(token, fileId, out int permission) != 0 || (permission & (int)DocPermission.PERM_DOC_READ) == 0)
                 {
-                    resultCode = 601;
+                    resultCode = file == null ? 601 : EDoc2WebCode.DS_AccessDenyed;
                     vdriveFile.ResultCode = resultCode;
                     result["Result"] = Newtonsoft.Json.JsonConvert.SerializeObject(vdriveFile);
                     return;

@@ -51,6 +51,11 @@ namespace MelvoZa.Website.WebControls
                     int.TryParse(fileIdStr, out fileId);
                 IEDoc2File file = null;
                 int returnCode = WebsiteUtility.Instance.DocumentManagement.GetFileById(fileId, out file);
+                if (file != null && (WebsiteUtility.Instance.DocumentManagement.GetFileUserPermission(token, fileId, out int permission) != 0 || (permission & (int)DocPermission.PERM_DOC_READ) == 0))
+                {
+                    returnCode = EDoc2WebCode.DS_AccessDenyed;
+                    file = null;
+                }
                 result["result"] = returnCode;
                 if (file != null && file.FileId > 0)
                 {
