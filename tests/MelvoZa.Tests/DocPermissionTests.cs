@@ -311,6 +311,76 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task TreeListsOnlyTheFoldersTheUserMayReadWithHisPermission()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            async Task<int?> inTree(string token)
+            {
+                var form = new Dictionary<string, string> { { "token", token }, { "fId", "1" }, { "loadType", "2" }, { "folderType", "2" } };
+                JsonElement tree = JsonDocument.Parse(await (await server.Client.PostAsync("/WebCore/LoadChildren", new FormUrlEncodedContent(form))).Content.ReadAsStringAsync()).RootElement;
+                return tree.GetProperty("folders").EnumerateArray().Where(f => f.GetProperty("Id").GetInt32() == folderId).Select(f => (int?)f.GetProperty("Permission").GetInt32()).FirstOrDefault();
+            }
+
+            Assert.Null(await inTree(user));
+
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            Assert.Equal(Read, await inTree(user));
+            Assert.Equal(-1, await inTree(admin));
+        }
+
+        [Fact]
+        public async Task FolderIsCreatedOrMovedOnlyWithTheCreateRightOnTheTargetAndTheDeleteRightOnTheFolder()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, _) = await FolderWithFileAsync(admin);
+            int subId = (await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", folderId.ToString()), ("name", "sub"))).GetProperty("folder").GetProperty("id").GetInt32();
+            (string user, int userId) = await CreateUserAsync(null);
+            int personal = await PersonalFolderAsync(user);
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            Task<JsonElement> create() => server.WebCoreAsync("WebClient", "CreateFolder", user, ("parentFolderId", folderId.ToString()), ("name", "D2 " + Guid.NewGuid().ToString("N")));
+            async Task<int> move(int id, int targetId) => (await server.WebCoreAsync("WebClient", "MoveFolderFiles", user, ("folders", id.ToString()), ("destFolderId", targetId.ToString()))).GetProperty("result").GetInt32();
+
+            Assert.Equal(5, (await create()).GetProperty("result").GetInt32());
+            Assert.Equal(5, await move(subId, personal));
+
+            await SetAsync(admin, folderId, 1, userId, 2, Read | 0x40 | 2048, "");
+            int mine = (await create()).GetProperty("folder").GetProperty("id").GetInt32();
+            Assert.Equal(5, await move(mine, 1));
+            Assert.Equal(0, await move(subId, personal));
+            Assert.True(await ListsAsync(admin, personal, subId));
+        }
+
+        [Fact]
+        public async Task FileIsReadByIdListedAndCopiedOnlyWithItsRights()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int folderId, int fileId) = await FolderWithFileAsync(admin);
+            (string user, int userId) = await CreateUserAsync(null);
+            int personal = await PersonalFolderAsync(user);
+            async Task<(int, int, int, int)> reads()
+            {
+                JsonElement byId = await server.WebCoreAsync("WebClient", "GetFileById", user, ("fileId", fileId.ToString()));
+                JsonElement vdrive = JsonDocument.Parse((await server.VDriveAsync("FileManager", "GetFileById", user, ("fileId", fileId.ToString()))).GetProperty("Result").GetString()).RootElement;
+                var form = new Dictionary<string, string> { { "token", user }, { "folderId", folderId.ToString() }, { "pageSize", "10" }, { "pageNum", "1" } };
+                JsonElement page = JsonDocument.Parse(await (await server.Client.PostAsync("/Api/FileRead/GetChildFileListPageByFolderId", new FormUrlEncodedContent(form))).Content.ReadAsStringAsync()).RootElement;
+                JsonElement copy = await server.WebCoreAsync("WebClient", "CopyFolderFiles", user, ("files", fileId.ToString()), ("destFolderId", personal.ToString()));
+                return (byId.GetProperty("result").GetInt32(), vdrive.GetProperty("ResultCode").GetInt32(), page.GetProperty("Total").GetInt32(), copy.GetProperty("result").GetInt32());
+            }
+
+            Assert.Equal((5, 5, 0, 5), await reads());
+
+            await SetAsync(admin, folderId, 1, userId, 1, Read, "");
+            Assert.Equal((0, 0, 1, 0), await reads());
+        }
+
+        private async Task<int> PersonalFolderAsync(string token)
+        {
+            return (await server.WebCoreAsync("WebClient", "LoadPersonChildren", token, ("fId", "2"), ("pageNum", "1"))).GetProperty("thisFolder").GetProperty("id").GetInt32();
+        }
+
+        [Fact]
         public async Task PermissionTypesAreSetInTheirOrderAndResetByAnAdministratorOnly()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
