@@ -63,6 +63,30 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task UploadAndNewVersionNeedTheEditPermissionAndAVersionObeysTheFolderRules()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", "1"), ("name", "Upload " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            await ExecuteAsync($"update DmsFolder set FolderForbiddenFileExtensions = 'exe', FolderMaxFileSize = 20 where FolderId = {folderId}");
+            int fileId = (await server.UploadAsync(admin, folderId, "admin.txt", new byte[5])).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            string user = await server.SignInNewUserAsync();
+            int userId = (await server.WebCoreAsync("WebClient", "GetUserByTokenInPreview", user)).GetProperty("userInfo").GetProperty("identityId").GetInt32();
+            async Task<int> upload(string name) => (await server.UploadAsync(user, folderId, name, new byte[1])).GetProperty("result").GetInt32();
+            async Task<int> version(string token, string name, int size) => (await PostPartAsync($"token={token}&fileId={fileId}&fileName={name}", new byte[size])).GetProperty("result").GetInt32();
+
+            Assert.Equal(5, await upload("mine.txt"));
+            Assert.Equal(5, await version(user, "admin.txt", 1));
+
+            await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", $"1,{userId},1,{1 | 512},0,0,,,,0,0,0\n"));
+
+            Assert.Equal(0, await upload("mine.txt"));
+            Assert.Equal(0, await version(user, "admin.txt", 20));
+            Assert.Equal(619, await version(user, "admin.txt", 35));
+            Assert.Equal(611, await version(admin, "evil.exe", 1));
+            Assert.Equal(0, await version(admin, "admin.txt", 2));
+        }
+
+        [Fact]
         public async Task TwoFilesDownloadAsOneZipWithBothEntries()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -5,8 +5,10 @@ using System.Linq;
 using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
+using MelvoZa.Dto.Org;
 using MelvoZa.FDFS;
 using MelvoZa.FileAgent;
+using MelvoZa.PermCtrl.DocPerm;
 
 namespace MelvoZa.Services
 {
@@ -18,34 +20,38 @@ namespace MelvoZa.Services
     {
         /// <summary>
         /// Creates a file and its first version (1.0) in the folder, both uploading, after the folder's checks:
-        /// a name without '\ / : * ? " &lt; &gt; |', an extension the folder (or the nearest folder above it that
-        /// has a list) doesn't forbid, a size within the folder's largest file and free space, and no other
-        /// file of the same name in the folder.
+        /// the user's permission to upload into it (DocPermMask.UpdateFolder, as the mobile upload reads it; the
+        /// attachments' folder stands outside the folder permissions), a name without '\ / : * ? " &lt; &gt; |',
+        /// an extension the folder (or the nearest folder above it that has a list) doesn't forbid, a size within
+        /// the folder's largest file and free space, and no other file of the same name in the folder.
         /// </summary>
         public int CreateFile(int regionId, string token, int folderId, string fileName, string fileRemark, string fileCode, string fileExtName, string contentType, int securityLevelId, long fileSize, bool isSecurity, DateTime? effectiveTime, DateTime? expirationTime, out IEDoc2File file, bool cipherText = false)
         {
             file = null;
-            UserInfoOf(token, out int userId, out int result);
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
             if (result != (int)EDocErrorCode.Success)
             {
                 return EDoc2WebCode.DS_TokenInvalid;
             }
+            int userId = user.IdentityId;
             DmsFolderDataEntity folder = GetFolderEntity(folderId);
             if (folder == null)
             {
                 return EDoc2WebCode.DS_FolderNotFound;
             }
+            result = CheckPermission(user, (int)DocPermMask.UpdateFolder, folderId == TopAttachmentFolderId ? new DmsFolderDataEntity[0] : new[] { folder }, new DmsFileDataEntity[0]);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
             if (string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(new[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|' }) >= 0)
             {
                 return EDoc2WebCode.DS_FileNameFormatError;
             }
-            if (!IsExtensionAllowed(folder, fileExtName))
+            result = CheckFolderRules(folder, fileExtName, fileSize);
+            if (result != (int)EDocErrorCode.Success)
             {
-                return EDoc2WebCode.DS_FileExtensionForbidden;
-            }
-            if (folder.FolderMaxFileSize > 0 && fileSize > folder.FolderMaxFileSize)
-            {
-                return EDoc2WebCode.DS_FileSizeExceedMaxFileSize;
+                return result;
             }
             if (folder.FolderMaxFolderSize > 0 && folder.FolderSize + fileSize > folder.FolderMaxFolderSize)
             {
@@ -225,22 +231,37 @@ namespace MelvoZa.Services
             return result == (int)EDocErrorCode.Success ? GetFileByFileVerId(fileVerId, out file) : result;
         }
 
+        /// <summary>
+        /// A new version of the file, uploading, by a user with the permission to edit the file (DocPermMask.UpdateFolder)
+        /// and under its folder's extension and largest file rules, as a new file.
+        /// </summary>
         private int CreateFileVer(int regionId, string token, int fileId, long length, string fileName, string fileExtName, bool minor, out FileVerValueInfo fileVerValueInfo)
         {
             fileVerValueInfo = null;
-            UserInfoOf(token, out int userId, out int result);
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
             if (result != (int)EDocErrorCode.Success)
             {
                 return EDoc2WebCode.DS_TokenInvalid;
             }
+            int userId = user.IdentityId;
             DmsFileDataEntity file = GetFileEntity(fileId);
             if (file == null)
             {
                 return EDoc2WebCode.DS_FileNotFound;
             }
+            result = CheckPermission(user, (int)DocPermMask.UpdateFolder, new DmsFolderDataEntity[0], new[] { file });
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
+            }
             if (file.FileState == (int)EDoc2FileStatus.CheckedOut && file.FileCurrentOperatorId != userId)
             {
                 return EDoc2WebCode.DS_FileCheckedOut;
+            }
+            result = CheckFolderRules(_instance.DataProviderManager.DmsFolderDataProvider.SelectByPrimaryKeys(file.ParentFolderId), fileExtName, length);
+            if (result != (int)EDocErrorCode.Success)
+            {
+                return result;
             }
             int fileVerId = AddFileVer(regionId, file, fileName, fileExtName, length, minor, userId);
             fileVerValueInfo = new FileVerValueInfo { FileId = fileId, FileVerId = fileVerId, FileName = fileName, FileSize = length };
@@ -299,6 +320,18 @@ namespace MelvoZa.Services
             _instance.DataProviderManager.DmsFolderDataProvider.UpdateBYHQL(
                 "update DmsFolderDataEntity set FolderChildFilesCount = FolderChildFilesCount + :fileCount, FolderSize = FolderSize + :size where FolderId = :folderId",
                 new Hashtable { { "fileCount", fileCount }, { "size", size }, { "folderId", folderId } });
+        }
+
+        /// <summary>
+        /// The folder's rules on a new file or version: an extension it lets in, a size within its largest file.
+        /// </summary>
+        private int CheckFolderRules(DmsFolderDataEntity folder, string fileExtName, long fileSize)
+        {
+            if (!IsExtensionAllowed(folder, fileExtName))
+            {
+                return EDoc2WebCode.DS_FileExtensionForbidden;
+            }
+            return folder.FolderMaxFileSize > 0 && fileSize > folder.FolderMaxFileSize ? EDoc2WebCode.DS_FileSizeExceedMaxFileSize : (int)EDocErrorCode.Success;
         }
 
         /// <summary>
