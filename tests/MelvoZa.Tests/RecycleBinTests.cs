@@ -130,6 +130,35 @@ namespace MelvoZa.Tests
             Assert.Contains($"\\{targetId}\\{folderId}\\", (string)await server.ExecuteScalarAsync($"select FolderPath from DmsFolder where FolderId = {subfolderId}"));
         }
 
+        [Fact]
+        public async Task UserListsRestoresAndPurgesOnlyWhatHeMayDelete()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string stamp = Guid.NewGuid().ToString("N");
+            int folderId = (await CallAsync(admin, "WebClient", "CreateFolder", ("parentFolderId", "1"), ("name", "Bin " + stamp))).GetProperty("folder").GetProperty("id").GetInt32();
+            int first = (await server.UploadAsync(admin, folderId, stamp + "a.txt", new byte[] { 7 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            int second = (await server.UploadAsync(admin, folderId, stamp + "b.txt", new byte[] { 8 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await CallAsync(admin, "WebClient", "DeleteFolderFiles", ("files", $"{first},{second}"));
+            string user = await server.SignInNewUserAsync();
+            int userId = (await server.WebCoreAsync("WebClient", "GetUserByTokenInPreview", user)).GetProperty("userInfo").GetProperty("identityId").GetInt32();
+            async Task<int> listed(string token) => (await CallAsync(token, "PurgeManager", "LoadPurgeByCondition", ("pageNum", "1"), ("pageSize", "10"), ("optObjectNames", stamp), ("orderDesc", "true"))).GetProperty("totalCount").GetInt32();
+
+            Assert.Equal(0, await listed(user));
+            Assert.Equal(5, (await CallAsync(user, "WebClient", "RestoreFolderFiles", ("files", first.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(5, (await CallAsync(user, "WebClient", "ClearRecycleBin1", ("files", first.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await CallAsync(user, "WebClient", "ClearRecycleBinAll", ("path", "1"))).GetProperty("result").GetInt32());
+            Assert.Equal(2, await listed(admin));
+
+            await CallAsync(admin, "WebClient", "SetPermission", ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", $"1,{userId},1,{1 | 2048},0,0,,,,0,0,0\n"));
+
+            Assert.Equal(2, await listed(user));
+            Assert.Equal(0, (await CallAsync(user, "WebClient", "RestoreFolderFiles", ("files", first.ToString()))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await CallAsync(user, "WebClient", "ClearRecycleBin1", ("files", second.ToString()))).GetProperty("result").GetInt32());
+            await CallAsync(user, "WebClient", "DeleteFolderFiles", ("files", first.ToString()));
+            Assert.Equal(0, (await CallAsync(admin, "WebClient", "ClearRecycleBinAll", ("path", $"1\\{folderId}"))).GetProperty("result").GetInt32());
+            Assert.Equal(0, await listed(admin));
+        }
+
         private async Task<JsonElement> CallAsync(string token, string module, string fun, params (string, string)[] values)
         {
             var form = new Dictionary<string, string> { { "module", module }, { "fun", fun }, { "token", token } };

@@ -5,6 +5,7 @@ using MelvoZa.Common;
 using MelvoZa.Data.DataEntities;
 using MelvoZa.Document;
 using MelvoZa.Dto.Org;
+using MelvoZa.PermCtrl.DocPerm;
 
 namespace MelvoZa.Services
 {
@@ -56,15 +57,16 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// A page of everything in the recycle bins, filtered by who deleted it (ids "3,7"), the days it was
-        /// deleted between (MinValue: no bound) and parts of names ("a,b"); each row tells the object's kind
-        /// ("Type": 1 folder, 2 file, 32 shortcut), id ("ExtImg"), name, path, who deleted it and when.
+        /// A page of what in the recycle bins the user had the right to delete (all of it for the administrator),
+        /// filtered by who deleted it (ids "3,7"), the days it was deleted between (MinValue: no bound) and parts
+        /// of names ("a,b"); each row tells the object's kind ("Type": 1 folder, 2 file, 32 shortcut), id
+        /// ("ExtImg"), name, path, who deleted it and when.
         /// </summary>
         public int GetPagedPurgeBin(string token, int pageNum, int pageSize, string orderField, bool orderDesc, out int pageCount, out int totalCount, out List<Dictionary<string, object>> rows, string userIds, DateTime timeStart, DateTime timeEnd, string objNames)
         {
             pageCount = totalCount = 0;
             rows = new List<Dictionary<string, object>>();
-            int result = CheckToken(token);
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
             if (result != EDoc2WebCode.OK)
             {
                 return result;
@@ -77,6 +79,8 @@ namespace MelvoZa.Services
                 deletedFolders = deletedFolders.Union(DeletedFolders(users, timeStart, timeEnd, name)).GroupBy(f => f.FolderId).Select(g => g.First()).ToList();
                 deletedFiles = deletedFiles.Union(DeletedFiles(users, timeStart, timeEnd, name)).GroupBy(f => f.FileId).Select(g => g.First()).ToList();
             }
+            deletedFolders.RemoveAll(f => !Deletable(user, f, null));
+            deletedFiles.RemoveAll(f => !Deletable(user, null, f));
             totalCount = deletedFolders.Count + deletedFiles.Count;
             pageCount = pageSize <= 0 ? 0 : (totalCount + pageSize - 1) / pageSize;
             foreach (object item in Order(deletedFolders, deletedFiles, orderField, orderDesc).Skip(Math.Max(0, pageNum - 1) * pageSize).Take(pageSize))
@@ -113,39 +117,41 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Purges what was deleted from under the folder path (a team's folder, say).
+        /// Purges what was deleted from under the folder path (a team's folder, say) that the user had the right to delete.
         /// </summary>
         public int ClearAllFileAsync(string token, string path, out string taskId)
         {
             taskId = Guid.NewGuid().ToString("N");
-            int result = CheckToken(token);
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
             if (result != EDoc2WebCode.OK)
             {
                 return result;
             }
             string inside = path + "\\";
-            return Purge(DeletedFolders(null, DateTime.MinValue, DateTime.MinValue, null).Where(f => f.FolderPath.StartsWith(inside)).ToList(),
-                DeletedFiles(null, DateTime.MinValue, DateTime.MinValue, null).Where(f => f.FilePath == path || f.FilePath.StartsWith(inside)).ToList());
+            return Purge(DeletedFolders(null, DateTime.MinValue, DateTime.MinValue, null).Where(f => f.FolderPath.StartsWith(inside) && Deletable(user, f, null)).ToList(),
+                DeletedFiles(null, DateTime.MinValue, DateTime.MinValue, null).Where(f => (f.FilePath == path || f.FilePath.StartsWith(inside)) && Deletable(user, null, f)).ToList());
         }
 
         /// <summary>
-        /// Purges the folders and files of the recycle bin that the ids name.
+        /// Purges the folders and files of the recycle bin that the ids name; access denied unless the user had the
+        /// right to delete each of them.
         /// </summary>
         public int ClearAsync(string token, int[] folderIds, int[] fileIds, out string taskId)
         {
             taskId = Guid.NewGuid().ToString("N");
-            int result = CheckToken(token);
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
             if (result != EDoc2WebCode.OK)
             {
                 return result;
             }
-            List<DmsFolderDataEntity> folders = (folderIds ?? new int[0]).Select(id => _instance.DataProviderManager.DmsFolderDataProvider.SelectFirstOrDefault(f => f.FolderId == id && f.IsDeleted)).ToList();
-            List<DmsFileDataEntity> files = (fileIds ?? new int[0]).Select(id => _instance.DataProviderManager.DmsFileDataProvider.SelectFirstOrDefault(f => f.FileId == id && f.IsDeleted)).ToList();
+            List<DmsFolderDataEntity> folders = BinFolders(folderIds);
+            List<DmsFileDataEntity> files = BinFiles(fileIds);
             if (folders.Contains(null) || files.Contains(null))
             {
                 return EDoc2WebCode.DS_FileNotFound;
             }
-            return Purge(folders, files);
+            result = CheckPermission(user, (int)DocPermMask.DeleteFolder, folders, files);
+            return result == EDoc2WebCode.OK ? Purge(folders, files) : result;
         }
 
         /// <summary>
@@ -191,11 +197,15 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Restores into the target, or into each one's own folder: that folder must exist (not deleted) and hold
-        /// nothing of the same name.
+        /// nothing of the same name. Access denied unless the user had the right to delete each of them.
         /// </summary>
         private int Restore(string token, int[] folderIds, int[] fileIds, DmsFolderDataEntity target)
         {
-            int result = CheckToken(token);
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
+            if (result == EDoc2WebCode.OK)
+            {
+                result = CheckPermission(user, (int)DocPermMask.DeleteFolder, BinFolders(folderIds).Where(f => f != null), BinFiles(fileIds).Where(f => f != null));
+            }
             if (result != EDoc2WebCode.OK)
             {
                 return result;
@@ -282,6 +292,28 @@ namespace MelvoZa.Services
                 _instance.DataProviderManager.DmsFileDataProvider.Delete(file);
             }
             return EDoc2WebCode.OK;
+        }
+
+        /// <summary>
+        /// Whether the user had the right to delete (DocPermMask.DeleteFolder) the deleted folder or file; the
+        /// administrator holds every right.
+        /// </summary>
+        private bool Deletable(UserInfo user, DmsFolderDataEntity folder, DmsFileDataEntity file)
+        {
+            return CheckPermission(user, (int)DocPermMask.DeleteFolder, new[] { folder }.Where(f => f != null), new[] { file }.Where(f => f != null)) == EDoc2WebCode.OK;
+        }
+
+        /// <summary>
+        /// The folders and files of the recycle bin that the ids name (null for one that is not in it).
+        /// </summary>
+        private List<DmsFolderDataEntity> BinFolders(int[] folderIds)
+        {
+            return (folderIds ?? new int[0]).Select(id => _instance.DataProviderManager.DmsFolderDataProvider.SelectFirstOrDefault(f => f.FolderId == id && f.IsDeleted)).ToList();
+        }
+
+        private List<DmsFileDataEntity> BinFiles(int[] fileIds)
+        {
+            return (fileIds ?? new int[0]).Select(id => _instance.DataProviderManager.DmsFileDataProvider.SelectFirstOrDefault(f => f.FileId == id && f.IsDeleted)).ToList();
         }
 
         private List<DmsFolderDataEntity> DeletedFolders(int[] userIds, DateTime from, DateTime to, string name)
