@@ -123,6 +123,26 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task UsersOfADepartmentWithoutAPositionAreExportedAndNoQueryIsRefused()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "Export" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            int department = (await server.WebCoreAsync("OrgnizationManager", "InsertDepartment", token, ("ParentDeptId", "1"), ("name", name), ("level", "0")))
+                .GetProperty("department").GetProperty("id").GetInt32();
+            foreach (string account in new[] { name + "a", name + "b" })
+            {
+                await server.WebCoreAsync("OrgnizationManager", "InsertUser", token, ("departmentId", department.ToString()), ("loginName", account), ("userRealName", account), ("folderMaxSize", "0"));
+            }
+            string departmentId = (string)await server.ExecuteScalarAsync("SELECT ID FROM DepartmentModel WHERE IdentityId = " + department);
+
+            ISheet exported = await DownloadSheetAsync(token, "ExportUsers?json=" + Uri.EscapeDataString("{\"orgId\":\"" + departmentId + "\",\"orgType\":2}"));
+
+            Assert.Equal(new[] { name + "a", name + "b" }, Enumerable.Range(1, exported.LastRowNum).Select(r => exported.GetRow(r).GetCell(4).StringCellValue).OrderBy(a => a));
+            Assert.Equal("", exported.GetRow(1).GetCell(2).StringCellValue);
+            Assert.Equal("UserQueryModel is null", (await AdminAsync(token, "ExportUsers?json=null")).GetProperty("message").GetString());
+        }
+
+        [Fact]
         public async Task PositionAndGroupSheetsAreImportedAndExported()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
