@@ -42,6 +42,25 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FileCodeAndDatesAreKeptAndReadBackButABadNameChangesNothing()
+        {
+            string token = await SignInAsync();
+            int file = await UploadAsync(token, await CreateFolderAsync(token, 1), "coded.txt");
+            (string Name, string Value)[] Change(string name, string code) => new[] { ("fileId", file.ToString()), ("newName", name), ("remark", ""), ("fileCode", code),
+                ("effectiveTime", "2026-01-02"), ("expirationTime", "2027-03-04"), ("levelId", "") };
+
+            JsonElement changed = await CallAsync(token, "ChangeFileName", Change("coded.txt", "FC-1"));
+            JsonElement badName = await CallAsync(token, "ChangeFileName", Change("bad?.txt", "FC-2"));
+            JsonElement read = (await CallAsync(token, "GetFileById", ("fileId", file.ToString()))).GetProperty("file");
+
+            Assert.Equal(0, changed.GetProperty("result").GetInt32());
+            Assert.Equal(7, badName.GetProperty("result").GetInt32());
+            Assert.Equal("FC-1", read.GetProperty("code").GetString());
+            Assert.StartsWith($"/Date({new DateTimeOffset(new DateTime(2026, 1, 2)).ToUnixTimeMilliseconds()}", read.GetProperty("effectiveTime").GetString());
+            Assert.StartsWith($"/Date({new DateTimeOffset(new DateTime(2027, 3, 4)).ToUnixTimeMilliseconds()}", read.GetProperty("expirationTime").GetString());
+        }
+
+        [Fact]
         public async Task TopLevelFolderIsListedAndDeletedButAnotherFolderIsNot()
         {
             string token = await SignInAsync();

@@ -38,8 +38,7 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Renames the file and sets its remark as RenameFile does, then its security level (its code and dates have
-        /// no column in this build's files).
+        /// Renames the file and sets its remark as RenameFile does, then its security level, code and dates.
         /// </summary>
         public int UpdateFileInfo(string token, int fileId, string fileName, string fileCode, string remark, int securityLevelId, DateTime effectiveTime, DateTime expirationTime)
         {
@@ -48,6 +47,9 @@ namespace MelvoZa.Services
             {
                 DmsFileDataEntity file = GetFileEntity(fileId);
                 file.SecurityLevelId = securityLevelId;
+                file.FileCode = fileCode;
+                file.FileEffectiveTime = effectiveTime;
+                file.FileExpirationTime = expirationTime;
                 _instance.DataProviderManager.DmsFileDataProvider.Update(file);
             }
             return result;

@@ -40,6 +40,12 @@ namespace MelvoZa.Data.DataEntities
 
         public int SecurityLevelId { get; set; }
 
+        public string FileCode { get; set; }
+
+        public DateTime? FileEffectiveTime { get; set; }
+
+        public DateTime? FileExpirationTime { get; set; }
+
         public int FileType { get; set; }
 
         public bool IsDeleted { get; set; }
