@@ -39,7 +39,7 @@ namespace MelvoZa.Tests
             Assert.Equal(708, renamed.GetProperty("result").GetInt32());
             Assert.Equal(708, undoneByOther.GetProperty("result").GetInt32());
             Assert.Equal(0, file.GetProperty("result").GetInt32());
-            Assert.Equal(2, file.GetProperty("file").GetProperty("FileState").GetInt32());
+            Assert.Equal(16, file.GetProperty("file").GetProperty("FileState").GetInt32());
 
             Assert.Equal(0, (await FileManagerAsync(locker, "UndoLockFile", ("fileId", fileId.ToString()))).GetProperty("result").GetInt32());
             Assert.Equal(0, (await server.WebCoreAsync("WebClient", "RenameFile", admin, ("fileId", fileId.ToString()), ("newName", "unlocked.txt"))).GetProperty("result").GetInt32());

@@ -97,7 +97,7 @@ namespace MelvoZa.Tests
             JsonElement held = await WebCoreAsync(token, "SetCurrentFileVersion", $"fileId={fileId}&fileVerId={first}");
             JsonElement checkedIn = await WebCoreAsync(token, "CheckInFile", $"fileId={fileId}&remark=reviewed");
 
-            Assert.Equal(2, checkedOut.GetProperty("file").GetProperty("state").GetInt32());
+            Assert.Equal(16, checkedOut.GetProperty("file").GetProperty("state").GetInt32());
             Assert.Equal(708, held.GetProperty("result").GetInt32());
             Assert.Equal(0, checkedIn.GetProperty("file").GetProperty("state").GetInt32());
             Assert.Equal("reviewed", (await VersionsAsync(token, fileId))[0].GetProperty("remark").GetString());
@@ -120,6 +120,24 @@ namespace MelvoZa.Tests
             Assert.Equal(5, notAdministrator.GetProperty("result").GetInt32());
             Assert.Equal(0, undone.GetProperty("result").GetInt32());
             Assert.Equal(0L, Convert.ToInt64(await server.ExecuteScalarAsync($"select FileState from DmsFile where FileId = {fileId}")));
+        }
+
+        [Fact]
+        public async Task FileCheckedOutByAnotherUserIsNotMovedUntilCheckedIn()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string other = await server.SignInNewUserAsync();
+            int locked = await UploadAsync(token, "locked");
+            (string, string)[] move = { ("files", locked + "," + await UploadAsync(token, "free")), ("destFolderId", "1") };
+            await WebCoreAsync(other, "CheckOutFile", $"fileId={locked}");
+
+            JsonElement refused = await server.WebCoreAsync("WebClient", "MoveFolderFiles", token, move);
+            await WebCoreAsync(other, "CheckInFile", $"fileId={locked}&remark=done");
+            JsonElement moved = await server.WebCoreAsync("WebClient", "MoveFolderFiles", token, move);
+
+            Assert.Equal(4, refused.GetProperty("result").GetInt32());
+            Assert.Equal(16, refused.GetProperty("FileState").GetInt32());
+            Assert.Equal(0, moved.GetProperty("result").GetInt32());
         }
 
         [Fact]

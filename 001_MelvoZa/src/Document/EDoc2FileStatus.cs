@@ -11,7 +11,7 @@ namespace MelvoZa.Document
         /// <summary>
         /// A user has checked the file out (its current operator): only that user changes its versions.
         /// </summary>
-        CheckedOut = 2,
+        CheckedOut = (int)EDoc2File.FileStatus.StatusCheckout,
 
         /// <summary>
         /// In the isolation area after a scan engine did not pass it (hidden from its folder until restored).

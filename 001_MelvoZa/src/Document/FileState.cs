@@ -11,7 +11,7 @@ namespace MelvoZa.Document
         /// <summary>
         /// Locked: checked out by a user (EDoc2FileStatus.CheckedOut).
         /// </summary>
-        Lock = 2,
+        Lock = (int)EDoc2FileStatus.CheckedOut,
         FILE_STATE_RECYCLE = 4,
         FILE_STATE_CAPTURE_DRAFT = 5,
 
