@@ -141,6 +141,26 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FilesReleasedFromTheirAuditAreNoLongerCheckedOut()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string owner = await server.SignInNewUserAsync();
+            int first = await UploadAsync(token, "first"), second = await UploadAsync(token, "second");
+            await WebCoreAsync(owner, "CheckOutFile", $"fileId={first}");
+            await WebCoreAsync(owner, "CheckOutFile", $"fileId={second}");
+
+            await server.WebCoreAsync("AdminAllAuditFilesManager", "ChangeAuditFile", token, ("fileIds", $"{first},{second}"));
+            JsonElement undone = await WebCoreAsync(owner, "UndoCheckedOut", $"fileId={first}");
+            JsonElement takenByAnother = await WebCoreAsync(token, "CheckOutFile", $"fileId={second}");
+            JsonElement notHis = await WebCoreAsync(owner, "UndoCheckedOut", $"fileId={second}");
+
+            Assert.Equal(0, undone.GetProperty("result").GetInt32());
+            Assert.Equal("admin", takenByAnother.GetProperty("file").GetProperty("currentOperator").GetString());
+            Assert.Equal(708, notHis.GetProperty("result").GetInt32());
+            Assert.Equal(0L, Convert.ToInt64(await server.ExecuteScalarAsync($"select FileState from DmsFile where FileId = {first}")));
+        }
+
+        [Fact]
         public async Task VersionMadeForTheClientIsCompletedByItsCheckIn()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

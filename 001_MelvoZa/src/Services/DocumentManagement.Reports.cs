@@ -116,7 +116,8 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Gives the file to the operator who holds it in its audit; operator 0 (and no name) takes it out of the audit.
+        /// Gives the file to the operator who holds it in its audit; operator 0 (and no name) takes it out of the audit
+        /// and ends its check-out.
         /// </summary>
         public int UpdateWfFileInfo(string token, int fileId, int currentOperatorId, string currentOperatorName)
         {
@@ -128,6 +129,10 @@ namespace MelvoZa.Services
             }
             file.FileCurrentOperatorId = currentOperatorId;
             file.FileCurrentOperatorName = currentOperatorName;
+            if (currentOperatorId == 0 && file.FileState == (int)EDoc2FileStatus.CheckedOut)
+            {
+                file.FileState = (int)EDoc2FileStatus.Normal;
+            }
             _instance.DataProviderManager.DmsFileDataProvider.Update(file);
             return result;
         }
