@@ -126,14 +126,7 @@ namespace MelvoZa.Tests
         public async Task UsersOfADepartmentWithoutAPositionAreExportedAndNoQueryIsRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            string name = "Export" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            int department = (await server.WebCoreAsync("OrgnizationManager", "InsertDepartment", token, ("ParentDeptId", "1"), ("name", name), ("level", "0")))
-                .GetProperty("department").GetProperty("id").GetInt32();
-            foreach (string account in new[] { name + "a", name + "b" })
-            {
-                await server.WebCoreAsync("OrgnizationManager", "InsertUser", token, ("departmentId", department.ToString()), ("loginName", account), ("userRealName", account), ("folderMaxSize", "0"));
-            }
-            string departmentId = (string)await server.ExecuteScalarAsync("SELECT ID FROM DepartmentModel WHERE IdentityId = " + department);
+            (string name, string departmentId) = await DepartmentWithUsersAsync(token, "Export", "a", "b");
 
             ISheet exported = await DownloadSheetAsync(token, "ExportUsers?json=" + Uri.EscapeDataString("{\"orgId\":\"" + departmentId + "\",\"orgType\":2}"));
 
@@ -173,16 +166,9 @@ namespace MelvoZa.Tests
         public async Task LoginReportOfADepartmentSplitsWhoSignedInThatDayFromWhoDidNot()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            string name = "Login" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            int department = (await server.WebCoreAsync("OrgnizationManager", "InsertDepartment", token, ("ParentDeptId", "1"), ("name", name), ("level", "0")))
-                .GetProperty("department").GetProperty("id").GetInt32();
-            foreach (string account in new[] { name + "in", name + "out" })
-            {
-                await server.WebCoreAsync("OrgnizationManager", "InsertUser", token, ("departmentId", department.ToString()), ("loginName", account), ("userRealName", account), ("folderMaxSize", "0"));
-            }
+            (string name, string departmentId) = await DepartmentWithUsersAsync(token, "Login", "in", "out");
             await server.ExecuteAsync($"UPDATE UserModel SET Password = UPPER(MD5('Other@2026')) WHERE Account = '{name}in'");
             await server.SignInAsync(name + "in", "Other@2026");
-            string departmentId = (string)await server.ExecuteScalarAsync("SELECT ID FROM DepartmentModel WHERE IdentityId = " + department);
             string today = DateTime.Now.ToString("yyyy-MM-dd");
             string Report(int status) => $"ExportLogin?begTime={today}&endTime={today}&type=1&istype={status}&DepartmentIds={departmentId}";
 
@@ -194,6 +180,22 @@ namespace MelvoZa.Tests
             Assert.StartsWith(today, signedIn.GetRow(1).GetCell(4).StringCellValue);
             Assert.Equal(1, notSignedIn.LastRowNum);
             Assert.Equal(name + "out", notSignedIn.GetRow(1).GetCell(0).StringCellValue);
+        }
+
+        /// <summary>
+        /// A new department under the top one, named with the prefix, holding a user made by InsertUser for each suffix (account:
+        /// the department's name and the suffix); answers that name and the department's id.
+        /// </summary>
+        private async Task<(string Name, string Id)> DepartmentWithUsersAsync(string token, string prefix, params string[] suffixes)
+        {
+            string name = prefix + Guid.NewGuid().ToString("N").Substring(0, 6);
+            int department = (await server.WebCoreAsync("OrgnizationManager", "InsertDepartment", token, ("ParentDeptId", "1"), ("name", name), ("level", "0")))
+                .GetProperty("department").GetProperty("id").GetInt32();
+            foreach (string suffix in suffixes)
+            {
+                await server.WebCoreAsync("OrgnizationManager", "InsertUser", token, ("departmentId", department.ToString()), ("loginName", name + suffix), ("userRealName", name + suffix), ("folderMaxSize", "0"));
+            }
+            return (name, (string)await server.ExecuteScalarAsync("SELECT ID FROM DepartmentModel WHERE IdentityId = " + department));
         }
 
         private async Task<string> UploadSheetAsync(string token, params string[][] rows)

@@ -123,6 +123,28 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FilesReleasedFromTheirAuditAreNoLongerCheckedOut()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string owner = await server.SignInNewUserAsync();
+            int first = await UploadAsync(token, "first"), second = await UploadAsync(token, "second");
+            foreach (int fileId in new[] { first, second })
+            {
+                await WebCoreAsync(owner, "CheckOutFile", $"fileId={fileId}");
+            }
+
+            await server.WebCoreAsync("AdminAllAuditFilesManager", "ChangeAuditFile", token, ("fileIds", $"{first},{second}"));
+            JsonElement undone = await WebCoreAsync(owner, "UndoCheckedOut", $"fileId={first}");
+            JsonElement takenByAnother = await WebCoreAsync(token, "CheckOutFile", $"fileId={second}");
+            JsonElement notHis = await WebCoreAsync(owner, "UndoCheckedOut", $"fileId={second}");
+
+            Assert.Equal(0, undone.GetProperty("result").GetInt32());
+            Assert.Equal(0L, Convert.ToInt64(await server.ExecuteScalarAsync($"select FileState from DmsFile where FileId = {first}")));
+            Assert.Equal("admin", takenByAnother.GetProperty("file").GetProperty("currentOperator").GetString());
+            Assert.Equal(708, notHis.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
         public async Task FileCheckedOutByAnotherUserIsNotMovedUntilCheckedIn()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -138,26 +160,7 @@ namespace MelvoZa.Tests
             Assert.Equal(4, refused.GetProperty("result").GetInt32());
             Assert.Equal(16, refused.GetProperty("FileState").GetInt32());
             Assert.Equal(0, moved.GetProperty("result").GetInt32());
-        }
-
-        [Fact]
-        public async Task FilesReleasedFromTheirAuditAreNoLongerCheckedOut()
-        {
-            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            string owner = await server.SignInNewUserAsync();
-            int first = await UploadAsync(token, "first"), second = await UploadAsync(token, "second");
-            await WebCoreAsync(owner, "CheckOutFile", $"fileId={first}");
-            await WebCoreAsync(owner, "CheckOutFile", $"fileId={second}");
-
-            await server.WebCoreAsync("AdminAllAuditFilesManager", "ChangeAuditFile", token, ("fileIds", $"{first},{second}"));
-            JsonElement undone = await WebCoreAsync(owner, "UndoCheckedOut", $"fileId={first}");
-            JsonElement takenByAnother = await WebCoreAsync(token, "CheckOutFile", $"fileId={second}");
-            JsonElement notHis = await WebCoreAsync(owner, "UndoCheckedOut", $"fileId={second}");
-
-            Assert.Equal(0, undone.GetProperty("result").GetInt32());
-            Assert.Equal("admin", takenByAnother.GetProperty("file").GetProperty("currentOperator").GetString());
-            Assert.Equal(708, notHis.GetProperty("result").GetInt32());
-            Assert.Equal(0L, Convert.ToInt64(await server.ExecuteScalarAsync($"select FileState from DmsFile where FileId = {first}")));
+            Assert.Equal(1L, Convert.ToInt64(await server.ExecuteScalarAsync($"select ParentFolderId from DmsFile where FileId = {locked}")));
         }
 
         [Fact]
