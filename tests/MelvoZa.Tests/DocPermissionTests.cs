@@ -373,6 +373,8 @@ namespace MelvoZa.Tests
 
             await SetAsync(admin, folderId, 1, userId, 1, Read, "");
             Assert.Equal((0, 0, 1, 0), await reads());
+            (int othersFolder, _) = await FolderWithFileAsync(admin);
+            Assert.Equal(5, (await server.WebCoreAsync("WebClient", "CopyFolderFiles", user, ("files", fileId.ToString()), ("destFolderId", othersFolder.ToString()))).GetProperty("result").GetInt32());
         }
 
         private async Task<int> PersonalFolderAsync(string token)

@@ -249,7 +249,7 @@ namespace MelvoZa.Services
                 result = CheckPermission(user, (int)DocPermMask.DeleteFolder, folders, files);
                 if (result == (int)EDocErrorCode.Success && target != null)
                 {
-                    result = CheckPermission(user, (folders.Count > 0 ? CreateFolderPermission : 0) | (files.Count > 0 ? (int)DocPermMask.UpdateFolder : 0), new[] { target }, new DmsFileDataEntity[0]);
+                    result = CheckTargetPermission(user, target, folders.Count > 0, files.Count > 0);
                 }
             }
             return result == (int)EDocErrorCode.Success ? MoveFolders(folderIds, fileIds, targetFolderId, user.IdentityId, user.Name) : result;
@@ -263,8 +263,17 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Copies the folders (with their subfolders) and the files into the target folder; refuses a target and names as
-        /// MoveAsync does, and a user without the download permission on the folders and files (DS_AccessDenyed).
+        /// The permission a user needs on the folder that folders (create-folder) and files (UpdateFolder) come into.
+        /// </summary>
+        private int CheckTargetPermission(UserInfo user, DmsFolderDataEntity target, bool folders, bool files)
+        {
+            return CheckPermission(user, (folders ? CreateFolderPermission : 0) | (files ? (int)DocPermMask.UpdateFolder : 0), new[] { target }, new DmsFileDataEntity[0]);
+        }
+
+        /// <summary>
+        /// Copies the folders (with their subfolders) and the files into the target folder; refuses a target, names and
+        /// a user without the permissions on the target as MoveAsync does, and a user without the download permission
+        /// on the folders and files (DS_AccessDenyed).
         /// </summary>
         public int CopyAsync(string token, int[] folderIds, int[] fileIds, int targetFolderId, bool copyMetadata, bool copyPermission, bool copyCustomEvents, int shareId, out string taskId)
         {
@@ -281,6 +290,10 @@ namespace MelvoZa.Services
             if (result == (int)EDocErrorCode.Success)
             {
                 result = CheckPermission(user, (int)DocPermMask.DownloadFile, folders, (fileIds ?? new int[0]).Select(GetFileEntity).Where(f => f != null));
+            }
+            if (result == (int)EDocErrorCode.Success)
+            {
+                result = CheckTargetPermission(user, target, folders.Count > 0, fileIds != null && fileIds.Length > 0);
             }
             if (result != (int)EDocErrorCode.Success)
             {
