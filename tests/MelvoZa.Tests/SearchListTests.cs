@@ -75,6 +75,31 @@ namespace MelvoZa.Tests
             Assert.False(none.TryGetProperty("docListInfo", out _));
         }
 
+        [Fact]
+        public async Task TheSearchAndTheSuggestionsNameOnlyTheFilesTheUserMayRead()
+        {
+            string other = await server.SignInNewUserAsync();
+            string reader = await server.SignInNewUserAsync();
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = (await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", "1"), ("name", "Closed " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            string word = "r" + Guid.NewGuid().ToString("N");
+            await server.UploadAsync(admin, folderId, word + ".txt", Encoding.UTF8.GetBytes("x"));
+            int readerId = Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT UserIdentityId FROM SignedInUserModel WHERE Token = '{reader}'"));
+            await server.WebCoreAsync("WebClient", "SetPermission", admin, ("folderId", folderId.ToString()), ("permTemplate", "0"), ("permission", $"1,{readerId},1,1,0,0,,,,0,0,0\n"));
+
+            foreach ((string token, int count) in new[] { (other, 0), (reader, 1) })
+            {
+                JsonElement found = await server.WebCoreAsync("WebClient", "GetMapSearchResultList", token, ("mnId", "1"), ("docViewId", "0"), ("searchXml", "filename:" + word), ("searchType", "File"));
+                Assert.Equal(count, found.GetProperty("endNum").GetInt32());
+                Assert.Equal(count, found.GetProperty("docListInfo").GetProperty("FilesInfo").GetArrayLength());
+                foreach (string fun in new[] { "GetHotWordsList", "GetHotWordsList2" })
+                {
+                    JsonElement suggested = await server.WebCoreAsync("WebClient", fun, token, ("keyword", word), ("type", "0"), ("curFolderId", "1"));
+                    Assert.Equal(count == 0 ? "" : word + ".txt", suggested.GetProperty("suggest").GetString());
+                }
+            }
+        }
+
         private Task<JsonElement> SearchAsync(string token, string query, string startNum)
         {
             return server.WebCoreAsync("WebClient", "GetMapSearchResultList2", token, ("mnId", "1"), ("docViewId", "0"), ("startNum", startNum),

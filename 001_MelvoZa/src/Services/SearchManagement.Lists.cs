@@ -25,26 +25,26 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// The hits from startNum (from 0) on, at most pageSize of them (without one: as many as the query's size or
+        /// The hits that the user may read from startNum (from 0) on, at most pageSize of them (without one: as many as the query's size or
         /// the search server's default), and how many the query finds (endNum);
         /// searchType "Folder" searches the folders, anything else the files. settings are added to the list's.
         /// </summary>
         public int FileSearch(string token, string searchString, string searchType, string argsXml, int docViewId, ref long endNum, ref IDocListInfo docListInfo, Dictionary<string, object> settings, int pageSize, int startNum)
         {
-            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo _);
+            int result = _instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user);
             if (result != (int)EDocErrorCode.Success)
             {
                 return result;
             }
             bool folders = string.Equals(searchType, "Folder", StringComparison.OrdinalIgnoreCase);
-            JObject body = QueryBody(searchString);
+            JObject body = Readable(user.IdentityId, QueryBody(searchString), searchType, f => true);
             body["from"] = Math.Max(startNum, 0);
             if (pageSize > 0)
             {
                 body["size"] = pageSize;
             }
             IList<JObject> hits = ESClientProvider.GetESSearchClient().SearchByJson(folders ? "folder" : "file", body.ToString(), out endNum);
-            List<int> ids = hits.Select(h => (int)(folders ? h["folderid"] : h["fileid"])).ToList();
+            List<int> ids = hits.Select(h => (int)(folders ? h["folderid"] : h["fileid"])).Where(id => folders || MayRead(user.IdentityId, id)).ToList();
             result = _instance.DocumentManagement.GetSearchList(folders ? ids : new List<int>(), folders ? new List<int>() : ids, out docListInfo);
             docListInfo.Settings["docViewId"] = docViewId;
             docListInfo.Settings["totalCount"] = endNum;
@@ -62,19 +62,18 @@ namespace MelvoZa.Services
         public string BuildQueryByPermTree(int userId, int topFolderId, string query, string searchType)
         {
             _instance.DocumentManagement.GetFolderById(topFolderId, out IEDoc2Folder top);
-            var folderIds = new JArray();
-            if (top != null)
-            {
-                string below = top.FolderPath + "\\";
-                foreach (var folder in _instance.DataProviderManager.DmsFolderDataProvider.Query(f => !f.IsDeleted).Where(f => f.FolderId == topFolderId || f.FolderPath.StartsWith(below)))
-                {
-                    if ((_instance.PermModule.DocPermCalculator.CalculateFolderPerm(folder.FolderId, folder.FolderPath, folder.FolderCreateOperator, userId) & 1) != 0)
-                    {
-                        folderIds.Add(folder.FolderId);
-                    }
-                }
-            }
-            JObject body = QueryBody(query);
+            string below = top?.FolderPath + "\\";
+            return Readable(userId, QueryBody(query), searchType, f => top != null && (f.FolderId == topFolderId || f.FolderPath.StartsWith(below))).ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        /// <summary>
+        /// The search body restricted to the files (for searchType "Folder": the folders) of the folders that inTree takes
+        /// and on which the user holds the read bit.
+        /// </summary>
+        private JObject Readable(int userId, JObject body, string searchType, Func<MelvoZa.Data.DataEntities.DmsFolderDataEntity, bool> inTree)
+        {
+            var folderIds = new JArray(_instance.DataProviderManager.DmsFolderDataProvider.Query(f => !f.IsDeleted).Where(inTree)
+                .Where(folder => (_instance.PermModule.DocPermCalculator.CalculateFolderPerm(folder.FolderId, folder.FolderPath, folder.FolderCreateOperator, userId) & 1) != 0).Select(f => f.FolderId));
             string field = string.Equals(searchType, "Folder", StringComparison.OrdinalIgnoreCase) ? "folderid" : "parentfolderid";
             body["query"] = new JObject
             {
@@ -84,7 +83,17 @@ namespace MelvoZa.Services
                     ["filter"] = new JObject { ["terms"] = new JObject { [field] = folderIds } }
                 }
             };
-            return body.ToString(Newtonsoft.Json.Formatting.None);
+            return body;
+        }
+
+        /// <summary>
+        /// Whether the user holds the read bit on the file (its own permissions and security level included).
+        /// </summary>
+        private bool MayRead(int userId, int fileId)
+        {
+            int permission = 0;
+            _instance.DocumentManagement.GetFileUserPermission(userId, fileId, ref permission);
+            return (permission & 1) != 0;
         }
 
         /// <summary>
@@ -98,23 +107,23 @@ namespace MelvoZa.Services
 
         /// <summary>
         /// Up to ten names ("filename", "foldername") or tags ("filetag") of the files or folders below the folder that
-        /// hold the keyword, for a signed-in user.
+        /// hold the keyword and that the signed-in user may read.
         /// </summary>
         public List<string> GetSuggestSearch(string token, string field, string keyword, int folderId)
         {
-            if (_instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo _) != (int)EDocErrorCode.Success)
+            if (_instance.OrgnizationManagement.GetCurrentUserInfo(token, out UserInfo user) != (int)EDocErrorCode.Success)
             {
                 return new List<string>();
             }
             bool folders = field == "foldername";
             string term = System.Text.RegularExpressions.Regex.Replace(keyword.ToLowerInvariant(), @"[+\-=&|><!(){}\[\]^""~:\\/\s*?]", @"\$0");
-            var body = new JObject
+            var body = Readable(user.IdentityId, new JObject
             {
                 ["size"] = 10,
                 ["query"] = new JObject { ["query_string"] = new JObject { ["query"] = $"{field}:*{term}* AND {(folders ? "folderpath" : "filepath")}:({folderId})", ["default_operator"] = "AND" } }
-            };
+            }, folders ? "Folder" : "File", f => true);
             return ESClientProvider.GetESSearchClient().SearchByJson(folders ? "folder" : "file", body.ToString(), out _)
-                .Select(h => (string)h[field]).Where(v => !string.IsNullOrEmpty(v)).Distinct().ToList();
+                .Where(h => folders || MayRead(user.IdentityId, (int)h["fileid"])).Select(h => (string)h[field]).Where(v => !string.IsNullOrEmpty(v)).Distinct().ToList();
         }
 
         /// <summary>

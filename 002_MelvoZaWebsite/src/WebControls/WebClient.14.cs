@@ -612,12 +612,10 @@ namespace MelvoZa.Website.WebControls
                                 },
                                 size = totalCount + 8
                             });
-                            if (searchLocation == "enterprise")
-                            {
-                                string token = GetTokenByCondition();
-                                int curUserId = WebsiteUtility.Instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(token);
-                                reqString = WebsiteUtility.Instance.SearchManagement.BuildQueryByPermTree(curUserId, WebsiteUtility.Instance.TopPublicFolderId, reqString, "File");
-                            }
+                            // What the user may read: in the company's folders, or else below the current folder, where the query looks.
+                            string token = GetTokenByCondition();
+                            int curUserId = WebsiteUtility.Instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(token);
+                            reqString = WebsiteUtility.Instance.SearchManagement.BuildQueryByPermTree(curUserId, searchLocation == "enterprise" ? WebsiteUtility.Instance.TopPublicFolderId : int.Parse(curFolderId), reqString, queryPath == "folder" ? "Folder" : "File");
                             List<string> wordsList = null;
                             IList<DocSuggest> docSuggestResult = new List<DocSuggest>();
                             switch (type)
