@@ -10,8 +10,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// H1: uploaded files are indexed with the text of a text file, created folders with their record, and the
-    /// folder search finds them.
+    /// H1: uploaded files are indexed with the text of a text file, created folders with their record (and their name
+    /// for the suggestions), and the folder search and the suggestions find them.
     /// </summary>
     [Collection("server")]
     public class SearchTests
@@ -56,6 +56,23 @@ namespace MelvoZa.Tests
 
             JsonElement before = await FolderSearchAsync(token, parent, new DateTime(2000, 1, 1), new DateTime(2001, 1, 1));
             Assert.Equal(0, before.GetProperty("totalCount").GetInt32());
+        }
+
+        [Fact]
+        public async Task TheFolderNameSuggestionsNameTheFoldersBelowTheCurrentOne()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int parent = await CreateFolderAsync(token, 1, "Suggest " + Guid.NewGuid().ToString("N"));
+            string word = "f" + Guid.NewGuid().ToString("N");
+            await CreateFolderAsync(token, parent, word + " plans");
+            await CreateFolderAsync(token, parent, word + " budget");
+
+            JsonElement found = await PostAsync(("module", "WebClient"), ("fun", "GetHotWordsList"), ("token", token), ("keyword", word), ("type", "4"), ("curFolderId", parent.ToString()));
+            Assert.Equal(new[] { word + " budget", word + " plans" }, found.GetProperty("suggest").GetString().Split('|').OrderBy(n => n, StringComparer.Ordinal));
+
+            JsonElement any = await PostAsync(("module", "WebClient"), ("fun", "GetHotWordsList"), ("token", token), ("keyword", "*"), ("type", "4"), ("curFolderId", parent.ToString()));
+            Assert.Equal(0, any.GetProperty("result").GetInt32());
+            Assert.False(any.TryGetProperty("suggest", out _));
         }
 
         private async Task<JsonElement> FolderSearchAsync(string token, int parent, DateTime start, DateTime end)

@@ -26,11 +26,13 @@ namespace MelvoZa.Services
         internal static readonly string[] TextExtensions = { ".txt", ".text", ".log", ".csv", ".md", ".xml", ".json", ".htm", ".html" };
 
         /// <summary>
-        /// Indexes the folder (its record) and keeps its index state; Unsuccessful when the search server doesn't take it.
+        /// Indexes the folder (its record, with its name as the suggestions read it) and keeps its index state; Unsuccessful when the search server doesn't take it.
         /// </summary>
         public int IndexFolder(IEDoc2Folder folder)
         {
-            int result = Index("folder", folder, f => f.FolderId.ToString());
+            FolderData data = Newtonsoft.Json.Linq.JObject.FromObject(folder).ToObject<FolderData>();
+            data.Suggest = folder.FolderName;
+            int result = Index("folder", data, f => f.FolderId.ToString());
             SetIndexState(_instance, FolderObject, folder.FolderId, result == (int)EDocErrorCode.Success ? EFileIndexState.Normal : EFileIndexState.Failed, "folder");
             return result;
         }
