@@ -117,12 +117,12 @@ namespace MelvoZa.Services
             }
             bool folders = field == "foldername";
             string term = System.Text.RegularExpressions.Regex.Replace(keyword.ToLowerInvariant(), @"[+\-=&|><!(){}\[\]^""~:\\/\s*?]", @"\$0");
-            var body = Readable(user.IdentityId, new JObject
+            var body = new JObject
             {
                 ["size"] = 10,
                 ["query"] = new JObject { ["query_string"] = new JObject { ["query"] = $"{field}:*{term}* AND {(folders ? "folderpath" : "filepath")}:({folderId})", ["default_operator"] = "AND" } }
-            }, folders ? "Folder" : "File", f => true);
-            return ESClientProvider.GetESSearchClient().SearchByJson(folders ? "folder" : "file", body.ToString(), out _)
+            };
+            return ESClientProvider.GetESSearchClient().SearchByJson(folders ? "folder" : "file", BuildQueryByPermTree(user.IdentityId, folderId, body.ToString(), folders ? "Folder" : "File"), out _)
                 .Where(h => folders || MayRead(user.IdentityId, (int)h["fileid"])).Select(h => (string)h[field]).Where(v => !string.IsNullOrEmpty(v)).Distinct().ToList();
         }
 
