@@ -125,12 +125,12 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
-        public async Task ReportCountsTheFilesOfEachType()
+        public async Task ReportCountsTheFilesOfEachTypeAndShowsAFilesValues()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            (string typeId, int partyId, _) = await CreateContractTypeAsync(token);
+            (string typeId, int partyId, int amountId) = await CreateContractTypeAsync(token);
             int fileId = await UploadAsync(token);
-            await SetValuesAsync(token, fileId, typeId, "{\"" + partyId + "\":\"ACME\"}");
+            await SetValuesAsync(token, fileId, typeId, "{\"" + partyId + "\":\"ACME\",\"" + amountId + "\":\"12.5\"}");
 
             JsonElement report = await CallAsync(token, "GetFldMetaTypesAndValues", "RptMetaData");
             JsonElement count = report.GetProperty("MataDataTimeFplder").EnumerateArray().Single(t => t.GetProperty("MetaType").GetString() == typeId);
@@ -139,6 +139,16 @@ namespace MelvoZa.Tests
             JsonElement row = report.GetProperty("Matadataallinfo").EnumerateArray().Single(r => r.GetProperty("metaType").GetString() == typeId);
             Assert.Equal(fileId, row.GetProperty("folderId").GetInt32());
             Assert.False(row.GetProperty("IsFolder").GetBoolean());
+
+            for (int call = 0; call < 2; call++)
+            {
+                JsonElement detail = await CallAsync(token, "GetSingleFileFolderMetaData", "RptMetaData", ("folderId", fileId.ToString()), ("IsFolder", "false"));
+                JsonElement type = Assert.Single(detail.GetProperty("resultModel").EnumerateArray());
+                Assert.StartsWith("Contract", type.GetProperty("TypeName").GetString());
+                Dictionary<string, string> values = type.GetProperty("AttrList").EnumerateArray().ToDictionary(a => a.GetProperty("AttrName").GetString(), a => a.GetProperty("AttrValue").GetString());
+                Assert.Equal(new Dictionary<string, string> { { "Party", "ACME" }, { "Amount", "12.5" } }, values);
+            }
+            Assert.Equal(0, (await CallAsync(token, "GetSingleFileFolderMetaData", "RptMetaData", ("folderId", "999999"), ("IsFolder", "false"))).GetProperty("totalCount").GetInt32());
         }
 
         [Fact]

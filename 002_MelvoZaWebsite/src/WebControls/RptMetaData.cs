@@ -208,7 +208,7 @@ namespace MelvoZa.Website.WebControls
             if (isfolder)
                 WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderMetaTypesAndValues(folderId, 4, ref iOstypeAndValueList, false, ref isPrevInherit2);
             else
-                WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderMetaTypesAndValues(folderId, 4, ref iOstypeAndValueList, false, ref isPrevInherit2);
+                WebsiteUtility.Instance.EDoc2FileManagement.GetMetaTypesAndValues(folderId, ref iOstypeAndValueList);
 
 
 
@@ -242,8 +242,6 @@ namespace MelvoZa.Website.WebControls
 
                 allinfolist.ForEach(x => x.SetAttrNameListByAttrNameList(x.AttrList.Select(y => y.AttrName).ToList()).ToList());
             }
-
-            GetMetaType = null;
 
             result["resultModel"] = allinfolist;
             result["totalCount"] = allinfolist.Count();
