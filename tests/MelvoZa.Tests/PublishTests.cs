@@ -63,6 +63,25 @@ namespace MelvoZa.Tests
             Assert.Equal("renamed", own.GetProperty("filePublish").GetProperty("publishName").GetString());
         }
 
+        [Fact]
+        public async Task AnUnknownOrCancelledCodeIsAnsweredUnsuccessful()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int first = (await server.UploadAsync(token, 1, "pub" + Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("a"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            int second = (await server.UploadAsync(token, 1, "pub" + Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("b"))).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            string code = (await CreateFilePublishAsync(token, first + "," + second)).GetProperty("code").GetString();
+            JsonElement published = await server.WebCoreAsync("PublishManager", "GetFilePublish", "", ("code", code));
+            Assert.Equal(0, published.GetProperty("result").GetInt32());
+            Assert.Equal("files", published.GetProperty("filePublish").GetProperty("publishName").GetString());
+
+            Assert.Equal(0, (await server.WebCoreAsync("PublishManager", "CancelPublish", token, ("fileCodeList", code))).GetProperty("result").GetInt32());
+            foreach (string gone in new[] { code, "A" + Guid.NewGuid().ToString("N") })
+            {
+                Assert.Equal("{\"result\":1}", (await server.WebCoreAsync("PublishManager", "GetFilePublish", "", ("code", gone))).GetRawText());
+                Assert.Equal("{\"result\":1}", (await server.WebCoreAsync("PublishManager", "GetPublishInfoByCode", "", ("code", gone))).GetRawText());
+            }
+        }
+
         private Task<JsonElement> CreateFilePublishAsync(string token, string fileIds)
         {
             return server.WebCoreAsync("PublishManager", "CreateFilePublish", token, ("fileIdList", fileIds), ("endTime", DateTime.Now.AddDays(1).ToString("yyyy-MM-dd")), ("outpublishName", "files"),

@@ -176,7 +176,7 @@ namespace MelvoZa.Services
         {
             DmsPublishDataEntity found = PublishOf(code);
             publish = found == null ? null : ToFilePublish(found);
-            return (int)EDocErrorCode.Success;
+            return found == null ? (int)EDocErrorCode.Unsuccessful : (int)EDocErrorCode.Success;
         }
 
         public int GetFilePublishByCode(string code, out IEDoc2FilePublish publish)

@@ -916,7 +916,12 @@ namespace MelvoZa.Website.WebControls
             if (!string.IsNullOrEmpty(code))
             {
                 IEDoc2FilePublish filePublish;
-                WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(code, out filePublish);
+                var ar = WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(code, out filePublish);
+                if (ar != 0)
+                {
+                    result["result"] = ar;
+                    return;
+                }
                 if (filePublish != null)
                 {
                     if (filePublish.PublishAuthType == 2)
