@@ -248,6 +248,25 @@ namespace MelvoZa.Tests
             Assert.Equal(7, (await WebCoreAsync(token, "ImportSyncManager", "AddImportSyncPlan", ("sourceDirId", "1"), ("targetDirId", "1"), ("jsonImportSyncPlan", "{\"SourcePath\":\"/no/such/folder\",\"TargetFolderId\":" + folderId + "}"))).GetProperty("result").GetInt32());
         }
 
+        [Fact]
+        public async Task ImportPlansAreListedThoughTheRegionHasNoSharedFolder()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string plan = "{\"PlanName\":\"{0}\",\"SourcePath\":" + JsonSerializer.Serialize(Path.GetTempPath()) + ",\"TargetFolderId\":1}";
+            string[] names = { "list " + Guid.NewGuid().ToString("N"), "list " + Guid.NewGuid().ToString("N") };
+            foreach (string name in names)
+            {
+                Assert.Equal(0, (await WebCoreAsync(token, "ImportSyncManager", "AddImportSyncPlan", ("sourceDirId", "1"), ("targetDirId", "1"), ("jsonImportSyncPlan", plan.Replace("{0}", name)))).GetProperty("result").GetInt32());
+            }
+            Assert.Equal(5003, (await WebCoreAsync(token, "ImportSyncManager", "AddImportSyncPlan", ("sourceDirId", "0"), ("targetDirId", "1"), ("jsonImportSyncPlan", plan.Replace("{0}", "no source")))).GetProperty("result").GetInt32());
+
+            JsonElement list = await WebCoreAsync(token, "ImportSyncManager", "GetAllImportSyncPlan");
+            Assert.Equal(0, list.GetProperty("result").GetInt32());
+            JsonElement[] listed = list.GetProperty("plans").EnumerateArray().Where(p => p.GetProperty("PlanName").GetString().StartsWith("list ")).ToArray();
+            Assert.Equal(names, listed.Select(p => p.GetProperty("PlanName").GetString()));
+            Assert.All(listed, p => Assert.Equal(0, p.GetProperty("PlanSyncFilesCount").GetInt32()));
+        }
+
         private async Task<int> UploadAsync(string token, string folderId, string fileName)
         {
             var content = new MultipartFormDataContent

@@ -116,7 +116,7 @@ namespace MelvoZa.Website.WebControls
                         {
                             item.TargetServerName = region.RegionName;
                         }
-                        sourceDirId = storageList.Where(a => a.FileStorageType == FileStorageType.FDFSDisk && a.StorageType == RegionStorageType.SharedFolder).FirstOrDefault().StorageId;
+                        sourceDirId = storageList.Where(a => a.FileStorageType == FileStorageType.FDFSDisk && a.StorageType == RegionStorageType.SharedFolder).FirstOrDefault()?.StorageId ?? sourceDirId;
                         var totalCount = WebsiteUtility.Instance.ImportSyncManagement.GetLogCountByPlanId(item.PlanId, sourceDirId);
                         item.SyncSuccessCount = totalCount.Item1;
                         item.PlanSyncFilesCount = totalCount.Item1 + totalCount.Item2;
