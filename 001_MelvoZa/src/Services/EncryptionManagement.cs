@@ -21,8 +21,8 @@ namespace MelvoZa.Services
         }
 
         /// <summary>
-        /// Whether a download of the file must be encrypted: never, as no encryption engine is installed on this
-        /// server (see EncryptedEngine).
+        /// Whether a download of the file must be encrypted: never, as no engine that encrypts downloads is installed
+        /// on this server (the DRM engine of EncryptedEngine packs only the files sent out encrypted).
         /// </summary>
         public int GetCurrentEncryptHeadSizeByFileInfo(int fileVerId, int fileId, string fileName, out bool isNeedEncryped, bool checkEncrypt)
         {
