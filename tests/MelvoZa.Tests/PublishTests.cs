@@ -10,7 +10,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I4: publishing a folder or files (PublishManager); the publish code opens the content without sign-in.
+    /// I4: publishing a folder or files (PublishManager); the publish code opens the content without sign-in; a file
+    /// sent out encrypted (/Publish/Index) is packed by the DRM encryption engine, here its stand-in.
     /// </summary>
     [Collection("server")]
     public class PublishTests
@@ -61,6 +62,30 @@ namespace MelvoZa.Tests
             Assert.Equal(0, (await ChangeAsync(token, code, "renamed")).GetProperty("result").GetInt32());
             JsonElement own = await server.WebCoreAsync("PublishManager", "GetFilePublish", token, ("fileId", second.ToString()));
             Assert.Equal("renamed", own.GetProperty("filePublish").GetProperty("publishName").GetString());
+        }
+
+        [Fact]
+        public async Task FilesSentOutEncryptedArePackagedByTheDrmEngineAndAMissingFileAnswersNothing()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            foreach (string limit in new[] { "", "&isOpenLimit=true&openLimit=3" })
+            {
+                string name = "drm" + Guid.NewGuid().ToString("N") + ".txt";
+                byte[] content = Encoding.UTF8.GetBytes("secret " + name);
+                int fileId = (await server.UploadAsync(token, 1, name, content)).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+                JsonElement sent = JsonDocument.Parse(await server.Client.GetStringAsync($"/Publish/Index?fileIdList={fileId}&password=p1{limit}&token={token}")).RootElement;
+                Assert.Equal(0, sent.GetProperty("result").GetInt32());
+                string[] data = sent.GetProperty("data").GetString().Split('^');
+                Assert.Equal(name, data[1]);
+
+                string package = System.IO.Path.Combine(server.DrmFolder, data[0].Split('/').Last());
+                Assert.Equal(content, System.IO.File.ReadAllBytes(System.IO.Path.Combine(package, name)));
+                JsonElement fields = JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(package, "package.json"))).RootElement.GetProperty("fields");
+                Assert.Equal("p1", fields.GetProperty("package.credential.password")[0].GetString());
+                Assert.Equal(limit == "" ? "package.accessControl.permission=1" : "package.accessControl.openLimit=3",
+                    fields.EnumerateObject().Where(f => f.Name.StartsWith("package.accessControl")).Select(f => f.Name + "=" + f.Value[0].GetString()).Single());
+            }
+            Assert.Equal("{}", await server.Client.GetStringAsync($"/Publish/Index?fileIdList=99999999&password=p1&token={token}"));
         }
 
         private Task<JsonElement> CreateFilePublishAsync(string token, string fileIds)

@@ -43,6 +43,11 @@ namespace MelvoZa.Tests
         public string PushFolder { get; private set; }
 
         /// <summary>
+        /// The folder where the DRM encryption engine stand-in (127.0.0.1:18793) keeps the packages it makes.
+        /// </summary>
+        public string DrmFolder { get; private set; }
+
+        /// <summary>
         /// The server's storage root: file content under "files", the shared storage under "shared".
         /// </summary>
         public string StorageFolder { get; private set; }
@@ -98,6 +103,7 @@ namespace MelvoZa.Tests
                 { "PolicyApiUrl", "http://127.0.0.1:18785/notify" },
                 { "GeTuiUrl", "http://127.0.0.1:18791" },
                 { "TransportUrl", "http://127.0.0.1:16261" },
+                { "EncryptInfo__Uri", "http://127.0.0.1:18793" },
                 { "StorageRoot", StorageFolder },
             }, serverOutput);
             Start("dotnet", Path.Combine(Root, "stubs", "Converter", "bin", configuration, "net10.0", "ConverterStandin.dll"), work, new Dictionary<string, string>
@@ -110,6 +116,9 @@ namespace MelvoZa.Tests
             PushFolder = Path.Combine(work, "push");
             Start("dotnet", Path.Combine(Root, "stubs", "GeTui", "bin", configuration, "net10.0", "GeTuiStandin.dll") + " --urls http://127.0.0.1:18791",
                 work, new Dictionary<string, string> { { "DataPath", PushFolder } }, null);
+            DrmFolder = Path.Combine(work, "drm");
+            Start("dotnet", Path.Combine(Root, "stubs", "Drm", "bin", configuration, "net10.0", "DrmStandin.dll") + " --urls http://127.0.0.1:18793",
+                work, new Dictionary<string, string> { { "DataPath", DrmFolder } }, null);
 
             Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(300) };
             DateTime deadline = DateTime.Now.AddMinutes(4);
