@@ -73,7 +73,7 @@ namespace MelvoZa.Core.Services.VirtualLibrary
 
         /// <summary>
         /// The provider moves the subtree first. After that the source row itself gets its new
-        /// parent, a Path under the target, and a ModifyName that does not clash with its new
+        /// parent, a Path under the target, and a Name that does not clash with its new
         /// siblings.
         /// </summary>
         public void BulkMove(VirtualLibraryInfo source, VirtualLibraryInfo target, string operatorId, string operatorName)
@@ -84,8 +84,9 @@ namespace MelvoZa.Core.Services.VirtualLibrary
             enitity.ParentId = target.ID;
             enitity.Path = target.Path + "\\" + source.ID.ToString();
             enitity.ModifyCreateId = operatorId;
-            // The result goes into ModifyName, and Name keeps its old value.
-            enitity.ModifyName = GetCopyFolderName(target.ID, source.ID, enitity.Name);
+            // The result goes into Name, and ModifyName records the operator.
+            enitity.Name = GetCopyFolderName(target.ID, source.ID, enitity.Name);
+            enitity.ModifyName = operatorName;
             enitity.ModifyTime = DateTime.Now;
             Instance.DataProviderManager.VirtualLibraryDataProvider.UpdateByPrimaryKeys(enitity, source.ID);
         }
