@@ -43,10 +43,11 @@ namespace MelvoZa.Search
             {
                 List<string> highlightList = new List<string>() { highlight };
                 optParams.Add("hl", highlightList);
-                // flList is filled from highlightFieldList but never added to optParams, so hl.fl
-                // is not sent. A null highlightFieldList still throws here.
+                // flList is filled from highlightFieldList and sent as hl.fl. A null
+                // highlightFieldList still throws here.
                 List<string> flList = new List<string>();
                 flList.AddRange(highlightFieldList);
+                optParams.Add("hl.fl", flList);
                 // Despite its name, this list holds the opening highlight tag, not a fragment
                 // size.
                 List<string> fragsizeList = new List<string>() { "<span class=\"Highlighter\">" };
