@@ -120,6 +120,8 @@ namespace MelvoZa.Services
             {
                 // Any exception from the delete is swallowed and reported as 1; success returns 0.
                 _instance.DataProviderManager.DmsFileDecryptDataProvider.DeleteByPrimaryKeys(FileVerId);
+                //清除解密缓存
+                fileDecryptCache.Remove(string.Format("{0}_decrypt", FileVerId));
                 result = 0;
             }
             catch (Exception)
@@ -149,6 +151,14 @@ namespace MelvoZa.Services
                 dic.Add(propName, fileVerIds);
 
                 _instance.DataProviderManager.DmsFileDecryptDataProvider.DeleteByHQLInWhere(dic);
+                //清除解密缓存
+                if (fileVerIds != null)
+                {
+                    foreach (int fileVerId in fileVerIds)
+                    {
+                        fileDecryptCache.Remove(string.Format("{0}_decrypt", fileVerId));
+                    }
+                }
                 result = 0;
             }
             catch (Exception)
