@@ -47,10 +47,10 @@ namespace MelvoZa.Services
             // Rebinds expr2 to expr1's parameters through an Invoke node, so both halves share one
             // lambda parameter. Some LINQ providers cannot translate Invoke.
             var invokedExpr = Expression.Invoke(expr2, expr1.Parameters.Cast<Expression>());
-            // Expression.And is the non-short-circuit bitwise AND, so both sides are always
-            // evaluated.
+            // Expression.AndAlso is the short-circuit logical AND, so the right side is only
+            // evaluated when the left side is true.
             return Expression.Lambda<Func<T, bool>>
-                  (Expression.And(expr1.Body, invokedExpr), expr1.Parameters);
+                  (Expression.AndAlso(expr1.Body, invokedExpr), expr1.Parameters);
         }
     }
 }
