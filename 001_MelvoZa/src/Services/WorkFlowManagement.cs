@@ -350,7 +350,7 @@ namespace MelvoZa.Services
                             catch (Exception ex)
                             {
                                 LogManager.Error("WorkFlowManagement.IsoToReleaseWorkFlow_Override", ex.Message + "\n" + ex.StackTrace);
-                                return Instance.Success;
+                                throw;
                             }
                             finally
                             {
@@ -391,7 +391,7 @@ namespace MelvoZa.Services
                         }
 
                         result = UpdateFileFieldInfoToNewIsoFile(newFile, rfile.FileCipherText);
-                        CopyFileMetadata(token, newFile.FileId, rfile.FileLastVerId, newFile.FileId,newFile.FileLastVerId);
+                        CopyFileMetadata(token, rfile.FileId, rfile.FileLastVerId, newFile.FileId,newFile.FileLastVerId);
                         if (result != Instance.Success)
                         {
                             return result;
@@ -539,7 +539,7 @@ namespace MelvoZa.Services
                     catch (Exception ex)
                     {
                         LogManager.Error("WorkFlowManagement.UpdateFileInfoWorkFlow", ex.Message + "\n" + ex.StackTrace);
-                        return Instance.Success;
+                        throw;
                     }
                     finally
                     {
