@@ -37,11 +37,16 @@ namespace MelvoZa.Website.Core
                 dataStream .Close ();
 
 
-                System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)newRequest.GetResponse();
+                using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)newRequest.GetResponse())
+                {
 
 
                 System.Text.Encoding encode = System.Text.Encoding.GetEncoding("UTF-8");
-                return new System.IO.StreamReader(response.GetResponseStream(), encode).ReadToEnd();
+                using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream(), encode))
+                {
+                    return reader.ReadToEnd();
+                }
+                }
               
             }
             catch (Exception ex)
@@ -58,7 +63,7 @@ namespace MelvoZa.Website.Core
         /// <returns></returns>
         public static string ConvertDateTimeInt(DateTime time)
         {
-            DateTime utcTime = DateTime.Now;
+            DateTime utcTime = time;
              
                 utcTime = utcTime.ToUniversalTime();
             
