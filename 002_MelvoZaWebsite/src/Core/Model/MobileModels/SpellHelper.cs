@@ -442,7 +442,7 @@ namespace MelvoZa.Website.Core.Model.MobileModels
             dtnSpellList.Add(-10260, "zui");
             dtnSpellList.Add(-10256, "zun");
             dtnSpellList.Add(-10254, "zuo");
-            dtnSpellList.Add(-10247, "zz");
+            dtnSpellList.Add(-10247, "zuo");
 
             #endregion
 
