@@ -449,6 +449,7 @@ namespace MelvoZa.Website.Core.OnlineEditing
                 case "zh": default: lang = "zh-cn"; break;
             }
 
+            canEdit = isEncrypt ? false : canEdit;//加密的文档禁止编辑
             //使用加密数据处理api验证令牌的有效性并且授权下载文件内容
             string dataParams = ConvertUtils.Encrypt(
                 Newtonsoft.Json.JsonConvert.SerializeObject(CreateOOSExtendInfo(token, regionInfo, fileInfo, fileVerId, isHistoryVer, shareCode, publishCode, canPreview, canEdit, canPrint)),
@@ -679,16 +680,16 @@ namespace MelvoZa.Website.Core.OnlineEditing
         {
             MemoryStream memoryStream = new MemoryStream(Encoding.Default.GetBytes(content));
             response.StatusCode = statusCode;
-            response.Body = memoryStream;
             response.ContentType = contentType;
             response.ContentLength = memoryStream.Length;
+            memoryStream.CopyToAsync(response.Body).GetAwaiter().GetResult();
         }
 
         public void SetResponseInfo(string content, HttpResponse response)
         {
             MemoryStream memoryStream = new MemoryStream(Encoding.Default.GetBytes(content));
-            response.Body = memoryStream;
             response.ContentLength = memoryStream.Length;
+            memoryStream.CopyToAsync(response.Body).GetAwaiter().GetResult();
         }
 
         public void SetLockMismatch(HttpResponse response, string existingLock = null, string reason = null)
