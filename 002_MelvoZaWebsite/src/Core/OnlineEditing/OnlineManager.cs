@@ -378,7 +378,7 @@ namespace MelvoZa.Website.Core.OnlineEditing
                         WebsiteUtility.Instance.DocumentManagement.GetFolderById(filePublish.Publish_DocId, out folder);
                         if (folder != null)
                         {
-                            exist = filePath.StartsWith(folder.FolderPath);
+                            exist = (filePath + "\\").StartsWith(folder.FolderPath.TrimEnd('\\') + "\\");
                             permission = filePublish.Publish_Permission;
                         }
                     }
