@@ -253,6 +253,8 @@ namespace MelvoZa.Website.Core.OnlineEditing
                     Name = WebsiteUtility.UserHostAddress,
                 };
             }
+            //加密文档不能提供编辑功能
+            canEdit = isEncrypt ? false : canEdit;
             //创建加密扩展参数
             string dataParams = ConvertUtils.Encrypt(JsonConvert.SerializeObject(CreatePermExtendInfo(token, regionInfo, fileInfo, fileVerId, isHistoryVer, shareCode, publishCode, canPreview, canEdit, canPrint)), EDoc2ApiConst.PreviewEncryptKey);
             dataParams = Convert.ToBase64String(Encoding.Default.GetBytes(dataParams));
