@@ -149,8 +149,7 @@ namespace MelvoZa.Website.Core.OperationShunt
             {
                 var docResult = oper.CreateDocInfo(out availableSizes);
                 // Add throws if the caller already put availableSizes in the dictionary; the catch
-                // adds it too, so an exception thrown after this line makes the catch's Add fail
-                // as well.
+                // sets it by key, so an exception thrown after this line overwrites the value.
                 returnValue.Add("availableSizes", availableSizes);
                 //建立返回给web控件的请求结果
                 var createDocResult = docResult.CreateDocResult;
@@ -228,7 +227,7 @@ namespace MelvoZa.Website.Core.OperationShunt
             }
             catch (Exception ex)
             {
-                returnValue.Add("availableSizes", availableSizes);
+                returnValue["availableSizes"] = availableSizes;
                 // Volume quota, file-count quota and duplicate-name errors are matched by their
                 // numeric code in the exception message and reported with the full request; all
                 // other errors only say whether this was an update.
