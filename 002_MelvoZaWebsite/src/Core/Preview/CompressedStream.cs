@@ -193,7 +193,11 @@ namespace MelvoZa.Website.Core.Preview
                         var buffer_ = new byte[readLen];
                         //因为是两次读完成，所以需要调整位移
                         _stream.Seek(blockList[i].Start, SeekOrigin.Begin);
-                        _stream.Read(buffer_, 0, (int)readLen);
+                        int got = 0, n;
+                        while (got < readLen && (n = _stream.Read(buffer_, got, (int)readLen - got)) > 0)
+                        {
+                            got += n;
+                        }
                         stream.Write(buffer_, 0, (int)readLen);
                         _downCount++;
                     }
