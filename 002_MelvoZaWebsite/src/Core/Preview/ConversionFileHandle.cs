@@ -235,11 +235,11 @@ namespace MelvoZa.Website.Core.Preview
                             if (str.Length>1)
                             {
                                 var exceptQueries = str[1].Split("&").Select(q => q.Split("=").FirstOrDefault());
-                                tmatch = match + "&" + tconvney.Where(q => !ExtraParamsReslover.Exclude.Contains(q.Key)).Where(q => !exceptQueries.Contains(q.Key)).Select(q => System.Web.HttpUtility.UrlEncode(q.Key) + "=" + q.Value).Aggregate((pre, cur) => pre + "&" + cur);
+                                tmatch = match + "&" + string.Join("&", tconvney.Where(q => !ExtraParamsReslover.Exclude.Contains(q.Key)).Where(q => !exceptQueries.Contains(q.Key)).Select(q => System.Web.HttpUtility.UrlEncode(q.Key) + "=" + q.Value));
                             }
                             else
                             {
-                                tmatch = match + "?" + tconvney.Where(q => !ExtraParamsReslover.Exclude.Contains(q.Key)).Select(q => System.Web.HttpUtility.UrlEncode(q.Key) + "=" + q.Value).Aggregate((pre, cur) => pre + "&" + cur);
+                                tmatch = match + "?" + string.Join("&", tconvney.Where(q => !ExtraParamsReslover.Exclude.Contains(q.Key)).Select(q => System.Web.HttpUtility.UrlEncode(q.Key) + "=" + q.Value));
                             }
                             
                             txt = txt.Replace("\"" + match + "\"","\""+tmatch+"\"");
