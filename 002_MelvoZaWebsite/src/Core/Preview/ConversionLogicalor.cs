@@ -285,10 +285,10 @@ namespace MelvoZa.Website.Core.Preview
 
             // Plugins, PDF.js, text viewers and listed extensions open the source file directly,
             // so no conversion record is queued for them.
-            if (this.currentPreviewConverter.IsPlugin ||
+            if (this.currentPreviewConverter != null && (this.currentPreviewConverter.IsPlugin ||
                 this.currentPreviewConverter.Type == "PdfJsConverter" ||
                 this.currentPreviewConverter.Type == "TextConverter" ||
-                ("," + paramInfo.NotConvertExtNames + ",").IndexOf("," + this.PreviewContext.EDoc2FileVer.File_VerExtName + ",", StringComparison.OrdinalIgnoreCase) >= 0)
+                ("," + paramInfo.NotConvertExtNames + ",").IndexOf("," + this.PreviewContext.EDoc2FileVer.File_VerExtName + ",", StringComparison.OrdinalIgnoreCase) >= 0))
             {
                 paramInfo.IsNotConvert = true;
             }
@@ -463,13 +463,13 @@ namespace MelvoZa.Website.Core.Preview
                             {
                                 converter = GetConverterByConversionType(paramInfo.BrowserPlatform, this.conversion.ConversionType, false);
                             }
-                            // This throws if the record's conversion type matches no configured
-                            // converter at all, since converter is not checked for null here.
-                            if (!converter.IsPlugin) //插件预览时不指定转换器
+                            // If the record's conversion type matches no configured converter at
+                            // all, no controller is chosen and the error page is shown.
+                            if (converter != null && !converter.IsPlugin) //插件预览时不指定转换器
                             {
                                 this.currentPreviewConverter = converter;
                             }
-                            strController = this.currentPreviewConverter != null ? this.currentPreviewConverter.PreviewCtrlUri : string.Empty;
+                            strController = converter != null && this.currentPreviewConverter != null ? this.currentPreviewConverter.PreviewCtrlUri : string.Empty;
                         }
                         else
                         {
@@ -607,7 +607,7 @@ namespace MelvoZa.Website.Core.Preview
                         {
                             this.NextLogicalor = new ImageLogicalor();
                         }
-                        else if (this.conversion.ConversionState == (int)PreviewConversionStates.FileConverting || this.conversion.ConversionState == (int)PreviewConversionStates.WaittingPreview || this.conversion.ConversionState == (int)PreviewConversionStates.ConversionFailed)
+                        else if (this.conversion != null && (this.conversion.ConversionState == (int)PreviewConversionStates.FileConverting || this.conversion.ConversionState == (int)PreviewConversionStates.WaittingPreview || this.conversion.ConversionState == (int)PreviewConversionStates.ConversionFailed))
                         {
                             strController = "preview/controllers/status/waittingpreview";
                             previewResult.data.controller = strController;
