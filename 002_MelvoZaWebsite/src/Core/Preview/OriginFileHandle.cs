@@ -66,7 +66,7 @@ namespace MelvoZa.Website.Core.Preview
 
             EDoc2FileStorageInfo fileStorageInfo = RegionApi.GetFileStorageInfo(FileVer.File_VerId, RegionConfig.CurrentRegion.RegionId);
             // An empty stored file returns an empty stream without touching storage.
-            if (fileStorageInfo.FileSize <= 0)
+            if (fileStorageInfo != null && fileStorageInfo.FileSize <= 0)
             {
                 fileStream = new MemoryStream();
                 return ToResult(fileStream);
@@ -110,6 +110,8 @@ namespace MelvoZa.Website.Core.Preview
                             });
                         }
                     }
+                    if (fileStream != null)
+                    {
                     // A page is 150 lines. Page 3 skips lines 1 to 300 and returns lines 301 to
                     // 450. Page 1 or lower skips nothing.
                     int pageIndex = this.PageIndex, pageNum = 150;
@@ -138,6 +140,7 @@ namespace MelvoZa.Website.Core.Preview
                     // The page is re-encoded with Encoding.Default, whatever encoding the source
                     // file used.
                     fileStream = new MemoryStream(Encoding.Default.GetBytes(data.ToString()));
+                    }
                 }
             }
             // Empty ids are filled from the version so later filtering sees real values.
@@ -230,7 +233,9 @@ namespace MelvoZa.Website.Core.Preview
                 int c = sr.Read();
                 if (c == -1)
                     return rt.Length > 0 ? rt.ToString() : null;
-                if (c > 127) // > 0x7F 包括了中文以及一些特殊字符范围的UFT-8编码处理
+                if (c > 0x7FF) // > 0x7FF 中文等字符在 UTF-8 中占 3 个字节
+                    len += 3;
+                else if (c > 127) // > 0x7F 包括了中文以及一些特殊字符范围的UFT-8编码处理
                     len += 2; // utf-8 中文通常由 2 - 3 个字节表示
                 else
                     len += 1;
