@@ -90,11 +90,11 @@ namespace MelvoZa.Website.Core.Preview
             {
                 result = Encoding.UTF8;
             }
-            else if (bt[0] == 0xFE && bt[1] == 0xFF && bt[2] == 0x00)
+            else if (bt[0] == 0xFE && bt[1] == 0xFF)
             {
                 result = Encoding.BigEndianUnicode;
             }
-            else if (bt[0] == 0xFF && bt[1] == 0xFE && bt[2] == 0x41)
+            else if (bt[0] == 0xFF && bt[1] == 0xFE)
             {
                 result = Encoding.Unicode;
             }
@@ -153,11 +153,11 @@ namespace MelvoZa.Website.Core.Preview
                     }
                 }
             }
-            // If the data ends in the middle of a multibyte sequence, this throws instead of
-            // returning false. One such case is a file cut off after E4 B8.
+            // If the data ends in the middle of a multibyte sequence, this returns false.
+            // One such case is a file cut off after E4 B8.
             if (charByteCounter > 1)
             {
-                throw new Exception("非预期的byte格式");
+                return false;
             }
             return true;
         }
