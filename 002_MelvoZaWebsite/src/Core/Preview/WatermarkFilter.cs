@@ -540,7 +540,7 @@ namespace MelvoZa.Website.Core.Preview
 
             // isFileVer is true when an older version is being viewed. In that case version fields
             // are used in place of file fields.
-            bool isFileVer = file.FileLastVerId != fileVer.File_VerId;
+            bool isFileVer = fileVer != null && file.FileLastVerId != fileVer.File_VerId;
             text = text.Replace("/basic{FileName}", isFileVer ? fileVer.File_VerName : file.FileName);
             //替换文件编号
             text = text.Replace("/basic{FileVerCode}", file.FileCurCode);
@@ -614,7 +614,7 @@ namespace MelvoZa.Website.Core.Preview
                     {
                         OrginText = text,
                         FileId = file.FileId,
-                        FileVerId = fileVer.File_VerId,
+                        FileVerId = fileVer != null ? fileVer.File_VerId : file.FileLastVerId,
                         ExtraParams = FilterContext.Queries
                     });
 
@@ -705,26 +705,37 @@ namespace MelvoZa.Website.Core.Preview
                 {
                     return sp;
                 }
-                // faDownload is used even after it has been logged as null. In that case the
-                // NullReferenceException ends up in the catch, which returns null.
+                // When faDownload is null, it is logged and null is returned before any file is created.
                 FAInput input = new FAInput(_eDoc2File.FileLastVerId, FileStorageType.Download, rule, _eDoc2File.FileName);
                 IFileAgent faDownload = RegionApi.CreateFileAgent();
                 if (faDownload == null)
                 {
                     LogManager.Error("waterMarkFA为空", "PrimaryUrl:" + RegionConfig.PrimaryUrl);
+                    return null;
                 }
 
-                // FileMode.Create happens before the download. A failed download leaves a partial
-                // file behind, and a later request will reuse that file.
-                using (FileStream fileToSend = new FileStream(sp, FileMode.Create))
+                // FileMode.Create happens before the download. A failed download removes the
+                // partial file so that a later request downloads it again.
+                try
                 {
-                    var result = faDownload.DownloadFileAsync(_token, RegionConfig.CurrentRegion.RegionId, input, fileToSend).Result;
-                    if (!result.IsSuccess)
+                    using (FileStream fileToSend = new FileStream(sp, FileMode.Create))
                     {
-                        var msg = $"Reason={result.Reason},nResult={result.EDoc2ErrorCode}";
-                        LogManager.Error("watermarkSavePicError:", $"msg:{msg}");
-                        throw new Exception(msg);
+                        var result = faDownload.DownloadFileAsync(_token, RegionConfig.CurrentRegion.RegionId, input, fileToSend).Result;
+                        if (!result.IsSuccess)
+                        {
+                            var msg = $"Reason={result.Reason},nResult={result.EDoc2ErrorCode}";
+                            LogManager.Error("watermarkSavePicError:", $"msg:{msg}");
+                            throw new Exception(msg);
+                        }
                     }
+                }
+                catch
+                {
+                    if (File.Exists(sp))
+                    {
+                        File.Delete(sp);
+                    }
+                    throw;
                 }
 
                 return sp;
