@@ -177,12 +177,16 @@ namespace MelvoZa.Website.Core.RegionDocOperation
                     {
                         permission = out_IEDoc2FilePublish.Publish_Permission;
                     }
+                    else
+                    {
+                        throw new Exception(((int)DMSErrors.NoOperPerssion).ToString());
+                    }
                     maxUserId = out_IEDoc2FilePublish.UserId;
                     var publisFolderId = out_IEDoc2FilePublish.FolderId;
                     var filePath = file.FilePath;
                     IEDoc2Folder pubfolder;
                     WebsiteUtility.Instance.DocumentManagement.GetFolderById(out_IEDoc2FilePublish.FolderId, out pubfolder);
-                    if (!filePath.StartsWith(pubfolder.FolderPath))
+                    if (!(filePath + "\\").StartsWith(pubfolder.FolderPath.TrimEnd('\\') + "\\"))
                     {
                         throw new Exception(((int)DMSErrors.NoOperPerssion).ToString());
                     }
@@ -195,6 +199,10 @@ namespace MelvoZa.Website.Core.RegionDocOperation
                     if (out_IEDoc2FilePublish != null)
                     {
                         permission = out_IEDoc2FilePublish.Publish_Permission;
+                    }
+                    else
+                    {
+                        throw new Exception(((int)DMSErrors.NoOperPerssion).ToString());
                     }
                     maxUserId = out_IEDoc2FilePublish.UserId;
                 }
