@@ -78,7 +78,7 @@ namespace MelvoZa.Website.Core
                 var fileName = url.Replace(urlBase, "");
                 string contentType;
                 this._contentTypeProvider.TryGetContentType(fileName, out contentType);
-                string ext = fileName.Split(".")[1];
+                string ext = Path.GetExtension(fileName).TrimStart('.');
 
                 var rootPath = context.Request.Query[rootVarKey];
                 if (string.IsNullOrEmpty(rootPath)) return;
@@ -108,7 +108,7 @@ namespace MelvoZa.Website.Core
                 Stream readStream = null;
 
 
-                if (!ResourceStorageCache.ContainsKey(id))
+                if (!ResourceStorageCache.ContainsKey(id) || !EDoc2Instance.SharedStorageProvider.ExistsLocalFile(id))
                 {
                     if (!EDoc2Instance.SharedStorageProvider.ExistsLocalFile(id))
                     {
