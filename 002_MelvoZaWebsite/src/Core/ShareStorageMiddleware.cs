@@ -58,7 +58,7 @@ namespace MelvoZa.Website.Core
             var fileUrl = context.Request.Path.ToString();
             fileUrl = WebUtility.UrlDecode(fileUrl);
             //验证是否请求的是存储中的文件
-            if (Urls.Any(u => fileUrl.StartsWith(u)))
+            if (Urls.Any(u => fileUrl.StartsWith(u)) && !fileUrl.Split('/', '\\').Contains(".."))
             {
                 if (fileUrl.StartsWith('/'))
                 {
@@ -81,7 +81,8 @@ namespace MelvoZa.Website.Core
                     context.Request.Path = localPath;
                 }
 
-                if (!ShareStorageCache.ContainsKey(fileUrl))
+                var cacheKey = timestamp.HasValue ? fileUrl + "?timestamp=" + timestamp.Value : fileUrl;
+                if (!ShareStorageCache.ContainsKey(cacheKey))
                 {
                     if (!EDoc2Instance.SharedStorageProvider.ExistsLocalFile(fileUrl, timestamp))
                     {
@@ -90,13 +91,13 @@ namespace MelvoZa.Website.Core
                         {
                             if (stream != null)
                             {
-                                ShareStorageCache.Add(fileUrl, true);
+                                ShareStorageCache.Add(cacheKey, true);
                             }
                         }
                     }
                     else
                     {
-                        ShareStorageCache.Add(fileUrl, true);
+                        ShareStorageCache.Add(cacheKey, true);
                     }
                 }
 
