@@ -21,10 +21,10 @@ namespace MelvoZa.Website.Core
     public class TempFileUtils
     {
         /// <summary>
-        /// Shared by every method below; each one reassigns it from the edit type before use, so
-        /// concurrent requests for different edit types can overwrite each other's directory
-        /// between the assignment and the file lookups.
+        /// Per-thread; every method below reassigns it from the edit type before use, so
+        /// concurrent requests on other threads do not see each other's directory.
         /// </summary>
+        [ThreadStatic]
         private static string FileVerTempDirPath = Path.Combine(AppContext.BaseDirectory, "wwwroot", "external", "edit");
 
         #region 工具方法（判断临时文件之前验证）
@@ -645,6 +645,7 @@ namespace MelvoZa.Website.Core
                 if (!result.IsSuccess)
                 {
                     LogManager.Info($"UpdateFileBlockByTempFile error tempFilePath={tempFilePath}");
+                    return EDoc2WebCode.DS_Unknown;
                 }
             }
 
