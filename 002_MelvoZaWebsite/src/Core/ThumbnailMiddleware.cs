@@ -87,7 +87,7 @@ namespace MelvoZa.Website.Core
             #endregion
 
             var file = RegionApi.GetFileById(iFileId);
-            if (file.FileId == 0)
+            if (file != null && file.FileId == 0)
                 file.FileId = iFileId;
             int result = 0;
 
@@ -176,7 +176,9 @@ namespace MelvoZa.Website.Core
                     {
                         context.Response.Clear();
                         context.Response.ContentType = "application/jpg";
-                        byte[] bytes = BitmapToBytes(new Bitmap(tempFileImage));
+                        byte[] bytes;
+                        using (var cachedImage = new Bitmap(tempFileImage))
+                            bytes = BitmapToBytes(cachedImage);
                         context.Response.Body.Write(bytes, 0, bytes.Length);
                         context.Response.Body.Flush();
                         return;
@@ -215,7 +217,9 @@ namespace MelvoZa.Website.Core
 
                 return;
             }
-            byte[] bitmap = BitmapToBytes(new Bitmap(tempFileImage));
+            byte[] bitmap;
+            using (var thumbImage = new Bitmap(tempFileImage))
+                bitmap = BitmapToBytes(thumbImage);
             context.Response.Body.Write(bitmap, 0, bitmap.Length);
             context.Response.Body.Flush();
 
