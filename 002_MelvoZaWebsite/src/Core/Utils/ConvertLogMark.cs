@@ -258,23 +258,24 @@ namespace MelvoZa.Website.Core.Utils
                             var logTypes = new List<string>();
 
                             var objName = logType == "405" ? "文件夹名由" : "文件名由";
+                            var logTypePrefix = logTypeContent;
                             if (IsRename)
                             {
                                 // An empty old value is shown as a literal pair of quotes so the
                                 // change still reads "from something to something".
-                                logTypeContent += objName + (js["OldName"].ToString()=="" ? "\"\"": js["OldName"].ToString()) + "变更为" + js["ObjectName"].ToString();
+                                logTypeContent = objName + (js["OldName"].ToString()=="" ? "\"\"": js["OldName"].ToString()) + "变更为" + js["ObjectName"].ToString();
                                 logTypes.Add(logTypeContent);
                             }
                             
                             if (IsUpdateRemark)
                             {
-                                logTypeContent += "备注由" + (js["OldRemark"].ToString() == "" ? "\"\"" : js["OldRemark"].ToString()) + "变更为" + js["Remark"].ToString();
+                                logTypeContent = "备注由" + (js["OldRemark"].ToString() == "" ? "\"\"" : js["OldRemark"].ToString()) + "变更为" + js["Remark"].ToString();
                                 logTypes.Add(logTypeContent);
                             }
                             
                             if (IsUpdateCode)
                             {
-                                logTypeContent += "编号由" + (js["OldCode"].ToString() == "" ? "\"\"" : js["OldCode"].ToString()) + "变更为" + js["FileCode"].ToString();
+                                logTypeContent = "编号由" + (js["OldCode"].ToString() == "" ? "\"\"" : js["OldCode"].ToString()) + "变更为" + js["FileCode"].ToString();
                                 logTypes.Add(logTypeContent);
                             }
                             
@@ -309,7 +310,7 @@ namespace MelvoZa.Website.Core.Utils
                                     }
                                 }
 
-                                logTypeContent += "密级由" + (oldSecLevelText==null?"\"\"": oldSecLevelText) + "变更为" + newSecLevelText;
+                                logTypeContent = "密级由" + (oldSecLevelText==null?"\"\"": oldSecLevelText) + "变更为" + newSecLevelText;
                                 logTypes.Add(logTypeContent);
                             }
 
@@ -317,7 +318,7 @@ namespace MelvoZa.Website.Core.Utils
                             // what it held before, such as the client-type prefix.
                             if (logTypes.Count > 0)
                             {
-                                logTypeContent = string.Join(',', logTypes);
+                                logTypeContent = logTypePrefix + string.Join(',', logTypes);
                             }
                             
                             break;
