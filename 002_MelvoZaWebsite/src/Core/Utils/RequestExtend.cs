@@ -58,9 +58,9 @@ namespace MelvoZa.Website.Core.Utils
         }
 
         /// <summary>
-        /// Each match is a run of ( ) = &amp; | * ! together with one character on either side, so
-        /// that neighbouring character is removed as well; for example, "ab(cd" becomes "ad".
+        /// Each match is a run of ( ) = &amp; | * ! only, so neighbouring characters are
+        /// kept; for example, "ab(cd" becomes "abcd".
         /// </summary>
-        private static readonly string LDAPPattern = ".[()=&|*!]+.";
+        private static readonly string LDAPPattern = "[()=&|*!]+";
     }
 }
