@@ -302,7 +302,7 @@ namespace MelvoZa.Website.Download.Downloader
                             thread.Start(new StateWrapper()
                             {
                                 Permission = requiredPermission,
-                                Queries = Current.Request.Query.ToDictionary(s => s.Key, s => s.Value.ToString()),
+                                Queries = Current?.Request.Query.ToDictionary(s => s.Key, s => s.Value.ToString()) ?? new Dictionary<string, string>(),
 
                             });
                         }
@@ -317,7 +317,7 @@ namespace MelvoZa.Website.Download.Downloader
                         // whatever Async says. This method returns 0 straight away, and progress
                         // is read from the cache.
                         // The query string is copied before the thread starts, as for the files' archive.
-                        var queries = Current.Request.Query.ToDictionary(s => s.Key, s => s.Value.ToString());
+                        var queries = Current?.Request.Query.ToDictionary(s => s.Key, s => s.Value.ToString()) ?? new Dictionary<string, string>();
                         downLoadCheckResult.DownloadDocInfos.ForEach(docInfo => docInfo.Queries = queries);
                         var thread = new Thread(perm => { WriteMultiFileAndFolder(perm); })
                         {
@@ -461,6 +461,11 @@ namespace MelvoZa.Website.Download.Downloader
                 // Only a run that still reads "Ziping" is marked Complete. WriteData sets the
                 // shared status to "Error" on a failed file, so a partial archive is never
                 // published under the hash for reuse.
+                if (nResult != 0 && ZipStatus.Status == "Ziping")
+                {
+                    ZipStatus.Status = "Error";
+                    ZipStatus.Ex = "ErrorCode" + nResult;
+                }
                 if (ZipStatus.Status == "Ziping")
                 {
                     ZipStatus.Status = "Complete";
@@ -573,6 +578,11 @@ namespace MelvoZa.Website.Download.Downloader
                     s.Close();
                 }
 
+                if (nResult != 0 && ZipStatus.Status == "Ziping")
+                {
+                    ZipStatus.Status = "Error";
+                    ZipStatus.Ex = "ErrorCode" + nResult;
+                }
                 if (ZipStatus.Status == "Ziping")
                 {
                     ZipStatus.Status = "Complete";
@@ -622,17 +632,23 @@ namespace MelvoZa.Website.Download.Downloader
         /// <returns></returns>
         protected virtual bool DealWriteMultiFileHash(List<DownloadDocInfo> docInfos, int requiredPermission, int fileVerId, out string hash)
         {
-            // The hash input is the FileVerIds concatenated with no separator, so versions 12 and
-            // 345 give "12345". Item order changes the string and so changes the hash.
+            // The hash input is the FileVerIds each followed by a comma, so versions 12 and
+            // 345 give "12,345,". Item order changes the string and so changes the hash.
             hash = string.Empty;
             var sb = new StringBuilder("");
             foreach (var item in docInfos)
             {
                 var fileVerId_str = item.FileVerId.ToString();
-                sb.Append(fileVerId_str);
+                sb.Append(fileVerId_str).Append(',');
                 // This adds each file's size to the running total as a side effect of the hash
                 // check.
                 AllfileTotalSize += item.FileSize;
+            }
+            // A watermarked archive belongs to its own request, so it is neither reused nor
+            // recorded under a shared key.
+            if (!NotWatermark)
+            {
+                return false;
             }
             hash = WebsiteUtility.GetHash(sb.ToString());
             // A cached entry alone is not enough for reuse, because the cleanup timer may already
@@ -819,9 +835,14 @@ namespace MelvoZa.Website.Download.Downloader
                         entry.IsUnicodeText = true;
                         s.PutNextEntry(entry);
 
-                        // In the folder variant the result of each file is not checked, so every
-                        // file is attempted whatever happened to earlier ones.
-                        await WriteOneFile(file, s);
+                        // In the folder variant every file is attempted whatever happened to
+                        // earlier ones; a failed one marks the archive Error.
+                        int nResult = await WriteOneFile(file, s);
+                        if (nResult != 0 && ZipStatus.Status == "Ziping")
+                        {
+                            ZipStatus.Status = "Error";
+                            ZipStatus.Ex = "ErrorCode" + nResult;
+                        }
                         CurrentDownLoadSize += file.FileSize;
                         ZipStatus.CurrentPosition = CurrentDownLoadSize;
                         Cache.Add(ZipGuid, ZipStatus, new ExpirationCacheDependency(TimeSpan.FromHours(CacheTime)));
@@ -915,11 +936,11 @@ namespace MelvoZa.Website.Download.Downloader
             foreach (var folderInfo in DownLoadCheckResult.DownloadFolderInfos)
             {
                 var folderId = folderInfo.FolderId;
-                sb.Append(folderId);
+                sb.Append(folderId).Append(';');
             }
             foreach (var docInfo in DownLoadCheckResult.DownloadDocInfos)
             {
-                sb.Append(docInfo.FileVerId);
+                sb.Append(docInfo.FileVerId).Append(',');
             }
         }
 
@@ -930,6 +951,12 @@ namespace MelvoZa.Website.Download.Downloader
         /// <returns></returns>
         private bool DealWriteMultiFolderAndFileHash(out string hash)
         {
+            hash = string.Empty;
+            // A watermarked archive belongs to its own request, as for the files' archive.
+            if (!NotWatermark)
+            {
+                return false;
+            }
             StringBuilder sb;
             GetFolderAndFileIdStrting(out sb);
             // Folder ids come first and file versions after, so the same folders and files in the
