@@ -298,7 +298,10 @@ namespace MelvoZa.Website.Model.MobileModels
             {
                 IEDoc2Folder folder = null;
                 WebsiteUtility.Instance.DocumentManagement.GetFolderById(file.ParentFolderId, out folder);
-                model.ParentFolderName = folder.FolderName;
+                if (folder != null)
+                {
+                    model.ParentFolderName = folder.FolderName;
+                }
             }
 
             model.SecurityLevelId = file.SecurityLevelId;
