@@ -28,8 +28,8 @@ namespace MelvoZa.Website.Utils
                 foreach(Dictionary<String,Object> dd in (IList<Dictionary<string, object>>)data)
                 {
                     System.Data.DataRow dr= dt.NewRow();
-                    // Columns are taken only from the first dictionary, so a wanted key that first
-                    // appears in a later row has no column and assigning it throws.
+                    // Columns are taken from the first dictionary; a wanted key that first
+                    // appears in a later row gets its column when it is met.
                     if(i == 0)
                     {
                         foreach (String k in dd.Keys)
@@ -44,6 +44,10 @@ namespace MelvoZa.Website.Utils
                     {
                         if (mapCloumns.ContainsKey(entry.Key))
                         {
+                            if (!dt.Columns.Contains(entry.Key))
+                            {
+                                dt.Columns.Add(new DataColumn(entry.Key));
+                            }
                             if (formatFunc != null)
                             {
                                 // formatFunc receives the source key, not the display header,
@@ -114,10 +118,9 @@ namespace MelvoZa.Website.Utils
                     object entity = dr[k];
                     ICell cell = sheetrow.CreateCell(k);
                     DateTime dd;
-                    // The date check runs on the text of every cell before the integer check, so
-                    // any value whose text parses as a date, including some numeric strings, is
-                    // written as a yyyy-MM-dd string rather than a number.
-                    if (DateTime.TryParse(entity.ToString(), out dd))
+                    // The date check runs only on dates and non-numeric text, so numbers and
+                    // numeric strings are never written as yyyy-MM-dd strings.
+                    if ((entity is DateTime || entity is string) && !decimal.TryParse(entity.ToString(), out _) && DateTime.TryParse(entity.ToString(), out dd))
                     {
                         cell.SetCellValue(dd.ToString("yyyy-MM-dd"));
                     }
