@@ -518,8 +518,8 @@ namespace MelvoZa.Website.VDriveControls
             {
                 fileDocIds = objectUtil.IdListStringToList(fileIds, ",").ToArray();
             }
-            resultInfo.ResultCode = WebsiteUtility.Instance.DocumentManagement.DeleteCheck(token, fldIds, fileDocIds, true);
-            resultInfo.ResultCode = (int)EDoc2ResultCode.Success;
+            int deleteCheckCode = WebsiteUtility.Instance.DocumentManagement.DeleteCheck(token, fldIds, fileDocIds, true);
+            resultInfo.ResultCode = deleteCheckCode;
             result["Result"] = JsonConvert.SerializeObject(resultInfo);
         }
 
@@ -844,6 +844,12 @@ namespace MelvoZa.Website.VDriveControls
             docListInfoResult.DocListInfo = docListInfoEntity;
             IEDoc2Folder folder;
             int resultCodeOfNow = WebsiteUtility.Instance.DocumentManagement.GetFolderById(token, folderId, out folder);
+            if (folder == null)
+            {
+                docListInfoResult.ResultCode = resultCodeOfNow != (int)EDoc2ResultCode.Success ? resultCodeOfNow : (int)EDoc2ResultCode.Failed;
+                result["Result"] = JsonConvert.SerializeObject(docListInfoResult);
+                return;
+            }
             BuilderInfoUtil builderInfoUtil = new BuilderInfoUtil();
             docListInfoResult.CurrentFolder = builderInfoUtil.EDoc2FolderToInfo(folder, null, token);
             docListInfoResult.CurrentFolderId = folderId;
