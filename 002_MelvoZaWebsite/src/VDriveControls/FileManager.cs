@@ -673,7 +673,15 @@ namespace MelvoZa.Website.VDriveControls
         /// </summary>
         public void GetFilePathById(Dictionary<string, object> result)
         {
+            var token = PageHelper.GetRequestValue("token");
             var fileId = PageHelper.GetFormValue("fileId", 0);
+            int permission;
+            var resultCode = WebsiteUtility.Instance.EDoc2FileManagement.CalculatePermission(token, fileId, out permission);
+            if (resultCode != BusinessDataConsts.SUCCESS || permission == 0)
+            {
+                result["Result"] = string.Empty;
+                return;
+            }
             string actualFilePath = WebsiteUtility.Instance.DocumentManagement.GetActualFilePath(fileId);
             result["Result"] = actualFilePath;
         }
