@@ -481,6 +481,7 @@ namespace MelvoZa.Website.VDriveControls
             var strategyResultInfo = new UserPwdStrategyResultInfo();
             int resultInt;
             MelvoZa.Dto.Org.PasswordStrategy passwordStrategy;
+            var token = PageHelper.GetRequestValue("token");
             resultInt = WebsiteUtility.Instance.OrgnizationManagement.GetUserPwdStrategy(out passwordStrategy);
 
             strategyResultInfo.ResultCode = resultInt;
@@ -493,7 +494,7 @@ namespace MelvoZa.Website.VDriveControls
                     PwdExpirationTime = passwordStrategy.ValidDays,
                     PwdMinLength = passwordStrategy.Length,
                     PwdStrength = passwordStrategy.Complicated ? 1 : 0,
-                    PwdDefaultValue = passwordStrategy.DefaultPassword,
+                    PwdDefaultValue = WebsiteUtility.Instance.OrgnizationManagement.IsLogin(token) ? passwordStrategy.DefaultPassword : string.Empty,
                     PwdConfig = string.Empty
                 };
             }
@@ -517,9 +518,9 @@ namespace MelvoZa.Website.VDriveControls
             if (!string.IsNullOrEmpty(dictionaryValue))
             {
                 var vdriveVersion = JsonConvert.DeserializeObject<VDriveVersionModel>(dictionaryValue);
-                // Versions are compared as plain strings, ignoring case, not numerically. Example:
-                // "1.10" compares lower than "1.9" because '1' < '9'.
-                if (string.Compare(vdriveVersion.VerNumber, localVerNumber, StringComparison.OrdinalIgnoreCase) > 0)
+                // Versions are compared part by part on '.', numerically where both parts are
+                // numbers, otherwise as text ignoring case. Example: "1.10" is higher than "1.9".
+                if (CompareVersion(vdriveVersion.VerNumber, localVerNumber) > 0)
                 {
                     resultInfo.VerNumber = vdriveVersion.VerNumber;
                     resultInfo.PatchName = vdriveVersion.PatchName;
@@ -552,6 +553,28 @@ namespace MelvoZa.Website.VDriveControls
             {
                 return result;
             }
+        }
+
+        private static int CompareVersion(string a, string b)
+        {
+            if (a == null || b == null)
+            {
+                return string.Compare(a, b, StringComparison.OrdinalIgnoreCase);
+            }
+            string[] pa = a.Split('.');
+            string[] pb = b.Split('.');
+            for (int i = 0; i < Math.Min(pa.Length, pb.Length); i++)
+            {
+                long na, nb;
+                int c = long.TryParse(pa[i], out na) && long.TryParse(pb[i], out nb)
+                    ? na.CompareTo(nb)
+                    : string.Compare(pa[i], pb[i], StringComparison.OrdinalIgnoreCase);
+                if (c != 0)
+                {
+                    return c;
+                }
+            }
+            return pa.Length.CompareTo(pb.Length);
         }
                
         
