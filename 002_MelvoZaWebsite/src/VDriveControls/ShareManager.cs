@@ -125,16 +125,17 @@ namespace MelvoZa.Website.VDriveControls
             // deleted in turn.
             var shareIds = sShareIds.Split(',');
             var objUtil = new ObjectUtil();
+            var deleteResult = 0;
             foreach (var item in shareIds)
             {
                 var shareId = objUtil.ConvertToInt(item);
                 var intResult = WebsiteUtility.Instance.ShareManagement.DeleteShare(token, shareId);
                 if (intResult != 0)
                 {
-                    result["Result"] = JsonConvert.SerializeObject(intResult);
+                    deleteResult = intResult;
                 }
             }
-            result["Result"] = JsonConvert.SerializeObject(0);
+            result["Result"] = JsonConvert.SerializeObject(deleteResult);
         }
     }
 }
