@@ -122,7 +122,7 @@ namespace MelvoZa.Website.WebControls
                     transmission = transmission,
                     push_info = push_InfoModel,
                     cid = clientId,
-                    requestid = DateTime.Now.ToString("yyyyMMddHHmmss")
+                    requestid = Guid.NewGuid().ToString("N")
                 };
 
                 var auth_Single_RequestParam = JsonConvert.SerializeObject(pushSingleModel);
