@@ -172,9 +172,9 @@ namespace MelvoZa.Website.WebControls
 
             // Status 1 is forced in two cases: state 5200, or state 5100 when the output is
             // stored, has children, is paged and has at least 2 pages. In every other case the
-            // status from GetConvertStatus is kept. If no conversion record comes back, this line
-            // throws.
-            if ((convertInfo.ConversionState == 5100 && convertInfo.IsUseStorage == 1 && convertInfo.HaveChild == 1 && convertInfo.IsPaging == 1 && convertInfo.PageCount >= 2) || convertInfo.ConversionState == 5200)
+            // status from GetConvertStatus is kept. If no conversion record comes back, that
+            // status is kept too.
+            if (convertInfo != null && ((convertInfo.ConversionState == 5100 && convertInfo.IsUseStorage == 1 && convertInfo.HaveChild == 1 && convertInfo.IsPaging == 1 && convertInfo.PageCount >= 2) || convertInfo.ConversionState == 5200))
             {
                 convertStatus = 1;
             }
@@ -193,6 +193,8 @@ namespace MelvoZa.Website.WebControls
             List<IEDoc2FileConvertionReport> fileList;
             //调用后台方法
             WebsiteUtility.Instance.ConversionManagement.GetFileConversionReportList("", "", "", "", "", 10, 1, false, "", out totalCount, out fileList);
+            if (totalCount > fileList.Count)
+                WebsiteUtility.Instance.ConversionManagement.GetFileConversionReportList("", "", "", "", "", totalCount, 1, false, "", out totalCount, out fileList);
             try
             {
                 // The operation log entry is written before the delete runs. The rethrow means a
@@ -221,8 +223,10 @@ namespace MelvoZa.Website.WebControls
             List<IEDoc2FileConvertionReport> fileList;
             //调用后台方法
             WebsiteUtility.Instance.ConversionManagement.GetFileConversionReportList("", "", "", "", "", 10, 1, false, "", out totalCount, out fileList);
-            // Like the delete handler, this only finds reports that appear on the first page of 10
-            // rows. If the version is missing, First() throws before any update.
+            if (totalCount > fileList.Count)
+                WebsiteUtility.Instance.ConversionManagement.GetFileConversionReportList("", "", "", "", "", totalCount, 1, false, "", out totalCount, out fileList);
+            // Like the delete handler, this reads all rows when the first page of 10 does not
+            // hold them. If the version is missing, First() throws before any update.
             var oldFile = fileList.Where(x => x.FileVerId == Convert.ToInt32(fileVerId)).First();
             int oldState = oldFile.FileConverState;
 
@@ -230,6 +234,8 @@ namespace MelvoZa.Website.WebControls
             // The list is read again after the update, so that the log records the before and
             // after state of the same report.
             WebsiteUtility.Instance.ConversionManagement.GetFileConversionReportList("", "", "", "", "", 10, 1, false, "", out totalCount, out fileList);
+            if (totalCount > fileList.Count)
+                WebsiteUtility.Instance.ConversionManagement.GetFileConversionReportList("", "", "", "", "", totalCount, 1, false, "", out totalCount, out fileList);
 
             var NewFile1 = fileList.Where(x => x.FileVerId == Convert.ToInt32(fileVerId)).First();
             int NewState1 = NewFile1.FileConverState;
@@ -385,7 +391,7 @@ namespace MelvoZa.Website.WebControls
 
         /// <summary>
         /// Replaces only the PDF key, length and name, plus the state when convState is above 0,
-        /// and keeps the other stored fields. A null EndTime or StartTime throws through .Value,
+        /// and keeps the other stored fields. A null EndTime or StartTime is kept as null,
         /// and the length must parse as a long.
         /// </summary>
         public void UpdateFileConversionItem(string fileVerId, string pdfFileKey, string PdfFileLength, string PdfFileName, int convState = 5002, int browserPlatform = 1)
@@ -414,7 +420,7 @@ namespace MelvoZa.Website.WebControls
                 convInfo.ConversionFileKey = fileCon.ConversionFileKey;
                 convInfo.ConversionFileLength = fileCon.ConversionFileLength;
                 convInfo.ConversionFileName = fileCon.ConversionFileName;
-                convInfo.EndTime = fileCon.EndTime.Value;
+                convInfo.EndTime = fileCon.EndTime;
                 convInfo.FilePath = fileCon.FilePath;
                 convInfo.HaveChild = fileCon.HaveChild;
                 convInfo.ImageSize = fileCon.ImageSize;
@@ -429,7 +435,7 @@ namespace MelvoZa.Website.WebControls
                 convInfo.PdfFileKey = pdfFileKey;
                 convInfo.PdfFileLength = Convert.ToInt64(PdfFileLength);
                 convInfo.PdfFileName = PdfFileName;
-                convInfo.StartTime = fileCon.StartTime.Value;
+                convInfo.StartTime = fileCon.StartTime;
                 convInfo.SystemType = fileCon.SystemType;
                 convInfo.ThumbnailFileKey = fileCon.ThumbnailFileKey;
                 convInfo.ThumbnailFileLength = fileCon.ThumbnailFileLength;
