@@ -97,9 +97,9 @@ namespace MelvoZa.Website.WebControls
                 var pageNum = PageHelper.GetFormValue("pageNum", 0);
                 var pageSize = PageHelper.GetFormValue("pageSize", 0);
                 int toalcount = 0;
-                // res is never assigned from the call, so the branch below always runs.
+                // res holds the code returned by the service call.
                 int res = 0;
-                WebsiteUtility.Instance.CronTaskManagement.GetPageList(pageNum, pageSize, out toalcount, out var list);
+                res = WebsiteUtility.Instance.CronTaskManagement.GetPageList(pageNum, pageSize, out toalcount, out var list);
 
                 result.Add("result", res);
                 if (res == 0)
@@ -131,7 +131,7 @@ namespace MelvoZa.Website.WebControls
             }
             catch (Exception)
             {
-                result.Add("result", 7);
+                result["result"] = 7;
             }
         }
 
@@ -170,9 +170,10 @@ namespace MelvoZa.Website.WebControls
         protected void UpdateTask(Dictionary<string, object> result)
         {
             string currentUserToken = WebsiteUtility.CurrentUserToken;
-            // The task JSON is read from the form field "dara". A task id of 0 is rejected with 7.
-            // Exceptions here return 1 with a message, unlike the other handlers, which return 7.
-            var dataStr = PageHelper.GetFormValue("dara");
+            // The task JSON is read from the form field "data" (or "dara"). A task id of 0 is
+            // rejected with 7. Exceptions here return 1 with a message, unlike the other handlers,
+            // which return 7.
+            var dataStr = PageHelper.GetFormValue("data") ?? PageHelper.GetFormValue("dara");
 
             try
             {
