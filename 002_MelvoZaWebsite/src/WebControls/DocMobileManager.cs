@@ -471,7 +471,8 @@ namespace MelvoZa.Website.WebControls
             }
             result["result"] = state;
             result["Success"] = state == 0;
-            result["Msg"] = "已发送成功";
+            if (state == 0)
+                result["Msg"] = "已发送成功";
         }
         /// <summary>
         /// 发送链接
@@ -508,8 +509,11 @@ namespace MelvoZa.Website.WebControls
                 result["Success"] = false;
                 result["Msg"] = "系统异常";
             }
-            result["Success"] = true;
-            result["Msg"] = "已发送成功";
+            else
+            {
+                result["Success"] = true;
+                result["Msg"] = "已发送成功";
+            }
         }
         /// <summary>
         /// 发外链
@@ -598,8 +602,11 @@ namespace MelvoZa.Website.WebControls
                 result["Success"] = false;
                 result["Msg"] = "系统异常";
             }
-            result["Success"] = true;
-            result["Msg"] = "已发送成功";
+            else
+            {
+                result["Success"] = true;
+                result["Msg"] = "已发送成功";
+            }
         }
 
 
@@ -1451,7 +1458,7 @@ namespace MelvoZa.Website.WebControls
                 realEnd = int.Parse(((Dictionary<string, object>)outDocListInfo.Settings)["endNum"].ToString());
             }
             #region 如果是文件夹显示公司，将PublicRoot换成multiLan中的公司，Personal换成multiLan中的个人
-            if (outDocListInfo.FilesInfo != null)
+            if (outDocListInfo != null && outDocListInfo.FilesInfo != null)
             {
                 for (int i = 0; i < outDocListInfo.FilesInfo.Count; i++)
                 {
@@ -1476,7 +1483,7 @@ namespace MelvoZa.Website.WebControls
                     }
                 }
             }
-            if (outDocListInfo.FoldersInfo != null)
+            if (outDocListInfo != null && outDocListInfo.FoldersInfo != null)
             {
                 for (int i = 0; i < outDocListInfo.FoldersInfo.Count; i++)
                 {
@@ -1840,6 +1847,12 @@ namespace MelvoZa.Website.WebControls
                 {
                     currentUserPermission = 0;
                     LogManager.Error(ex.Message, ex.ToString());
+                }
+                if ((currentUserPermission & (int)DocPermission.ViewEntry) != (int)DocPermission.ViewEntry)
+                {
+                    result["errorCode"] = 1;
+                    result["result"] = modelReturn;
+                    return;
                 }
                 modelReturn = CreateItemModel(
                     token,
