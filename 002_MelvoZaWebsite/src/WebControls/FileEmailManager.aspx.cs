@@ -517,7 +517,7 @@ namespace MelvoZa.Website.WebControls
                         }
                     }
 
-                    SendFileAttachment hf = new SendFileAttachment(int.Parse(values[2]), (SendFileAttachType)int.Parse(values[3]));
+                    SendFileAttachment hf = new SendFileAttachment(int.Parse(values[2]), SendFileAttachType.File);
                     hf.FileId = id;
                     sendFileMail.Attachments.Add(hf);
                 }
