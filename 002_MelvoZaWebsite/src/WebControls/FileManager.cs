@@ -2065,6 +2065,12 @@ namespace MelvoZa.Website.WebControls
             {
                 string p_token = PageHelper.GetRequestValue("token");
                 int userId = int.Parse(PageHelper.GetRequestValue("userId"));
+                var signedInUserId = WebsiteUtility.Instance.EDoc2Managers.SignedInUserManager.GetSignedInUserId(p_token);
+                if (signedInUserId < 1)
+                {
+                    result["result"] = (int)ErrorCode.Error_PermDenied;
+                    return;
+                }
                 var dataList = WebsiteUtility.Instance.EDoc2FileConflictManagement.GetConflictListByUserId(userId);
 
                 // 替换原名途径中的顶层文件夹名称
