@@ -100,7 +100,7 @@ namespace MelvoZa.Website.WebControls
                         int memberId = Convert.ToInt32(memberIdStr);
                         int memberIdType = Convert.ToInt32(memberTypeStr);
                         string memberName = WebsiteUtility.Instance.OrgnizationManagement.GetMemberName(memberIdType, memberId, false);
-                        m = m + "<Member>" + node.InnerXml + "<MemberName>" + memberName + "</MemberName></Member>";
+                        m = m + "<Member>" + node.InnerXml + "<MemberName>" + System.Security.SecurityElement.Escape(memberName) + "</MemberName></Member>";
                     }
                     m = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><Members>" + m + "</Members>";
                     conditionList[i].Member = m;
