@@ -114,7 +114,7 @@ namespace MelvoZa.Website.WebControls
                 dict["subNotifyType"] = int.Parse(strSubNotifyType);
             }
 
-            if (strEveryBodyName == "")
+            if (strEveryBodyName == "" || string.IsNullOrEmpty(strOperationTypes))
             {
                 dict["listMember"] = null;
             }
@@ -471,7 +471,7 @@ namespace MelvoZa.Website.WebControls
                 result["result"] = nResult;
                 return;
             }
-            int userId = (int)infoSubscriptionMember["userId"];
+            int userId = (int)infoSubscriptionMember["operatorId"];
             int operatorType = (int)infoSubscriptionMember["operatorType"];
             int operatorId = (int)infoSubscriptionMember["operatorId"];
             string operationTypes = infoSubscriptionMember["operationTypes"].ToString();
