@@ -450,10 +450,12 @@ namespace MelvoZa.Website.WebControls
                     {
                         if (WebsiteUtility.Instance.SystemManagement.ChangeFunction(WebsiteUtility.CurrentUserToken, iFuncId, funcName, funcRemark) == 0)
                         {
-                            // Each function overwrites "result", so only the outcome of the last
-                            // function reaches the client; an earlier failure is hidden by a later
-                            // success.
-                            result["result"] = 0;
+                            // A success writes 0 only when no earlier function has written a
+                            // result, so an earlier failure still reaches the client.
+                            if (!result.ContainsKey("result"))
+                            {
+                                result["result"] = 0;
+                            }
                         }
                         else
                         {
@@ -532,7 +534,7 @@ namespace MelvoZa.Website.WebControls
                                     }
                                 }
 
-                                log.Info(account + "(" + userName + ")" + "添加用户<" + userName + ">进入功能权限模块。");
+                                log.Info(operaUser.Account + "(" + operaUser.Name + ")" + "添加用户<" + userName + ">进入功能权限模块。");
                                 bIsUserlog = false;
                             }
                         }
@@ -553,7 +555,7 @@ namespace MelvoZa.Website.WebControls
                                 GroupInfo group;
                                 WebsiteUtility.Instance.OrgnizationManagement.GetUserGroupById(WebsiteUtility.CurrentUserToken,
                                     int.Parse(strMemberId), out group);
-                                // Unlike the user branch, this line names the operating user and
+                                // As in the user branch, this line names the operating user and
                                 // the group from the lookup.
                                 log.Info(operaUser.Account + "(" + operaUser.Name + ")" + "添加用户组<" + group.Name + ">进入功能权限模块。");
                                 bIsGroupLog = false;
