@@ -88,6 +88,10 @@ namespace MelvoZa.Website.WebControls
         protected void SaveBase64Img(Dictionary<string, object> result)
         {
             string savePath = Context.Request.Form["savePath"];
+            if (savePath != null && (savePath.Split('/', '\\').Contains("..") || Path.IsPathRooted(savePath.Replace('\\', '/'))))
+            {
+                return;
+            }
             string filePath = Path.Combine(new string[] { savePath });
             var time = DateTime.Now;
             var file = Context.Request.Form.Files[0];
@@ -137,6 +141,10 @@ namespace MelvoZa.Website.WebControls
                       return a.IconTypeName == fileName;
                   }).ToList();
                 var navIconPath = Context.Request.Form["deletePath"];
+                if (navIconPath.ToString().Split('/', '\\').Contains("..") || Path.IsPathRooted(navIconPath.ToString().Replace('\\', '/')))
+                {
+                    return false;
+                }
                 var toDeleteFileName = Path.Combine(navIconPath, fileName);
                 if (iconTypes.Count>0)
                 {
