@@ -651,6 +651,10 @@ namespace MelvoZa.Website.WebControls
                 }
                 IEDoc2File file;
                 WebsiteUtility.Instance.DocumentManagement.GetFileById(fileId, out file);
+                if (file == null)
+                {
+                    return;
+                }
 
                 if (!file.IsDeleted && file.FileLastSize > 0 && FileContentUtil.CheckFileType(file.FileExtName, file.FileLastSize))
                 {
@@ -704,6 +708,10 @@ namespace MelvoZa.Website.WebControls
                 }
                 IEDoc2File file;
                 WebsiteUtility.Instance.DocumentManagement.GetFileById(fileId, out file);
+                if (file == null)
+                {
+                    return;
+                }
 
                 if (!file.IsDeleted && file.FileLastSize > 0 && FileContentUtil.CheckFileType(file.FileExtName, file.FileLastSize))
                 {
