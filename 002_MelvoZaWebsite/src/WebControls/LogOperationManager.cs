@@ -132,7 +132,7 @@ namespace MelvoZa.Website.WebControls
             else
             {
                 //默认浏览器方式
-                sb.AppendFormat(string.Format(" NOT messageFromType:{0}", 2)); 
+                sb.AppendFormat(string.Format(" NOT messageFromType:{0}", 1)); 
             }
 
             //获取语言，转换为字典
