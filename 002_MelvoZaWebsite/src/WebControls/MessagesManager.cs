@@ -477,9 +477,15 @@ namespace MelvoZa.Website.WebControls
                 return;
             }
             var currentuserid = user.IdentityId;
-            if (msgListStr.Length == 1 && msgList!="")
+            if (msgList!="")
             {
-                    WebsiteUtility.Instance.DataProviderManager.DmsMessageDataProvider.Update(msgList);
+                foreach (string msgIdStr in msgListStr)
+                {
+                    if (!string.IsNullOrEmpty(msgIdStr.Trim()))
+                    {
+                        WebsiteUtility.Instance.DataProviderManager.DmsMessageDataProvider.Update(msgIdStr.Trim());
+                    }
+                }
             }
             else
             {
@@ -549,6 +555,13 @@ namespace MelvoZa.Website.WebControls
 
                 var result = WebsiteUtility.Instance.DocumentManagement.GetMessagesByUserId(queryPageNum, queryPageSize, user.IdentityId,
                     readState, "", queryMessageType, queryContext, queryStartDate, queryEndDate, queryOptType, out messages, out totalCount, out unReadCount);
+                if (result != EDoc2ResultCode.Successful)
+                {
+                    msgList = null;
+                    pageNum = -1;
+                    pageSize = queryPageSize;
+                    return result;
+                }
                 msgList = new List<Dictionary<string, object>>();
                 Dictionary<string, object> dicMsg;
                 foreach (var item in messages)
