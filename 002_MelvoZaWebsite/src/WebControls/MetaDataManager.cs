@@ -664,7 +664,7 @@ namespace MelvoZa.Website.WebControls
 				where c.AttrAccess != 1
 				select c;
 				list.AddRange((from eachMetaAttr in source
-				where !isInherit
+				where !isInherit || eachMetaAttr.AttrAccess != 1
 				select eachMetaAttr).Select(new Func<IEDoc2MetaAttr, Dictionary<string, object>>(this.GetMetaAttrDictAndConfig)));
 				text = edoc2MetaType.TypeBaseId;
 				if (text != "0")
@@ -1278,7 +1278,7 @@ namespace MelvoZa.Website.WebControls
 					{
 						IEDoc2Folder edoc2Folder;
 						WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, iedoc2MetaObjType.ObjId, out edoc2Folder);
-						dictionary["itemName"] = edoc2Folder.FolderId;
+						dictionary["itemId"] = edoc2Folder.FolderId;
 						string value;
 						WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderNamePath(edoc2Folder.FolderPath, out value);
 						dictionary["itemName"] = this.Processingpath(value, edoc2Folder.FolderCreateOperator);
@@ -1596,7 +1596,7 @@ namespace MelvoZa.Website.WebControls
 						}
 					}
 					stringBuilder.Append("</metaAttrConfig>");
-					if (string.IsNullOrEmpty(innerText) || innerText != "0")
+					if (!string.IsNullOrEmpty(innerText) && innerText != "0")
 					{
 						int num = int.Parse(innerText);
 						WebsiteUtility.Instance.MetaDataManagement.ChangeMetaAttr(token, num, typeId, name, text2, value, parentAttr, attrSortOrder, mandatory, attrDefaultValue, stringBuilder.ToString(), innerText2, attrSortOrder);
@@ -1893,14 +1893,7 @@ namespace MelvoZa.Website.WebControls
 				string text = "";
 				int operatorId = Convert.ToInt32(PageHelper.GetRequestValue("operatorId"));
 				string account = WebsiteUtility.Instance.OrgnizationManagement.GetUserBasicInfo(operatorId).Account;
-				string text2 = OrgServiceFactory.AuthenticationService.SignIn(new AuthenticationInfo
-				{
-					Account = account
-				}, new AuthenticationClientInfo
-				{
-					ClientType = AuthenticationClientType.Server,
-					IP = "127.0.0.1"
-				});
+				string text2 = WebsiteUtility.CurrentUserToken;
 				if (!string.IsNullOrEmpty(formValue4) && !string.IsNullOrEmpty(formValue7))
 				{
 					text = FormApi.SaveMetaTypeRecordData(formValue7, formValue4, formValue5, formValue6, "", text2);
@@ -2478,14 +2471,7 @@ namespace MelvoZa.Website.WebControls
 				string formValue = PageHelper.GetFormValue("entityId", "");
 				int operatorId = Convert.ToInt32(PageHelper.GetRequestValue("operatorId"));
 				string account = WebsiteUtility.Instance.OrgnizationManagement.GetUserBasicInfo(operatorId).Account;
-				string token = OrgServiceFactory.AuthenticationService.SignIn(new AuthenticationInfo
-				{
-					Account = account
-				}, new AuthenticationClientInfo
-				{
-					ClientType = AuthenticationClientType.Server,
-					IP = "127.0.0.1"
-				});
+				string token = WebsiteUtility.CurrentUserToken;
 				List<EDoc2Entitymetamap> list = new List<EDoc2Entitymetamap>();
 				int entityMetaMapByentityIdAndType = WebsiteUtility.Instance.MetaDataManagement.GetEntityMetaMapByentityIdAndType(token, formValue, "2", 0, out list);
 				result["entityType"] = 2;
