@@ -21,7 +21,7 @@ namespace MelvoZa.Website.WebControls
                     {
                         var base64 = Convert.ToBase64String(icon);
                         base64 = "data:image/" + ext + ";base64," + base64;
-                        iconList.Add(item, base64);
+                        iconList[item] = base64;
                     }
                     else
                     {
@@ -29,12 +29,13 @@ namespace MelvoZa.Website.WebControls
                         imagePath = string.Format("{0}{1}noavatar.gif", imagePath, Path.DirectorySeparatorChar);
                         var base64 = Convert.ToBase64String(File.ReadAllBytes(imagePath));
                         base64 = "data:image/" + ext + ";base64," + base64;
-                        iconList.Add(item, base64);
+                        iconList[item] = base64;
                     }
                 }
                 catch (Exception)
                 {
-                    iconList.Add(item, (string)null);
+                    if (!iconList.ContainsKey(item))
+                        iconList[item] = null;
                 }
             }
             result["result"] = 0;
