@@ -330,7 +330,7 @@ namespace MelvoZa.Website.WebControls
             MelvoZa.Document.IEDoc2FileVer fileVer = null;
             var abc = WebsiteUtility.Instance.OrgnizationManagement.GetUserBasicInfo(operatorId);
             var account = abc.Account;
-            var token = OrgServiceFactory.AuthenticationService.SignIn(new MelvoZa.Dto.Org.AuthenticationInfo() { Account = account }, new MelvoZa.Dto.Org.AuthenticationClientInfo() { ClientType = Dto.Org.AuthenticationClientType.Other, IP = "127.0.0.1" });
+            var token = WebsiteUtility.CurrentUserToken;
             resultint = WebsiteUtility.Instance.DocumentManagement.GetFileById(Convert.ToInt32(fileId), out file);
             if (resultint == 0)
             {
@@ -363,7 +363,7 @@ namespace MelvoZa.Website.WebControls
             var resultint = 0;
             var operatorId = Convert.ToInt32(PageHelper.GetRequestValue("operatorId"));
             var account = WebsiteUtility.Instance.OrgnizationManagement.GetUserBasicInfo(operatorId).Account;
-            var token = OrgServiceFactory.AuthenticationService.SignIn(new MelvoZa.Dto.Org.AuthenticationInfo() { Account = account }, new MelvoZa.Dto.Org.AuthenticationClientInfo() { ClientType = Dto.Org.AuthenticationClientType.Other, IP = "127.0.0.1" });
+            var token = WebsiteUtility.CurrentUserToken;
             WebsiteUtility.Instance.DocumentManagement.GetFileVerById(fileverid2, 2, out IEDoc2FileVer ent);
             resultint = WebsiteUtility.Instance.DocumentManagement.CompleteFileverForStrategyUpdate(token, fileid, ent.File_VerId, ent.File_Size,
                 EdocFileVerUpdateStrategy.CopyToAnother, null, null, null, null, null);
@@ -437,7 +437,7 @@ namespace MelvoZa.Website.WebControls
             var parentId = Convert.ToInt32(PageHelper.GetRequestValue("parentId"));
             var userId = Convert.ToInt32(PageHelper.GetRequestValue("userId"));
             var account = WebsiteUtility.Instance.OrgnizationManagement.GetUserBasicInfo(userId).Account;
-            var token = OrgServiceFactory.AuthenticationService.SignIn(new MelvoZa.Dto.Org.AuthenticationInfo() { Account = account }, new MelvoZa.Dto.Org.AuthenticationClientInfo() { ClientType = Dto.Org.AuthenticationClientType.Other, IP = "127.0.0.1" });
+            var token = WebsiteUtility.CurrentUserToken;
             WebsiteUtility.Instance.RuleStorageManagement.GetUploadRuleResult(token, WebsiteUtility.Instance.TopAttachFolderId, 0, length, false, 0, out MelvoZa.RuleStorageService.RuleStorageResult ruleResult);
             if (ruleResult.RuleStorageCode == RuleStorageCode.Success)
             {
