@@ -495,18 +495,17 @@ namespace MelvoZa.Website.WebControls
 
             List<Dictionary<string, object>> ul =
                     new List<Dictionary<string, object>>();
-            // When the search fails or pageResult is null, the user list is empty. The reads of
-            // pageResult below still dereference it, so a null result throws here rather than
-            // returning an empty page.
+            // When the search fails or pageResult is null, the user list is empty. A null
+            // pageResult reports the requested page size and zero counts.
             if (state == (int)ResultState.Succeed && pageResult != null) 
                 ul = pageResult.Info.Select(GetUserDict).ToList();
            
             result["userlist"] = ul;
             result["result"] = state;
-            result["pageSize"] = pageResult.PageSize;
+            result["pageSize"] = pageResult != null ? (object)pageResult.PageSize : pageSize;
             result["pageNum"] = pageNum;
-            result["pageCount"] = pageResult.PageCount;
-            result["totalCount"] = pageResult.Total;
+            result["pageCount"] = pageResult != null ? (object)pageResult.PageCount : 0;
+            result["totalCount"] = pageResult != null ? (object)pageResult.Total : 0;
         }
 
         /// <summary>
@@ -648,7 +647,7 @@ namespace MelvoZa.Website.WebControls
             // The folder size arrives in megabytes and is stored in bytes, so 5 becomes 5 × 1024 ×
             // 1024 = 5,242,880. Convert.ToInt64 gives 0 for a missing field and throws for
             // non-numeric text. Very large values can overflow the long multiplication.
-            long maxFolderSize = Convert.ToInt64(maxFolderSizeValue_MB) * 1024 * 1024;
+            long maxFolderSize = string.IsNullOrEmpty(maxFolderSizeValue_MB) ? 0 : Convert.ToInt64(maxFolderSizeValue_MB) * 1024 * 1024;
 
             if (!int.TryParse(departmentId, out departmentId1)) return;
 
@@ -701,7 +700,7 @@ namespace MelvoZa.Website.WebControls
             // The size is converted from megabytes to bytes as in InsertUser. This conversion runs
             // before the id is validated, so a bad folderMaxSize throws even when the id is
             // invalid.
-            long maxFolderSize = Convert.ToInt64(maxFolderSizeValue_MB) * 1024 * 1024;
+            long maxFolderSize = string.IsNullOrEmpty(maxFolderSizeValue_MB) ? 0 : Convert.ToInt64(maxFolderSizeValue_MB) * 1024 * 1024;
             int id1;
             if (!int.TryParse(id, out id1)) return;
 
@@ -1046,9 +1045,8 @@ namespace MelvoZa.Website.WebControls
             int state = Int32.MinValue;
 
             // Removals run before additions. A user id present in both lists therefore ends up in
-            // the group. The parent group ids removed here are passed only when at least one user
-            // id is being removed.
-            if (removeUserIdList.Count > 0)
+            // the group. A request that removes only groups still makes the call.
+            if (removeUserIdList.Count > 0 || removeParentGroupIdList.Count > 0)
             {
                 state = WebsiteUtility.Instance.OrgnizationManagement.RemoveUsersFromUserGroup(WebsiteUtility.CurrentUserToken,
                     userGroupValue,
@@ -1061,9 +1059,9 @@ namespace MelvoZa.Website.WebControls
                 }
             }
 
-            // Added parent group ids are sent only when the user list is non-empty. A request that
-            // adds only groups makes no call.
-            if (addUserIdList.Count > 0)
+            // Added parent group ids are sent along with the added users. A request that adds only
+            // groups still makes the call.
+            if (addUserIdList.Count > 0 || addParentGroupIdList.Count > 0)
             {
                 state = WebsiteUtility.Instance.OrgnizationManagement.AddUsersIntoUserGroup(WebsiteUtility.CurrentUserToken,
                     userGroupValue,
