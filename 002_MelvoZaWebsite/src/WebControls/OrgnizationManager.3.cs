@@ -263,7 +263,7 @@ namespace MelvoZa.Website.WebControls
             }
 
             // 获取下级用户
-            List<Dictionary<string, object>> users = null;
+            List<Dictionary<string, object>> users = new List<Dictionary<string, object>>();
             if ((nLoadType & 0x0020) > 0)
             {
                 List<UserInfo> childUserInfoList;
