@@ -330,6 +330,7 @@ namespace MelvoZa.Website.WebControls
 		protected void UserAssignment(Dictionary<string, object> result)
 		{
 			int num = -1;
+			int docResult = 0;
 			string text = (string)Context.Request.Form["isDelete"];
 			int identityId = int.Parse((string)Context.Request.Form["leavingUserId"]);
 			int identityId2 = int.Parse((string)Context.Request.Form["ndUserId"]);
@@ -374,6 +375,7 @@ namespace MelvoZa.Website.WebControls
 					list.Add(docPermissionEntry);
 					WebsiteUtility.Instance.DocumentManagement.SetFolderPermissions(AttachedToken, userBasicInfoByIdentityId.TopPersonalFolderId, list, null, null, true);
 				}
+				docResult = num;
 				List<DmsTeamDataEntity> list2 = default(List<DmsTeamDataEntity>);
 				WebsiteUtility.Instance.EDoc2Managers.EDoc2TeamManager.GetTeamListByOwnerId(identityId, out list2);
 				if (list2.Count > 0)
@@ -404,7 +406,7 @@ namespace MelvoZa.Website.WebControls
 				result["Result"] = 1;
 				return;
 			}
-			result["Result"] = num;
+			result["Result"] = docResult != 0 ? docResult : num;
 		}
 
 		protected void SaveMulticontrol(Dictionary<string, object> result)
