@@ -529,7 +529,7 @@ namespace MelvoZa.Website.WebControls
             CacheName = "strategyCache",
             Appendonly = true,
             EnableCSC = true,
-            ExpiredSeconds = TimeSpan.FromHours(1).TotalMilliseconds
+            ExpiredSeconds = TimeSpan.FromHours(1).TotalSeconds
         });
         #endregion
 
