@@ -131,7 +131,7 @@ namespace MelvoZa.Website.WebControls
             userDict["positonId"] = user.MainPositionIdentityId;
             userDict["positionName"] = user.MainPositionName;
             userDict["userRole"] = (int)user.Role;
-            userDict["isOutsider"] = user.Role;
+            userDict["isOutsider"] = user.Role == UserRole.Outsider;
             return userDict;
         }
 
