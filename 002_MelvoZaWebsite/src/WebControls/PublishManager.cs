@@ -425,7 +425,7 @@ namespace MelvoZa.Website.WebControls
 
             string ipEncode = Cryptography.MD5Encode(ip);
 
-            string cacheKey = "CheckPublishPwd_" + file_Id + "_" + forder_Id + "_" + ipEncode;
+            string cacheKey = "CheckPublishPwd_" + ipEncode;
             var tryTimesObj = lockCheckPublishPwdCacheManager.Get(cacheKey);
             var tryTimes = 0;
             if (tryTimesObj != null)
@@ -483,7 +483,7 @@ namespace MelvoZa.Website.WebControls
                 tryTimes++;
                 lockCheckPublishPwdCacheManager.Add(cacheKey, tryTimes, new ExpirationCacheDependency(DateTime.Now.AddMinutes(strategy.LockMinutes)));
             }
-            else
+            else if (!flag && (result.ContainsKey("FilePublishPwdCheckResult") || result.ContainsKey("FolderPublishPwdCheckResult")))
             {
                 lockCheckPublishPwdCacheManager.Remove(cacheKey);
             }
@@ -605,7 +605,10 @@ namespace MelvoZa.Website.WebControls
             var remark = (string)form["remark"];
             var publishState = 0;
             int.TryParse((string)form["publishState"], out publishState);
-            ar = WebsiteUtility.Instance.DocumentManagement.ChangeFolderPublish(token, record.FolderId, code, dt, name, pwd, permission, isMail, email, authType, changeFromMail, publishState, downloadTime, remark);
+            if (ar == 0 && record != null)
+            {
+                ar = WebsiteUtility.Instance.DocumentManagement.ChangeFolderPublish(token, record.FolderId, code, dt, name, pwd, permission, isMail, email, authType, changeFromMail, publishState, downloadTime, remark);
+            }
             result["result"] = ar;
             result["publishState"] = publishState;
 
@@ -818,7 +821,7 @@ namespace MelvoZa.Website.WebControls
             var ip = WebsiteUtility.UserHostAddress.Split(',').FirstOrDefault();
 
             string ipEncode = Cryptography.MD5Encode(ip);
-            string cacheKey = "CheckPublishPwd_" + code + "_" + emailCode + "_" + ipEncode;
+            string cacheKey = "CheckPublishPwd_" + (string.IsNullOrEmpty(emailCode) ? code : string.Empty) + "_" + emailCode + "_" + ipEncode;
             var tryTimesObj = lockCheckPublishPwdCacheManager.Get(cacheKey);
             var tryTimes = 0;
             if (tryTimesObj != null)
@@ -844,10 +847,14 @@ namespace MelvoZa.Website.WebControls
                 result["fileId"] = Context.Request.Form["fileId"];
                 MelvoZa.Mail.SendFileMailMessage fileInfo;
                 WebsiteUtility.Instance.MailManagement.GetFileEmailInfoByCode(WebsiteUtility.CurrentUserToken, emailCode, out fileInfo);
-                if (Cryptography.MD5Encode(pwd) == fileInfo.MailPassword)
+                if (fileInfo != null && Cryptography.MD5Encode(pwd) == fileInfo.MailPassword)
                 {
                     result["result"] = 0;
                     result["pwd"] = pwd;
+                }
+                else
+                {
+                    flag = true;
                 }
             }
             else if (!string.IsNullOrEmpty(pwd) && !string.IsNullOrEmpty(code))
@@ -938,7 +945,7 @@ namespace MelvoZa.Website.WebControls
                 }
 
                 //确定分享的类型 文件或文件夹
-                if (filePublish.Publish_DocType == 1)
+                if (filePublish != null && filePublish.Publish_DocType == 1)
                 {
                     result["authType"] = filePublish.PublishAuthType;
                     result["publishFolderId"] = filePublish.FolderId;
@@ -978,7 +985,7 @@ namespace MelvoZa.Website.WebControls
                         result["publishExpired"] = 0;
                     }
                 }
-                else if (filePublish.Publish_DocType == 2)
+                else if (filePublish != null && filePublish.Publish_DocType == 2)
                 {
                     result["authType"] = filePublish.PublishAuthType;
                     result["publishFolderId"] = filePublish.FolderId;
@@ -1096,7 +1103,7 @@ namespace MelvoZa.Website.WebControls
                 IEDoc2FilePublish record = null;
                 string code2 = code;
                 WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(code2, out record);
-                if (record.Publish_DocType == 1)
+                if (record != null && record.Publish_DocType == 1)
                 {
                     var basicInfo = OrgServiceFactory.UserService.GetBasicInfo(record.UserId);
 
@@ -1110,7 +1117,7 @@ namespace MelvoZa.Website.WebControls
                         result["publishExpired"] = 0;
                     }
                 }
-                else if (record.Publish_DocType == 2)
+                else if (record != null && record.Publish_DocType == 2)
                 {
                     var basicInfo = OrgServiceFactory.UserService.GetBasicInfo(record.UserId);
 
