@@ -71,6 +71,7 @@ namespace MelvoZa.Website.WebControls
                     if (string.IsNullOrEmpty(picTextData.Token))
                     {
                         dic["result"] = -1;
+                        return;
                     }
 
                     IList<DeviceInfo> deviceList = GetAllUserDeviceInfo(picTextData.Token);
