@@ -34,7 +34,7 @@ namespace MelvoZa.Website.WebControls
                 server.Add("ServerAddress", ss.ServerAddress.ToString());
                 server.Add("ServerId", ss.ServerId.ToString());
                 server.Add("ServerName", ss.ServerName);
-                server.Add("ServerPassword", ss.ServerPassword);
+                server.Add("ServerPassword", string.Empty);
                 server.Add("ServerPort", ss.ServerPort.ToString());
                 server.Add("ServerType", ((int)ss.ServerType).ToString());
                 server.Add("ServerUserName", ss.ServerUserName);
@@ -423,6 +423,11 @@ namespace MelvoZa.Website.WebControls
             if (isRegionUpdated)
             {
                 rint = WebsiteUtility.Instance.RegionManagement.UpdateRegion("", Region);
+                if (rint != (int)EDoc2ErrorCode.Sucess)
+                {
+                    result["result"] = rint;
+                    return;
+                }
             }
 
             #region 初始化分支的存储，直接用分中心的存储服务器配置信息直接修改
