@@ -69,7 +69,7 @@ namespace MelvoZa.Website.WebControls
 
                 // A storage's rule is found by matching RuleValue to the storage id as text, for
                 // rules of type Storage only. If several match, the first one in the list wins.
-                EDoc2StorageRule storageRule = storageRuleList.FirstOrDefault(s => s.Rule.RuleType == EDoc2RuleType.Storage && s.Rule.RuleValue == storage.StorageId.ToString());
+                EDoc2StorageRule storageRule = storageRuleList.FirstOrDefault(s => s.Rule != null && s.Rule.RuleType == EDoc2RuleType.Storage && s.Rule.RuleValue == storage.StorageId.ToString());
                 if (storageRule != null)
                 {
                     dynamicEntity.Sort = storageRule.RuleSort;
@@ -127,10 +127,10 @@ namespace MelvoZa.Website.WebControls
                 dynamicEntity.UsedSpace = storage.UsedSpace;
                 dynamicEntity.AvailableSpace = storage.AvailableSpace;
                 dynamicEntity.StorageName = storage.StorageName;
-                dynamicEntity.RegionName = region.RegionName;
+                dynamicEntity.RegionName = region != null ? region.RegionName : string.Empty;
                 dynamicEntity.FileTotalCount = statisticsFileCount;
 
-                EDoc2StorageRule storageRule = storageRuleList.FirstOrDefault(s => s.Rule.RuleType == EDoc2RuleType.Storage && s.Rule.RuleValue == storage.StorageId.ToString());
+                EDoc2StorageRule storageRule = storageRuleList.FirstOrDefault(s => s.Rule != null && s.Rule.RuleType == EDoc2RuleType.Storage && s.Rule.RuleValue == storage.StorageId.ToString());
                 if (storageRule != null)
                 {
                     dynamicEntity.Sort = storageRule.RuleSort;
@@ -188,10 +188,10 @@ namespace MelvoZa.Website.WebControls
                 dynamicEntity.UsedSpace = storage.UsedSpace;
                 dynamicEntity.AvailableSpace = storage.AvailableSpace;
                 dynamicEntity.StorageName = storage.StorageName;
-                dynamicEntity.RegionName = region.RegionName;
+                dynamicEntity.RegionName = region != null ? region.RegionName : string.Empty;
                 dynamicEntity.FileTotalCount = statisticsFileCount;
 
-                EDoc2StorageRule storageRule = storageRuleList.FirstOrDefault(s => s.Rule.RuleType == EDoc2RuleType.Storage && s.Rule.RuleValue == storage.StorageId.ToString());
+                EDoc2StorageRule storageRule = storageRuleList.FirstOrDefault(s => s.Rule != null && s.Rule.RuleType == EDoc2RuleType.Storage && s.Rule.RuleValue == storage.StorageId.ToString());
                 if (storageRule != null)
                 {
                     dynamicEntity.Sort = storageRule.RuleSort;
