@@ -68,7 +68,7 @@ namespace MelvoZa.Website.WebControls
             int iPlanId = Convert.ToInt32(Context.Request.Form["planId"]);
             int iByteSize = Convert.ToInt32(Context.Request.Form["byteSize"]);
             int iThreadCount = Convert.ToInt32(Context.Request.Form["threadCount"]);
-            string beginDate = Context.Request.Form["beginDate"].ToString() ?? "1949-10-01T00:00";
+            string beginDate = (string)Context.Request.Form["beginDate"] ?? "1949-10-01T00:00";
             int iResult = WebsiteUtility.Instance.RegionSyncConfigManagement.Save(
                 iPlanId, iThreadCount, iByteSize, beginDate
                 );
