@@ -322,7 +322,7 @@ namespace MelvoZa.Website.WebControls
         public long fileSize(int folderId, DateTime startTime, DateTime endTime)
         {
             long result = 0;
-            string sql = string.Format(@"SELECT SUM(filetotalSize) FROM file where  filepath={0}  and  (filecreateTime between {1} and {2})  ", folderId, startTime, endTime);
+            string sql = string.Format(@"SELECT SUM(filetotalSize) FROM file where  filepath={0}  and  (filecreateTime between '{1}' and '{2}')  ", folderId, startTime, endTime);
             var returnSqlResult = ESClientProvider.GetESSearchClient().SearchBySql(sql);
             if (returnSqlResult.ApiCall.Success && returnSqlResult.Rows.Count > 0)
             {
@@ -469,7 +469,7 @@ namespace MelvoZa.Website.WebControls
             {
                 Dictionary<string, object> res = new Dictionary<string, object>();
                 var fileNew = 0;
-                var timeStart = startTime.AddMonths(i);
+                var timeStart = i > 0 ? startTime.AddMonths(i).AddDays(1) : startTime;
                 var timeEnd = Convert.ToDateTime(startTime.AddMonths(i + 1));
                 if (timeEnd > endTime)
                 {
@@ -704,7 +704,7 @@ namespace MelvoZa.Website.WebControls
                     var dte = DateTime.Now;
                     strTime = DateTime.Parse(dte.ToString("yyyy-MM-01") + " 00:00:00").AddDays(-1).ToShortDateString();
                 }
-                else if (string.IsNullOrEmpty(edTime))
+                if (string.IsNullOrEmpty(edTime))
                 {
                     var dte = DateTime.Now;
                     edTime = DateTime.Parse(dte.ToString("yyyy-MM-dd") + " 23:59:59").ToShortDateString();
