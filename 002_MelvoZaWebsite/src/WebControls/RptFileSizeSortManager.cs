@@ -34,7 +34,7 @@ namespace MelvoZa.Website.WebControls
                     if (WebsiteUtility.InstanceConfig.SearchType == (int)SearchTypeEnum.LUCENE)
                     {
                         strsearchsort = "FileVerSize";
-                        strsearch += GetSearchStr("+", "FileVerSize", "[ " + minisize + " TO " + maxsize + "]");
+                        strsearch += GetSearchStr("+", "FileVerSize", "[ " + (minisize == "" ? "0" : minisize) + " TO " + maxsize + "]");
                     }
                     else if (WebsiteUtility.InstanceConfig.SearchType == (int)SearchTypeEnum.SQLSERVER)
                     {
@@ -48,7 +48,7 @@ namespace MelvoZa.Website.WebControls
                     }
                     else if (WebsiteUtility.InstanceConfig.SearchType == (int)SearchTypeEnum.LUCENENET)
                     {
-                        strsearch += GetSearchStr("+", "filesize", "[ " + minisize + " TO " + maxsize + "]");
+                        strsearch += GetSearchStr("+", "filesize", "[ " + (minisize == "" ? "0" : minisize) + " TO " + maxsize + "]");
                         strsearchsort = "filesize desc";
                     }
                     strsearch = GetAllSearchStr(strsearch, "File", "False", strsearchsort);
