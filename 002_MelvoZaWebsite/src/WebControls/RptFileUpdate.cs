@@ -38,7 +38,7 @@ namespace MelvoZa.Website.WebControls
             {
                 fid = Convert.ToInt32(folderId);
             }
-            int recursive = Convert.ToInt32(PageHelper.GetFormValue("recursive",null).ToString()??result["recursive"]);
+            int recursive = Convert.ToInt32(PageHelper.GetFormValue("recursive",null));
             var FilesStr = "";
             WebsiteUtility.Instance.EDoc2Managers.EDoc2FileOperationCountManager.GetFilesByFolderId(fid, recursive, ref FilesStr);
             count = WebsiteUtility.Instance.DocumentManagement.GetAllRptFileOperationCount(WebsiteUtility.CurrentUserToken, sortField, sortDesc,
