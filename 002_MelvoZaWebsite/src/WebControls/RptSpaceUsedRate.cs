@@ -174,10 +174,10 @@ namespace MelvoZa.Website.WebControls
 
             //计算相差几周
             int weeksIndex;
-            // Week count is one when the days after the first partial week come to fewer than 7,
-            // and two more than the full weeks otherwise. For example, a Wednesday start, a span
+            // Week count is one when no days remain after the first partial week, and two more
+            // than the full weeks otherwise. For example, a Wednesday start, a span
             // of 20 days and 4 days in the first week give (20 - 4) / 7 = 2, so 4 weeks.
-            if (((endTime - startTime).Days - nowweekDays) / 7 == 0)
+            if (((endTime - startTime).Days - nowweekDays) <= 0)
                 weeksIndex = ((endTime - startTime).Days - nowweekDays) / 7 + 1;
             else
                 weeksIndex = ((endTime - startTime).Days - nowweekDays) / 7 + 2;
@@ -200,9 +200,9 @@ namespace MelvoZa.Website.WebControls
                 // counted.
                 if (weekEndTimeInfo > endTime)
                     weekEndTimeInfo = endTime.AddDays(1);
-                // The start is one day after startTime, so the window runs from one day past the
-                // previous week boundary and leaves out that boundary day.
-                DateTime weekDateTimeInfo = startTime.AddDays(1);
+                // The start is startTime, so the window runs from the previous week boundary and
+                // includes that boundary day.
+                DateTime weekDateTimeInfo = startTime;
 
                 //总共
                 filePercent = dm.GetFileTotalSizeByTime(folderId, weekEndTimeInfo);
@@ -247,10 +247,12 @@ namespace MelvoZa.Website.WebControls
             dt = new List<Dictionary<string, object>>();
             IDocumentManagement dm = WebsiteUtility.Instance.DocumentManagement;
             Dictionary<string, object> fileIn;
-            // Counts whole calendar-month steps only, so a start and end inside the same month
-            // give 0 and produce no rows. A span from the 20th of one month to the 5th of the next
-            // gives 1.
+            // Counts calendar-month steps, plus one when a partial month remains before endTime,
+            // so a start and end inside the same month give 1. A span from the 20th of one month
+            // to the 5th of the next gives 1.
             int monthindex = (endTime.Year - startTime.Year) * 12 + (endTime.Month - startTime.Month);
+            if (startTime.AddMonths(monthindex) < endTime)
+                monthindex++;
             List<IEDoc2File> newList = null;
             for (int i = 0; i < monthindex; i++)
             {
