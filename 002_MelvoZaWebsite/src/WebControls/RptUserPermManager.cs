@@ -1154,6 +1154,13 @@ namespace MelvoZa.Website.WebControls
             foreach (var fp in dirPerms)
             {
                 item = new Dictionary<string, object>();
+                int userPerm;
+                int permFolders;
+                int permFiles;
+                int permFileVers;
+                service.GetPermEntryInfoByUserId(currentUserName, fp.FolderId, thisUserId, out userPerm, out permFolders, out permFiles, out permFileVers);
+                var userCate = permListObject == null ? null : permListObject.FirstOrDefault(x => x.Perm == userPerm && x.PermFolders == permFolders && x.PermFiles == permFiles && x.PermFileVers == permFileVers);
+                permCateType = userCate != null ? userCate.CateId : -1;
                 if (permListObject != null)
                 {
                     for (int i = 0; i < permListObject.Count; i++)
@@ -1702,7 +1709,7 @@ namespace MelvoZa.Website.WebControls
         public bool GetChildUsers(int memberId, int memberType, Dictionary<string, object> userName, int userId)
         {
             var service = WebsiteUtility.Instance.OrgnizationManagement;
-            bool isFind = true;
+            bool isFind = userId == -1;
             List<UserInfo> usersInfo = new List<UserInfo>();
             switch (memberType)
             {
