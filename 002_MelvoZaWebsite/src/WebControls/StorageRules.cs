@@ -148,7 +148,7 @@ namespace MelvoZa.Website.WebControls
         {
             IList<MelvoZa.FDFS.EDoc2StorageRule> list = null;
             var tempStorageRuleType = Convert.ToInt32(Context.Request.Form["storageRuleType"]);
-            // Only Scope (0) and File (1) are looked up; any other code leaves list null.
+            // Only codes 0 to 3 are looked up; any other code leaves list null.
             switch (tempStorageRuleType)
             {
                 case 0:
@@ -156,6 +156,12 @@ namespace MelvoZa.Website.WebControls
                     break;
                 case 1:
                     WebsiteUtility.Instance.FDFSManagement.GetStorageRuleByStorageRuleType(MelvoZa.FDFS.StorageRuleType.File, out list);
+                    break;
+                case 2:
+                    WebsiteUtility.Instance.FDFSManagement.GetStorageRuleByStorageRuleType(MelvoZa.FDFS.StorageRuleType.Folder, out list);
+                    break;
+                case 3:
+                    WebsiteUtility.Instance.FDFSManagement.GetStorageRuleByStorageRuleType(MelvoZa.FDFS.StorageRuleType.Weight, out list);
                     break;
             }
             if (list != null)
