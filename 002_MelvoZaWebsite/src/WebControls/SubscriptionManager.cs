@@ -19,8 +19,8 @@ namespace MelvoZa.Website.WebControls
     public class SubscriptionManager : RichClientControl
     {
         /// <summary>
-        /// Fixed user id passed by GetSubscriptionMemberList instead of the id taken from the
-        /// current token.
+        /// Fixed user id; GetSubscriptionMemberList uses the id taken from the current token
+        /// instead.
         /// </summary>
         public int currUserId = 1;
 
@@ -32,7 +32,7 @@ namespace MelvoZa.Website.WebControls
         {
             string folderId = (string)Context.Request.Form["folderId"];
             // int.Parse throws if folderId is missing or not numeric.
-            result["folderSubscriptionMember"] = GetSubscriptionMemberList(int.Parse(folderId), currUserId);
+            result["folderSubscriptionMember"] = GetSubscriptionMemberList(int.Parse(folderId), OrgServiceFactory.UserService.GetCurrentUserIdentityId(WebsiteUtility.CurrentUserToken));
         }
 
         private List<MelvoZa.Document.IEDoc2FolderSubscriptionMember> GetSubscriptionMemberList(int folderId, int currUserId)
