@@ -159,7 +159,7 @@ namespace MelvoZa.Website.WebControls
                     tempSyc["ClientPath"] = syc.ClientPath;
                     // IncludeMems holds "id,type" pairs joined by ';'. Each pair becomes
                     // "name:id:type;", so "5,1" turns into the member's name followed by ":5:1;".
-                    string[] musers = syc.IncludeMems.Split(';');
+                    string[] musers = syc.IncludeMems.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                     StringBuilder sb = new StringBuilder();
                     for (int i = 0; i < musers.Length; i++)
                     {
@@ -307,6 +307,9 @@ namespace MelvoZa.Website.WebControls
                 }
                 // Hours and minutes are joined into the "hh:mm" form that LoadSyncByCondition
                 // splits again on ':'.
+                // A non-numeric part is stored as 0; numeric parts are kept as sent.
+                if (!string.IsNullOrEmpty(Hours) && !int.TryParse(Hours, out _)) Hours = "0";
+                if (!string.IsNullOrEmpty(Minute) && !int.TryParse(Minute, out _)) Minute = "0";
                 string config = GenSyncXml(CTSb, CTSFileDeletes.ToString(), STCb, STCFileDeletes.ToString(), Hours + ":" + Minute, "", "", null, 0);
                 //新增 需要返回eid
                 IEDoc2ClientSyncStrategy clientsyncstrategy = null;
