@@ -235,7 +235,7 @@ namespace MelvoZa.Website.WebControls
             string taskName = Context.Request.Form["taskName"];
             string taskInfo = Context.Request.Form["taskInfo"];
             string taskAssembly = Context.Request.Form["taskAssembly"];
-            string planExecTime = Context.Request.Form["planExecTime"].ToString() == null ? Context.Request.Form["execTime"] : Context.Request.Form["planExecTime"];
+            string planExecTime = (string)Context.Request.Form["planExecTime"] == null ? Context.Request.Form["execTime"] : Context.Request.Form["planExecTime"];
             if (nPlanPeriods == 7 && !string.IsNullOrEmpty(planExecTime))
             {
                 DateTime dateNow = Convert.ToDateTime(planExecTime);
@@ -304,7 +304,7 @@ namespace MelvoZa.Website.WebControls
             string taskName = Context.Request.Form["taskName"];
             string taskInfo = Context.Request.Form["taskInfo"];
             string taskAssembly = Context.Request.Form["taskAssembly"];
-            string planExecTime = Context.Request.Form["planExecTime"].ToString() == null ? Context.Request.Form["execTime"] : Context.Request.Form["planExecTime"];
+            string planExecTime = (string)Context.Request.Form["planExecTime"] == null ? Context.Request.Form["execTime"] : Context.Request.Form["planExecTime"];
             if (nPlanPeriods == 7 && !string.IsNullOrEmpty(planExecTime))
             {
                 DateTime dateNow = Convert.ToDateTime(planExecTime);
