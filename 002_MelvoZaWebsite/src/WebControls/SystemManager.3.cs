@@ -106,7 +106,7 @@ namespace MelvoZa.Website.WebControls
             string upFilepath = CombineInsideFolder(upPath, item.iconName);
             // A directory occupying the icon path would make FileStream fail. Directory.Delete
             // only removes it when it is empty.
-            if (Directory.Exists(upFilepath))
+            if (Directory.Exists(upFilepath) && !String.IsNullOrEmpty(item.iconName))
             {
                 Directory.Delete(upFilepath);
             }
