@@ -194,7 +194,7 @@ namespace MelvoZa.Website.WebControls
             result["IncrementStr"] = config.IncrementStr;
             result["smsAccessKeyId"] = config.SmsAccessKeyId;
             result["securityLoginStrategy"]=   config.SecurityLoginStrategy;
-            result["smsAccessKeySecret"] = config.SmsAccessKeySecret;
+            result["smsAccessKeySecret"] = string.IsNullOrEmpty(config.SmsAccessKeySecret) ? "" : "******";
             result["smsTemplateCode"] = config.SmsTemplateCode;
             result["smsSignName"]= config.SmsSignName;
             result["isEnablePublicDown"]= config.IsEnablePublicDown;
