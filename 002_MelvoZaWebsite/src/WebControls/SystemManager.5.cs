@@ -60,14 +60,14 @@ namespace MelvoZa.Website.WebControls
             try
             {
                 string extensionName = (string)Context.Request.Form["extensionName"];
-                string remark = Context.Request.Form["remark"].ToString() == null ? "" : Context.Request.Form["remark"].ToString();
-                bool isCustomIconType = Context.Request.Form["isCustomIconType"].ToString() == null ? true : bool.Parse(Context.Request.Form["isCustomIconType"].ToString());
+                string remark = (string)Context.Request.Form["remark"] == null ? "" : (string)Context.Request.Form["remark"];
+                bool isCustomIconType = string.IsNullOrEmpty((string)Context.Request.Form["isCustomIconType"]) ? true : bool.Parse((string)Context.Request.Form["isCustomIconType"]);
                 string iconTypeName = (string)Context.Request.Form["iconTypeName"];
-                string contentType = Context.Request.Form["contentType"].ToString() == null ? "" : Context.Request.Form["contentType"].ToString();
-                bool canExtEdit = Context.Request.Form["canExtEdit"].ToString() == null ? true : bool.Parse(Context.Request.Form["canExtEdit"].ToString());
-                bool canLocalPreview = Context.Request.Form["canLocalPreview"].ToString()=="" ? true : bool.Parse(Context.Request.Form["canLocalPreview"].ToString());
+                string contentType = (string)Context.Request.Form["contentType"] == null ? "" : (string)Context.Request.Form["contentType"];
+                bool canExtEdit = string.IsNullOrEmpty((string)Context.Request.Form["canExtEdit"]) ? true : bool.Parse((string)Context.Request.Form["canExtEdit"]);
+                bool canLocalPreview = string.IsNullOrEmpty((string)Context.Request.Form["canLocalPreview"]) ? true : bool.Parse((string)Context.Request.Form["canLocalPreview"]);
                 int iResultCode = 0;
-                WebsiteUtility.Instance.DocumentManagement.SetFileType(this.GetTokenByCondition(), extensionName, iconTypeName, isCustomIconType, remark, contentType, canExtEdit, canLocalPreview);
+                iResultCode = WebsiteUtility.Instance.DocumentManagement.SetFileType(this.GetTokenByCondition(), extensionName, iconTypeName, isCustomIconType, remark, contentType, canExtEdit, canLocalPreview);
                 result["result"] = iResultCode;
                 if (iResultCode == 0)
                 {
