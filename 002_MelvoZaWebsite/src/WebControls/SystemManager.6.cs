@@ -35,7 +35,7 @@ namespace MelvoZa.Website.WebControls
             int iBrowserPlatform = string.IsNullOrEmpty(gbrowserPlatform) ? -1 : Convert.ToInt32(gbrowserPlatform);
             string gCode = PageHelper.GetRequestValue("code");
             var returnObj = new Dictionary<string, object>();
-            if (string.IsNullOrEmpty(gCode))
+            if (!string.IsNullOrEmpty(gCode))
             {
                 IEDoc2FilePublish publish;
                 WebsiteUtility.Instance.DocumentManagement.GetFilePublisInfoByCode(gCode, out publish);
@@ -454,7 +454,7 @@ namespace MelvoZa.Website.WebControls
             instanceConfigInfo.StreamingImage = streamingImage; //动态转码开关
             instanceConfigInfo.StreamingVideo = streamingVideo;
             instanceConfigInfo.StreamingOther = streamingOther;
-            int encryptPolicy = 0;
+            int encryptPolicy = instanceConfigInfo.EncryptPolicy;
 
             instanceConfigInfo.EncryptPolicy = encryptPolicy;
             InstanceConfigInfo instanceConfigInfoBefore = WebsiteUtility.InstanceConfig;
