@@ -148,11 +148,11 @@ namespace MelvoZa.Website.WebControls
                     string issystem = t1.IsSystem == 1 ? "<input type='checkbox' checked='checked' disabled='disabled' />" : "<input type='checkbox' disabled='disabled' />";
                     jsonstr += "{";
                     jsonstr += "\"id\":\"" + t1.Id.ToString() + "\",";
-                    jsonstr += "\"command\":\"" + t1.Command + "\",";
-                    jsonstr += "\"icon\":\"" + t1.Icon + "\",";
+                    jsonstr += "\"command\":\"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(t1.Command)) + "\",";
+                    jsonstr += "\"icon\":\"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(t1.Icon)) + "\",";
                     jsonstr += "\"issystem\":\"" + issystem + "\",";
                     jsonstr += "\"issystems\":\"" + t1.IsSystem.ToString() + "\",";
-                    jsonstr += "\"modelType\":\"" + t1.ModeleType + "\",";
+                    jsonstr += "\"modelType\":\"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(t1.ModeleType)) + "\",";
 
 
 
@@ -161,10 +161,10 @@ namespace MelvoZa.Website.WebControls
                     // that node entirely.
                     switch (language)
                     {
-                        case "zh-cn": jsonstr += "\"text\":\"" + t1.Textzhcn + "\","; break;
-                        case "zh-tw": jsonstr += "\"text\":\"" + t1.Textzhtw + "\","; break;
-                        case "en": jsonstr += "\"text\":\"" + t1.Texten + "\","; break;
-                        case "jp": jsonstr += "\"text\":\"" + t1.Textjp + "\","; break;
+                        case "zh-cn": jsonstr += "\"text\":\"" + HttpUtility.JavaScriptStringEncode(t1.Textzhcn) + "\","; break;
+                        case "zh-tw": jsonstr += "\"text\":\"" + HttpUtility.JavaScriptStringEncode(t1.Textzhtw) + "\","; break;
+                        case "en": jsonstr += "\"text\":\"" + HttpUtility.JavaScriptStringEncode(t1.Texten) + "\","; break;
+                        case "jp": jsonstr += "\"text\":\"" + HttpUtility.JavaScriptStringEncode(t1.Textjp) + "\","; break;
                         default: break;
                     }
 
@@ -175,26 +175,29 @@ namespace MelvoZa.Website.WebControls
                         string issystem1 = t2.IsSystem == 1 ? "<input type='checkbox' checked='checked' disabled='disabled' />" : "<input type='checkbox' disabled='disabled' />";
                         jsonstr += "{";
                         jsonstr += "\"id\":\"" + t2.Id.ToString() + "\",";
-                        jsonstr += "\"command\":\"" + t2.Command + "\",";
-                        jsonstr += "\"icon\":\"" + t2.Icon + "\",";
+                        jsonstr += "\"command\":\"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(t2.Command)) + "\",";
+                        jsonstr += "\"icon\":\"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(t2.Icon)) + "\",";
                         jsonstr += "\"issystem\":\"" + issystem1 + "\",";
                         jsonstr += "\"issystems\":\"" + t2.IsSystem.ToString() + "\",";
-                        jsonstr += "\"modelType\":\"" + t2.ModeleType + "\",";
+                        jsonstr += "\"modelType\":\"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(t2.ModeleType)) + "\",";
 
                         switch (language)
                         {
-                            case "zh-cn": jsonstr += "\"text\":\"" + t2.Textzhcn + "\""; break;
-                            case "zh-tw": jsonstr += "\"text\":\"" + t2.Textzhtw + "\""; break;
-                            case "en": jsonstr += "\"text\":\"" + t2.Texten + "\""; break;
-                            case "jp": jsonstr += "\"text\":\"" + t2.Textjp + "\""; break;
+                            case "zh-cn": jsonstr += "\"text\":\"" + HttpUtility.JavaScriptStringEncode(t2.Textzhcn) + "\""; break;
+                            case "zh-tw": jsonstr += "\"text\":\"" + HttpUtility.JavaScriptStringEncode(t2.Textzhtw) + "\""; break;
+                            case "en": jsonstr += "\"text\":\"" + HttpUtility.JavaScriptStringEncode(t2.Texten) + "\""; break;
+                            case "jp": jsonstr += "\"text\":\"" + HttpUtility.JavaScriptStringEncode(t2.Textjp) + "\""; break;
                             default: break;
                         }
 
 
+                        jsonstr = jsonstr.TrimEnd(',');
                         jsonstr += "},";
                     }
+                    jsonstr = jsonstr.TrimEnd(',');
                     jsonstr += "]},";
                 }
+                jsonstr = jsonstr.TrimEnd(',');
                 jsonstr += "]";
             }
             result["jsonData"] = jsonstr;
