@@ -287,7 +287,7 @@ namespace MelvoZa.Website.WebControls
                         TargetUnionSyncName = targetSync == null ? "" : targetSync.ServerName,
                         TargetUnionSyncServer = targetSync == null ? "" : targetSync.SyncServer,
                         TargetUnionSyncUserName = targetSync == null ? "" : targetSync.ServerUserName,
-                        TargetUnionSyncServerPwd = targetSync == null ? "" : targetSync.ServerPwd,
+                        TargetUnionSyncServerPwd = "",
                         SourceFolderName = sourceFolder == null ? "" : sourceFolder.FolderName,
                         TargetFolderName = targetFolder == null ? "" : targetFolder.FolderName,
                         IsEnabled = scheduler == null ? false : scheduler.IsEnabled,
