@@ -65,6 +65,11 @@ namespace MelvoZa.Website.WebControls
                 // The first read supplies the submitted size for the completion call. The second
                 // read, after completion, returns the record as updated by it.
                 WebsiteUtility.Instance.DocumentManagement.GetFileVerById(fileVerId, (int)EdocFileVerStatus.Submited, out lastFileVer);
+                if (lastFileVer == null)
+                {
+                    result["result"] = 601;
+                    return;
+                }
                 resultNum = WebsiteUtility.Instance.DocumentManagement.CompleteFileverForStrategyUpdate(WebsiteUtility.CurrentUserToken, fileId,
                     fileVerId, lastFileVer.File_Size, strategy, null, null, null, null, null);
 
@@ -206,6 +211,7 @@ namespace MelvoZa.Website.WebControls
             if (resultNum != 0)
             {
                 result["result"] = 1;
+                return;
             }
             List<Dictionary<string, object>> fileVersion = new List<Dictionary<string, object>>();
             int totalCount;
@@ -408,6 +414,7 @@ namespace MelvoZa.Website.WebControls
             if (resultNum != 0)
             {
                 result["result"] = 1;
+                return;
             }
             List<Dictionary<string, object>> shortcuts;
             // Shortcuts pointing at this file are checked out before the file itself. Their
@@ -506,6 +513,7 @@ namespace MelvoZa.Website.WebControls
             if (resultNum != 0)
             {
                 result["result"] = 1;
+                return;
             }
             IVersionStrategy strategy = WebsiteUtility.Instance.EDoc2FileManagement.GetVersionStrategy(file.ParentFolderId);
             switch (strategy.VersionType)
@@ -1303,8 +1311,11 @@ namespace MelvoZa.Website.WebControls
                 {
                     IEDoc2File file = null;
                     resultCode = GetFileById(Convert.ToInt32(metaSignArr[0]), out file);
-                    int tmp = -1;
-                    resultCode = WebsiteUtility.Instance.EDoc2FileManagement.UpdateFileMeta(WebsiteUtility.CurrentUserToken, metaObjTypes, file.FileId, ref tmp);
+                    if (file != null)
+                    {
+                        int tmp = -1;
+                        resultCode = WebsiteUtility.Instance.EDoc2FileManagement.UpdateFileMeta(WebsiteUtility.CurrentUserToken, metaObjTypes, file.FileId, ref tmp);
+                    }
                 }
             }
             // resultCode holds only the outcome of the last file that was updated, or -1 if none
@@ -1760,8 +1771,8 @@ namespace MelvoZa.Website.WebControls
         }
         protected void GetVDriveUpdateVersion(Dictionary<string, object> result)
         {
-            int pageNum = int.Parse(Context.Request.Form["pageNum"].ToString() ?? "1");
-            int pageSize = int.Parse(Context.Request.Form["pageSize"].ToString() ?? "20");
+            int pageNum = int.Parse((string)Context.Request.Form["pageNum"] ?? "1");
+            int pageSize = int.Parse((string)Context.Request.Form["pageSize"] ?? "20");
             List<EDoc2UpdatedVersion> updatedVersionList;
             int totalCount = 0;
             int resultNum = (int)CommonRetCode.UNKNOWNERROR;
@@ -1774,8 +1785,8 @@ namespace MelvoZa.Website.WebControls
 
         protected void GetCurerentUpdateVersion(Dictionary<string, object> result)
         {
-            int pageNum = int.Parse(Context.Request.Form["pageNum"].ToString() ?? "1");
-            int pageSize = int.Parse(Context.Request.Form["pageSize"].ToString() ?? "20");
+            int pageNum = int.Parse((string)Context.Request.Form["pageNum"] ?? "1");
+            int pageSize = int.Parse((string)Context.Request.Form["pageSize"] ?? "20");
             int proType = int.Parse(Context.Request.Form["proType"].ToString() ?? "1");
             List<EDoc2UpdatedVersion> updatedVersionList;
             int totalCount = 0;
@@ -1840,8 +1851,8 @@ namespace MelvoZa.Website.WebControls
         }
         protected void GetAllUpgradingStrategy(Dictionary<string, object> result)
         {
-            int pageNum = int.Parse(Context.Request.Form["pageNum"].ToString() ?? "1");
-            int pageSize = int.Parse(Context.Request.Form["pageSize"].ToString() ?? "20");
+            int pageNum = int.Parse((string)Context.Request.Form["pageNum"] ?? "1");
+            int pageSize = int.Parse((string)Context.Request.Form["pageSize"] ?? "20");
             int strategyType = int.Parse(Context.Request.Form["strategyType"].ToString() ?? "1");
             List<EDoc2UpgradingStrategy> upgradingStrategyList;
             int totalCount = 0;
@@ -1908,8 +1919,8 @@ namespace MelvoZa.Website.WebControls
         {
             string startegyId = Context.Request.Form["startegyId"].ToString();
 
-            int pageNum = int.Parse(Context.Request.Form["pageNum"].ToString() ?? "1");
-            int pageSize = int.Parse(Context.Request.Form["pageSize"].ToString() ?? "20");
+            int pageNum = int.Parse((string)Context.Request.Form["pageNum"] ?? "1");
+            int pageSize = int.Parse((string)Context.Request.Form["pageSize"] ?? "20");
             string ipAddress = Context.Request.Form["IpAddress"].ToString();
             int vdType = 0;
             // An empty VdType means 0.
@@ -1936,8 +1947,8 @@ namespace MelvoZa.Website.WebControls
         {
             string startegyId = Context.Request.Form["startegyId"].ToString();
 
-            int pageNum = int.Parse(Context.Request.Form["pageNum"].ToString() ?? "1");
-            int pageSize = int.Parse(Context.Request.Form["pageSize"].ToString() ?? "20");
+            int pageNum = int.Parse((string)Context.Request.Form["pageNum"] ?? "1");
+            int pageSize = int.Parse((string)Context.Request.Form["pageSize"] ?? "20");
             string ipAddress = Context.Request.Form["IpAddress"].ToString();
             int type = 0;
             // An empty Type means 0.
