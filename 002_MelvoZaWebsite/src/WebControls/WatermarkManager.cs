@@ -247,6 +247,7 @@ namespace MelvoZa.Website.WebControls
                 foreach (var map in eDoc2Entitymetamaps)
                 {
                     MetaTypeModel model = MelvoZa.Form.Core.Api.FormApi.GetMetaTypeRecordData(map.metaTypeId, map.metaRecordId, "", WebsiteUtility.CurrentUserToken);
+                    if (model == null) continue;
                     foreach (var mAttr in model.MetaAttrList)
                     {
                         mAttr.AttrId = model.TypeId + "-" + mAttr.ControlModel.ControlType + "|" + mAttr.AttrId;
@@ -337,6 +338,8 @@ namespace MelvoZa.Website.WebControls
                 {
                     result["result"] = 0;
                     result["water"] = water;
+                    if(isPublish)
+                        ImpersonationHelper.UndoImpersonate(msgToken);
                     return;
                 }
                 RegionWatermarkJson re = RegionApi.GetRegionWatermark(token, (int)WaterMarkType.WatermarkJson, fileId, fileVerId, file.ParentFolderId, browserPlatform);
