@@ -93,6 +93,11 @@ namespace MelvoZa.Website.WebControls
                 result["result"] = 601;
                 return;
             }
+            if (file == null)
+            {
+                result["result"] = returnCode;
+                return;
+            }
 
             //要赋予文件的权限
             int realProduct = 0;
@@ -110,7 +115,7 @@ namespace MelvoZa.Website.WebControls
                 {
                     bool isEdit;
                     WebsiteUtility.Instance.ShareManagement.HashSharePermission(token, Convert.ToInt32(shareCode), (int)EDp_Share_Product.Document_Product, fileId, out isEdit);
-                    realProduct = isEdit ? (int)EDp_Share_Product.Admin_Product : 0; ;
+                    realProduct = isEdit ? (int)EDp_Share_Product.Document_Product : 0; ;
                 }
             }
 
@@ -243,7 +248,7 @@ namespace MelvoZa.Website.WebControls
             string strsend = string.Empty;
             foreach (string item in array)
             {
-                if (!strsend.Contains(item))
+                if (item.Length > 0 && Array.IndexOf(strsend.Split(';'), item) < 0)
                 {
                     if (string.IsNullOrEmpty(strsend))
                     {
