@@ -79,9 +79,12 @@ namespace MelvoZa.Website.WebControls
             }
 
             result["result"] = ret;
-            result["folderSize"] = folderSizeChild.FolderSize;
-            result["childFolders"] = folderSizeChild.ChildFolders;
-            result["childFiles"] = folderSizeChild.ChildFiles;
+            if (folderSizeChild != null)
+            {
+                result["folderSize"] = folderSizeChild.FolderSize;
+                result["childFolders"] = folderSizeChild.ChildFolders;
+                result["childFiles"] = folderSizeChild.ChildFiles;
+            }
         }
 
         /// <summary>
