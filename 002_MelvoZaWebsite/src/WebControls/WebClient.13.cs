@@ -248,9 +248,9 @@ namespace MelvoZa.Website.WebControls
                 if (sortField == "deptName")
                 {
                     if (!sortDesc)
-                        rptList = rptList.OrderBy(a => a["deptName"]).ToList();
+                        rptList = rptList.OrderBy(a => a.TryGetValue("deptName", out var d) ? d : "").ToList();
                     else
-                        rptList = rptList.OrderByDescending(a => a["deptName"]).ToList();
+                        rptList = rptList.OrderByDescending(a => a.TryGetValue("deptName", out var d) ? d : "").ToList();
                 }
                 result["rptUserPersonalSizeCount"] = rptList;
                 result["totalCount"] = rptUserPersonalSizeCount;
@@ -827,9 +827,10 @@ namespace MelvoZa.Website.WebControls
                         WebsiteUtility.Instance.TeamManagement.GetTeamInfoByTeamId(WebsiteUtility.CurrentUserToken, teamId, out var team);
                         SaveTeamIconToSharedStorage(team);
                     }
-                    // The quota update runs after the edit, and its status replaces ret, so
-                    // "result" reports the quota update.
-                    ret = WebsiteUtility.Instance.DocumentManagement.UpdateTeamFolderMaxSize(GetTokenByCondition(), teamId, maxSize, folderId);
+                    // The quota update runs only after a successful edit, and its status then
+                    // replaces ret, so "result" reports the quota update.
+                    if (ret == 0)
+                        ret = WebsiteUtility.Instance.DocumentManagement.UpdateTeamFolderMaxSize(GetTokenByCondition(), teamId, maxSize, folderId);
                 }
                 else
                 {
