@@ -89,10 +89,10 @@ namespace MelvoZa.Website.WebControls
         {
             var token = this.GetTokenByCondition();
             var tagName = Context.Request.Form["tagName"].ToString() ?? "";
-            int pageSize = int.Parse(Context.Request.Form["pageSize"].ToString() ?? "9999");
-            int pageNum = int.Parse(Context.Request.Form["pageNum"].ToString() ?? "1");
+            int pageSize = int.Parse(string.IsNullOrEmpty(Context.Request.Form["pageSize"].ToString()) ? "9999" : Context.Request.Form["pageSize"].ToString());
+            int pageNum = int.Parse(string.IsNullOrEmpty(Context.Request.Form["pageNum"].ToString()) ? "1" : Context.Request.Form["pageNum"].ToString());
             string sortField = (string)Context.Request.Form["sortField"];
-            bool sortDesc = bool.Parse(Context.Request.Form["sortDesc"].ToString() ?? "false");
+            bool sortDesc = bool.Parse(string.IsNullOrEmpty(Context.Request.Form["sortDesc"].ToString()) ? "false" : Context.Request.Form["sortDesc"].ToString());
             var totalCount = 0;
             List<Dictionary<string, object>> datas = new List<Dictionary<string, object>>();
             List<IEDoc2File> files = null;
