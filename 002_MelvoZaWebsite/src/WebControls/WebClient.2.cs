@@ -617,18 +617,19 @@ namespace MelvoZa.Website.WebControls
                 //当跨页索引大于0的情况下，目录数量已经无法填满当前页码了,所以就算有文件记录，也为边缘记录了
                 if (PageCross > 0)
                 {
+                    int fileStart = Math.Max(0, (pageNo - 1) * pageSize - folderList.Count);
                     //当文件数目填满当前页
-                    if (fileList.Count >= pageNo * pageSize)
+                    if (fileList.Count >= fileStart + PageCross)
                     {
-                        foreach (IEDoc2File file in fileList.GetRange((pageNo - 1) * pageSize, pageSize))
+                        foreach (IEDoc2File file in fileList.GetRange(fileStart, PageCross))
                         {
                             docListInfo.DocumentList.FilesInfo.Add(MobileCommon.ParseFile(file, token));
                         }
                     }//当文件只能填充当前页码的部分
-                    else if (fileList.Count > (pageNo - 1) * pageSize && fileList.Count < (pageNo) * pageSize)
+                    else if (fileList.Count > fileStart && fileList.Count < fileStart + PageCross)
                     {
                         //这里返回总共返回文件属性数量
-                        List<IEDoc2File> lastFileList = fileList.GetRange((pageNo - 1) * pageSize, fileList.Count - (pageNo - 1) * pageSize);
+                        List<IEDoc2File> lastFileList = fileList.GetRange(fileStart, fileList.Count - fileStart);
                         foreach (IEDoc2File file in lastFileList)
                         {
                             docListInfo.DocumentList.FilesInfo.Add(MobileCommon.ParseFile(file, token));
