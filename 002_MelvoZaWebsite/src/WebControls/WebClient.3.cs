@@ -44,7 +44,10 @@ namespace MelvoZa.Website.WebControls
             if (!int.TryParse(folderId, out fId))
                 fId = 1;
             IEDoc2File file;
-            int returnValue = WebsiteUtility.Instance.DocumentManagement.ExistsFile(token, fId, fileName, bool.Parse(isRecursive), out file);
+            bool recursive;
+            if (!bool.TryParse(isRecursive, out recursive))
+                recursive = false;
+            int returnValue = WebsiteUtility.Instance.DocumentManagement.ExistsFile(token, fId, fileName, recursive, out file);
             List<IEDoc2File> fileList = new List<IEDoc2File>();
             if (returnValue == 0)
             {
@@ -217,6 +220,20 @@ namespace MelvoZa.Website.WebControls
             string token = WebsiteUtility.CurrentUserToken;
             if (!string.IsNullOrEmpty(code))
             {
+                MelvoZa.Document.IEDoc2FilePublish publish2 = null;
+                WebsiteUtility.Instance.DocumentManagement.GetFilePublishByCode(code, out publish2);
+                if (publish2 != null && publish2.PublishAuthType == 2)
+                {
+                    //设置了密码
+                    string hp = WebsiteUtility.CurrentPublishPwe(code);
+
+                    if (MelvoZa.Common.Cryptography.MD5Encode(publish2.Publish_Password).ToLower() != hp)
+                    {
+                        result["result"] = 5;
+                        return;
+                    }
+                }
+
                 ImpersonationHelper.ImpersonatePublish(code, WebsiteUtility.UserHostAddress, out token);
 
                 if (string.IsNullOrEmpty(token))
@@ -242,7 +259,7 @@ namespace MelvoZa.Website.WebControls
             IEDoc2Folder folderInfo;
             WebsiteUtility.Instance.DocumentManagement.GetFolderById(fid, out folderInfo);
 
-            if (topPersonalFolderInfo == null || folderInfo == null || !folderInfo.FolderPath.StartsWith(topPersonalFolderInfo.FolderPath))
+            if (topPersonalFolderInfo == null || folderInfo == null || (folderInfo.FolderPath != topPersonalFolderInfo.FolderPath && !folderInfo.FolderPath.StartsWith(topPersonalFolderInfo.FolderPath + "\\")))
             {
                 result["result"] = 5;//没有权限
                 return;
@@ -318,7 +335,20 @@ namespace MelvoZa.Website.WebControls
             string token = WebsiteUtility.CurrentUserToken;
             if (!string.IsNullOrEmpty(code))
             {
-              
+                MelvoZa.Document.IEDoc2FilePublish publish2 = null;
+                WebsiteUtility.Instance.DocumentManagement.GetFilePublishByCode(code, out publish2);
+                if (publish2 != null && publish2.PublishAuthType == 2)
+                {
+                    //设置了密码
+                    string hp = WebsiteUtility.CurrentPublishPwe(code);
+
+                    if (MelvoZa.Common.Cryptography.MD5Encode(publish2.Publish_Password).ToLower() != hp)
+                    {
+                        result["result"] = 5;
+                        return;
+                    }
+                }
+
                 ImpersonationHelper.ImpersonatePublish(code, WebsiteUtility.UserHostAddress, out token);
 
                 if (string.IsNullOrEmpty(token))
