@@ -227,9 +227,8 @@ namespace MelvoZa.Website.WebControls
             if (folder != null && folder.FolderId > 0)
             {
                 result["folder"] = NewGetFolderDict(folder);
-                // Int32.Parse runs on the raw parent id string, not on the parsed parentFolderId,
-                // so it throws when that string is not a number.
-                result["metadataStrategy"] = UpdateFoldeStart(GetTokenByCondition(), Int32.Parse(strParentFolderId), folder.FolderId);
+                // The parsed parentFolderId is used, the same value the folder was created under.
+                result["metadataStrategy"] = UpdateFoldeStart(GetTokenByCondition(), parentFolderId, folder.FolderId);
 
             }
             if (nResult != 0)
