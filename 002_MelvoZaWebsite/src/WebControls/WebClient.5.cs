@@ -765,6 +765,14 @@ namespace MelvoZa.Website.WebControls
             {
                 endNum = int.Parse(docListInfo.Settings["endNum"].ToString());
             }
+            if (docListInfo == null)
+            {
+                result["docListInfo"] = docListInfo;
+                result["endNum"] = endNum;
+                result["startNum"] = iStartNum;
+                result["result"] = iResult;
+                return;
+            }
             //对data中的公共空间和个人空间名字与datavalue值做下转换
             if (docListInfo.FilesInfo != null)
             {
