@@ -206,9 +206,8 @@ namespace MelvoZa.Website.WebControls
             var docFuncPersonal = WebsiteUtility.Instance.SystemManagement.GetInstanceCfgValue("docFuncPersonal_" + WebsiteUtility.CurUserLanguage, string.Empty);
 
             MelvoZa.Document.IEDoc2Folder topPersonFolder = null;
-            // docListInfo is read here without a null check, so FileSearch is expected to always
-            // fill it.
-            if (docListInfo.FoldersInfo != null)
+            // FileSearch may leave docListInfo unset, so it is checked before it is read.
+            if (docListInfo != null && docListInfo.FoldersInfo != null)
             {
                 for (int i = 0; i < docListInfo.FoldersInfo.Count; i++)
                 {
@@ -279,7 +278,7 @@ namespace MelvoZa.Website.WebControls
                 }
             }
 
-            result["FoldersInfo"] = docListInfo.FoldersInfo;
+            result["FoldersInfo"] = docListInfo?.FoldersInfo;
             result["endNum"] = searchTotalCount;
             result["startNum"] = startNum;
             result["result"] = error;
@@ -344,7 +343,7 @@ namespace MelvoZa.Website.WebControls
             var docFuncCompany = WebsiteUtility.Instance.SystemManagement.GetInstanceCfgValue("docFuncCompany_" + WebsiteUtility.CurUserLanguage, string.Empty);
             var docFuncPersonal = WebsiteUtility.Instance.SystemManagement.GetInstanceCfgValue("docFuncPersonal_" + WebsiteUtility.CurUserLanguage, string.Empty);
 
-            if (docListInfo.FilesInfo != null)
+            if (docListInfo != null && docListInfo.FilesInfo != null)
             {
                 for (int i = 0; i < docListInfo.FilesInfo.Count; i++)
                 {
@@ -454,7 +453,7 @@ namespace MelvoZa.Website.WebControls
             // topPersonFolder is fetched again for each root-level personal hit, so every
             // comparison uses a fresh value.
             IEDoc2Folder topPersonFolder = null;
-            if (docListInfo.FoldersInfo != null)
+            if (docListInfo != null && docListInfo.FoldersInfo != null)
             {
                 for (int i = 0; i < docListInfo.FoldersInfo.Count; i++)
                 {
