@@ -531,7 +531,7 @@ namespace MelvoZa.Website.WebControls
                     int permFolders = System.Convert.ToInt32(templatesPara[7]);
                     int permFileVers = System.Convert.ToInt32(templatesPara[8]);
 
-                    resultH = WebsiteUtility.Instance.DocumentManagement.ChangeTemplatePermissionPerm(permid, memberTemplateId, member_id, membertype, startTime, expiredTime, permission, folderpermission, permFiles, permFolders, permFileVers);
+                    resultH = WebsiteUtility.Instance.DocumentManagement.ChangeTemplatePermissionPerm(permid, memberTemplateId, member_id, membertype, startTime, expiredTime, permFiles, permFolders, permFileVers, permission, folderpermission);
                 }
             }
             catch (Exception)
@@ -580,7 +580,7 @@ namespace MelvoZa.Website.WebControls
                 int permFolders = System.Convert.ToInt32(templatesPara[6]);
                 int permFileVers = System.Convert.ToInt32(templatesPara[7]);
 
-                WebsiteUtility.Instance.DocumentManagement.CreateTemplatePermissionPerm(tmId, memberTemplateId, member_id, membertype, startTime, expiredTime, permission, folderpermission, permFiles, permFolders, permFileVers);
+                WebsiteUtility.Instance.DocumentManagement.CreateTemplatePermissionPerm(tmId, memberTemplateId, member_id, membertype, startTime, expiredTime, permFiles, permFolders, permFileVers, permission, folderpermission);
             }
             result["templateId"] = tmId;
             result["result"] = resultH;
