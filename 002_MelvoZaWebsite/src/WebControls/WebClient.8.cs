@@ -613,7 +613,7 @@ namespace MelvoZa.Website.WebControls
 						{
 							end = fileAttachByQc.Count - start;
 						}
-						fileAttach.AddRange(fileAttachByQc.GetRange(start, end));
+						fileAttach.AddRange(fileAttachByQc.Skip(start).Take(end));
 
 						result["totalCount"] = fileAttachByQc.Count;
 						result["totalPages"] = fileAttachByQc.Count % pageSize == 0 ? fileAttachByQc.Count / pageSize : fileAttachByQc.Count / pageSize + 1;
