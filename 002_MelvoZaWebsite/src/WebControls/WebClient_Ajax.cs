@@ -283,8 +283,11 @@ namespace MelvoZa.Website.WebControls
 
                     string verifyCode = Guid.NewGuid().ToString("N");
                     //grab_download_permission 允许客户端下载的有效期为30分钟
-                    WebsiteUtility.Instance.SystemManagement.SetCacheObject("File_Download_Verify_Code", verifyCode, (object)code, TimeSpan.FromMinutes(30));
-                    result["verifyCode"] = verifyCode;
+                    if (folderPublish.PublishAuthType != 2 || Cryptography.MD5Encode(folderPublish.Publish_Password).ToLower() == WebsiteUtility.CurrentPublishPwe(code))
+                    {
+                        WebsiteUtility.Instance.SystemManagement.SetCacheObject("File_Download_Verify_Code", verifyCode, (object)code, TimeSpan.FromMinutes(30));
+                        result["verifyCode"] = verifyCode;
+                    }
                 }
                 else
                 {
@@ -329,8 +332,11 @@ namespace MelvoZa.Website.WebControls
 
                 string verifyCode = Guid.NewGuid().ToString("N");
                 //grab_download_permission 允许客户端下载的有效期为30分钟
-                WebsiteUtility.Instance.SystemManagement.SetCacheObject("File_Download_Verify_Code", verifyCode, (object)code, TimeSpan.FromMinutes(30));
-                dic["verifyCode"] = verifyCode;
+                if (filePublision.PublishAuthType != 2 || Cryptography.MD5Encode(filePublision.Publish_Password).ToLower() == WebsiteUtility.CurrentPublishPwe(code))
+                {
+                    WebsiteUtility.Instance.SystemManagement.SetCacheObject("File_Download_Verify_Code", verifyCode, (object)code, TimeSpan.FromMinutes(30));
+                    dic["verifyCode"] = verifyCode;
+                }
             }
         }
         /// <summary>
