@@ -1021,9 +1021,12 @@ namespace MelvoZa.Website.WebControls
             if (strEntryType == (2).ToString())
             {
                 IEDoc2File file;
-                // The file is read without a token and used without a null check, so a missing
-                // file id stops the call here.
+                // The file is read without a token, and a missing file id stops the call here.
                 WebsiteUtility.Instance.DocumentManagement.GetFileById(nEntryId, out file);
+                if (file == null)
+                {
+                    return;
+                }
                 newEntryId = file.ParentFolderId;
             }
             result["processStrategy"] = GetProcessFolderStrategyListDict(newEntryId);
