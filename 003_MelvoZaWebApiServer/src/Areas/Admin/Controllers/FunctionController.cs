@@ -159,9 +159,15 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
             try
             {
                 var models = JsonConvert.DeserializeObject<List<MemberFunctionWebApiModel>>(json);
-                models.ForEach(x =>
+                models.Select(x => x.functionId).Distinct().ToList().ForEach(f =>
                 {
-                    WebUtilities.FunctionService.DeleteMember(WebUtilities.CurrentUserId, x.functionId, x.memberId, x.memberType);
+                    WebUtilities.FunctionService.SetFunctionMembers(WebUtilities.CurrentUserId, f, models.Where(x => x.functionId == f).Select(x =>
+                         new MemberFunctionInfo()
+                         {
+                             MemberId = x.memberId,
+                             MemberType = x.memberType,
+                             PermissionValue = x.permValue
+                         }).ToList());
                 });
               
                 _result.message = WebUtilities.CurrentUserSR.GetString("updateSucceed");
@@ -233,6 +239,10 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                                MemberType= OrgApiConst.MemberType_Admin,
                                PermissionValue=FunctionPermission.Use
                            }});
+                    }
+                    else
+                    {
+                        _result.result = ActionResultType.error;
                     }
                     _result.message = "";
                 }
