@@ -503,6 +503,10 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
         [HttpPost]
         public JsonResult ToggleStatus(string userIds, int status)
         {
+            #region 用户权限的判断
+            WebUtilities.ValidateFunctionPermission(WebUtilities.ORGANIZATION_MANAGE_FUNCTION_CODE);
+            #endregion
+
             ActionResultModel result = new ActionResultModel();
             try
             {
@@ -556,6 +560,10 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
         [HttpPost]
         public ActionResult EditCustomizeInfo(string userIds, int maxFolderSize)
         {
+            #region 用户权限的判断
+            WebUtilities.ValidateFunctionPermission(WebUtilities.ORGANIZATION_MANAGE_FUNCTION_CODE);
+            #endregion
+
             ActionResultModel result = new ActionResultModel();
             try
             {
@@ -745,6 +753,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
 
         public JsonResult SetSecLevel(SecLevelDto info)
         {
+            WebUtilities.ValidateFunctionPermission(WebUtilities.ORGANIZATION_MANAGE_FUNCTION_CODE);
             var result = new ActionResultModel();
             try
             {
@@ -803,6 +812,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
 
         public JsonResult SetShare(ShareDto info)
         {
+            WebUtilities.ValidateFunctionPermission(WebUtilities.ORGANIZATION_MANAGE_FUNCTION_CODE);
             var result = new ActionResultModel();
             try
             {
@@ -837,6 +847,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
 
         public JsonResult SetOutgoning(OutGoingDto info)
         {
+            WebUtilities.ValidateFunctionPermission(WebUtilities.ORGANIZATION_MANAGE_FUNCTION_CODE);
             var result = new ActionResultModel();
             try
             {
