@@ -126,6 +126,10 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Document.SecurityScan
             string token = WebsiteUtility.CurrentUserToken;
             
             WebsiteUtility.Instance.DocumentManagement.GetFileById(fileId, out IEDoc2File iFile);
+            if (iFile == null)
+            {
+                return Content(JsonConvert.SerializeObject(new Dictionary<string, object> { { "result", 601 }, { "reason", string.Empty } }));//参数异常
+            }
             var dict = new Dictionary<string, object>();
             // With this strategy the upload overwrites the latest version instead of adding a new
             // one.
