@@ -285,7 +285,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Meta
             // those same instances, so only unseen ids are appended. For example, existing "1,2"
             // plus requested "2,3" appends only 3.
             var equalTypes = from t in newMetaObjTypes
-                join m in metaObjTypeList on t.TypeId equals m.TypeId
+                join m in metaObjTypeList ?? new List<IEDoc2MetaObjType>() on t.TypeId equals m.TypeId
                 select t;
             if (equalTypes.Any())
             {
@@ -384,7 +384,11 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Meta
                 // version type.
                 case ObjectType.ObjectFile:
                     IEDoc2File file;
-                    WebsiteUtility.Instance.DocumentManagement.GetFileById(token, objId, out file);
+                    result = WebsiteUtility.Instance.DocumentManagement.GetFileById(token, objId, out file);
+                    if (result != 0 || file == null)
+                    {
+                        break;
+                    }
                     List<IEDoc2MetaObjType> metaObjTypeList1;
                     WebsiteUtility.Instance.EDoc2MetaDataManagement.GetMetaObjTypes(token,
                         (int)ObjectType.ObjectFileVersion, file.FileLastVerId, out metaObjTypeList1);
@@ -428,6 +432,10 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Meta
                 // afterwards. A changed metadata set is saved through a check-out/check-in cycle,
                 // and lastVerId receives the version id from the write call.
                 result = WebsiteUtility.Instance.EDoc2FileManagement.CheckOutFileVersion(token, fileId);
+                if (result != 0)
+                {
+                    return result;
+                }
                 List<IEDoc2MetaObjType> outMetaObjTypeList;
                 WebsiteUtility.Instance.EDoc2MetaDataManagement.GetMetaObjTypes(token,
                     (int)ObjectType.ObjectFileVersion,
@@ -625,6 +633,10 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Meta
             if (objType == ObjectType.ObjectFile)
             {
                 WebsiteUtility.Instance.DocumentManagement.GetFileById(token, objId, out var fdinfo);
+                if (fdinfo == null)
+                {
+                    return null;
+                }
                 IVersionStrategy versionStrategy =
                     WebsiteUtility.Instance.EDoc2FileManagement.GetVersionStrategy(fdinfo.ParentFolderId);
                 return Convert(versionStrategy);
