@@ -90,9 +90,9 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Organization.Dept
                 foreach (var deptid in depts)
                 {
                     int id;
-                    if (int.TryParse(deptid, out id))
+                    if (int.TryParse(deptid, out id) && WebUtilities.DepartmentService.GetDepartmentByIdentityId(id) is DepartmentInfo department)
                     {
-                        departments.Add(Map.Convert(WebUtilities.DepartmentService.GetDepartmentByIdentityId(id)));
+                        departments.Add(Map.Convert(department));
                     }
                 }
             }
@@ -109,6 +109,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Organization.Dept
         {
             if (deptId <= 0) return Content(JsonConvert.SerializeObject(GetTopDepartmentList(token)));
             DepartmentInfo parent = WebUtilities.DepartmentService.GetDepartmentByIdentityId(deptId);
+            if (parent == null) return Content(JsonConvert.SerializeObject(new List<DepartmentInfoWebApiModel>()));
             IList<DepartmentInfo> departments = WebUtilities.DepartmentService.GetChildDepartments(parent.ID, token);
             return Content(JsonConvert.SerializeObject(Map.Convert(null, departments)));
         }
@@ -142,6 +143,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Organization.Dept
         {
             if (deptId <= 0) return GetTopDepartmentList(token);
             DepartmentInfo parent = WebUtilities.DepartmentService.GetDepartmentByIdentityId(deptId);
+            if (parent == null) return new List<DepartmentInfoWebApiModel>();
             IList<DepartmentInfo> departments = WebUtilities.DepartmentService.GetChildDepartments(parent.ID, token);
             return Map.Convert(null, departments);
         }
