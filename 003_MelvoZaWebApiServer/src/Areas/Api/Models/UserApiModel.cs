@@ -9,7 +9,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Models
     {
         public UserApiModel() { }
         /// <summary>
-        /// Copies every field from the org record, but SecuQuestion, SecuAnswer, ChangeUserId,
+        /// Copies every field from the org record except Password, which is left null, but SecuQuestion, SecuAnswer, ChangeUserId,
         /// LastChangeTime, LastLoginTime, LastLoginIp and Sort are never set here, so they keep
         /// their defaults in this model.
         /// </summary>
@@ -34,9 +34,9 @@ namespace MelvoZa.WebApiServer.Areas.Api.Models
             MainPositionName = userInfo.MainPositionName;
             Mobile = userInfo.Mobile;
             Name = userInfo.Name;
-            // The password value is copied as-is into a model that is serialized, so whatever
-            // UserInfo holds here reaches the caller.
-            Password = userInfo.Password;
+            // The password value is not copied, since this model is serialized and whatever
+            // it holds here reaches the caller.
+            Password = null;
             PasswordLastChangeTime = userInfo.PasswordLastChangeTime;
             PasswordWrongCount = userInfo.PasswordWrongCount;
             Remark = userInfo.Remark;
