@@ -80,12 +80,12 @@ namespace MelvoZa.WebApiServer.Common
 
                 if (value.IsOutgoing != null)
                 {
-                    IsOutgoing = value.IsOutgoing.Value;
+                    IsOutgoing = (int)value.IsOutgoing.Value;
                 }
 
                 if (value.IsShare != null)
                 {
-                    IsShare = value.IsShare.Value;
+                    IsShare = (int)value.IsShare.Value;
                 }
             }
 
@@ -143,12 +143,12 @@ namespace MelvoZa.WebApiServer.Common
             {
                 if (value.IsOutgoing != null)
                 {
-                    IsOutgoing = value.IsOutgoing.Value;
+                    IsOutgoing = (int)value.IsOutgoing.Value;
                 }
 
                 if (value.IsShare != null)
                 {
-                    IsShare = value.IsShare.Value;
+                    IsShare = (int)value.IsShare.Value;
                 }
             }
             // Only "IsShare" and "IsOutgoing" put values in the record. Any other type still
