@@ -62,7 +62,7 @@ namespace MelvoZa.Tests
             HttpResponseMessage refused = await create("p1refused");
 
             Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
-            Assert.Equal("~/Admin/Error?error=1", refused.Headers.Location.OriginalString);
+            Assert.Equal("/Admin/Error?error=1", refused.Headers.Location.OriginalString);
             Assert.Empty(await refused.Content.ReadAsStringAsync());
             Assert.Null(await UserIdAsync("p1refused"));
 

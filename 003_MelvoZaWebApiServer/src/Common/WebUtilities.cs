@@ -200,7 +200,7 @@ namespace MelvoZa.WebApiServer.Common
             {
                 if (userInfo.Role != UserRole.SystemAdministrator && !FunctionService.HasPermission(userInfo.ID, functionCode))
                 {
-                    Code_Expand.HttpContext.Current.Response.Redirect("~/Admin/Error?error=1");
+                    Code_Expand.HttpContext.Current.Response.Redirect("/Admin/Error?error=1");
                     throw new UnauthorizedAccessException(functionCode); // ends the action; AuthActionFilter keeps the redirect
                 }
             }
@@ -675,7 +675,7 @@ namespace MelvoZa.WebApiServer.Common
                 {
                     clientId = Code_Expand.HttpContext.Current.Request.Cookies["clientId"];
                 }
-                if (string.IsNullOrEmpty(clientId) && Code_Expand.HttpContext.Current.Request.Method.ToLower() == "post")
+                if (string.IsNullOrEmpty(clientId) && Code_Expand.HttpContext.Current.Request.Method.ToLower() == "post" && Code_Expand.HttpContext.Current.Request.HasFormContentType)
                 {
                     clientId = Code_Expand.HttpContext.Current.Request.Form["clientid"];
                 }
@@ -781,6 +781,7 @@ namespace MelvoZa.WebApiServer.Common
                     result = Code_Expand.HttpContext.Current.Request.Query["sessionId"].ToString();
                 }
                 if (string.IsNullOrEmpty(result) && Code_Expand.HttpContext.Current.Request.Method.ToLower() == "post"
+                    && Code_Expand.HttpContext.Current.Request.HasFormContentType
                     && !string.IsNullOrEmpty(Code_Expand.HttpContext.Current.Request.Form["SessionId"]))
                 {
                     result = Code_Expand.HttpContext.Current.Request.Form["SessionId"].ToString();
