@@ -345,6 +345,7 @@ namespace MelvoZa.WebApiServer.Controllers
                     this.HttpContext.Response.Body.Flush();
                     fileSize -= length;
                 }
+                stream.Dispose();
                 this.HttpContext.Response.Body.Close();
             }
             return new EmptyResult();
@@ -439,6 +440,7 @@ namespace MelvoZa.WebApiServer.Controllers
                     this.HttpContext.Response.Body.Flush();
                     fileSize -= length;
                 }
+                stream.Dispose();
                 this.HttpContext.Response.Body.Close();
             }
             Dictionary<string, object> dictionary = new Dictionary<string, object>();
@@ -585,7 +587,7 @@ namespace MelvoZa.WebApiServer.Controllers
                         
                     }
 
-                    string identityId = userInfo.IdentityId.ToString();
+                    string identityId = userInfo?.IdentityId.ToString();
                     if (!string.IsNullOrEmpty(userIds))
                     {
                         result = userIds.Split(",").Where(a => a == identityId).Count() > 0;
@@ -687,6 +689,7 @@ namespace MelvoZa.WebApiServer.Controllers
                 this.HttpContext.Response.Body.Flush();
                 fileSize -= length;
             }
+            fs.Dispose();
             this.HttpContext.Response.Body.Close();
 
             return new EmptyResult();
