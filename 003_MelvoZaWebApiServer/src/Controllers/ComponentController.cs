@@ -49,10 +49,17 @@ namespace MelvoZa.WebApiServer.Controllers
                 {
                     string tname = string.Format("MelvoZa.Website.ComponentControls.{0},MelvoZa.Website.Core", module);
                     Type t = Type.GetType(tname);
-                    m = t.GetMethod(fun, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                    m = t.GetMethod(fun, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new Type[] { typeof(string[]) }, null);
+                    if (m == null)
+                    {
+                        throw new ArgumentException("非法方法：" + fun);
+                    }
                     o = Activator.CreateInstance(t);
-                    Methods[module + fun] = m;
-                    Modules[module] = o;
+                    lock (Methods)
+                    {
+                        Modules[module] = o;
+                        Methods[module + fun] = m;
+                    }
                 }
                 m.Invoke(o, new object[] { ret });
 
