@@ -470,8 +470,9 @@ namespace MelvoZa.WebApiServer.Controllers
                     HttpContext.Response.Body.Close();
                     if (System.IO.File.Exists(tempSecPath))
                     {
-                        Directory.GetFiles(fullPath).ToList().ForEach(System.IO.File.Delete);
-                        Directory.GetFiles(Path.Combine(fullPath, "src")).ToList().ForEach(System.IO.File.Delete);
+                        System.IO.File.Delete(tempSecPath);
+                        if (Directory.Exists(Path.Combine(fullPath, "src", uri)))
+                            Directory.Delete(Path.Combine(fullPath, "src", uri), true);
                     }
 
                 }
