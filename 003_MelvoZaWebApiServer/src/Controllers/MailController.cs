@@ -35,6 +35,8 @@ namespace MelvoZa.WebApiServer.Controllers
                         var data = templateInfoList.Select(a => new { a.Category, a.Name, a.LanguageCode, Remark = "" }).ToList();
                         resultObj = JsonHelper.JsonSerialize(new { result, data });
                     }
+                    else
+                        resultObj = JsonHelper.JsonSerialize(new { result, data = new object[0] });
                 }
                 else
                     resultObj = JsonHelper.JsonSerialize(new { result });
