@@ -51,6 +51,7 @@ namespace MelvoZa.WebApiServer.Controllers
                 this.HttpContext.Response.Body.Flush();
                 FileLength = FileLength - p;
             }
+            fsf.Close();
             this.HttpContext.Response.Body.Close();
 
             return new EmptyResult();
@@ -182,6 +183,8 @@ namespace MelvoZa.WebApiServer.Controllers
                 this.HttpContext.Response.Body.Flush();
                 FileLength = FileLength - p;
             }
+            fsf?.Close();
+            fs?.Close();
             this.HttpContext.Response.Body.Close();
 
             return new EmptyResult();
