@@ -233,6 +233,7 @@ namespace MelvoZa.WebApiServer.Controllers
             catch (Exception ex)
             {
                 LogManager.Error("GetImageFile", ex.Message + Environment.NewLine + ex.StackTrace);
+                stream = GetErrorFile();
             }
             var fileStreamResult = new FileStreamResult(stream.StreamData, stream.ContentType);
             return Task.FromResult<IActionResult>(fileStreamResult);
