@@ -52,6 +52,12 @@ namespace MelvoZa.WebApiServer.Controllers
         [DllImport("libVtExtAPI.so", EntryPoint = "VtExtOutsidePack")]
         public extern static int VtExtOutsidePack(string config,int len);
 
+        private static string JsonEscape(string value)
+        {
+            string quoted = JsonConvert.ToString(value ?? string.Empty);
+            return quoted.Substring(1, quoted.Length - 2);
+        }
+
         public ActionResult Index()
         {
             var jsonResult = new Dictionary<string, object>();
@@ -306,8 +312,8 @@ namespace MelvoZa.WebApiServer.Controllers
                     if (engine.EncryptInfo.Name == "VtExt")
                     {
                         engine.CreateInstance();
-                        bool limitReadOnly = isAllowModify;
-                        bool limitPrint = isAllowPrint;
+                        bool limitReadOnly = !isAllowModify;
+                        bool limitPrint = !isAllowPrint;
                         int limitCount = (isOpenLimit ? Convert.ToInt32(openLimit) : 0);
                         bool limitTime = isExpiredAt;
                         string timeEnd = "9999-0-0";
@@ -322,7 +328,7 @@ namespace MelvoZa.WebApiServer.Controllers
                         string tmpDir = Path.Combine(basedir, "tmp", id.ToString());
                         if (!Directory.Exists(tmpDir))
                             Directory.CreateDirectory(tmpDir);
-                        string srcDir = Path.Combine(basedir, "src");
+                        string srcDir = Path.Combine(basedir, "src", id.ToString());
                         //原文件
                         var filename = Path.Combine(srcDir, doc2File.FileName);
                         var filepath = Path.GetDirectoryName(filename);
@@ -355,22 +361,27 @@ namespace MelvoZa.WebApiServer.Controllers
                         string dstZipPath = Path.Combine(basedir, id.ToString() + ".zip");
                         string config = "{\"version\":\"1.0\",\"password\":\"parmPassWord\",\"packToRes\":true,\"limitReadOnly\":parmLimitReadOnly,\"limitPrint\":parmLimitPrint,\"limitOpen\":{\"limitCount\":parmCount,\"limitTime\":parmLimitTime,\"timeStart\":\"0-0-0\",\"timeEnd\":\"parmTimeEnd\"},\"policyPath\":\"parmPolicyPath\",\"resDir\":\"parmResDir\",\"tmpDir\":\"parmTmpDir\",\"srcDir\":\"parmSrcDir\",\"dstDir\":\"parmDstDir\",\"dstZipPath\":\"parmDstZipPath\",\"binding\":{},\"waterMark\":{\"screen\":parmScreenMark,\"screenWindow\":1,\"screenTextStyle\":{\"mode\":2,\"color\":\"11908533\",\"font\":\"宋体\",\"incline\":1,\"linenum\":9,\"size\":28,\"transparent\":127,\"word\":[{\"type\":0,\"location\":1,\"word\":\"parmWaterMark\"}]},\"print\":parmPrintMark,\"printTextStyle\":{\"mode\":2,\"color\":\"11908533\",\"font\":\"宋体\",\"incline\":1,\"linenum\":9,\"size\":52,\"transparent\":127,\"word\":[{\"type\":0,\"location\":1,\"word\":\"parmWaterMark\"}]},\"info\":{\"user\":\" \"}}}";
 
-                        config = config.Replace("parmPassWord", password).Replace("parmLimitReadOnly", limitReadOnly.ToString().ToLower())
+                        config = config.Replace("parmPassWord", JsonEscape(password)).Replace("parmLimitReadOnly", limitReadOnly.ToString().ToLower())
                             .Replace("parmLimitPrint", limitPrint.ToString().ToLower()).Replace("parmCount", limitCount.ToString().ToLower())
                             .Replace("parmLimitTime", limitTime.ToString().ToLower()).Replace("parmTimeEnd", timeEnd)
                             .Replace("parmPolicyPath", policyPath).Replace("parmResDir", resDir).Replace("parmTmpDir", tmpDir).Replace("parmSrcDir", srcDir)
-                            .Replace("parmDstDir", dstDir).Replace("parmDstZipPath", dstZipPath).Replace("parmScreenMark", watermarkEnable.ToString().ToLower()).Replace("parmWaterMark", text)
+                            .Replace("parmDstDir", dstDir).Replace("parmDstZipPath", dstZipPath).Replace("parmScreenMark", watermarkEnable.ToString().ToLower()).Replace("parmWaterMark", JsonEscape(text))
                             .Replace("parmPrintMark", parmPrintMark.ToString().ToLower());
 
                         byte[] temp = System.Text.Encoding.UTF8.GetBytes(config);
                         config = System.Text.Encoding.UTF8.GetString(temp);
 
-                        Console.WriteLine($"VtExtOutsidePack>>>>>>>>>>>config:{config},config.Length:{config.Length},temp.Length:{temp.Length}");
+                        Console.WriteLine($"VtExtOutsidePack>>>>>>>>>>>config.Length:{config.Length},temp.Length:{temp.Length}");
 
                         int VtExtLSRet = VtExtOutsidePack(config, temp.Length);
-                        jsonResult["result"] = 0;
-                        jsonResult["data"] = $"{id}";
-                        jsonResult["secFileName"] = $"{doc2File.FileName}{".zip"}";
+                        if (VtExtLSRet == 0)
+                        {
+                            jsonResult["result"] = 0;
+                            jsonResult["data"] = $"{id}";
+                            jsonResult["secFileName"] = $"{doc2File.FileName}{".zip"}";
+                        }
+                        else
+                            LogManager.Error($"生成加密外发失败", $"VtExtOutsidePack>>>>>>failure>>>>result={VtExtLSRet}", null);
 
                         Console.WriteLine($"VtExtOutsidePack>>>>>>>>>>>result:{VtExtLSRet}");
                         Console.WriteLine("VtExtOutsidePack end!");
