@@ -95,9 +95,10 @@ namespace MelvoZa.WebApiServer.Controllers
                         BucketName = bucketName,
                         ObjectKey = objectKey,
                         UploadId = uploadId,
-                        MaxParts = int.Parse(maxParts),
-                        PartNumberMarker = int.Parse(partNumberMarker)
+                        MaxParts = 1000
                     };
+                    if (int.TryParse(maxParts, out var maxPartsValue)) request.MaxParts = maxPartsValue;
+                    if (int.TryParse(partNumberMarker, out var partNumberMarkerValue)) request.PartNumberMarker = partNumberMarkerValue;
                     try
                     {
                         var result = await S3Service.ListParts(request);
@@ -159,7 +160,7 @@ namespace MelvoZa.WebApiServer.Controllers
             }
             else
             {
-                if (Request.Query.ContainsKey("delimiter") || Request.Query.ContainsKey("marker") || Request.Query.ContainsKey("max-keys") || Request.Query.ContainsKey("prefix"))
+                if (Request.Query.Count == (Request.Query.ContainsKey("objectKey") ? 1 : 0) || Request.Query.ContainsKey("delimiter") || Request.Query.ContainsKey("marker") || Request.Query.ContainsKey("max-keys") || Request.Query.ContainsKey("prefix"))
                 {
                     var delimiter = PageHelper.GetQueryStringValue("delimiter", "");
                     var marker = PageHelper.GetQueryStringValue("marker", "");
