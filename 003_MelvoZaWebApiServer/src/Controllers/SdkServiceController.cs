@@ -32,6 +32,8 @@ namespace MelvoZa.WebApiServer.Controllers
             {
                 object handleClassObj;
                 MethodInfo methodInfo;
+                lock (staticMethodDict)
+                {
                 if (staticMethodDict.ContainsKey(fullMethodName) && staticClassDict.ContainsKey(fullClassName))
                 {
                     methodInfo = staticMethodDict[fullMethodName];
@@ -49,6 +51,7 @@ namespace MelvoZa.WebApiServer.Controllers
 
                     staticMethodDict[fullMethodName] = methodInfo;
                     staticClassDict[fullClassName] = handleClassObj;
+                }
                 }
 
                 LogAnalysisMessageModel model = null;
