@@ -401,8 +401,8 @@ namespace MelvoZa.WebApiServer.Controllers
             }
             if (string.IsNullOrEmpty(code))
             {
-                HttpCache.SetCache("menuId", menuId);
-                HttpCache.SetCache("isHttps", isHttps);
+                Response.Cookies.Append("menuId", menuId ?? string.Empty);
+                Response.Cookies.Append("isHttps", isHttps ?? string.Empty);
                 return RedirectToAction("OAuth", "WeChat");
             }
             else
@@ -417,8 +417,8 @@ namespace MelvoZa.WebApiServer.Controllers
         public ActionResult OAuth()
         {
             DingConfig iniModel = GetParam();
-            var isHttps = HttpCache.GetCache("isHttps");
-            var myIsHttps = isHttps.ToString();
+            var isHttps = Request.Cookies["isHttps"];
+            var myIsHttps = isHttps ?? string.Empty;
             string path = GetRequestPath(myIsHttps) + "/wechat/About";
 
             string url = "https://oapi.dingtalk.com/connect/oauth2/authorize?appid=" + iniModel.CorpID + "&redirect_uri=" + path + "&response_type=code&scope=snsapi_base";
@@ -463,13 +463,13 @@ namespace MelvoZa.WebApiServer.Controllers
             }
             string url = string.Empty;
 
-            var menuId = HttpCache.GetCache("menuId");
-            var isHttps = HttpCache.GetCache("isHttps");
-            var myMenuId = menuId.ToString();
-            var myIsHttps = isHttps.ToString();
+            var menuId = Request.Cookies["menuId"];
+            var isHttps = Request.Cookies["isHttps"];
+            var myMenuId = menuId ?? string.Empty;
+            var myIsHttps = isHttps ?? string.Empty;
 
-            HttpCache.RemoveKey("menuId");
-            HttpCache.RemoveKey("isHttps");
+            Response.Cookies.Delete("menuId");
+            Response.Cookies.Delete("isHttps");
             url = MenuUrl(myMenuId, tken, user.userid, false, myIsHttps);
             return new RedirectResult(url);
         }
