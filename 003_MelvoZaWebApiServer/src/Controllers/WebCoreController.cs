@@ -66,9 +66,12 @@ namespace MelvoZa.WebApiServer.Controllers
                     methodType = Type.GetType(TypeName);
                     method = methodType.GetMethod(requestMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Dictionary<string, object>) }, null);
                     HandleInstanece = Activator.CreateInstance(methodType);
-                    if (method != null)
-                        Methods[cacheKey] = method;
-                    Modules[requestModuleName] = HandleInstanece;
+                    lock (Methods)
+                    {
+                        Modules[requestModuleName] = HandleInstanece;
+                        if (method != null)
+                            Methods[cacheKey] = method;
+                    }
                 }
 
                 if (method == null)
@@ -319,9 +322,9 @@ namespace MelvoZa.WebApiServer.Controllers
                                 IEDoc2Folder parentFolder;
                                 WebsiteUtility.Instance.DocumentManagement.GetFolderById(Convert.ToInt32(item["id"]), out parentFolder);
                                 string namePath;
-                                WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderNamePath(parentFolder.FolderPath, out namePath);
                                 if (item != null && parentFolder != null)  //部分路径为空时，parentFolder对象需值为null
                                 {
+                                    WebsiteUtility.Instance.EDoc2FolderManagement.GetFolderNamePath(parentFolder.FolderPath, out namePath);
                                     item.Add("namePath", namePath);
                                 }
                             }
