@@ -63,7 +63,7 @@ namespace MelvoZa.WebApiServer.Controllers
             member.userid = wechatUser.Account;
             member.name = wechatUser.Name;
             member.department = department;
-            member.gender = wechatUser.Gender == Gender.Male ? "0" : "1";
+            member.gender = wechatUser.Gender == Gender.Male ? "1" : "2";
             member.enable = 1;
             if (!string.IsNullOrEmpty(wechatUser.MainPositionName))
             {
@@ -105,7 +105,7 @@ namespace MelvoZa.WebApiServer.Controllers
                 member.userid = wechatUser.Account;
                 member.name = wechatUser.Name;
                 member.department = department;
-                member.gender = wechatUser.Gender == Gender.Male ? "0" : "1";
+                member.gender = wechatUser.Gender == Gender.Male ? "1" : "2";
                 member.enable = 1;
                 if (!string.IsNullOrEmpty(wechatUser.MainPositionName))
                 {
