@@ -60,12 +60,12 @@ namespace MelvoZa.WebApiServer.CustomMiddlewares
                     }
                     else //缓存是不存在
                     {
-                        // The downstream output is captured in memory, then written to disk before
-                        // being copied to the client.
+                        // The downstream output is captured in memory, then written to disk when
+                        // successful, before being copied to the client.
                         await _next(context);
                         // OpenWrite does not truncate, which matters only if the file appears
                         // between the existence check and this call.
-                        using (var fs = File.OpenWrite(filePath))
+                        using (var fs = context.Response.StatusCode == StatusCodes.Status200OK && newResponseStream.Length > 0 ? File.OpenWrite(filePath) : Stream.Null)
                         {
                             //重置response缓存.以供读取
                             newResponseStream.Position = 0;
