@@ -28,7 +28,9 @@ namespace ElsaTec.Controllers.Organization
             List<DepartmentInfo> deptInfos = null;
             List<PositionInfo> posInfos = null;
             List<GroupInfo> groupInfos = null;
-            int.TryParse(Request.Query["topNum"], out topNumer);
+            int queryTopNum;
+            if (int.TryParse(Request.Query["topNum"], out queryTopNum))
+                topNumer = queryTopNum;
             if (whereInfo != null && !string.IsNullOrEmpty(whereInfo.SearchContent))
             {
                 if (whereInfo.AllowUser)
