@@ -158,6 +158,18 @@ namespace MelvoZa.WebApiServer
                         }
                         if (b)
                         {
+                            try
+                            {
+                                if (clientDevops != null && clientDevops.ClusterHealth() && !clientDevops.IndexExists("edoc2log"))
+                                {
+                                    var c = clientDevops.IndicesCreate("edoc2log",File.ReadAllText(Path.Combine(EDoc2Utility.GetIndexSchemaFilePath(), "edoc2log.json")));
+                                    MelvoZa.Package.Log.LogManager.Info($"Index-edoc2log,{(c == true ? "Success" : "Failure")}");
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                MelvoZa.Package.Log.LogManager.Error("ES init", ex.ToString() );
+                            }
                             MelvoZa.Package.Log.LogManager.Info("ES init  Success……");
                             break;
                         }
@@ -275,8 +287,8 @@ namespace MelvoZa.WebApiServer
                     {
                         WebUtilities.UserService.Create(optUserId, new Dto.Org.UserCreateInfo { Account = item.name + "-User-" + i, Name = item.name + "-User-" + i, MainDid = result.ID, MainPositionId = result.ManagerPositionId, UserPositions = new List<string> { result.ManagerPositionId } });
                     }
+                    CreateOrgInfo(optUserId, result.ManagerPositionId, item.child);
                 }
-                CreateOrgInfo(optUserId, result.ManagerPositionId, item.child);
             }
         }
 
