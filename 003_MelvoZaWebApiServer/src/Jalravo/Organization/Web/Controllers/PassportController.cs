@@ -73,7 +73,7 @@ namespace Jalravo.Organization.Web.Controllers
                 ViewBag.isLicOutlook = false;
             }
             ViewBag.isLicVDrive = (licenseInfo.EnabledModules.IndexOf("ClientVDriver") > -1);
-            ViewBag.token = WebUtilities.ImpersonateByLoginName("admin");
+            ViewBag.token = WebUtilities.CurrentToken;
             ViewBag.windowwidth = WebUtilities.ClientWindowwidth;
             return View();
         }
@@ -299,7 +299,7 @@ namespace Jalravo.Organization.Web.Controllers
                 ViewBag.ErrorMessage = WebUtilities.CurrentUserSR.GetString("passwordMustBeConsistent");
                 return View("FindPassword", loginName);
             }
-            return new JsonResult(new { userObject });
+            return new JsonResult(new { userObject = true });
         }
 
         private string FilterTokenAndLng(string sQuerys)
@@ -525,8 +525,6 @@ namespace Jalravo.Organization.Web.Controllers
 
         public object SendRpValidateCode(RetrievePasswordModel model)
         {
-            OrganizationCacheManager.Add(string.Format("rp{0}", model.account), model, 1800);
-
             string validateCode;
             UserInfo _userObj = WebUtilities.UserService.GetUserByAccount(model.username);
             if (_userObj == null)
@@ -572,6 +570,7 @@ namespace Jalravo.Organization.Web.Controllers
             ResultMessage result = WebUtilities.SendValidateCode(model.account, ((MelvoZa.Dto.Org.BasicInfo)_userObj).Name, AccountType.Email, out validateCode);
             if (result.Successed)
             {
+                OrganizationCacheManager.Add(string.Format("rp{0}", model.account), model, 1800);
                 var cacheKey = string.Format("rp{0}", model.account);
 
                 var cacheModel = OrganizationCacheManager.Get(cacheKey) as RetrievePasswordModel;
@@ -662,7 +661,7 @@ namespace Jalravo.Organization.Web.Controllers
             Result<string> data = new Result<string>(((int)ResultCode.Default).ToString());
             try
             {
-                if (retrievePasswordCache.ContainsKey(codekey))
+                if (codekey != null && codekey.StartsWith("rp", StringComparison.Ordinal) && retrievePasswordCache.ContainsKey(codekey))
                 {
                     string validateCode = (string)retrievePasswordCache[codekey];
                     if (validateCode.Equals(code))
