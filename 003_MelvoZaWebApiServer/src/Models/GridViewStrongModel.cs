@@ -29,7 +29,7 @@ namespace MelvoZa.WebApiServer.Models
             base.sortDirection = gridViewInfo.SortDirection;
 
             if (gridViewInfo.Fields != null)
-                this.fields = gridViewInfo.Fields.Select(field => (GridViewFieldModel)UserViewModels.Find(x => x.field == field)).ToList();
+                this.fields = gridViewInfo.Fields.Select(field => (GridViewFieldModel)UserViewModels.Find(x => x.field == field)).Where(x => x != null).ToList();
         }
 
         public List<GridViewFieldModel> fields { get; set; }
@@ -45,7 +45,6 @@ namespace MelvoZa.WebApiServer.Models
             if (fields != null) {
                 result.Fields = new List<string>();
                 foreach (var field in fields) {
-                    // A null entry here, from an unmatched name, would throw.
                     result.Fields.Add(field.field);
                 }
             }
