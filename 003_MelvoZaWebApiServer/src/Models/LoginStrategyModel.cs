@@ -48,7 +48,7 @@ namespace MelvoZa.WebApiServer.Models
             enableValidateTwoFactor = strategy.EnableValidateTwoFactor;
             enableValidateInteg = strategy.EnableValidateInteg;
             enableValidateTwoFactorType = strategy.EnableValidateTwoFactorType;
-            // sessionDuration is not copied from the strategy, so it stays 0 here.
+            sessionDuration = Convert.ToInt32(strategy.SessionDuration);
             repeatStrgtegy = strategy.RepeatStrgtegy;
         }
 
