@@ -80,9 +80,9 @@ namespace MelvoZa.WebApiServer.Models
             workbook.Write(ms);
             ms.Position = 0; 
             var file = new FileInfo(fileName);
-            // OpenWrite does not truncate, so a shorter workbook over a longer existing file
-            // leaves old trailing bytes.
-            var stream = file.OpenWrite();
+            // Create truncates any existing file, so a shorter workbook over a longer existing
+            // file leaves no old trailing bytes.
+            var stream = file.Create();
             var bytes = ms.ToArray();
             stream.Write(bytes, 0, bytes.Length);
             stream.Flush();
