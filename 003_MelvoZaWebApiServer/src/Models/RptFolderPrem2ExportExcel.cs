@@ -62,17 +62,15 @@ namespace MelvoZa.WebApiServer.Models
                     }
                     else
                     {
-                        // Every entry whose PerimCateId matches the part after the last colon adds
-                        // a cell; zero matches add none and shift later cells left, and duplicates
-                        // add extra cells.
-                        item.FolderPagerModelList.ForEach(x =>
-                        {
-                            if (x.PerimCateId.ToString() == arrShowColumns[i].Split(':').Last())
-                            {
-                                dataRow.CreateCell(nColCount).SetCellValue(System.Convert.ToString(x.personNames));
-                                nColCount++;
-                            }
-                        });
+                        // The first entry whose PerimCateId matches the part after the last colon fills
+                        // the cell; with no match the cell is left empty, so every column gets one cell.
+                        var cateId = arrShowColumns[i].Split(':').Last();
+                        var names = item.FolderPagerModelList
+                            .Where(x => x.PerimCateId.ToString() == cateId)
+                            .Select(x => System.Convert.ToString(x.personNames))
+                            .FirstOrDefault();
+                        dataRow.CreateCell(nColCount).SetCellValue(names ?? string.Empty);
+                        nColCount++;
                     }
                 }
                 rowIndex++;
