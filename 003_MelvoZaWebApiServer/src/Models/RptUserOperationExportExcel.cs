@@ -121,7 +121,7 @@ namespace MelvoZa.WebApiServer.Models
                 // The column index restarts for each row so the cells line up under the headers
                 // built above.
                 iCount = 0;
-                // The user name is read once per row. Each later case overwrites objCellValue,
+                // The user name is read up front and again in its case. Each later case overwrites objCellValue,
                 // which is fine because every case sets its value before use.
                 Object objCellValue = userOptCount.UserName;
                 for (int i = 0; i < arrShowColumns.Length; i++)
@@ -129,6 +129,7 @@ namespace MelvoZa.WebApiServer.Models
                     switch (arrShowColumns[i])
                     {
                         case ("userName"):                      
+                             objCellValue = userOptCount.UserName;
                              // ToString on a null UserName would throw here.
                              rowData.CreateCell(iCount).SetCellValue(objCellValue.ToString());
                              iCount++;
