@@ -104,7 +104,7 @@ namespace MelvoZa.WebApiServer.Models
                 // When both names are empty the user cell is blank. Otherwise the text is
                 // "RealName(LoginName)", and a null part appears as nothing inside the
                 // parentheses.
-                if (userSpaceSize["userRealName"].Equals("") && userSpaceSize["userLoginName"].Equals(""))
+                if (object.Equals(userSpaceSize["userRealName"], "") && object.Equals(userSpaceSize["userLoginName"], ""))
                 {
                     objCellValue = null;
                 }
@@ -112,15 +112,15 @@ namespace MelvoZa.WebApiServer.Models
                 {
                     objCellValue = userSpaceSize["userRealName"]?.ToString() + "(" + userSpaceSize["userLoginName"]?.ToString() + ")";
                 }
-                // objCellValue is reused by later cases, so the userName case must read it before
-                // any other case overwrites it. It only works when "userName" comes first in
-                // arrShowColumns or is absent.
+                // objCellValue is reused by later cases, so the user name is kept apart for the
+                // userName case wherever it stands in arrShowColumns.
+                object userNameValue = objCellValue;
                 for (int i = 0; i < arrShowColumns.Length; i++)
                 {
                     switch (arrShowColumns[i])
                     {
                         case ("userName"):
-                            rowData.CreateCell(iCount).SetCellValue(objCellValue != null ? objCellValue.ToString() : string.Empty);
+                            rowData.CreateCell(iCount).SetCellValue(userNameValue != null ? userNameValue.ToString() : string.Empty);
                             iCount++;
                             break;
                         case ("deptName"):
@@ -153,9 +153,9 @@ namespace MelvoZa.WebApiServer.Models
                         case ("usageRate"):
                             string bili = "";
                             // A limit of 0 leaves the rate cell empty, which avoids dividing by
-                            // zero. This reads folderMaxFolderSize without the null guard used
+                            // zero. A null folderMaxFolderSize is treated as "0", as it is
                             // above.
-                            if (userSpaceSize["folderMaxFolderSize"].ToString() != "0")
+                            if ((userSpaceSize["folderMaxFolderSize"]?.ToString() ?? "0") != "0")
                             {
                                 bili = useRateCalculate(Convert.ToDouble(userSpaceSize["folderSize"]), Convert.ToDouble(userSpaceSize["folderMaxFolderSize"]));
                             }
