@@ -152,7 +152,7 @@ namespace MelvoZa.WebApiServer.ProductInit
 
                         WebsiteUtility.Instance.AccessControlModule.SetSpecifiedPermissions("melvoza.form.desingerList", pList);
 
-                        const string adminNewPassWord = "<admin-new-password>";
+                        var adminNewPassWord = Guid.NewGuid().ToString("N");
                         // Runs after every call that uses the admin accessToken obtained above.
                         OrgServiceFactory.UserService.ChangePasswordForFex(adminUser.ID, adminNewPassWord, adminUser.Password);
                         WebsiteUtility.Instance.SystemManagement.SetConfigValue(accessToken, "adminNewPassWord", adminNewPassWord, true);
