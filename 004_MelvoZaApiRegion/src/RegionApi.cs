@@ -92,11 +92,12 @@ namespace MelvoZa.Api.Region
             parameter.Add("module", "DecryptManager");
             parameter.Add("fun", "IsEnableDecryption");
             ApiResult result = ApiRequest.Post(RegionConfig.PrimaryUrl, ControllerName, parameter, true);
-            // A missing Dict means the main site gave no parsable reply. That case is only logged
-            // here.
+            // A missing Dict means the main site gave no parsable reply. That case is logged and
+            // gives false.
             if (result.Dict == null)
             {
                 ApiResultDictPaser(result, parameter, "IsEnableDecryption");
+                return isOpenDecrypt;
             }
             // The value must be a non-blank text that bool.Parse accepts, such as "True" or
             // "false".
@@ -132,6 +133,7 @@ namespace MelvoZa.Api.Region
                 if (apiResult.Dict == null)
                 {
                     ApiResultDictPaser(apiResult, parameter, "UpdateDecryptStatus");
+                    return flag;
                 }
                 // The reply's "data" must be an integer text, such as "1", for int.Parse to
                 // succeed.
@@ -162,6 +164,7 @@ namespace MelvoZa.Api.Region
                 if (apiResult.Dict == null)
                 {
                     ApiResultDictPaser(apiResult, parameter, "GetDecryptStatus");
+                    return flag;
                 }
                 if (apiResult.Dict.TryGetValue("data", out object nresult) && nresult != null && !string.IsNullOrWhiteSpace(nresult.ToString()))
                 {
@@ -193,6 +196,7 @@ namespace MelvoZa.Api.Region
                 {
                     // The log entry for this call is tagged with the GetDecryptStatus name.
                     ApiResultDictPaser(apiResult, parameter, "GetDecryptStatus");
+                    return result;
                 }
                 if (apiResult.Dict.TryGetValue("data", out object nresult) && nresult != null && !string.IsNullOrWhiteSpace(nresult.ToString()))
                 {
@@ -228,6 +232,7 @@ namespace MelvoZa.Api.Region
                 if (apiResult.Dict == null)
                 {
                     ApiResultDictPaser(apiResult, parameter, "VerifyFileEncrypted");
+                    return flag;
                 }
                 if (apiResult.Dict.TryGetValue("data", out object nresult) && nresult != null && !string.IsNullOrWhiteSpace(nresult.ToString()))
                 {
@@ -675,8 +680,7 @@ namespace MelvoZa.Api.Region
                                     LogManager.Info($"FileDecryptManagement.InitDecrytRedisThread.FileVerId={item.FileVerId}");
                                     if (string.IsNullOrEmpty(item.FileName))
                                     {
-                                        var model = _instance.DataProviderManager.DmsFileVerDataProvider.Query(s => s.FileVerId == item.FileVerId).FirstOrDefault();
-                                        item.FileName = model.FileVerExtName;
+                                        item.FileName = QueryFileExtName(item.FileVerId);
                                     }
                                     LogManager.Info($"扩展名-------" + item.FileName);
                                     var path = SaveDecryptFile(item.FileVerId, Path.GetExtension(item.FileName), item.StoragePath);
@@ -720,7 +724,15 @@ namespace MelvoZa.Api.Region
             string fileLength = sharedFaStream == null ? "0" : sharedFaStream.Length.ToString();
             LogManager.Info($"FileDecryptManagement.SaveDecryptFile,streamLength=" + fileLength);
             string decryptfileName = Guid.NewGuid().ToString();
-            string decrytGuid = SaveConversionFile(fileVerId, fileExtName, sharedFaStream, decryptfileName);
+            string decrytGuid;
+            try
+            {
+                decrytGuid = SaveConversionFile(fileVerId, fileExtName, sharedFaStream, decryptfileName);
+            }
+            finally
+            {
+                sharedFaStream?.Dispose();
+            }
             return decrytGuid;
         }
 
@@ -1451,12 +1463,12 @@ namespace MelvoZa.Api.Region
         {
             int nResult = (int)EDocErrorCode.Unsuccessful;
             // A file-version id of 0 returns Unsuccessful without any call. On the main site the
-            // undo result is not captured, so the value stays Unsuccessful there too.
+            // undo result is returned.
             if (fileVerId != 0)
             {
                 if (RegionConfig.CurrentRegion.RegionType == RegionTypes.Primary)
                 {
-                    Instance.DocumentManagement.UndoCreateFileVer(token, fileVerId, fileType);
+                    nResult = Instance.DocumentManagement.UndoCreateFileVer(token, fileVerId, fileType);
                 }
                 else
                 {
@@ -1827,11 +1839,11 @@ namespace MelvoZa.Api.Region
             {
                 try
                 {
-                    // The cache key is the current minute plus fileId plus fileVerId, then
-                    // MD5-hashed. Example: minute 7, fileId 100, fileVerId 20 gives 127. A hit is
-                    // reused only while the minute-based sum stays the same, even though the entry
-                    // itself lasts 3 minutes.
-                    var id = DateTime.Now.Minute + fileId + fileVerId;
+                    // The cache key joins the current minute, fileId, fileVerId and token, then is
+                    // MD5-hashed. Example: minute 7, fileId 100, fileVerId 20 gives "7_100_20_" plus
+                    // the token. A hit is reused only while the minute stays the same, even though
+                    // the entry itself lasts 3 minutes.
+                    var id = DateTime.Now.Minute + "_" + fileId + "_" + fileVerId + "_" + token;
                     string key = Cryptography.MD5Encode(id.ToString());
                     result = Edoc2WaterMarkCache[key] as RegionWatermarkJson;
                     if (result != null)
@@ -2826,9 +2838,9 @@ namespace MelvoZa.Api.Region
                         {
                             if (result.Dict.TryGetValue("data", out object nresultSub))
                             {
-                                // The reply value is cast with "as". A value of another runtime
-                                // type leaves fileVer null even when the result is Success.
-                                fileVer = nresultSub as IEDoc2FileVer;
+                                // The reply value is JSON text read into an IEDoc2FileVer. A null
+                                // value leaves fileVer null.
+                                fileVer = nresultSub == null ? null : JsonConvert.DeserializeObject<IEDoc2FileVer>(nresultSub.ToString());
                             }
                         }
                     }
