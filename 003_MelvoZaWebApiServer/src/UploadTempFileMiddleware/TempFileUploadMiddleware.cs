@@ -152,7 +152,12 @@ namespace MelvoZa.UploadTempFileMiddleware
             }
             try
             {
-                TempFileUtils.UpdateFileBlockByTempFile(token, file.FileId, file.FileLastVerId, (string)temp["path"], rule, out Stream stream);
+                result = TempFileUtils.UpdateFileBlockByTempFile(token, file.FileId, file.FileLastVerId, (string)temp["path"], rule, out Stream stream);
+                if (result != EDoc2WebCode.OK)
+                {
+                    WebsiteUtility.Instance.DocumentManagement.UndoCreateFile(token, file.FileId);
+                    return result;
+                }
                 result = WebsiteUtility.Instance.DocumentManagement.SetFileStateNormal(token, file.FileId);
             }
             catch (Exception)
@@ -187,7 +192,11 @@ namespace MelvoZa.UploadTempFileMiddleware
             {
                 return result;
             }
-            TempFileUtils.UpdateFileBlockByTempFile(token, fileId, fileVer.FileVerId, (string)temp["path"], rule, out Stream stream);
+            result = TempFileUtils.UpdateFileBlockByTempFile(token, fileId, fileVer.FileVerId, (string)temp["path"], rule, out Stream stream);
+            if (result != EDoc2WebCode.OK)
+            {
+                return result;
+            }
             result = TempFileUtils.EndUpdateFileByTempFile(token, file.FileCurVerId, fileVer.FileVerId, fileId, size, remark, strategy, EDoc2EditType.Word);
             Finish(temp, fileId, fileVer.FileVerId);
             return result;
