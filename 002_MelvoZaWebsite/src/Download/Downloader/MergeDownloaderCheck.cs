@@ -460,11 +460,11 @@ namespace MelvoZa.Website.Download.Downloader
                             WebsiteUtility.Instance.DocumentManagement.GetAttachmentMasterFileId(fileid, out masterFileId);
                             IEDoc2File masterFile;
                             WebsiteUtility.Instance.DocumentManagement.GetFileById(masterFileId, out masterFile);
-                            check = masterFile.FilePath.StartsWith(folder.FolderPath);
+                            check = (masterFile.FilePath + "\\").StartsWith(folder.FolderPath.TrimEnd('\\') + "\\");
                         }
                         else if (folder != null)
                         {
-                            check = filepath.StartsWith(folder.FolderPath);
+                            check = (filepath + "\\").StartsWith(folder.FolderPath.TrimEnd('\\') + "\\");
                         }
                     }
                     else
