@@ -54,11 +54,14 @@ namespace MelvoZa.WebApiServer.Controllers
                 {
                     string moduleString = string.Format("MelvoZa.Website.InWriterControls.{0},MelvoZa.Website.Core", module);
                     type = Type.GetType(moduleString);
-                    methodInfo = type.GetMethod(fun, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    methodInfo = type.GetMethod(fun, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Dictionary<string, object>) }, null);
                     moduleObject = Activator.CreateInstance(type);
 
-                    Methods[md] = methodInfo;
-                    Modules[module] = moduleObject;
+                    lock (Methods)
+                    {
+                        Modules[module] = moduleObject;
+                        Methods[md] = methodInfo;
+                    }
                 }
 
                 if (methodInfo == null)

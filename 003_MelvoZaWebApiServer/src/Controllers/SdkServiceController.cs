@@ -45,7 +45,7 @@ namespace MelvoZa.WebApiServer.Controllers
                     Type type = Type.GetType(fullyClassName);
 
                     // 得到函数的方法
-                    methodInfo = type.GetMethod(methodName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
+                    methodInfo = type.GetMethod(methodName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Dictionary<string, object>) }, null);
 
                     handleClassObj = Activator.CreateInstance(type);
 
