@@ -51,6 +51,7 @@ namespace MelvoZa.Website.WebControls
 				var categoryId = int.Parse(regionId);
 				List<IEDoc2StorageServer> storageServers;
 				WebsiteUtility.Instance.StorageManagement.GetStorageServerList(WebsiteUtility.CurrentUserToken, categoryId, out storageServers);
+				storageServers?.ForEach(s => s.ServerPassword = string.Empty);
 				result["servers"] = storageServers;
 			}
 		}
