@@ -22,11 +22,10 @@ namespace MelvoZa.Website.WebControls
         protected static readonly string menuinfoCacheKey = "menuinfoCache";
 
         /// <summary>
-        /// Cached entries last one hour, since ExpiredSeconds is filled with
-        /// TimeSpan.FromHours(1).TotalMilliseconds (3,600,000). The entries are append-only and
-        /// have cross-server cache sync turned on.
+        /// Cached entries last one hour. The entries are append-only and have cross-server cache
+        /// sync turned on.
         /// </summary>
-        private EDoc2CacheManager orgConfigInfoCache = new EDoc2CacheManager(new CacheConfig() { CacheName = "orgConfigInfoCache", Appendonly = true, EnableCSC = true, ExpiredSeconds = TimeSpan.FromHours(1).TotalMilliseconds });
+        private EDoc2CacheManager orgConfigInfoCache = new EDoc2CacheManager(new CacheConfig() { CacheName = "orgConfigInfoCache", Appendonly = true, EnableCSC = true, ExpiredSeconds = TimeSpan.FromHours(1).TotalSeconds });
         /// <summary>
         /// This key holds the version stamp of the organisation settings, not the settings
         /// themselves. SetInstanceOrgfConfigs replaces the stamp on every save.
