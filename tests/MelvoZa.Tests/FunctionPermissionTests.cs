@@ -42,6 +42,10 @@ namespace MelvoZa.Tests
             JsonElement holders = await GetJsonAsync("/Admin/Function/Permissions?functionId=3003", admin);
             Assert.Equal("c1group", holders.GetProperty("items")[0].GetProperty("memberName").GetString());
 
+            await PostAsync("/Admin/Function/UpdateFunction", admin, ("json", "[{\"functionId\":\"3003\",\"memberId\":\"" + groupId + "\",\"memberType\":8,\"permValue\":1}]"));
+
+            Assert.Equal(HttpStatusCode.OK, (await GetAsync(PasswordStrategyPage, member)).StatusCode);
+
             await PostAsync("/Admin/Function/DeleteMember", admin, ("memberId", groupId), ("memberType", "Group"));
 
             Assert.Equal(HttpStatusCode.Found, (await GetAsync(PasswordStrategyPage, member)).StatusCode);
