@@ -47,6 +47,10 @@ namespace MelvoZa.Tests
             Assert.Contains(assignable.GetProperty("templatePermission").EnumerateArray(), t => t.GetProperty("template_name").GetString() == "Editors");
             await PostAsync(token, "DeletePermissionTemplate", folderId, ("str", $"{templateId},1\n"));
             Assert.Equal(1, (await PostAsync(token, "GetPermTemplateAll", folderId)).GetProperty("result").GetInt32());
+
+            JsonElement all = await PostAsync(token, "SetTemplatePermissionAll", folderId, ("strTemplatePermission", $"Writers,{folderId},1"), ("strTemplatePermissionPerm", $"{adminId},0,1,,,3,1,0\n"));
+            JsonElement written = await MembersAsync(token, all.GetProperty("templateId").GetInt32());
+            Assert.Equal((3, 1), (written.GetProperty("permFiles").GetInt32(), written.GetProperty("permFolders").GetInt32()));
         }
 
         [Fact]
