@@ -66,6 +66,8 @@ namespace MelvoZa.Tests
             Assert.Equal(0, (await CheckPasswordAsync(code, password)).GetProperty("result").GetInt32());
             Assert.Equal(fileId, (await server.WebCoreAsync("WebClient", "LoadMailFile", "", ("mailCode", code), ("fileId", fileId.ToString()))).GetProperty("file").GetProperty("id").GetInt32());
             Assert.NotEqual(0, (await server.WebCoreAsync("WebClient", "LoadMailFile", "", ("mailCode", code), ("fileId", "99999999"))).GetProperty("result").GetInt32());
+            JsonElement sentFiles = (await server.WebCoreAsync("FileManager", "GetFilesBySentEmailCode", token, ("emailCode", code))).GetProperty("sentFiles");
+            Assert.Contains(sentFiles.EnumerateArray(), f => f.TryGetProperty("fileId", out JsonElement id) && id.GetInt32() == fileId);
         }
 
         /// <summary>
