@@ -83,6 +83,10 @@ namespace MelvoZa.Tests
             Assert.Equal(folder, Assert.Single(documents.GetProperty("FoldersInfo").EnumerateArray()).GetProperty("FolderId").GetInt32());
             Assert.Equal(files[0], documents.GetProperty("FilesInfo")[0].GetProperty("FileId").GetInt32());
             Assert.Equal(4, documents.GetProperty("Settings").GetProperty("TotalCount").GetInt32());
+
+            JsonElement second = (await WebClientAsync(token, "GetFolderAndFilesMobile", ("FolderIds", folder.ToString()), ("FileIds", string.Join(",", files)), ("DocViewId", "0"),
+                ("PageNum", "2"), ("PageSize", "2"), ("SortBy", "name"), ("SortDesc", "false"))).GetProperty("data").GetProperty("DocumentList");
+            Assert.Equal(files.Skip(1), second.GetProperty("FilesInfo").EnumerateArray().Select(f => f.GetProperty("FileId").GetInt32()));
         }
 
         [Fact]
