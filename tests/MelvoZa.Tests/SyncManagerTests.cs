@@ -34,6 +34,11 @@ namespace MelvoZa.Tests
             Assert.Contains((await server.WebCoreAsync("SyncManager", "LoadSyncByCondition", token)).GetProperty("Sync").EnumerateArray(), s => s.GetProperty("Name").GetString() == "Client docs 2" && s.GetProperty("Hours").GetInt32() == 2);
             Assert.Equal(0, (await server.WebCoreAsync("SyncManager", "DeleteSync", token, ("Id", id))).GetProperty("result").GetInt32());
             Assert.Equal(1, (await server.WebCoreAsync("SyncManager", "DeleteSync", token, ("Id", id))).GetProperty("result").GetInt32());
+
+            await server.WebCoreAsync("SyncManager", "SaveSync", token, ("isAdd", "0"), ("Name", "Client docs 3"), ("ServerFolderId", "1"), ("shareMember", "2,1;"), ("Hours", "1"), ("Minute", "30"));
+            JsonElement trailing = (await server.WebCoreAsync("SyncManager", "LoadSyncByCondition", token)).GetProperty("Sync").EnumerateArray().Single(s => s.GetProperty("Name").GetString() == "Client docs 3");
+            Assert.Equal("admin:2:1;", trailing.GetProperty("shareNameMember").GetString());
+            await server.WebCoreAsync("SyncManager", "DeleteSync", token, ("Id", trailing.GetProperty("Id").GetInt32().ToString()));
         }
     }
 }
