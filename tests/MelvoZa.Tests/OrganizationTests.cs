@@ -126,6 +126,8 @@ namespace MelvoZa.Tests
             Assert.Equal(user + ",1", Assert.Single(suggested.GetProperty("autoCompleteList").EnumerateArray()).GetProperty("value").GetString());
             Assert.Equal(0, deleted.GetProperty("result").GetInt32());
             Assert.Equal(0, gone.GetProperty("totalCount").GetInt32());
+            JsonElement noSize = await CallAsync("InsertUser", ("departmentId", "1"), ("loginName", Unique("z")), ("userRealName", "No size"), ("folderMaxSize", ""));
+            Assert.Equal(0, noSize.GetProperty("result").GetInt32());
         }
 
         [Fact]
