@@ -42,12 +42,16 @@ namespace MelvoZa.Tests
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string refused, denied, passes;
+            int duration;
             try
             {
                 await SetLoginIpFilterAsync(token, "10.0.0.0/8", "");
                 refused = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
                 await SetLoginIpFilterAsync(token, "", "127.0.0.1-127.0.0.9");
                 denied = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+                await SetLoginIpFilterAsync(token, null, null, 45);
+                var read = new HttpRequestMessage(HttpMethod.Get, "/Admin/Setup/GetLoginStrategy") { Headers = { { "Cookie", "token=" + token } } };
+                duration = JsonDocument.Parse(await (await server.Client.SendAsync(read)).Content.ReadAsStringAsync()).RootElement.GetProperty("sessionDuration").GetInt32();
             }
             finally
             {
@@ -57,6 +61,7 @@ namespace MelvoZa.Tests
 
             Assert.Equal("Sign-in from this address is denied.", refused);
             Assert.Equal("Sign-in from this address is denied.", denied);
+            Assert.Equal(45, duration);
             Assert.Matches("^[0-9a-f]{32}$", passes);
         }
 
@@ -88,12 +93,12 @@ namespace MelvoZa.Tests
         }
 
         /// <summary>
-        /// Sets the login strategy's IP filter as the administration page does (Admin/Setup/SetLoginStrategy); with no
-        /// ranges it turns the filter off.
+        /// Sets the login strategy's IP filter (and session duration) as the administration page does
+        /// (Admin/Setup/SetLoginStrategy); with no ranges it turns the filter off.
         /// </summary>
-        private async Task SetLoginIpFilterAsync(string token, string allowIpRange, string denyIpRange)
+        private async Task SetLoginIpFilterAsync(string token, string allowIpRange, string denyIpRange, int sessionDuration = 0)
         {
-            string json = JsonSerializer.Serialize(new { enableIpFilter = allowIpRange != null, allowIpRange, denyIpRange });
+            string json = JsonSerializer.Serialize(new { enableIpFilter = allowIpRange != null, allowIpRange, denyIpRange, sessionDuration });
             var request = new HttpRequestMessage(HttpMethod.Post, "/Admin/Setup/SetLoginStrategy")
             {
                 Content = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("json", json) })
