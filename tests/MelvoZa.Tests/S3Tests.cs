@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -39,6 +40,11 @@ namespace MelvoZa.Tests
             Assert.Equal(HttpStatusCode.NotFound, gone.StatusCode);
             Assert.Contains("<Code>NoSuchKey</Code>", await gone.Content.ReadAsStringAsync());
             Assert.DoesNotContain("a.txt", await (await SendAsync(HttpMethod.Get, $"/PublicRoot?prefix={folder}/", token)).Content.ReadAsStringAsync());
+
+            string uploadId = Regex.Match(await (await SendAsync(HttpMethod.Post, $"/PublicRoot/{folder}/big.bin?uploads", token)).Content.ReadAsStringAsync(), "<UploadId>(.+?)</UploadId>").Groups[1].Value;
+            await SendAsync(HttpMethod.Put, $"/PublicRoot/{folder}/big.bin?partNumber=1&uploadId={uploadId}", token, "part one");
+            Assert.Contains("<PartNumber>1</PartNumber>", await (await SendAsync(HttpMethod.Get, $"/PublicRoot/{folder}/big.bin?uploadId={uploadId}", token)).Content.ReadAsStringAsync());
+            await SendAsync(HttpMethod.Delete, $"/PublicRoot/{folder}/big.bin?uploadId={uploadId}", token);
         }
 
         [Fact]
