@@ -42,6 +42,10 @@ namespace MelvoZa.Tests
             JsonElement holders = await GetJsonAsync("/Admin/Function/Permissions?functionId=3003", admin);
             Assert.Equal("c1group", holders.GetProperty("items")[0].GetProperty("memberName").GetString());
 
+            await PostAsync("/Admin/Function/UpdateFunction", admin, ("json", "[{\"functionId\":\"3003\",\"memberId\":\"" + groupId + "\",\"memberType\":8,\"permValue\":1}]"));
+
+            Assert.Equal(HttpStatusCode.OK, (await GetAsync(PasswordStrategyPage, member)).StatusCode);
+
             await PostAsync("/Admin/Function/DeleteMember", admin, ("memberId", groupId), ("memberType", "Group"));
 
             Assert.Equal(HttpStatusCode.Found, (await GetAsync(PasswordStrategyPage, member)).StatusCode);
@@ -62,7 +66,7 @@ namespace MelvoZa.Tests
             HttpResponseMessage refused = await create("p1refused");
 
             Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
-            Assert.Equal("~/Admin/Error?error=1", refused.Headers.Location.OriginalString);
+            Assert.Equal("/Admin/Error?error=1", refused.Headers.Location.OriginalString);
             Assert.Empty(await refused.Content.ReadAsStringAsync());
             Assert.Null(await UserIdAsync("p1refused"));
 

@@ -32,6 +32,8 @@ namespace MelvoZa.WebApiServer.Controllers
             {
                 object handleClassObj;
                 MethodInfo methodInfo;
+                lock (staticMethodDict)
+                {
                 if (staticMethodDict.ContainsKey(fullMethodName) && staticClassDict.ContainsKey(fullClassName))
                 {
                     methodInfo = staticMethodDict[fullMethodName];
@@ -43,12 +45,13 @@ namespace MelvoZa.WebApiServer.Controllers
                     Type type = Type.GetType(fullyClassName);
 
                     // 得到函数的方法
-                    methodInfo = type.GetMethod(methodName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
+                    methodInfo = type.GetMethod(methodName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Dictionary<string, object>) }, null);
 
                     handleClassObj = Activator.CreateInstance(type);
 
                     staticMethodDict[fullMethodName] = methodInfo;
                     staticClassDict[fullClassName] = handleClassObj;
+                }
                 }
 
                 LogAnalysisMessageModel model = null;
