@@ -10,7 +10,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// The folder and file details handlers (WebClient.10, WebClient_MelvoZa_Document, WebClient.Form): folder settings,
+    /// The folder and file details handlers (WebClient.FolderSettings, WebClient_MelvoZa_Document, WebClient.Form): folder settings,
     /// security strategies, expirations, archive conditions, shortcuts, inner links, index sites, the user operation
     /// report, PDF attachments, the file-exchange agent's zip packages.
     /// </summary>

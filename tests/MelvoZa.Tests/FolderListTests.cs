@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// D1: the folder tree and the folder lists page by page (WebClient.2 and WebClient_Ajax): the tree's children and
+    /// The folder tree and the folder lists page by page (WebClient.FolderLists and WebClient_Ajax): the tree's children and
     /// a folder's files, the lists of given folders and files, folders found by name, the personal tree, the
     /// permission templates folders and files take, and the files of a publication.
     /// </summary>
