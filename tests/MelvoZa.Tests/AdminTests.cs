@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// A4: the setup pages for the administrator and the middlewares that serve files.
+    /// The setup pages for the administrator and the middlewares that serve files.
     /// </summary>
     [Collection("server")]
     public class AdminTests

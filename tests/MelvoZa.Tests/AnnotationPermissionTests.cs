@@ -6,7 +6,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// J5: the Office add-in packages the server hands out, and the annotation and comment permissions the annotation service asks for (gmp/...), read from the incident it
+    /// The Office add-in packages the server hands out, and the annotation and comment permissions the annotation service asks for (gmp/...), read from the incident it
     /// sends ("switch,may add,first-last id,may delete", annotations before "$", comments after).
     /// </summary>
     [Collection("server")]

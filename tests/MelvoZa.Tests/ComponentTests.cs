@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// N5: the component dispatcher (/Component) calls MelvoZa.Website.ComponentControls handlers by module and fun:
+    /// The component dispatcher (/Component) calls MelvoZa.Website.ComponentControls handlers by module and fun:
     /// the organisation search of ComponentClient.
     /// </summary>
     [Collection("server")]

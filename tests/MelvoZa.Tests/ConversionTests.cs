@@ -9,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// J1: the preview diagnostics (ConvertPreview, PreviewFixManager): the conversions and thumbnail tasks listed by
+    /// The preview diagnostics (ConvertPreview, PreviewFixManager): the conversions and thumbnail tasks listed by
     /// state, redone by a converter (queued again for the converter) or removed.
     /// </summary>
     [Collection("server")]

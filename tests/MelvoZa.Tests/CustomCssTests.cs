@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// N5: the custom styles and menus (CustomCcc): the right panels' icon styles and the saved context-menu scripts.
+    /// The custom styles and menus (CustomCcc): the right panels' icon styles and the saved context-menu scripts.
     /// </summary>
     [Collection("server")]
     public class CustomCssTests

@@ -5,7 +5,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// M6: file decryption, as the security settings turn it on.
+    /// File decryption, as the security settings turn it on.
     /// </summary>
     [Collection("server")]
     public class DecryptionTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// A3: WebCore runs the handler that module and fun name and answers its JSON.
+    /// WebCore runs the handler that module and fun name and answers its JSON.
     /// </summary>
     [Collection("server")]
     public class DispatcherTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// F1 to F3: the permissions of members on folders and files, as listing, download, rename and setting them read
+    /// The permissions of members on folders and files, as listing, download, rename and setting them read
     /// them; the permission sets they are given as; the security levels and conditions on folders; the reports.
     /// </summary>
     [Collection("server")]

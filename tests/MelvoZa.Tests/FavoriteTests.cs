@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I1: the user's favorites through the WebClient handlers.
+    /// The user's favorites through the WebClient handlers.
     /// </summary>
     [Collection("server")]
     public class FavoriteTests

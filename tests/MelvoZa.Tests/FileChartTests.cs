@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// L1: the new-files charts of a folder, from the file index (date histogram, SQL count) and from the database.
+    /// The new-files charts of a folder, from the file index (date histogram, SQL count) and from the database.
     /// </summary>
     [Collection("server")]
     public class FileChartTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// D3: a file made from a template in a folder: the template found by its type, its content, and the code its
+    /// A file made from a template in a folder: the template found by its type, its content, and the code its
     /// rules add to the name.
     /// </summary>
     [Collection("server")]

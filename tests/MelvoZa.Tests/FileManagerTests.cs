@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// D3, the file handlers of module FileManager: check-out (lock) and its undoing, the file and version
+    /// The file handlers of module FileManager: check-out (lock) and its undoing, the file and version
     /// lookups, file conflicts, file templates and content extraction tasks.
     /// </summary>
     [Collection("server")]

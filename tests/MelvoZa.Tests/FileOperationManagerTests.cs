@@ -9,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// D3, the file reports of module FileOperationManager: the update counts of a folder's files, and the file
+    /// The file reports of module FileOperationManager: the update counts of a folder's files, and the file
     /// lists found by their properties in the database or the search index.
     /// </summary>
     [Collection("server")]

@@ -13,8 +13,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// E1: a file uploaded through the temp-file upload becomes a file of its folder under the folder's rules;
-    /// E2: the download sends one file as it is stored, several as one zip, a mailed file to whoever has the mail's code.
+    /// A file uploaded through the temp-file upload becomes a file of its folder under the folder's rules;
+    /// The download sends one file as it is stored, several as one zip, a mailed file to whoever has the mail's code.
     /// </summary>
     [Collection("server")]
     public class FileTransferTests

@@ -9,8 +9,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// D1: a folder's children, paged; D2: creating, renaming, moving, copying and deleting folders, with the names
-    /// and targets the code refuses; D3: the same operations on files.
+    /// A folder's children, paged; creating, renaming, moving, copying and deleting folders, with the names
+    /// and targets the code refuses; the same operations on files.
     /// </summary>
     [Collection("server")]
     public class FolderTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// C1 and C2: the members' rights on the functions of the administration, and the administrator rights set on
+    /// The members' rights on the functions of the administration, and the administrator rights set on
     /// the organisation, as the pages that check them admit and refuse.
     /// </summary>
     [Collection("server")]

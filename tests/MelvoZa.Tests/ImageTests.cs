@@ -10,7 +10,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// J2: the pictures of ImageTypeController: a cut picture becomes the user's avatar, uploaded head pictures are
+    /// The pictures of ImageTypeController: a cut picture becomes the user's avatar, uploaded head pictures are
     /// zoomed to fit, custom file icon types are recorded and deleted.
     /// </summary>
     [Collection("server")]

@@ -11,7 +11,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// N5: the InWriter clients' chapter documents: the page of a file version that a chapter (kept in the search index,
+    /// The InWriter clients' chapter documents: the page of a file version that a chapter (kept in the search index,
     /// or among the favorite chapters) names, cut out of the presentation and kept in the shared storage.
     /// </summary>
     [Collection("server")]

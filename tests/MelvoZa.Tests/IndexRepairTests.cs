@@ -9,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// H2: the index states of files and their contents, their repair, and the folders' content analyzers.
+    /// The index states of files and their contents, their repair, and the folders' content analyzers.
     /// </summary>
     [Collection("server")]
     public class IndexRepairTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// M4: the IP limits of folders and of sign-in, and the isolation area that scan results fill.
+    /// The IP limits of folders and of sign-in, and the isolation area that scan results fill.
     /// </summary>
     [Collection("server")]
     public class IsolationTests

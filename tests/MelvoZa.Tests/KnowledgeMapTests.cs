@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// D3: the knowledge map: its nodes, the members' permissions on them, the documents a node names, and a
+    /// The knowledge map: its nodes, the members' permissions on them, the documents a node names, and a
     /// favorite found by its id.
     /// </summary>
     [Collection("server")]

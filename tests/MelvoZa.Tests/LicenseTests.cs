@@ -5,7 +5,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// M2: the licence as the program reads it: no key exists, so it stays unverified.
+    /// The licence as the program reads it: no key exists, so it stays unverified.
     /// </summary>
     [Collection("server")]
     public class LicenseTests

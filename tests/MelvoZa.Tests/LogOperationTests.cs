@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// L2: the operation, sign-in and document logs read from the log index, and the log archive plan and records.
+    /// The operation, sign-in and document logs read from the log index, and the log archive plan and records.
     /// </summary>
     [Collection("server")]
     public class LogOperationTests

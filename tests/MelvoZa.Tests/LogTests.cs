@@ -10,7 +10,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// L2: the operations write the sign-in and operation logs, and the log handlers list, filter, page and clear them.
+    /// The operations write the sign-in and operation logs, and the log handlers list, filter, page and clear them.
     /// </summary>
     [Collection("server")]
     public class LogTests

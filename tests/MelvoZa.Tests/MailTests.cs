@@ -11,7 +11,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I6: files go out by mail (FileEmailManager) through the mail server of the settings, here the mail stand-in;
+    /// Files go out by mail (FileEmailManager) through the mail server of the settings, here the mail stand-in;
     /// MailController lists the process mail templates.
     /// </summary>
     [Collection("server")]

@@ -6,7 +6,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I5: the message centre through MessagesManager: a message is listed unread, then read; deleted, it leaves;
+    /// The message centre through MessagesManager: a message is listed unread, then read; deleted, it leaves;
     /// the messages users send each other; the announcements through AnnouncementManager.
     /// </summary>
     [Collection("server")]

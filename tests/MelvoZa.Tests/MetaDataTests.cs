@@ -9,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// G1 to G3: metadata types and attributes, the values a file holds, the metadata read API and the report.
+    /// Metadata types and attributes, the values a file holds, the metadata read API and the report.
     /// </summary>
     [Collection("server")]
     public class MetaDataTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// N1: the mobile handlers: the users' pictures as data addresses (MobileManager); the document lists, favorites,
+    /// The mobile handlers: the users' pictures as data addresses (MobileManager); the document lists, favorites,
     /// shares and search of the mobile app (DocMobileManager).
     /// </summary>
     [Collection("server")]

@@ -6,7 +6,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// H3: the OCR types, their configuration and the folders' strategies are kept; OCR itself answers unlicensed.
+    /// The OCR types, their configuration and the folders' strategies are kept; OCR itself answers unlicensed.
     /// </summary>
     [Collection("server")]
     public class OcrTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// J4: the file endpoints the server gives an online editing server (file info and contents by the access token of
+    /// The file endpoints the server gives an online editing server (file info and contents by the access token of
     /// the edit, the lock and the put that save it as a new version, the WebOffice callback), and the licence that online
     /// editing needs.
     /// </summary>

@@ -12,7 +12,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// B1-B4: the organisation administration page /Admin/Org: the tree, the users of a node, moving and deleting
+    /// The organisation administration page /Admin/Org: the tree, the users of a node, moving and deleting
     /// departments, the department, user, position and group sheets imported and exported, and the sign-in report.
     /// </summary>
     [Collection("server")]

@@ -10,7 +10,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// B1-B5: departments, users, positions, groups and signed-in users through the OrgnizationManager,
+    /// Departments, users, positions, groups and signed-in users through the OrgnizationManager,
     /// AutoCompleteManager and ActionUserManager handlers of WebCore.
     /// </summary>
     [Collection("server")]

@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// J1: the preview of a file (its viewer and the file it reads), and the preview permission answer that the preview
+    /// The preview of a file (its viewer and the file it reads), and the preview permission answer that the preview
     /// service asks for a file or a file version.
     /// </summary>
     [Collection("server")]

@@ -10,7 +10,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I4: publishing a folder or files (PublishManager); the publish code opens the content without sign-in; a file
+    /// Publishing a folder or files (PublishManager); the publish code opens the content without sign-in; a file
     /// sent out encrypted (/Publish/Index) is packed by the DRM encryption engine, here its stand-in.
     /// </summary>
     [Collection("server")]

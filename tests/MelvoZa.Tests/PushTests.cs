@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I5: a message pushed to a user's Android device (PushMsgManager) reaches the push service, here the GeTui
+    /// A message pushed to a user's Android device (PushMsgManager) reaches the push service, here the GeTui
     /// stand-in, signed in and with the message's text.
     /// </summary>
     [Collection("server")]

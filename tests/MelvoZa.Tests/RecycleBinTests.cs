@@ -11,7 +11,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// E4: what is deleted goes into the recycle bin, where it is listed, restored to its place or purged with
+    /// What is deleted goes into the recycle bin, where it is listed, restored to its place or purged with
     /// its content; the administrator's view of the bins lists and restores too.
     /// </summary>
     [Collection("server")]

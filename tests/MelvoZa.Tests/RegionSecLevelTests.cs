@@ -6,7 +6,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// K2: the main region answers a branch region's security-level lookup (RegionApi.GetSecLevel, for the preview
+    /// The main region answers a branch region's security-level lookup (RegionApi.GetSecLevel, for the preview
     /// watermark's /basic{FileSecurityLevel}) as the branch sends it.
     /// </summary>
     [Collection("server")]

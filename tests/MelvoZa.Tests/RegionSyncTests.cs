@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// K2: region synchronisation plans, their scheduled runs and the runs and logs the sync worker writes.
+    /// Region synchronisation plans, their scheduled runs and the runs and logs the sync worker writes.
     /// </summary>
     [Collection("server")]
     public class RegionSyncTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// D3: a file's related files and relation rules, and the administrator's list of checked-out files.
+    /// A file's related files and relation rules, and the administrator's list of checked-out files.
     /// </summary>
     [Collection("server")]
     public class RelatedFileTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// L1: the file reports, computed from the files in the database.
+    /// The file reports, computed from the files in the database.
     /// </summary>
     [Collection("server")]
     public class ReportTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// N3: the S3 API over the company and personal folders (the PublicRoot/PersonalRoot paths Startup rewrites to
+    /// The S3 API over the company and personal folders (the PublicRoot/PersonalRoot paths Startup rewrites to
     /// /s3/{bucket}), and its refusals.
     /// </summary>
     [Collection("server")]

@@ -6,7 +6,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// M3: the scheduled plans of CronTaskManager on the Quartz scheduler.
+    /// The scheduled plans of CronTaskManager on the Quartz scheduler.
     /// </summary>
     [Collection("server")]
     public class ScheduledTaskTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// N4: the SDK service dispatcher (SdkService/InvokeApi) calls a website handler by namespace, class and method and
+    /// The SDK service dispatcher (SdkService/InvokeApi) calls a website handler by namespace, class and method and
     /// answers its result as JSON or XML; the Swagger export of the SDK documentation needs the SDK licence.
     /// </summary>
     [Collection("server")]

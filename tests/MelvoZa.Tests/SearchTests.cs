@@ -10,7 +10,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// H1: uploaded files are indexed with the text of a text file, created folders with their record (and their name
+    /// Uploaded files are indexed with the text of a text file, created folders with their record (and their name
     /// for the suggestions), and the folder search and the suggestions find them.
     /// </summary>
     [Collection("server")]

@@ -6,7 +6,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// M5: the calls of the security scan and backup engines, checked by address, account and licence.
+    /// The calls of the security scan and backup engines, checked by address, account and licence.
     /// </summary>
     [Collection("server")]
     public class SecurityScanEngineTests

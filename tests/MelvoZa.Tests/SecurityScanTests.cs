@@ -6,7 +6,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// M5: the security scan's report and its local controls.
+    /// The security scan's report and its local controls.
     /// </summary>
     [Collection("server")]
     public class SecurityScanTests

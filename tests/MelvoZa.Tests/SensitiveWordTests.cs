@@ -9,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// H4: the sensitive-word entries: added, refused when a word repeats, listed, edited and deleted.
+    /// The sensitive-word entries: added, refused when a word repeats, listed, edited and deleted.
     /// </summary>
     [Collection("server")]
     public class SensitiveWordTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I3: a file or folder shared with a user is listed for it, and the share's link (its code) downloads the file
+    /// A file or folder shared with a user is listed for it, and the share's link (its code) downloads the file
     /// without sign-in while the share runs and allows download; a link sent with a password opens with it only.
     /// </summary>
     [Collection("server")]

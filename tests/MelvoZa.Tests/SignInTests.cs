@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// A2: signing in against the stored users, and the token finding its user.
+    /// Signing in against the stored users, and the token finding its user.
     /// </summary>
     [Collection("server")]
     public class SignInTests

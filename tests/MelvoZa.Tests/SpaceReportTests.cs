@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// D3: a folder's size and child counts, the personal space report, a folder's name and path, and the checks of
+    /// A folder's size and child counts, the personal space report, a folder's name and path, and the checks of
     /// the sign-in, profile, invitation and team edit handlers.
     /// </summary>
     [Collection("server")]

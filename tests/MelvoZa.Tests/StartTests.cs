@@ -6,7 +6,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// A1: Program.Main runs its start-up steps on an empty database and the server answers HTTP.
+    /// Program.Main runs its start-up steps on an empty database and the server answers HTTP.
     /// </summary>
     [Collection("server")]
     public class StartTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// K1: the storage handlers the file agents call: where a version is stored, its stored file (file entity)
+    /// The storage handlers the file agents call: where a version is stored, its stored file (file entity)
     /// moved and deleted, and their refusals; storage servers with their areas and directories.
     /// </summary>
     [Collection("server")]

@@ -10,8 +10,8 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// K1: storages of the region and the storage rules that pick one for an upload; K2: regions, their client
-    /// address segments and synchronisation settings; K3: sync client strategies and import plans; K4: client packages.
+    /// Storages of the region and the storage rules that pick one for an upload; regions, their client
+    /// address segments and synchronisation settings; sync client strategies and import plans; client packages.
     /// </summary>
     [Collection("server")]
     public class StorageTests

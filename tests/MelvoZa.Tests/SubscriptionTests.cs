@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// I2: a file uploaded into a subscribed folder becomes a message to the subscriber (I5: unread, then read).
+    /// A file uploaded into a subscribed folder becomes a message to the subscriber (unread, then read).
     /// </summary>
     [Collection("server")]
     public class SubscriptionTests

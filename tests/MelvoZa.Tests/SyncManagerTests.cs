@@ -6,7 +6,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// K3: the sync client strategies of the sync handler: saved with their settings, listed with the names of their
+    /// The sync client strategies of the sync handler: saved with their settings, listed with the names of their
     /// members, changed and deleted.
     /// </summary>
     [Collection("server")]

@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// M1: the system settings that SystemManager saves and reads back.
+    /// The system settings that SystemManager saves and reads back.
     /// </summary>
     [Collection("server")]
     public class SystemSettingsTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// D1: team folders: a folder made in the teams' top folder is a team of its creator; the user a leaving owner's
+    /// Team folders: a folder made in the teams' top folder is a team of its creator; the user a leaving owner's
     /// teams are handed to sees them in the team lists and the tree.
     /// </summary>
     [Collection("server")]

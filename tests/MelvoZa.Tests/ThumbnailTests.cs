@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// J2: a file's thumbnail: the first request queues its task, the converter makes it, later requests serve it.
+    /// A file's thumbnail: the first request queues its task, the converter makes it, later requests serve it.
     /// </summary>
     [Collection("server")]
     public class ThumbnailTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// K3: union sync plans put the files of a folder into a folder of a union server (here this server, at its own
+    /// Union sync plans put the files of a folder into a folder of a union server (here this server, at its own
     /// address) through its union API; their runs and logs, and the refusals.
     /// </summary>
     [Collection("server")]

@@ -8,7 +8,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// B2: the users page /Admin/User: a user created there signs in with the default password; locked, it is refused;
+    /// The users page /Admin/User: a user created there signs in with the default password; locked, it is refused;
     /// sharing and sending out set there are listed with the user.
     /// </summary>
     [Collection("server")]

@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// M1: the folders and files that a user is given a permission on, as the system settings list them.
+    /// The folders and files that a user is given a permission on, as the system settings list them.
     /// </summary>
     [Collection("server")]
     public class UserPermListTests

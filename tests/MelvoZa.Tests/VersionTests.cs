@@ -10,7 +10,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// E3: a file's versions: a new one uploaded, the list, restoring an older one, deleting, and the folder's
+    /// A file's versions: a new one uploaded, the list, restoring an older one, deleting, and the folder's
     /// strategy of how many to keep.
     /// </summary>
     [Collection("server")]

@@ -9,7 +9,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// J3: watermarks set on a folder or on the system, and drawn on the preview (pictures, PDF pages) or the download of
+    /// Watermarks set on a folder or on the system, and drawn on the preview (pictures, PDF pages) or the download of
     /// the files under them, as their action says.
     /// </summary>
     [Collection("server")]

@@ -6,7 +6,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// N2: WeChat and DingTalk sign-in. Without a licence of the WeChat module the OAuth returns answer the
+    /// WeChat and DingTalk sign-in. Without a licence of the WeChat module the OAuth returns answer the
     /// not-licensed page; the DingTalk code return signs a bound user in (through the sign-in stand-in), an unknown one not.
     /// </summary>
     [Collection("server")]

@@ -7,7 +7,7 @@ using Xunit;
 namespace MelvoZa.Tests
 {
     /// <summary>
-    /// M6: the process strategies of folders.
+    /// The process strategies of folders.
     /// </summary>
     [Collection("server")]
     public class WorkFlowTests

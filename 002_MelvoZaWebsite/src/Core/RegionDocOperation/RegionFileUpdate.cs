@@ -128,7 +128,7 @@ namespace MelvoZa.Website.Core.RegionDocOperation
                 }
             }
 
-            //判断文件状态,如无法直接上传(bug 5561),则退出处理.
+            //判断文件状态,如无法直接上传,则退出处理.
             if (file.FileState == (int)EDoc2FileState.UploadingFile)
             {
                 LogManager.Error("上传中的文件禁止更新", string.Format("nResult={0},fileId={1}", (int)DMSErrors.UploadingFileCanNotUpdate, file.FileId), null);
@@ -264,7 +264,7 @@ namespace MelvoZa.Website.Core.RegionDocOperation
             nResult = WebsiteUtility.Instance.EDoc2FileManagement.CreateFileVersionPassPerm(ruleStorageResult.RegionId, userId, file, fileSize, name,
                 extName, out fileVer, strategy, Conflictfile);
 
-            //目标验证 issue #5198
+            //目标验证
             if (nResult == 0 && CLAER_FILEVER_NOTNORMAL_LOWER_HOUS > 0)
             {
                 /**
@@ -286,7 +286,7 @@ namespace MelvoZa.Website.Core.RegionDocOperation
                     var _fileId = file.FileId;
                     var _fileCurFileId = fileVer.File_VerId;
                     var clientType = OrgServiceFactory.AuthenticationService.GetClientType(this.Token);
-                    //添加了同步锁,所以采用异步操作. issue#5619
+                    //添加了同步锁,所以采用异步操作.
                     System.Threading.Tasks.Task.Factory.StartNew(() =>
                     {
                         foreach (var _FileVerId in clearFileVerIds)
