@@ -153,16 +153,16 @@ namespace MelvoZa.Website.WebControls
 		{
 			int userGroupIdentityId = int.Parse(PageHelper.GetRequestValue("userGroupId"));
 			int pageNum = int.Parse(PageHelper.GetRequestValue("pageNum"));
-			int userTotalCount = 0;
-			int groupTotalCount = 0;
+			int pageSize = 0;
+			int totalCount = 0;
 			PageHelper.GetRequestValue("token");
 			List<MelvoZa.Dto.Org.UserInfo> usersInUserGroupInfo = null;
 			List<GroupInfo> childGroupsInUserGroup = null;
-			int num = WebsiteUtility.Instance.OrgnizationManagement.GetPagedUserinfoInUserGroupinfo(WebsiteUtility.CurrentUserToken, userGroupIdentityId, pageNum, out userTotalCount, out groupTotalCount, out usersInUserGroupInfo, out childGroupsInUserGroup);
+			int num = WebsiteUtility.Instance.OrgnizationManagement.GetPagedUserinfoInUserGroupinfo(WebsiteUtility.CurrentUserToken, userGroupIdentityId, pageNum, out pageSize, out totalCount, out usersInUserGroupInfo, out childGroupsInUserGroup);
 			result["result"] = num;
 			result["users"] = usersInUserGroupInfo;
 			result["groups"] = childGroupsInUserGroup;
-			result["totalCount"] = groupTotalCount;
+			result["totalCount"] = totalCount;
 		}
 
 		public void GetPositionById(Dictionary<string, object> result)
