@@ -2,7 +2,7 @@
 # Starts MelvoZa with its database and stand-ins: MariaDB (database "melvoza", user "melvoza"), the search
 # stand-in (127.0.0.1:9200), the database-init stand-in (127.0.0.1:8785), the licence-server stand-in (127.0.0.1:8790), the mail
 # stand-in (SMTP, 127.0.0.1:25), the push stand-in (GeTui, 127.0.0.1:8791), the transport stand-in (127.0.0.1:6261), the DRM encryption engine stand-in (127.0.0.1:8793), the WeChat/DingTalk sign-in stand-in (127.0.0.1:8792), the converter stand-in, then the server on ports 80 and 5002.
-# Settings: 003_MelvoZaWebApiServer/appsettings.json (environment variables override, e.g. ConnectionStrings__MelvoZa).
+# Settings: MelvoZa.WebApiServer/appsettings.json (environment variables override, e.g. ConnectionStrings__MelvoZa).
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$(pwd)
@@ -31,5 +31,5 @@ ConnectionStrings__MelvoZa=${ConnectionStrings__MelvoZa:-"Server=127.0.0.1;Port=
   nohup dotnet stubs/Converter/bin/Release/net10.0/ConverterStandin.dll > "$DATA/converter.log" 2>&1 &
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 
-cd 003_MelvoZaWebApiServer/bin/Release/net10.0
+cd MelvoZa.WebApiServer/bin/Release/net10.0
 StorageRoot=${StorageRoot:-$DATA/storage} dotnet MelvoZa.WebApiServer.dll

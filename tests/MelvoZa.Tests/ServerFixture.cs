@@ -66,7 +66,7 @@ namespace MelvoZa.Tests
         {
             Root = FindRoot();
             string configuration = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
-            ServerFolder = Path.Combine(Root, "003_MelvoZaWebApiServer", "bin", configuration, "net10.0");
+            ServerFolder = Path.Combine(Root, "MelvoZa.WebApiServer", "bin", configuration, "net10.0");
             string work = Path.Combine(Path.GetTempPath(), "melvoza-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(work);
             StorageFolder = Path.Combine(work, "storage");
