@@ -8,7 +8,8 @@ namespace MelvoZa.Tests
 {
     /// <summary>
     /// Team folders: a folder made in the teams' top folder is a team of its creator; the user a leaving owner's
-    /// teams are handed to sees them in the team lists and the tree.
+    /// teams are handed to sees them in the team lists and the tree; the steps on a dissolved team's folders act as
+    /// its owner only for an administrator.
     /// </summary>
     [Collection("server")]
     public class TeamTests
@@ -60,6 +61,33 @@ namespace MelvoZa.Tests
             Assert.Contains(await TeamsAsync(heir, "GetMyTeamChildren"), t => t.GetProperty("teamId").GetInt32() == teamId);
             JsonElement tree = await server.WebCoreAsync("WebClient", "LoadChildren", heir, ("fId", "7"), ("loadType", "2"));
             Assert.Contains(tree.GetProperty("folders").EnumerateArray(), f => f.GetProperty("id").GetInt32() == teamId && f.GetProperty("name").GetString() == name);
+        }
+
+        private async Task<int> TeamFolderAsync(string owner, int parentId)
+        {
+            JsonElement created = await server.WebCoreAsync("WebClient", "CreateFolder", owner, ("name", "T" + Guid.NewGuid().ToString("N")), ("parentFolderId", parentId.ToString()));
+            return created.GetProperty("folder").GetProperty("id").GetInt32();
+        }
+
+        [Fact]
+        public async Task DissolvedTeamStepsNamingTheOwnerActAsTheOwnerOnlyForAnAdministrator()
+        {
+            string owner = await server.SignInNewUserAsync();
+            string account = (string)await server.ExecuteScalarAsync($"SELECT Account FROM UserModel WHERE IdentityId = {await IdentityOfAsync(owner)}");
+            int teamId = await TeamFolderAsync(owner, 7);
+            int deleted = await TeamFolderAsync(owner, teamId), binned = await TeamFolderAsync(owner, teamId), dropped = await TeamFolderAsync(owner, teamId), byAdmin = await TeamFolderAsync(owner, teamId);
+            await server.WebCoreAsync("WebClient", "DeleteFolderFiles", owner, ("folders", binned.ToString()));
+            string other = await server.SignInNewUserAsync();
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+
+            foreach ((string fun, int folderId) in new[] { ("DissolveTeamDeleteFolderFiles", deleted), ("DissolveTeamClearRecycleBin1", binned), ("DropDissolvedFolderFiles", dropped) })
+            {
+                JsonElement refused = await server.WebCoreAsync("WebClient", fun, other, ("folders", folderId.ToString()), ("teamCreatName", account));
+                Assert.Equal(5, refused.GetProperty("result").GetInt32());
+            }
+            Assert.Equal("0,1,0", Convert.ToString(await server.ExecuteScalarAsync($"SELECT GROUP_CONCAT(IsDeleted ORDER BY FolderId) FROM DmsFolder WHERE FolderId IN ({deleted}, {binned}, {dropped})")));
+            Assert.Equal(0, (await server.WebCoreAsync("WebClient", "DissolveTeamDeleteFolderFiles", owner, ("folders", deleted.ToString()), ("teamCreatName", account))).GetProperty("result").GetInt32());
+            Assert.Equal(0, (await server.WebCoreAsync("WebClient", "DropDissolvedFolderFiles", admin, ("folders", byAdmin.ToString()), ("teamCreatName", account))).GetProperty("result").GetInt32());
         }
     }
 }

@@ -342,9 +342,12 @@ namespace MelvoZa.Website.WebControls
 
             string[] arrFolders;
             string[] arrFiles;
-            string ticket = string.Empty;
+            string ticket = GetTokenByCondition();
 
-            AppService.CoreUtility.Instance.OrgnizationManagement.ImpersonateByLoginName(teamCreatName, null, ImpersonateHelper.GetAccessToken(), out ticket);
+            if (WebsiteUtility.CurrentUserInfo?.Role == UserRole.SystemAdministrator)
+            {
+                AppService.CoreUtility.Instance.OrgnizationManagement.ImpersonateByLoginName(teamCreatName, null, ImpersonateHelper.GetAccessToken(), out ticket);
+            }
 
             if (string.IsNullOrEmpty(folders))
             {
@@ -452,9 +455,12 @@ namespace MelvoZa.Website.WebControls
 
             string[] arrFolders;
             string[] arrFiles;
-            string ticket = string.Empty;
+            string ticket = GetTokenByCondition();
 
-            AppService.CoreUtility.Instance.OrgnizationManagement.ImpersonateByLoginName(teamCreatName, null, ImpersonateHelper.GetAccessToken(), out ticket);
+            if (WebsiteUtility.CurrentUserInfo?.Role == UserRole.SystemAdministrator)
+            {
+                AppService.CoreUtility.Instance.OrgnizationManagement.ImpersonateByLoginName(teamCreatName, null, ImpersonateHelper.GetAccessToken(), out ticket);
+            }
 
             if (string.IsNullOrEmpty(folders))
             {
@@ -521,9 +527,12 @@ namespace MelvoZa.Website.WebControls
 
             string[] arrFolders;
             string[] arrFiles;
-            string ticket = string.Empty;
+            string ticket = GetTokenByCondition();
 
-            AppService.CoreUtility.Instance.OrgnizationManagement.ImpersonateByLoginName(teamCreatName, null, ImpersonateHelper.GetAccessToken(), out ticket);
+            if (WebsiteUtility.CurrentUserInfo?.Role == UserRole.SystemAdministrator)
+            {
+                AppService.CoreUtility.Instance.OrgnizationManagement.ImpersonateByLoginName(teamCreatName, null, ImpersonateHelper.GetAccessToken(), out ticket);
+            }
 
 
             if (string.IsNullOrEmpty(folders))
