@@ -9,7 +9,7 @@ namespace MelvoZa.Tests
     /// <summary>
     /// Team folders: a folder made in the teams' top folder is a team of its creator; the user a leaving owner's
     /// teams are handed to sees them in the team lists and the tree; the steps on a dissolved team's folders act as
-    /// its owner only for an administrator.
+    /// its owner only for an administrator, and move only what the user may move.
     /// </summary>
     [Collection("server")]
     public class TeamTests
@@ -88,6 +88,22 @@ namespace MelvoZa.Tests
             Assert.Equal("0,1,0", Convert.ToString(await server.ExecuteScalarAsync($"SELECT GROUP_CONCAT(IsDeleted ORDER BY FolderId) FROM DmsFolder WHERE FolderId IN ({deleted}, {binned}, {dropped})")));
             Assert.Equal(0, (await server.WebCoreAsync("WebClient", "DissolveTeamDeleteFolderFiles", owner, ("folders", deleted.ToString()), ("teamCreatName", account))).GetProperty("result").GetInt32());
             Assert.Equal(0, (await server.WebCoreAsync("WebClient", "DropDissolvedFolderFiles", admin, ("folders", byAdmin.ToString()), ("teamCreatName", account))).GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task DissolvedTeamMoveIsRefusedToAUserWithoutTheRightToMove()
+        {
+            string owner = await server.SignInNewUserAsync();
+            int teamId = await TeamFolderAsync(owner, 7);
+            int target = await TeamFolderAsync(owner, teamId), moved = await TeamFolderAsync(owner, teamId);
+            string other = await server.SignInNewUserAsync();
+
+            JsonElement refused = await server.WebCoreAsync("WebClient", "DissolveTeamMoveFolderFiles", other, ("folders", moved.ToString()), ("destFolderId", target.ToString()));
+            Assert.Equal(5, refused.GetProperty("result").GetInt32());
+            Assert.Equal(teamId, Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT ParentFolderId FROM DmsFolder WHERE FolderId = {moved}")));
+            JsonElement done = await server.WebCoreAsync("WebClient", "DissolveTeamMoveFolderFiles", owner, ("folders", moved.ToString()), ("destFolderId", target.ToString()));
+            Assert.Equal(0, done.GetProperty("result").GetInt32());
+            Assert.Equal(target, Convert.ToInt32(await server.ExecuteScalarAsync($"SELECT ParentFolderId FROM DmsFolder WHERE FolderId = {moved}")));
         }
     }
 }

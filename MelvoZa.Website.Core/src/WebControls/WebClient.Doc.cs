@@ -781,10 +781,9 @@ namespace MelvoZa.Website.WebControls
                 result["result"] = 2009;
                 return;
             }
-            var user = WebsiteUtility.CurrentUser;
             string ptaskid;
-            nResult = WebsiteUtility.Instance.DocumentManagement.MoveIgnorePermAsync(
-                WebsiteUtility.CurrentUserToken, user.IdentityId, user.Name,
+            nResult = WebsiteUtility.Instance.DocumentManagement.MoveAsync(
+                WebsiteUtility.CurrentUserToken,
                 CommonFunctions.StringArrayToIntArray(arrFolders),
                 CommonFunctions.StringArrayToIntArray(arrFiles),
                 nTargetFolderId, false, out ptaskid);
