@@ -51,6 +51,16 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task ControlsRenderTheirOwnViewsOnly()
+        {
+            string pane = await GetAsync("/Admin/Controls/Index?v=MemberSelectPane", null);
+            HttpResponseMessage other = await server.Client.GetAsync("/Admin/Controls/Index?v=/Areas/Admin/Views/Setup/LoginStrategy.cshtml");
+
+            Assert.Contains("member-select-pane", pane);
+            Assert.Equal(HttpStatusCode.NotFound, other.StatusCode);
+        }
+
+        [Fact]
         public async Task FaviconMiddlewareServesTheIcon()
         {
             HttpResponseMessage response = await server.Client.GetAsync("/favicon.ico");

@@ -7,7 +7,12 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
     {
         public ActionResult Index()
         {
-            return PartialView((string)Request.Query["v"]);
+            string view = Request.Query["v"];
+            if (view != null && view.IndexOfAny(new[] { '/', '\\', '.', '~' }) >= 0)
+            {
+                return NotFound();
+            }
+            return PartialView(view);
         }
 
         public ActionResult MemberSelectPane()
