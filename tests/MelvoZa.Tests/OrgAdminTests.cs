@@ -97,6 +97,19 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task ImportFileIsKeptAsASheet()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            var upload = new HttpRequestMessage(HttpMethod.Post, "/Admin/Org/UploadImportFile") { Content = new MultipartFormDataContent { { new StringContent("plain notes"), "txtUploadFileBox", "notes.txt" } } };
+            upload.Headers.Add("Cookie", "token=" + token);
+            string location = (await server.Client.SendAsync(upload)).Headers.Location.ToString();
+
+            HttpResponseMessage stored = await server.Client.GetAsync("/external/temp/" + location.Substring(location.IndexOf("tempFileName=") + 13));
+
+            Assert.Equal("application/vnd.ms-excel", stored.Content.Headers.ContentType.MediaType);
+        }
+
+        [Fact]
         public async Task UserSheetIsImportedAndTheUsersOfItsPositionExported()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -86,7 +86,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                 Directory.CreateDirectory(physicalPath);
             }
 
-            string fileName = System.Guid.NewGuid().ToString() + Path.GetExtension(upImportFile.FileName);
+            string fileName = System.Guid.NewGuid().ToString() + (Path.GetExtension(upImportFile.FileName).ToLower() == ".xlsx" ? ".xlsx" : ".xls");
             string path = Path.Combine(physicalPath, fileName);
 
             using (var fileReadStream = upImportFile.OpenReadStream())
