@@ -95,6 +95,25 @@ namespace MelvoZa.Tests
             Assert.Equal("UnSuccess", deletedAgain.GetString());
         }
 
+        [Fact]
+        public async Task IconTypeDeleteLeavesFilesOutsideItsIconFolders()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "icon" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var form = new MultipartFormDataContent { { new StringContent(name), "iconTypeName" } };
+            foreach (string size in new[] { "16", "32", "48" })
+            {
+                form.Add(new ByteArrayContent(ThumbnailTests.Bmp(4, 4)), "icon" + size, size + ".bmp");
+            }
+            JsonElement uploaded = JsonDocument.Parse(await (await server.Client.PostAsync($"/ImageType/UploadImageType?token={token}", form)).Content.ReadAsStringAsync()).RootElement;
+            string timestamp = uploaded.GetProperty("modifiedTimestamp").ToString();
+
+            await PostAsync("DelImageType", token, ("iconTypeName", name), ("iconTypeNamePath16", $"Content/images/fileIcons/{name}32.png"),
+                ("iconTypeNamePath32", $"external/icon-file-type/custom/32/{name}_{timestamp}.png"), ("iconTypeNamePath48", $"external/icon-file-type/custom/48/{name}_{timestamp}.png"));
+
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(server.StorageFolder, "shared", "Content", "images", "fileIcons", name + "32.png")));
+        }
+
         private async Task<JsonElement> PostAsync(string action, string token, params (string Name, string Value)[] fields)
         {
             var form = new Dictionary<string, string>();

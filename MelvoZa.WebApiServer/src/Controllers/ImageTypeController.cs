@@ -154,11 +154,11 @@ namespace MelvoZa.WebApiServer.Controllers
                 if (nResult == 0)
                 {
                     // 16-删除文件夹下对应的图片
-                    WebsiteUtility.Instance.SharedStorageProvider.DeleteFile(iconTypeNamePath16, null, true);
+                    WebsiteUtility.Instance.SharedStorageProvider.DeleteFile(CheckInFolder(Path.Combine("external", "icon-file-type", "custom", "16"), iconTypeNamePath16), null, true);
                     // 32-删除对应的图片
-                    WebsiteUtility.Instance.SharedStorageProvider.DeleteFile(iconTypeNamePath32, null, true);
+                    WebsiteUtility.Instance.SharedStorageProvider.DeleteFile(CheckInFolder(Path.Combine("external", "icon-file-type", "custom", "32"), iconTypeNamePath32), null, true);
                     // 48-删除对应的图片
-                    WebsiteUtility.Instance.SharedStorageProvider.DeleteFile(iconTypeNamePath48, null, true);
+                    WebsiteUtility.Instance.SharedStorageProvider.DeleteFile(CheckInFolder(Path.Combine("external", "icon-file-type", "custom", "48"), iconTypeNamePath48), null, true);
 
                     return Json("Success");
                 }
@@ -700,7 +700,7 @@ namespace MelvoZa.WebApiServer.Controllers
         private static string CheckInFolder(string baseFolder, string path)
         {
             string root = Path.GetFullPath(baseFolder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-            string full = Path.GetFullPath(path);
+            string full = Path.GetFullPath(path.Replace('\\', '/'));
             if (full != root && !full.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.Ordinal))
             {
                 throw new ArgumentException("Invalid path: " + path);
