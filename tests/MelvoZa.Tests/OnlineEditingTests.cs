@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -85,6 +87,28 @@ namespace MelvoZa.Tests
 
             // ResultCode.NotSupportPreview: Office Online editing needs the OOS licence module.
             Assert.Equal(14, check.GetProperty("result").GetInt32());
+        }
+
+        [Fact]
+        public async Task ForceSaveIsSentToNoAddressButTheEditingServers()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task<TcpClient> called = listener.AcceptTcpClientAsync();
+            Task<HttpResponseMessage> sent = server.Client.PostAsync("/WebOffice/SendForceSaveMsg", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                { "webofficeUrl", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port }, { "fileKey", "1" },
+            }));
+
+            Task first = await Task.WhenAny(called, sent);
+            if (first == called)
+            {
+                (await called).Dispose();
+            }
+            await sent;
+            listener.Stop();
+
+            Assert.Same(sent, first);
         }
 
         private async Task<(string, int, int)> UploadAsync(string text)

@@ -463,6 +463,12 @@ namespace MelvoZa.WebApiServer.Controllers
             var resultStr = "";
             try
             {
+                //只向配置的在线编辑服务地址发送命令
+                if (!WebsiteUtility.Instance.DataProviderManager.ConverterRegionPreviewUrlDataProvider.Select()
+                    .Any(u => !string.IsNullOrEmpty(u.PreviewerUrl) && string.Equals(u.PreviewerUrl.TrimEnd('/'), webofficeUrl?.TrimEnd('/'), StringComparison.OrdinalIgnoreCase)))
+                {
+                    return resultStr;
+                }
                 await Task.Run(() =>
                 {
                     //考虑到JS编辑保存 和 保存次数记录的按钮不在同一个页面，后台延迟100ms再发送命令
