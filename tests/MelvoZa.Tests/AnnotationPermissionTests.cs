@@ -46,6 +46,19 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task RangeUpToTheLargestIdEndsAndOneTooWideIsRefused()
+        {
+            JsonElement annotations = await GetAsync("/gmp/annotation/permission?fileId=1&fileVerId=1&userId=a&incident=1,1,2147483647-2147483647,0");
+            JsonElement comments = await GetAsync("/gmp/comment/permission?fileId=1&fileVerId=1&userId=a&annotationId=3&incident=0$1,1,2147483647-2147483647,0");
+            JsonElement wide = await GetAsync("/gmp/annotation/permission?fileId=1&fileVerId=1&userId=a&incident=1,1,0-2147483647,0");
+
+            Assert.Equal(1, annotations.GetProperty("data").GetProperty("annotations").GetArrayLength());
+            Assert.Equal(int.MaxValue, annotations.GetProperty("data").GetProperty("annotations")[0].GetProperty("id").GetInt32());
+            Assert.Equal(int.MaxValue, comments.GetProperty("data").GetProperty("comments")[0].GetProperty("id").GetInt32());
+            Assert.Equal(400, wide.GetProperty("code").GetInt32());
+        }
+
+        [Fact]
         public async Task OutlookAddinPackageOfTheAskedBitnessIsDownloaded()
         {
             string folder = System.IO.Path.Combine(server.ServerFolder, "wwwroot", "officeaddin");

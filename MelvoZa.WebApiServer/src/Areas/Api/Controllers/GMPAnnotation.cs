@@ -11,6 +11,9 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers
     [ApiController]
     public class GMPAnnotation : Controller
     {
+        // 权限范围（起始-结束编号）最多包含的编号数
+        private const int MaxScopeIds = 100000;
+
         [Route("annotation/permission")]
         [HttpGet]
         public JsonResult Annotation(int fileId, int fileVerId, string userId, string incident)
@@ -38,9 +41,13 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers
                             int.TryParse(scopes[0], out start);
                             int end = 0;
                             int.TryParse(scopes[1], out end);
-                            for (int i = start; i <= end; i++)
+                            if ((long)end - start >= MaxScopeIds)
                             {
-                                ar.annotations.Add(new MelvoZa.WebApiServer.Areas.Api.Controllers.annotations() { id = i, deletable = incidents[3] == "1" });
+                                return Json(new { code = 400, msg = msg });
+                            }
+                            for (long i = start; i <= end; i++)
+                            {
+                                ar.annotations.Add(new MelvoZa.WebApiServer.Areas.Api.Controllers.annotations() { id = (int)i, deletable = incidents[3] == "1" });
                             }
                             return Json(new { code = 200, data = ar });
                         }
@@ -81,9 +88,13 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers
                             int.TryParse(scopes[0], out start);
                             int end = 0;
                             int.TryParse(scopes[1], out end);
-                            for (int i = start; i <= end; i++)
+                            if ((long)end - start >= MaxScopeIds)
                             {
-                                ar.comments.Add(new comments() { id = i, deletable = incidents[3] == "1" });
+                                return Json(new { code = 400, msg = msg });
+                            }
+                            for (long i = start; i <= end; i++)
+                            {
+                                ar.comments.Add(new comments() { id = (int)i, deletable = incidents[3] == "1" });
                             }
 
                             return Json(new { code = 200, data = ar });
