@@ -28,13 +28,29 @@ namespace MelvoZa.Tests
             JsonElement upload = await server.UploadAsync(token, 7, Guid.NewGuid().ToString("N") + ".txt", Encoding.UTF8.GetBytes("preview me"));
             int fileId = upload.GetProperty("files")[0].GetProperty("fileId").GetInt32();
 
-            JsonElement granted = await PermissionAsync($"fileId={fileId}&userId=admin&gpc=200");
-            JsonElement denied = await PermissionAsync($"fileId={fileId}&userId=admin&gpc=201");
+            object adminId = await server.ExecuteScalarAsync("SELECT ID FROM UserModel WHERE Account = 'admin'");
+
+            JsonElement granted = await PermissionAsync($"fileId={fileId}&userId={adminId}&gpc=200");
+            JsonElement denied = await PermissionAsync($"fileId={fileId}&userId={adminId}&gpc=201");
 
             Assert.Equal(200, granted.GetProperty("status").GetInt32());
             Assert.True(granted.GetProperty("hasPermission").GetBoolean());
             Assert.Equal(200, denied.GetProperty("status").GetInt32());
             Assert.False(denied.GetProperty("hasPermission").GetBoolean());
+        }
+
+        [Fact]
+        public async Task PermissionIsNotGrantedToAUserWithoutPreviewRightOnTheFile()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, ".txt", Encoding.UTF8.GetBytes("private"));
+            await server.SignInNewUserAsync();
+            object otherId = await server.ExecuteScalarAsync("SELECT ID FROM UserModel ORDER BY IdentityId DESC LIMIT 1");
+
+            JsonElement other = await PermissionAsync($"fileId={fileId}&userId={otherId}&gpc=200");
+
+            Assert.Equal(200, other.GetProperty("status").GetInt32());
+            Assert.False(other.GetProperty("hasPermission").GetBoolean());
         }
 
         [Fact]

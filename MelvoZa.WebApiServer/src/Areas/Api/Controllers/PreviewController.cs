@@ -43,9 +43,12 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers
             switch (gpc)
             {
                 case "200":
+                    MelvoZa.Dto.Org.UserInfo user = MelvoZa.WebApiServer.Common.WebUtilities.UserService.GetUserById(userId);
+                    int permission = 0;
                     status = (int)ixritor.Preview.ErrorStatus.Success;
                     message = "成功";
-                    hasPermission = true;
+                    // 以用户对文件的预览权限（第3位）为准
+                    hasPermission = user != null && MelvoZa.Website.WebsiteUtility.Instance.DocumentManagement.GetFileUserPermission(user.IdentityId, fileId, ref permission) == 0 && (permission & (1 << 3)) == (1 << 3);
                     break;
                 case "201":
                     status = (int)ixritor.Preview.ErrorStatus.Success;
