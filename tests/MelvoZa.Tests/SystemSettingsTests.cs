@@ -58,7 +58,24 @@ namespace MelvoZa.Tests
             Assert.Equal(0, saved.GetProperty("result").GetInt32());
             Assert.True(read.GetProperty("IsSynChro").GetBoolean());
             Assert.True(read.GetProperty("enableEscAutoLogin").GetBoolean());
-            Assert.Equal("Esc@2026", read.GetProperty("escAutoLoginPwd").GetString());
+            Assert.Equal("******", read.GetProperty("escAutoLoginPwd").GetString());
+        }
+
+        [Fact]
+        public async Task EscAutoLoginPasswordIsShownMaskedAndKeptWhenTheMaskIsSavedBack()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (string Name, string Value)[] fields = { ("CacheDefaultPath", "/tmp/cache"), ("CacheMaxDisk", "false"), ("CachePathChange", "false"), ("IsHashCheck", "false"), ("IsIncrement", "false"),
+                ("IsRevitPlugIn", "false"), ("IsSynChro", "true"), ("enableEscAutoLogin", "true"), ("fileModifiedFrom", "1"), ("prohibitCopy", "false:false") };
+            const string stored = "select CfgValue from DmsInstanceCfg where CfgName = 'LoginStrategyInfo'";
+
+            await server.WebCoreAsync("SystemManager", "virtualDiskSet", token, fields.Append(("escAutoLoginPwd", "Esc@2026")).ToArray());
+            object saved = await server.ExecuteScalarAsync(stored);
+            JsonElement config = (await server.WebCoreAsync("SystemManager", "GetInstanceConfig", token)).GetProperty("config");
+            await server.WebCoreAsync("SystemManager", "virtualDiskSet", token, fields.Append(("escAutoLoginPwd", config.GetProperty("escAutoLoginPwd").GetString())).ToArray());
+
+            Assert.Equal("******", config.GetProperty("escAutoLoginPwd").GetString());
+            Assert.Equal(saved, await server.ExecuteScalarAsync(stored));
         }
 
         [Fact]

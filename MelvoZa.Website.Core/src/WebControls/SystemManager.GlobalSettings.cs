@@ -483,7 +483,7 @@ namespace MelvoZa.Website.WebControls
             string incrementStr = isIncrement ? Context.Request.Form["IncrementStr"].ToString() : "";
             if (enableEscAutoLogin)
             {
-                if (escAutoLoginPwd != "" && escAutoLoginPwd != null)
+                if (escAutoLoginPwd != "" && escAutoLoginPwd != null && escAutoLoginPwd != "******")
                 {
                     escAutoLoginPwd = EncodeBase64(escAutoLoginPwd);
                 }
@@ -495,7 +495,7 @@ namespace MelvoZa.Website.WebControls
             int fileModifyTimeFrom = PageHelper.GetFormValue("fileModifiedFrom", 0);
             LoginStrategyInfo loginStrategy;
             WebsiteUtility.Instance.OrgnizationManagement.GetLoginStrategy(out loginStrategy);
-            loginStrategy.EscAutoLoginPwd = escAutoLoginPwd;
+            loginStrategy.EscAutoLoginPwd = escAutoLoginPwd == "******" ? loginStrategy.EscAutoLoginPwd : escAutoLoginPwd;
             loginStrategy.EnableEscAutoLogin = enableEscAutoLogin;
             SendProhibitCopy(prohibitCopy);
             //调用客户端的接口（客户端路径）
@@ -543,7 +543,7 @@ namespace MelvoZa.Website.WebControls
             result["CachePathChange"]=  instanceConfigInfo.CachePathChange;
             result["CacheDefaultPath"] =   instanceConfigInfo.CacheDefaultPath;
             result["ProhibitCopy"] = instanceConfigInfo.ProhibitCopy;
-            result["escAutoLoginPwd"] = loginStrategy.EscAutoLoginPwd;
+            result["escAutoLoginPwd"] = string.IsNullOrEmpty(loginStrategy.EscAutoLoginPwd) ? "" : "******";
             result["enableEscAutoLogin"] = loginStrategy.EnableEscAutoLogin;
             result["result"] = 0;     
             result["PublishExternalAddress"] = instanceConfigInfo.PublishExternalAddress;

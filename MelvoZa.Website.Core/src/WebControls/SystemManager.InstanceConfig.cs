@@ -223,7 +223,7 @@ namespace MelvoZa.Website.WebControls
 
             result["Localdisk"] = cacheLocalDisk;
             result["USBStick"] = cacheUsb;
-            result["escAutoLoginPwd"] = loginStrategyInfo.EscAutoLoginPwd;
+            result["escAutoLoginPwd"] = string.IsNullOrEmpty(loginStrategyInfo.EscAutoLoginPwd) ? "" : "******";
             result["enableEscAutoLogin"] = loginStrategyInfo.EnableEscAutoLogin;
             //动态口令认证 ldap认证才允许修改密码
             if (loginStrategyInfo.AuthenticationWay == Dto.Org.AuthenticationWay.DynamicPassword ||
@@ -444,7 +444,7 @@ namespace MelvoZa.Website.WebControls
 
             result["Localdisk"] = cacheLocalDisk;
             result["USBStick"] = cacheUsb;
-            result["escAutoLoginPwd"] = loginStrategyInfo.EscAutoLoginPwd;
+            result["escAutoLoginPwd"] = string.IsNullOrEmpty(loginStrategyInfo.EscAutoLoginPwd) ? "" : "******";
             result["enableEscAutoLogin"] = loginStrategyInfo.EnableEscAutoLogin;
             //动态口令认证 ldap 认证也允许修改密码信息
             if (loginStrategyInfo.AuthenticationWay == Dto.Org.AuthenticationWay.DynamicPassword ||
