@@ -130,6 +130,18 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task ArchiveDatabaseCheckOnAnotherServerDoesNotTakeTheStoredPassword()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string database = new MySqlConnector.MySqlConnectionStringBuilder(server.ConnectionString).Database;
+            await server.WebCoreAsync("SystemManager", "SetInstanceArchiveConfig", token, ("serverName", "localhost"), ("dbName", database), ("dbUser", "melvoza"), ("dbPwd", "melvoza"));
+
+            JsonElement other = await server.WebCoreAsync("SystemManager", "VerifyDbConn", token, ("serverName", "127.0.0.1"), ("dbName", database), ("dbUser", "melvoza"), ("dbPwd", "******"));
+
+            Assert.False(other.GetProperty("isCanConn").GetBoolean());
+        }
+
+        [Fact]
         public async Task AppNavigationWithATakenNameIsRefusedAndAHiddenOneIsNotShown()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -371,7 +371,10 @@ namespace MelvoZa.Website.WebControls
             string dataBase = Context.Request.Form["dbName"];
             string userId = Context.Request.Form["dbUser"];
             string pwd = Context.Request.Form["dbPwd"];
-            pwd = pwd.Replace("******", instanceConfigInfo.ArchiveDbPwd);
+            if (server == instanceConfigInfo.ArchiveDbServerName && userId == instanceConfigInfo.ArchiveDbUser)
+            {
+                pwd = pwd.Replace("******", instanceConfigInfo.ArchiveDbPwd);
+            }
             bool bCanConn = false;
             int nResult = WebsiteUtility.Instance.SystemManagement.VerifyDbConn(this.GetTokenByCondition(), server, dataBase, userId, pwd, ref bCanConn);
             result["isCanConn"] = bCanConn;

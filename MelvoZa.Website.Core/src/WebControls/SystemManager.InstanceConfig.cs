@@ -571,7 +571,10 @@ namespace MelvoZa.Website.WebControls
             string dbUser = (string)Context.Request.Form["dbUser"];
             string dbPwd = (string)Context.Request.Form["dbPwd"];
 
-            dbPwd = dbPwd.Replace("******", config.ArchiveDbPwd);
+            if (serverName == config.ArchiveDbServerName && dbUser == config.ArchiveDbUser)
+            {
+                dbPwd = dbPwd.Replace("******", config.ArchiveDbPwd);
+            }
 
             var ret = WebsiteUtility.Instance.SystemManagement.SetInstanceArchiveConfig(GetTokenByCondition(),
                 serverName, dbName, dbUser, dbPwd);
