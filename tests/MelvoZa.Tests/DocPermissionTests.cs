@@ -234,6 +234,19 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task PermissionSetOpenedForEditingHoldsItsSummary()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            JsonElement created = await server.WebCoreAsync("DocPermissionManager", "CreatePermCategory", admin, ("entryType", "1"), ("perm", Read.ToString()), ("permFolders", "0"), ("permFiles", "0"),
+                ("permFileVers", "0"), ("permFileAttachs", "0"), ("languageCode", "en"), ("permName", "Reader " + Guid.NewGuid().ToString("N")), ("permSummary", "may read"), ("strCategory", ""));
+
+            JsonElement languages = (await server.WebCoreAsync("DocPermissionManager", "GetPermissionCateInfoById", admin, ("cateId", created.GetProperty("cateId").GetInt32().ToString()),
+                ("instanceId", created.GetProperty("instanceId").GetInt32().ToString()))).GetProperty("cateList");
+
+            Assert.Equal("may read", languages[0].GetProperty("permCateSummary").GetString());
+        }
+
+        [Fact]
         public async Task FolderPermissionReportListsTheGrantBelowTheFolderAsItsSet()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

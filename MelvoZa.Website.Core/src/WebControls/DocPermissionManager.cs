@@ -218,20 +218,21 @@ namespace MelvoZa.Website.WebControls
             int cateId = int.Parse(Context.Request.Form["cateId"].ToString());
             int instanceId = Convert.ToInt32(Context.Request.Form["instanceId"]);
             List<DmsStringResourceDataEntity> stringRes;
-            // The resource key is built as dms_permCate_{instanceId}_{cateId}_name, e.g. instance
-            // 3 and category 12 give "dms_permCate_3_12_name". Both ids must match the ones used
-            // when the category was created.
+            // The resource keys are built as dms_permCate_{instanceId}_{cateId}_name and _summary, e.g.
+            // instance 3 and category 12 give "dms_permCate_3_12_name". Both ids must match the ones
+            // used when the category was created.
             string name = string.Format("dms_permCate_{0}_{1}_name", instanceId, cateId);
             WebsiteUtility.Instance.EDoc2Managers.EDoc2StringResourceManager.SelectSelectBySrName(name, out stringRes);
+            WebsiteUtility.Instance.EDoc2Managers.EDoc2StringResourceManager.SelectSelectBySrName(name.Replace("_name", "_summary"), out List<DmsStringResourceDataEntity> summaries);
+            stringRes.AddRange(summaries);
             List<PermCategory> cateList = new List<PermCategory>();
             PermCategory en = new PermCategory();
             PermCategory zh_cn = new PermCategory();
             PermCategory zh_tw = new PermCategory();
             PermCategory ja = new PermCategory();
-            // Rows are looked up by the exact "_name" resource key, so every row here has "_name"
-            // in SrName and fills Name; the summary branches below only run for rows whose key
-            // lacks "_name". Any language other than zh-cn, en and ja lands in the zh_tw slot, and
-            // a later row for the same slot overwrites an earlier one.
+            // Rows with "_name" in SrName fill Name; the "_summary" rows fill Summary. Any language
+            // other than zh-cn, en and ja lands in the zh_tw slot, and a later row for the same slot
+            // overwrites an earlier one.
             foreach (var item in stringRes)
             {
                 if (item.SrName.IndexOf("_name") > 0)
