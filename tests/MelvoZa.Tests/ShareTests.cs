@@ -75,6 +75,22 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task AShareIdListsTheSharedFolderButNotAnotherFolderOfTheSharer()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (string user, int userId) = await UserAsync();
+            int shared = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "share " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            int other = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "own " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            await UploadAsync(token, shared, "in share");
+            await UploadAsync(token, other, "not shared");
+            await ShareAsync(token, shared + ",1", userId, false, DateTime.Today.AddDays(1));
+            string shareId = (await server.ExecuteScalarAsync("select max(ShareId) from DmsShare")).ToString();
+
+            Assert.Single(await VDriveDocumentsAsync(user, shareId, shared));
+            Assert.Empty(await VDriveDocumentsAsync(user, shareId, other));
+        }
+
+        [Fact]
         public async Task AShareWithMailReachesTheAddressOfItsMember()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -154,6 +170,13 @@ namespace MelvoZa.Tests
         {
             JsonElement list = (await server.WebCoreAsync("DocMobileManager", "GetShareMeSubItems", token, ("folderId", folderId.ToString()))).GetProperty("list");
             return list.GetProperty("ItemsList").EnumerateArray().Select(i => i.GetProperty("Id").GetInt32()).ToArray();
+        }
+
+        private async Task<JsonElement[]> VDriveDocumentsAsync(string token, string shareId, int folderId)
+        {
+            JsonElement root = await server.VDriveAsync("DocumentManager", "GetDocumentListWithOutFormFolderPager", token, ("shareId", shareId), ("folderId", folderId.ToString()), ("pageIndex", "1"), ("pageSize", "30"), ("isDesc", "false"));
+            JsonElement list = JsonDocument.Parse(root.GetProperty("Result").GetString()).RootElement;
+            return list.TryGetProperty("DocumentList", out JsonElement documents) && documents.ValueKind == JsonValueKind.Array ? documents.EnumerateArray().ToArray() : new JsonElement[0];
         }
 
         private async Task<JsonElement> CheckAsync(string shareCode, int fileId)

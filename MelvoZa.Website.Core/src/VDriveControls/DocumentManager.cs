@@ -211,7 +211,8 @@ namespace MelvoZa.Website.VDriveControls
             {
                 EDoc2Share share = null;
                 WebsiteUtility.Instance.ShareManagement.GetShareById(token, shareId, out share);
-                if (share != null)
+                WebsiteUtility.Instance.DocumentManagement.GetFolderById(folderId, out IEDoc2Folder folder);
+                if (share != null && folder != null && share.EDoc2ShareDocList.Any(d => d.EntryType == 1 && folder.FolderPath.Split('\\').Contains(d.EntryId.ToString())))
                 {
                     int userId = share.UserId;
                     string host = Context.Request.Host.Value;
@@ -1021,7 +1022,8 @@ namespace MelvoZa.Website.VDriveControls
             {
                 EDoc2Share share = null;
                 WebsiteUtility.Instance.ShareManagement.GetShareById(token, shareId, out share);
-                if (share != null)
+                WebsiteUtility.Instance.DocumentManagement.GetFolderById(folderId, out IEDoc2Folder folder);
+                if (share != null && folder != null && share.EDoc2ShareDocList.Any(d => d.EntryType == 1 && folder.FolderPath.Split('\\').Contains(d.EntryId.ToString())))
                 {
                     int userId = share.UserId;
                     WebsiteUtility.Instance.OrgnizationManagement.Impersonate(userId, "", ImpersonateHelper.GetAccessToken(), out token);
@@ -1054,7 +1056,8 @@ namespace MelvoZa.Website.VDriveControls
             {
                 EDoc2Share share = null;
                 WebsiteUtility.Instance.ShareManagement.GetShareById(token, shareId, out share);
-                if (share != null)
+                WebsiteUtility.Instance.DocumentManagement.GetFolderById(folderId, out IEDoc2Folder folder);
+                if (share != null && folder != null && share.EDoc2ShareDocList.Any(d => d.EntryType == 1 && folder.FolderPath.Split('\\').Contains(d.EntryId.ToString())))
                 {
                     int userId = share.UserId;
                     WebsiteUtility.Instance.OrgnizationManagement.Impersonate(userId, "", ImpersonateHelper.GetAccessToken(), out token);
