@@ -35,6 +35,7 @@ namespace MelvoZa.WebApiServer.Helper {
         /// 文件操作构造函数
         /// </summary>
         public FileHelper() {
+            FileDir = Path.Combine(FileDir, _imagesURL);
         }
 
         /// <summary>
@@ -454,7 +455,7 @@ namespace MelvoZa.WebApiServer.Helper {
                 string strFileDir = FileDir;
                 //判断是否需要启用随机文件夹
                 if (IsRandomFolder) {
-                    strFileDir += ymd;
+                    strFileDir = Path.Combine(strFileDir, ymd);
                 }
 
                 //strFileDir不存在时创建该文件夹
