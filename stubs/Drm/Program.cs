@@ -1,10 +1,12 @@
 // Stand-in for the DRM encryption engine that PublishController.Index packs a file sent out encrypted with (settings
 // EncryptInfo:Name "Drm" and EncryptInfo:Uri of the program): it listens on 127.0.0.1:8793 (or the "urls" setting)
-// and answers the one call the program makes:
+// and answers the two calls the program makes:
 //   POST /api/package (multipart form: the file as "file" and the package's fields "package.*"; headers username and
 //     password): keeps the package as a folder "<id>" of the folder of setting DataPath (./packages when none), with
 //     the file under its name and "package.json" ({"fileName", "username", "fields": {name: [values]}}), and answers
 //     the package's address, http://<host>/api/package/<id>, as text.
+//   GET /api/package/<id> (DownLoadController.DownLoadSecFile): answers the package's file as it was sent, 404 for an
+//     unknown package.
 using System.Text.Json.Nodes;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -34,6 +36,13 @@ app.MapPost("/api/package", async (HttpRequest request) =>
     var record = new JsonObject { ["fileName"] = file.FileName, ["username"] = (string)request.Headers["username"], ["fields"] = fields };
     await File.WriteAllTextAsync(Path.Combine(package, "package.json"), record.ToJsonString());
     return Results.Text($"{request.Scheme}://{request.Host}/api/package/{id}");
+});
+
+app.MapGet("/api/package/{id}", (string id) =>
+{
+    string package = Path.Combine(folder, Path.GetFileName(id));
+    string file = Directory.Exists(package) ? Directory.GetFiles(package).FirstOrDefault(f => Path.GetFileName(f) != "package.json") : null;
+    return file == null ? Results.NotFound() : Results.File(file, "application/octet-stream");
 });
 
 app.Run();
