@@ -87,7 +87,7 @@ namespace MelvoZa.Tests
         public async Task FilesSentOutEncryptedArePackagedByTheDrmEngineAndAMissingFileAnswersNothing()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            foreach (string limit in new[] { "", "&isOpenLimit=true&openLimit=3" })
+            foreach ((string limit, string control) in new[] { ("", "package.accessControl.permission=1"), ("&isOpenLimit=true&openLimit=3", "package.accessControl.openLimit=3"), ("&watermarkEnable=true&text=w1", "") })
             {
                 string name = "drm" + Guid.NewGuid().ToString("N") + ".txt";
                 byte[] content = Encoding.UTF8.GetBytes("secret " + name);
@@ -101,8 +101,8 @@ namespace MelvoZa.Tests
                 Assert.Equal(content, System.IO.File.ReadAllBytes(System.IO.Path.Combine(package, name)));
                 JsonElement fields = JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(package, "package.json"))).RootElement.GetProperty("fields");
                 Assert.Equal("p1", fields.GetProperty("package.credential.password")[0].GetString());
-                Assert.Equal(limit == "" ? "package.accessControl.permission=1" : "package.accessControl.openLimit=3",
-                    fields.EnumerateObject().Where(f => f.Name.StartsWith("package.accessControl")).Select(f => f.Name + "=" + f.Value[0].GetString()).Single());
+                Assert.Equal(control, string.Join(",", fields.EnumerateObject().Where(f => f.Name.StartsWith("package.accessControl")).Select(f => f.Name + "=" + f.Value[0].GetString())));
+                Assert.Equal(limit.Contains("watermark") ? "True,w1" : "", string.Join(",", fields.EnumerateObject().Where(f => f.Name == "package.watermark.enable" || f.Name == "package.watermark.text").Select(f => f.Value[0].GetString())));
             }
             Assert.Equal("{}", await server.Client.GetStringAsync($"/Publish/Index?fileIdList=99999999&password=p1&token={token}"));
         }

@@ -154,7 +154,7 @@ namespace MelvoZa.WebApiServer.Controllers
                         }
                         if (watermarkEnable)
                         {
-                            extendsParam = extendsParam + "\r\n--WebKitFormBoundaryj2V1AufCTSWNfwGM\r\nContent-Disposition: form-data; name=\"package.accessControl.autoDestory\"\r\n\r\n" + watermarkEnable.ToString();
+                            extendsParam = extendsParam + "\r\n--WebKitFormBoundaryj2V1AufCTSWNfwGM\r\nContent-Disposition: form-data; name=\"package.watermark.enable\"\r\n\r\n" + watermarkEnable.ToString();
                             extendsParam = extendsParam + "\r\n--WebKitFormBoundaryj2V1AufCTSWNfwGM\r\nContent-Disposition: form-data; name=\"package.watermark.text\"\r\n\r\n" + text;
                             extendsParam = extendsParam + "\r\n--WebKitFormBoundaryj2V1AufCTSWNfwGM\r\nContent-Disposition: form-data; name=\"package.watermark.textColor\"\r\n\r\n" + textColor;
                             extendsParam = extendsParam + "\r\n--WebKitFormBoundaryj2V1AufCTSWNfwGM\r\nContent-Disposition: form-data; name=\"package.watermark.fontName\"\r\n\r\n" +String.Empty;
