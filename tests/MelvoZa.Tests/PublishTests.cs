@@ -107,6 +107,20 @@ namespace MelvoZa.Tests
             Assert.Equal("{}", await server.Client.GetStringAsync($"/Publish/Index?fileIdList=99999999&password=p1&token={token}"));
         }
 
+        [Fact]
+        public async Task APackageOfTheDrmEngineIsDownloadedByTheAddressItWasSentOutWith()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string name = "drm" + Guid.NewGuid().ToString("N") + ".txt";
+            byte[] content = Encoding.UTF8.GetBytes("secret " + name);
+            int fileId = (await server.UploadAsync(token, 1, name, content)).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            string data = JsonDocument.Parse(await server.Client.GetStringAsync($"/Publish/Index?fileIdList={fileId}&password=p1&token={token}")).RootElement.GetProperty("data").GetString();
+
+            HttpResponseMessage package = await server.Client.GetAsync($"/DownLoad/DownLoadSecFile?uri={Uri.EscapeDataString(data)}&name={name}");
+            Assert.Equal(content, await package.Content.ReadAsByteArrayAsync());
+            Assert.Equal(System.IO.Path.GetFileNameWithoutExtension(name) + ".exe", package.Content.Headers.ContentDisposition.FileName);
+        }
+
         private Task<JsonElement> CreateFilePublishAsync(string token, string fileIds)
         {
             return server.WebCoreAsync("PublishManager", "CreateFilePublish", token, ("fileIdList", fileIds), ("endTime", DateTime.Now.AddDays(1).ToString("yyyy-MM-dd")), ("outpublishName", "files"),

@@ -334,7 +334,8 @@ namespace MelvoZa.WebApiServer.Controllers
         {
             EncryptedEngine encryptedEngine = new EncryptedEngine();
             string uri = RequestExtend.Get(Request, "uri");
-            if (!WebsiteUtility.IsGuidByParse(uri))
+            //Drm的uri为加密引擎答复的包地址^文件名，其余引擎的uri为GUID
+            if (encryptedEngine.EncryptInfo?.Name == "Drm" ? !uri.StartsWith(encryptedEngine.EncryptInfo.Uri + "/api/package/") || !uri.Contains('^') : !WebsiteUtility.IsGuidByParse(uri))
             {
                 return new EmptyResult();
             }
@@ -342,7 +343,7 @@ namespace MelvoZa.WebApiServer.Controllers
             if (encryptedEngine.EncryptInfo.Name == "Drm")
             {
                 string[] urlInfo = uri.Split('^');
-                string tempName = urlInfo[1].Split('.')[0] + ".exe";
+                string tempName = Path.GetFileName(urlInfo[1]).Split('.')[0] + ".exe";
                 string tempPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp", "SecFile");
                 string localPath = Path.Combine(tempPath, string.Format("{0}", tempName));
                 long localBlockSize = 0;
