@@ -48,6 +48,22 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task ChunkSignedObjectsAndPartsAreStoredWithoutTheirChunkHeaders()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string folder = "s3-" + Guid.NewGuid().ToString("N");
+            string chunked = "5;chunk-signature=aaaa\r\nhello\r\n6;chunk-signature=bbbb\r\n world\r\n0;chunk-signature=cccc\r\n\r\n";
+
+            Assert.Equal(HttpStatusCode.OK, (await SendAsync(HttpMethod.Put, $"/PublicRoot/{folder}/a.txt", token, chunked, "11")).StatusCode);
+            Assert.Equal("hello world", await (await SendAsync(HttpMethod.Get, $"/PublicRoot/{folder}/a.txt", token)).Content.ReadAsStringAsync());
+
+            string uploadId = Regex.Match(await (await SendAsync(HttpMethod.Post, $"/PublicRoot/{folder}/b.txt?uploads", token)).Content.ReadAsStringAsync(), "<UploadId>(.+?)</UploadId>").Groups[1].Value;
+            Assert.Equal(HttpStatusCode.OK, (await SendAsync(HttpMethod.Put, $"/PublicRoot/{folder}/b.txt?partNumber=1&uploadId={uploadId}", token, chunked, "11")).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await SendAsync(HttpMethod.Post, $"/PublicRoot/{folder}/b.txt?uploadId={uploadId}", token, "<CompleteMultipartUpload/>")).StatusCode);
+            Assert.Equal("hello world", await (await SendAsync(HttpMethod.Get, $"/PublicRoot/{folder}/b.txt", token)).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task UnsignedRequestsOtherBucketsAndUnknownUploadsAreRefused()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
@@ -62,13 +78,19 @@ namespace MelvoZa.Tests
             Assert.Contains("<Code>NoSuchUpload</Code>", await upload.Content.ReadAsStringAsync());
         }
 
-        private Task<HttpResponseMessage> SendAsync(HttpMethod method, string path, string token, string content = null)
+        private Task<HttpResponseMessage> SendAsync(HttpMethod method, string path, string token, string content = null, string decodedLength = null)
         {
             var request = new HttpRequestMessage(method, path);
             request.Headers.Add("token", token);
             if (content != null)
             {
                 request.Content = new ByteArrayContent(Encoding.UTF8.GetBytes(content));
+            }
+            if (decodedLength != null)
+            {
+                // A body in aws-chunked encoding, as the AWS SDKs send with signed chunks.
+                request.Headers.Add("X-Amz-Decoded-Content-Length", decodedLength);
+                request.Content.Headers.ContentEncoding.Add("aws-chunked");
             }
             return server.Client.SendAsync(request);
         }

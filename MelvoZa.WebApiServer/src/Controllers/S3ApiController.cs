@@ -631,6 +631,20 @@ namespace MelvoZa.WebApiServer.Controllers
                 {
                     bufferContent = memoryStream.ToArray();
                 }
+                else
+                {
+                    //aws分片签名上传：每块为"大小(16进制);chunk-signature=...\r\n数据\r\n"，只取各块的数据
+                    byte[] body = memoryStream.ToArray();
+                    bufferContent = new byte[contentLeng];
+                    for (int position = 0, length = 0; length < contentLeng;)
+                    {
+                        int lineEnd = Array.IndexOf(body, (byte)'\n', position);
+                        int size = Convert.ToInt32(Encoding.ASCII.GetString(body, position, lineEnd - position).Split(';')[0].Trim(), 16);
+                        Array.Copy(body, lineEnd + 1, bufferContent, length, size);
+                        length += size;
+                        position = lineEnd + 1 + size + 2;
+                    }
+                }
             }
 
             if (null != action) action(bufferContent);
