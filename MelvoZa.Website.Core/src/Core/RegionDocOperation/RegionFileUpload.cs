@@ -135,8 +135,7 @@ namespace MelvoZa.Website.Core.RegionDocOperation
                 , extName, Parameter.ContentType, secLevel, Parameter.FileSize, false, 2, Parameter.LastModifiedDate, out file, out availableSizes);
             if (createRes != 0)
             {
-                // A 610 with a null file falls through and returns null, so callers must not
-                // assume a non-null result.
+                // A 610 without the existing file's record is reported like any other code.
                 if (createRes == 610)
                 {
                     if (file != null)
@@ -171,6 +170,7 @@ namespace MelvoZa.Website.Core.RegionDocOperation
                                 , 610, json);
                         }
                     }
+                    throw new Exception(Convert.ToString(createRes));
                 }
                 else
                 {
