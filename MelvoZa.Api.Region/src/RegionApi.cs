@@ -2963,7 +2963,8 @@ namespace MelvoZa.Api.Region
                 {
                     { "module", "OrgnizationManager" },
                     { "fun", "GetUserBasicInfoByUserIdentityIdId" },
-                    { "token", token }
+                    { "token", token },
+                    { "userid", userId.ToString() }
                 };
 
                 ApiResult result = ApiRequest.Post(RegionConfig.PrimaryUrl, ControllerName, para, true);
