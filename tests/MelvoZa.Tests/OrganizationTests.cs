@@ -390,12 +390,16 @@ namespace MelvoZa.Tests
             JsonElement listed = await CallAsync("GetPagedUsersInPosition", ("positionId", identity.ToString()), ("pageNum", "1"));
             JsonElement read = await AdminGetAsync("/Admin/Position/Get?id=" + analyst);
             JsonElement children = await AdminGetAsync("/Admin/Position/Children?json=" + Uri.EscapeDataString("{\"orgId\":\"" + lead + "\",\"orgType\":4}"));
+            JsonElement unled = await AdminPostAsync("/Admin/Position/Edit", ("json", "{\"id\":\"" + analyst + "\",\"name\":\"Analyst\",\"code\":\"" + code + "\",\"parentId\":\"" + lead + "\",\"leaderPositions\":[]}"));
+            JsonElement readUnled = await AdminGetAsync("/Admin/Position/Get?id=" + analyst);
 
             Assert.Equal(0, created.GetProperty("result").GetInt32());
             Assert.Equal(1, sameCode.GetProperty("result").GetInt32());
             Assert.Equal(user, Assert.Single(listed.GetProperty("users").EnumerateArray()).GetProperty("id").GetInt32());
             Assert.Equal(lead, Assert.Single(read.GetProperty("leaderPositions").EnumerateArray()).GetProperty("id").GetString());
             Assert.Equal(analyst, Assert.Single(children.EnumerateArray()).GetProperty("id").GetString());
+            Assert.Equal(lead, Assert.Single(unled.GetProperty("data").GetProperty("deletedLeaders").EnumerateArray()).GetProperty("id").GetString());
+            Assert.Empty(readUnled.GetProperty("leaderPositions").EnumerateArray());
         }
 
         [Fact]

@@ -112,7 +112,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                     WebUtilities.MetadataService.SetMetadata(WebUtilities.CurrentUserId, oldInfo.ID, MetadataType.Position, JsonConvert.SerializeObject(model.customizeInfo));
                 }
 
-                IList<PositionInfo> oldLeaderInfos = new List<PositionInfo>();
+                IList<PositionInfo> oldLeaderInfos = WebUtilities.PositionService.GetLeaderPositions(changeInfo.ID);
                 PositionEditResult data = new PositionEditResult();
 
                 oldInfo = WebUtilities.PositionService.GetPositionById(model.id);
