@@ -307,6 +307,9 @@ namespace MelvoZa.Tests
             Assert.Contains(positions.EnumerateArray(), p => p.GetProperty("IdentityId").GetInt32() == position);
             JsonElement ofSeveral = await GetAsync($"/Api/PositionRead/GetChildPositionListByIdentityIds?token={token}&positionIds={TopPositionId},x");
             Assert.Contains(ofSeveral.EnumerateArray(), p => p.GetProperty("IdentityId").GetInt32() == position);
+            Assert.Empty((await GetAsync($"/Api/PositionRead/GetChildPositionListByIdentityId?token={token}&positionId=999999")).EnumerateArray());
+            Assert.Empty((await GetAsync($"/Api/PositionRead/GetChildPositionListByIdentityIds?token={token}&positionIds=999999")).EnumerateArray());
+            Assert.Equal(position, Assert.Single((await GetAsync($"/Api/PositionRead/GetPositionInfoByIdentityIds?token={token}&positionIds=999999,{position}")).EnumerateArray()).GetProperty("IdentityId").GetInt32());
         }
 
         [Fact]

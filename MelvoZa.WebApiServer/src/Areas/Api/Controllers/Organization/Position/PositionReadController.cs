@@ -72,9 +72,9 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Organization.Position
                 string[] positionIdArr = positionIds.Split(',');
                 foreach (var str in positionIdArr)
                 {
-                    if (int.TryParse(str, out int positionId))
+                    if (int.TryParse(str, out int positionId) && WebUtilities.PositionService.GetPositionByIdentityId(positionId) is PositionInfo positionInfo)
                     {
-                        positionInfoList.Add(Map.Convert(WebUtilities.PositionService.GetPositionByIdentityId(positionId)));
+                        positionInfoList.Add(Map.Convert(positionInfo));
                     }
                 }
             }
@@ -89,6 +89,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Organization.Position
             }
 
             PositionInfo PositionInfo = WebUtilities.PositionService.GetPositionByIdentityId(positionId);
+            if (PositionInfo == null) return Content(JsonConvert.SerializeObject(new List<PositionInfoWebApiModel>()));
 
             IList<PositionInfo> PositionInfos = WebUtilities.PositionService.GetChildPositions(PositionInfo.ID, token);
 
@@ -120,6 +121,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Organization.Position
             }
 
             PositionInfo PositionInfo = WebUtilities.PositionService.GetPositionByIdentityId(positionId);
+            if (PositionInfo == null) return Content(JsonConvert.SerializeObject(new List<PositionInfoWebApiModel>()));
 
             IList<PositionInfo> PositionInfos = WebUtilities.PositionService.GetChildPositions(PositionInfo.ID, token);
 
@@ -133,6 +135,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Organization.Position
             }
 
             PositionInfo PositionInfo = WebUtilities.PositionService.GetPositionByIdentityId(positionId);
+            if (PositionInfo == null) return new List<PositionInfoWebApiModel>();
 
             IList<PositionInfo> PositionInfos = WebUtilities.PositionService.GetChildPositions(PositionInfo.ID, token);
 
