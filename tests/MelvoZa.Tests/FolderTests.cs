@@ -166,6 +166,12 @@ namespace MelvoZa.Tests
             JsonElement pageResult = JsonDocument.Parse(await page.Content.ReadAsStringAsync()).RootElement;
             Assert.Equal(2, pageResult.GetProperty("Total").GetInt32());
             Assert.Equal("b.txt", pageResult.GetProperty("Info")[0].GetProperty("FileName").GetString());
+            foreach ((string excluded, int count) in new[] { (".pdf", 1), (".pdf,.txt", 0) })
+            {
+                HttpResponseMessage found = await server.Client.PostAsync("/Api/FileRead/GetChildFileListPageByFolderIdAndFileName",
+                    Form(("token", token), ("folderId", folder.ToString()), ("fileName", "b"), ("recursive", "false"), ("pageSize", "10"), ("pageNum", "1"), ("whereInfo.NoneShowFileType", excluded)));
+                Assert.Equal(count, JsonDocument.Parse(await found.Content.ReadAsStringAsync()).RootElement.GetProperty("Info").GetArrayLength());
+            }
 
             Assert.Equal("0", await server.Client.GetStringAsync($"/Api/FileRead/ChanageFileName?token={token}&fileId={first}&newFileName=kept"));
             Assert.Equal("610", await server.Client.GetStringAsync($"/Api/FileRead/ChanageFileName?token={token}&fileId={first}&newFileName=b.txt"));

@@ -436,6 +436,11 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Document.File
                 resultData.PageCount = pageNum;
                 resultData.Total = totalRecord;
                 resultData.Info = Convert(null, iFiles);
+                if (!string.IsNullOrEmpty(noneShowFileType))
+                {
+                    string[] noneShowFileTypes = noneShowFileType.Split(',');
+                    resultData.Info = resultData.Info.Where(fileInfo => !noneShowFileTypes.Contains(fileInfo.FileExtName)).ToList();
+                }
             }
             return resultData;
 
