@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -68,6 +69,30 @@ namespace MelvoZa.Tests
             Assert.NotEqual(0, (await server.WebCoreAsync("WebClient", "LoadMailFile", "", ("mailCode", code), ("fileId", "99999999"))).GetProperty("result").GetInt32());
             JsonElement sentFiles = (await server.WebCoreAsync("FileManager", "GetFilesBySentEmailCode", token, ("emailCode", code))).GetProperty("sentFiles");
             Assert.Contains(sentFiles.EnumerateArray(), f => f.TryGetProperty("fileId", out JsonElement id) && id.GetInt32() == fileId);
+        }
+
+        [Fact]
+        public async Task TheMembersOfAnOwnUserGroupAreMailRecipients()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string userId = Guid.NewGuid().ToString("N");
+            string account = "r" + userId.Substring(0, 12);
+            await server.ExecuteAsync("INSERT INTO UserModel (ID, Account, Name, Password, Status, Role, Gender, PasswordWrongCount, EnablePersonFolder, MaxFolderSzie, PasswordLastChangeTime, CreateTime, Email) "
+                + $"VALUES ('{userId}', '{account}', '{account}', UPPER(MD5('Other@2026')), 0, 0, 0, 0, 0, 0, NOW(), NOW(), '{account}@example.com')");
+            string group = (await AdminPostAsync(token, "/Admin/Group/CreateGroup", ("jsonGroupInfo", "{\"name\":\"Mine\",\"code\":\"" + account + "\"}"))).GetProperty("data").GetProperty("id").GetString();
+            await AdminPostAsync(token, "/Admin/Group/AddMembers", ("jsonMembersInfo", "[{\"groupId\":\"" + group + "\",\"id\":\"" + userId + "\",\"memberType\":1}]"));
+            string identity = (await server.ExecuteScalarAsync($"SELECT IdentityId FROM GroupModel WHERE ID = '{group}'")).ToString();
+
+            JsonElement recipients = await server.WebCoreAsync("FileEmailManager", "GetRecipients", token, ("strContacterIds", ""), ("strUserIds", ""), ("strMyUserGroupIds", identity), ("strUserGroupIds", ""));
+
+            Assert.Equal(account + "@example.com", Assert.Single(recipients.GetProperty("emailList").EnumerateArray()).GetString());
+        }
+
+        private async Task<JsonElement> AdminPostAsync(string token, string path, params (string Name, string Value)[] values)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(values.ToDictionary(v => v.Name, v => v.Value)) };
+            request.Headers.Add("Cookie", "token=" + token);
+            return JsonDocument.Parse(await (await server.Client.SendAsync(request)).Content.ReadAsStringAsync()).RootElement;
         }
 
         /// <summary>

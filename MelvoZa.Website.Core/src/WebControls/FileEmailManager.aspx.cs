@@ -993,7 +993,7 @@ namespace MelvoZa.Website.WebControls
             List<MelvoZa.Dto.Org.UserInfo> users = OrgServiceFactory.UserService.GetUsersByIds(userIds);
             List<MelvoZa.Dto.Org.UserInfo> contacters = new List<MelvoZa.Dto.Org.UserInfo>();
             List<MelvoZa.Dto.Org.UserInfo> usergroupUsers;
-            WebsiteUtility.Instance.OrgnizationManagement.GetListUserByUserGroupId(WebsiteUtility.CurrentUserToken, userGroupIds, out usergroupUsers);
+            WebsiteUtility.Instance.OrgnizationManagement.GetListUserByUserGroupId(WebsiteUtility.CurrentUserToken, userGroupIds.Concat(myUserGroupIds).ToList(), out usergroupUsers);
 
             List<string> emailList = new List<string>();
 
