@@ -100,24 +100,25 @@ namespace MelvoZa.WebApiServer.Common
                     dynamic obj = val.Value;
                     // Each of the three recognised names writes all three keys: the incoming value
                     // for its own key, and the value from "value" (or the default) for the other
-                    // two. Property names other than these three add nothing.
+                    // two where the group gives none. Property names other than these three add
+                    // nothing.
                     if (meta.Name == "TopPersonalMaxFolderSize")
                     {
-                        metaDataObject.Add(meta.Name, new MetadataValue(obj));
-                        metaDataObject.Add("IsShare", new MetadataValue(IsShare));
-                        metaDataObject.Add("IsOutgoing", new MetadataValue(IsOutgoing));
+                        metaDataObject[meta.Name] = new MetadataValue(obj);
+                        metaDataObject.TryAdd("IsShare", new MetadataValue(IsShare));
+                        metaDataObject.TryAdd("IsOutgoing", new MetadataValue(IsOutgoing));
                     }
                     else if (meta.Name == "IsShare")
                     {
-                        metaDataObject.Add("TopPersonalMaxFolderSize", new MetadataValue(TopPersonalMaxFolderSize));
-                        metaDataObject.Add(meta.Name, new MetadataValue(obj));
-                        metaDataObject.Add("IsOutgoing", new MetadataValue(IsOutgoing));
+                        metaDataObject.TryAdd("TopPersonalMaxFolderSize", new MetadataValue(TopPersonalMaxFolderSize));
+                        metaDataObject[meta.Name] = new MetadataValue(obj);
+                        metaDataObject.TryAdd("IsOutgoing", new MetadataValue(IsOutgoing));
                     }
                     else if (meta.Name == "IsOutgoing")
                     {
-                        metaDataObject.Add("TopPersonalMaxFolderSize", new MetadataValue(TopPersonalMaxFolderSize));
-                        metaDataObject.Add("IsShare", new MetadataValue(IsShare));
-                        metaDataObject.Add(meta.Name, new MetadataValue(obj));
+                        metaDataObject.TryAdd("TopPersonalMaxFolderSize", new MetadataValue(TopPersonalMaxFolderSize));
+                        metaDataObject.TryAdd("IsShare", new MetadataValue(IsShare));
+                        metaDataObject[meta.Name] = new MetadataValue(obj);
                     }
                 }
                 WebUtilities.MetadataService.SetMetadata(WebUtilities.CurrentUserId, objectId, metaType, netions.Name, metaDataObject);
