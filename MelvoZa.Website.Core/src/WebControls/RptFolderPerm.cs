@@ -79,28 +79,28 @@ namespace MelvoZa.Website.WebControls
                     // An unknown sortField leaves the rows unsorted and unpaged.
                     if (sortField == "dirPath")
                     {
-                        // OrderBy is used when sortDesc is true and OrderByDescending when it is
+                        // OrderByDescending is used when sortDesc is true and OrderBy when it is
                         // false.
-                        allPermOrderBy = sortBool ? allPermOrderBy.OrderBy(x => x.DirPath).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList() : allPermOrderBy.OrderByDescending(x => x.DirPath).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList();
+                        allPermOrderBy = sortBool ? allPermOrderBy.OrderByDescending(x => x.DirPath).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList() : allPermOrderBy.OrderBy(x => x.DirPath).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList();
                     }
                     else if (sortField == "userName")
                     {
-                        allPermOrderBy = sortBool ? allPermOrderBy.OrderBy(x => x.UserName).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList() : allPermOrderBy.OrderByDescending(x => x.UserName).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList();
+                        allPermOrderBy = sortBool ? allPermOrderBy.OrderByDescending(x => x.UserName).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList() : allPermOrderBy.OrderBy(x => x.UserName).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList();
                     }
                     else if (sortField == "permisionName")
                     {
                         // "permisionName" sorts by the numeric category id, not by the name.
-                        allPermOrderBy = sortBool ? allPermOrderBy.OrderBy(x => x.PermisionId).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList() : allPermOrderBy.OrderByDescending(x => x.PermisionId).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList();
+                        allPermOrderBy = sortBool ? allPermOrderBy.OrderByDescending(x => x.PermisionId).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList() : allPermOrderBy.OrderBy(x => x.PermisionId).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList();
                     }
                     else if (sortField == "memberName")
                     {
-                        allPermOrderBy = sortBool ? allPermOrderBy.OrderBy(x => x.MemberName).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList() : allPermOrderBy.OrderByDescending(x => x.MemberName).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList();
+                        allPermOrderBy = sortBool ? allPermOrderBy.OrderByDescending(x => x.MemberName).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList() : allPermOrderBy.OrderBy(x => x.MemberName).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList();
                     }
                     else if (sortField == "validTime")
                     {
                         // "validTime" sorts by the formatted start-date string. An empty date
                         // sorts before any real date.
-                        allPermOrderBy = sortBool ? allPermOrderBy.OrderBy(x => x.StartTime).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList() : allPermOrderBy.OrderByDescending(x => x.StartTime).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList();
+                        allPermOrderBy = sortBool ? allPermOrderBy.OrderByDescending(x => x.StartTime).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList() : allPermOrderBy.OrderBy(x => x.StartTime).Skip((pageNum - 1) * pageSize).Take(pageSize).ToList();
                     }
                 }
             }
