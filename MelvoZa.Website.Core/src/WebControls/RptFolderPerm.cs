@@ -50,7 +50,12 @@ namespace MelvoZa.Website.WebControls
             if (folderId > 0)
             {
                 IEDoc2Folder folder;
-                WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, folderId, out folder);
+                resultcode = WebsiteUtility.Instance.DocumentManagement.GetFolderById(WebsiteUtility.CurrentUserToken, folderId, out folder);
+                if (resultcode != 0 || folder == null)
+                {
+                    result["result"] = resultcode;
+                    return;
+                }
                 allPermOrderBy = GetAllFolderPermByTopFolder(WebsiteUtility.CurrentUserToken, folderId, _recursiveId);
                 if (_premCateId > 0)
                 {
