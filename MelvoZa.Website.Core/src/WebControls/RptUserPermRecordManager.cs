@@ -55,7 +55,7 @@ namespace MelvoZa.Website.WebControls
             FolderId = folder.FolderId;
             FolderName = folder.FolderName;
             ParentFolderId = folder.ParentFolderId;
-            ParentFolderName = pFolder.FolderName;
+            ParentFolderName = pFolder == null ? string.Empty : pFolder.FolderName;
             FolderNamePath = sFolderNamePath;
 
             return this;
