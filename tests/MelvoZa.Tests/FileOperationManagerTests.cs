@@ -35,11 +35,14 @@ namespace MelvoZa.Tests
 
             JsonElement report = await CallAsync(token, "GetAllRptFileOperationCount", ("pageNum", "1"), ("pageSize", "10"), ("sortField", "FileName"), ("sortDesc", "false"),
                 ("searchString", stamp), ("folderId", "7"), ("startDate", ""), ("endDate", ""));
+            JsonElement firstPage = await CallAsync(token, "GetAllRptFileOperationCount", ("pageNum", "1"), ("pageSize", "1"), ("sortField", "FileName"), ("sortDesc", "false"),
+                ("searchString", stamp), ("folderId", "7"));
             JsonElement counts = await CallAsync(token, "GetFileOperationCount", ("fileName", stamp), ("folderId", "7"), ("pageSize", "1"), ("sortField", "VerCount"));
             JsonElement elsewhere = await CallAsync(token, "GetFileOperationCount", ("fileName", stamp), ("folderId", "3"));
 
             JsonElement first = report.GetProperty("fileOptCountList")[0];
             Assert.Equal(2, report.GetProperty("totalCount").GetInt32());
+            Assert.Equal((2, 1), (firstPage.GetProperty("totalCount").GetInt32(), firstPage.GetProperty("fileOptCountList").GetArrayLength()));
             Assert.Equal("2", first.GetProperty("VerCount").GetString());
             Assert.Equal("1", first.GetProperty("UpdateCount").GetString());
             Assert.Equal("admin", first.GetProperty("LoginName").GetString());

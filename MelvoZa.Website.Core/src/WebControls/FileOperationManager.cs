@@ -93,7 +93,7 @@ namespace MelvoZa.Website.WebControls
 
             result["result"] = result1;
             result["fileOptCountList"] = fileOptCountRptList;
-            result["totalCount"] = fileOptCountList.Count;
+            result["totalCount"] = totalCount;
         }
 
 
