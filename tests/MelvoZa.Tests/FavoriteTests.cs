@@ -51,6 +51,28 @@ namespace MelvoZa.Tests
             await server.WebCoreAsync("WebClient", "DeleteFavoriteByIdType", token, ("id", "2"), ("type", "1"));
         }
 
+        [Fact]
+        public async Task FavoritesAreSortedByNameInTheDirectionAsked()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            string stamp = Guid.NewGuid().ToString("N");
+            string[] folders = new string[2];
+            for (int i = 0; i < 2; i++)
+            {
+                folders[i] = (await server.WebCoreAsync("WebClient", "CreateFolder", token, ("parentFolderId", "1"), ("name", "Sorted " + stamp + i))).GetProperty("folder").GetProperty("id").GetInt32().ToString();
+                await AddAsync(token, "1", folders[i], (i == 0 ? "A" : "B") + stamp);
+            }
+            async Task<string[]> sorted(string desc) => (await server.WebCoreAsync("WebClient", "GetTopFavorites", token, ("sortField", "basic:name"), ("sortDesc", desc), ("pageSize", "100")))
+                .GetProperty("mapNodes").EnumerateArray().Select(n => n.GetProperty("fvName").GetString()).Where(n => n.EndsWith(stamp)).ToArray();
+
+            Assert.Equal(new[] { "B" + stamp, "A" + stamp }, await sorted("true"));
+            Assert.Equal(new[] { "A" + stamp, "B" + stamp }, await sorted("false"));
+            foreach (string folder in folders)
+            {
+                await server.WebCoreAsync("WebClient", "DeleteFavoriteByIdType", token, ("id", folder), ("type", "1"));
+            }
+        }
+
         private Task<JsonElement> AddAsync(string token, string type, string fvData, string favName)
         {
             return server.WebCoreAsync("WebClient", "AddFavorite", token, ("type", type), ("fvData", fvData), ("favName", favName));

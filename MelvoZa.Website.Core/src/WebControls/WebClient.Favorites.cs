@@ -38,11 +38,11 @@ namespace MelvoZa.Website.WebControls
 			result["favTotalCount"] = obj.Count;
 			if (!isFromLeft && sortField == "basic:name" && sortDesc)
 			{
-				result["mapNodes"] = mapsFav.OrderBy(x => x["sortType"]).ThenBy(x => x["fvName"]).Skip((pageNumber - 1) * pageSize).Take(pageSize);
+				result["mapNodes"] = mapsFav.OrderBy(x => x["sortType"]).ThenByDescending(x => x["fvName"]).Skip((pageNumber - 1) * pageSize).Take(pageSize);
 			}
 			else if (!isFromLeft && sortField == "basic:name" && !sortDesc)
 			{
-				result["mapNodes"] = mapsFav.OrderBy(x => x["sortType"]).ThenByDescending(x => x["fvName"]).Skip((pageNumber - 1) * pageSize).Take(pageSize);
+				result["mapNodes"] = mapsFav.OrderBy(x => x["sortType"]).ThenBy(x => x["fvName"]).Skip((pageNumber - 1) * pageSize).Take(pageSize);
 			}
 			else if (!isFromLeft)
 			{
