@@ -41,6 +41,20 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task VersionAskedForByItsIdAloneIsDescribedWithItsFile()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int fileId = await UploadAsync(token, "one");
+            await NewVersionAsync(token, fileId, "two");
+            int firstVerId = (await VersionsAsync(token, fileId))[1].GetProperty("fileVerId").GetInt32();
+
+            JsonElement described = await server.WebCoreAsync("WebClient", "GetFileOrFileVerById", token, ("fileVerId", firstVerId.ToString()));
+
+            JsonElement docInfo = described.GetProperty("docInfo");
+            Assert.Equal((0, firstVerId, 7), (described.GetProperty("result").GetInt32(), docInfo.GetProperty("id").GetInt32(), docInfo.GetProperty("parentFolderId").GetInt32()));
+        }
+
+        [Fact]
         public async Task VersionIsDeletedButNotTheLastOneNorAnotherFilesVersion()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

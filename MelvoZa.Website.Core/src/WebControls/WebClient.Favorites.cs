@@ -637,7 +637,8 @@ namespace MelvoZa.Website.WebControls
 				r = WebsiteUtility.Instance.DocumentManagement.GetFileVerById(fvId, out fileVerInfo);
 				if (r == 0)
 				{
-					fId = fileInfo.FileId;
+					fId = fileVerInfo.File_Id;
+					WebsiteUtility.Instance.DocumentManagement.GetFileById(fId, out fileInfo);
 					useVer = true;
 				}
 			}
