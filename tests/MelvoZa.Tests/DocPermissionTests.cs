@@ -266,6 +266,24 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task FolderPermissionReportIsSortedAsAskedAndAnswersAFolderWithoutParentOrWithoutRecord()
+        {
+            string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            (int parentId, int userId, int cateId) = await GrantBelowAsync(admin);
+            JsonElement second = await server.WebCoreAsync("WebClient", "CreateFolder", admin, ("parentFolderId", parentId.ToString()), ("name", "F4 child"));
+            await SetAsync(admin, second.GetProperty("folder").GetProperty("id").GetInt32(), 1, userId, 1, Read, "");
+            async Task<string[]> paths(string desc) => (await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermission", admin, ("folderId", parentId.ToString()), ("recursiveId", "1"),
+                ("premCateId", "0"), ("sortField", "dirPath"), ("sortDesc", desc), ("pageNum", "1"), ("pageSize", "10"))).GetProperty("resultModel").EnumerateArray().Select(r => r.GetProperty("DirPath").GetString()).ToArray();
+
+            Assert.Equal(new[] { "..\\F4 child", "..\\F3 child" }, await paths("true"));
+            Assert.Equal(new[] { "..\\F3 child", "..\\F4 child" }, await paths("false"));
+            JsonElement unknown = await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermission", admin, ("folderId", "999999"), ("recursiveId", "1"), ("premCateId", "0"));
+            Assert.Equal((1, false), (unknown.GetProperty("result").GetInt32(), unknown.TryGetProperty("Exception", out _)));
+            JsonElement top = await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, ("folderId", "6"), ("recursiveId", "1"));
+            Assert.Equal(0, top.GetProperty("nresult").GetInt32());
+        }
+
+        [Fact]
         public async Task ReportServiceListsTheGrantByFolderAndBySet()
         {
             string admin = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
