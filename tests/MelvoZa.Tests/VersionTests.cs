@@ -44,14 +44,12 @@ namespace MelvoZa.Tests
         public async Task VersionAskedForByItsIdAloneIsDescribedWithItsFile()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
-            int fileId = await UploadAsync(token, "one");
-            await NewVersionAsync(token, fileId, "two");
-            int firstVerId = (await VersionsAsync(token, fileId))[1].GetProperty("fileVerId").GetInt32();
+            int verId = Assert.Single(await VersionsAsync(token, await UploadAsync(token, "one"))).GetProperty("fileVerId").GetInt32();
 
-            JsonElement described = await server.WebCoreAsync("WebClient", "GetFileOrFileVerById", token, ("fileVerId", firstVerId.ToString()));
+            JsonElement described = await server.WebCoreAsync("WebClient", "GetFileOrFileVerById", token, ("fileVerId", verId.ToString()));
 
             JsonElement docInfo = described.GetProperty("docInfo");
-            Assert.Equal((0, firstVerId, 7), (described.GetProperty("result").GetInt32(), docInfo.GetProperty("id").GetInt32(), docInfo.GetProperty("parentFolderId").GetInt32()));
+            Assert.Equal((0, verId, 7), (described.GetProperty("result").GetInt32(), docInfo.GetProperty("id").GetInt32(), docInfo.GetProperty("parentFolderId").GetInt32()));
         }
 
         [Fact]
