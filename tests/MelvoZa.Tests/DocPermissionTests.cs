@@ -279,8 +279,11 @@ namespace MelvoZa.Tests
             Assert.Equal(new[] { "..\\F3 child", "..\\F4 child" }, await paths("false"));
             JsonElement unknown = await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermission", admin, ("folderId", "999999"), ("recursiveId", "1"), ("premCateId", "0"));
             Assert.Equal((1, false), (unknown.GetProperty("result").GetInt32(), unknown.TryGetProperty("Exception", out _)));
-            JsonElement top = await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, ("folderId", "6"), ("recursiveId", "1"));
-            Assert.Equal(0, top.GetProperty("nresult").GetInt32());
+            foreach (string topId in new[] { "6", "1" })
+            {
+                JsonElement top = await server.WebCoreAsync("RptFolderPerm", "GetCurFolderPermissionWithDetail", admin, ("folderId", topId), ("recursiveId", "1"));
+                Assert.Equal(0, top.GetProperty("nresult").GetInt32());
+            }
         }
 
         [Fact]

@@ -177,9 +177,9 @@ namespace MelvoZa.Website.WebControls
 
             //处理目录为..\的目录
             string curFolderName = (curFolderInfo.FolderName == "" ? curFolderInfo.ParentFolderName : curFolderInfo.FolderName);
-            // The ancestor part is everything before the first occurrence of the current name. If
-            // the name is absent, IndexOf gives -1 and Substring throws.
-            string temp = curFolderInfo.FolderNamePath.Substring(0, curFolderInfo.FolderNamePath.IndexOf(curFolderName));
+            // The ancestor part is everything before the first occurrence of the current name. A path
+            // without the name, as the company folder's "PublicRoot", has no ancestor part.
+            string temp = curFolderInfo.FolderNamePath.Substring(0, Math.Max(0, curFolderInfo.FolderNamePath.IndexOf(curFolderName)));
             curFolderInfo.FolderNamePath = temp == "" ? curFolderInfo.FolderNamePath.Replace(curFolderName, WebsiteUtility.GetCompanyName()) : curFolderInfo.FolderNamePath.Replace(temp, "..\\");
             folderEntryList.Add(curFolderInfo);
 
@@ -365,7 +365,7 @@ namespace MelvoZa.Website.WebControls
 
             //处理目录为..\的目录
             string curFolderName = (curFolderInfo.FolderName == "" ? curFolderInfo.ParentFolderName : curFolderInfo.FolderName);
-            string temp = curFolderInfo.FolderNamePath.Substring(0, curFolderInfo.FolderNamePath.IndexOf(curFolderName));
+            string temp = curFolderInfo.FolderNamePath.Substring(0, Math.Max(0, curFolderInfo.FolderNamePath.IndexOf(curFolderName)));
             curFolderInfo.FolderNamePath = temp == "" ? curFolderInfo.FolderNamePath.Replace(curFolderName, WebsiteUtility.GetCompanyName()) : curFolderInfo.FolderNamePath.Replace(temp, "..\\");
             folderEntryList.Add(curFolderInfo);
 
