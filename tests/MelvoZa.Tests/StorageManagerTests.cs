@@ -29,7 +29,9 @@ namespace MelvoZa.Tests
             JsonElement info = (await server.WebCoreAsync("StorageManager", "GetFileStorageInfo", token, ("fileVerId", verId), ("regionId", "1"))).GetProperty("fileStorageInfo");
             string entity = info.GetProperty("FileEntityId").GetString();
             Assert.Equal(11, info.GetProperty("FileSize").GetInt64());
-            Assert.Equal(11, (await server.WebCoreAsync("StorageManager", "GetFileRealSize", token, ("fileVerId", verId), ("regionId", "1"))).GetProperty("fileRealSize").GetInt64());
+            JsonElement realSize = await server.WebCoreAsync("StorageManager", "GetFileRealSize", token, ("fileVerId", verId), ("regionId", "1"));
+            Assert.Equal(11, realSize.GetProperty("fileRealSize").GetInt64());
+            Assert.Equal(0, realSize.GetProperty("result").GetInt32());
             Assert.Equal(0, (await server.WebCoreAsync("StorageManager", "UpdateFileEntityInfoPath", token, ("fileEntityId", entity), ("storagePath", "moved/" + verId))).GetProperty("result").GetInt32());
             Assert.False((await server.WebCoreAsync("StorageManager", "CheckFileEntityExists", token, ("fileEntityId", entity))).GetProperty("exists").GetBoolean());
             Assert.True((await server.WebCoreAsync("StorageManager", "CheckFileEntityExists", token, ("fileEntityId", "moved/" + verId))).GetProperty("exists").GetBoolean());

@@ -1340,6 +1340,7 @@ namespace MelvoZa.Website.WebControls
 				LogManager.Error("StorageManager.GetFileRealSize", string.Format("fileVerId:{0},regionId:{1}---{2}", fileVerId, regionId, ex.Message), ex.ToString());
 			}
 			result["fileRealSize"] = fileRealSize;
+			result["result"] = flag;
 		}
 		/// <summary>
 		/// 获取导入与归档区域的同步区域的存储目录
