@@ -305,7 +305,7 @@ namespace MelvoZa.WebApiServer.Helper {
                 stream = new MemoryStream(byteFile);
                 // Decoding as a bitmap makes non-raster input throw here and land in the catch
                 // with error "3".
-                System.DrawingCore.Image image = new System.DrawingCore.Bitmap(stream);
+                using System.DrawingCore.Image image = new System.DrawingCore.Bitmap(stream);
                 //获取文件大小
                 var length = stream.Length;
                 //获取文件后缀
@@ -417,7 +417,7 @@ namespace MelvoZa.WebApiServer.Helper {
 
                 var byteFile = Convert.FromBase64String(stringFile);
                 stream = new MemoryStream(byteFile);
-                var image = System.DrawingCore.Image.FromStream(stream);
+                using var image = System.DrawingCore.Image.FromStream(stream);
                 //获取文件大小
                 var length = stream.Length;
                 //获取文件后缀
@@ -529,7 +529,7 @@ namespace MelvoZa.WebApiServer.Helper {
             try {
                 var byteFile = Convert.FromBase64String(base64File);
                 stream = new MemoryStream(byteFile);
-                var image = System.DrawingCore.Image.FromStream(stream);
+                using var image = System.DrawingCore.Image.FromStream(stream);
 
                 //获取文件大小
                 var length = stream.Length;
