@@ -80,8 +80,7 @@ namespace MelvoZa.WebApiServer.Helper
             {
                 return null;
             }
-            // The file stream is never closed, which keeps the file handle open.
-            var svgfile = new FileStream(imgPath, FileMode.Open);
+            using var svgfile = new FileStream(imgPath, FileMode.Open);
             byte[] bytes = new byte[svgfile.Length];
             svgfile.Read(bytes, 0, bytes.Length);
             // This base64 round trip gives back the same bytes.
