@@ -28,7 +28,7 @@ namespace MelvoZa.WebApiServer.Helper
                 // The byte array is decoded and re-encoded, with the format chosen by the path's
                 // extension.
                 Stream stream = new MemoryStream(byteImg);
-                Image image = Image.FromStream(stream);
+                using Image image = Image.FromStream(stream);
                 image.Save(pathAndName);
                 return true;
             }
@@ -269,7 +269,7 @@ namespace MelvoZa.WebApiServer.Helper
             // The image is read from the stream's start; the library may leave the stream at any
             // position afterwards.
             fromFile.Position = 0;
-            Image oldImg = Image.FromStream(fromFile, true);
+            using Image oldImg = Image.FromStream(fromFile, true);
             int oldWidth = oldImg.Width;
             int oldHeight = oldImg.Height;
             // Already within bounds: the original is saved and null returned, and callers treat
@@ -309,7 +309,7 @@ namespace MelvoZa.WebApiServer.Helper
             // Same as the saving overload but without writing any file; null means no resize was
             // needed.
             fromFile.Position = 0;
-            Image oldImg = Image.FromStream(fromFile, true);
+            using Image oldImg = Image.FromStream(fromFile, true);
             int oldWidth = oldImg.Width;
             int oldHeight = oldImg.Height;
             if (oldWidth <= maxWidth && oldHeight <= maxHeight)
@@ -352,7 +352,7 @@ namespace MelvoZa.WebApiServer.Helper
             // Uses the Bitmap constructor instead of FromStream; otherwise it matches the saving
             // ZoomAuto.
             fromFile.Position = 0;
-            Bitmap oldImg = new Bitmap(fromFile);
+            using Bitmap oldImg = new Bitmap(fromFile);
             int oldWidth = oldImg.Width;
             int oldHeight = oldImg.Height;
             if (oldWidth <= maxWidth && oldHeight <= maxHeight)
