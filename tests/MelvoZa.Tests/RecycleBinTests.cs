@@ -55,6 +55,24 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task ShortcutsAreListedInTheBinWithTheirTargetsThere()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folderId = (await CallAsync(token, "WebClient", "CreateFolder", ("parentFolderId", "1"), ("name", "Shortcuts " + Guid.NewGuid().ToString("N")))).GetProperty("folder").GetProperty("id").GetInt32();
+            int targetId = (await CallAsync(token, "WebClient", "CreateFolder", ("parentFolderId", folderId.ToString()), ("name", "target"))).GetProperty("folder").GetProperty("id").GetInt32();
+            int fileId = (await server.UploadAsync(token, folderId, "target.txt", new byte[] { 9 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+            await CallAsync(token, "WebClient", "CreateShortcut", ("parentId", folderId.ToString()), ("name", "to folder"), ("entryId", targetId.ToString()), ("entryType", "1"));
+            await CallAsync(token, "WebClient", "CreateShortcut", ("parentId", folderId.ToString()), ("name", "to file"), ("entryId", fileId.ToString()), ("entryType", "2"));
+            int[] shortcutIds = ((string)await server.ExecuteScalarAsync($"select group_concat(FileId) from DmsFile where ParentFolderId = {folderId} and FileType = 32")).Split(',').Select(int.Parse).ToArray();
+
+            await CallAsync(token, "WebClient", "DeleteFolderFiles", ("folders", targetId.ToString()), ("files", $"{fileId},{string.Join(",", shortcutIds)}"));
+            JsonElement bin = await CallAsync(token, "WebClient", "LoadPagedDocRecycle", ("pageNum", "1"), ("pageSize", "100"));
+
+            Assert.Equal(new[] { (1, targetId), (2, fileId) }, bin.GetProperty("files").EnumerateArray().Where(f => shortcutIds.Contains(f.GetProperty("id").GetInt32()))
+                .Select(f => (f.GetProperty("shortcut").GetProperty("entryType").GetInt32(), f.GetProperty("shortcut").GetProperty("entryId").GetInt32())).OrderBy(entry => entry.Item1));
+        }
+
+        [Fact]
         public async Task RestoreIsRefusedWhereTheNameIsTakenAndPurgeOnlyTakesWhatIsInTheBin()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -193,8 +193,11 @@ namespace MelvoZa.Website.WebControls
                 {
                     WebsiteUtility.Instance.DocumentManagement.GetFolderById(shortcut.FileId, out folder);
                 }
-                results["entryName"] = folder.FolderName;
-                results["entryPath"] = folder.FolderPath;
+                if (folder != null)
+                {
+                    results["entryName"] = folder.FolderName;
+                    results["entryPath"] = folder.FolderPath;
+                }
             }
             else if (shortcut.ScObjType == 2)
             {
@@ -204,8 +207,11 @@ namespace MelvoZa.Website.WebControls
                 {
                     WebsiteUtility.Instance.DocumentManagement.GetFileById(shortcut.FileId, out file);
                 }
-                results["entryName"] = file.FileName;
-                results["entryPath"] = file.FilePath;
+                if (file != null)
+                {
+                    results["entryName"] = file.FileName;
+                    results["entryPath"] = file.FilePath;
+                }
             }
             return results;
         }
