@@ -134,6 +134,21 @@ namespace MelvoZa.Tests
         }
 
         [Fact]
+        public async Task QrCodesOfAFileAndAFolderAreWrittenInTheApplicationsFolder()
+        {
+            string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
+            int folder = await CreateFolderAsync(token, 1, "Codes " + Guid.NewGuid().ToString("N"));
+            int child = await CreateFolderAsync(token, folder, "child");
+            int file = (await server.UploadAsync(token, folder, "coded.txt", new byte[] { 5 })).GetProperty("files")[0].GetProperty("fileId").GetInt32();
+
+            await WebClientAsync(token, "CreateCode_Simple", ("id", file.ToString()));
+            await WebClientAsync(token, "CreateCode_Simplefolder", ("id", child.ToString()));
+
+            Assert.Single(System.IO.Directory.GetFiles(System.IO.Path.Combine(server.ServerFolder, "static", "file", "1", folder.ToString()), file + ".jpg", System.IO.SearchOption.AllDirectories));
+            Assert.Single(System.IO.Directory.GetFiles(System.IO.Path.Combine(server.ServerFolder, "static", "folder", "1", folder.ToString()), child + ".jpg", System.IO.SearchOption.AllDirectories));
+        }
+
+        [Fact]
         public async Task MovedFolderTakesItsSubfoldersAndFilesAlong()
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);

@@ -866,7 +866,7 @@ namespace MelvoZa.Website.WebControls
             }
             IEDoc2Folder folder;
             WebsiteUtility.Instance.DocumentManagement.GetFolderById(file.ParentFolderId, out folder);
-            string path = System.IO.Path.Combine(AppContext.BaseDirectory, "/static/file/") + folder.FolderPath + "\\" + file.FileCreateTime.ToString("yyyy-MM-dd").Replace("-", "\\") + "\\" + file.FileId.ToString() + ".jpg";
+            string path = System.IO.Path.Combine(AppContext.BaseDirectory, "static/file/") + folder.FolderPath + "\\" + file.FileCreateTime.ToString("yyyy-MM-dd").Replace("-", "\\") + "\\" + file.FileId.ToString() + ".jpg";
             QRCodeUntity.CreateCode_Simple(str, path);
         }
 
@@ -891,7 +891,7 @@ namespace MelvoZa.Website.WebControls
             }
             IEDoc2Folder folder1;
             WebsiteUtility.Instance.DocumentManagement.GetFolderById(folder.ParentFolderId, out folder1);
-            string path = System.IO.Path.Combine(AppContext.BaseDirectory , "/static/folder/") + folder1.FolderPath + "\\" + folder.FolderCreateTime.ToString("yyyy-MM-dd").Replace("-", "\\") + "\\" + folder.FolderId.ToString() + ".jpg";
+            string path = System.IO.Path.Combine(AppContext.BaseDirectory , "static/folder/") + folder1.FolderPath + "\\" + folder.FolderCreateTime.ToString("yyyy-MM-dd").Replace("-", "\\") + "\\" + folder.FolderId.ToString() + ".jpg";
             QRCodeUntity.CreateCode_Simple(str, path);
         }
         #endregion
