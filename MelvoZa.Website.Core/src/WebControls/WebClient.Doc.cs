@@ -852,11 +852,11 @@ namespace MelvoZa.Website.WebControls
             string ticket = GetTokenByCondition();
             WebsiteUtility.Instance.DocumentManagement.GetFileById(ticket, fileId, out file);
             string str = GetRawUrl() + "#";
-            if (file.FilePath.Contains("1\\"))
+            if (file.FilePath.Split('\\')[0] == "1")
             {
                 str = str + "doc/enterprise/" + file.FileId.ToString();
             }
-            else if (file.FilePath.Contains("2\\"))
+            else if (file.FilePath.Split('\\')[0] == "2")
             {
                 str = str + "doc/person/" + file.FileId.ToString();
             }
@@ -877,11 +877,11 @@ namespace MelvoZa.Website.WebControls
             string ticket = GetTokenByCondition();
             WebsiteUtility.Instance.DocumentManagement.GetFolderById(ticket, folderID, out folder);
             string str = GetRawUrl() + "#";
-            if (folder.FolderPath.Contains("1\\"))
+            if (folder.FolderPath.Split('\\')[0] == "1")
             {
                 str = str + "doc/enterprise/" + folder.FolderId.ToString();
             }
-            else if (folder.FolderPath.Contains("2\\"))
+            else if (folder.FolderPath.Split('\\')[0] == "2")
             {
                 str = str + "doc/person/" + folder.FolderId.ToString();
             }
