@@ -921,7 +921,7 @@ namespace MelvoZa.Website.WebControls
             return sortField;
         }
 
-        public string GetSize(long size)
+        public string GetSize(double size)
         {
             int type = 0;//转换等级
             while (size > 900)
