@@ -75,6 +75,7 @@ namespace MelvoZa.Tests
             Assert.Equal("admin (admin)", pagedThrough.GetProperty("fileList")[0].GetProperty("fileCreateOperatorName").GetString());
             Assert.Equal("0.97 KB", pagedThrough.GetProperty("fileList").EnumerateArray().Single(f => f.GetProperty("fileName").GetString().EndsWith("-b.txt")).GetProperty("fileCurSize").GetString());
             Assert.Equal(1, (await CallAsync(token, "GetAllFileList2", ("pageNum", "x"))).GetProperty("result").GetInt32());
+            Assert.Equal(1, (await CallAsync(token, "GetAllFileListII", ("pageSize", "0"))).GetProperty("result").GetInt32());
             Assert.Equal(0, none.GetProperty("totalCount").GetInt32());
             Assert.True(none.TryGetProperty("IsCountZeroMessage", out _));
         }

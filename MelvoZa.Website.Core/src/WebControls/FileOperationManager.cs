@@ -872,6 +872,8 @@ namespace MelvoZa.Website.WebControls
             }
             catch (Exception ex)
             {
+                result["result"] = 1;
+                result["message"] = ex.Message;
             }
         }
 
