@@ -140,11 +140,13 @@ namespace MelvoZa.Tests
         {
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             (string name, string departmentId) = await DepartmentWithUsersAsync(token, "Export", "a", "b");
+            await server.ExecuteAsync($"UPDATE UserModel SET Fax = '0301' WHERE Account = '{name}a'");
 
             ISheet exported = await DownloadSheetAsync(token, "ExportUsers?json=" + Uri.EscapeDataString("{\"orgId\":\"" + departmentId + "\",\"orgType\":2}"));
 
             Assert.Equal(new[] { name + "a", name + "b" }, Enumerable.Range(1, exported.LastRowNum).Select(r => exported.GetRow(r).GetCell(4).StringCellValue).OrderBy(a => a));
             Assert.Equal("", exported.GetRow(1).GetCell(2).StringCellValue);
+            Assert.Equal("0301", Enumerable.Range(1, exported.LastRowNum).Select(exported.GetRow).Single(r => r.GetCell(4).StringCellValue == name + "a").GetCell(11).StringCellValue);
             Assert.Equal("UserQueryModel is null", (await AdminAsync(token, "ExportUsers?json=null")).GetProperty("message").GetString());
         }
 

@@ -1730,7 +1730,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                     ICell cell11 = lastRow.CreateCell(10);
                     cell11.SetCellValue(userInfo.Mobile);
                     ICell cell14 = lastRow.CreateCell(11);
-                    cell14.SetCellValue(userInfo.Birthday.ToString() ?? "");
+                    cell14.SetCellValue(userInfo.Fax ?? "");
                     ICell cell12 = lastRow.CreateCell(12);
                     cell12.SetCellValue(userInfo.Birthday.HasValue ? userInfo.Birthday.ToString() : "");
                     ICell cell15 = lastRow.CreateCell(13);
@@ -1928,7 +1928,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                     ICell cell11 = lastRow.CreateCell(10);
                     cell11.SetCellValue(userInfo.Mobile);
                     ICell cell14 = lastRow.CreateCell(11);
-                    cell14.SetCellValue(userInfo.Birthday.ToString() ?? "");
+                    cell14.SetCellValue(userInfo.Fax ?? "");
                     ICell cell12 = lastRow.CreateCell(12);
                     cell12.SetCellValue(userInfo.Birthday.HasValue ? userInfo.Birthday.ToString() : "");
                     ICell cell15 = lastRow.CreateCell(13);
