@@ -143,10 +143,14 @@ namespace MelvoZa.Tests
             await server.ExecuteAsync($"UPDATE UserModel SET Fax = '0301' WHERE Account = '{name}a'");
 
             ISheet exported = await DownloadSheetAsync(token, "ExportUsers?json=" + Uri.EscapeDataString("{\"orgId\":\"" + departmentId + "\",\"orgType\":2}"));
+            ISheet exported1 = await DownloadSheetAsync(token, "ExportUsers1?json=" + Uri.EscapeDataString("{\"orgId\":\"" + departmentId + "\",\"orgType\":2}"));
 
             Assert.Equal(new[] { name + "a", name + "b" }, Enumerable.Range(1, exported.LastRowNum).Select(r => exported.GetRow(r).GetCell(4).StringCellValue).OrderBy(a => a));
             Assert.Equal("", exported.GetRow(1).GetCell(2).StringCellValue);
-            Assert.Equal("0301", Enumerable.Range(1, exported.LastRowNum).Select(exported.GetRow).Single(r => r.GetCell(4).StringCellValue == name + "a").GetCell(11).StringCellValue);
+            foreach (ISheet sheet in new[] { exported, exported1 })
+            {
+                Assert.Equal("0301", Enumerable.Range(1, sheet.LastRowNum).Select(sheet.GetRow).Single(r => r.GetCell(4).StringCellValue == name + "a").GetCell(11).StringCellValue);
+            }
             Assert.Equal("UserQueryModel is null", (await AdminAsync(token, "ExportUsers?json=null")).GetProperty("message").GetString());
         }
 

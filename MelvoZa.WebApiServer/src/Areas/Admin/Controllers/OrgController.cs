@@ -1711,7 +1711,7 @@ namespace MelvoZa.WebApiServer.Areas.Admin.Controllers
                     ICell cell2 = lastRow.CreateCell(1);
                     cell2.SetCellValue(userInfo.MainPositionName);
                     ICell cell3 = lastRow.CreateCell(2);
-                    cell3.SetCellValue(allPositions[userInfo.MainPositionId]);
+                    cell3.SetCellValue(string.IsNullOrEmpty(userInfo.MainPositionId) ? "" : allPositions[userInfo.MainPositionId]);
 
                     ICell cell4 = lastRow.CreateCell(3);
                     cell4.SetCellValue(userInfo.Name);
