@@ -121,6 +121,7 @@ namespace MelvoZa.Tests
             Assert.Equal(new[] { first, second }, await FileTypesAsync(token, fileId));
             Assert.Equal("0", (await GetAsync("/MetaRead/UpdateMetaData" + query + second)).GetProperty("result").GetString());
             Assert.Equal(new[] { second }, await FileTypesAsync(token, fileId));
+            Assert.NotEqual("0", (await GetAsync("/MetaRead/UpdateMetaData" + query + "nosuchtype")).GetProperty("result").GetString());
             Assert.NotEqual("0", (await GetAsync("/MetaRead/AddMetaData?token=" + token + "&objId=999999&objType=2&metaRange=128&typeIds=" + first)).GetProperty("result").GetString());
         }
 

@@ -444,7 +444,7 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Meta
                 // existing set is updated.
                 if (outMetaObjTypeList == null || outMetaObjTypeList.Count == 0)
                 {
-                    WebsiteUtility.Instance.EDoc2FileManagement.CreateSysMetaData(
+                    result = WebsiteUtility.Instance.EDoc2FileManagement.CreateSysMetaData(
                         token, edc2MetaObjTypes, fileId, ref lastVerId);
                 }
                 else
@@ -454,9 +454,13 @@ namespace MelvoZa.WebApiServer.Areas.Api.Controllers.Meta
                 }
 
                 // Check-in runs whether or not the create or update succeeded, so the checkout
-                // above is always followed by a check-in. Its code overwrites earlier results and
-                // is what the method returns.
-                result = WebsiteUtility.Instance.EDoc2FileManagement.CheckInFileVersion(token, string.Empty, fileId);
+                // above is always followed by a check-in. A failed create or update keeps its code;
+                // otherwise the check-in's code is what the method returns.
+                var checkInResult = WebsiteUtility.Instance.EDoc2FileManagement.CheckInFileVersion(token, string.Empty, fileId);
+                if (result == 0)
+                {
+                    result = checkInResult;
+                }
             }
 
             return result;
