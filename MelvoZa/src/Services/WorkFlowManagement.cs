@@ -621,8 +621,8 @@ namespace MelvoZa.Services
                 toFile.FileRemark = fileRemakr;
                 toFile.SecurityLevelId = securityLevelId;
 
-                toFile.FileEffectiveTime = null;
-                toFile.FileExpirationTime = null;
+                toFile.FileEffectiveTime = effectiveTime;
+                toFile.FileExpirationTime = expirationTime;
                 toFile.FileCipherText = fromFile.FileCipherText;
                 Instance.EDoc2FileManagement.SubmitUpdate(Instance.SystemUserId, toFile);
                 Instance.EDoc2FileVerManagement.ReName(toFile.FileName, toVer.File_VerId);
