@@ -157,7 +157,11 @@ namespace MelvoZa.Website.Core.RegionDocOperation
                             //删除原记录
                             createRes = WebsiteUtility.Instance.DocumentManagement.UndoCreateFile(Token, file.FileId);
                             // A state-2 record from the same operator is undone and creation
-                            // retried with the unchanged name; the undo result is not checked.
+                            // retried with the unchanged name; a failed undo is reported by its code.
+                            if (createRes != 0)
+                            {
+                                throw new Exception(Convert.ToString(createRes));
+                            }
                             return CreateFile(ruleResult, operatorId, user, extName, out retryAvailableSizes);
                         }
                         else
