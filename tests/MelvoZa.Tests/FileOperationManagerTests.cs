@@ -57,7 +57,7 @@ namespace MelvoZa.Tests
             string token = await server.SignInAsync(ServerFixture.AdminAccount, ServerFixture.AdminPassword);
             string stamp = Guid.NewGuid().ToString("N");
             await UploadAsync(token, stamp + "-a.txt");
-            await server.UploadAsync(token, 7, stamp + "-b.txt", new byte[1000]);
+            await server.UploadAsync(token, 7, stamp + "-b.txt", new byte[1536]);
 
             JsonElement listed = await CallAsync(token, "GetAllFileList2", ("folderId", "7"), ("fileName", stamp), ("sortField", "fileName"), ("sortDesc", "false"));
             JsonElement searched = await CallAsync(token, "GetAllFileList", ("folderId", "7"), ("fileName", stamp));
@@ -73,7 +73,7 @@ namespace MelvoZa.Tests
             Assert.Equal(2, searched.GetProperty("fileList").GetArrayLength());
             Assert.Equal(2, pagedThrough.GetProperty("fileList").EnumerateArray().Select(f => f.GetProperty("fileId").GetInt32()).Distinct().Count());
             Assert.Equal("admin (admin)", pagedThrough.GetProperty("fileList")[0].GetProperty("fileCreateOperatorName").GetString());
-            Assert.Equal("0.97 KB", pagedThrough.GetProperty("fileList").EnumerateArray().Single(f => f.GetProperty("fileName").GetString().EndsWith("-b.txt")).GetProperty("fileCurSize").GetString());
+            Assert.Equal("1.5 KB", pagedThrough.GetProperty("fileList").EnumerateArray().Single(f => f.GetProperty("fileName").GetString().EndsWith("-b.txt")).GetProperty("fileCurSize").GetString());
             Assert.Equal(1, (await CallAsync(token, "GetAllFileList2", ("pageNum", "x"))).GetProperty("result").GetInt32());
             Assert.Equal(1, (await CallAsync(token, "GetAllFileListII", ("pageSize", "0"))).GetProperty("result").GetInt32());
             Assert.Equal(0, none.GetProperty("totalCount").GetInt32());

@@ -934,7 +934,7 @@ namespace MelvoZa.Website.WebControls
                 size /= 1024;
             }
             string len = size.ToString();
-            var lengthLimite = len.IndexOf(".") > -1 ? len.IndexOf(".") + 3 : len.Length;
+            var lengthLimite = len.IndexOf(".") > -1 ? Math.Min(len.IndexOf(".") + 3, len.Length) : len.Length;
             len = len.Substring(0, lengthLimite);
             string strSize = "";
             switch (type)
