@@ -572,9 +572,9 @@ namespace MelvoZa.WebApiServer.Helper
 
             if (oldWidth > maxWidth || oldHeight > maxHeight)
             {
-                // For a wide image that is only too tall, for example 500×480 with a 600×300
-                // bound, nothing is scaled and the result can still exceed maxHeight.
-                if (oldWidth >= oldHeight)
+                // The side that overshoots its bound the most is scaled to it, so a wide image that
+                // is only too tall, for example 500×480 with a 600×300 bound, is scaled by height.
+                if (oldWidth / maxWidth >= oldHeight / maxHeight)
                 {
                     if (oldWidth > maxWidth)
                     {
