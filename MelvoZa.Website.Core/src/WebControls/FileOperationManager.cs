@@ -73,7 +73,7 @@ namespace MelvoZa.Website.WebControls
                 dic["FileId"] = fileOptCount.FileId;
                 IEDoc2File fileone = null;
                 WebsiteUtility.Instance.DocumentManagement.GetFileById(fileOptCount.FileId, out fileone);
-                dic["FileName"] = CommonHelper.ReplacetopFolderName(WebsiteUtility.Instance.DocumentManagement.GetActualFolderPath(fileone.FilePath)) + "\\" + fileName;
+                dic["FileName"] = fileone == null ? fileName : CommonHelper.ReplacetopFolderName(WebsiteUtility.Instance.DocumentManagement.GetActualFolderPath(fileone.FilePath)) + "\\" + fileName;
 
                 dic["LoginName"] = fileOptCount.LoginName.ToString();
                 dic["OutputCount"] = fileOptCount.OutputCount.ToString();
